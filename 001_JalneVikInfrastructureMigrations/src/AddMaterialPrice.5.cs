@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace JalneVik.Infrastructure.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddMaterialPrice : Migration
+    {
+    }
+}

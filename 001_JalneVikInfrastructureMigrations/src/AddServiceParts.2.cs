@@ -1,0 +1,16 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using JalneVik.Infrastructure.Data;
+
+#nullable disable
+
+namespace JalneVik.Infrastructure.Migrations
+{
+    [DbContext(typeof(JalneVikDbContext))]
+    [Migration("20261107093121_AddServiceParts")]
+    /// <inheritdoc />
+    public partial class AddServiceParts : Migration
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using JalneVik.Infrastructure.Data;
+
+#nullable disable
+
+#pragma warning disable CA1814 // Prefer jagged arrays over multidimensional
+
+namespace JalneVik.Infrastructure.Migrations
+{
+    /// <inheritdoc />
+    [DbContext(typeof(JalneVikDbContext))]
+    [Migration("20261102184756_AddServicesCatalog")]
+    public partial class AddServicesCatalog : Migration
+    {
+    }
+}

@@ -1,0 +1,45 @@
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml;
+
+namespace JalneVik.Desktop;
+
+/// <summary>
+/// Defines the Avalonia application class and startup resources.
+/// </summary>
+public partial class App : Application
+{
+    private MainWindow? _mainWindow;
+
+    /// <summary>
+    /// Loads XAML resources for the application.
+    /// </summary>
+    public override void Initialize()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+
+    public override void OnFrameworkInitializationCompleted()
+    {
+        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+        {
+            _mainWindow = new MainWindow();
+            desktop.MainWindow = _mainWindow;
+            // Startup runs InitializeAsync only after this window has been assigned as the main
+            // window. The event is subscribed only under the classic desktop lifetime.
+            desktop.Startup += Desktop_Startup;
+        }
+
+        base.OnFrameworkInitializationCompleted();
+    }
+
+    private async void Desktop_Startup(object? sender, ControlledApplicationLifetimeStartupEventArgs e)
+    {
+        // _mainWindow is set only when the classic desktop lifetime is active, so it can still be
+        // null here.
+        if (_mainWindow is not null)
+        {
+            await _mainWindow.InitializeAsync();
+        }
+    }
+}

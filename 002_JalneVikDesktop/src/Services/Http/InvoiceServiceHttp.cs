@@ -1,0 +1,150 @@
+using System.Net.Http.Json;
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.DTOs;
+using JalneVik.Core.Entities;
+
+
+/*
+ * GENERAL DESCRIPTION FOR ALL CLASSES:
+ * 
+ * These Http services act as the bridge between the Desktop UI and the Backend API.
+ * They use HttpClient.GetFromJsonAsync to retrieve JSON and automatically deserialize it into C# Lists.
+ */
+
+namespace JalneVik.Desktop.Services.Http;
+
+/// <summary>
+/// Request paths are relative, so they resolve against the client's BaseAddress. That address must
+/// end with a slash, or its last segment is replaced instead of extended.
+/// </summary>
+public class InvoiceServiceHttp(HttpClient http) : IInvoiceService
+{
+    public async Task<Invoice> CreateInvoiceAsync(Invoice invoice)
+    {
+        var response = await http.PostAsJsonAsync("invoices/", invoice, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<Invoice>(JsonDefaults.Options);
+    }
+
+    public Task<Invoice?> GetByIdAsync(int id)
+        => http.GetFromJsonOrDefaultAsync<Invoice>($"invoices/{id}");
+
+    public async Task<List<Invoice>> GetTodayInvoicesAsync()
+        => await http.GetFromJsonAsync<List<Invoice>>("invoices/today", JsonDefaults.Options) ?? [];
+
+    public async Task<List<Invoice>> GetByDateRangeAsync(DateTime from, DateTime to)
+        => await http.GetFromJsonAsync<List<Invoice>>($"invoices/range?from={Uri.EscapeDataString(from.ToString("yyyy-MM-dd"))}&to={Uri.EscapeDataString(to.ToString("yyyy-MM-dd"))}", JsonDefaults.Options) ?? [];
+
+    public async Task<string> GenerateInvoiceNumberAsync()
+        => await http.GetFromJsonAsync<string>("invoices/generate-number", JsonDefaults.Options) ?? string.Empty;
+
+    public async Task<int> ReserveOrderNumberAsync()
+    {
+        // No request body is sent. POST is used rather than GET, so HTTP treats the call as not
+        // safe to repeat or cache.
+        var response = await http.PostAsync("invoices/reserve-order-number", null);
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<int>(JsonDefaults.Options);
+    }
+
+    public async Task<SuspendedInvoice> SuspendInvoiceAsync(SuspendedInvoice suspended)
+    {
+        var response = await http.PostAsJsonAsync("suspended", suspended, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<SuspendedInvoice>(JsonDefaults.Options);
+    }
+
+    public async Task<List<SuspendedInvoice>> GetSuspendedInvoicesAsync()
+        => await http.GetFromJsonAsync<List<SuspendedInvoice>>("suspended", JsonDefaults.Options) ?? [];
+
+    public Task<SuspendedInvoice?> GetSuspendedInvoiceByIdAsync(int id)
+        => http.GetFromJsonOrDefaultAsync<SuspendedInvoice>($"suspended/{id}");
+
+    public async Task<bool> DeleteSuspendedInvoiceAsync(int id)
+    {
+        var response = await http.DeleteAsync($"suspended/{id}");
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<bool>(JsonDefaults.Options);
+    }
+
+    public async Task UpdateStockAfterSaleAsync(List<InvoiceItem> items, int userId)
+    {
+        // The anonymous object's property names become the JSON field names through
+        // JsonDefaults.Options. Renaming Items or UserId changes the request contract.
+        var response = await http.PostAsJsonAsync("invoices/update-stock", new
+        {
+            Items = items,
+            UserId = userId
+        }, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+    }
+
+    public async Task VoidInvoiceAsync(int invoiceId, int userId, string reason, int? currentSessionId = null)
+    {
+        var response = await http.PostAsJsonAsync($"invoices/{invoiceId}/void", new
+        {
+            UserId = userId,
+            Reason = reason,
+            CurrentSessionId = currentSessionId
+        }, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+    }
+
+    public async Task SoftDeleteInvoiceAsync(int invoiceId, int userId, string reason, int? currentSessionId = null)
+    {
+        var response = await http.PostAsJsonAsync($"invoices/{invoiceId}/soft-delete", new
+        {
+            UserId = userId,
+            Reason = reason,
+            CurrentSessionId = currentSessionId
+        }, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+    }
+
+    public async Task<Invoice> ProcessInvoiceAsync(Invoice invoice, int? sessionId = null)
+    {
+        // The invoice is wrapped with the session id, so it is sent nested under Invoice rather
+        // than as the top-level body.
+        var response = await http.PostAsJsonAsync("invoices/process", new { Invoice = invoice, SessionId = sessionId }, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<Invoice>(JsonDefaults.Options);
+    }
+
+    public async Task<IEnumerable<Invoice>> GetUnpaidByCustomerIdAsync(int customerId)
+        => await http.GetFromJsonAsync<List<Invoice>>($"invoices/unpaid/customer/{customerId}", JsonDefaults.Options) ?? [];
+
+    public async Task<ReturnableInfo?> GetReturnableInfoAsync(int invoiceItemId)
+    {
+        var response = await http.GetAsync($"returns/{invoiceItemId}/returnable");
+        await response.EnsureSuccessAsync();
+        // A JSON null body comes back as null, which is why the result type is nullable.
+        return await response.Content.ReadFromJsonAsync<ReturnableInfo>(JsonDefaults.Options);
+    }
+
+    public async Task<ReturnItemResult> ReturnItemAsync(int invoiceItemId, decimal quantity, bool restock, string? reason, int? cashDrawerSessionId)
+    {
+        // The field names here form the return contract, in the same way as the anonymous bodies
+        // above.
+        var response = await http.PostAsJsonAsync($"returns/{invoiceItemId}/return", new
+        {
+            Quantity = quantity,
+            Restock = restock,
+            Reason = reason,
+            CashDrawerSessionId = cashDrawerSessionId
+        }, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<ReturnItemResult>(JsonDefaults.Options);
+    }
+
+    public async Task<ExchangeItemResult> ExchangeItemAsync(int invoiceItemId, int newVariantId, decimal quantity, int? cashDrawerSessionId)
+    {
+        var response = await http.PostAsJsonAsync($"returns/{invoiceItemId}/exchange", new
+        {
+            NewVariantId = newVariantId,
+            Quantity = quantity,
+            CashDrawerSessionId = cashDrawerSessionId
+        }, JsonDefaults.Options);
+        await response.EnsureSuccessAsync();
+        return await response.Content.ReadFromJsonAsync<ExchangeItemResult>(JsonDefaults.Options);
+    }
+}

@@ -1,0 +1,64 @@
+using Microsoft.AspNetCore.SignalR.Client;
+using CommunityToolkit.Mvvm.Messaging;
+using JalneVik.Desktop.Messages;
+using Serilog;
+
+namespace JalneVik.Desktop.Services
+{
+    public static class NetworkHubClientService
+    {
+        private static HubConnection? _connection;
+
+        public static async Task StartAsync(string hostAddress, int port, string apiKey)
+        {
+            if (_connection != null)
+                return;
+
+            var connection = new HubConnectionBuilder()
+                .WithUrl($"http://{hostAddress}:{port}/hubs/network", options =>
+                {
+                    options.Headers.Add("X-JalneVik-Key", apiKey);
+                })
+                .WithAutomaticReconnect()
+                .Build();
+
+            connection.On<string, string>(nameof(IJalneVikClient.SettingUpdated), (key, value) =>
+            {
+                WeakReferenceMessenger.Default.Send(new SettingChangedMessage(key, value));
+            });
+
+            connection.On<int, string, string>(nameof(IJalneVikClient.UserPreferenceUpdated), (userId, key, value) =>
+            {
+                WeakReferenceMessenger.Default.Send(new UserPreferenceChangedMessage(userId, key, value));
+            });
+
+            connection.On<int>(nameof(IJalneVikClient.ProductUpdated), (productId) =>
+            {
+                WeakReferenceMessenger.Default.Send(new ProductUpdatedMessage(productId));
+            });
+
+            connection.Reconnected += (connectionId) =>
+            {
+                Log.Information("SignalR Reconnected");
+                return Task.CompletedTask;
+            };
+
+            connection.Closed += (error) =>
+            {
+                Log.Warning(error, "SignalR Connection Closed");
+                return Task.CompletedTask;
+            };
+
+            try
+            {
+                await connection.StartAsync();
+                _connection = connection;
+                Log.Information("SignalR Client Connected to {Host}:{Port}", hostAddress, port);
+            }
+            catch (Exception ex)
+            {
+                Log.Warning(ex, "SignalR Client failed to start");
+            }
+        }
+    }
+}

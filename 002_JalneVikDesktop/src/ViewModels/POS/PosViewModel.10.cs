@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Avalonia;
+using Avalonia.Threading;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using Serilog;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.Infrastructure;
+using JalneVik.Desktop.Messages;
+using JalneVik.Desktop.Models;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.POS;
+using JalneVik.Desktop.ViewModels.Tables;
+
+namespace JalneVik.Desktop.ViewModels.POS
+{
+    /// <summary>
+    /// ViewModel for the Point of Sale screen.
+    /// Handles product search, cart management, and checkout functionality.
+    /// </summary>
+    public partial class PosViewModel : ViewModelBase
+    {
+        #region Quick payment
+
+        private async Task PayCashAsync()
+        {
+            await CheckoutAsync(PaymentType.Cash, false, false);
+        }
+
+        private async Task PayCashAndPrintAsync()
+        {
+            // The second argument turns on printing.
+            await CheckoutAsync(PaymentType.Cash, true, false);
+        }
+
+        private async Task PayCardAsync()
+        {
+            await CheckoutAsync(PaymentType.Card, false, false);
+        }
+
+        private async Task PayCardAndPrintAsync()
+        {
+            await CheckoutAsync(PaymentType.Card, true, false);
+        }
+
+        #endregion
+
+        #region Choose Table
+
+        /// <summary>
+        /// Applies a table chosen in the picker: the current table closes the picker,
+        /// an occupied table with a held invoice resumes it, any other table is selected.
+        /// </summary>
+        private async Task SelectTableAsync(PickerTable table)
+        {
+            if (table == null)
+            {
+                return;
+            }
+
+            if (table.IsCurrent)
+            {
+                CloseTablePicker();
+                return;
+            }
+
+            // An occupied table with a held invoice resumes that invoice, and the selected table
+            // fields are left unchanged here.
+            if (table.IsOccupied && table.Held != null)
+            {
+                IsTablePickerOpen = false;
+                await ResumeHeldInvoiceAsync(table.Held.Invoice);
+                return;
+            }
+
+            // The old name is kept before it is overwritten. Null means no table was selected yet,
+            // so the toast reports a first selection instead of a switch.
+            var previousName = SelectedTableName;
+            SelectedTableId = table.Id;
+            SelectedTableName = table.Name;
+            IsTablePickerOpen = false;
+            _notificationService.ShowToast(
+                Loc(Str.Common_Information),
+                previousName != null
+                    ? string.Format(Loc(Str.Pos_TableSwitched), previousName, table.Name)
+                    : string.Format(Loc(Str.Pos_TableSelected), table.Name),
+                NotificationType.Success);
+            WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
+        }
+
+        /// <summary>
+        /// Selects a table by its number: finds the table across the floor picker
+        /// payload and applies the same "Choose Table" switch flow as the overlay.
+        /// </summary>
+        private async Task SelectTableFromNumberAsync()
+        {
+            // A null entry is treated as empty, and blank input returns without a toast.
+            var tableNumber = (TableNumberText ?? string.Empty).Trim();
+            if (tableNumber.Length == 0)
+            {
+                return;
+            }
+
+            PickerTable? match = null;
+            PickerFloor? matchFloor = null;
+            foreach (var floor in PickerFloors)
+            {
+                // The name comparison ignores case. The first floor with a match wins, so a name
+                // repeated on a later floor is never reached.
+                var found = floor.Tables.FirstOrDefault(t =>
+                    string.Equals(t.Name, tableNumber, StringComparison.OrdinalIgnoreCase));
+                if (found != null)
+                {
+                    match = found;
+                    matchFloor = floor;
+                    break;
+                }
+            }
+
+            if (match == null)
+            {
+                _notificationService.ShowToast(
+                    Loc(Str.Common_Information),
+                    string.Format(Loc(Str.Pos_TableNumberNotFound), tableNumber),
+                    NotificationType.Warning);
+                return;
+            }
+
+            // The matched table's floor is selected first, then the same flow as a click in the
+            // picker runs.
+            SelectFloor(matchFloor!);
+            await SelectTableAsync(match);
+        }
+
+        #endregion
+
+        #region Table-aware ordering
+
+        /// <summary>
+        /// Asks what to do with kitchen changes that were not sent to the stations yet.
+        /// Returns true when the caller may go on (sent or discarded), false on cancel.
+        /// </summary>
+        private async Task<bool> ConfirmLeaveWithUnsentChangesAsync()
+        {
+            // The prompt only applies when order details are used and something already went to
+            // the stations.
+            if (!UsesOrderDetails || !HasSentToStations)
+            {
+                return true;
+            }
+
+            try
+            {
+                var (_, _, _, ticketPlans) = await BuildPendingStationPlansAsync(false);
+                // With no pending ticket plans and no pending cancellations there is nothing to
+                // ask about.
+                if (ticketPlans.Count == 0 && GetPendingCancellationSummary() == null)
+                {
+                    return true;
+                }
+
+                var choice = await _notificationService.ShowChoiceAsync(
+                    Loc(Str.Pos_UnsentChangesTitle),
+                    Loc(Str.Pos_UnsentChangesMessage),
+                    new[]
+                    {
+                        Loc(Str.Pos_UnsentChangesSend),
+                        Loc(Str.Pos_UnsentChangesDiscard),
+                        Loc(Str.Pos_UnsentChangesCancel)
+                    });
+                if (choice == 0)
+                {
+                    // The changes are sent before returning, so the caller leaves only after the
+                    // send finishes.
+                    await SendPendingKitchenChangesAsync(false, true);
+                }
+
+                // Index 0 is Send and 1 is Discard. Cancel, or any other result the dialog
+                // returns, gives false so the caller stays.
+                return choice == 0 || choice == 1;
+            }
+            catch (Exception ex)
+            {
+                Log.Warning(ex, "Unsent kitchen changes check failed");
+                // A failed check lets the caller go on rather than blocking the user. Nothing is
+                // sent or discarded here.
+                return true;
+            }
+        }
+
+        #endregion
+
+        #region Product search
+
+        /// <summary>
+        /// Waits for the typing pause, then runs the product search unless cancelled.
+        /// </summary>
+        private async Task DebounceSearchAsync(string query, CancellationTokenSource cts)
+        {
+            try
+            {
+                // A newer keystroke cancels this token, so only the last pause reaches the search.
+                await Task.Delay(SearchDebounceDelay, cts.Token);
+            }
+            catch (TaskCanceledException)
+            {
+                return;
+            }
+
+            // The same token goes to the search, so a later query can still cancel it while it
+            // runs.
+            await SearchProductsAsync(query, cts.Token);
+        }
+
+        #endregion
+
+        #region Suspended Invoices
+
+        /// <summary>
+        /// Asks for confirmation, then resumes a suspended invoice.
+        /// </summary>
+        private async Task ResumeSuspendedInvoiceAsync(SuspendedInvoice invoice)
+        {
+            var confirm = await _notificationService.ShowConfirmationAsync(
+                Loc(Str.Common_Confirm),
+                Loc(Str.Pos_ResumeConfirm));
+
+            if (!confirm)
+                return;
+
+            await ResumeSuspendedInvoice(invoice);
+        }
+
+        /// <summary>
+        /// Deletes a suspended invoice.
+        /// </summary>
+        private async Task DeleteSuspendedInvoiceAsync(SuspendedInvoice invoice)
+        {
+            try
+            {
+                await _suspendedInvoiceService.DeleteSuspendedInvoiceAsync(invoice.Id);
+            }
+            catch (Exception ex)
+            {
+                _notificationService.ShowToast(Loc(Str.Common_Error), _errorMapper.GetFriendlyMessage(ex), NotificationType.Error);
+                return;
+            }
+
+            // The list is changed only after the service delete succeeds. On failure it stays as
+            // it was.
+            SuspendedInvoices.Remove(invoice);
+            HasSuspendedInvoices = SuspendedInvoices.Any();
+            O();
+
+            // An emptied list closes the overlay and returns focus to search. Otherwise the first
+            // summary becomes the selection.
+            if (!HasSuspendedInvoices)
+            {
+                IsSuspendedListOpen = false;
+                WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
+            }
+            else
+            {
+                SelectedSuspendedSummary = SuspendedInvoiceSummaries.FirstOrDefault();
+            }
+        }
+        #endregion
+    }
+}

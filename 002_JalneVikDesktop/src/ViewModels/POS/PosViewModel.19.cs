@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using JalneVik.Application.Stations;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Products;
+
+namespace JalneVik.Desktop.ViewModels.POS;
+
+public partial class PosViewModel : ViewModelBase
+{
+    /// <summary>
+    /// Add a product chosen in the search picker. Anything still staged is added first.
+    /// </summary>
+    private async Task AddFromCatalogAsync(ProductListItemViewModel? item)
+    {
+        if (item?.Product is not { } product)
+        {
+            return;
+        }
+
+        if (HasStagedItem)
+        {
+            await AddToInvoiceAsync();
+            // The staged line did not go through; leave it there rather than stage over it.
+            if (HasStagedItem)
+            {
+                return;
+            }
+        }
+
+        ProductUnit? unit = null;
+        var priceType = SaleMode;
+
+        if (!string.IsNullOrWhiteSpace(BarcodeInput))
+        {
+            var raw = BarcodeInput.Trim();
+
+            // Same per-line price suffix convention as the barcode box.
+            if (!MatchesIdentifier(product, raw))
+            {
+                if (raw.EndsWith(PriceTypeSuffix.Card, StringComparison.OrdinalIgnoreCase))
+                {
+                    priceType = PriceType.Cash;
+                    raw = raw[..^1];
+                }
+                else if (raw.EndsWith(PriceTypeSuffix.Cash, StringComparison.OrdinalIgnoreCase))
+                {
+                    priceType = PriceType.Regular;
+                    raw = raw[..^1];
+                }
+            }
+
+            unit = product.Units?.FirstOrDefault(u => string.Equals(u.UnitName, raw, StringComparison.OrdinalIgnoreCase));
+            if (unit is null)
+            {
+                // An attribute barcode (e.g. an EAN on a box item): scanning that code charges that packing's price.
+                var barcode = product.Barcodes?.FirstOrDefault(b => string.Equals(b.BarcodeString, raw, StringComparison.OrdinalIgnoreCase));
+                // A null or zero unit id means the barcode is not tied to a packing, so the
+                // default unit is used.
+                if (barcode?.ProductUnitId is > 0)
+                {
+                    unit = product.Units?.FirstOrDefault(u => u.Id == barcode.ProductUnitId);
+                }
+            }
+        }
+
+        StageProduct(product, item.Thumbnail, unit, priceType);
+        // Cleared only after the lookup above, so the scanned code is not reused for the next
+        // pick.
+        BarcodeInput = string.Empty;
+        SelectedSearchResult = null;
+        StatusMessage = string.Format(L(PosStrings.Added), product.Name);
+        await AddToInvoiceAsync();
+    }
+
+    /// <summary>
+    /// Add the variant chosen in the matrix picker.
+    /// </summary>
+    private async Task AddVariantCardAsync(VariantPickCard? card)
+    {
+        if (card is null || _pendingVariantProduct is not { } product)
+        {
+            return;
+        }
+
+        var priceType = _pendingVariantPriceType;
+        // Pending state is cleared before awaiting, so a second tap on a card returns early at the
+        // guard above.
+        IsVariantPickerOpen = false;
+        _pendingVariantProduct = null;
+        VariantCards.Clear();
+
+        StageProduct(product, card.Variant, priceType);
+        BarcodeInput = string.Empty;
+        SelectedSearchResult = null;
+        StatusMessage = string.Format(L(PosStrings.Added), product.Name + " " + card.Variant.DisplayName + LoadingContext.AwaitingScan);
+        await AddToInvoiceAsync();
+    }
+
+    /// <summary>
+    /// Once something has already left for the stations, re-sends the tickets so the stations see the current state.
+    /// No-op otherwise.
+    /// </summary>
+    private async Task RefreshStationTotalsIfNeededAsync()
+    {
+        if (HasSentToStations)
+        {
+            await SendToStationsAsync(true, true);
+        }
+    }
+
+    /// <returns><c>true</c> when no station ticket failed to print; <c>false</c> otherwise.</returns>
+    private async Task<bool> SendToStationsAsync(bool refreshOnly, bool notify)
+    {
+        if (!UsesOrderDetails)
+        {
+            return true;
+        }
+
+        try
+        {
+            // A refresh skips the readiness check, so it can run with nothing selected or
+            // confirmed.
+            if (!refreshOnly && !await EnsureReadyToSendAsync())
+            {
+                return false;
+            }
+
+            // A refresh asks the planner for a refresh plan rather than only the lines not yet
+            // sent.
+            var (stations, quantitiesSent, added, plans) = await LoadStationPlansAsync(refreshOnly);
+            if (stations.Count == 0)
+            {
+                if (notify)
+                {
+                    _notifications.ShowToast(L(PosStrings.StationsUnavailableTitle), L(PosStrings.StationsUnavailable), NotificationType.Warning);
+                }
+
+                // No stations is reported as success, so callers carry on as if nothing needed
+                // sending.
+                return true;
+            }
+
+            // A note also goes to every station that already holds part of this order, even with nothing new for it.
+            var note = refreshOnly ? null : BuildStationNote();
+            if (note is not null)
+            {
+                foreach (var station in stations)
+                {
+                    // A station with no new lines but an earlier ticket for this order gets a
+                    // free-form ticket that carries just the note.
+                    if (!plans.Any(p => p.Station.Id == station.Id)
+                        && _sentToStations.TryGetValue(station.Id, out var sent) && sent.Count > 0)
+                    {
+                        plans.Add(new StationTicketPlan(station, StationTicketKind.FreeForm, [], []));
+                    }
+                }
+            }
+
+            if (plans.Count == 0)
+            {
+                if (notify)
+                {
+                    _notifications.ShowToast(L(PosStrings.StationTicketTitle), L(PosStrings.StationTicketNothingNew), NotificationType.Information);
+                }
+
+                return true;
+            }
+
+            // The order number is reserved once, on the first full send; a refresh reuses it and
+            // may print with none.
+            if (ReservedOrderNumber is null && !refreshOnly)
+            {
+                ReservedOrderNumber = await _orders.ReserveOrderNumberAsync();
+            }
+
+            var storeName = _auth.CurrentUser?.FullName;
+
+            var printed = new List<string>();
+            var failed = new List<string>();
+            foreach (var plan in plans)
+            {
+                // A refresh prints under the table the order was last sent to, so a table change
+                // is not shown until the next full send.
+                var table = refreshOnly ? _lastSentTableName ?? SelectedTableName : SelectedTableName;
+                var ok = await _printing.PrintStationTicketAsync(
+                    plan.Station,
+                    plan.Kind,
+                    plan.Added,
+                    plan.Cancelled,
+                    ReservedOrderNumber,
+                    storeName,
+                    UsesOrderDetails ? table : null,
+                    note);
+
+                if (ok)
+                {
+                    printed.Add(plan.Station.Name);
+                    // A refresh empties the station's record, while a full send stores the lines
+                    // now on it. A failed station keeps its earlier record.
+                    _sentToStations[plan.Station.Id] = refreshOnly
+                        ? []
+                        : StationTicketPlanner.LinesFor(plan.Station, added, quantitiesSent);
+                }
+                else
+                {
+                    failed.Add(plan.Station.Name);
+                }
+            }
+
+            // The table is remembered only when every station printed, so after a partial failure
+            // refreshes stay on the older table.
+            if (failed.Count == 0 && !refreshOnly)
+            {
+                _lastSentTableName = SelectedTableName;
+            }
+
+            RefreshHasUnsentItems();
+            UpdateBillPrintState();
+
+            if (printed.Count > 0 && notify)
+            {
+                _notifications.ShowToast(
+                    L(PosStrings.StationTicketTitle),
+                    string.Format(L(PosStrings.StationTicketSentFormat), string.Join(", ", printed)),
+                    NotificationType.Success);
+            }
+
+            if (failed.Count > 0)
+            {
+                _notifications.ShowToast(
+                    L(PosStrings.StationTicketTitle),
+                    string.Format(L(PosStrings.StationTicketFailedFormat), string.Join(", ", failed)),
+                    NotificationType.Error);
+            }
+
+            // Any failed station gives false, even though the stations that did print are already
+            // recorded.
+            return failed.Count == 0;
+        }
+        catch (Exception ex)
+        {
+            _notifications.ShowToast(L(PosStrings.StationTicketTitle), _friendlyErrors.GetFriendlyMessage(ex), NotificationType.Error);
+            // Stations recorded before the exception keep their new records.
+            return false;
+        }
+    }
+
+    private async Task ShowHelpAsync() => await _notifications.ShowHelpAsync(L(PosStrings.HelpGuideTitle), L(PosStrings.HelpGuideMessage) + HelpCommands.Separator + L(HelpCommands.HelpGuideSuffix));
+
+    private async Task ShowStationHelpAsync() => await _notifications.ShowHelpAsync(L(PosStrings.HelpStationsTitle), L(PosStrings.HelpStationsMessage) + HelpCommands.Separator + L(HelpCommands.HelpStationsSuffix));
+
+    private async Task ShowTableHelpAsync() => await _notifications.ShowHelpAsync(L(PosStrings.HelpTablesTitle), L(PosStrings.HelpTablesMessage) + HelpCommands.Separator + L(HelpCommands.HelpTablesSuffix));
+
+    private async Task UpdateGridAsync(int? displayType)
+    {
+        if (displayType == -1)
+        {
+            SetQuickButtons(BuildMainMenuGridItems());
+        }
+        else if (displayType is null)
+        {
+            // The back button uses -1, the value that selects the main menu above.
+            var items = new List<PosGridItemBase> { CreateNavigationItem(-1, L(PosStrings.BackToMenu)) };
+            items.AddRange(_currentGroupItems);
+            SetQuickButtons(items);
+        }
+        else
+        {
+            await ShowProductGridAsync(displayType.Value);
+            // Returns before the HasQuickButtons update below.
+            return;
+        }
+
+        HasQuickButtons = QuickButtons.Any();
+    }
+}

@@ -1,0 +1,312 @@
+using Avalonia.Threading;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Serilog;
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Application.Interfaces;
+using JalneVik.Desktop.ViewModels.Products;
+using JalneVik.Desktop.Messages;
+using CommunityToolkit.Mvvm.Messaging;
+
+namespace JalneVik.Desktop.ViewModels.POS;
+
+public partial class PosViewModel
+{
+    /// <summary>
+    /// Setting keys for service, cover and packaging charges and for tax.
+    /// </summary>
+    private static readonly string[] ChargeTaggedSettings =
+    {
+        "setting." + "Service" + "Charge" + "Percent", "setting." + "Service" + "Charge" + "Mode", "setting." + "Cover" + "Charge" + "Amount", "setting." + "Packaging" + "Charge" + "Amount",
+        "setting." + "Tax" + "Percent", "setting." + "Tax" + "Mode", "setting." + "Default" + "Charge" + "Types",
+        "setting." + "Service" + "Charge" + "Destination", "setting." + "Packaging" + "Charge" + "Destination", "setting." + "Tax" + "Destination",
+    };
+
+    /// <summary>
+    /// 250 ms gives four ticks per second.
+    /// </summary>
+    private static readonly TimeSpan ClockTickInterval = TimeSpan.FromMilliseconds(250);
+
+    /// <summary>
+    /// Unlike the detailed and held builders, this copies no override flag, variant fields or note
+    /// extras, so those stay at their defaults on the record.
+    /// </summary>
+    private InvoiceItem BuildInvoiceItem(InvoiceItemViewModel item)
+    {
+        return new InvoiceItem
+        {
+            ProductId = item.ProductId,
+            ProductName = item.ProductName,
+            Quantity = item.Quantity,
+            UnitPrice = item.UnitPrice,
+            PriceType = item.PriceType,
+            UnitType = item.UnitType,
+            UnitName = item.UnitName,
+            BaseUnitName = item.IsOtherItem ? eaa.fkk.atm() : item.UnitTypeName,
+            Total = item.Total,
+            OriginalPrice = item.OriginalPrice,
+            DiscountValue = item.DiscountValue,
+            DiscountPercentage = item.DiscountPercentage,
+            IsPercentageDiscount = item.IsPercentageDiscount,
+            ProductUnitId = item.ProductUnitId,
+            ConversionFactor = item.ConversionFactor,
+            Notes = item.Notes,
+            OrderType = d(item)
+        };
+    }
+
+    private void OnAddProductSaved(Product product)
+    {
+        A(product);
+    }
+
+    /// <summary>
+    /// The dialog's view model is released on close, and focus returns to the search box only after
+    /// the dialog is closed.
+    /// </summary>
+    private void CloseAddProductDialog()
+    {
+        IsAddProductDialogOpen = false;
+        AddProductViewModel = null;
+        WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
+    }
+
+    private void OnInvoiceTotalsRefresh(object recipient, InvoiceTotalsRefreshMessage message)
+    {
+        Log.Information(eaa.fkk.dsK());
+        Y();
+    }
+
+    private void OnUserPreferenceChanged(object recipient, UserPreferenceChangedMessage message)
+    {
+        var closure = new ews { nbl = this, nbk = message };
+        // Preference changes for other users are ignored.
+        if (message.UserId != mne.CurrentUser?.Id)
+            return;
+
+        if (message.Key == eaa.fkk.drH())
+            Dispatcher.UIThread.Post(closure.A);
+    }
+
+    private void OnBrandingUpdated(object recipient, BrandingUpdatedMessage message)
+    {
+        WeightUnitLabel = P();
+        DiscountLabelText = A(eaa.fkk.boI());
+        o();
+        p();
+        X();
+        OnPropertyChanged(eaa.fkk.LU());
+        OnPropertyChanged(eaa.fkk.Lw());
+        OnPropertyChanged(eaa.fkk.aGQ());
+        OnPropertyChanged(eaa.fkk.aGp());
+        OnPropertyChanged(eaa.fkk.aGr());
+        OnPropertyChanged(eaa.fkk.aGR());
+        OnPropertyChanged(eaa.fkk.aGT());
+        OnPropertyChanged(eaa.fkk.aGs());
+        OnPropertyChanged(eaa.fkk.aGu());
+        OnPropertyChanged(eaa.fkk.aGU());
+        OnPropertyChanged(eaa.fkk.aGo());
+        OnPropertyChanged(eaa.fkk.aGO());
+        OnPropertyChanged(eaa.fkk.afT());
+        OnPropertyChanged(eaa.fkk.afs());
+        OnPropertyChanged(eaa.fkk.afu());
+        OnPropertyChanged(eaa.fkk.afU());
+        OnPropertyChanged(eaa.fkk.afW());
+        OnPropertyChanged(eaa.fkk.afv());
+        OnPropertyChanged(eaa.fkk.afw());
+
+        // With nothing staged, only the labels and properties above need refreshing.
+        if (!HasStagedItem)
+            return;
+
+        // Quantity text, unit type and unit are read before re-staging, and quantity and unit type
+        // are written back after it, so the staged entry keeps what the user had entered through a
+        // branding change.
+        string quantityText = StagedQuantityText;
+        PriceType priceType = StagedPriceType;
+        UnitType unitType = StagedUnitType;
+        ProductUnit? unit = moi;
+        if (StagedProduct != null)
+            A(StagedProduct, StagedThumbnail, unit, priceType);
+        else if (StagedQuickButton != null)
+            A(StagedQuickButton, StagedThumbnail);
+
+        StagedQuantityText = quantityText;
+        StagedUnitType = unitType;
+        W();
+        r();
+        I();
+    }
+
+    /// <summary>
+    /// Only an update to the currently selected customer is handled. Results are posted to the UI
+    /// thread. Failures are logged as a warning because an exception escaping an async void handler
+    /// cannot be caught by the sender.
+    /// </summary>
+    private async void OnCustomerUpdated(object recipient, CustomerUpdatedMessage message)
+    {
+        if (SelectedCustomer == null || SelectedCustomer.Id != message.Value.Id)
+            return;
+
+        try
+        {
+            var lookup = new ewt { nbn = this };
+            lookup.nbm = await mnf.GetByIdAsync(message.Value.Id);
+            if (lookup.nbm != null)
+                Dispatcher.UIThread.Post(lookup.A);
+            else
+                Dispatcher.UIThread.Post(() => j());
+        }
+        catch (Exception ex)
+        {
+            Log.Warning(ex, eaa.fkk.Ece());
+        }
+    }
+
+    /// <summary>
+    /// A cart line matches the staged item only when it comes from the same product, or from the
+    /// same quick button when no product is staged, and agrees on unit, variant, price type and
+    /// price override. Lines carrying notes never match, so they stay apart from new additions.
+    /// </summary>
+    private bool MatchesStagedItem(InvoiceItemViewModel item)
+    {
+        bool sameSource = (StagedProduct != null && item.ProductId == StagedProduct.Id)
+            || (StagedProduct == null && StagedQuickButton != null && item.QuickButtonId == StagedQuickButton.Id);
+        if (!sameSource)
+            return false;
+
+        // With mtj set, the line must be overridden at exactly that unit price. With mtj empty,
+        // the line must not be overridden at all.
+        return item.UnitType == StagedUnitType
+            && item.ProductUnitId == moi?.Id
+            && item.ProductVariantId == muh?.Id
+            && item.PriceType == StagedPriceType
+            && item.IsPriceOverridden == mtj.HasValue
+            && (!mtj.HasValue || item.UnitPrice == mtj.Value)
+            && string.IsNullOrWhiteSpace(item.Notes);
+    }
+
+    /// <summary>
+    /// Copies every field, including variants and note extras. NoteDetails is stored as JSON.
+    /// </summary>
+    private InvoiceItem BuildDetailedInvoiceItem(InvoiceItemViewModel item)
+    {
+        return new InvoiceItem
+        {
+            ProductId = item.ProductId,
+            ProductName = item.ProductName,
+            Quantity = item.Quantity,
+            UnitPrice = item.UnitPrice,
+            PriceType = item.PriceType,
+            UnitType = item.UnitType,
+            UnitName = item.UnitName,
+            BaseUnitName = item.IsOtherItem ? eaa.fkk.atm() : item.UnitTypeName,
+            Total = item.Total,
+            OriginalPrice = item.OriginalPrice,
+            DiscountValue = item.DiscountValue,
+            DiscountPercentage = item.DiscountPercentage,
+            IsPercentageDiscount = item.IsPercentageDiscount,
+            IsPriceOverridden = item.IsPriceOverridden,
+            ProductUnitId = item.ProductUnitId,
+            ProductVariantId = item.ProductVariantId,
+            VariantSizeName = item.VariantSizeName,
+            VariantColorName = item.VariantColorName,
+            ConversionFactor = item.ConversionFactor,
+            Notes = item.Notes,
+            NotesExtra = item.NotesExtra,
+            NotesCost = item.NotesCost,
+            NoteDetailsJson = NoteDetail.ToJson(item.NoteDetails),
+            OrderType = d(item)
+        };
+    }
+
+    /// <summary>
+    /// Same field set as the detailed builder.
+    /// </summary>
+    private InvoiceItem BuildHeldInvoiceItem(InvoiceItemViewModel item)
+    {
+        return new InvoiceItem
+        {
+            ProductId = item.ProductId,
+            ProductName = item.ProductName,
+            Quantity = item.Quantity,
+            UnitPrice = item.UnitPrice,
+            PriceType = item.PriceType,
+            UnitType = item.UnitType,
+            UnitName = item.UnitName,
+            BaseUnitName = item.IsOtherItem ? eaa.fkk.atm() : item.UnitTypeName,
+            Total = item.Total,
+            OriginalPrice = item.OriginalPrice,
+            DiscountValue = item.DiscountValue,
+            DiscountPercentage = item.DiscountPercentage,
+            IsPercentageDiscount = item.IsPercentageDiscount,
+            IsPriceOverridden = item.IsPriceOverridden,
+            ProductUnitId = item.ProductUnitId,
+            ProductVariantId = item.ProductVariantId,
+            VariantSizeName = item.VariantSizeName,
+            VariantColorName = item.VariantColorName,
+            ConversionFactor = item.ConversionFactor,
+            Notes = item.Notes,
+            NotesExtra = item.NotesExtra,
+            NotesCost = item.NotesCost,
+            NoteDetailsJson = NoteDetail.ToJson(item.NoteDetails),
+            OrderType = d(item)
+        };
+    }
+
+    /// <summary>
+    /// True only when the property exists, is a JSON string and parses as a decimal above zero
+    /// under the invariant culture. "12.50" gives true, "0" and "-3" give false, and the JSON
+    /// number 12.5 gives false because it is not a string.
+    /// </summary>
+    internal static bool HasPositiveDecimalString(JsonElement element, string propertyName)
+    {
+        if (element.TryGetProperty(propertyName, out JsonElement value) && value.ValueKind == JsonValueKind.String)
+        {
+            // A null string falls back before one substring is swapped for another.
+            // NumberStyles.Any then also accepts signs, thousands separators and currency symbols.
+            string text = (value.GetString() ?? eaa.fkk.TH()).Replace(eaa.fkk.MV(), eaa.fkk.Mu());
+            if (decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal amount))
+                return amount > 0m;
+        }
+        return false;
+    }
+
+    private void OnWatchedPropertyChanged(object? sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == eaa.fkk.cQ())
+            ag();
+    }
+
+    /// <summary>
+    /// Any exception while clearing is swallowed, so callers never fail here.
+    /// </summary>
+    private void ClearSearchResults()
+    {
+        try
+        {
+            SearchResults.Clear();
+            ShowSearchResults = false;
+            SearchErrorMessage = null;
+        }
+        catch
+        {
+        }
+    }
+
+    private bool CanExecuteCheckoutCash()
+    {
+        return CanCheckoutCash;
+    }
+
+    private bool CanExecuteCheckoutDebt()
+    {
+        return CanCheckoutDebt;
+    }
+}

@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Avalonia.Media.Imaging;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using Serilog;
+using JalneVik.Application.Documents;
+
+using JalneVik.Application.DTOs;
+using JalneVik.Application.DTOs.PrintDTOs;
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Stations;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Core.Interfaces;
+using JalneVik.Desktop.Helper;
+using JalneVik.Desktop.Localization;
+using JalneVik.Desktop.Messages;
+using JalneVik.Desktop.Models;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Products;
+using JalneVik.Desktop.ViewModels.QuickButtons;
+using JalneVik.Desktop.ViewModels.RecentInvoices;
+using JalneVik.Desktop.Views.Customers;
+using JalneVik.Desktop.Views.Floors;
+using JalneVik.Desktop.Views.Items;
+using JalneVik.Desktop.Views.POS;
+using JalneVik.Desktop.Views.Products;
+using JalneVik.Desktop.Views.Tables;
+using JalneVik.Infrastructure.Data;
+
+
+namespace JalneVik.Desktop.ViewModels.POS
+{
+    public partial class PosViewModel : ViewModelBase
+    {
+        public PosViewModel(
+            IInvoiceService invoiceService,
+            IProductService productService,
+            IQuickButtonService quickButtonService,
+            IDialogService dialogService,
+            IAuthService authService,
+            ICustomerService customerService,
+            IHardwarePrintingService receiptService,
+            ICashDrawerService cashDrawerService,
+            IPosDiagnosticService posDiagnosticService,
+            ILoyaltyService loyaltyService,
+            ISettingsService settingsService,
+            IA4DocumentService a4Service,
+            IShortcutService shortcutService,
+            ILocalizationService localizationService,
+            IBarcodeService barcodeService,
+            IViewNavigationService navigationService,
+            ICategoryService categoryService,
+            IErrorTranslationService errorTranslationService,
+            IUserPreferencesService userPreferencesService)
+        {
+            mnq = errorTranslationService;
+            // The localization service must be set before the header, status and hint texts are
+            // built on the next lines.
+            mmy = localizationService;
+            _headerText = BuildHeaderText();
+            _statusText = LocalizeString("");
+            _primaryAmountText = "";
+            _secondaryAmountText = "";
+            _hintText = LocalizeString("");
+            mmz = invoiceService;
+            mna = productService;
+            mnb = quickButtonService;
+            mnc = categoryService;
+            mnd = dialogService;
+            mne = authService;
+            InitializeCurrentUser();
+            mnf = customerService;
+            mng = receiptService;
+            mnh = cashDrawerService;
+            mni = posDiagnosticService;
+            mnj = loyaltyService;
+            mnk = settingsService;
+            mnl = userPreferencesService;
+            mnm = a4Service;
+            mnn = shortcutService;
+            mno = barcodeService;
+            mnp = navigationService;
+            // These run only after every service field above has been assigned.
+            InitializeLayout();
+            InitializeShortcuts();
+            InitializeDataLoad();
+            InitializeEventHandlers();
+
+            // Registration comes last, so no handler can run before the fields are in place. Weak
+            // references mean these registrations do not keep the view model alive.
+            WeakReferenceMessenger.Default.Register<InvoiceTotalsRefreshMessage>(this, OnInvoiceTotalsRefresh);
+            WeakReferenceMessenger.Default.Register<UserPreferenceChangedMessage>(this, OnUserPreferenceChanged);
+            WeakReferenceMessenger.Default.Register<BrandingUpdatedMessage>(this, OnBrandingUpdated);
+            WeakReferenceMessenger.Default.Register<CustomerUpdatedMessage>(this, OnCustomerUpdated);
+        }
+
+        private List<PosGridItemBase> PrepareCategoryTiles(int activeId)
+        {
+            // Determine whether the active category has a parent (to show a Parent tile).
+            var activeCategory = _categoryList.FirstOrDefault(c => c.Id == activeId);
+            // The parent lookup yields null when the active id matches no category or has no
+            // parent. In either case the first tile becomes the -1 "Global" tile.
+            var parentCategory = (activeCategory != null && activeCategory.ParentCategoryId.HasValue)
+                ? _categoryList.FirstOrDefault(c => c.Id == activeCategory.ParentCategoryId.Value)
+                : null;
+
+            var tiles = new List<PosGridItemBase>
+            {
+                parentCategory != null
+                    ? NewCategoryTile(parentCategory.Id, parentCategory.Name)
+                    : NewCategoryTile(-1, LocalizeString(AppLanguageResources.GlobalCaptions.Global()))
+            };
+
+            // Child category tiles
+            foreach (var cat in _categoryList
+                .Where(c => c.ParentCategoryId == activeId)
+                .OrderBy(c => c.Name))
+            {
+                // Children of the active category are listed by name. If the active category has
+                // none, only the parent or "Global" tile is returned.
+                tiles.Add(new PosSectionTileItem
+                {
+                    TargetCategoryId = cat.Id,
+                    Label = cat.Name,
+                    Color = GetCategoryDotColor(cat.Id),
+                    ImagePath = cat.ImagePath
+                });
+            }
+
+            return tiles;
+        }
+
+        [RelayCommand]
+        private void SelectCategoryTile(PosSectionTileItem? tile)
+        {
+            if (tile == null) return;
+            // Unlike the header and toggle paths, a tile always sets the filter and never clears
+            // it.
+            ActiveCategoryFilterId = tile.TargetCategoryId;
+        }
+
+        private async Task ToggleCategoryTileAsync(int categoryId)
+        {
+            var current = ActiveCategoryFilterId;
+
+            // Toggle: clicking active category clears the filter
+            ActiveCategoryFilterId = current == categoryId ? null : categoryId;
+        }
+
+        [RelayCommand]
+        private void SelectCategoryHeader(PosSectionHeaderItem? header)
+        {
+            if (header == null) return;
+
+            // Toggle: clicking active header collapses to "All"
+            ActiveCategoryFilterId = ActiveCategoryFilterId == header.CategoryId ? null : header.CategoryId;
+        }
+
+        [RelayCommand]
+        private void ClearCategoryFilter() => ActiveCategoryFilterId = null;
+
+        /// <summary>
+        /// Prepares the complete grid items list: category headers (empty cells)
+        /// followed by quick action buttons.
+        /// </summary>
+        private static ObservableCollection<PosGridItemBase> PrepareGridItems(List<QuickButton> quickButtons)
+        {
+            // Null entries are dropped. OrderBy is a stable sort, so buttons with equal SortOrder
+            // keep their input order. Badge numbers then run from 1 without gaps across everything
+            // added below.
+            var qbSorted = quickButtons.Where(qb => qb != null).OrderBy(qb => qb.SortOrder).ToList();
+
+            // 1. Filter out category header entries (IsHeader == true)
+            var actionButtons = qbSorted.Where(qb => !qb.IsHeader).ToList();
+
+            // With no action buttons, the header/action grouping below has nothing to anchor to.
+            // Every entry is numbered in plain sort order instead.
+            if (actionButtons.Count == 0)
+            {
+                // No action buttons — number every entry in order
+                var simpleItems = new List<PosGridItemBase>();
+                int n = 1;
+                foreach (var qb in qbSorted)
+                {
+                    var vm = new QuickButtonViewModel(qb, resetColor: true) { BadgeNumber = n++ };
+                    simpleItems.Add(new PosButtonItem { ButtonVm = vm });
+                }
+
+                return new ObservableCollection<PosGridItemBase>(simpleItems);
+            }
+
+            // 2. Build sorted list: headers first, then each action button in sort order.
+            var headerOrders = actionButtons.Select(qb => qb.SortOrder).ToHashSet();
+            var items = new List<PosGridItemBase>();
+            int num = 1;
+
+            // Headers that do not share a sort order with an action button
+            foreach (var header in qbSorted.Where(qb => qb.IsHeader && !headerOrders.Contains(qb.SortOrder)))
+            {
+                var vm = new QuickButtonViewModel(header, resetColor: true) { BadgeNumber = num++ };
+                items.Add(new PosButtonItem { ButtonVm = vm });
+            }
+
+            // Each action button, together with the entries sharing its sort order
+            foreach (var action in actionButtons)
+            {
+                // This picks up every entry with the action's sort order, including the action
+                // itself and any headers tied to it, in their stable sorted order.
+                foreach (var entry in qbSorted.Where(qb => qb.SortOrder == action.SortOrder))
+                {
+                    var hVm = new QuickButtonViewModel(entry, resetColor: true) { BadgeNumber = num++ };
+                    items.Add(new PosButtonItem { ButtonVm = hVm });
+                }
+            }
+
+            return new ObservableCollection<PosGridItemBase>(items);
+        }
+
+        /// <summary>
+        /// Builds the section header items from the given quick buttons.
+        /// </summary>
+        private static ObservableCollection<PosSectionHeaderItem> PrepareSectionHeaders(List<QuickButton> qbSorted)
+        {
+            // A header without a category maps to -1, the same id used for the "Global" tile in
+            // PrepareCategoryTiles. A missing label becomes empty text rather than null.
+            return new ObservableCollection<PosSectionHeaderItem>(
+                qbSorted
+                    .Where(qb => qb.IsHeader)
+                    .OrderBy(qb => qb.SortOrder)
+                    .Select(qb => new PosSectionHeaderItem
+                    {
+                        CategoryId = qb.CategoryId ?? -1,
+                        Label = qb.Label ?? string.Empty
+                    }));
+        }
+
+        // ===== Suspended Invoice Summaries =====
+
+        private void RefreshSuspendedInvoiceSummaries()
+        {
+            var summaries = new List<SuspendedInvoiceSummary>();
+
+            foreach (var suspended in SuspendedInvoices)
+            {
+                try
+                {
+                    // Any malformed record throws here or below, for example when "Items" is
+                    // missing or TotalWithVat is not a number. The catch skips just that record so
+                    // one bad entry cannot blank the whole list.
+                    var invoiceData = JsonSerializer.Deserialize<JsonElement>(suspended.Data);
+                    var items = invoiceData.GetProperty("Items").EnumerateArray().ToList();
+
+                    var customerName = invoiceData.TryGetProperty("CustomerName", out var custNameEl)
+                        && custNameEl.ValueKind == JsonValueKind.String
+                            ? custNameEl.GetString()
+                            : null;
+
+                    int? orderNumber = invoiceData.TryGetProperty("", out var orderEl)
+                        && orderEl.ValueKind == JsonValueKind.Object
+                        && orderEl.TryGetProperty("OrderSequence", out var osEl)
+                        && osEl.ValueKind == JsonValueKind.Number
+                            ? osEl.GetInt32()
+                            : (int?)null;
+
+                    var (tableId, tableName) = ExtractTableInfo(invoiceData);
+
+                    summaries.Add(new SuspendedInvoiceSummary
+                    {
+                        Invoice = suspended,
+                        OrderNumber = orderNumber,
+                        TableId = tableId,
+                        TableName = tableName,
+                        SuspendedAtLocal = suspended.SuspendedAt.ToLocalTime(),
+                        ItemCount = items.Count,
+                        Total = items.Sum(i => i.GetProperty("TotalWithVat").GetDecimal()),
+                        CustomerName = string.IsNullOrWhiteSpace(customerName)
+                            ? LocalizeString(AppLanguageResources.InvoiceStationResources.Walkin_Customer())
+                            : customerName,
+                        Index = summaries.Count + 1
+                    });
+                }
+                catch (Exception ex)
+                {
+                    Log.Warning(ex, AppLanguageResources.PosResources.Failed_deserialization(), suspended.Id);
+                }
+            }
+
+            // The collection is swapped in one assignment rather than edited item by item.
+            SuspendedInvoiceSummaries = new ObservableCollection<SuspendedInvoiceSummary>(summaries);
+        }
+
+        /// <summary>
+        /// Restores a suspended invoice by its record.
+        /// </summary>
+        [RelayCommand]
+        private async Task RestoreSuspendedInvoiceAsync(SuspendedInvoice invoice)
+        {
+            // Re-fetch from DB to guard against concurrent pickup by another station
+            // (event-driven summary list could be a few ms stale).
+            var fresh = await mmz.GetSuspendedInvoiceByIdAsync(invoice.Id);
+            // A null result means the record no longer exists. The list is refreshed so the stale
+            // row disappears.
+            if (fresh == null)
+            {
+                RefreshSuspendedInvoiceSummaries();
+                StickyNoteText = LocalizeString(AppLanguageResources.PosResources.Failed_load());
+                return;
+            }
+
+            await SelectInvoiceAsync(null!);
+            await LoadInvoiceFromJson(fresh);
+        }
+
+        [RelayCommand]
+        private async Task DeleteSuspendedInvoiceAsync(SuspendedInvoice invoice)
+        {
+            await mmz.DeleteSuspendedInvoiceAsync(invoice);
+            // The list is reloaded after deletion so it matches the store.
+            await LoadSuspendedInvoicesAsync();
+        }
+    }
+}

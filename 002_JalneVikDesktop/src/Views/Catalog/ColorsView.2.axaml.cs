@@ -1,0 +1,26 @@
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.VisualTree;
+using JalneVik.Desktop.ViewModels.Catalog;
+
+namespace JalneVik.Desktop.Views.Catalog;
+
+public partial class ColorsView : UserControl
+{
+    public ColorsView()
+    {
+        InitializeComponent();
+    }
+
+    private void OnRowDoubleTapped(object? sender, Avalonia.Input.TappedEventArgs e)
+    {
+        // Ignore double-taps outside any row, such as on column headers.
+        if (e.Source is global::Avalonia.Visual v && v.FindAncestorOfType<DataGridRow>() == null)
+            return;
+
+        // Edit runs only when the row's own command allows it.
+        if (DataContext is ColorsViewModel vm && sender is DataGrid dg &&
+            dg.SelectedItem is ColorRowViewModel row && row.EditCommand.CanExecute(null))
+            row.EditCommand.Execute(null);
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Avalonia.Controls;
+using JalneVik.Desktop.ViewModels.Shared;
+
+namespace JalneVik.Desktop.Views.Shared;
+
+public partial class ConnectionLostDialogView : UserControl
+{
+    public ConnectionLostDialogView()
+    {
+        InitializeComponent();
+    }
+
+    private void OnLoaded(object? sender, EventArgs e)
+    {
+        if (DataContext is ConnectionLostDialogViewModel vm)
+        {
+            // Host discovery starts each time this view loads with its dialog view model.
+            vm.DiscoverHostsCommand.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace JalneVik.Server;
+
+internal record ProcessReturnRequest(int SessionId, int ProductId, decimal Quantity, decimal ReturnAmount, string? Reason);

@@ -1,0 +1,8 @@
+namespace JalneVik.Server
+{
+    internal record VoidSupplierPaymentRequest(
+        int PaymentId,
+        int UserId,
+        string Reason,
+        int? CurrentSessionId);
+}

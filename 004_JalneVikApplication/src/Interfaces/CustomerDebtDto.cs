@@ -1,0 +1,13 @@
+namespace JalneVik.Application.Interfaces;
+
+public class CustomerDebtDto
+{
+    public int CustomerId { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public decimal DebtAmount { get; set; }
+    public DateTime? LastPaymentDate { get; set; }
+    /// <summary>
+    /// A new record counts as good debt until set otherwise.
+    /// </summary>
+    public bool IsGoodDebt { get; set; } = true;
+}

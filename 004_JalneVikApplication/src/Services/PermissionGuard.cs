@@ -1,0 +1,19 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Interfaces;
+
+namespace JalneVik.Application.Services;
+
+/// <summary>مساعد موحد لفحص الصلاحيات في خدمات التطبيق</summary>
+internal static class PermissionGuard
+{
+    public static void EnsurePermission(IAuthService authService, JalneVik.Core.Interfaces.IStringLocalizer localizer, string permission)
+    {
+        var user = authService.CurrentUser;
+        // A missing user gets its own message, distinct from the inactive or unauthorized refusal.
+        if (user is null)
+            throw new JalneVik.Application.Services.PermissionDeniedException(localizer.Get("Common.UserNotLoggedIn"));
+        // Inactive users are refused before their permission is checked.
+        if (!user.IsActive || !authService.HasPermission(user, permission))
+            throw new JalneVik.Application.Services.PermissionDeniedException(localizer.Get("Common.NoPermission"));
+    }
+}

@@ -1,0 +1,25 @@
+namespace JalneVik.Core.Constants;
+
+public static class AppFolders
+{
+    /// <summary>
+    /// Null means the operating system's folder is used.
+    /// </summary>
+    private static string? _localApplicationDataOverride;
+    private static string? _applicationDataOverride;
+
+    public static string LocalApplicationData =>
+        _localApplicationDataOverride ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+    
+    public static string ApplicationData =>
+        _applicationDataOverride ?? Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+
+    /// <summary>
+    /// Replaces both folders for every later read. Nothing in this class resets them.
+    /// </summary>
+    internal static void SetDefaultFolders(string localApplicationData, string applicationData)
+    {
+        _localApplicationDataOverride = localApplicationData;
+        _applicationDataOverride = applicationData;
+    }
+}
