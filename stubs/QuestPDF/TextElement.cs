@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using QuestPDF.Infrastructure;
 using SkiaSharp;
+using SkiaSharp.HarfBuzz;
 
 namespace QuestPDF.Drawing
 {
@@ -65,7 +66,7 @@ namespace QuestPDF.Drawing
                 if (line.Pieces.Count > 0)
                 {
                     var last = line.Pieces[^1];
-                    line.Width -= last.Width - last.Font.MeasureText(last.Text.TrimEnd());
+                    line.Width -= last.Width - Fonts.Measure(last.Font, last.Text.TrimEnd());
                 }
             }
             return lines;
@@ -85,8 +86,8 @@ namespace QuestPDF.Drawing
         private static void Place(List<Line> lines, string word, TextStyle style, SKColor color, float width, bool anywhere)
         {
             var font = Fonts.Get(style, word);
-            var w = font.MeasureText(word);
-            var trimmed = font.MeasureText(word.TrimEnd());
+            var w = Fonts.Measure(font, word);
+            var trimmed = Fonts.Measure(font, word.TrimEnd());
             var line = lines[^1];
             if (anywhere && line.Pieces.Count > 0 && line.Width + trimmed > width + 0.01f)
             {
@@ -121,7 +122,7 @@ namespace QuestPDF.Drawing
 
         private static void Add(Line line, string text, SKFont font, SKColor color, float? width = null)
         {
-            var w = width ?? font.MeasureText(text);
+            var w = width ?? Fonts.Measure(font, text);
             line.Pieces.Add(new Piece(text, font, color, w, Bidi.IsRtl(text)));
             line.Width += w;
             line.Ascent = Math.Max(line.Ascent, -font.Metrics.Ascent);
@@ -149,10 +150,11 @@ namespace QuestPDF.Drawing
                     TextAlign.Right => a.Right - line.Width,
                     _ => a.Left
                 };
-                foreach (var piece in Bidi.Order(line.Pieces, inh.Rtl, p => p.Text))
+                foreach (var (piece, spaceLeft) in Bidi.Order(line.Pieces, inh.Rtl, p => p.Text))
                 {
                     using var paint = new SKPaint { Color = piece.Color, IsAntialias = true };
-                    Fonts.DrawText(c, piece.Text, x, baseline, piece.Font, paint, piece.Rtl);
+                    var space = spaceLeft ? piece.Width - Fonts.Measure(piece.Font, piece.Text.TrimEnd()) : 0;
+                    Fonts.DrawText(c, piece.Text, x + space, baseline, piece.Font, paint, piece.Rtl);
                     x += piece.Width;
                 }
                 y += gap * 1.1f;
@@ -162,23 +164,32 @@ namespace QuestPDF.Drawing
 
     internal static class Bidi
     {
+        private static IEnumerable<T> Reverse<T>(this IEnumerable<T> items, bool reverse) => reverse ? items.Reverse() : items;
+
         public static bool IsRtl(string text) => text.Any(ch => ch is >= '\u0590' and <= '\u08FF' or >= '\uFB1D' and <= '\uFEFC');
 
         private static bool IsLtr(string text) => text.Any(char.IsLetterOrDigit) && !IsRtl(text);
 
-        /// <summary>Visual order of a line's words: runs of the other direction are reversed as a whole.</summary>
-        public static IEnumerable<T> Order<T>(List<T> items, bool rtlBase, Func<T, string> textOf)
+        /// <summary>Visual order of a line's words (runs of the other direction reversed as a whole), each with
+        /// whether its trailing space shows on its left: inside right-to-left runs, and after the last word of a
+        /// run in the paragraph's direction's favour.</summary>
+        public static IEnumerable<(T Item, bool SpaceLeft)> Order<T>(List<T> items, bool rtlBase, Func<T, string> textOf)
         {
+            // words without letters or digits take the direction of the words around them, or the paragraph's
+            var strong = items.Select(i => IsRtl(textOf(i)) ? true : IsLtr(textOf(i)) ? false : (bool?)null).ToList();
             var runs = new List<(bool Rtl, List<T> Items)>();
-            foreach (var item in items)
+            for (var i = 0; i < items.Count; i++)
             {
-                var text = textOf(item);
-                var rtl = IsRtl(text) || (!IsLtr(text) && (runs.Count == 0 ? rtlBase : runs[^1].Rtl));
+                var before = strong.Take(i).LastOrDefault(d => d != null);
+                var after = strong.Skip(i + 1).FirstOrDefault(d => d != null);
+                var rtl = strong[i] ?? (before != null && before == after ? before.Value : rtlBase);
                 if (runs.Count == 0 || runs[^1].Rtl != rtl) runs.Add((rtl, []));
-                runs[^1].Items.Add(item);
+                runs[^1].Items.Add(items[i]);
             }
             if (rtlBase) runs.Reverse();
-            return runs.SelectMany(r => r.Rtl ? Enumerable.Reverse(r.Items) : r.Items);
+            return runs.SelectMany(r => r.Items
+                .Select((item, i) => (item, i == r.Items.Count - 1 ? rtlBase : r.Rtl))
+                .Reverse(r.Rtl));
         }
     }
 
@@ -202,11 +213,24 @@ namespace QuestPDF.Drawing
             return fallback == null ? font : new SKFont(fallback, font.Size) { Subpixel = true, LinearMetrics = true, Hinting = SKFontHinting.None };
         }
 
+        private static readonly ConcurrentDictionary<SKTypeface, SKShaper> Shapers = new();
+
+        private static SKShaper Shaper(SKFont font) => Shapers.GetOrAdd(font.Typeface, t => new SKShaper(t));
+
+        /// <summary>Width of a word; right-to-left words are measured shaped (joined letters).</summary>
+        public static float Measure(SKFont font, string text)
+        {
+            if (!Bidi.IsRtl(text)) return font.MeasureText(text);
+            var trimmed = text.TrimEnd();
+            return Shaper(font).Shape(trimmed, font).Width + font.MeasureText(text[trimmed.Length..]);
+        }
+
         public static void DrawText(SKCanvas canvas, string text, float x, float y, SKFont font, SKPaint paint, bool rtl)
         {
-            // right-to-left words are drawn with their letters in visual order
-            var shown = rtl ? new string(text.TrimEnd().Reverse().ToArray()) : text;
-            canvas.DrawText(shown, x, y, SKTextAlign.Left, font, paint);
+            if (rtl)
+                canvas.DrawShapedText(Shaper(font), text.TrimEnd(), x, y, SKTextAlign.Left, font, paint);
+            else
+                canvas.DrawText(text, x, y, SKTextAlign.Left, font, paint);
         }
     }
 }
