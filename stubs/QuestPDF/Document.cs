@@ -143,3 +143,12 @@ namespace QuestPDF.Drawing
         }
     }
 }
+
+namespace QuestPDF.Previewer
+{
+    // The settings screen imports this namespace of the real package; the previewer itself has no stand-in
+    // (ShowInPreviewer writes a PDF, see GenerateExtensions).
+    internal static class PreviewerNamespace
+    {
+    }
+}

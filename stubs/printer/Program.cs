@@ -4,8 +4,7 @@
 // read back the ESC/POS commands (raster receipts, drawer kick) that the program sends.
 //
 //   dotnet run --project stubs/printer -- [--port 9100] [--out ./printer-jobs]
-using System.Net;
-using System.Net.Sockets;
+using JalneVik.PrinterStub;
 
 var port = 9100;
 var outDir = Path.Combine(Directory.GetCurrentDirectory(), "printer-jobs");
@@ -14,27 +13,9 @@ for (var i = 0; i < args.Length - 1; i++)
     if (args[i] == "--port") port = int.Parse(args[++i]);
     else if (args[i] == "--out") outDir = args[++i];
 }
-Directory.CreateDirectory(outDir);
 
-var listener = new TcpListener(IPAddress.Loopback, port);
-listener.Start();
-Console.WriteLine($"Printer stand-in listening on 127.0.0.1:{port}, writing jobs to {Path.GetFullPath(outDir)}");
-
-var jobs = 0;
-while (true)
-{
-    var client = await listener.AcceptTcpClientAsync();
-    var job = Interlocked.Increment(ref jobs);
-    _ = Task.Run(async () =>
-    {
-        using (client)
-        {
-            var path = Path.Combine(outDir, $"job-{job:D4}-{DateTime.Now:yyyyMMdd-HHmmss-fff}.bin");
-            // written under a temporary name first, so a finished job file is always whole
-            await using (var file = File.Create(path + ".part"))
-                await client.GetStream().CopyToAsync(file);
-            File.Move(path + ".part", path);
-            Console.WriteLine($"job {job}: {new FileInfo(path).Length} bytes -> {path}");
-        }
-    });
-}
+await using var printer = new ReceiptPrinter(port, outDir);
+printer.JobWritten += path => Console.WriteLine($"job: {new FileInfo(path).Length} bytes -> {path}");
+printer.Start();
+Console.WriteLine($"Printer stand-in listening on 127.0.0.1:{printer.Port}, writing jobs to {Path.GetFullPath(outDir)}");
+await Task.Delay(Timeout.Infinite);
