@@ -440,7 +440,7 @@ namespace QuestPDF.Fluent
     {
         public static TextStyle FontSize(this TextStyle s, float value) => s.With(size: value);
         public static TextStyle FontColor(this TextStyle s, Color value) => s.With(color: value);
-        public static TextStyle FontFamily(this TextStyle s, params string[] values) => s.With(family: values.FirstOrDefault());
+        public static TextStyle FontFamily(this TextStyle s, params string[] values) => s.With(family: string.Join(",", values));
         public static TextStyle Bold(this TextStyle s) => s.With(weight: 700);
         public static TextStyle SemiBold(this TextStyle s) => s.With(weight: 600);
         public static TextStyle ExtraBold(this TextStyle s) => s.With(weight: 800);

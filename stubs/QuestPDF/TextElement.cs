@@ -204,12 +204,15 @@ namespace QuestPDF.Drawing
             var font = Cache.GetOrAdd(key, k =>
             {
                 var fs = new SKFontStyle(k.Item2, (int)SKFontStyleWidth.Normal, k.Item3 ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
-                var face = SKTypeface.FromFamilyName(k.Item1, fs) ?? SKTypeface.Default;
+                // the first of the named families that the system has, else the system's default face
+                var face = (k.Item1 ?? "").Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)
+                    .Select(name => SKFontManager.Default.MatchFamily(name, fs))
+                    .FirstOrDefault(t => t != null) ?? SKTypeface.FromFamilyName(null, fs) ?? SKTypeface.Default;
                 return new SKFont(face, k.Item4) { Subpixel = true, LinearMetrics = true, Hinting = SKFontHinting.None };
             });
             var missing = text.FirstOrDefault(ch => !char.IsWhiteSpace(ch) && !font.ContainsGlyph(ch));
             if (missing == default) return font;
-            var fallback = SKFontManager.Default.MatchCharacter(style.Family, font.Typeface.FontStyle, null, missing);
+            var fallback = SKFontManager.Default.MatchCharacter(font.Typeface.FamilyName, font.Typeface.FontStyle, null, missing);
             return fallback == null ? font : new SKFont(fallback, font.Size) { Subpixel = true, LinearMetrics = true, Hinting = SKFontHinting.None };
         }
 
