@@ -7,7 +7,7 @@ namespace JalneVik.Desktop;
 /// <summary>
 /// Defines the Avalonia application class and startup resources.
 /// </summary>
-public partial class App : Application
+public partial class App : Avalonia.Application
 {
     private MainWindow? _mainWindow;
 

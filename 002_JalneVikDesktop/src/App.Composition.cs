@@ -1,0 +1,59 @@
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Core.Interfaces;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
+
+namespace JalneVik.Desktop;
+
+/// <summary>
+/// The composition root and the process-wide values the screens read.
+/// </summary>
+public partial class App
+{
+    /// <summary>The container, built once at start by <see cref="BuildServices"/>.</summary>
+    public static IServiceProvider Services { get; private set; } = null!;
+
+    /// <summary>"kg" or "gram": how weighed quantities are shown.</summary>
+    public static string WeightUnitDisplay { get; set; } = "kg";
+
+    /// <summary>The signed-in user's shop, when the user belongs to one.</summary>
+    public static int? CurrentUserShopId { get; set; }
+
+    /// <summary>Whether the sale screen rounds totals.</summary>
+    public static bool IsRoundingEnabled { get; set; }
+
+    /// <summary>Whether the data server (this PC's, or the host's for a terminal) is reachable.</summary>
+    public static bool IsRestserverConnected { get; set; } = true;
+
+    /// <summary>The main window under the classic desktop lifetime.</summary>
+    public static Window? MainWindow =>
+        (Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
+
+    /// <summary>
+    /// Builds the container and keeps it in <see cref="Services"/>.
+    /// </summary>
+    public static IServiceProvider BuildServices()
+    {
+        var services = new ServiceCollection();
+        ConfigureServices(services);
+        Services = services.BuildServiceProvider();
+        return Services;
+    }
+
+    public static void ConfigureServices(IServiceCollection services)
+    {
+        var networkConfigService = new NetworkConfigService();
+        var role = networkConfigService.Load().Role;
+
+        services.AddSingleton<INetworkConfigService>(networkConfigService);
+        services.AddSingleton<LocalizationService>();
+        services.AddSingleton<ILocalizationService>(sp => sp.GetRequiredService<LocalizationService>());
+        services.AddSingleton<IStringLocalizer>(sp => sp.GetRequiredService<LocalizationService>());
+        services.AddSingleton<IViewNavigationService, ViewNavigationService>();
+
+        // Shell
+        services.AddSingleton<MainWindowViewModel>();
+    }
+}
