@@ -22,40 +22,40 @@ public partial class MainWindowViewModel : ViewModelBase
     /// Every screen of the shell, in menu order, with the business types it belongs to
     /// (null: every type).
     /// </summary>
-    private static readonly (string Key, MaterialIconKind Icon, string ViewModel, Func<IBusinessProfileService, bool>? ShownWhen)[] Screens =
+    private static readonly (string Key, string Title, MaterialIconKind Icon, string ViewModel, Func<IBusinessProfileService, bool>? ShownWhen)[] Screens =
     [
-        ("Dashboard", MaterialIconKind.ViewDashboard, "DashboardViewModel", null),
-        ("POS", MaterialIconKind.CashRegister, "POS.PosViewModel", null),
-        ("Tables", MaterialIconKind.TableFurniture, "Tables.TablesViewModel", p => p.UsesOrderDetails),
-        ("ServiceOrders", MaterialIconKind.Wrench, "ServiceOrders.ServiceOrdersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("Products", MaterialIconKind.PackageVariant, "Products.ProductListViewModel", null),
-        ("Categories", MaterialIconKind.FileTree, "Catalog.CategoriesViewModel", null),
-        ("Brands", MaterialIconKind.TagMultiple, "Catalog.BrandsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
-        ("Colors", MaterialIconKind.Palette, "Catalog.ColorsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
-        ("Sizes", MaterialIconKind.Resize, "Catalog.SizesViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
-        ("Services", MaterialIconKind.RoomService, "ServiceCatalog.ServicesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("AssetTypes", MaterialIconKind.Devices, "ServiceCatalog.AssetTypesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("OrderStatuses", MaterialIconKind.ListStatus, "ServiceCatalog.OrderStatusesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("Workers", MaterialIconKind.AccountHardHat, "ServiceCatalog.WorkersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("WorkerEarnings", MaterialIconKind.AccountCash, "ServiceOrders.WorkerEarningsViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("ServiceReport", MaterialIconKind.FileChart, "ServiceOrders.ServiceReportViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("Inventory", MaterialIconKind.Warehouse, "Inventory.InventoryViewModel", null),
-        ("LabelPrinting", MaterialIconKind.BarcodeScan, "Products.LabelPrintingViewModel", p => p.UsesBarcode),
-        ("PurchaseOrders", MaterialIconKind.TruckDelivery, "PurchaseOrders.PurchaseOrdersViewModel", p => p.UsesPurchaseOrders),
-        ("Suppliers", MaterialIconKind.Domain, "Suppliers.SuppliersViewModel", p => p.UsesSuppliers),
-        ("Customers", MaterialIconKind.AccountGroup, "Customers.CustomersViewModel", null),
-        ("CashDrawer", MaterialIconKind.Cash, "CashDrawer.CashDrawerViewModel", null),
-        ("Expenses", MaterialIconKind.CashMinus, "Expenses.AdditionalExpensesViewModel", null),
-        ("Reports", MaterialIconKind.ChartBox, "Reports.ReportsViewModel", null),
-        ("Analytics", MaterialIconKind.ChartLine, "Analytics.AnalyticsViewModel", null),
-        ("Zakat", MaterialIconKind.HandCoin, "Reports.ZakatViewModel", p => p.UsesZakat),
-        ("QuickButtons", MaterialIconKind.GestureTap, "QuickButtons.QuickButtonListViewModel", null),
-        ("ItemNotes", MaterialIconKind.NoteText, "ItemNotes.ItemNotesViewModel", null),
-        ("Charges", MaterialIconKind.CashPlus, "Charges.ChargesViewModel", null),
-        ("Stations", MaterialIconKind.Printer, "Stations.StationsViewModel", p => p.UsesPrintCenter),
-        ("Users", MaterialIconKind.AccountKey, "Users.UsersViewModel", null),
-        ("AuditLog", MaterialIconKind.History, "Audit.AuditLogViewModel", null),
-        ("Settings", MaterialIconKind.Cog, "Settings.GeneralSettingsViewModel", null),
+        ("Dashboard", "Dashboard", MaterialIconKind.ViewDashboard, "DashboardViewModel", null),
+        ("POS", "Sale", MaterialIconKind.CashRegister, "POS.PosViewModel", null),
+        ("Tables", "Tables", MaterialIconKind.TableFurniture, "Tables.TablesViewModel", p => p.UsesOrderDetails),
+        ("ServiceOrders", "Service orders", MaterialIconKind.Wrench, "ServiceOrders.ServiceOrdersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Products", "Products", MaterialIconKind.PackageVariant, "Products.ProductListViewModel", null),
+        ("Categories", "Categories", MaterialIconKind.FileTree, "Catalog.CategoriesViewModel", null),
+        ("Brands", "Brands", MaterialIconKind.TagMultiple, "Catalog.BrandsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
+        ("Colors", "Colours", MaterialIconKind.Palette, "Catalog.ColorsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
+        ("Sizes", "Sizes", MaterialIconKind.Resize, "Catalog.SizesViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
+        ("Services", "Services", MaterialIconKind.RoomService, "ServiceCatalog.ServicesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("AssetTypes", "Asset types", MaterialIconKind.Devices, "ServiceCatalog.AssetTypesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("OrderStatuses", "Order statuses", MaterialIconKind.ListStatus, "ServiceCatalog.OrderStatusesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Workers", "Workers", MaterialIconKind.AccountHardHat, "ServiceCatalog.WorkersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("WorkerEarnings", "Worker earnings", MaterialIconKind.AccountCash, "ServiceOrders.WorkerEarningsViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("ServiceReport", "Service report", MaterialIconKind.FileChart, "ServiceOrders.ServiceReportViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Inventory", "Inventory", MaterialIconKind.Warehouse, "Inventory.InventoryViewModel", null),
+        ("LabelPrinting", "Labels", MaterialIconKind.BarcodeScan, "Products.LabelPrintingViewModel", p => p.UsesBarcode),
+        ("PurchaseOrders", "Purchase orders", MaterialIconKind.TruckDelivery, "PurchaseOrders.PurchaseOrdersViewModel", p => p.UsesPurchaseOrders),
+        ("Suppliers", "Suppliers", MaterialIconKind.Domain, "Suppliers.SuppliersViewModel", p => p.UsesSuppliers),
+        ("Customers", "Customers", MaterialIconKind.AccountGroup, "Customers.CustomersViewModel", null),
+        ("CashDrawer", "Cash drawer", MaterialIconKind.Cash, "CashDrawer.CashDrawerViewModel", null),
+        ("Expenses", "Expenses", MaterialIconKind.CashMinus, "Expenses.AdditionalExpensesViewModel", null),
+        ("Reports", "Reports", MaterialIconKind.ChartBox, "Reports.ReportsViewModel", null),
+        ("Analytics", "Analytics", MaterialIconKind.ChartLine, "Analytics.AnalyticsViewModel", null),
+        ("Zakat", "Zakat", MaterialIconKind.HandCoin, "Reports.ZakatViewModel", p => p.UsesZakat),
+        ("QuickButtons", "Quick buttons", MaterialIconKind.GestureTap, "QuickButtons.QuickButtonListViewModel", null),
+        ("ItemNotes", "Item notes", MaterialIconKind.NoteText, "ItemNotes.ItemNotesViewModel", null),
+        ("Charges", "Charges", MaterialIconKind.CashPlus, "Charges.ChargesViewModel", null),
+        ("Stations", "Stations", MaterialIconKind.Printer, "Stations.StationsViewModel", p => p.UsesPrintCenter),
+        ("Users", "Users", MaterialIconKind.AccountKey, "Users.UsersViewModel", null),
+        ("AuditLog", "Audit log", MaterialIconKind.History, "Audit.AuditLogViewModel", null),
+        ("Settings", "Settings", MaterialIconKind.Cog, "Settings.GeneralSettingsViewModel", null),
     ];
 
     private readonly IServiceProvider _services;
@@ -103,7 +103,7 @@ public partial class MainWindowViewModel : ViewModelBase
             if (profile != null && screen.ShownWhen != null && !screen.ShownWhen(profile)) continue;
             var type = Type.GetType(ScreenNamespace + screen.ViewModel);
             var available = type != null && _services.GetService(type) is not null;
-            NavigationItems.Add(new NavigationItem(screen.Key, _loc.Get(screen.Key), screen.Icon, ScreenNamespace + screen.ViewModel, available));
+            NavigationItems.Add(new NavigationItem(screen.Key, _loc.Get(screen.Title), screen.Icon, ScreenNamespace + screen.ViewModel, available));
         }
     }
 
@@ -140,7 +140,7 @@ public partial class MainWindowViewModel : ViewModelBase
         return Task.CompletedTask;
     }
 
-    public string LogoutText => _loc.Get("Logout");
+    public string LogoutText => _loc.Get("Log out");
 
     [RelayCommand]
     private void Logout()
