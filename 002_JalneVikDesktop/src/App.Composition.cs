@@ -53,6 +53,18 @@ public partial class App
         services.AddSingleton<IStringLocalizer>(sp => sp.GetRequiredService<LocalizationService>());
         services.AddSingleton<IViewNavigationService, ViewNavigationService>();
 
+        // The role from network_config.json chooses where the data services live.
+        if (role is MachineRole.Client or MachineRole.PriceChecker)
+        {
+            // A terminal: the *ServiceHttp clients against the host named in network_config.json
+            // (HostAddress, ApiKey) go here (the terminal issue).
+        }
+        else
+        {
+            // Standalone and Host: the local services on this PC's database. A Host also starts
+            // JalneVikServerHost once the database is ready (the host issue).
+        }
+
         // Shell
         services.AddSingleton<MainWindowViewModel>();
     }
