@@ -8,6 +8,13 @@ public static class AppFolders
     private static string? _localApplicationDataOverride;
     private static string? _applicationDataOverride;
 
+    /// <summary>The program's own folder under either data folder.</summary>
+    public const string AppFolderName = "JalneVik";
+    /// <summary>Under LocalApplicationData: the branding folder that the host serves logos from.</summary>
+    public const string Branding = AppFolderName;
+    public const string Logos = "branding";
+    public const string MobileSettingsFile = "mobile_settings.json";
+
     public static string LocalApplicationData =>
         _localApplicationDataOverride ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
     

@@ -86,7 +86,7 @@ public class Product
     /// </summary>
     [NotMapped]
     public Promotion? ActiveRetailPromotion => 
-        Promotions?.FirstOrDefault(p => p.IsActive && p.ProductVariantId == null && (p.AppliesTo == Enums.PromotionTarget.RegularRetail || p.AppliesTo == Enums.PromotionTarget.Both) && p.StartDate <= DateTime.UtcNow && (p.EndDate == null || p.EndDate >= DateTime.UtcNow));
+        Promotions?.FirstOrDefault(p => p.IsActive && p.ProductVariantId == null && (p.AppliesTo == Enums.PromotionTarget.Retail || p.AppliesTo == Enums.PromotionTarget.Both) && p.StartDate <= DateTime.UtcNow && (p.EndDate == null || p.EndDate >= DateTime.UtcNow));
     
     /// <summary>
     /// Retrieves the first active promotion targeting Wholesale (or Both).
@@ -172,7 +172,7 @@ public class Product
     private decimal CalculateNewPrice(decimal originalPrice, Promotion promotion)
     {
         // Only the fixed-amount branch is floored at 0.
-        decimal newPrice = promotion.DiscountType == Enums.DiscountType.Percentage
+        decimal newPrice = promotion.DiscountType == Enums.PromotionType.Percentage
             ? originalPrice - (originalPrice * (promotion.DiscountValue / 100m))
             : Math.Max(0m, originalPrice - promotion.DiscountValue);
 

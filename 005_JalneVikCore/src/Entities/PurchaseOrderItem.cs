@@ -7,6 +7,9 @@ public class PurchaseOrderItem
     public int Id { get; set; }
     public int PurchaseOrderId { get; set; }
     public int ProductId { get; set; }
+    public int? ProductVariantId { get; set; }
+    public string? VariantSizeName { get; set; }
+    public string? VariantColorName { get; set; }
     public int? ProductUnitId { get; set; }
     public string? UnitName { get; set; }
     public decimal Quantity { get; set; }
@@ -68,4 +71,5 @@ public class PurchaseOrderItem
     public PurchaseOrder PurchaseOrder { get; set; } = null!;
     public Product Product { get; set; } = null!;
     public ProductUnit? ProductUnit { get; set; }
+    public ProductVariant? ProductVariant { get; set; }
 }

@@ -6,6 +6,7 @@ public class StockMovement
 {
     public int Id { get; set; }
     public int ProductId { get; set; }
+    public int? ProductVariantId { get; set; }
     public int? UserId { get; set; }
     public int? ProductUnitId { get; set; }
     public int? OpenedProductItemId { get; set; }

@@ -5,6 +5,8 @@ public class SupplierDebtAdjustment
     public int Id { get; set; }
     public int SupplierId { get; set; }
     public decimal Amount { get; set; }
+    public decimal PaidAmount { get; set; }
+    public string? Kind { get; set; }
     public string Reason { get; set; } = "";
     public DateTime Date { get; set; } = DateTime.UtcNow;
     public int UserId { get; set; }

@@ -6,6 +6,8 @@ public class SupplierPayment
 {
     public int Id { get; set; }
     public int SupplierId { get; set; }
+    /// <summary>The purchase order this payment was made for, if any; the supplier ledger spends it there first.</summary>
+    public int? PurchaseOrderId { get; set; }
     public decimal Amount { get; set; }
     public DateTime PaymentDate { get; set; } = DateTime.UtcNow;
     public PaymentMethod PaymentMethod { get; set; }

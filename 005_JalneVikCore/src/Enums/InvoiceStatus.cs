@@ -7,5 +7,7 @@ public enum InvoiceStatus
 {
     Completed = 0, // مكتملة (نهائية)
     Suspended = 1, // معلقة (غير مسجلة في الصندوق)
-    Cancelled = 2  // ملغاة (مرتجعة)
+    Cancelled = 2, // ملغاة (مرتجعة)
+    Proforma = 3,
+    Active = Completed
 }

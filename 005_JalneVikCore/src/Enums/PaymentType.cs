@@ -7,5 +7,7 @@ namespace JalneVik.Core.Enums;
 public enum PaymentType
 {
     Cash = 0, // نقداً (صافي الدفع)
-    Debt = 1  // دين (آجل على العميل أو المورد)
+    Debt = 1, // دين (آجل على العميل أو المورد)
+    Credit = Debt,
+    OnAccount = Debt
 }

@@ -8,5 +8,6 @@ public enum PurchaseOrderStatus
     Pending,    // قيد الانتظار (طلب أولي)
     Received,   // تم الاستلام (تحويل لفاتورة مشتريات)
     Cancelled,   // تم الإلغاء
-    Deleted      // تم الحذف
+    Deleted,     // تم الحذف
+    Completed = Received
 }

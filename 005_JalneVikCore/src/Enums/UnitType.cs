@@ -7,5 +7,6 @@ public enum UnitType
 {
     Piece, // قطعة
     Kilogram, // كيلو
-    Box // علبة 
+    Box, // علبة 
+    Weight = Kilogram
 }

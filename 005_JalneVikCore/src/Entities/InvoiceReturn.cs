@@ -1,0 +1,26 @@
+using System;
+
+namespace JalneVik.Core.Entities;
+
+/// <summary>
+/// A returned quantity of one invoice line. ExchangeVariantId is set when the item was exchanged
+/// for another variant instead of refunded. ProfitEffect is what the return takes off the profit.
+/// </summary>
+public class InvoiceReturn
+{
+    public int Id { get; set; }
+    public int InvoiceId { get; set; }
+    public int InvoiceItemId { get; set; }
+    public decimal Quantity { get; set; }
+    public decimal Amount { get; set; }
+    public decimal ProfitEffect { get; set; }
+    public string? Reason { get; set; }
+    public int UserId { get; set; }
+    public DateTime ReturnDate { get; set; } = DateTime.UtcNow;
+    /// <summary>Whether the returned quantity went back into stock; null when not known.</summary>
+    public bool? Restocked { get; set; }
+    public int? ExchangeVariantId { get; set; }
+
+    // Navigation
+    public Invoice Invoice { get; set; } = null!;
+}
