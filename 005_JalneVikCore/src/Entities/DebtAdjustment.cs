@@ -9,7 +9,7 @@ namespace JalneVik.Core.Entities;
 public class DebtAdjustment
 {
     /// <summary>The kind of the opening lines that the ledger bridge writes and rewrites.</summary>
-    public const string ManualKind = DebtAdjustmentKind.Opening;
+    public const string ManualKind = "LedgerOpening";
 
     public int Id { get; set; }
     public int CustomerId { get; set; }

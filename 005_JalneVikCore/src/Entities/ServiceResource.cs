@@ -10,4 +10,6 @@ public class ServiceResource
     public int ProductId { get; set; }
     public string? ProductName { get; set; }
     public decimal Quantity { get; set; } = 1;
+
+    public Product? Product { get; set; }
 }

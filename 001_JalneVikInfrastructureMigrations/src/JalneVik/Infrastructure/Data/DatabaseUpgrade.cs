@@ -84,7 +84,8 @@ public static partial class DatabaseUpgrade
         // The low 16 bits of HResult hold the Win32 error code, so 0x80070020 gives 0x20, which is
         // 32.
         var code = e.HResult & 0xFFFF;
-        return code is 32 or 33;
+        // On Linux the held lock shows as EWOULDBLOCK (11) instead.
+        return code is 32 or 33 || (OperatingSystem.IsLinux() && code == 11);
     }
 
     private static async Task CheckEraAsync(JalneVikDbContext context)

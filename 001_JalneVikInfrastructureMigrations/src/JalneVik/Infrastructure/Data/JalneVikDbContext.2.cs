@@ -5,7 +5,7 @@ namespace JalneVik.Infrastructure.Data;
 
 public partial class JalneVikDbContext : DbContext
 {
-    protected override void OnModelCreating(ModelBuilder modelBuilder)
+    private void ConfigureServiceParts(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<ServiceOption>(entity =>
         {

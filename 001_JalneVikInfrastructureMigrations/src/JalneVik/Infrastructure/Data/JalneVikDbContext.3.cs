@@ -7,13 +7,10 @@ public partial class JalneVikDbContext : DbContext
 {
     public DbSet<ProductVariant> ProductVariants => Set<ProductVariant>();
 
-    public DbSet<ServiceOrder> ServiceOrders => Set<ServiceOrder>();
-    public DbSet<ServiceOrderStatus> ServiceOrderStatuses => Set<ServiceOrderStatus>();
-    public DbSet<ServiceOrderHistory> ServiceOrderHistories => Set<ServiceOrderHistory>();
+    public DbSet<ServiceOrderHistory> ServiceOrderHistory => Set<ServiceOrderHistory>();
     public DbSet<ServiceOrderAssetValue> ServiceOrderAssetValues => Set<ServiceOrderAssetValue>();
-    public DbSet<AssetField> AssetFields => Set<AssetField>();
 
-    protected override void OnModelCreating(ModelBuilder modelBuilder)
+    private void ConfigureVariantsAndHistory(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<ProductVariant>(e =>
         {

@@ -9,15 +9,59 @@ public partial class JalneVikDbContext : DbContext
     /// <summary>
     /// Each set is read through Set&lt;T&gt;() and has no setter, so callers cannot swap it out.
     /// </summary>
-    public DbSet<Tenant> Tenants => Set<Tenant>();
-    public DbSet<TenantBranding> TenantBrandings => Set<TenantBranding>();
-    public DbSet<Country> Countries => Set<Country>();
-    public DbSet<Currency> Currencies => Set<Currency>();
-    public DbSet<FiscalRegime> FiscalRegimes => Set<FiscalRegime>();
-    public DbSet<JalneVikUser> JalneVikUsers => Set<JalneVikUser>();
-    public DbSet<AssetRecord> AssetRecords => Set<AssetRecord>();
+    public DbSet<Product> Products => Set<Product>();
+    public DbSet<ProductUnit> ProductUnits => Set<ProductUnit>();
+    public DbSet<ProductBarcode> ProductBarcodes => Set<ProductBarcode>();
+    public DbSet<ProductColor> ProductColors => Set<ProductColor>();
+    public DbSet<ProductSize> ProductSizes => Set<ProductSize>();
+    public DbSet<SizeGroup> SizeGroups => Set<SizeGroup>();
+    public DbSet<CategorySizeGroup> CategorySizeGroups => Set<CategorySizeGroup>();
+    public DbSet<Brand> Brands => Set<Brand>();
+    public DbSet<Promotion> Promotions => Set<Promotion>();
+    public DbSet<OpenedProductItem> OpenedProductItems => Set<OpenedProductItem>();
+    public DbSet<StockMovement> StockMovements => Set<StockMovement>();
+    public DbSet<QuickButton> QuickButtons => Set<QuickButton>();
+    public DbSet<ItemNote> ItemNotes => Set<ItemNote>();
+    public DbSet<ItemNoteSection> ItemNoteSections => Set<ItemNoteSection>();
+    public DbSet<Station> Stations => Set<Station>();
+    public DbSet<StationItem> StationItems => Set<StationItem>();
+    public DbSet<Floor> Floors => Set<Floor>();
+    public DbSet<DiningTable> DiningTables => Set<DiningTable>();
+    public DbSet<ChargeType> ChargeTypes => Set<ChargeType>();
+    public DbSet<User> Users => Set<User>();
+    public DbSet<Invoice> Invoices => Set<Invoice>();
+    public DbSet<InvoiceItem> InvoiceItems => Set<InvoiceItem>();
+    public DbSet<InvoiceCharge> InvoiceCharges => Set<InvoiceCharge>();
+    public DbSet<InvoiceReturn> InvoiceReturns => Set<InvoiceReturn>();
+    public DbSet<SuspendedInvoice> SuspendedInvoices => Set<SuspendedInvoice>();
+    public DbSet<OrderNumberReservation> OrderNumberReservations => Set<OrderNumberReservation>();
+    public DbSet<DebtPayment> DebtPayments => Set<DebtPayment>();
+    public DbSet<DebtAdjustment> DebtAdjustments => Set<DebtAdjustment>();
+    public DbSet<PaymentAllocation> PaymentAllocations => Set<PaymentAllocation>();
+    public DbSet<LoyaltySettings> LoyaltySettings => Set<LoyaltySettings>();
+    public DbSet<LoyaltyRedemption> LoyaltyRedemptions => Set<LoyaltyRedemption>();
+    public DbSet<PurchaseOrder> PurchaseOrders => Set<PurchaseOrder>();
+    public DbSet<PurchaseOrderItem> PurchaseOrderItems => Set<PurchaseOrderItem>();
+    public DbSet<PurchaseOrderExpense> PurchaseOrderExpenses => Set<PurchaseOrderExpense>();
+    public DbSet<SupplierPayment> SupplierPayments => Set<SupplierPayment>();
+    public DbSet<SupplierDebtAdjustment> SupplierDebtAdjustments => Set<SupplierDebtAdjustment>();
+    public DbSet<SupplierPaymentAllocation> SupplierPaymentAllocations => Set<SupplierPaymentAllocation>();
+    public DbSet<LedgerBridgeEntry> LedgerBridgeEntries => Set<LedgerBridgeEntry>();
+    public DbSet<CashDrawerSession> CashDrawerSessions => Set<CashDrawerSession>();
+    public DbSet<CashDrawerTransaction> CashDrawerTransactions => Set<CashDrawerTransaction>();
+    public DbSet<ExpenseCategory> ExpenseCategories => Set<ExpenseCategory>();
+    public DbSet<AdditionalExpense> AdditionalExpenses => Set<AdditionalExpense>();
+    public DbSet<Setting> Settings => Set<Setting>();
+    public DbSet<AuditLog> AuditLogs => Set<AuditLog>();
+    public DbSet<PosDiagnosticLog> PosDiagnosticLogs => Set<PosDiagnosticLog>();
+    /// <summary>The catalog's services; the services catalog reads them under this name.</summary>
+    public DbSet<ServiceItem> Services => Set<ServiceItem>();
+    public DbSet<ServiceOptionPart> ServiceOptionParts => Set<ServiceOptionPart>();
+    public DbSet<ServiceOrderLine> ServiceOrderLines => Set<ServiceOrderLine>();
+    public DbSet<ServiceOrderMaterial> ServiceOrderMaterials => Set<ServiceOrderMaterial>();
+    public DbSet<ServiceOrderPayment> ServiceOrderPayments => Set<ServiceOrderPayment>();
+    public DbSet<WorkerPayment> WorkerPayments => Set<WorkerPayment>();
     public DbSet<Category> Categories => Set<Category>();
-    public DbSet<PaymentMethod> PaymentMethods => Set<PaymentMethod>();
     public DbSet<ServiceItem> ServiceItems => Set<ServiceItem>();
     public DbSet<ServiceResource> ServiceResources => Set<ServiceResource>();
     public DbSet<AssetType> AssetTypes => Set<AssetType>();
@@ -27,25 +71,7 @@ public partial class JalneVikDbContext : DbContext
     public DbSet<ServiceOption> ServiceOptions => Set<ServiceOption>();
     public DbSet<ServiceOrder> ServiceOrders => Set<ServiceOrder>();
     public DbSet<ServiceOrderStatus> ServiceOrderStatuses => Set<ServiceOrderStatus>();
-    public DbSet<ServiceOrderAttachment> ServiceOrderAttachments => Set<ServiceOrderAttachment>();
-    public DbSet<ServiceOrderOption> ServiceOrderOptions => Set<ServiceOrderOption>();
-    public DbSet<ServiceOrderResourceConsumption> ServiceOrderResourceConsumptions => Set<ServiceOrderResourceConsumption>();
-    public DbSet<ServiceOrderResource> ServiceOrderResources => Set<ServiceOrderResource>();
     public DbSet<Worker> Workers => Set<Worker>();
-    public DbSet<WorkerDailyUse> WorkerDailyUses => Set<WorkerDailyUse>();
-    public DbSet<ResourceMovement> ResourceMovements => Set<ResourceMovement>();
-    public DbSet<ServiceOrderAssetPhoto> ServiceOrderAssetPhotos => Set<ServiceOrderAssetPhoto>();
-    public DbSet<ServiceOrderAssetField> ServiceOrderAssetFields => Set<ServiceOrderAssetField>();
-    public DbSet<ServiceShift> ServiceShifts => Set<ServiceShift>();
-    public DbSet<ServiceNotification> ServiceNotifications => Set<ServiceNotification>();
-    public DbSet<CompanyExpense> CompanyExpenses => Set<CompanyExpense>();
-    public DbSet<WorkerDailySummary> WorkerDailySummaries => Set<WorkerDailySummary>();
-    public DbSet<MaintenancePlan> MaintenancePlans => Set<MaintenancePlan>();
-    public DbSet<ServiceCampaign> ServiceCampaigns => Set<ServiceCampaign>();
-    public DbSet<CurrencyRate> CurrencyRates => Set<CurrencyRate>();
-    public DbSet<ConvertedServiceOrder> ConvertedServiceOrders => Set<ConvertedServiceOrder>();
-    public DbSet<ConvertedWorkerProduction> ConvertedWorkerProductions => Set<ConvertedWorkerProduction>();
-    public DbSet<ConvertedCompanyExpense> ConvertedCompanyExpenses => Set<ConvertedCompanyExpense>();
 
     /// <summary>
     /// The provider and connection come in through options, so this context makes no connection
@@ -58,6 +84,8 @@ public partial class JalneVikDbContext : DbContext
     {
         modelBuilder.Entity<ServiceItem>(entity =>
         {
+            // Two sets (ServiceItems, Services) read this type, so the table is named here.
+            entity.ToTable("ServiceItems");
             entity.Property(s => s.Name).IsRequired().HasMaxLength(150);
             // Two decimal places with up to 16 digits before the point, so 9999999999999999.99 is
             // the largest value that fits.
@@ -120,5 +148,11 @@ public partial class JalneVikDbContext : DbContext
             // commissions hold the same range and scale.
             entity.Property(w => w.CommissionValue).HasColumnType("numeric(18,2)");
         });
+
+        // A category takes each size group at most once; the pair is the key.
+        modelBuilder.Entity<CategorySizeGroup>().HasKey(l => new { l.CategoryId, l.SizeGroupId });
+
+        ConfigureServiceParts(modelBuilder);
+        ConfigureVariantsAndHistory(modelBuilder);
     }
 }

@@ -5,6 +5,7 @@ using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Infrastructure.Ledger;
@@ -49,7 +50,7 @@ public static class LedgerBridge
             : await BridgeCustomersAsync(context);
         var supplierCounts = supplierDone
             ? (0, 0, 0)
-            : await SupplierLedger.RunAsync(context);
+            : await SupplierLedger.BridgeAsync(context);
 
         var report = new Report(customerCounts.Item1, customerCounts.Item2,
             customerCounts.Item3, customerCounts.Item4,
@@ -247,10 +248,10 @@ public static class LedgerBridge
 
                 // No prior allocations are passed, since all were deleted at the start of the
                 // pass.
-                int settledLines = new CustomerLedger.Timeline(
+                int settledLines = new CustomerLedger.Settlement(
                     invoicesByCustomer[customer.Id], timelines[customer.Id],
                     paymentsByCustomer[customer.Id], Array.Empty<PaymentAllocation>())
-                    .Attribute(context, customer).Settled;
+                    .Run(context, customer).Settled;
 
                 // Every mismatch is collected and reported together.
                 if (Math.Round(customer.TotalDebt, 2) != Math.Round(oldBalance, 2))
@@ -391,6 +392,21 @@ public static class LedgerBridge
             if (await command.ExecuteNonQueryAsync() != 1)
                 throw new BridgeException(Strings.Ledger_BridgeInvoiceGone);
         }
+    }
+
+    /// <summary>
+    /// Writes rows of one table through RewriteAsync: a column list ending in "Id" updates the
+    /// other columns of that row, any other list inserts a new row.
+    /// </summary>
+    internal static Task BulkInsertAsync<TEntity>(
+        DbConnection connection, DbTransaction transaction, string table,
+        List<TEntity> Rows, Func<TEntity, object[]> Parameters, string[] Columns)
+    {
+        var names = Columns.Select(Column => "$" + Column).ToArray();
+        string sql = Columns[^1] == "Id"
+            ? $"UPDATE {table} SET {string.Join(", ", Columns[..^1].Select(Column => $"{Column} = ${Column}"))} WHERE Id = $Id"
+            : $"INSERT INTO {table} ({string.Join(", ", Columns)}) VALUES ({string.Join(", ", names)})";
+        return RewriteAsync(connection, transaction, sql, Rows, Parameters, names);
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using LedgerBridge = JalneVik.Infrastructure.Ledger.CustomerLedger;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using JalneVik.Core.Entities;
@@ -442,7 +441,7 @@ public static class SupplierLedger
                     Kind = LedgerOpeningKind.ForgivenCredit,
                     Reason = "فرق الافتتاحية بحسبة حساب الموردون",
                     UserId = managerId.Value,
-                    Date = LedgerBridge.Max(s.CreatedAt, ordersOf[s.Id].Select(o => o.ReceivedDate ?? o.OrderDate),
+                    Date = LedgerBridge.EarliestHistory(s.CreatedAt, ordersOf[s.Id].Select(o => o.ReceivedDate ?? o.OrderDate),
                         adjustments.Select(a => a.Date))
                 };
                 context.SupplierDebtAdjustments.Add(opening);
