@@ -807,6 +807,10 @@ namespace JalneVik.Infrastructure.Migrations
 
                     b.HasIndex("ProductId");
 
+                    b.HasIndex("ProductUnitId");
+
+                    b.HasIndex("ProductVariantId");
+
                     b.ToTable("InvoiceItems");
                 });
 
@@ -817,6 +821,9 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<decimal>("Amount")
+                        .HasColumnType("TEXT");
+
+                    b.Property<decimal>("ExchangeAmount")
                         .HasColumnType("TEXT");
 
                     b.Property<int?>("ExchangeVariantId")
@@ -2703,9 +2710,21 @@ namespace JalneVik.Infrastructure.Migrations
                         .WithMany("InvoiceItems")
                         .HasForeignKey("ProductId");
 
+                    b.HasOne("JalneVik.Core.Entities.ProductUnit", "ProductUnit")
+                        .WithMany()
+                        .HasForeignKey("ProductUnitId");
+
+                    b.HasOne("JalneVik.Core.Entities.ProductVariant", "ProductVariant")
+                        .WithMany()
+                        .HasForeignKey("ProductVariantId");
+
                     b.Navigation("Invoice");
 
                     b.Navigation("Product");
+
+                    b.Navigation("ProductUnit");
+
+                    b.Navigation("ProductVariant");
                 });
 
             modelBuilder.Entity("JalneVik.Core.Entities.InvoiceReturn", b =>

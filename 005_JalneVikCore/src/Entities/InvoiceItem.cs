@@ -50,4 +50,6 @@ public class InvoiceItem
     // Navigation
     public Invoice Invoice { get; set; } = null!;
     public Product? Product { get; set; }
+    public ProductUnit? ProductUnit { get; set; }
+    public ProductVariant? ProductVariant { get; set; }
 }

@@ -20,6 +20,8 @@ public class InvoiceReturn
     /// <summary>Whether the returned quantity went back into stock; null when not known.</summary>
     public bool? Restocked { get; set; }
     public int? ExchangeVariantId { get; set; }
+    /// <summary>Value of the replacement given in an exchange.</summary>
+    public decimal ExchangeAmount { get; set; }
 
     // Navigation
     public Invoice Invoice { get; set; } = null!;

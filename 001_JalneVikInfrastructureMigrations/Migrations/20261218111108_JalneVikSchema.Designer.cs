@@ -11,7 +11,7 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 namespace JalneVik.Infrastructure.Migrations
 {
     [DbContext(typeof(JalneVikDbContext))]
-    [Migration("20261218110253_JalneVikSchema")]
+    [Migration("20261218111108_JalneVikSchema")]
     partial class JalneVikSchema
     {
         /// <inheritdoc />
@@ -810,6 +810,10 @@ namespace JalneVik.Infrastructure.Migrations
 
                     b.HasIndex("ProductId");
 
+                    b.HasIndex("ProductUnitId");
+
+                    b.HasIndex("ProductVariantId");
+
                     b.ToTable("InvoiceItems");
                 });
 
@@ -820,6 +824,9 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<decimal>("Amount")
+                        .HasColumnType("TEXT");
+
+                    b.Property<decimal>("ExchangeAmount")
                         .HasColumnType("TEXT");
 
                     b.Property<int?>("ExchangeVariantId")
@@ -2706,9 +2713,21 @@ namespace JalneVik.Infrastructure.Migrations
                         .WithMany("InvoiceItems")
                         .HasForeignKey("ProductId");
 
+                    b.HasOne("JalneVik.Core.Entities.ProductUnit", "ProductUnit")
+                        .WithMany()
+                        .HasForeignKey("ProductUnitId");
+
+                    b.HasOne("JalneVik.Core.Entities.ProductVariant", "ProductVariant")
+                        .WithMany()
+                        .HasForeignKey("ProductVariantId");
+
                     b.Navigation("Invoice");
 
                     b.Navigation("Product");
+
+                    b.Navigation("ProductUnit");
+
+                    b.Navigation("ProductVariant");
                 });
 
             modelBuilder.Entity("JalneVik.Core.Entities.InvoiceReturn", b =>

@@ -1400,57 +1400,6 @@ namespace JalneVik.Infrastructure.Migrations
                 });
 
             migrationBuilder.CreateTable(
-                name: "InvoiceItems",
-                columns: table => new
-                {
-                    Id = table.Column<int>(type: "INTEGER", nullable: false)
-                        .Annotation("Sqlite:Autoincrement", true),
-                    InvoiceId = table.Column<int>(type: "INTEGER", nullable: false),
-                    ProductId = table.Column<int>(type: "INTEGER", nullable: true),
-                    ProductVariantId = table.Column<int>(type: "INTEGER", nullable: true),
-                    ProductUnitId = table.Column<int>(type: "INTEGER", nullable: true),
-                    ProductName = table.Column<string>(type: "TEXT", nullable: false),
-                    Quantity = table.Column<decimal>(type: "TEXT", nullable: false),
-                    UnitPrice = table.Column<decimal>(type: "TEXT", nullable: false),
-                    OriginalPrice = table.Column<decimal>(type: "TEXT", nullable: false),
-                    CostPrice = table.Column<decimal>(type: "TEXT", nullable: false),
-                    Total = table.Column<decimal>(type: "TEXT", nullable: false),
-                    DiscountValue = table.Column<decimal>(type: "TEXT", nullable: false),
-                    DiscountPercentage = table.Column<decimal>(type: "TEXT", nullable: false),
-                    IsPercentageDiscount = table.Column<bool>(type: "INTEGER", nullable: false),
-                    IsPriceOverridden = table.Column<bool>(type: "INTEGER", nullable: false),
-                    PriceType = table.Column<int>(type: "INTEGER", nullable: false),
-                    UnitType = table.Column<int>(type: "INTEGER", nullable: false),
-                    UnitName = table.Column<string>(type: "TEXT", nullable: true),
-                    BaseUnitName = table.Column<string>(type: "TEXT", nullable: true),
-                    ConversionFactor = table.Column<decimal>(type: "TEXT", nullable: false),
-                    VariantSizeName = table.Column<string>(type: "TEXT", nullable: true),
-                    VariantColorName = table.Column<string>(type: "TEXT", nullable: true),
-                    SourceProductId = table.Column<int>(type: "INTEGER", nullable: true),
-                    SourceServiceItemId = table.Column<int>(type: "INTEGER", nullable: true),
-                    Notes = table.Column<string>(type: "TEXT", nullable: true),
-                    NotesExtra = table.Column<decimal>(type: "TEXT", nullable: false),
-                    NotesCost = table.Column<decimal>(type: "TEXT", nullable: false),
-                    NoteDetailsJson = table.Column<string>(type: "TEXT", nullable: true),
-                    OrderType = table.Column<string>(type: "TEXT", nullable: true)
-                },
-                constraints: table =>
-                {
-                    table.PrimaryKey("PK_InvoiceItems", x => x.Id);
-                    table.ForeignKey(
-                        name: "FK_InvoiceItems_Invoices_InvoiceId",
-                        column: x => x.InvoiceId,
-                        principalTable: "Invoices",
-                        principalColumn: "Id",
-                        onDelete: ReferentialAction.Cascade);
-                    table.ForeignKey(
-                        name: "FK_InvoiceItems_Products_ProductId",
-                        column: x => x.ProductId,
-                        principalTable: "Products",
-                        principalColumn: "Id");
-                });
-
-            migrationBuilder.CreateTable(
                 name: "InvoiceReturns",
                 columns: table => new
                 {
@@ -1465,7 +1414,8 @@ namespace JalneVik.Infrastructure.Migrations
                     UserId = table.Column<int>(type: "INTEGER", nullable: false),
                     ReturnDate = table.Column<DateTime>(type: "TEXT", nullable: false),
                     Restocked = table.Column<bool>(type: "INTEGER", nullable: true),
-                    ExchangeVariantId = table.Column<int>(type: "INTEGER", nullable: true)
+                    ExchangeVariantId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ExchangeAmount = table.Column<decimal>(type: "TEXT", nullable: false)
                 },
                 constraints: table =>
                 {
@@ -1614,6 +1564,67 @@ namespace JalneVik.Infrastructure.Migrations
                         principalTable: "ServiceOrderLines",
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "InvoiceItems",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    InvoiceId = table.Column<int>(type: "INTEGER", nullable: false),
+                    ProductId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ProductVariantId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ProductUnitId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ProductName = table.Column<string>(type: "TEXT", nullable: false),
+                    Quantity = table.Column<decimal>(type: "TEXT", nullable: false),
+                    UnitPrice = table.Column<decimal>(type: "TEXT", nullable: false),
+                    OriginalPrice = table.Column<decimal>(type: "TEXT", nullable: false),
+                    CostPrice = table.Column<decimal>(type: "TEXT", nullable: false),
+                    Total = table.Column<decimal>(type: "TEXT", nullable: false),
+                    DiscountValue = table.Column<decimal>(type: "TEXT", nullable: false),
+                    DiscountPercentage = table.Column<decimal>(type: "TEXT", nullable: false),
+                    IsPercentageDiscount = table.Column<bool>(type: "INTEGER", nullable: false),
+                    IsPriceOverridden = table.Column<bool>(type: "INTEGER", nullable: false),
+                    PriceType = table.Column<int>(type: "INTEGER", nullable: false),
+                    UnitType = table.Column<int>(type: "INTEGER", nullable: false),
+                    UnitName = table.Column<string>(type: "TEXT", nullable: true),
+                    BaseUnitName = table.Column<string>(type: "TEXT", nullable: true),
+                    ConversionFactor = table.Column<decimal>(type: "TEXT", nullable: false),
+                    VariantSizeName = table.Column<string>(type: "TEXT", nullable: true),
+                    VariantColorName = table.Column<string>(type: "TEXT", nullable: true),
+                    SourceProductId = table.Column<int>(type: "INTEGER", nullable: true),
+                    SourceServiceItemId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Notes = table.Column<string>(type: "TEXT", nullable: true),
+                    NotesExtra = table.Column<decimal>(type: "TEXT", nullable: false),
+                    NotesCost = table.Column<decimal>(type: "TEXT", nullable: false),
+                    NoteDetailsJson = table.Column<string>(type: "TEXT", nullable: true),
+                    OrderType = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_InvoiceItems", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_InvoiceItems_Invoices_InvoiceId",
+                        column: x => x.InvoiceId,
+                        principalTable: "Invoices",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                    table.ForeignKey(
+                        name: "FK_InvoiceItems_ProductUnits_ProductUnitId",
+                        column: x => x.ProductUnitId,
+                        principalTable: "ProductUnits",
+                        principalColumn: "Id");
+                    table.ForeignKey(
+                        name: "FK_InvoiceItems_ProductVariants_ProductVariantId",
+                        column: x => x.ProductVariantId,
+                        principalTable: "ProductVariants",
+                        principalColumn: "Id");
+                    table.ForeignKey(
+                        name: "FK_InvoiceItems_Products_ProductId",
+                        column: x => x.ProductId,
+                        principalTable: "Products",
+                        principalColumn: "Id");
                 });
 
             migrationBuilder.CreateTable(
@@ -1786,6 +1797,16 @@ namespace JalneVik.Infrastructure.Migrations
                 name: "IX_InvoiceItems_ProductId",
                 table: "InvoiceItems",
                 column: "ProductId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_InvoiceItems_ProductUnitId",
+                table: "InvoiceItems",
+                column: "ProductUnitId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_InvoiceItems_ProductVariantId",
+                table: "InvoiceItems",
+                column: "ProductVariantId");
 
             migrationBuilder.CreateIndex(
                 name: "IX_InvoiceReturns_InvoiceId",
