@@ -10,6 +10,17 @@ public partial class JalneVikDbContext : DbContext
     public DbSet<ServiceOrderHistory> ServiceOrderHistory => Set<ServiceOrderHistory>();
     public DbSet<ServiceOrderAssetValue> ServiceOrderAssetValues => Set<ServiceOrderAssetValue>();
 
+    /// <summary>
+    /// Whether any variant row, deleted ones too, still names the size in one of its three size
+    /// slots; such a size cannot be deleted (the foreign keys restrict it).
+    /// </summary>
+    public Task<bool> SizeUsedByVariantsAsync(int sizeId) =>
+        ProductVariants.AnyAsync(v => v.SizeId == sizeId || v.Size2Id == sizeId || v.Size3Id == sizeId);
+
+    /// <summary>Whether any variant row, deleted ones too, still uses the colour.</summary>
+    public Task<bool> ColorUsedByVariantsAsync(int colorId) =>
+        ProductVariants.AnyAsync(v => v.ColorId == colorId);
+
     private void ConfigureVariantsAndHistory(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<ProductVariant>(e =>
