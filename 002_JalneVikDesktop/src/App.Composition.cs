@@ -2,6 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Core.Interfaces;
+using JalneVik.Infrastructure;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 
@@ -63,6 +64,7 @@ public partial class App
         {
             // Standalone and Host: the local services on this PC's database. A Host also starts
             // JalneVikServerHost once the database is ready (the host issue).
+            services.AddJalneVikInfrastructure();
         }
 
         // Shell
