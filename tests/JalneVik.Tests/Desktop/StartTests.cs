@@ -1,10 +1,12 @@
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels;
+using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace JalneVik.Tests.Desktop;
 
+[Collection(DataFolderCollection.Name)]
 public class StartTests
 {
     [Fact]
