@@ -1,5 +1,7 @@
 using System;
 using Avalonia;
+using JalneVik.Core.Constants;
+using Serilog;
 
 namespace JalneVik.Desktop;
 
@@ -10,8 +12,21 @@ namespace JalneVik.Desktop;
 internal class Program
 {
     [STAThread]
-    public static void Main(string[] args) => BuildAvaloniaApp()
-        .StartWithClassicDesktopLifetime(args);
+    public static void Main(string[] args)
+    {
+        // One log file a day in the data folder.
+        Log.Logger = new LoggerConfiguration()
+            .WriteTo.File(Path.Combine(DatabaseWorkspace.AppDataFolder, "logs", "jalnevik-.log"), rollingInterval: RollingInterval.Day)
+            .CreateLogger();
+        try
+        {
+            BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
+        }
+        finally
+        {
+            Log.CloseAndFlush();
+        }
+    }
 
     /// <summary>
     /// Also used by the visual designer.

@@ -1,6 +1,8 @@
 using Avalonia.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Desktop.ViewModels;
+using JalneVik.Desktop.Views.Shared;
+using Serilog;
 
 namespace JalneVik.Desktop;
 
@@ -19,11 +21,24 @@ public partial class MainWindow : Window
         Instance = this;
     }
 
+    /// <summary>
+    /// A start that fails (for example a database that cannot be brought up to date) is shown in
+    /// the start-up error window, and the program closes with it.
+    /// </summary>
     public async Task InitializeAsync()
     {
-        var services = App.BuildServices();
-        var shell = services.GetRequiredService<MainWindowViewModel>();
-        DataContext = shell;
-        await shell.StartAsync();
+        try
+        {
+            var services = App.BuildServices();
+            var shell = services.GetRequiredService<MainWindowViewModel>();
+            DataContext = shell;
+            await shell.StartAsync();
+        }
+        catch (Exception ex)
+        {
+            Log.Fatal(ex, "Start failed");
+            await new StartupErrorWindow(ex.Message).ShowDialog(this);
+            Close();
+        }
     }
 }
