@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace JalneVik.Desktop.Views.Shared;
+
+public partial class ChoiceDialogView : UserControl
+{
+    public ChoiceDialogView()
+    {
+        InitializeComponent();
+    }
+}
