@@ -165,3 +165,6 @@ internal static class CashDrawerEndpoints
 
 internal record StartSessionRequest(decimal OpeningBalance, int UserId, string? Notes);
 internal record EndSessionRequest(int SessionId, decimal ActualBalance, string? Notes);
+internal record RecordTransactionRequest(int SessionId, decimal Amount, CashDrawerTransactionType Type, string? Reason,
+    int? PurchaseOrderId = null, int? SupplierPaymentId = null, int? InvoiceId = null,
+    int? DebtPaymentId = null, int? InvoiceReturnId = null);

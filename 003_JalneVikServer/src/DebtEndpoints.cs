@@ -9,8 +9,6 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace JalneVik.Server;
 
-internal record RecordCustomerPaymentRequest(decimal Amount, string Notes, int UserId = 1);
-internal record VoidCustomerPaymentRequest(int PaymentId, int UserId, string Reason, int? CurrentSessionId);
 // DTOs for Debts module
 internal record RecordDebtPaymentRequest(int CustomerId, decimal Amount, string Notes, int UserId, 
     PaymentMethod PaymentMethod, bool AffectsCashDrawer, List<int> InvoiceIds = null);

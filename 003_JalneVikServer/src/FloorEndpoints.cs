@@ -6,7 +6,7 @@ namespace JalneVik.Server;
 internal static class FloorEndpoints
 {
     /// <summary>
-    /// Services are resolved from appServices on every request, not from the request's own scope.
+    /// Services are resolved from appServices on every request, which answers from the request's own scope.
     /// </summary>
     public static void Map(WebApplication app, IServiceProvider appServices)
     {

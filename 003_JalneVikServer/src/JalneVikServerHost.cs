@@ -86,6 +86,10 @@ public static class JalneVikServerHost
 
         var app = builder.Build();
 
+        // Each request resolves its services from a scope of its own: the endpoints are given a
+        // provider that answers from the scope of the request being handled.
+        var requestServices = new RequestServices(appServices);
+
         // Mark error responses with this device's language for the phone.
         app.Use(async (context, next) =>
         {
@@ -131,6 +135,8 @@ public static class JalneVikServerHost
                 }
             }
         });
+
+        app.Use((context, next) => requestServices.InScopeAsync(next));
 
         // Every request but the health check must carry the network key. The
         // comparison is constant time, and a guessing address is held off.
@@ -194,7 +200,7 @@ public static class JalneVikServerHost
             }
             // A till whose record protocol this server does not accept is asked
             // to update.
-            else if (!LedgerProtocol.IsAccepted(context.Request.Method, context.Request.Path.Value,
+            else if (!LedgerProtocol.IsAccepted(context.Request.Method, context.Request.Path.Value?.TrimStart('/'),
                     context.Request.Headers.TryGetValue("X-JalneVik-Ledger", out var ledger) ? ledger.ToString() : null))
             {
                 Log.Warning("JalneVik.Server: refused {Method} {Path} from a till on an older version",
@@ -231,37 +237,37 @@ public static class JalneVikServerHost
             Results.Ok(new { connectedDevices = GetConnectedDeviceCount(), devices = GetConnectedDevices() }));
 
         // Feature endpoints
-        ProductEndpoints.Map(app, appServices);
-        AuthEndpoints.Map(app, appServices);
-        CategoryEndpoints.Map(app, appServices);
-        ChargeTypeEndpoints.Map(app, appServices);
-        ClothingCatalogEndpoints.Map(app, appServices);
-        ServicesCatalogEndpoints.Map(app, appServices);
-        ServiceOrderEndpoints.Map(app, appServices);
-        WorkerEarningsEndpoints.Map(app, appServices);
-        ServiceReportEndpoints.Map(app, appServices);
-        ProductVariantEndpoints.Map(app, appServices);
-        StationEndpoints.Map(app, appServices);
-        FloorEndpoints.Map(app, appServices);
-        ItemNoteEndpoints.Map(app, appServices);
-        CustomerEndpoints.Map(app, appServices);
-        SupplierEndpoints.Map(app, appServices);
-        DebtEndpoints.Map(app, appServices);
-        SupplierDebtEndpoints.Map(app, appServices);
-        CashDrawerEndpoints.Map(app, appServices);
-        ExpenseEndpoints.Map(app, appServices);
-        InventoryEndpoints.Map(app, appServices);
-        InvoiceEndpoints.Map(app, appServices);
-        LoyaltyEndpoints.Map(app, appServices);
-        PurchaseOrderEndpoints.Map(app, appServices);
-        QuickButtonEndpoints.Map(app, appServices);
-        ReportingEndpoints.Map(app, appServices);
-        SettingsEndpoints.Map(app, appServices);
-        AuditEndpoints.Map(app, appServices);
-        PosDiagnosticEndpoints.Map(app, appServices);
-        UserPreferencesEndpoints.Map(app, appServices);
-        ImageEndpoints.Map(app, appServices);
-        BrandingEndpoints.Map(app, appServices);
+        ProductEndpoints.Map(app, requestServices);
+        AuthEndpoints.Map(app, requestServices);
+        CategoryEndpoints.Map(app, requestServices);
+        ChargeTypeEndpoints.Map(app, requestServices);
+        ClothingCatalogEndpoints.Map(app, requestServices);
+        ServicesCatalogEndpoints.Map(app, requestServices);
+        ServiceOrderEndpoints.Map(app, requestServices);
+        WorkerEarningsEndpoints.Map(app, requestServices);
+        ServiceReportEndpoints.Map(app, requestServices);
+        ProductVariantEndpoints.Map(app, requestServices);
+        StationEndpoints.Map(app, requestServices);
+        FloorEndpoints.Map(app, requestServices);
+        ItemNoteEndpoints.Map(app, requestServices);
+        CustomerEndpoints.Map(app, requestServices);
+        SupplierEndpoints.Map(app, requestServices);
+        DebtEndpoints.Map(app, requestServices);
+        SupplierDebtEndpoints.Map(app, requestServices);
+        CashDrawerEndpoints.Map(app, requestServices);
+        ExpenseEndpoints.Map(app, requestServices);
+        InventoryEndpoints.Map(app, requestServices);
+        InvoiceEndpoints.Map(app, requestServices);
+        LoyaltyEndpoints.Map(app, requestServices);
+        PurchaseOrderEndpoints.Map(app, requestServices);
+        QuickButtonEndpoints.Map(app, requestServices);
+        ReportingEndpoints.Map(app, requestServices);
+        SettingsEndpoints.Map(app, requestServices);
+        AuditEndpoints.Map(app, requestServices);
+        PosDiagnosticEndpoints.Map(app, requestServices);
+        UserPreferencesEndpoints.Map(app, requestServices);
+        ImageEndpoints.Map(app, requestServices);
+        BrandingEndpoints.Map(app, requestServices);
 
         // HubContext is set before listening starts, so it is available as soon as tills can
         // connect.

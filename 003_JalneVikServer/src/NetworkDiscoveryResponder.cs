@@ -21,11 +21,12 @@ public static class NetworkDiscoveryResponder
     private static UdpClient? _listener;
 
     /// <summary>
-    /// Start listening for discovery broadcasts. Idempotent — calling it twice does not
+    /// Start listening for discovery broadcasts on the host's listen address (127.0.0.1 in runs
+    /// and tests, so nothing from outside this machine reaches it). Idempotent — calling it twice does not
     /// create a second listener. Fire‑and‑forget receive loop; logs (does not throw) if
     /// the UDP port is unavailable.
     /// </summary>
-    public static void Start(int httpPort)
+    public static void Start(int httpPort, string listenAddress = "0.0.0.0")
     {
         // A second call returns here while a listener exists.
         if (_listener != null) return;
@@ -34,7 +35,7 @@ public static class NetworkDiscoveryResponder
         {
             // Throws if the port is already bound; the assignment then never happens, so _listener
             // stays null and a later Start can try again.
-            _listener = new UdpClient(DiscoveryPort);
+            _listener = new UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(listenAddress), DiscoveryPort));
             // The task is discarded; the loop catches its own errors, so none go unobserved.
             _ = ListenLoopAsync(_listener, httpPort);
             Log.Information("NetworkDiscoveryResponder: listening for discovery broadcasts on UDP {Port}", DiscoveryPort);
