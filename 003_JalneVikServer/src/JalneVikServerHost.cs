@@ -11,7 +11,6 @@ using JalneVik.Application.Helpers;
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Services;
 using JalneVik.Core.Entities;
-using JalneVik.Core.Helpers;
 using JalneVik.Core.Interfaces;
 using JalneVik.Infrastructure.Data;
 using System.Linq;
