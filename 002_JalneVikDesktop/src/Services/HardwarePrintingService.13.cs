@@ -12,7 +12,7 @@ namespace JalneVik.Desktop.Services;
 
 public partial class HardwarePrintingService : IHardwarePrintingService
 {
-    public async Task<bool> PrintStationTicketAsync(Station station, int? ticketNumber, string tableName, string waiterName, string note, StationTicketKind kind, IReadOnlyList<TicketLine> lines, IReadOnlyList<TicketLine> previousLines)
+    public async Task<bool> PrintStationTicketAsync(Station station, StationTicketKind kind, IReadOnlyList<TicketLine> lines, IReadOnlyList<TicketLine> previousLines, int? ticketNumber, string? waiterName, string? tableName, string? note)
     {
         // Without a printer IP the ticket is not printed and false is returned, so the caller sees
         // a failure.
@@ -28,13 +28,13 @@ public partial class HardwarePrintingService : IHardwarePrintingService
         // setting.
         StationTicketOptions options = station.UseCustomTicket
             ? StationTicketOptions.FromJson(station.TicketOptionsJson)
-            : StationTicketOptions.FromJson(await _settingRepo.GetSettingAsync("8J+Xgg=="));
+            : StationTicketOptions.FromJson(await _settings.GetSettingAsync("8J+Xgg=="));
 
-        // Every kind except New and Reprint counts as a change to an already printed order.
-        bool isAmendment = kind != StationTicketKind.New && kind != StationTicketKind.Reprint;
+        // Every kind except New counts as a change to an already printed order.
+        bool isAmendment = kind != StationTicketKind.New;
         // A table change means nothing when the table is hidden, so it is skipped but still
         // reported as printed.
-        if (kind == StationTicketKind.TableChange && !options.ShowTable)
+        if (kind == StationTicketKind.Moved && !options.ShowTable)
         {
             return true;
         }
@@ -80,22 +80,22 @@ public partial class HardwarePrintingService : IHardwarePrintingService
             return;
         }
 
-        string printMode = await _settingRepo.GetSettingAsync("UHJpbnRlck5hbWU=") ?? "";
+        string printMode = await _settings.GetSettingAsync("UHJpbnRlck5hbWU=") ?? "";
         // Network printing applies only to receipts, and only in the matching print mode.
         bool useNetwork = isReceipt && printMode == "0YfQqNGA0LHQpNC/0LE=";
-        string? printerNameTrimmed = useNetwork ? await _settingRepo.GetSettingAsync("UPJQRk9QUklOVEVSX05BTUU=") : null;
+        string? printerNameTrimmed = useNetwork ? await _settings.GetSettingAsync("UPJQRk9QUklOVEVSX05BTUU=") : null;
 
         double resizeWidth = 0d;
         if (isReceipt)
         {
-            string receiptPrinterName = await _settingRepo.GetSettingAsync("dis/0asjU9HFqHs=");
+            string receiptPrinterName = await _settings.GetSettingAsync("dis/0asjU9HFqHs=");
             // Only receipt printers get a resize width: the network printer, or the configured
             // receipt printer matched case-insensitively.
             if (useNetwork || (!string.IsNullOrEmpty(receiptPrinterName) && string.Equals(receiptPrinterName, printerName, StringComparison.OrdinalIgnoreCase)))
             {
-                resizeWidth = await _settingRepo.GetSettingAsync<bool>("SU5URUdSQUw=", true)
+                resizeWidth = await _settings.GetSettingAsync<bool>("SU5URUdSQUw=", true)
                     ? 0d
-                    : await _settingRepo.GetSettingAsync<double>("0YTQqNC/0LE=", 20d);
+                    : await _settings.GetSettingAsync<double>("0YTQqNC/0LE=", 20d);
             }
         }
 
@@ -123,7 +123,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                         using Bitmap scaledLabel = new Bitmap((scaledImage.Width + 7) / 8 * 8, scaledImage.Height, PixelFormat.Format32bppArgb);
                         using (Graphics gPre = Graphics.FromImage(scaledLabel))
                         {
-                            gPre.Clear(Color.White);
+                            gPre.Clear(System.Drawing.Color.White);
                             gPre.DrawImage(scaledImage, 0, 0);
                         }
                         preparedLabel = ConvertToBlackAndWhite(scaledLabel);
@@ -156,7 +156,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                     using Bitmap scaledLabel = new Bitmap((scaledImage.Width + 7) / 8 * 8, scaledImage.Height, PixelFormat.Format32bppArgb);
                     using (Graphics gPre = Graphics.FromImage(scaledLabel))
                     {
-                        gPre.Clear(Color.White);
+                        gPre.Clear(System.Drawing.Color.White);
                         gPre.DrawImage(scaledImage, 0, 0);
                     }
                     using Bitmap monochromeLabel = ConvertToBlackAndWhite(scaledLabel);

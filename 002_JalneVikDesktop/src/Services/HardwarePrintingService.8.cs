@@ -180,17 +180,17 @@ namespace JalneVik.Desktop.Services
                 // exactly as given.
                 var normalized = priceTypeOverride.Trim().ToLowerInvariant();
                 if (PriceTypes.RetailAliases.Contains(normalized))
-                    pt = _localization.Get(LocalizationKeys.RetailPrice, language);
+                    pt = _localizer.Get(LocalizationKeys.RetailPrice, language);
                 else if (PriceTypes.WholesaleAliases.Contains(normalized))
-                    pt = _localization.Get(LocalizationKeys.WholesalePrice, language);
+                    pt = _localizer.Get(LocalizationKeys.WholesalePrice, language);
                 else
                     pt = priceTypeOverride;
             }
             else
             {
                 pt = priceModeGold == "wholesale"
-                    ? _localization.Get(LocalizationKeys.WholesalePrice, language)
-                    : _localization.Get(LocalizationKeys.RetailPrice, language);
+                    ? _localizer.Get(LocalizationKeys.WholesalePrice, language)
+                    : _localizer.Get(LocalizationKeys.RetailPrice, language);
             }
 
             // This flag only picks the barcode suffix. Free override text that matches none of
@@ -198,7 +198,7 @@ namespace JalneVik.Desktop.Services
             bool isWholesale =
                 pt?.Trim() == PriceTypes.Wholesale
                 || pt?.Trim() == PriceTypes.WholesaleLabel
-                || pt?.Trim().Equals(_localization.Get(LocalizationKeys.WholesalePrice, language).Trim(), StringComparison.OrdinalIgnoreCase) == true
+                || pt?.Trim().Equals(_localizer.Get(LocalizationKeys.WholesalePrice, language).Trim(), StringComparison.OrdinalIgnoreCase) == true
                 || pt?.Trim().Equals("wholesale", StringComparison.OrdinalIgnoreCase) == true
                 || (priceModeGold?.Trim().Equals("wholesale", StringComparison.OrdinalIgnoreCase) == true && string.IsNullOrEmpty(priceTypeOverride));
 

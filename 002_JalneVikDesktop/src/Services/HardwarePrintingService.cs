@@ -12,7 +12,6 @@ using Serilog;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Constants;
-using JalneVik.Infrastructure.Services;
 
 namespace JalneVik.Desktop.Services
 {
@@ -52,7 +51,7 @@ namespace JalneVik.Desktop.Services
                         using var pixelAlignedBitmap = new Bitmap((scaledBitmap.Width + 7) / 8 * 8, scaledBitmap.Height, PixelFormat.Format32bppArgb);
                         using (var g = Graphics.FromImage(pixelAlignedBitmap))
                         {
-                            g.Clear(Color.White);
+                            g.Clear(System.Drawing.Color.White);
                             g.DrawImage(scaledBitmap, 0, 0);
                         }
 

@@ -23,6 +23,7 @@ public static class NetworkRawPrinterHelper
     /// </summary>
     public static async Task<bool> SendReceiptAsync(string ip, int port, byte[] initBytes, Bitmap? monochromeImage, byte[] tailBytes)
     {
+        (ip, port) = SplitAddress(ip, port);
         try 
         { 
             using var client = new TcpClient(); 
@@ -147,6 +148,7 @@ public static class NetworkRawPrinterHelper
     /// </summary>
     public static async Task<bool> SendRawAsync(string ip, int port, byte[] data)
     {
+        (ip, port) = SplitAddress(ip, port);
         try 
         { 
             using var client = new TcpClient();
@@ -172,5 +174,16 @@ public static class NetworkRawPrinterHelper
             Log.Error(ex, "فشل إرسال الأوامر الخام لـ {Ip}:{Port}", ip, port);
             return false; 
         }
+    }
+
+    /// <summary>
+    /// An address saved as host:port names its own port, which then replaces the one passed.
+    /// </summary>
+    private static (string Host, int Port) SplitAddress(string address, int port)
+    {
+        int colon = address.LastIndexOf(':');
+        return colon > 0 && address.IndexOf(':') == colon && int.TryParse(address[(colon + 1)..], out var own)
+            ? (address[..colon], own)
+            : (address, port);
     }
 }
