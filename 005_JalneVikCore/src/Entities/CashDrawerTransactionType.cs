@@ -17,6 +17,7 @@ public enum CashDrawerTransactionType
     VoidCustomerPayment = 8,
     Sale = 9,
     CustomerPayment = 10, // إضافة جديدة (مدفوعات العملاء الآجلة)
+    DebtPayment = CustomerPayment,
     VoidSale = 11,
 
 

@@ -14,6 +14,10 @@ namespace JalneVik.Core.Entities
         Percent = 1,
 
         /// <summary>يُسأل الموظف عن المبلغ وقت الفاتورة (كل مرة ممكن يختلف).</summary>
-        Ask = 2
+        Ask = 2,
+
+        Percentage = Percent,
+        FixedPerInvoice = Fixed,
+        Waived = Ask
     }
 }

@@ -7,5 +7,6 @@ public enum DiscountType
 {
     None = 0,
     Percentage = 1,
-    FixedAmount = 2
+    FixedAmount = 2,
+    Amount = FixedAmount
 }

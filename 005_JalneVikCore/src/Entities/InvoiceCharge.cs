@@ -8,7 +8,12 @@ namespace JalneVik.Core.Entities
         /// <summary>تكلفة إضافية تدفعها المحل — تخصم من الربح (رسوم بطاقة…).</summary>
         Expense = 1,
         /// <summary>لا يؤثر على الربح — زائد على الربح، أجور الأصناف…</summary>
-        Excluded = 2
+        Excluded = 2,
+        Positive = Income,
+        Adds = Income,
+        Negative = Expense,
+        Reduces = Expense,
+        Neutral = Excluded
     }
 
     /// <summary>

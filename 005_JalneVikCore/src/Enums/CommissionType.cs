@@ -7,5 +7,6 @@ public enum CommissionType
 {
     None = 0,
     Percent = 1,
-    Fixed = 2
+    Fixed = 2,
+    Percentage = Percent
 }

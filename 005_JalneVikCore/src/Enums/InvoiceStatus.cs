@@ -9,5 +9,8 @@ public enum InvoiceStatus
     Suspended = 1, // معلقة (غير مسجلة في الصندوق)
     Cancelled = 2, // ملغاة (مرتجعة)
     Proforma = 3,
-    Active = Completed
+    Active = Completed,
+    Draft = Completed,
+    Open = Completed,
+    Issued = Completed
 }

@@ -9,5 +9,9 @@ public enum MovementType
     Out = 1,          // صادر بيع
     Adjustment = 2,   // تسوية جرد
     WriteOff = 3,     // إتلاف
-    Return = 4        // مرتجع مبيعات
+    Return = 4,       // مرتجع مبيعات
+    Purchase = In,
+    StockIn = In,
+    Sale = Out,
+    Damage = WriteOff
 }

@@ -7,5 +7,6 @@ public enum PromotionTarget
 {
     Retail = 0,
     Wholesale = 1,
-    Both = 2
+    Both = 2,
+    All = Both
 }

@@ -6,5 +6,6 @@ namespace JalneVik.Core.Enums;
 public enum PromotionType
 {
     Percentage = 0,   // نسبة مئوية
-    FixedAmount = 1   // مبلغ خصم ثابت
+    FixedAmount = 1,  // مبلغ خصم ثابت
+    Amount = FixedAmount
 }
