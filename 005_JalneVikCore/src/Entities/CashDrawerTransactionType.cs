@@ -18,6 +18,10 @@ public enum CashDrawerTransactionType
     Sale = 9,
     CustomerPayment = 10, // إضافة جديدة (مدفوعات العملاء الآجلة)
     DebtPayment = CustomerPayment,
+    CustomerReturn = Return,
+    Purchase = PurchaseOrderAction,
+    SessionClosed = CloseSession,
+    InvoiceVoidAdjustment = VoidSale,
     VoidSale = 11,
 
 

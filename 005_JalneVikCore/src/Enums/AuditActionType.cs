@@ -155,6 +155,10 @@ namespace JalneVik.Core.Enums
         VariantsUpdated = 700,
         WorkerCreated = 701,
         WorkerDeleted = 702,
-        WorkerUpdated = 703
+        WorkerUpdated = 703,
+        CashDrawerSessionClosed = 704,
+        CashDrawerSessionOpened = 705,
+        ExpenseRecorded = 706,
+        ReturnCreated = 707
     }
 }
