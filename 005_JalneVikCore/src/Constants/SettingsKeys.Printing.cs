@@ -12,6 +12,7 @@ public static partial class SettingsKeys
     public const string LogoPath = "LogoPath";
     public const string CurrencySymbol = "CurrencySymbol";
     public const string CurrencyPosition = "CurrencyPosition";
+    public const string Language = "Language";
 
     /// <summary>The receipt printer: a spooler name, or an IP address (host or host:port).</summary>
     public const string InvoicePrinterName = "InvoicePrinterName";
