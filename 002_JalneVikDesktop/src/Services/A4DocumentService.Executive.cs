@@ -27,8 +27,8 @@ namespace JalneVik.Desktop.Services
 
             // Amounts in these executive reports are plain N2 numbers without the currency symbol.
             string FormatMoney(decimal amount) => $"{amount:N2}";
-            decimal totalGrossSales = salesData.Sum(x => x.TotalSales);
-            int totalOpsVolume = salesData.Sum(x => x.OperationCount);
+            decimal totalGrossSales = salesData.Sum(x => x.Sales);
+            int totalOpsVolume = salesData.Sum(x => x.InvoicesCount);
             // Margin is profit divided by gross sales: 250 profit on 1,000 sales gives "25.00%". A
             // zero or negative sales total prints "0.00%" and skips a decimal divide by zero,
             // which would throw.
@@ -103,14 +103,14 @@ namespace JalneVik.Desktop.Services
                                 header.Cell().Background(Colors.Blue.Lighten4).Padding(5).AlignRight().Text(_localizationService.Get("Reports/NetProfit", settings.Language)).FontColor(Colors.Blue.Darken3).SemiBold();
                             });
 
-                            // Rows keep the order of salesData, and a null Date prints "-". Each
-                            // pass adds four cells for the four columns.
+                            // Rows keep the order of salesData. Each pass adds four cells for the
+                            // four columns.
                             foreach (var row in salesData)
                             {
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(row.Date ?? "-").FontSize(10);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(row.TotalSales)).FontSize(10);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(row.TotalCost)).FontSize(10);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(row.TotalProfit)).Bold().FontSize(10.5f).FontColor(Colors.Green.Darken3);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(row.Date.ToString("yyyy-MM-dd")).FontSize(10);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(row.Sales)).FontSize(10);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(row.Sales - row.Profit)).FontSize(10);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(row.Profit)).Bold().FontSize(10.5f).FontColor(Colors.Green.Darken3);
                             }
                         });
                     });
@@ -142,9 +142,9 @@ namespace JalneVik.Desktop.Services
             bool isRtl = settings.Language.Equals("Ar", StringComparison.OrdinalIgnoreCase);
 
             string FormatMoney(decimal amount) => $"{amount:N2}";
-            decimal totalSales = items.Sum(x => x.TotalSales);
-            decimal totalProfit = items.Sum(x => x.TotalProfit);
-            decimal totalCost = items.Sum(x => x.TotalCost);
+            decimal totalSales = items.Sum(x => x.Revenue);
+            decimal totalProfit = items.Sum(x => x.Profit);
+            decimal totalCost = items.Sum(x => x.Cost);
 
             return Document.Create(container =>
             {
@@ -195,15 +195,14 @@ namespace JalneVik.Desktop.Services
 
                             foreach (var item in items)
                             {
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(item.ProductName ?? "-").FontSize(9);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(item.Name).FontSize(9);
                                 table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(item.Quantity.ToString()).FontSize(9);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.UnitPrice)).FontSize(9);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.TotalSales)).FontSize(9);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.TotalCost)).FontSize(9);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.TotalProfit)).Bold().FontSize(9).FontColor(Colors.Green.Darken3);
-                                // ProfitMargin is printed as stored with a percent sign appended,
-                                // so it must already be in percent units.
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text($"{item.ProfitMargin:N2}%").FontSize(9);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.Quantity == 0 ? 0 : item.Revenue / item.Quantity)).FontSize(9);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.Revenue)).FontSize(9);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.Cost)).FontSize(9);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(item.Profit)).Bold().FontSize(9).FontColor(Colors.Green.Darken3);
+                                // The margin is profit over revenue, in percent; no revenue gives 0%.
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text($"{(item.Revenue == 0 ? 0 : item.Profit / item.Revenue * 100):N2}%").FontSize(9);
                             }
                         });
 
@@ -260,7 +259,7 @@ namespace JalneVik.Desktop.Services
             // A transaction counts as an expense when Type is exactly "Expense" or its amount is
             // negative. "Expense" amounts are added as stored, and other negatives by absolute
             // value: an Expense of 50, a Sale of -20 and a Sale of 30 give 70.
-            decimal totalExpenses = transactions.Sum(t => t.Type == "Expense" ? t.Amount : t.Amount < 0 ? Math.Abs(t.Amount) : 0);
+            decimal totalExpenses = transactions.Sum(t => t.Type == CashDrawerTransactionType.Expense ? t.Amount : t.Amount < 0 ? Math.Abs(t.Amount) : 0);
 
             var document = Document.Create(container =>
             {
@@ -313,11 +312,11 @@ namespace JalneVik.Desktop.Services
                                 decimal amt = System.Math.Abs(e.Amount);
                                 // Uses the same test as the total above, so the table and the
                                 // total cover the same transactions.
-                                if (e.Type != "Expense" && e.Amount >= 0)
+                                if (e.Type != CashDrawerTransactionType.Expense && e.Amount >= 0)
                                     continue;
 
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(e.Timestamp.ToString("yyyy-MM-dd HH:mm")).FontSize(10);
-                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(e.Notes ?? "-").FontSize(10);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(e.Date.ToString("yyyy-MM-dd HH:mm")).FontSize(10);
+                                table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(e.Reason ?? "-").FontSize(10);
                                 // Falls back to the user id when no user name is stored.
                                 table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).Text(e.UserName ?? e.UserId).FontSize(10);
                                 table.Cell().BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).Padding(5).AlignRight().Text(FormatMoney(amt)).Bold().FontSize(10.5f).FontColor(Colors.Red.Darken2);
@@ -409,12 +408,12 @@ namespace JalneVik.Desktop.Services
                                 // Direction is shown by colour only: red for "Expense" or negative
                                 // amounts, green for everything else. The printed amount is always
                                 // absolute.
-                                bool isExp = t.Type == "Expense" || t.Amount < 0;
+                                bool isExp = t.Type == CashDrawerTransactionType.Expense || t.Amount < 0;
 
-                                table.Cell().Element(c => c.PaddingVertical(5)).Text(t.Timestamp.ToString("yyyy-MM-dd HH:mm"));
+                                table.Cell().Element(c => c.PaddingVertical(5)).Text(t.Date.ToString("yyyy-MM-dd HH:mm"));
                                 // The type string is printed as stored, not localized.
-                                table.Cell().Element(c => c.PaddingVertical(5)).Text(t.Type);
-                                table.Cell().Element(c => c.PaddingVertical(5)).Text(t.Notes ?? "-");
+                                table.Cell().Element(c => c.PaddingVertical(5)).Text(t.Type.ToString());
+                                table.Cell().Element(c => c.PaddingVertical(5)).Text(t.Reason ?? "-");
                                 table.Cell().AlignRight().Element(c => c.PaddingVertical(5)).Text(FormatMoney(amt)).Bold().FontColor(isExp ? Colors.Red.Medium : Colors.Green.Medium);
                             }
                         });

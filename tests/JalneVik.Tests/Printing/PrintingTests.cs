@@ -147,7 +147,7 @@ public class PrintingTests
         public void Dispose() => _listener.Stop();
     }
 
-    private sealed class MemorySettings(Dictionary<string, string> values) : ISettingsService
+    internal sealed class MemorySettings(Dictionary<string, string> values) : ISettingsService
     {
         public Task<string?> GetSettingAsync(string key) => Task.FromResult(values.TryGetValue(key, out var v) ? v : null);
 
@@ -159,7 +159,7 @@ public class PrintingTests
         public Task<string> SaveLogoAsync(byte[] imageBytes, string extension) => Task.FromResult(string.Empty);
     }
 
-    private sealed class KeyLocalizer : ILocalizationService
+    internal sealed class KeyLocalizer : ILocalizationService
     {
         public string CurrentLanguage => "en";
         public string Get(string key) => key;
