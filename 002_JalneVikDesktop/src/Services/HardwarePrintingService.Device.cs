@@ -410,8 +410,8 @@ public partial class HardwarePrintingService
     // ── Product labels ──────────────────────────────────────────────────────────────────────
 
     /// <summary>
-    /// One product label: the price with its currency on top and the Code128 of the barcode
-    /// under it, filling the content height between the paddings.
+    /// One product label: the Code128 of the barcode and the price with its currency, filling
+    /// the content height between the paddings.
     /// </summary>
     private void ComposeProductLabel(IDocumentContainer container, float widthMm, float heightMm, string barcode, string language, decimal price,
         float topPaddingMm, float bottomPaddingMm, float contentHeightMm)
@@ -425,16 +425,18 @@ public partial class HardwarePrintingService
             page.PageColor(Colors.White);
             page.DefaultTextStyle(LabelTextStyle);
 
-            page.Content().Column(column =>
+            // A label is only a few millimetres tall, so the code takes the full height on the
+            // left and the price sits beside it.
+            page.Content().Row(row =>
             {
-                column.Item().Height(contentHeightMm * 0.3f, Unit.Millimetre).AlignCenter().ScaleToFit()
-                    .Text($"{price:F2} {_localizer.Get("Printing.Currency", language)}").Bold();
                 if (!string.IsNullOrEmpty(barcode))
                 {
                     // The code keeps 2 mm of quiet zone on each side so scanners find its edges.
-                    column.Item().Height(contentHeightMm * 0.7f, Unit.Millimetre).PaddingHorizontal(2, Unit.Millimetre)
+                    row.RelativeItem(3).Height(contentHeightMm, Unit.Millimetre).PaddingHorizontal(2, Unit.Millimetre)
                         .BarcodeCode128(barcode, true, false, new QuestPDF.Drawing.BarcodeRenderOptions { IncludeContentAsText = false });
                 }
+                row.RelativeItem(2).Height(contentHeightMm, Unit.Millimetre).AlignMiddle().AlignCenter().ScaleToFit()
+                    .Text($"{price:F2} {_localizer.Get("Printing.Currency", language)}").Bold();
             });
         });
     }

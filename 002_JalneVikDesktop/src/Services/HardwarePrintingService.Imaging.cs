@@ -56,8 +56,6 @@ public partial class HardwarePrintingService
         return new Bitmap(decoded);
     }
 
-    private static Bitmap? CreateBitmapFromPngBytes(IList<byte[]> images) => CombineImagesVertically(images);
-
     /// <summary>
     /// A copy of the image with feedMm of blank paper added under it, so the last line clears the
     /// tear bar when the printer does not cut. 0 gives a plain copy.
@@ -75,8 +73,6 @@ public partial class HardwarePrintingService
     private static Bitmap ResizeBitmap(Bitmap source, double feedMm) => ResizeToWidth(source, feedMm);
 
     private static Bitmap ScaleImage(Bitmap source, double feedMm) => ResizeToWidth(source, feedMm);
-
-    private static Bitmap TransformBitmap(Bitmap source, double feedMm) => ResizeToWidth(source, feedMm);
 
     /// <summary>
     /// A 1-bit copy (index 0 black, 1 white): a pixel whose luminance is under half prints black.
@@ -109,8 +105,6 @@ public partial class HardwarePrintingService
     }
 
     private static Bitmap ConvertToBlackAndWhite(Bitmap source) => ConvertToMonochrome(source);
-
-    private static Bitmap ConvertTo1BitBitmap(Bitmap source) => ConvertToMonochrome(source);
 
     /// <summary>
     /// Thermal heads print black or nothing, so the grey levels end here as the same 1-bit image
@@ -251,9 +245,4 @@ public partial class HardwarePrintingService
     private static int MmToHundredths(double mm) => (int)Math.Round(mm / 25.4d * 100d);
 
     private static int ClampDpi(int dpi, int min, int max) => Math.Clamp(dpi, min, max);
-
-    private static int ClampValue(int value, int min, int max) => Math.Clamp(value, min, max);
-
-    private static bool IsA4PaperSize(PaperSize size) =>
-        size.Kind == PaperKind.A4 || (Math.Abs(size.Width - 827) <= 2 && Math.Abs(size.Height - 1169) <= 2);
 }

@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Sockets;
+using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
+using JalneVik.Application.Stations;
 using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
@@ -53,7 +55,7 @@ public class PrintingTests
         Assert.Equal(new byte[] { 0x1B, 0x70, 0x00, 0x19, 0xFA }, await drawer.JobAsync());
     }
 
-    [Fact(Skip = "The QuestPDF stand-in draws a Code128 aspect-true, about 1.4 dots a module on the default 60 x 10 mm label: too narrow to read back")]
+    [Fact]
     public async Task Product_label_carries_code128_of_its_barcode()
     {
         using var printer = new FakePrinter();
@@ -62,18 +64,7 @@ public class PrintingTests
 
         await service.PrintProductLabelAsync(product);
 
-        var raster = FindRaster(await printer.JobAsync());
-        var gray = new byte[raster.WidthBytes * 8 * raster.Height];
-        for (int i = 0; i < gray.Length; i++)
-        {
-            int x = i % (raster.WidthBytes * 8), y = i / (raster.WidthBytes * 8);
-            bool black = (raster.Bits[y * raster.WidthBytes + x / 8] & (0x80 >> (x % 8))) != 0;
-            gray[i] = black ? (byte)0 : (byte)255;
-        }
-        var reader = new BarcodeReaderGeneric { Options = new DecodingOptions { PossibleFormats = [BarcodeFormat.CODE_128], TryHarder = true } };
-        var result = reader.Decode(new RGBLuminanceSource(gray, raster.WidthBytes * 8, raster.Height, RGBLuminanceSource.BitmapFormat.Gray8));
-
-        Assert.Equal("6111234567890", result?.Text);
+        Assert.Equal("6111234567890", Decode(FindRaster(await printer.JobAsync()), BarcodeFormat.CODE_128));
     }
 
     [Fact]
@@ -96,8 +87,62 @@ public class PrintingTests
         Assert.False(await Service(new()).PrintStationTestAsync($"127.0.0.1:{port}", 80, "Kitchen", null));
     }
 
+    [Fact]
+    public async Task Station_ticket_arrives_at_the_station_printer()
+    {
+        using var printer = new FakePrinter();
+        var station = new Station { Id = 3, Name = "Grill", PrinterIp = printer.Address };
+        var lines = new List<TicketLine> { new(1, "Burger", 2, "no onion", "DineIn", null) };
+
+        Assert.True(await Service(new()).PrintStationTicketAsync(station, StationTicketKind.New, lines, [], 12, "Sam", "5", null));
+        Assert.Contains(FindRaster(await printer.JobAsync()).Bits, b => b != 0);
+    }
+
+    [Fact]
+    public async Task Service_order_label_carries_the_order_code_as_qr()
+    {
+        using var printer = new FakePrinter();
+        var receipt = new ServiceOrderReceiptDto { OrderNumber = 1042, CustomerName = "Ana", CustomerPhone = "555 0101" };
+
+        Assert.True(await Service(new() { [SettingsKeys.LabelPrinterName] = printer.Address }).PrintServiceOrderLabelAsync(receipt));
+
+        Assert.Equal("1042", Decode(FindRaster(await printer.JobAsync()), BarcodeFormat.QR_CODE));
+    }
+
+    [Fact]
+    public async Task Service_order_receipt_arrives_on_the_receipt_printer()
+    {
+        using var printer = new FakePrinter();
+        var receipt = new ServiceOrderReceiptDto
+        {
+            OrderNumber = 77, CustomerName = "Ana", Total = 40m, Paid = 10m, PaidTotal = 10m, Unpaid = 30m,
+            Lines = { new ServiceOrderReceiptLine { Name = "Screen repair", Quantity = 1, UnitPrice = 40m, Total = 40m } }
+        };
+
+        await Service(new() { [SettingsKeys.InvoicePrinterName] = printer.Address }).PrintServiceOrderReceiptAsync(receipt);
+
+        var job = await printer.JobAsync();
+        Assert.Contains(FindRaster(job).Bits, b => b != 0);
+        Assert.Equal(new byte[] { 0x1D, 0x56, 0x42, 0x00 }, job[^4..]);
+    }
+
     private static HardwarePrintingService Service(Dictionary<string, string> settings) =>
         new(new MemorySettings(settings), new KeyLocalizer());
+
+    /// <summary>Reads the one code of the given format in a raster, or null.</summary>
+    private static string? Decode(Raster raster, BarcodeFormat format)
+    {
+        int width = raster.WidthBytes * 8;
+        var gray = new byte[width * raster.Height];
+        for (int i = 0; i < gray.Length; i++)
+        {
+            int x = i % width, y = i / width;
+            bool black = (raster.Bits[y * raster.WidthBytes + x / 8] & (0x80 >> (x % 8))) != 0;
+            gray[i] = black ? (byte)0 : (byte)255;
+        }
+        var reader = new BarcodeReaderGeneric { Options = new DecodingOptions { PossibleFormats = [format], TryHarder = true } };
+        return reader.Decode(new RGBLuminanceSource(gray, width, raster.Height, RGBLuminanceSource.BitmapFormat.Gray8))?.Text;
+    }
 
     private sealed record Raster(int WidthBytes, int Height, byte[] Bits);
 
