@@ -17,6 +17,11 @@ public enum CashDrawerTransactionType
     VoidCustomerPayment = 8,
     Sale = 9,
     CustomerPayment = 10, // إضافة جديدة (مدفوعات العملاء الآجلة)
+    DebtPayment = CustomerPayment,
+    CustomerReturn = Return,
+    Purchase = PurchaseOrderAction,
+    SessionClosed = CloseSession,
+    InvoiceVoidAdjustment = VoidSale,
     VoidSale = 11,
 
 
