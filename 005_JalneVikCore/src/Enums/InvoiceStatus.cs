@@ -7,5 +7,10 @@ public enum InvoiceStatus
 {
     Completed = 0, // مكتملة (نهائية)
     Suspended = 1, // معلقة (غير مسجلة في الصندوق)
-    Cancelled = 2  // ملغاة (مرتجعة)
+    Cancelled = 2, // ملغاة (مرتجعة)
+    Proforma = 3,
+    Active = Completed,
+    Draft = Completed,
+    Open = Completed,
+    Issued = Completed
 }

@@ -1,0 +1,163 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Material.Icons;
+using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Application.Interfaces;
+using JalneVik.Desktop.Models;
+using JalneVik.Desktop.Services;
+using Serilog;
+
+namespace JalneVik.Desktop.ViewModels;
+
+/// <summary>
+/// The shell: the screen shown (CurrentView), the in-window modal (CurrentModal), a wizard shown
+/// over the screen (ActiveDialogViewModel) and the navigation to the screens of the business type.
+/// </summary>
+public partial class MainWindowViewModel : ViewModelBase
+{
+    private const string ScreenNamespace = "JalneVik.Desktop.ViewModels.";
+
+    /// <summary>
+    /// Every screen of the shell, in menu order, with the business types it belongs to
+    /// (null: every type).
+    /// </summary>
+    private static readonly (string Key, string Title, MaterialIconKind Icon, string ViewModel, Func<IBusinessProfileService, bool>? ShownWhen)[] Screens =
+    [
+        ("Dashboard", "Dashboard", MaterialIconKind.ViewDashboard, "DashboardViewModel", null),
+        ("POS", "Sale", MaterialIconKind.CashRegister, "POS.PosViewModel", null),
+        ("Tables", "Tables", MaterialIconKind.TableFurniture, "Tables.TablesViewModel", p => p.UsesOrderDetails),
+        ("ServiceOrders", "Service orders", MaterialIconKind.Wrench, "ServiceOrders.ServiceOrdersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Products", "Products", MaterialIconKind.PackageVariant, "Products.ProductListViewModel", null),
+        ("Categories", "Categories", MaterialIconKind.FileTree, "Catalog.CategoriesViewModel", null),
+        ("Brands", "Brands", MaterialIconKind.TagMultiple, "Catalog.BrandsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
+        ("Colors", "Colours", MaterialIconKind.Palette, "Catalog.ColorsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
+        ("Sizes", "Sizes", MaterialIconKind.Resize, "Catalog.SizesViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
+        ("Services", "Services", MaterialIconKind.RoomService, "ServiceCatalog.ServicesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("AssetTypes", "Asset types", MaterialIconKind.Devices, "ServiceCatalog.AssetTypesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("OrderStatuses", "Order statuses", MaterialIconKind.ListStatus, "ServiceCatalog.OrderStatusesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Workers", "Workers", MaterialIconKind.AccountHardHat, "ServiceCatalog.WorkersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("WorkerEarnings", "Worker earnings", MaterialIconKind.AccountCash, "ServiceOrders.WorkerEarningsViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("ServiceReport", "Service report", MaterialIconKind.FileChart, "ServiceOrders.ServiceReportViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Inventory", "Inventory", MaterialIconKind.Warehouse, "Inventory.InventoryViewModel", null),
+        ("LabelPrinting", "Labels", MaterialIconKind.BarcodeScan, "Products.LabelPrintingViewModel", p => p.UsesBarcode),
+        ("PurchaseOrders", "Purchase orders", MaterialIconKind.TruckDelivery, "PurchaseOrders.PurchaseOrdersViewModel", p => p.UsesPurchaseOrders),
+        ("Suppliers", "Suppliers", MaterialIconKind.Domain, "Suppliers.SuppliersViewModel", p => p.UsesSuppliers),
+        ("Customers", "Customers", MaterialIconKind.AccountGroup, "Customers.CustomersViewModel", null),
+        ("CashDrawer", "Cash drawer", MaterialIconKind.Cash, "CashDrawer.CashDrawerViewModel", null),
+        ("Expenses", "Expenses", MaterialIconKind.CashMinus, "Expenses.AdditionalExpensesViewModel", null),
+        ("Reports", "Reports", MaterialIconKind.ChartBox, "Reports.ReportsViewModel", null),
+        ("Analytics", "Analytics", MaterialIconKind.ChartLine, "Analytics.AnalyticsViewModel", null),
+        ("Zakat", "Zakat", MaterialIconKind.HandCoin, "Reports.ZakatViewModel", p => p.UsesZakat),
+        ("QuickButtons", "Quick buttons", MaterialIconKind.GestureTap, "QuickButtons.QuickButtonListViewModel", null),
+        ("ItemNotes", "Item notes", MaterialIconKind.NoteText, "ItemNotes.ItemNotesViewModel", null),
+        ("Charges", "Charges", MaterialIconKind.CashPlus, "Charges.ChargesViewModel", null),
+        ("Stations", "Stations", MaterialIconKind.Printer, "Stations.StationsViewModel", p => p.UsesPrintCenter),
+        ("Users", "Users", MaterialIconKind.AccountKey, "Users.UsersViewModel", null),
+        ("AuditLog", "Audit log", MaterialIconKind.History, "Audit.AuditLogViewModel", null),
+        ("Settings", "Settings", MaterialIconKind.Cog, "Settings.GeneralSettingsViewModel", null),
+    ];
+
+    private readonly IServiceProvider _services;
+    private readonly ILocalizationService _loc;
+
+    [ObservableProperty]
+    private ViewModelBase? _currentView;
+
+    [ObservableProperty]
+    private ViewModelBase? _currentModal;
+
+    [ObservableProperty]
+    private ViewModelBase? _activeDialogViewModel;
+
+    [ObservableProperty]
+    private bool _isBusy;
+
+    [ObservableProperty]
+    private bool _isLoggedIn;
+
+    [ObservableProperty]
+    private string _currentUserName = string.Empty;
+
+    [ObservableProperty]
+    private NavigationItem? _selectedNavigationItem;
+
+    public ObservableCollection<NavigationItem> NavigationItems { get; } = new();
+
+    public MainWindowViewModel(IServiceProvider services, ILocalizationService loc, IViewNavigationService navigation)
+    {
+        _services = services;
+        _loc = loc;
+        navigation.NavigationRequested += (key, _) => NavigateTo(key);
+    }
+
+    /// <summary>
+    /// Fills the navigation with the screens of the current business type.
+    /// </summary>
+    public void BuildNavigation()
+    {
+        var profile = _services.GetService<IBusinessProfileService>();
+        NavigationItems.Clear();
+        foreach (var screen in Screens)
+        {
+            if (profile != null && screen.ShownWhen != null && !screen.ShownWhen(profile)) continue;
+            var type = Type.GetType(ScreenNamespace + screen.ViewModel);
+            var available = type != null && _services.GetService(type) is not null;
+            NavigationItems.Add(new NavigationItem(screen.Key, _loc.Get(screen.Title), screen.Icon, ScreenNamespace + screen.ViewModel, available));
+        }
+    }
+
+    partial void OnSelectedNavigationItemChanged(NavigationItem? value)
+    {
+        if (value != null) NavigateTo(value.Key);
+    }
+
+    /// <summary>
+    /// Shows the screen of the given key ("Inventory/Adjustments" opens Inventory). A screen whose
+    /// view model is not in the container is left as it is.
+    /// </summary>
+    public void NavigateTo(string key)
+    {
+        var root = key.Split('/')[0];
+        var item = NavigationItems.FirstOrDefault(i => i.Key == root);
+        if (item == null || !item.IsAvailable)
+        {
+            Log.Warning("Navigation to {Key}: no such screen yet", key);
+            return;
+        }
+
+        var type = Type.GetType(item.ViewModelType)!;
+        CurrentView = (ViewModelBase)_services.GetRequiredService(type);
+        if (SelectedNavigationItem != item) SelectedNavigationItem = item;
+    }
+
+    /// <summary>
+    /// Runs once the window is shown.
+    /// </summary>
+    public Task StartAsync()
+    {
+        BuildNavigation();
+        return Task.CompletedTask;
+    }
+
+    public string LogoutText => _loc.Get("Log out");
+
+    [RelayCommand]
+    private void Logout()
+    {
+        IsLoggedIn = false;
+        CurrentView = null;
+    }
+
+    [RelayCommand]
+    private void GoToInventory() => NavigateTo("Inventory");
+
+    /// <summary>
+    /// Opens the shown screen again, so it reads its data afresh.
+    /// </summary>
+    [RelayCommand]
+    private void ReloadActiveScreens()
+    {
+        if (SelectedNavigationItem is { } item) NavigateTo(item.Key);
+    }
+}
