@@ -30,3 +30,16 @@ public sealed class PosSectionHeaderItem : PosGridItemBase
     public string ImagePath => CategoryButton.Category?.ImagePath;
     public bool HasImage => !string.IsNullOrEmpty(ImagePath);
 }
+
+/// <summary>
+/// A category tile of the POS grid: a tap filters the grid to that category.
+/// </summary>
+public sealed class PosSectionTileItem : PosGridItemBase
+{
+    /// <summary>The category to show; -1 is the "Global" tile (all categories).</summary>
+    public int TargetCategoryId { get; init; }
+    public string Label { get; init; } = string.Empty;
+    public string? Color { get; init; }
+    public string? ImagePath { get; init; }
+    public bool HasImage => !string.IsNullOrEmpty(ImagePath);
+}
