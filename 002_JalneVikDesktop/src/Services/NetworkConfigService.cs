@@ -41,6 +41,16 @@ public class NetworkConfigService : INetworkConfigService
         return result.Distinct().ToList();
     }
 
+    /// <summary>
+    /// The host's base address: a host address given as "host" uses the default port, one given as
+    /// "host:port" its own port.
+    /// </summary>
+    public static Uri HostBaseAddress(string address)
+    {
+        var host = address.Trim();
+        return new Uri(host.Contains(':') ? $"http://{host}/" : $"http://{host}:{DefaultPort}/");
+    }
+
     /// <summary>Tests HTTP connectivity and API key handshake with the given host address.</summary>
     public static async Task<HostConnectionTestResult> TestHostConnectionAsync(string address, string apiKey)
     {
@@ -50,7 +60,8 @@ public class NetworkConfigService : INetworkConfigService
             if (!string.IsNullOrEmpty(apiKey))
                 http.DefaultRequestHeaders.Add("X-Api-Key", apiKey);
 
-            var url = $"http://{address.Trim()}:{DefaultPort}/api/v1/auth/status";
+            // The network status route answers a till that brings the key, before any sign-in.
+            var url = new Uri(HostBaseAddress(address), "api/network/status");
             var resp = await http.GetAsync(url);
 
             if (resp.IsSuccessStatusCode) return HostConnectionTestResult.Success;

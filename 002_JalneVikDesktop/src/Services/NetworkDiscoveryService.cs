@@ -14,11 +14,13 @@ public record DiscoveredHost(string IpAddress, string MachineName);
 ///
 /// Hosts listen for the probe on UDP port 5231.
 /// The client broadcasts "JALNEVIK_DISCOVER_V1" and waits for a JSON reply:
-///   { "MachineName": "HOSTNAME", "Port": 5230, ... }
+///   { "Name": "HOSTNAME", "HttpPort": 5230 }
 ///
 /// Discovery broadcasts on all subnet broadcast addresses (DirectedBroadcast)
 /// and also on 255.255.255.255 (limited broadcast).
 /// Sends 3 rounds: immediately, after 600ms, then 900ms later — catching slow-starting servers.
+/// When the JALNEVIK_DISCOVERY_ADDRESSES setting (environment) names addresses (comma-separated),
+/// the probe goes to those instead; runs and tests set it to 127.0.0.1.
 /// </summary>
 public static class NetworkDiscoveryService
 {
@@ -27,9 +29,15 @@ public static class NetworkDiscoveryService
 
     private static readonly int[] ResendDelaysMs = { 600, 900 };
 
+    /// <summary>The setting that names the probe's target addresses in place of the broadcasts.</summary>
+    public const string AddressesSetting = "JALNEVIK_DISCOVERY_ADDRESSES";
+
     /// <summary>Collect all subnet broadcast addresses (needed for WiFi/router networks).</summary>
     private static List<IPAddress> GetBroadcastAddresses()
     {
+        if (Environment.GetEnvironmentVariable(AddressesSetting) is { Length: > 0 } targets)
+            return targets.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                .Select(IPAddress.Parse).ToList();
         var addrs = new List<IPAddress> { IPAddress.Broadcast }; // 255.255.255.255
         try
         {
@@ -118,10 +126,10 @@ public static class NetworkDiscoveryService
             try
             {
                 var response = JsonSerializer.Deserialize<BeaconResponse>(packet.Buffer);
-                if (response?.MachineName != null)
+                if (response?.Name != null)
                 {
                     var ip = packet.RemoteEndPoint.Address.ToString();
-                    var discovered = new DiscoveredHost(ip, response.MachineName);
+                    var discovered = new DiscoveredHost(ip, response.Name);
                     bool isNew = !cache.ContainsKey(ip);
                     cache[ip] = discovered;
                     if (isNew) onFound?.Invoke(discovered);
@@ -137,6 +145,6 @@ public static class NetworkDiscoveryService
     }
 
     private record BeaconResponse(
-        string? MachineName,
-        int Port);
+        string? Name,
+        int HttpPort);
 }

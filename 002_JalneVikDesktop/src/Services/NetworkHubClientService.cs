@@ -15,24 +15,24 @@ namespace JalneVik.Desktop.Services
                 return;
 
             var connection = new HubConnectionBuilder()
-                .WithUrl($"http://{hostAddress}:{port}/hubs/network", options =>
+                .WithUrl($"http://{hostAddress}:{port}/hub/network", options =>
                 {
-                    options.Headers.Add("X-JalneVik-Key", apiKey);
+                    options.Headers.Add("X-Api-Key", apiKey);
                 })
                 .WithAutomaticReconnect()
                 .Build();
 
-            connection.On<string, string>(nameof(IJalneVikClient.SettingUpdated), (key, value) =>
+            connection.On<string, string>("SettingChanged", (key, value) =>
             {
                 WeakReferenceMessenger.Default.Send(new SettingChangedMessage(key, value));
             });
 
-            connection.On<int, string, string>(nameof(IJalneVikClient.UserPreferenceUpdated), (userId, key, value) =>
+            connection.On<int, string, string>("UserPreferenceChanged", (userId, key, value) =>
             {
                 WeakReferenceMessenger.Default.Send(new UserPreferenceChangedMessage(userId, key, value));
             });
 
-            connection.On<int>(nameof(IJalneVikClient.ProductUpdated), (productId) =>
+            connection.On<int>("ProductPromotionsChanged", (productId) =>
             {
                 WeakReferenceMessenger.Default.Send(new ProductUpdatedMessage(productId));
             });

@@ -31,16 +31,16 @@ namespace JalneVik.Desktop.Services.Http
 
         public async Task<User?> LoginAsync(int userId, string password)
         {
-            var response = await _http.PostAsJsonAsync("api/auth/login", new { userId, password }, JsonDefaults.Options);
+            var response = await _http.PostAsJsonAsync("api/auth/login", new { userId, password }, ServerApiClient.JsonOptions);
             // A 404 means the id and password did not match, so it returns null instead of
             // throwing. The check has to come before EnsureSuccessAsync, which would throw on it.
             if (response.StatusCode == HttpStatusCode.NotFound) return null;
-            await response.EnsureSuccessAsync();
+            await response.EnsureSuccess();
             // An empty body also counts as a failed login. Reading JSON from empty content would
             // throw.
             var user = response.Content.Headers.ContentLength == 0
                 ? null
-                : await response.Content.ReadFromJsonAsync<User>(JsonDefaults.Options);
+                : await response.Content.ReadFromJsonAsync<User>(ServerApiClient.JsonOptions);
             if (user is not null)
             {
                 SetCurrentUser(user);
@@ -58,16 +58,16 @@ namespace JalneVik.Desktop.Services.Http
             string? jobTitle = null, bool isAdmin = false,
             Dictionary<string, bool>? permissions = null)
         {
-            return await PostAsync<User>("api/auth/users",
+            return await _http.PostAsync<User>("api/auth/create-user",
                 new { password, fullName, jobTitle, isAdmin, permissions });
         }
 
         public async Task<bool> ChangePasswordAsync(int userId, string currentPassword, string newPassword)
         {
             var response = await _http.PostAsJsonAsync("api/auth/change-password",
-                new { userId, currentPassword, newPassword }, JsonDefaults.Options);
-            await response.EnsureSuccessAsync();
-            var success = await response.Content.ReadFromJsonAsync<bool>(JsonDefaults.Options);
+                new { userId, currentPassword, newPassword }, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
+            var success = await response.Content.ReadFromJsonAsync<bool>(ServerApiClient.JsonOptions);
             if (success)
             {
                 // Unlike login, the token is replaced only when the server sends a new one;
@@ -81,28 +81,28 @@ namespace JalneVik.Desktop.Services.Http
         }
 
         public Task<bool> ResetPasswordAsync(int userId, string newPassword)
-            => PostAsync<bool>("api/auth/reset-password", new { userId, newPassword });
+            => _http.PostAsync<bool>("api/auth/reset-password", new { userId, newPassword });
 
         public async Task<bool> FullNameExistsAsync(string fullName, int? excludeUserId = null)
         {
             // Escaping keeps names containing spaces, & or = from breaking the query.
-            var url = $"api/auth/users/fullname-exists?fullName={Uri.EscapeDataString(fullName)}";
+            var url = $"api/auth/full-name-exists?fullName={Uri.EscapeDataString(fullName)}";
             if (excludeUserId.HasValue)
                 url += $"&excludeUserId={excludeUserId.Value}";
-            return await _http.GetFromJsonAsync<bool>(url, JsonDefaults.Options);
+            return await _http.GetFromJsonAsync<bool>(url, ServerApiClient.JsonOptions);
         }
 
         public async Task<bool> HasAnyUserAsync()
-            => await _http.GetFromJsonAsync<bool>("api/auth/has-users", JsonDefaults.Options);
+            => await _http.GetFromJsonAsync<bool>("api/auth/has-any-user", ServerApiClient.JsonOptions);
 
         public async Task<List<User>> GetAllUsersAsync()
-            => await _http.GetFromJsonAsync<List<User>>("api/auth/users", JsonDefaults.Options) ?? new List<User>();
+            => await _http.GetFromJsonAsync<List<User>>("api/auth/all-users", ServerApiClient.JsonOptions) ?? new List<User>();
 
         public async Task<List<User>> GetActiveUsersAsync()
-            => await _http.GetFromJsonAsync<List<User>>("api/auth/users?activeOnly=true", JsonDefaults.Options) ?? new List<User>();
+            => await _http.GetFromJsonAsync<List<User>>("api/auth/active-users", ServerApiClient.JsonOptions) ?? new List<User>();
 
         public Task<User?> GetUserByIdAsync(int id)
-            => _http.GetFromJsonOrDefaultAsync<User>($"api/auth/users/{id}");
+            => _http.GetAsync<User>($"api/auth/{id}");
 
         public User? CurrentUser => _userSession.CurrentUser;
 
@@ -144,8 +144,8 @@ namespace JalneVik.Desktop.Services.Http
         public async Task UpdateUserPermissionsAsync(int userId, Dictionary<string, bool> permissions)
         {
             var response = await _http.PostAsJsonAsync("api/auth/update-permissions",
-                new { userId, permissions }, JsonDefaults.Options);
-            await response.EnsureSuccessAsync();
+                new { userId, permissions }, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
             // The cached user changes only after the server accepts the update, since
             // EnsureSuccessAsync throws otherwise.
             if (CurrentUser?.Id == userId)
@@ -155,8 +155,8 @@ namespace JalneVik.Desktop.Services.Http
         public async Task UpdateUserProfileAsync(int userId, string fullName, string? phone, string? jobTitle)
         {
             var response = await _http.PostAsJsonAsync("api/auth/update-profile",
-                new { userId, fullName, phone, jobTitle }, JsonDefaults.Options);
-            await response.EnsureSuccessAsync();
+                new { userId, fullName, phone, jobTitle }, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
             if (CurrentUser?.Id == userId)
             {
                 CurrentUser.FullName = fullName;
@@ -168,15 +168,15 @@ namespace JalneVik.Desktop.Services.Http
         public async Task UpdateUserAdminStatusAsync(int userId, bool isAdmin)
         {
             var response = await _http.PostAsJsonAsync("api/auth/update-admin-status",
-                new { userId, isAdmin }, JsonDefaults.Options);
-            await response.EnsureSuccessAsync();
+                new { userId, isAdmin }, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
             if (CurrentUser?.Id == userId)
                 CurrentUser.IsAdmin = isAdmin;
         }
 
         public async Task<User> SetUserActiveStatusAsync(int userId, bool isActive)
         {
-            var user = await _http.PostAsJsonForResultAsync<User>("api/auth/set-active-status",
+            var user = await _http.PostAsync<User>("api/auth/set-active-status",
                 new { userId, isActive });
             // The cached flag comes from the argument, not from the returned user.
             if (CurrentUser?.Id == userId)

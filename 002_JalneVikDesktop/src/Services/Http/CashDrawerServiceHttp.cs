@@ -2,7 +2,6 @@ using System.Net.Http.Json;
 using JalneVik.Core.Entities;
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.DTOs;
-using JalneVik.Desktop.Services.Auth;
 
 namespace JalneVik.Desktop.Services.Http
 {
@@ -15,52 +14,52 @@ namespace JalneVik.Desktop.Services.Http
         {
             // The anonymous object's property names become the JSON field names, so renaming these
             // parameters changes what the server receives.
-            var r = await _http.PostAsJsonAsync("api/cashdrawer/start", new { openingBalance, userId, notes }, AppJson.Options);
+            var r = await _http.PostAsJsonAsync("api/cash-drawer/start-session", new { openingBalance, userId, notes }, ServerApiClient.JsonOptions);
             // Checked before reading so an error body is never parsed as a session.
-            await r.EnsureSuccessAsync();
+            await r.EnsureSuccess();
             // The "!" only silences the nullable warning; a JSON null body still comes back as
             // null.
-            return (await r.Content.ReadFromJsonAsync<CashDrawerSession>(AppJson.Options))!;
+            return (await r.Content.ReadFromJsonAsync<CashDrawerSession>(ServerApiClient.JsonOptions))!;
         }
 
         public async Task EndSessionAsync(int sessionId, decimal actualBalance, string? notes = null)
         {
-            var r = await _http.PostAsJsonAsync("api/cashdrawer/end", new { sessionId, actualBalance, notes }, AppJson.Options);
-            await r.EnsureSuccessAsync();
+            var r = await _http.PostAsJsonAsync("api/cash-drawer/end-session", new { sessionId, actualBalance, notes }, ServerApiClient.JsonOptions);
+            await r.EnsureSuccess();
         }
 
         public async Task RecordTransactionAsync(int sessionId, decimal amount, CashDrawerTransactionType type,
             string reason, int? purchaseOrderId = null, int? supplierPaymentId = null,
             int? invoiceId = null, int? debtPaymentId = null, int? invoiceReturnId = null)
         {
-            var r = await _http.PostAsJsonAsync("api/cashdrawer/transaction", new
+            var r = await _http.PostAsJsonAsync("api/cash-drawer/record-transaction", new
             {
                 sessionId, amount, type, reason, purchaseOrderId, supplierPaymentId,
                 invoiceId, debtPaymentId, invoiceReturnId
-            }, AppJson.Options);
-            await r.EnsureSuccessAsync();
+            }, ServerApiClient.JsonOptions);
+            await r.EnsureSuccess();
         }
 
         public Task<CashDrawerSession?> GetCurrentSessionAsync(int userId) =>
-            _http.HttpRequest<CashDrawerSession>($"api/cashdrawer/current/{userId}");
+            _http.GetAsync<CashDrawerSession>($"api/cash-drawer/current-session/{userId}");
 
         /// <summary>
         /// GetFromJsonAsync throws on a non-success status, so no separate check is needed.
         /// </summary>
         public async Task<bool> HasOpenSessionAsync(int userId) =>
-            await _http.GetFromJsonAsync<bool>($"api/cashdrawer/has-open/{userId}", AppJson.Options);
+            await _http.GetFromJsonAsync<bool>($"api/cash-drawer/has-open-session/{userId}", ServerApiClient.JsonOptions);
 
         public async Task<CashDrawerSessionSummaryDto?> GetSessionSummaryAsync(int sessionId) =>
-            await _http.GetFromJsonAsync<CashDrawerSessionSummaryDto>($"api/cashdrawer/{sessionId}/summary", AppJson.Options);
+            await _http.GetFromJsonAsync<CashDrawerSessionSummaryDto>($"api/cash-drawer/{sessionId}/summary", ServerApiClient.JsonOptions);
 
         public async Task<CashDrawerSessionDetailsDto?> GetSessionDetailsAsync(int sessionId) =>
-            await _http.GetFromJsonAsync<CashDrawerSessionDetailsDto>($"api/cashdrawer/{sessionId}/details", AppJson.Options);
+            await _http.GetFromJsonAsync<CashDrawerSessionDetailsDto>($"api/cash-drawer/{sessionId}/details", ServerApiClient.JsonOptions);
 
         public async Task<IEnumerable<CashDrawerSession>> GetSessionHistoryAsync(int? userId = null)
         {
             // A null userId requests history without a user filter.
-            var url = userId == null ? "api/cashdrawer/history" : $"api/cashdrawer/history?userId={userId}";
-            var list = await _http.GetFromJsonAsync<List<CashDrawerSession>>(url, AppJson.Options);
+            var url = userId == null ? "api/cash-drawer/history" : $"api/cash-drawer/history?userId={userId}";
+            var list = await _http.GetFromJsonAsync<List<CashDrawerSession>>(url, ServerApiClient.JsonOptions);
             return list ?? new List<CashDrawerSession>();
         }
 
@@ -69,6 +68,6 @@ namespace JalneVik.Desktop.Services.Http
         /// "&amp;" would otherwise split or corrupt the query.
         /// </summary>
         public Task<TransactionDetailsDto?> GetTransactionDetailsAsync(int id, string type) =>
-            _http.HttpRequest<TransactionDetailsDto>($"api/cashdrawer/transaction/{id}/details?type={Uri.EscapeDataString(type)}");
+            _http.GetAsync<TransactionDetailsDto>($"api/cash-drawer/transaction-details/{id}?type={Uri.EscapeDataString(type)}");
     }
 }

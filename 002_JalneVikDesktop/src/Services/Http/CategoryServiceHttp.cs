@@ -20,47 +20,47 @@ namespace JalneVik.Desktop.Services.Http
         public async Task<List<Category>> GetAllAsync()
         {
             // A JSON null body becomes an empty list, so callers never receive null.
-            return await _http.GetFromJsonAsync<List<Category>>("api/categories", HttpJsonOptions.Default) ?? new List<Category>();
+            return await _http.GetFromJsonAsync<List<Category>>("api/categories", ServerApiClient.JsonOptions) ?? new List<Category>();
         }
 
         public async Task<List<Category>> GetPathListAsync()
         {
-            return await _http.GetFromJsonAsync<List<Category>>("api/categories/path-list", HttpJsonOptions.Default) ?? new List<Category>();
+            return await _http.GetFromJsonAsync<List<Category>>("api/categories/path-list", ServerApiClient.JsonOptions) ?? new List<Category>();
         }
 
         public Task<Category?> GetByIdAsync(int id)
         {
-            return _http.GetFromJsonOrDefaultAsync<Category>($"api/categories/{id}");
+            return _http.GetAsync<Category>($"api/categories/{id}");
         }
 
         public async Task<Category> CreateAsync(Category category)
         {
-            var response = await _http.PostAsJsonAsync("api/categories", category, HttpJsonOptions.Default);
-            await response.EnsureSuccessAsync();
-            return await response.Content.ReadFromJsonAsync<Category>(HttpJsonOptions.Default)!;
+            var response = await _http.PostAsJsonAsync("api/categories", category, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
+            return await response.Content.ReadFromJsonAsync<Category>(ServerApiClient.JsonOptions)!;
         }
 
         public async Task<Category?> UpdateAsync(Category category)
         {
             // The PUT goes to the collection route, so the category's id travels only in the body.
-            var response = await _http.PutAsJsonAsync("api/categories", category, HttpJsonOptions.Default);
-            await response.EnsureSuccessAsync();
+            var response = await _http.PutAsJsonAsync("api/categories", category, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
             // The return type is nullable, so a null JSON body reaches the caller as null.
-            return await response.Content.ReadFromJsonAsync<Category>(HttpJsonOptions.Default);
+            return await response.Content.ReadFromJsonAsync<Category>(ServerApiClient.JsonOptions);
         }
 
         public async Task DeleteAsync(int id)
         {
             var response = await _http.DeleteAsync($"api/categories/{id}");
-            await response.EnsureSuccessAsync();
+            await response.EnsureSuccess();
         }
 
         public async Task<Category> GetOrCreateByPathAsync(string typedText)
         {
             // The typed text is sent as is, and the server decides how to split it into a path.
-            var response = await _http.PostAsJsonAsync("api/categories/get-or-create", new { path = typedText }, HttpJsonOptions.Default);
-            await response.EnsureSuccessAsync();
-            return await response.Content.ReadFromJsonAsync<Category>(HttpJsonOptions.Default)!;
+            var response = await _http.PostAsJsonAsync("api/categories/get-or-create-by-path", new { typedText }, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
+            return await response.Content.ReadFromJsonAsync<Category>(ServerApiClient.JsonOptions)!;
         }
     }
 }

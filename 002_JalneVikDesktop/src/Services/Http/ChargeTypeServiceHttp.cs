@@ -22,7 +22,7 @@ public class ChargeTypeServiceHttp : IChargeTypeService
         // bool.ToString() gives "True" or "False", so it is lowercased for the query string. A
         // null JSON body yields an empty list rather than null.
         return await _http.GetFromJsonAsync<List<ChargeType>>(
-            $"{ConfigHttp.BaseUrlChargeTypes}/all?includeInactive={includeInactive.ToString().ToLowerInvariant()}", JsonDefaults.Options) ?? new List<ChargeType>();
+            $"{ConfigHttp.BaseUrlChargeTypes}?includeInactive={includeInactive.ToString().ToLowerInvariant()}", ServerApiClient.JsonOptions) ?? new List<ChargeType>();
     }
 
     public Task<ChargeType?> GetByIdAsync(int id)
@@ -35,21 +35,21 @@ public class ChargeTypeServiceHttp : IChargeTypeService
     public async Task<ChargeType> CreateAsync(ChargeType chargeType)
     {
         var response = await _http.PostAsJsonAsync(
-            $"{ConfigHttp.BaseUrlChargeTypes}/", chargeType, JsonDefaults.Options);
+            $"{ConfigHttp.BaseUrlChargeTypes}/", chargeType, ServerApiClient.JsonOptions);
 
-        await response.EnsureSuccessAsync();
+        await response.EnsureSuccess();
 
-        return await response.Content.ReadFromJsonAsync<ChargeType>(JsonDefaults.Options);
+        return await response.Content.ReadFromJsonAsync<ChargeType>(ServerApiClient.JsonOptions);
     }
 
     public async Task<ChargeType> UpdateAsync(ChargeType chargeType)
     {
         var response = await _http.PutAsJsonAsync(
-            $"{ConfigHttp.BaseUrlChargeTypes}/", chargeType, JsonDefaults.Options);
+            $"{ConfigHttp.BaseUrlChargeTypes}/", chargeType, ServerApiClient.JsonOptions);
 
-        await response.EnsureSuccessAsync();
+        await response.EnsureSuccess();
 
-        return await response.Content.ReadFromJsonAsync<ChargeType>(JsonDefaults.Options);
+        return await response.Content.ReadFromJsonAsync<ChargeType>(ServerApiClient.JsonOptions);
     }
 
     public async Task DeleteAsync(int id)
@@ -57,6 +57,6 @@ public class ChargeTypeServiceHttp : IChargeTypeService
         var response = await _http.DeleteAsync(
             $"{ConfigHttp.BaseUrlChargeTypes}/{id}");
 
-        await response.EnsureSuccessAsync();
+        await response.EnsureSuccess();
     }
 }

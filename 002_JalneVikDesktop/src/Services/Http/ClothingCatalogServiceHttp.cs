@@ -26,7 +26,7 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         var result = await _http.GetFromJsonAsync<List<SizeGroup>>(
             $"{ApiEndpoints.ClothingSizeGroups}?includeInactive={Bool(includeInactive)}",
-            AppJsonSerializerOptions.Default);
+            ServerApiClient.JsonOptions);
         // A JSON null body comes back as null from GetFromJsonAsync; callers always get a list,
         // empty in that case.
         return result ?? new List<SizeGroup>();
@@ -52,7 +52,7 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         // Without a category no request is sent and the result is null.
         if (categoryId is not { } id) return Task.FromResult<SizeGroup?>(null);
-        return _http.GetFromTransportAsync<SizeGroup>($"{ApiEndpoints.ClothingCategorySize}?categoryId={id}");
+        return _http.GetAsync<SizeGroup>($"{ApiEndpoints.ClothingCategorySize}/{id}");
     }
 
     public async Task<List<SizeGroup>> GetSizeGroupsForCategoryAsync(int? categoryId)
@@ -60,26 +60,26 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
         // Without a category no request is sent and the result is an empty list.
         if (categoryId is not { } id) return new List<SizeGroup>();
         var result = await _http.GetFromJsonAsync<List<SizeGroup>>(
-            $"{ApiEndpoints.ClothingCategorySizes}?categoryId={id}",
-            AppJsonSerializerOptions.Default);
+            $"{ApiEndpoints.ClothingCategorySizes}/{id}",
+            ServerApiClient.JsonOptions);
         return result ?? new List<SizeGroup>();
     }
 
     public async Task<List<int>> GetCategorySizeGroupIdsAsync(int categoryId)
     {
         var result = await _http.GetFromJsonAsync<List<int>>(
-            $"{ApiEndpoints.ClothingCategorySizeIds}?categoryId={categoryId}",
-            AppJsonSerializerOptions.Default);
+            $"{ApiEndpoints.ClothingCategorySizeIds}/{categoryId}",
+            ServerApiClient.JsonOptions);
         return result ?? new List<int>();
     }
 
     public async Task SetCategorySizeGroupsAsync(int categoryId, IEnumerable<int> sizeGroupIds)
     {
         var response = await _http.PostAsJsonAsync(
-            $"{ApiEndpoints.ClothingCategorySizeIds}?categoryId={categoryId}",
+            $"{ApiEndpoints.ClothingCategorySizeIds}/{categoryId}",
             new List<int>(sizeGroupIds),
-            AppJsonSerializerOptions.Default);
-        await response.EnsureSuccessServerFriendlyAsync();
+            ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     // ─── Colors ──────────────────────────────────────────────────────────────
@@ -88,7 +88,7 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         var result = await _http.GetFromJsonAsync<List<ProductColor>>(
             $"{ApiEndpoints.ClothingColors}?includeInactive={Bool(includeInactive)}",
-            AppJsonSerializerOptions.Default);
+            ServerApiClient.JsonOptions);
         return result ?? new List<ProductColor>();
     }
 
@@ -104,7 +104,7 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         var result = await _http.GetFromJsonAsync<List<Brand>>(
             $"{ApiEndpoints.ClothingBrands}?includeInactive={Bool(includeInactive)}",
-            AppJsonSerializerOptions.Default);
+            ServerApiClient.JsonOptions);
         return result ?? new List<Brand>();
     }
 
@@ -120,7 +120,7 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         // The request has no body; the endpoint alone names the action.
         var response = await _http.PostAsync(ApiEndpoints.ClothingBootstrapDefaults, null);
-        await response.EnsureSuccessServerFriendlyAsync();
+        await response.EnsureSuccess();
     }
 
     // ─── Transport helpers ───────────────────────────────────────────────────
@@ -129,10 +129,10 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         // With no payload, as for copy, the body is the JSON literal null and the parameters
         // travel in the URL.
-        var response = await _http.PostAsJsonAsync(url, payload, AppJsonSerializerOptions.Default);
-        await response.EnsureSuccessServerFriendlyAsync();
+        var response = await _http.PostAsJsonAsync(url, payload, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
         // The body is read only after the status check, so an error response is never parsed as T.
-        return (await response.Content.ReadFromJsonAsync<T>(AppJsonSerializerOptions.Default))!;
+        return (await response.Content.ReadFromJsonAsync<T>(ServerApiClient.JsonOptions))!;
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ public class ClothingCatalogServiceHttp : IClothingCatalogService
     {
         var response = await _http.DeleteAsync(url);
 
-        await response.EnsureSuccessServerFriendlyAsync();
-        return (await response.Content.ReadFromJsonAsync<CatalogDeleteResult>(AppJsonSerializerOptions.Default))!;
+        await response.EnsureSuccess();
+        return (await response.Content.ReadFromJsonAsync<CatalogDeleteResult>(ServerApiClient.JsonOptions))!;
     }
 }

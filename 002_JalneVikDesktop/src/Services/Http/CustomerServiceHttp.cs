@@ -15,7 +15,7 @@ public class CustomerServiceHttp : ICustomerService
 
     public async Task<IEnumerable<Customer>> GetAllAsync()
     {
-        var list = await _http.GetFromJsonAsync<List<Customer>>("api/customers", JsonDefaults.Options);
+        var list = await _http.GetFromJsonAsync<List<Customer>>("api/customers", ServerApiClient.JsonOptions);
         // GetFromJsonAsync throws on a non-success status, so only a JSON null body reaches this
         // fallback.
         return list ?? new List<Customer>();
@@ -23,7 +23,7 @@ public class CustomerServiceHttp : ICustomerService
 
     public async Task<IEnumerable<Customer>> GetAllWithStatsAsync()
     {
-        var list = await _http.GetFromJsonAsync<List<Customer>>("api/customers/with-stats", JsonDefaults.Options);
+        var list = await _http.GetFromJsonAsync<List<Customer>>("api/customers/with-stats", ServerApiClient.JsonOptions);
         return list ?? new List<Customer>();
     }
 
@@ -31,7 +31,7 @@ public class CustomerServiceHttp : ICustomerService
     {
         // Escaping keeps characters such as "&" or "#" in the query from splitting the URL. A null
         // query throws.
-        var list = await _http.GetFromJsonAsync<List<Customer>>("api/customers/search?q=" + Uri.EscapeDataString(query), JsonDefaults.Options);
+        var list = await _http.GetFromJsonAsync<List<Customer>>("api/customers/search?query=" + Uri.EscapeDataString(query), ServerApiClient.JsonOptions);
         return list ?? new List<Customer>();
     }
 
@@ -47,53 +47,53 @@ public class CustomerServiceHttp : ICustomerService
             Sorts = sorts,
             Page = page,
             PageSize = pageSize
-        }, JsonDefaults.Options);
+        }, ServerApiClient.JsonOptions);
         // The status is checked before the body is read, so an error payload is never parsed as a
         // page.
-        await response.EnsureSuccessAsync();
-        var result = await response.Content.ReadFromJsonAsync<PagedCustomerResult>(JsonDefaults.Options);
+        await response.EnsureSuccess();
+        var result = await response.Content.ReadFromJsonAsync<PagedCustomerResult>(ServerApiClient.JsonOptions);
         // A body of JSON null yields an empty page and a zero total instead of an exception.
         return (result?.Items ?? new List<Customer>(), result?.TotalCount ?? 0);
     }
 
     public async Task<Customer> CreateAsync(Customer customer)
     {
-        var response = await _http.PostAsJsonAsync("api/customers", customer, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
+        var response = await _http.PostAsJsonAsync("api/customers", customer, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
         // The null-forgiving operator only silences the compiler, so a JSON null body still
         // returns null here.
-        return (await response.Content.ReadFromJsonAsync<Customer>(JsonDefaults.Options))!;
+        return (await response.Content.ReadFromJsonAsync<Customer>(ServerApiClient.JsonOptions))!;
     }
 
     public async Task<Customer> UpdateAsync(Customer customer)
     {
-        var response = await _http.PutAsJsonAsync("api/customers", customer, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
-        return (await response.Content.ReadFromJsonAsync<Customer>(JsonDefaults.Options))!;
+        var response = await _http.PutAsJsonAsync("api/customers", customer, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return (await response.Content.ReadFromJsonAsync<Customer>(ServerApiClient.JsonOptions))!;
     }
 
     public async Task DeleteAsync(int id)
     {
         var response = await _http.DeleteAsync($"api/customers/{id}");
-        await response.EnsureSuccessAsync();
+        await response.EnsureSuccess();
     }
 
     public async Task<decimal> GetTotalPurchasesAsync(int customerId)
     {
         // Decimal is a value type, so there is no null fallback, and a non-success status makes
         // GetFromJsonAsync throw.
-        return await _http.GetFromJsonAsync<decimal>($"api/customers/{customerId}/total-purchases", JsonDefaults.Options);
+        return await _http.GetFromJsonAsync<decimal>($"api/customers/{customerId}/total-purchases", ServerApiClient.JsonOptions);
     }
 
     public async Task RecordPaymentAsync(int customerId, decimal amount, string? notes = null, int userId = 1)
     {
-        var response = await _http.PostAsJsonAsync($"api/customers/{customerId}/payment", new
+        var response = await _http.PostAsJsonAsync($"api/customers/{customerId}/record-payment", new
         {
             Amount = amount,
             Notes = notes,
             UserId = userId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     public async Task VoidPaymentAsync(int paymentId, int userId, string reason, int? currentSessionId = null)
@@ -104,12 +104,12 @@ public class CustomerServiceHttp : ICustomerService
             UserId = userId,
             Reason = reason,
             CurrentSessionId = currentSessionId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     /// <summary>
-    /// The property names must match the server's page JSON under JsonDefaults.Options.
+    /// The property names must match the server's page JSON under ServerApiClient.JsonOptions.
     /// </summary>
     private record PagedCustomerResult(List<Customer> Items, int TotalCount);
 }

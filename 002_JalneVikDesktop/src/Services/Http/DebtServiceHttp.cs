@@ -13,32 +13,31 @@ public class DebtServiceHttp : IDebtService
     public async Task RecordPaymentAsync(int customerId, decimal amount, string notes, int userId, PaymentMethod paymentMethod = PaymentMethod.Cash, bool affectsCashDrawer = true, IReadOnlyList<int>? invoiceIds = null)
     {
         // The anonymous object's property names become the JSON field names, so renaming these
-        // parameters changes the request the server receives. The customer id goes in both the
-        // route and the body.
+        // parameters changes the request the server receives. The customer id goes in the body.
         var resp = await _http.PostAsJsonAsync(
-            $"/api/debts/{customerId}/payment",
+            "/api/debts/record-payment",
             new { customerId, amount, notes, userId, paymentMethod, affectsCashDrawer, invoiceIds },
-            HttpJsonOptions.Default);
-        await HttpResponseHelper.EnsureSuccessAsync(resp);
+            ServerApiClient.JsonOptions);
+        await resp.EnsureSuccess();
     }
 
     // ── Manual debt adjustments (server-backed) ─────────────────────────
     public async Task AddManualDebtAsync(int customerId, decimal amount, string reason, int userId)
     {
         var resp = await _http.PostAsJsonAsync(
-            $"/api/debts/{customerId}/adjustments",
+            "/api/debts/add-manual",
             new { customerId, amount, reason, userId },
-            HttpJsonOptions.Default);
-        await HttpResponseHelper.EnsureSuccessAsync(resp);
+            ServerApiClient.JsonOptions);
+        await resp.EnsureSuccess();
     }
 
     public async Task VoidManualDebtAsync(int adjustmentId, string voidReason, int userId)
     {
         var resp = await _http.PostAsJsonAsync(
-            $"/api/debts/adjustments/{adjustmentId}/void",
+            "/api/debts/void-manual",
             new { adjustmentId, voidReason, userId },
-            HttpJsonOptions.Default);
-        await HttpResponseHelper.EnsureSuccessAsync(resp);
+            ServerApiClient.JsonOptions);
+        await resp.EnsureSuccess();
     }
 
     public async Task<IEnumerable<JalneVik.Core.Entities.DebtAdjustment>> GetManualDebtsAsync(int customerId)
@@ -46,35 +45,35 @@ public class DebtServiceHttp : IDebtService
         // A JSON null body becomes an empty list, so callers never get null. A non-success status
         // still throws.
         return await _http.GetFromJsonAsync<List<JalneVik.Core.Entities.DebtAdjustment>>(
-            $"/api/debts/{customerId}/adjustments", HttpJsonOptions.Default) ?? new();
+            $"/api/debts/{customerId}/manual", ServerApiClient.JsonOptions) ?? new();
     }
 
     public async Task<IEnumerable<DebtHistoryItemDto>> GetDebtHistoryAsync(int customerId)
-        => await _http.GetFromJsonAsync<List<DebtHistoryItemDto>>($"/api/debts/{customerId}/history", HttpJsonOptions.Default) ?? new();
+        => await _http.GetFromJsonAsync<List<DebtHistoryItemDto>>($"/api/debts/{customerId}/history", ServerApiClient.JsonOptions) ?? new();
 
     public async Task<List<DebtHistoryItemDto>> GetDebtStatementLedgerAsync(int customerId)
-        => await _http.GetFromJsonAsync<List<DebtHistoryItemDto>>($"/api/debts/{customerId}/statement-ledger", HttpJsonOptions.Default) ?? new();
+        => await _http.GetFromJsonAsync<List<DebtHistoryItemDto>>($"/api/debts/{customerId}/statement-ledger", ServerApiClient.JsonOptions) ?? new();
 
     public async Task RecalculateDebtAsync(int customerId)
     {
         // Sends an empty body. The server works only from the route id.
         var resp = await _http.PostAsync($"/api/debts/{customerId}/recalculate", null);
-        await HttpResponseHelper.EnsureSuccessAsync(resp);
+        await resp.EnsureSuccess();
     }
 
     public async Task PayOutCreditAsync(int customerId, decimal amount, int? cashDrawerSessionId)
     {
         var resp = await _http.PostAsJsonAsync(
-            $"/api/debts/{customerId}/pay-out",
+            "/api/debts/pay-out-credit",
             new { customerId, amount, cashDrawerSessionId },
-            HttpJsonOptions.Default);
-        await HttpResponseHelper.EnsureSuccessAsync(resp);
+            ServerApiClient.JsonOptions);
+        await resp.EnsureSuccess();
     }
 
     public async Task<decimal> GetCurrentBalanceAsync(int customerId)
     {
         // Unlike the list readers, this has no fallback: a non-success status or a null body
         // throws instead of returning zero.
-        return await _http.GetFromJsonAsync<decimal>($"/api/debts/{customerId}/balance", HttpJsonOptions.Default);
+        return await _http.GetFromJsonAsync<decimal>($"/api/debts/{customerId}/balance", ServerApiClient.JsonOptions);
     }
 }

@@ -22,40 +22,40 @@ public class ExpenseServiceHttp : IExpenseService
 
     public async Task<List<ExpenseCategory>> GetCategoriesAsync()
     {
-        return await ApiResponseHelper.GetFromJsonAsync<List<ExpenseCategory>>(
-                   _http, ApiRoutes.ExpenseCategories) ?? new();
+        return await _http.GetAsync<List<ExpenseCategory>>(
+                   ApiRoutes.ExpenseCategories) ?? new();
     }
 
     public async Task<ExpenseCategory?> AddCategoryAsync(string name)
     {
         // The field name comes from the parameter name "name".
-        var response = await _http.PostAsJsonAsync(ApiRoutes.ExpenseCategories, new { name }, ApiJsonOptions.Default);
+        var response = await _http.PostAsJsonAsync(ApiRoutes.ExpenseCategories, new { name }, ServerApiClient.JsonOptions);
         // The status is checked before the body is read, so an error response is not parsed as a
         // category.
-        await ApiResponseHelper.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<ExpenseCategory>(ApiJsonOptions.Default);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<ExpenseCategory>(ServerApiClient.JsonOptions);
     }
 
     public async Task<ExpenseCategory?> UpdateCategoryAsync(int id, string newName)
     {
-        var response = await _http.PutAsJsonAsync($"{ApiRoutes.ExpenseCategories}/{id}", new { name = newName }, ApiJsonOptions.Default);
-        await ApiResponseHelper.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<ExpenseCategory>(ApiJsonOptions.Default);
+        var response = await _http.PutAsJsonAsync($"{ApiRoutes.ExpenseCategories}/{id}", new { newName }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<ExpenseCategory>(ServerApiClient.JsonOptions);
     }
 
     public async Task<bool> DeleteCategoryAsync(int id)
     {
         var response = await _http.DeleteAsync($"{ApiRoutes.ExpenseCategories}/{id}");
-        await ApiResponseHelper.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<bool>(ApiJsonOptions.Default);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<bool>(ServerApiClient.JsonOptions);
     }
 
     public async Task<ExpenseListPage> QueryExpensesAsync(ExpenseListQuery query)
     {
-        var response = await _http.PostAsJsonAsync(ApiRoutes.ExpensesQuery, query, ApiJsonOptions.Default);
-        await ApiResponseHelper.EnsureSuccessAsync(response);
+        var response = await _http.PostAsJsonAsync(ApiRoutes.ExpensesQuery, query, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
         // A null body becomes an empty page, so callers never get null.
-        return await response.Content.ReadFromJsonAsync<ExpenseListPage>(ApiJsonOptions.Default) ?? new ExpenseListPage();
+        return await response.Content.ReadFromJsonAsync<ExpenseListPage>(ServerApiClient.JsonOptions) ?? new ExpenseListPage();
     }
 
     public async Task<List<AdditionalExpense>> GetExpensesAsync(
@@ -71,7 +71,7 @@ public class ExpenseServiceHttp : IExpenseService
             queryParams.Add("end=" +       Uri.EscapeDataString(end.Value.ToString("O")));
         // Empty strings are treated like null, so that filter is left out entirely.
         if (!string.IsNullOrEmpty(categoryName))
-            queryParams.Add("category=" +  Uri.EscapeDataString(categoryName));
+            queryParams.Add("categoryName=" +  Uri.EscapeDataString(categoryName));
         if (!string.IsNullOrEmpty(search))
             queryParams.Add("search=" +    Uri.EscapeDataString(search));
 
@@ -80,7 +80,7 @@ public class ExpenseServiceHttp : IExpenseService
         string url = ApiRoutes.Expenses
             + (queryParams.Count > 0 ? "?" + string.Join("&", queryParams) : "");
 
-        return await ApiResponseHelper.GetFromJsonAsync<List<AdditionalExpense>>(_http, url) ?? new();
+        return await _http.GetAsync<List<AdditionalExpense>>(url) ?? new();
     }
 
     public async Task<AdditionalExpense?> AddExpenseAsync(
@@ -93,9 +93,9 @@ public class ExpenseServiceHttp : IExpenseService
         // Anonymous-type property names become the JSON field names, so renaming these parameters
         // changes the request body.
         var response = await _http.PostAsJsonAsync(ApiRoutes.Expenses,
-            new { amount, date, categoryName, notes, userId }, ApiJsonOptions.Default);
-        await ApiResponseHelper.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<AdditionalExpense>(ApiJsonOptions.Default);
+            new { amount, date, categoryName, notes, userId }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<AdditionalExpense>(ServerApiClient.JsonOptions);
     }
 
     public async Task<AdditionalExpense?> UpdateExpenseAsync(
@@ -107,15 +107,15 @@ public class ExpenseServiceHttp : IExpenseService
         int?     userId = null)
     {
         var response = await _http.PutAsJsonAsync($"{ApiRoutes.Expenses}/{id}",
-            new { amount, date, categoryName, notes, userId }, ApiJsonOptions.Default);
-        await ApiResponseHelper.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<AdditionalExpense>(ApiJsonOptions.Default);
+            new { amount, date, categoryName, notes, userId }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<AdditionalExpense>(ServerApiClient.JsonOptions);
     }
 
     public async Task<bool> DeleteExpenseAsync(int id)
     {
         var response = await _http.DeleteAsync($"{ApiRoutes.Expenses}/{id}");
-        await ApiResponseHelper.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<bool>(ApiJsonOptions.Default);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<bool>(ServerApiClient.JsonOptions);
     }
 }

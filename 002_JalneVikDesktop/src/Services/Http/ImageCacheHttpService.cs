@@ -31,7 +31,7 @@ public class ImageCacheHttpService : IImageCacheService
         try
         {
             var bytes = await _http.GetByteArrayAsync(
-                $"api/cache/image?fileName={Uri.EscapeDataString(fileName)}");
+                $"api/images/{Uri.EscapeDataString(fileName)}");
 
             var cacheDir = Path.GetDirectoryName(resolved);
             if (!string.IsNullOrEmpty(cacheDir))
@@ -55,8 +55,8 @@ public class ImageCacheHttpService : IImageCacheService
         using var content = new ByteArrayContent(fileBytes);
 
         var response = await _http.PostAsync(
-            $"api/cache/image?extension={Uri.EscapeDataString(extension)}", content);
-        await response.EnsureSuccessWithDetailsAsync();
+            $"api/images?ext={Uri.EscapeDataString(extension)}", content);
+        await response.EnsureSuccess();
 
         var result = await response.Content
             .ReadFromJsonAsync<UploadResult>();

@@ -22,21 +22,21 @@ public class InventoryServiceHttp : IInventoryService
 
     public async Task<IEnumerable<Product>> GetInventorySummaryAsync()
     {
-        return await _http.GetFromJsonAsync<List<Product>>("api/inventory/summary", JsonDefaults.Options) ?? new List<Product>();
+        return await _http.GetFromJsonAsync<List<Product>>("api/inventory/summary", ServerApiClient.JsonOptions) ?? new List<Product>();
     }
 
     public Task<Product?> GetProductInventoryAsync(int productId)
     {
-        return _http.GetFromJsonOrDefaultAsync<Product>($"api/inventory/product/{productId}");
+        return _http.GetAsync<Product>($"api/inventory/{productId}");
     }
 
     public async Task<IEnumerable<Product>> GetLowStockProductsAsync(int threshold = 5)
     {
-        return await _http.GetFromJsonAsync<List<Product>>($"api/inventory/low-stock?threshold={threshold}", JsonDefaults.Options) ?? new List<Product>();
+        return await _http.GetFromJsonAsync<List<Product>>($"api/inventory/low-stock?threshold={threshold}", ServerApiClient.JsonOptions) ?? new List<Product>();
     }
     public async Task AdjustStockAsync(int productId, double quantity, MovementType type, string? reason, int? productUnitId = null, int? openedItemId = null, int? productVariantId = null)
     {
-        var response = await _http.PostAsJsonAsync("api/inventory/adjust", new
+        var response = await _http.PostAsJsonAsync("api/inventory/adjust-stock", new
         {
             productId,
             quantity,
@@ -45,7 +45,7 @@ public class InventoryServiceHttp : IInventoryService
             productUnitId,
             openedItemId,
             ProductVariantId = productVariantId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessWithDetailsAsync();
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 }

@@ -21,130 +21,130 @@ public class InvoiceServiceHttp(HttpClient http) : IInvoiceService
 {
     public async Task<Invoice> CreateInvoiceAsync(Invoice invoice)
     {
-        var response = await http.PostAsJsonAsync("invoices/", invoice, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<Invoice>(JsonDefaults.Options);
+        var response = await http.PostAsJsonAsync("api/invoices/", invoice, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<Invoice>(ServerApiClient.JsonOptions);
     }
 
     public Task<Invoice?> GetByIdAsync(int id)
-        => http.GetFromJsonOrDefaultAsync<Invoice>($"invoices/{id}");
+        => http.GetAsync<Invoice>($"api/invoices/{id}");
 
     public async Task<List<Invoice>> GetTodayInvoicesAsync()
-        => await http.GetFromJsonAsync<List<Invoice>>("invoices/today", JsonDefaults.Options) ?? [];
+        => await http.GetFromJsonAsync<List<Invoice>>("api/invoices/today", ServerApiClient.JsonOptions) ?? [];
 
     public async Task<List<Invoice>> GetByDateRangeAsync(DateTime from, DateTime to)
-        => await http.GetFromJsonAsync<List<Invoice>>($"invoices/range?from={Uri.EscapeDataString(from.ToString("yyyy-MM-dd"))}&to={Uri.EscapeDataString(to.ToString("yyyy-MM-dd"))}", JsonDefaults.Options) ?? [];
+        => await http.GetFromJsonAsync<List<Invoice>>($"api/invoices/by-date-range?from={Uri.EscapeDataString(from.ToString("yyyy-MM-dd"))}&to={Uri.EscapeDataString(to.ToString("yyyy-MM-dd"))}", ServerApiClient.JsonOptions) ?? [];
 
     public async Task<string> GenerateInvoiceNumberAsync()
-        => await http.GetFromJsonAsync<string>("invoices/generate-number", JsonDefaults.Options) ?? string.Empty;
+        => await http.GetFromJsonAsync<string>("api/invoices/generate-number", ServerApiClient.JsonOptions) ?? string.Empty;
 
     public async Task<int> ReserveOrderNumberAsync()
     {
         // No request body is sent. POST is used rather than GET, so HTTP treats the call as not
         // safe to repeat or cache.
-        var response = await http.PostAsync("invoices/reserve-order-number", null);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<int>(JsonDefaults.Options);
+        var response = await http.PostAsync("api/invoices/reserve-order-number", null);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<int>(ServerApiClient.JsonOptions);
     }
 
     public async Task<SuspendedInvoice> SuspendInvoiceAsync(SuspendedInvoice suspended)
     {
-        var response = await http.PostAsJsonAsync("suspended", suspended, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<SuspendedInvoice>(JsonDefaults.Options);
+        var response = await http.PostAsJsonAsync("api/invoices/suspend", suspended, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<SuspendedInvoice>(ServerApiClient.JsonOptions);
     }
 
     public async Task<List<SuspendedInvoice>> GetSuspendedInvoicesAsync()
-        => await http.GetFromJsonAsync<List<SuspendedInvoice>>("suspended", JsonDefaults.Options) ?? [];
+        => await http.GetFromJsonAsync<List<SuspendedInvoice>>("api/invoices/suspended", ServerApiClient.JsonOptions) ?? [];
 
     public Task<SuspendedInvoice?> GetSuspendedInvoiceByIdAsync(int id)
-        => http.GetFromJsonOrDefaultAsync<SuspendedInvoice>($"suspended/{id}");
+        => http.GetAsync<SuspendedInvoice>($"api/invoices/suspended/{id}");
 
     public async Task<bool> DeleteSuspendedInvoiceAsync(int id)
     {
-        var response = await http.DeleteAsync($"suspended/{id}");
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<bool>(JsonDefaults.Options);
+        var response = await http.DeleteAsync($"api/invoices/suspended/{id}");
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<bool>(ServerApiClient.JsonOptions);
     }
 
     public async Task UpdateStockAfterSaleAsync(List<InvoiceItem> items, int userId)
     {
         // The anonymous object's property names become the JSON field names through
-        // JsonDefaults.Options. Renaming Items or UserId changes the request contract.
-        var response = await http.PostAsJsonAsync("invoices/update-stock", new
+        // ServerApiClient.JsonOptions. Renaming Items or UserId changes the request contract.
+        var response = await http.PostAsJsonAsync("api/invoices/update-stock-after-sale", new
         {
             Items = items,
             UserId = userId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     public async Task VoidInvoiceAsync(int invoiceId, int userId, string reason, int? currentSessionId = null)
     {
-        var response = await http.PostAsJsonAsync($"invoices/{invoiceId}/void", new
+        var response = await http.PostAsJsonAsync($"api/invoices/{invoiceId}/void", new
         {
             UserId = userId,
             Reason = reason,
             CurrentSessionId = currentSessionId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     public async Task SoftDeleteInvoiceAsync(int invoiceId, int userId, string reason, int? currentSessionId = null)
     {
-        var response = await http.PostAsJsonAsync($"invoices/{invoiceId}/soft-delete", new
+        var response = await http.PostAsJsonAsync($"api/invoices/{invoiceId}/soft-delete", new
         {
             UserId = userId,
             Reason = reason,
             CurrentSessionId = currentSessionId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     public async Task<Invoice> ProcessInvoiceAsync(Invoice invoice, int? sessionId = null)
     {
         // The invoice is wrapped with the session id, so it is sent nested under Invoice rather
         // than as the top-level body.
-        var response = await http.PostAsJsonAsync("invoices/process", new { Invoice = invoice, SessionId = sessionId }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<Invoice>(JsonDefaults.Options);
+        var response = await http.PostAsJsonAsync("api/invoices/process", new { Invoice = invoice, SessionId = sessionId }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<Invoice>(ServerApiClient.JsonOptions);
     }
 
     public async Task<IEnumerable<Invoice>> GetUnpaidByCustomerIdAsync(int customerId)
-        => await http.GetFromJsonAsync<List<Invoice>>($"invoices/unpaid/customer/{customerId}", JsonDefaults.Options) ?? [];
+        => await http.GetFromJsonAsync<List<Invoice>>($"api/invoices/unpaid-by-customer/{customerId}", ServerApiClient.JsonOptions) ?? [];
 
     public async Task<ReturnableInfo?> GetReturnableInfoAsync(int invoiceItemId)
     {
-        var response = await http.GetAsync($"returns/{invoiceItemId}/returnable");
-        await response.EnsureSuccessAsync();
+        var response = await http.GetAsync($"api/invoices/items/{invoiceItemId}/returnable");
+        await response.EnsureSuccess();
         // A JSON null body comes back as null, which is why the result type is nullable.
-        return await response.Content.ReadFromJsonAsync<ReturnableInfo>(JsonDefaults.Options);
+        return await response.Content.ReadFromJsonAsync<ReturnableInfo>(ServerApiClient.JsonOptions);
     }
 
     public async Task<ReturnItemResult> ReturnItemAsync(int invoiceItemId, decimal quantity, bool restock, string? reason, int? cashDrawerSessionId)
     {
         // The field names here form the return contract, in the same way as the anonymous bodies
         // above.
-        var response = await http.PostAsJsonAsync($"returns/{invoiceItemId}/return", new
+        var response = await http.PostAsJsonAsync($"api/invoices/items/{invoiceItemId}/return", new
         {
             Quantity = quantity,
             Restock = restock,
             Reason = reason,
             CashDrawerSessionId = cashDrawerSessionId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<ReturnItemResult>(JsonDefaults.Options);
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<ReturnItemResult>(ServerApiClient.JsonOptions);
     }
 
     public async Task<ExchangeItemResult> ExchangeItemAsync(int invoiceItemId, int newVariantId, decimal quantity, int? cashDrawerSessionId)
     {
-        var response = await http.PostAsJsonAsync($"returns/{invoiceItemId}/exchange", new
+        var response = await http.PostAsJsonAsync($"api/invoices/items/{invoiceItemId}/exchange", new
         {
             NewVariantId = newVariantId,
             Quantity = quantity,
             CashDrawerSessionId = cashDrawerSessionId
-        }, JsonDefaults.Options);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<ExchangeItemResult>(JsonDefaults.Options);
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<ExchangeItemResult>(ServerApiClient.JsonOptions);
     }
 }

@@ -15,9 +15,9 @@ public class LoyaltyServiceHttp : ILoyaltyService
 
     public async Task<LoyaltySettings> SaveSettingsAsync(LoyaltySettings settings)
     {
-        var response = await _http.PostAsJsonAsync("/api/loyalty/settings", settings, JsonDefaults.Options);
-        await HttpResponseExtensions.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<LoyaltySettings>(JsonDefaults.Options);
+        var response = await _http.PostAsJsonAsync("/api/loyalty/settings", settings, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<LoyaltySettings>(ServerApiClient.JsonOptions);
     }
 
     /// <summary>
@@ -25,14 +25,14 @@ public class LoyaltyServiceHttp : ILoyaltyService
     /// exception, not as false.
     /// </summary>
     public async Task<bool> IsCustomerEligibleAsync(int customerId)
-        => await _http.GetFromJsonAsync<bool>($"/api/loyalty/eligible/{customerId}", JsonDefaults.Options);
+        => await _http.GetFromJsonAsync<bool>($"/api/loyalty/{customerId}/eligible", ServerApiClient.JsonOptions);
 
     public async Task<int> GetEligibleInvoiceCountAsync(int customerId)
-        => await _http.GetFromJsonAsync<int>($"/api/loyalty/count/{customerId}", JsonDefaults.Options);
+        => await _http.GetFromJsonAsync<int>($"/api/loyalty/{customerId}/eligible-count", ServerApiClient.JsonOptions);
 
     public async Task<(decimal Percentage, decimal Amount)> GetApplicableDiscountAsync(int customerId)
     {
-        var result = await _http.GetFromJsonAsync<DiscountResult>($"/api/loyalty/discount/{customerId}", JsonDefaults.Options);
+        var result = await _http.GetFromJsonAsync<DiscountResult>($"/api/loyalty/{customerId}/applicable-discount", ServerApiClient.JsonOptions);
         // A JSON null body yields a zero percentage and amount instead of an exception, so callers
         // see the same result as no discount.
         return (result?.Percentage ?? 0, result?.Amount ?? 0);
@@ -40,27 +40,27 @@ public class LoyaltyServiceHttp : ILoyaltyService
 
     public async Task<(int CurrentCount, int RequiredCount)> GetLoyaltyStatusAsync(int customerId)
     {
-        var result = await _http.GetFromJsonAsync<StatusResult>($"/api/loyalty/status/{customerId}", JsonDefaults.Options);
+        var result = await _http.GetFromJsonAsync<StatusResult>($"/api/loyalty/{customerId}/status", ServerApiClient.JsonOptions);
         // A null body yields (0, 0), so RequiredCount can be zero here.
         return (result?.CurrentCount ?? 0, result?.RequiredCount ?? 0);
     }
 
     public async Task<LoyaltyRedemption> RecordRedemptionAsync(int customerId, int invoiceId, decimal discountApplied)
     {
-        var response = await _http.PostAsJsonAsync("/api/loyalty/redeem",
-            new { CustomerId = customerId, InvoiceId = invoiceId, DiscountApplied = discountApplied }, JsonDefaults.Options);
-        await HttpResponseExtensions.EnsureSuccessAsync(response);
-        return await response.Content.ReadFromJsonAsync<LoyaltyRedemption>(JsonDefaults.Options);
+        var response = await _http.PostAsJsonAsync("/api/loyalty/record-redemption",
+            new { CustomerId = customerId, InvoiceId = invoiceId, DiscountApplied = discountApplied }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<LoyaltyRedemption>(ServerApiClient.JsonOptions);
     }
 
     /// <summary>
     /// A null body becomes an empty list, so callers never receive null.
     /// </summary>
     public async Task<List<LoyaltyRedemption>> GetRedemptionHistoryAsync(int customerId)
-        => await _http.GetFromJsonAsync<List<LoyaltyRedemption>>($"/api/loyalty/history/{customerId}", JsonDefaults.Options) ?? [];
+        => await _http.GetFromJsonAsync<List<LoyaltyRedemption>>($"/api/loyalty/{customerId}/redemption-history", ServerApiClient.JsonOptions) ?? [];
 
     /// <summary>
-    /// Member names must match the server's JSON fields under JsonDefaults.Options, or the values
+    /// Member names must match the server's JSON fields under ServerApiClient.JsonOptions, or the values
     /// stay zero.
     /// </summary>
     private record DiscountResult(decimal Percentage, decimal Amount);

@@ -20,7 +20,7 @@ public class PosDiagnosticServiceHttp : IPosDiagnosticService
 
     public async Task LogAsync(PosDiagnosticLog log)
     {
-        var resp = await _http.PostAsJsonAsync("api/pos-diagnostic", log, ServerApiClient.JsonOptions);
+        var resp = await _http.PostAsJsonAsync("api/pos-diagnostics", log, ServerApiClient.JsonOptions);
         // Unlike PostAsync, a 404 here throws too.
         await resp.EnsureSuccess();
     }

@@ -23,8 +23,8 @@ public class ProductServiceHttp : IProductService
     {
         // scaleCode must not be null, because Uri.EscapeDataString throws on null. excludeId is
         // appended only when a value is given.
-        var url = $"api/products/scale-code/exists?code={Uri.EscapeDataString(scaleCode)}";
-        if (excludeProductId.HasValue) url += $"&excludeId={excludeProductId.Value}";
+        var url = $"api/products/scale-code-exists?scaleCode={Uri.EscapeDataString(scaleCode)}";
+        if (excludeProductId.HasValue) url += $"&excludeProductId={excludeProductId.Value}";
         return await _http.GetFromJsonAsync<bool>(url);
     }
 
@@ -43,7 +43,7 @@ public class ProductServiceHttp : IProductService
         var resp = await _http.PostAsJsonAsync("api/products/query", query);
         // The status is checked before the body is read, so a failed response goes through ApiEx
         // instead of being parsed as a page.
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
         return await resp.Content.ReadFromJsonAsync<ProductListPage>() ?? new();
     }
 
@@ -59,14 +59,14 @@ public class ProductServiceHttp : IProductService
     public async Task<Product> CreateAsync(Product product)
     {
         var resp = await _http.PostAsJsonAsync("api/products", product);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
         return await resp.Content.ReadFromJsonAsync<Product>()!;
     }
 
     public async Task<Product> UpdateAsync(Product product)
     {
         var resp = await _http.PutAsJsonAsync("api/products", product);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
         return await resp.Content.ReadFromJsonAsync<Product>()!;
     }
 
@@ -76,7 +76,7 @@ public class ProductServiceHttp : IProductService
     public async Task<bool> DeleteAsync(int id)
     {
         var resp = await _http.DeleteAsync($"api/products/{id}");
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
         return await resp.Content.ReadFromJsonAsync<bool>();
     }
 
@@ -84,15 +84,15 @@ public class ProductServiceHttp : IProductService
     {
         // The request has no body, because the id travels in the route.
         var resp = await _http.PostAsync($"api/products/{id}/restore", null);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
         return await resp.Content.ReadFromJsonAsync<Product?>();
     }
 
     public async Task<bool> BarcodeExistsAsync(string barcode, int? excludeProductId = null)
     {
         // barcode must not be null, for the same reason as scaleCode in ScaleCodeExistsAsync.
-        var url = $"api/products/barcode/exists?barcode={Uri.EscapeDataString(barcode)}";
-        if (excludeProductId.HasValue) url += $"&excludeId={excludeProductId.Value}";
+        var url = $"api/products/barcode-exists?barcode={Uri.EscapeDataString(barcode)}";
+        if (excludeProductId.HasValue) url += $"&excludeProductId={excludeProductId.Value}";
         return await _http.GetFromJsonAsync<bool>(url);
     }
 
@@ -102,15 +102,15 @@ public class ProductServiceHttp : IProductService
     public async Task<Promotion?> AddPromotionAsync(Promotion promotion)
     {
         var resp = await _http.PostAsJsonAsync("api/products/promotions", promotion);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
         return await resp.Content.ReadFromJsonAsync<Promotion?>();
     }
 
     public async Task<List<Product>> GetProductsWithActivePromotionsAsync() =>
-        await _http.GetFromJsonAsync<List<Product>>("api/products/discounted") ?? new();
+        await _http.GetFromJsonAsync<List<Product>>("api/products/with-active-promotions") ?? new();
 
     public async Task<List<Promotion>> GetActivePromotionsForProductAsync(int productId) =>
-        await _http.GetFromJsonAsync<List<Promotion>>($"api/products/{productId}/promotions") ?? new();
+        await _http.GetFromJsonAsync<List<Promotion>>($"api/products/{productId}/active-promotions") ?? new();
 
     public async Task<List<Product>> GetLowStockAsync() =>
         await _http.GetFromJsonAsync<List<Product>>("api/products/low-stock") ?? new();
@@ -119,44 +119,44 @@ public class ProductServiceHttp : IProductService
     {
         // The enum interpolates as its member name, not its number, and variantId is added only
         // when a value is given.
-        var url = $"api/products/{productId}/promotions/deactivate?target={target}" +
+        var url = $"api/products/{productId}/deactivate-promotions?target={target}" +
                   (variantId.HasValue ? $"&variantId={variantId}" : string.Empty);
         var resp = await _http.PostAsync(url, null);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
     }
 
     public async Task SetSoldOutTodayAsync(int productId, bool soldOut)
     {
         // bool.ToString() gives "True" or "False", so it is lowercased here to send "true" or
         // "false"; SearchAsync interpolates its bools directly and sends "True" or "False".
-        var resp = await _http.PostAsync($"api/products/{productId}/sold-out?soldOut={soldOut.ToString().ToLowerInvariant()}", null);
-        await ApiEx.EnsureSuccess(resp);
+        var resp = await _http.PostAsync($"api/products/{productId}/sold-out?value={soldOut.ToString().ToLowerInvariant()}", null);
+        await ServerApiClient.EnsureSuccess(resp);
     }
 
     public async Task SetPromotionHiddenFromDisplayAsync(int promotionId, bool hidden)
     {
         // The flag is lowercased for the same reason as in SetSoldOutTodayAsync.
-        var resp = await _http.PostAsync($"api/products/promotions/{promotionId}/hidden?hidden={hidden.ToString().ToLowerInvariant()}", null);
-        await ApiEx.EnsureSuccess(resp);
+        var resp = await _http.PostAsync($"api/products/promotions/{promotionId}/display-hidden?hidden={hidden.ToString().ToLowerInvariant()}", null);
+        await ServerApiClient.EnsureSuccess(resp);
     }
 
     public async Task BreakBulkAsync(int productId, int userId)
     {
         var resp = await _http.PostAsync($"api/products/{productId}/break-bulk?userId={userId}", null);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
     }
 
     public async Task AdjustStockAsync(int productId, decimal amount, string reason, int userId, string? reference = null)
     {
         var dto = new AdjustStockRequest(amount, reason, userId, reference);
         var resp = await _http.PostAsJsonAsync($"api/products/{productId}/adjust-stock", dto);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
     }
 
     public async Task ConvertProductWeightsAsync(string oldUnit, string newUnit)
     {
         var resp = await _http.PostAsync($"api/products/convert-weights?oldUnit={Uri.EscapeDataString(oldUnit)}&newUnit={Uri.EscapeDataString(newUnit)}", null);
-        await ApiEx.EnsureSuccess(resp);
+        await ServerApiClient.EnsureSuccess(resp);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ namespace JalneVik.Desktop.Services.Http;
 
 public class ProductVariantServiceHttp : IProductVariantService
 {
-    private static readonly JsonSerializerOptions _json = ApiJson.Options;
+    private static readonly JsonSerializerOptions _json = ServerApiClient.JsonOptions;
 
     private readonly HttpClient _http;
     public ProductVariantServiceHttp(HttpClient http) { _http = http; }
@@ -18,20 +18,20 @@ public class ProductVariantServiceHttp : IProductVariantService
         // bool.ToString() gives "True" or "False", so it is lowercased to send "true" or "false".
         // A JSON null body yields an empty list.
         return await _http.GetFromJsonAsync<List<ProductVariant>>(
-            $"/api/variants/product/{productId}?includeInactive={includeInactive.ToString().ToLowerInvariant()}"
+            $"/api/product-variants/by-product/{productId}?includeInactive={includeInactive.ToString().ToLowerInvariant()}"
             , _json) ?? new();
     }
 
     public async Task<List<VariantLabelLine>> GetLabelLinesAsync(int productId)
     {
         return await _http.GetFromJsonAsync<List<VariantLabelLine>>(
-            $"/api/variants/product/labels/{productId}", _json) ?? new();
+            $"/api/product-variants/label-lines/{productId}", _json) ?? new();
     }
 
     public async Task<List<VariantLabelLine>> GetLastReceivedOrderLinesAsync()
     {
         return await _http.GetFromJsonAsync<List<VariantLabelLine>>(
-            "/api/variants/labels-from-last-received", _json) ?? new();
+            "/api/product-variants/label-lines/last-received-order", _json) ?? new();
     }
 
     /// <summary>
@@ -39,14 +39,14 @@ public class ProductVariantServiceHttp : IProductVariantService
     /// keeps '/' or '?' inside the one path segment.
     /// </summary>
     public Task<ProductVariant?> GetByBarcodeAsync(string barcode)
-        => _http.GetJsonOrNullAsync<ProductVariant>(
-            "/api/variants/by-barcode/" + Uri.EscapeDataString(barcode ?? string.Empty));
+        => _http.GetAsync<ProductVariant>(
+            "/api/product-variants/by-barcode/" + Uri.EscapeDataString(barcode ?? string.Empty));
 
     public Task<BarcodeOwner?> FindBarcodeOwnerAsync(string barcode, int? exceptVariantId = null)
     {
-        var url = "/api/variants/barcode-owner/" + Uri.EscapeDataString(barcode ?? string.Empty);
-        if (exceptVariantId.HasValue) url += $"?exceptVariantId={exceptVariantId.Value}";
-        return _http.GetJsonOrNullAsync<BarcodeOwner>(url);
+        var url = "/api/product-variants/barcode-owner?barcode=" + Uri.EscapeDataString(barcode ?? string.Empty);
+        if (exceptVariantId.HasValue) url += $"&exceptVariantId={exceptVariantId.Value}";
+        return _http.GetAsync<BarcodeOwner>(url);
     }
 
     public async Task<ProductVariant> GetOrCreateAsync(int productId, int? sizeId, int? colorId,
@@ -54,21 +54,21 @@ public class ProductVariantServiceHttp : IProductVariantService
     {
         // Only ids with a value are appended, so an absent size or colour is left out of the query
         // rather than sent empty.
-        var url = $"/api/variants/by-tuple?productId={productId}";
+        var url = $"/api/product-variants/get-or-create?productId={productId}";
         if (sizeId.HasValue)  url += $"&sizeId={sizeId.Value}";
         if (colorId.HasValue) url += $"&colorId={colorId.Value}";
         if (size2Id.HasValue) url += $"&size2Id={size2Id.Value}";
         if (size3Id.HasValue) url += $"&size3Id={size3Id.Value}";
         // The POST has no body because every input is in the query string.
         var resp = await _http.PostAsync(url, null);
-        await resp.EnsureSuccessSoftAsync();
+        await resp.EnsureSuccess();
         return await resp.Content.ReadFromJsonAsync<ProductVariant>(_json);
     }
 
     public async Task<List<ProductVariant>> SaveVariantsAsync(int productId, List<ProductVariant> variants)
     {
-        var resp = await _http.PutAsJsonAsync($"/api/variants/product/{productId}", variants, _json);
-        await resp.EnsureSuccessSoftAsync();
+        var resp = await _http.PutAsJsonAsync($"/api/product-variants/by-product/{productId}", variants, _json);
+        await resp.EnsureSuccess();
         return await resp.Content.ReadFromJsonAsync<List<ProductVariant>>(_json) ?? new();
     }
 }

@@ -8,7 +8,7 @@ namespace JalneVik.Desktop.Services.Http;
 
 /// <summary>
 /// Client implementation of IPurchaseOrderService that forwards each call to the back-office web
-/// API under api/purchaseorders and serializes with LocalJsonOptions.Default.
+/// API under api/purchase-orders and serializes with ServerApiClient.JsonOptions.
 /// </summary>
 public class PurchaseOrderServiceHttp : IPurchaseOrderService
 {
@@ -18,41 +18,41 @@ public class PurchaseOrderServiceHttp : IPurchaseOrderService
 
     public async Task<PagedResult<PurchaseOrder>> QueryAsync(PurchaseOrderListQuery query)
     {
-        var response = await _http.PostAsJsonAsync("api/purchaseorders/query", query, LocalJsonOptions.Default);
+        var response = await _http.PostAsJsonAsync("api/purchase-orders/query", query, ServerApiClient.JsonOptions);
         // Status is checked before the body is read, so an error response is never parsed as a
         // page.
-        await response.EnsureSuccessAsync();
+        await response.EnsureSuccess();
         // A JSON null body yields an empty page instead of null.
-        return await response.Content.ReadFromJsonAsync<PagedResult<PurchaseOrder>>(LocalJsonOptions.Default) ?? new PagedResult<PurchaseOrder>();
+        return await response.Content.ReadFromJsonAsync<PagedResult<PurchaseOrder>>(ServerApiClient.JsonOptions) ?? new PagedResult<PurchaseOrder>();
     }
 
     public async Task<IEnumerable<PurchaseOrder>> GetAllAsync()
-        => await _http.GetFromJsonAsync<List<PurchaseOrder>>("api/purchaseorders/", LocalJsonOptions.Default) ?? new();
+        => await _http.GetFromJsonAsync<List<PurchaseOrder>>("api/purchase-orders/", ServerApiClient.JsonOptions) ?? new();
 
     public async Task<IEnumerable<PurchaseOrder>> GetPendingAsync()
-        => await _http.GetFromJsonAsync<List<PurchaseOrder>>("api/purchaseorders/pending", LocalJsonOptions.Default) ?? new();
+        => await _http.GetFromJsonAsync<List<PurchaseOrder>>("api/purchase-orders/pending", ServerApiClient.JsonOptions) ?? new();
 
     public Task<PurchaseOrder?> GetByIdAsync(int id)
-        => _http.GetFromJsonOrDefaultAsync<PurchaseOrder>($"api/purchaseorders/{id}");
+        => _http.GetAsync<PurchaseOrder>($"api/purchase-orders/{id}");
 
     public async Task<PurchaseOrder> CreateAsync(PurchaseOrder order)
     {
-        var response = await _http.PostAsJsonAsync("api/purchaseorders/", order, LocalJsonOptions.Default);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<PurchaseOrder>(LocalJsonOptions.Default);
+        var response = await _http.PostAsJsonAsync("api/purchase-orders/", order, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<PurchaseOrder>(ServerApiClient.JsonOptions);
     }
 
     public async Task<PurchaseOrder> UpdateAsync(PurchaseOrder order)
     {
-        var response = await _http.PutAsJsonAsync("api/purchaseorders/", order, LocalJsonOptions.Default);
-        await response.EnsureSuccessAsync();
-        return await response.Content.ReadFromJsonAsync<PurchaseOrder>(LocalJsonOptions.Default);
+        var response = await _http.PutAsJsonAsync("api/purchase-orders/", order, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<PurchaseOrder>(ServerApiClient.JsonOptions);
     }
 
     public async Task DeleteAsync(int id)
     {
-        var response = await _http.DeleteAsync($"api/purchaseorders/{id}");
-        await response.EnsureSuccessAsync();
+        var response = await _http.DeleteAsync($"api/purchase-orders/{id}");
+        await response.EnsureSuccess();
     }
 
     public async Task ReceiveOrderAsync(
@@ -67,7 +67,7 @@ public class PurchaseOrderServiceHttp : IPurchaseOrderService
         // The anonymous object's property names become the JSON field names, so renaming any of
         // these parameters changes the payload the server binds.
         var response = await _http.PostAsJsonAsync(
-            $"api/purchaseorders/{orderId}/receive",
+            $"api/purchase-orders/{orderId}/receive",
             new
             {
                 paidAmount,
@@ -77,24 +77,24 @@ public class PurchaseOrderServiceHttp : IPurchaseOrderService
                 affectsCashDrawer,
                 expenses
             },
-            LocalJsonOptions.Default);
-        await response.EnsureSuccessAsync();
+            ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     public async Task VoidOrderAsync(int orderId, int userId, string reason)
     {
         // Order id travels in the route; who voided it and why travel in the body.
         var response = await _http.PostAsJsonAsync(
-            $"api/purchaseorders/{orderId}/void",
+            $"api/purchase-orders/{orderId}/void",
             new
             {
                 userId,
                 reason
             },
-            LocalJsonOptions.Default);
-        await response.EnsureSuccessAsync();
+            ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     public async Task<IEnumerable<PurchaseOrder>> GetUnpaidBySupplierIdAsync(int supplierId)
-        => await _http.GetFromJsonAsync<List<PurchaseOrder>>($"api/purchaseorders/supplier/unpaid/{supplierId}", LocalJsonOptions.Default) ?? new();
+        => await _http.GetFromJsonAsync<List<PurchaseOrder>>($"api/purchase-orders/unpaid-by-supplier/{supplierId}", ServerApiClient.JsonOptions) ?? new();
 }

@@ -1,7 +1,7 @@
 /*
  * GetAsync and PostAsync send the request and return null for a 404 or an explicitly empty body.
  * Otherwise they go through EnsureSuccess before deserializing with the shared options.
- * EnsureSuccess throws the failed reply's message field, translated when the host sends a language
+ * EnsureSuccess throws the failed reply's error field, translated when the host sends a language
  * header.
  */
 using System.Net;
@@ -63,24 +63,24 @@ internal static class ServerApiClient
 
     /// <summary>
     /// Throws a <see cref="ServerBusinessException"/> when the response is not successful, carrying the
-    /// host's message field (in the client's language when the host names its own language), or a
+    /// host's error field (in the client's language when the host names its own language), or a
     /// status-code text when the body holds no message.
     /// </summary>
     public static async Task EnsureSuccess(this HttpResponseMessage resp)
     {
         if (resp.IsSuccessStatusCode)
             return;
-        // Stays null when the body is empty or not JSON, has no message, or its message is not a
+        // Stays null when the body is empty or not JSON, has no error, or its error is not a
         // string; those failures are swallowed.
         string? body = null;
         try
         {
             var raw = await resp.Content.ReadAsStringAsync();
-            // Every host reply is JSON, with the text in its message field.
+            // Every host reply is JSON, with the text in its error field.
             if (!string.IsNullOrWhiteSpace(raw))
             {
                 using var doc = JsonDocument.Parse(raw);
-                if (doc.RootElement.TryGetProperty("message", out var message))
+                if (doc.RootElement.TryGetProperty("error", out var message))
                     body = message.GetString();
             }
         }
@@ -88,7 +88,7 @@ internal static class ServerApiClient
         {
         }
         // Only the first header value is used as the host language.
-        if (body != null && resp.Headers.TryGetValues("X_Slhost_Language", out var values) &&
+        if (body != null && resp.Headers.TryGetValues("X-Error-Language", out var values) &&
             App.Services?.GetService(typeof(ILocalizationService)) is ILocalizationService localisation)
         {
             // The host names the language its message is written in; render it in the client's language.

@@ -30,8 +30,8 @@ public class ServicesCatalogServiceHttp : IServicesCatalogService
     {
         var response = await _http.DeleteAsync(url);
         // The status is handled before the body is read as a delete result.
-        await response.TratarErrorAsync();
-        return (await response.Content.ReadFromJsonAsync<CatalogDeleteResult>(JalneVikJson.Default))!;
+        await response.EnsureSuccess();
+        return (await response.Content.ReadFromJsonAsync<CatalogDeleteResult>(ServerApiClient.JsonOptions))!;
     }
 
     #region Servicios
@@ -86,8 +86,8 @@ public class ServicesCatalogServiceHttp : IServicesCatalogService
     public async Task EnsureDefaultsAsync()
     {
         // A null content sends the POST with no body.
-        var response = await _http.PostAsync($"{ApiPath}/seed", null);
-        await response.TratarErrorAsync();
+        var response = await _http.PostAsync($"{ApiPath}/ensure-defaults", null);
+        await response.EnsureSuccess();
     }
 
     // Consulta una lista aplicando el filtro de inactivos de servidor; nunca devuelve null.
@@ -96,7 +96,7 @@ public class ServicesCatalogServiceHttp : IServicesCatalogService
         // Unlike the other calls, a non-success status throws HttpRequestException here and is not
         // routed through TratarErrorAsync. A JSON null body becomes an empty list.
         var lista = await _http.GetFromJsonAsync<List<T>>(
-                        $"{ApiPath}/{path}?includeInactive={ToQueryFlag(includeInactive)}", JalneVikJson.Default)
+                        $"{ApiPath}/{path}?includeInactive={ToQueryFlag(includeInactive)}", ServerApiClient.JsonOptions)
                     ?? new List<T>();
         return lista;
     }
@@ -105,9 +105,9 @@ public class ServicesCatalogServiceHttp : IServicesCatalogService
     private async Task<T> PostAsync<T>(string path, object body)
     {
         // Here path must already start with ApiPath, whereas GetListAsync adds the prefix itself.
-        var response = await _http.PostAsJsonAsync(path, body, JalneVikJson.Default);
-        await response.TratarErrorAsync();
-        return (await response.Content.ReadFromJsonAsync<T>(JalneVikJson.Default))!;
+        var response = await _http.PostAsJsonAsync(path, body, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return (await response.Content.ReadFromJsonAsync<T>(ServerApiClient.JsonOptions))!;
     }
     #endregion
 }

@@ -1,7 +1,6 @@
 using System.Net.Http.Json;
 using JalneVik.Application.Helpers;
 using JalneVik.Application.Interfaces;
-using JalneVik.Desktop.Infrastructure;
 using Serilog;
 namespace JalneVik.Desktop.Services.Http;
 
@@ -34,7 +33,7 @@ public class SettingsServiceHttp : ISettingsService
             return await _deviceSettingsService.GetSettingAsync(key);
         }
 
-        var resolved = await _http.GetJsonAsync<string>(ApiConstants.Settings + Uri.EscapeDataString(key));
+        var resolved = await _http.GetAsync<string>(ApiConstants.Settings + Uri.EscapeDataString(key));
         if (key == DeviceOnlySettingsKeys.BusinessLogo)
         {
             return await EnsureLogoExistsAsync(resolved);
@@ -71,6 +70,16 @@ public class SettingsServiceHttp : ISettingsService
     }
 
     /// <inheritdoc />
+    public async Task<T> GetSettingAsync<T>(string key, T defaultValue = default!)
+    {
+        var value = await GetSettingAsync(key);
+        if (string.IsNullOrEmpty(value)) return defaultValue;
+        // The host answers with the stored text, converted here as the local settings service does.
+        try { return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)); }
+        catch { return defaultValue; }
+    }
+
+    /// <inheritdoc />
     public Task SetSettingAsync<T>(string key, T value) =>
         SetSettingAsync(key, value?.ToString() ?? string.Empty);
 
@@ -84,8 +93,8 @@ public class SettingsServiceHttp : ISettingsService
         }
 
         var response = await _http.PostAsJsonAsync(ApiConstants.Settings,
-            new { Key = key, Value = value }, JsonOptions.Default);
-        await response.EnsureSuccessAsync();
+            new { Key = key, Value = value }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
     }
 
     /// <inheritdoc />
@@ -95,8 +104,8 @@ public class SettingsServiceHttp : ISettingsService
         var filename = extension.StartsWith(".") ? extension : "." + extension;
         using var content = new ByteArrayContent(imageBytes);
         var response = await _http.PostAsync(ApiConstants.LogoUpload + Uri.EscapeDataString(filename), content);
-        await response.EnsureSuccessAsync();
-        var currentLogo = await _http.GetJsonAsync<string>(ApiConstants.Settings + Uri.EscapeDataString(DeviceOnlySettingsKeys.BusinessLogo));
+        await response.EnsureSuccess();
+        var currentLogo = await _http.GetAsync<string>(ApiConstants.Settings + Uri.EscapeDataString(DeviceOnlySettingsKeys.BusinessLogo));
         var localPath = PathResolver.Resolve(currentLogo);
         // Deleting the local copy makes the next call download the server's file instead of
         // returning a stale one.

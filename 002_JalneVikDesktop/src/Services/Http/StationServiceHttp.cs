@@ -20,33 +20,33 @@ namespace JalneVik.Desktop.Services.Http
         {
             // bool.ToString() yields "True"/"False", so it is lowercased to send "true"/"false" in
             // the query. A null body becomes an empty list.
-            return await _http.GetFromJsonAsync<List<Station>>($"api/stations?includeInactive={includeInactive.ToString().ToLowerInvariant()}", JsonDefaults.Options) ?? new();
+            return await _http.GetFromJsonAsync<List<Station>>($"api/stations?includeInactive={includeInactive.ToString().ToLowerInvariant()}", ServerApiClient.JsonOptions) ?? new();
         }
 
         public Task<Station?> GetByIdAsync(int id) =>
-            _http.GetFromJsonOrNullAsync<Station>($"api/stations/{id}");
+            _http.GetAsync<Station>($"api/stations/{id}");
 
         public async Task<Station> CreateAsync(Station station)
         {
-            var response = await _http.PostAsJsonAsync("api/stations", station, JsonDefaults.Options);
+            var response = await _http.PostAsJsonAsync("api/stations", station, ServerApiClient.JsonOptions);
             // Checked before reading the body, so a rejected request ends here instead of
             // deserializing the error payload as a Station.
-            await response.EnsureSuccessAsync();
+            await response.EnsureSuccess();
             // A JSON null body would still come back as null despite the non-nullable return type.
-            return (await response.Content.ReadFromJsonAsync<Station>(JsonDefaults.Options))!;
+            return (await response.Content.ReadFromJsonAsync<Station>(ServerApiClient.JsonOptions))!;
         }
 
         public async Task<Station?> UpdateAsync(Station station)
         {
-            var response = await _http.PutAsJsonAsync("api/stations", station, JsonDefaults.Options);
-            await response.EnsureSuccessAsync();
-            return await response.Content.ReadFromJsonAsync<Station?>(JsonDefaults.Options);
+            var response = await _http.PutAsJsonAsync("api/stations", station, ServerApiClient.JsonOptions);
+            await response.EnsureSuccess();
+            return await response.Content.ReadFromJsonAsync<Station?>(ServerApiClient.JsonOptions);
         }
 
         public async Task DeleteAsync(int id)
         {
             var response = await _http.DeleteAsync($"api/stations/{id}");
-            await response.EnsureSuccessAsync();
+            await response.EnsureSuccess();
         }
     }
 }

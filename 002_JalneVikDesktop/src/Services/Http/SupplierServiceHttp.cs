@@ -30,8 +30,8 @@ public class SupplierServiceHttp : ISupplierService
     {
         // The anonymous object's property names become the JSON keys in the request body, so
         // renaming a parameter changes what the server receives.
-        var response = await _http.PostAsJsonAsync("api/Suppliers/paged", new { search, statusFilter, debtFilter, sorts, page, pageSize });
-        response.EnsureSuccessStatusCode();
+        var response = await _http.PostAsJsonAsync("api/Suppliers/paged", new { search, statusFilter, debtFilter, sorts, page, pageSize }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
         var result = await response.Content.ReadFromJsonAsync<PagedResult>();
         return (result?.Items ?? new List<Supplier>(), result?.TotalCount ?? 0);
     }
@@ -39,21 +39,21 @@ public class SupplierServiceHttp : ISupplierService
     public async Task<Supplier> CreateAsync(Supplier supplier)
     {
         var response = await _http.PostAsJsonAsync("api/Suppliers", supplier);
-        response.EnsureSuccessStatusCode();
+        await response.EnsureSuccess();
         return (await response.Content.ReadFromJsonAsync<Supplier>())!;
     }
 
     public async Task<Supplier> UpdateAsync(Supplier supplier)
     {
         var response = await _http.PutAsJsonAsync("api/Suppliers", supplier);
-        response.EnsureSuccessStatusCode();
+        await response.EnsureSuccess();
         return (await response.Content.ReadFromJsonAsync<Supplier>())!;
     }
 
     public async Task DeleteAsync(int id)
     {
         var response = await _http.DeleteAsync($"api/Suppliers/{id}");
-        response.EnsureSuccessStatusCode();
+        await response.EnsureSuccess();
     }
 
     /// <summary>

@@ -33,29 +33,29 @@ public class WorkerEarningsServiceHttp : IWorkerEarningsService
     {
         // A null JSON body gives an empty list, never null; the two list calls below do the same.
         return await _http.GetFromJsonAsync<List<WorkerEarningsDto>>(
-                   Base + QS(from, to), JsonDefaults.Options) ?? [];
+                   Base + QS(from, to), ServerApiClient.JsonOptions) ?? [];
     }
 
     public async Task<List<WorkerEarningLineDto>> GetLinesAsync(
         int workerId, DateTime from, DateTime to)
     {
         return await _http.GetFromJsonAsync<List<WorkerEarningLineDto>>(
-                   $"{Base}/worker/{workerId}{QS(from, to)}", JsonDefaults.Options) ?? [];
+                   $"{Base}/{workerId}/lines{QS(from, to)}", ServerApiClient.JsonOptions) ?? [];
     }
 
     public async Task<List<WorkerPayoutDto>> GetPayoutsAsync(
         int workerId, DateTime from, DateTime to)
     {
         return await _http.GetFromJsonAsync<List<WorkerPayoutDto>>(
-                   $"{Base}/worker/{workerId}/payouts{QS(from, to)}", JsonDefaults.Options) ?? [];
+                   $"{Base}/{workerId}/payouts{QS(from, to)}", ServerApiClient.JsonOptions) ?? [];
     }
 
     public async Task PayAsync(int workerId, decimal amount,
         string? note = null, int? userId = null, string? userName = null)
     {
         var resp = await _http.PostAsJsonAsync(
-            $"{Base}/worker/{workerId}/pay",
-            new { amount, note, userId, userName }, JsonDefaults.Options);
+            $"{Base}/{workerId}/pay",
+            new { amount, note, userId, userName }, ServerApiClient.JsonOptions);
         await resp.EnsureSuccess();
     }
 }
