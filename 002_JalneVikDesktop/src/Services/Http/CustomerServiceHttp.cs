@@ -56,6 +56,8 @@ public class CustomerServiceHttp : ICustomerService
         return (result?.Items ?? new List<Customer>(), result?.TotalCount ?? 0);
     }
 
+    public Task<Customer?> GetByIdAsync(int id) => _http.GetAsync<Customer>($"api/customers/{id}");
+
     public async Task<Customer> CreateAsync(Customer customer)
     {
         var response = await _http.PostAsJsonAsync("api/customers", customer, ServerApiClient.JsonOptions);

@@ -13,6 +13,8 @@ public class LoyaltyServiceHttp : ILoyaltyService
         _http = http;
     }
 
+    public Task<LoyaltySettings?> GetSettingsAsync() => _http.GetAsync<LoyaltySettings>("/api/loyalty/settings");
+
     public async Task<LoyaltySettings> SaveSettingsAsync(LoyaltySettings settings)
     {
         var response = await _http.PostAsJsonAsync("/api/loyalty/settings", settings, ServerApiClient.JsonOptions);

@@ -19,6 +19,18 @@ public class ProductServiceHttp : IProductService
     public async Task<List<Product>> GetAllAsync() =>
         await _http.GetFromJsonAsync<List<Product>>("api/products") ?? new();
 
+    public Task<Product?> GetByIdAsync(int id) => _http.GetAsync<Product>($"api/products/{id}");
+
+    // The code is escaped so it stays one path segment; a missing product comes back as null.
+    public Task<Product?> GetByBarcodeAsync(string barcode) =>
+        _http.GetAsync<Product>($"api/products/by-barcode/{Uri.EscapeDataString(barcode)}");
+
+    public Task<Product?> GetArchivedByBarcodeAsync(string barcode) =>
+        _http.GetAsync<Product>($"api/products/archived-by-barcode/{Uri.EscapeDataString(barcode)}");
+
+    public Task<Product?> GetByScaleCodeAsync(string scaleCode) =>
+        _http.GetAsync<Product>($"api/products/by-scale-code/{Uri.EscapeDataString(scaleCode)}");
+
     public async Task<bool> ScaleCodeExistsAsync(string scaleCode, int? excludeProductId = null)
     {
         // scaleCode must not be null, because Uri.EscapeDataString throws on null. excludeId is

@@ -36,6 +36,8 @@ public class SupplierServiceHttp : ISupplierService
         return (result?.Items ?? new List<Supplier>(), result?.TotalCount ?? 0);
     }
 
+    public Task<Supplier?> GetByIdAsync(int id) => _http.GetAsync<Supplier>($"api/Suppliers/{id}");
+
     public async Task<Supplier> CreateAsync(Supplier supplier)
     {
         var response = await _http.PostAsJsonAsync("api/Suppliers", supplier);
