@@ -16,10 +16,29 @@ public partial class HardwarePrintingService
     private const double DotsPerMm = 203d / 25.4d;
 
     /// <summary>
-    /// Stacks the page images top to bottom on white, as wide as the widest page. Null when there
-    /// is no page.
+    /// Stacks the page images top to bottom on white, as wide as the widest page, and cuts the
+    /// blank paper under the last printed row: receipt pages are laid out taller than their
+    /// content. Null when there is no page.
     /// </summary>
     private static Bitmap? CombineImagesVertically(IList<byte[]> images)
+    {
+        using var stacked = MergeImages(images);
+        if (stacked == null)
+            return null;
+
+        var (pixels, width, height) = ReadArgb(stacked);
+        int lastRow = height - 1;
+        while (lastRow > 0 && !Enumerable.Range(lastRow * width, width).Any(i => IsDark(pixels[i])))
+            lastRow--;
+        return stacked.Clone(new Rectangle(0, 0, width, lastRow + 1), PixelFormat.Format32bppArgb);
+    }
+
+    private static Bitmap? StitchImages(IList<byte[]> images) => CombineImagesVertically(images);
+
+    /// <summary>
+    /// The pages stacked as they are, blank paper included: a label keeps its full size.
+    /// </summary>
+    private static Bitmap? MergeImages(IList<byte[]> images)
     {
         if (images.Count == 0)
             return null;
@@ -44,10 +63,6 @@ public partial class HardwarePrintingService
                 page.Dispose();
         }
     }
-
-    private static Bitmap? StitchImages(IList<byte[]> images) => CombineImagesVertically(images);
-
-    private static Bitmap? MergeImages(IList<byte[]> images) => CombineImagesVertically(images);
 
     private static Bitmap CreateBitmapFromPngBytes(byte[] png)
     {
