@@ -47,7 +47,7 @@ internal static class CashDrawerEndpoints
             var cashDrawerService = appServices.GetRequiredService<ICashDrawerService>();
             // Only the two manual movements go through here; other transaction
             // types are recorded by their own flows.
-            if (r.Type is not (CashDrawerTransactionType.CashIn or CashDrawerTransactionType.CashOut))
+            if (r.Type is not (CashDrawerTransactionType.ManualIn or CashDrawerTransactionType.ManualOut))
                 throw Application.Services.UserErrors.WithText<ArgumentException>(new ArgumentException("Only manual cash-in/cash-out transactions may be recorded directly; other transaction types are created automatically by their real originating action."), "CashErr_ManualOnly");
             if (r.Amount <= 0)
                 throw Application.Services.UserErrors.WithText<ArgumentException>(new ArgumentException("Amount must be greater than zero."), "CashErr_Amount");
