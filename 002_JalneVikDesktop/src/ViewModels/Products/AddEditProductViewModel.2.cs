@@ -36,12 +36,12 @@ public partial class AddEditProductViewModel : ViewModelBase
     /// </summary>
     public double BrandBoxOpacity => IsBrandReady != false ? 1 : 0;
 
-    private bool PrintFinished => _isLabelPrintRunning && !(_labelIndex < _labelQueue.Count);
+    private bool PrintFinished => _isBatchPrinting && !(_printQueueIndex < _printQueue.Count);
 
     private void LoadProductData(Product p)
     {
         _name = p.Name;
-        _barcode = p.Barcodes.FirstOrDefault(pb => pb.IsMainBarcode)?.Barcode ?? string.Empty;
+        _barcode = p.Barcodes.FirstOrDefault(pb => pb.IsDefault)?.Barcode ?? string.Empty;
         _imagePath = p.ImagePath;
         _purchasePrice = p.PurchasePrice;
         _retailPrice = p.RetailPrice;
@@ -70,28 +70,28 @@ public partial class AddEditProductViewModel : ViewModelBase
             _wholesalePricePerGram = p.WholesalePricePerGram;
         }
 
-        _unitsText = string.Join(", ", p.Units.Select(u => u.Name));
+        _unitsText = string.Join(", ", p.Units.Select(u => u.UnitName));
 
         // Load units from Product.Units
         Units.Clear();
         foreach (var u in p.Units)
         {
             var vm = new ProductUnitViewModel(u);
-            UpdateUnitCalculations(vm);
-            vm.PropertyChanged += UnitViewModel_PropertyChanged;
+            RecalculateAllPricesInTerms(vm);
+            vm.PropertyChanged += OnUnitPropertyChanged;
             Units.Add(vm);
         }
 
         // Load additional barcodes
-        var additional = p.Barcodes.Where(pb => !pb.IsMainBarcode).Select(pb => new BarcodeItemViewModel(pb.Barcode)).ToList();
+        var additional = p.Barcodes.Where(pb => !pb.IsDefault).Select(pb => new BarcodeItemViewModel(pb.Barcode)).ToList();
         // The text is sorted, while the collection keeps the stored order.
-        _additionalBarcodesText = string.Join(", ", additional.Select(b => b.Barcode).OrderBy(b => b));
+        _additionalBarcodesText = string.Join(", ", additional.Select(b => b.Value).OrderBy(b => b));
 
         // Attach additional barcodes
         AdditionalBarcodes.Clear();
         foreach (var ab in additional)
         {
-            ab.PropertyChanged += BarcodeVm_PropertyChanged;
+            ab.PropertyChanged += OnBarcodePropertyChanged;
             AdditionalBarcodes.Add(ab);
         }
 
@@ -158,7 +158,7 @@ public partial class AddEditProductViewModel : ViewModelBase
                         row.AutoDeactivated = true;
                         row.JustCreated = false;
                         if (notify)
-                            _notificationService.ShowToast(Localize("Warning"), Localize("DuplicateVariant"), NotificationType.Warning);
+                            _dialogService.ShowToast(Localize("Warning"), Localize("DuplicateVariant"), NotificationType.Warning);
 
                         // Posted, so the switch-off runs after this call returns and after the
                         // _isSyncingVariants guard is cleared. SyncingActive marks the change as
@@ -278,7 +278,7 @@ public partial class AddEditProductViewModel : ViewModelBase
     {
         // The brand text is part of the snapshot, so a brand edit alone counts as a variant
         // change.
-        return string.Join(", ", Variants.Select(v => v.SnapshotKey)) + "#" + (BrandText ?? string.Empty).Trim();
+        return string.Join(", ", Variants.Select(v => v.Snapshot())) + "#" + (BrandText ?? string.Empty).Trim();
     }
 
     private void RemoveDiscardedVariants()
@@ -340,7 +340,7 @@ public partial class AddEditProductViewModel : ViewModelBase
         // Saved variants that still hold stock cannot be removed
         if (!row.IsNew && VariantQuantity(row) > 0m)
         {
-            _notificationService.ShowToast(Localize("Warning"), Localize("VariantHasStock"), NotificationType.Warning);
+            _dialogService.ShowToast(Localize("Warning"), Localize("VariantHasStock"), NotificationType.Warning);
             return;
         }
 
@@ -352,7 +352,7 @@ public partial class AddEditProductViewModel : ViewModelBase
 
     private static decimal VariantQuantity(VariantRowViewModel row)
     {
-        return VariantRowViewModel.ParseDecimal(row.QuantityText).GetValueOrDefault();
+        return VariantRowViewModel.ParseOrNull(row.QuantityText).GetValueOrDefault();
     }
 
     [RelayCommand]
@@ -387,7 +387,7 @@ public partial class AddEditProductViewModel : ViewModelBase
             row.DefaultWholesaleText = WholesalePrice?.ToString("0.##", CultureInfo.InvariantCulture) ?? string.Empty;
             row.DefaultPurchaseText = PurchasePrice?.ToString("0.##", CultureInfo.InvariantCulture) ?? string.Empty;
 
-            row.ApplyPriceColumns(IsRetailActive, ShowVariantWholesale);
+            row.ApplyPricing(IsRetailActive, ShowVariantWholesale);
         }
     }
 

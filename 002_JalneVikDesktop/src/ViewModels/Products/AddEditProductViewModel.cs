@@ -13,6 +13,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Material.Icons;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
@@ -123,7 +124,7 @@ namespace JalneVik.Desktop.ViewModels.Products
             _originalName = p.Name;
             // With no primary barcode the field shows the "none" placeholder text, and both the
             // change check and Save rely on that exact text.
-            _originalBarcode = p.Barcodes.FirstOrDefault(b => b.IsPrimary)?.Barcode ?? Strings.Common_None;
+            _originalBarcode = p.Barcodes.FirstOrDefault(b => b.IsDefault)?.Barcode ?? Strings.Common_None;
             _originalImagePath = p.ImagePath;
             _originalReference = p.Reference ?? string.Empty;
             _originalScaleCode = p.ScaleCode ?? string.Empty;
@@ -155,10 +156,10 @@ namespace JalneVik.Desktop.ViewModels.Products
             // Unit order is part of the comparison.
             _originalUnits = string.Join("|", p.Units.Select(u => u.ToString()));
 
-            var additionals = p.Barcodes.Where(b => !b.IsPrimary).Select(b => new BarcodeItemViewModel(b.Barcode)).ToList();
+            var additionals = p.Barcodes.Where(b => !b.IsDefault).Select(b => new BarcodeItemViewModel(b.Barcode)).ToList();
             // The codes are sorted so that reordering additional barcodes does not count as a
             // change.
-            _originalBarcodes = string.Join("|", additionals.Select(b => b.Barcode).OrderBy(b => b));
+            _originalBarcodes = string.Join("|", additionals.Select(b => b.Value).OrderBy(b => b));
 
             Name = p.Name;
             ImagePath = p.ImagePath;
@@ -182,7 +183,7 @@ namespace JalneVik.Desktop.ViewModels.Products
             IsRetailActive = p.IsRetailActive;
             IsWholesaleActive = p.IsWholesaleActive;
             // Without wholesale the flags are forced to retail only, whatever is stored.
-            if (!UsesWholesale)
+            if (!UsesWholesalePrices)
             {
                 IsRetailActive = true;
                 IsWholesaleActive = false;
@@ -250,12 +251,12 @@ namespace JalneVik.Desktop.ViewModels.Products
             // There is nothing to delete while adding a product.
             if (_product == null) return;
             // Ask for confirmation before removing the product.
-            var result = await _dialogService.ShowProductDeleteConfirmationAsync(Strings.Confirm_DeleteProduct, _productService, _product.Id);
+            var result = await _dialogService.ShowConfirmationAsync(Strings.Title_Warning, Strings.Confirm_DeleteProduct);
             // The product is removed and the view closed only on the primary choice.
-            if (result == DialogResult.Primary)
+            if (result)
             {
-                await _productService.RemoveProductAsync(_product.Id);
-                _navigationService.GoBack();
+                await _productService.DeleteAsync(_product.Id);
+                _navigationService.NavigateTo("Products");
             }
         }
 
@@ -309,7 +310,7 @@ namespace JalneVik.Desktop.ViewModels.Products
         [RelayCommand]
         private async Task SelectImage()
         {
-            var path = await _dialogService.SelectImageFileAsync();
+            var path = await _dialogService.OpenFilePickerAsync(Strings.Title_AddProduct, new[] { "*.png", "*.jpg", "*.jpeg", "*.bmp" });
             // A cancelled dialog returns an empty path and leaves the current image unchanged.
             if (!string.IsNullOrEmpty(path))
             {
@@ -361,7 +362,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                 return false;
             }
 
-            if (UsesVariants && Variants.Any(r => r.HasError)) return false;
+            if (UsesVariants && Variants.Any(r => !r.HasValidNumbers)) return false;
 
             if (UsesVariants && string.IsNullOrWhiteSpace(CategoryText)) return false;
 
@@ -396,12 +397,12 @@ namespace JalneVik.Desktop.ViewModels.Products
             var unitsStr = string.Join("|", Units.Select(u => u.ToString()));
             if (unitsStr != _originalUnits) return true;
 
-            if (Units.Any(u => u.HasError)) return true;
+            if (Units.Any(u => u.HasErrors)) return true;
 
-            var currentBarcodes = string.Join("|", AdditionalBarcodes.Select(b => b.Barcode).OrderBy(b => b));
+            var currentBarcodes = string.Join("|", AdditionalBarcodes.Select(b => b.Value).OrderBy(b => b));
             if (currentBarcodes != _originalBarcodes) return true;
 
-            if (UsesVariants && Variants.Any(r => !r.IsExisting && r.IsAnySelected)) return true;
+            if (UsesVariants && Variants.Any(r => r.IsNew && r.IsAnySelected)) return true;
 
             return false;
         }
@@ -421,11 +422,10 @@ namespace JalneVik.Desktop.ViewModels.Products
                 // returns the key name itself, saving continues without asking.
                 if (price <= 0 && Strings.Warn_NonPositivePrice != "Warn_NonPositivePrice")
                 {
-                    var result = await _dialogService.ShowErrorAsync(
-                        Strings.Warn_NonPositivePrice, Strings.Prompt_Confirm,
-                        Strings.Title_Warning, MessageBoxIcon.Warning);
+                    var result = await _dialogService.ShowConfirmationAsync(
+                        Strings.Title_Warning, Strings.Warn_NonPositivePrice);
 
-                    if (result != DialogResult.Primary)
+                    if (!result)
                         return;
                 }
 
@@ -454,8 +454,8 @@ namespace JalneVik.Desktop.ViewModels.Products
                     .Select(b => new
                     {
                         Vm = b,
-                        Raw = b.Barcode.Trim(),
-                        Ean = b.Barcode.Trim().Length > 12 ? b.Barcode.Trim()[..12] : b.Barcode.Trim(),
+                        Raw = b.Value.Trim(),
+                        Ean = b.Value.Trim().Length > 12 ? b.Value.Trim()[..12] : b.Value.Trim(),
                     })
                     .Where(x => x.Ean.Length > 0)
                     .ToList();
@@ -466,9 +466,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                 // If a later step throws, the catalogue entries made here remain.
                 foreach (var entry in additionalBarcodeStrings)
                 {
-                    var ean = await _barcodeService.FindOrCreateByCodeAsync(entry.Ean);
-                    entry.Vm.RefId = ean.Id;
-                    newBarcodes.Add(new ProductBarcode { Id = ean.Id, Barcode = entry.Ean, IsPrimary = false });
+                    newBarcodes.Add(new ProductBarcode { Barcode = entry.Ean, IsDefault = false });
                 }
 
                 if (_product == null)
@@ -476,9 +474,6 @@ namespace JalneVik.Desktop.ViewModels.Products
                     // Persist the primary barcode to the catalogue before creating the product
                     var primaryBarcodeStr = Barcode?.Trim() ?? string.Empty;
                     var primaryEan = primaryBarcodeStr.Length > 12 ? primaryBarcodeStr[..12] : primaryBarcodeStr;
-                    Barcode? primaryBarcodeEntity = null;
-                    if (primaryEan.Length > 0)
-                        primaryBarcodeEntity = await _barcodeService.FindOrCreateByCodeAsync(primaryEan);
 
                     Product newProduct = new Product
                     {
@@ -494,43 +489,32 @@ namespace JalneVik.Desktop.ViewModels.Products
                         BaseUnitName = BaseUnitName,
                         IsRetailActive = IsRetailActive,
                         IsWholesaleActive = IsWholesaleActive,
-                        IsSoldOutToday = IsSoldOutToday,
+                        IsUnavailable = IsSoldOutToday,
                         TrackStock = IsStockTracked,
                         IsSoldByWeight = IsSoldByWeight,
                         IsBreakableBulk = IsBreakableBulk,
                         WeightInGrams = weightInGrams,
                         PricePerGram = pricePerGram,
                         WholesalePricePerGram = wholesalePricePerGram,
-                        Units = Units.Where(u => u.IsEnabled).Select(u => u.ToModel()).ToList(),
+                        Units = Units.Where(u => u.IsEnabled).Select(u => u.ToEntity()).ToList(),
                         Barcodes = new List<ProductBarcode>()
                     };
 
-                    if (primaryBarcodeEntity != null)
+                    if (primaryEan.Length > 0)
                     {
                         newProduct.Barcodes.Add(new ProductBarcode
                         {
-                            Id = primaryBarcodeEntity.Id,
                             Barcode = primaryEan,
-                            IsPrimary = true
+                            IsDefault = true
                         });
                     }
 
                     // A user without a shop saves under shop 0.
                     var shopId = App.CurrentUserShopId ?? 0;
-                    // Every new product gets a fresh RowGuid.
-                    newProduct.RowGuid = Guid.NewGuid().ToString();
-                    var saved = await _productService.AddProductAsync(newProduct, shopId);
-
-                    // Persist non-primary additional barcodes to ProductBarcode links
-                    if (newBarcodes.Count > 0)
-                    {
-                        // Additional links can only be written once the product has an Id. The
-                        // stored list, which already holds the primary link, is read first and
-                        // extended, so the primary link is not lost.
-                        var currentBarcodes = await _productService.GetProductBarcodesAsync(saved.Id);
-                        currentBarcodes.AddRange(newBarcodes);
-                        await _productService.SaveProductBarcodesAsync(saved.Id, currentBarcodes);
-                    }
+                    // The additional barcodes are saved with the product, after its primary one.
+                    foreach (var extra in newBarcodes) newProduct.Barcodes.Add(extra);
+                    await ApplyCategoryAndBrandAsync(newProduct);
+                    var saved = await _productService.CreateAsync(newProduct);
 
                     if (UsesVariants) await SaveFilledVariantRowsForProduct(saved, newProduct.BaseUnitName);
 
@@ -541,11 +525,11 @@ namespace JalneVik.Desktop.ViewModels.Products
                 else
                 {
                     // Preserve the primary barcode link (from ProductBarcode table) and append any additional links
-                    var existingBarcodes = await _productService.GetProductBarcodesAsync(_product.Id);
+                    var existingBarcodes = _product.Barcodes.ToList();
                     // If a primary link already exists in storage it is kept as it is, so editing
                     // the Barcode field does not replace it. A link is built from the field only
                     // when none exists.
-                    var primaryLink = existingBarcodes.FirstOrDefault(b => b.IsPrimary);
+                    var primaryLink = existingBarcodes.FirstOrDefault(b => b.IsDefault);
 
                     var updatedBarcodes = new List<ProductBarcode>();
                     if (primaryLink != null)
@@ -559,8 +543,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                         var primaryEan = primaryBarcodeStr.Length > 12 ? primaryBarcodeStr[..12] : primaryBarcodeStr;
                         if (primaryEan.Length > 0)
                         {
-                            var primaryCatalog = await _barcodeService.FindOrCreateByCodeAsync(primaryEan);
-                            updatedBarcodes.Add(new ProductBarcode { Id = primaryCatalog.Id, Barcode = primaryEan, IsPrimary = true });
+                            updatedBarcodes.Add(new ProductBarcode { Barcode = primaryEan, IsDefault = true });
                         }
                     }
 
@@ -578,31 +561,26 @@ namespace JalneVik.Desktop.ViewModels.Products
                     _product.BaseUnitName = BaseUnitName;
                     _product.IsRetailActive = IsRetailActive;
                     _product.IsWholesaleActive = IsWholesaleActive;
-                    _product.IsSoldOutToday = IsSoldOutToday;
+                    _product.IsUnavailable = IsSoldOutToday;
                     _product.TrackStock = IsStockTracked;
                     _product.IsSoldByWeight = IsSoldByWeight;
                     _product.IsBreakableBulk = IsBreakableBulk;
                     _product.WeightInGrams = weightInGrams;
                     _product.PricePerGram = pricePerGram;
                     _product.WholesalePricePerGram = wholesalePricePerGram;
-                    var shopId = App.CurrentUserShopId ?? 0;
-                    await _productService.UpdateProductAsync(_product, shopId);
-
-                    // Update units and barcodes:
-                    _product.Units = Units.Where(u => u.IsEnabled).Select(u => u.ToModel()).ToList();
+                    // Units and barcodes are saved with the product.
+                    _product.Units = Units.Where(u => u.IsEnabled).Select(u => u.ToEntity()).ToList();
                     _product.Barcodes = updatedBarcodes;
-                    await _productService.UpdateProductAsync(_product, shopId);
-                    await _productService.SaveProductUnitsAsync(_product.Id, _product.Units);
-                    await _productService.SaveProductBarcodesAsync(_product.Id, updatedBarcodes);
+                    await ApplyCategoryAndBrandAsync(_product);
+                    await _productService.UpdateAsync(_product);
 
                     if (UsesVariants) await SaveFilledVariantRowsForProduct(_product, _product.BaseUnitName);
 
                     // This print is started without awaiting it, so a printer delay does not hold
                     // up the rest of the save.
-                    if (priceChanged && _printingService.IsAutoPrintEnabled && _authService.HasPermission(UserRoles.PrintLabels))
+                    if (priceChanged && _printingService.IsAutoPrintEnabled && _authService.HasPermission(_authService.CurrentUser, PermissionKeys.ProductPrintLabel))
                     {
-                        string param = $"| --N {ConvertPrinterFormat(Name)} --P {price} --R {RetailPrice} --W {WholesalePrice}";
-                        _ = _printingService.PrintProductLabelAsync("PrintStockLabelRef", param);
+                        _ = _printingService.PrintProductLabelAsync(_product);
                     }
 
                     // The originals are reset to the saved values so the Save command is disabled
@@ -625,27 +603,23 @@ namespace JalneVik.Desktop.ViewModels.Products
                     _originalBrand = BrandText;
 
                     _originalUnits = string.Join("|", Units.Select(u => u.ToString()));
-                    _originalBarcodes = string.Join("|", AdditionalBarcodes.Select(b => b.Barcode).OrderBy(b => b));
+                    _originalBarcodes = string.Join("|", AdditionalBarcodes.Select(b => b.Value).OrderBy(b => b));
 
                     // The saved values are queued as a label item in ProductPrint.
                     _print = new ProductBarcodePrintItemViewModel();
-                    _print.Description.Barcode = Barcode;
+                    _print.Barcode = Barcode;
+                    _print.Price = RetailPrice;
+                    _print.Description = Name;
+                    _print.UnitName = BaseUnitName;
+                    _print.Quantity = 1;
 
-                    _print.Description.Retail = RetailPrice.ToString();
-                    _print.Description.Wholesale = WholesalePrice.ToString();
-                    _print.Description.Description = Name;
-                    _print.Description.UnitOfMeasure = BaseUnitName;
-                    _print.Description.FormattedBarcode = _barcodeService.FormatEanForDisplay(NormalizeBarcodeCode(Barcode));
-                    _print.Description.BarcodeBitmap = _barcodeService.GenerateBarcodeImage(NormalizeBarcodeCode(Barcode));
-
-                    ProductPrint.Add(_print);
+                    PrintItems.Add(_print);
 
                     _onCancelRequested?.Invoke();
 
-                    if (_printingService.IsAutoPrintEnabled && _authService.HasPermission(UserRoles.PrintLabels))
+                    if (_printingService.IsAutoPrintEnabled && _authService.HasPermission(_authService.CurrentUser, PermissionKeys.ProductPrintLabel))
                     {
-                        string paramNewProd = $"| --N {ConvertPrinterFormat(Name)} --P {price} --R {RetailPrice} --W {WholesalePrice}";
-                        await _printingService.PrintProductLabelAsync("PrintStockLabelRef", paramNewProd);
+                        await _printingService.PrintProductLabelAsync(_product);
                     }
                 }
                 PriceWarning = null;
@@ -655,7 +629,7 @@ namespace JalneVik.Desktop.ViewModels.Products
             }
             catch (Exception ex)
             {
-                await _dialogService.ShowExceptionAsync(_errorTranslationService.TranslateForUser(ex, Strings.AddProduct_Error_Save));
+                await _dialogService.ShowErrorAsync(Strings.AddProduct_Error_Save, _errorTranslationService.GetFriendlyMessage(ex));
             }
         }
 

@@ -10,6 +10,36 @@ public partial class ProductUnitViewModel : ObservableValidator
 {
     private ProductUnit? _original;
 
+    public ProductUnitViewModel()
+    {
+    }
+
+    /// <summary>
+    /// A row for a stored unit; ToEntity writes back onto it and HasChanges compares with it.
+    /// A stored null price means the price follows the base unit (auto).
+    /// </summary>
+    public ProductUnitViewModel(ProductUnit unit)
+    {
+        _original = unit;
+        _id = unit.Id;
+        _unitName = unit.UnitName;
+        _unitNameAr = unit.UnitNameAr;
+        _unitNameFr = unit.UnitNameFr;
+        _conversionFactor = unit.ConversionFactor;
+        _retailPrice = unit.RetailPrice;
+        _wholesalePrice = unit.WholesalePrice;
+        _isAutoRetailPrice = unit.RetailPrice == null;
+        _isAutoWholesalePrice = unit.WholesalePrice == null;
+        _purchasePrice = unit.PurchasePrice;
+        _isBaseUnit = unit.IsBaseUnit;
+        _barcode = unit.Barcode;
+        _isRetailActive = unit.IsRetailActive;
+        _isWholesaleActive = unit.IsWholesaleActive;
+    }
+
+    /// <summary>Rows without a unit name are not saved.</summary>
+    public bool IsEnabled => !string.IsNullOrWhiteSpace(UnitName);
+
 
     [ObservableProperty] private int _id;
 

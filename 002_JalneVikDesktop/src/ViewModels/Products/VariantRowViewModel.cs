@@ -52,8 +52,26 @@ public partial class VariantRowViewModel : ObservableObject
     }
 
     /// <summary>The identity of the combination (size(s) + color).</summary>
-    public string ComboKey =>
-        $"{VariantText.SizeKey(ChosenSizes.Select(size => (int?)size.Id).ToArray())}|{SelectedColor?.Id}";
+    public string ComboKey => BuildComboKey(ChosenSizes, SelectedColor);
+
+    /// <summary>The identity of the chosen sizes alone.</summary>
+    public string SizesKey => VariantText.SizeKey(ChosenSizes.Select(size => (int?)size.Id).ToArray());
+
+    /// <summary>The identity of a size combination with a colour, for rows not built yet.</summary>
+    public static string BuildComboKey(IEnumerable<ProductSize> sizes, ProductColor? color) =>
+        $"{VariantText.SizeKey(sizes.Select(size => (int?)size.Id).ToArray())}|{color?.Id}";
+
+    /// <summary>A size or a colour is chosen.</summary>
+    public bool IsAnySelected => ChosenSizes.Count > 0 || HasColor;
+
+    /// <summary>The stock text does not read as a number of zero or more.</summary>
+    public bool HasQuantityError => !IsValidNumber(QuantityText) || !IsValidNumber(MinStockText);
+
+    /// <summary>A price text does not read as a number of zero or more.</summary>
+    public bool HasPriceError => !IsValidNumber(RetailText) || !IsValidNumber(WholesaleText) || !IsValidNumber(PurchaseText);
+
+    private static bool IsValidNumber(string? field) =>
+        string.IsNullOrWhiteSpace(field) || (ParseOrNull(field) is { } number && number >= 0);
 
     [RelayCommand]
     private void Duplicate()
@@ -276,8 +294,8 @@ public partial class VariantRowViewModel : ObservableObject
     /// A blank field counts as valid. Any other field must parse and be zero or more, so "-1" or
     /// "abc" makes the row invalid.
     /// </summary>
-    public bool HasValidNumbers => new[] { QuantityText, MinStockText, RetailText, WholesaleText, PurchaseText }.All(field =>
-        string.IsNullOrWhiteSpace(field) || (ParseOrNull(field) is { } number && number >= 0));
+    public bool HasValidNumbers => new[] { QuantityText, MinStockText, RetailText, WholesaleText, PurchaseText }.All(@field =>
+        string.IsNullOrWhiteSpace(@field) || (ParseOrNull(@field) is { } number && number >= 0));
 
     // ---- ToEntity / Snapshot ---------------------------------------------------------
     /// <summary>Creates the entity to save.</summary>
