@@ -9,11 +9,11 @@ public interface ILoyaltyService
     Task<bool> IsCustomerEligibleAsync(int customerId);
     Task<int> GetEligibleInvoiceCountAsync(int customerId);
     /// <summary>
-    /// Two separate amounts: insteadDiscount replaces the usual discount, and extraDiscount is
-    /// added on top of it.
+    /// Only one of the two is set: Percentage when the program discounts by percent, Amount when
+    /// it discounts a fixed sum.
     /// </summary>
-    Task<(decimal insteadDiscount, decimal extraDiscount)> GetApplicableDiscountAsync(int customerId);
-    Task<(int eligibleCount, int unredeemedCount)> GetLoyaltyStatusAsync(int customerId);
+    Task<(decimal Percentage, decimal Amount)> GetApplicableDiscountAsync(int customerId);
+    Task<(int CurrentCount, int RequiredCount)> GetLoyaltyStatusAsync(int customerId);
     Task<LoyaltyRedemption> RecordRedemptionAsync(int customerId, int invoiceId, decimal discountApplied);
     Task<List<LoyaltyRedemption>> GetRedemptionHistoryAsync(int customerId);
 }

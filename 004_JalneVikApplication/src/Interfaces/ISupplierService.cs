@@ -15,7 +15,7 @@ namespace JalneVik.Application.Interfaces
         /// </summary>
         Task<(IEnumerable<Supplier> Items, int TotalCount)> GetPagedSuppliersAsync(
             string? search, string? statusFilter, string? debtFilter,
-            List<(string Key, bool Descending)>? sorts, int page, int pageSize);
+            List<(string Path, bool Descending)>? sorts, int page, int pageSize);
         Task<Supplier?> GetByIdAsync(int id);
         Task<Supplier> CreateAsync(Supplier supplier);
         Task<Supplier> UpdateAsync(Supplier supplier);

@@ -4,7 +4,6 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
-using JalneVik.Core.Localization;
 using JalneVik.Infrastructure.Data;
 using System.Linq.Expressions;
 

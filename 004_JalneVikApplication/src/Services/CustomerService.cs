@@ -52,7 +52,7 @@ public class CustomerService(
             .ToListAsync();
     }
 
-    public async Task<(IEnumerable<Customer> Items, int TotalCount)> GetPagedCustomersAsync(string search, string statusFilter, string debtFilter, List<(string Key, bool IsDesc)>? sorts, int page, int pageSize)
+    public async Task<(IEnumerable<Customer> Items, int TotalCount)> GetPagedCustomersAsync(string search, string statusFilter, string debtFilter, List<(string Column, bool Descending)>? sorts, int page, int pageSize)
     {
         using var context = await contextFactory.CreateDbContextAsync();
         IQueryable<Customer> query = context.Customers.Include(c => c.Invoices);
@@ -90,48 +90,48 @@ public class CustomerService(
             IOrderedQueryable<Customer>? orderedQuery = null;
             foreach (var sort in sorts)
             {
-                if (sort.Key == Loc.Column_Name)
+                if (sort.Column == Loc.Column_Name)
                 {
                     if (orderedQuery == null)
                     {
-                        orderedQuery = !sort.IsDesc ? query.OrderBy(c => c.Name) : query.OrderByDescending(c => c.Name);
+                        orderedQuery = !sort.Descending ? query.OrderBy(c => c.Name) : query.OrderByDescending(c => c.Name);
                     }
                     else
                     {
-                        orderedQuery = !sort.IsDesc ? orderedQuery.ThenBy(c => c.Name) : orderedQuery.ThenByDescending(c => c.Name);
+                        orderedQuery = !sort.Descending ? orderedQuery.ThenBy(c => c.Name) : orderedQuery.ThenByDescending(c => c.Name);
                     }
                 }
-                else if (sort.Key == Loc.Column_Debt)
+                else if (sort.Column == Loc.Column_Debt)
                 {
                     if (orderedQuery == null)
                     {
-                        orderedQuery = !sort.IsDesc ? query.OrderBy(c => c.TotalDebt) : query.OrderByDescending(c => c.TotalDebt);
+                        orderedQuery = !sort.Descending ? query.OrderBy(c => c.TotalDebt) : query.OrderByDescending(c => c.TotalDebt);
                     }
                     else
                     {
-                        orderedQuery = !sort.IsDesc ? orderedQuery.ThenBy(c => c.TotalDebt) : orderedQuery.ThenByDescending(c => c.TotalDebt);
+                        orderedQuery = !sort.Descending ? orderedQuery.ThenBy(c => c.TotalDebt) : orderedQuery.ThenByDescending(c => c.TotalDebt);
                     }
                 }
-                else if (sort.Key == Loc.Column_Sold)
+                else if (sort.Column == Loc.Column_Sold)
                 {
                     if (orderedQuery == null)
                     {
-                        orderedQuery = !sort.IsDesc ? query.OrderBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m) : query.OrderByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m);
+                        orderedQuery = !sort.Descending ? query.OrderBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m) : query.OrderByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m);
                     }
                     else
                     {
-                        orderedQuery = !sort.IsDesc ? orderedQuery.ThenBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m) : orderedQuery.ThenByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m);
+                        orderedQuery = !sort.Descending ? orderedQuery.ThenBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m) : orderedQuery.ThenByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0m);
                     }
                 }
-                else if (sort.Key == Loc.Column_Date)
+                else if (sort.Column == Loc.Column_Date)
                 {
                     if (orderedQuery == null)
                     {
-                        orderedQuery = !sort.IsDesc ? query.OrderBy(c => c.CreatedAt) : query.OrderByDescending(c => c.CreatedAt);
+                        orderedQuery = !sort.Descending ? query.OrderBy(c => c.CreatedAt) : query.OrderByDescending(c => c.CreatedAt);
                     }
                     else
                     {
-                        orderedQuery = !sort.IsDesc ? orderedQuery.ThenBy(c => c.CreatedAt) : orderedQuery.ThenByDescending(c => c.CreatedAt);
+                        orderedQuery = !sort.Descending ? orderedQuery.ThenBy(c => c.CreatedAt) : orderedQuery.ThenByDescending(c => c.CreatedAt);
                     }
                 }
             }

@@ -10,7 +10,6 @@ using JalneVik.Application.Helpers;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Infrastructure.Ledger;
 using JalneVik.Application.Interfaces;
-using JalneVik.Core.Services;
 using JalneVik.Core.Interfaces;
 using Validation;
 

@@ -210,7 +210,7 @@ public class LoyaltyService : ILoyaltyService
     }
 
     /// <inheritdoc/>
-    public async Task<(int Current, int Required)> GetLoyaltyStatusAsync(int customerId)
+    public async Task<(int CurrentCount, int RequiredCount)> GetLoyaltyStatusAsync(int customerId)
     {
         var settings = await GetSettingsAsync();
         if (settings is null || !settings.IsEnabled)

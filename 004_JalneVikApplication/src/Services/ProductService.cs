@@ -8,7 +8,6 @@
  * soft-delete flags rather than removed.
  */
 using Microsoft.EntityFrameworkCore;
-using JalneVik.Application.Extensions;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Application.Interfaces;

@@ -11,7 +11,6 @@ using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Infrastructure.Data.Repositories;
 
 namespace JalneVik.Application.Services
 {

@@ -176,4 +176,24 @@ public class SettingsService : ISettingsService
             Serilog.Log.Error(ex, "SettingsService: Failed to write startup.json config");
         }
     }
+
+    public async Task<string> SaveLogoAsync(byte[] imageBytes, string extension)
+    {
+        var user = _authService.CurrentUser;
+        if (user == null || !user.IsActive || (!user.IsAdmin && !_authService.HasPermission(user, JalneVik.Core.Constants.PermissionKeys.SettingsManage)))
+        {
+            throw new UnauthorizedAccessException(_localizer.Get("SettingsService_PermissionMissing"));
+        }
+
+        // "png" becomes ".png"; the base name is always "logo", so a new upload with the same
+        // extension overwrites the file.
+        var safeExtension = extension.StartsWith('.') ? extension : "." + extension;
+        var branding = Path.Combine(JalneVik.Core.Constants.AppFolders.LocalApplicationData, JalneVik.Core.Constants.AppFolders.Branding, JalneVik.Core.Constants.AppFolders.Logos);
+        Directory.CreateDirectory(branding);
+        var fileName = Path.Combine(branding, "logo" + safeExtension);
+        await File.WriteAllBytesAsync(fileName, imageBytes);
+
+        await SetSettingAsync("StoreLogoPath", fileName);
+        return fileName;
+    }
 }

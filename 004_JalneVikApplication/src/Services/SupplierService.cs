@@ -67,7 +67,7 @@ public class SupplierService : ISupplierService
             .ToListAsync();
     }
 
-    public async Task<(IEnumerable<Supplier> Items, int TotalCount)> GetPagedSuppliersAsync(string? search, string? statusFilter, string? debtFilter, List<(string ColumnName, bool IsAscending)>? sorts, int page, int pageSize)
+    public async Task<(IEnumerable<Supplier> Items, int TotalCount)> GetPagedSuppliersAsync(string? search, string? statusFilter, string? debtFilter, List<(string Path, bool Descending)>? sorts, int page, int pageSize)
     {
         using var _context = await _contextFactory.CreateDbContextAsync();
         var query = _context.Suppliers.Include(s => s.PurchaseOrders).AsQueryable();
@@ -101,20 +101,20 @@ public class SupplierService : ISupplierService
             // ordering.
             foreach (var sortItem in sorts)
             {
-                if (sortItem.ColumnName == "Name")
+                if (sortItem.Path == "Name")
                 {
-                    if (orderedQuery == null) orderedQuery = sortItem.IsAscending ? query.OrderBy(x => x.Name) : query.OrderByDescending(x => x.Name);
-                    else orderedQuery = sortItem.IsAscending ? orderedQuery.ThenBy(x => x.Name) : orderedQuery.ThenByDescending(x => x.Name);
+                    if (orderedQuery == null) orderedQuery = !sortItem.Descending ? query.OrderBy(x => x.Name) : query.OrderByDescending(x => x.Name);
+                    else orderedQuery = !sortItem.Descending ? orderedQuery.ThenBy(x => x.Name) : orderedQuery.ThenByDescending(x => x.Name);
                 }
-                else if (sortItem.ColumnName == "Debt")
+                else if (sortItem.Path == "Debt")
                 {
-                    if (orderedQuery == null) orderedQuery = sortItem.IsAscending ? query.OrderBy(x => x.TotalDebt) : query.OrderByDescending(x => x.TotalDebt);
-                    else orderedQuery = sortItem.IsAscending ? orderedQuery.ThenBy(x => x.TotalDebt) : orderedQuery.ThenByDescending(x => x.TotalDebt);
+                    if (orderedQuery == null) orderedQuery = !sortItem.Descending ? query.OrderBy(x => x.TotalDebt) : query.OrderByDescending(x => x.TotalDebt);
+                    else orderedQuery = !sortItem.Descending ? orderedQuery.ThenBy(x => x.TotalDebt) : orderedQuery.ThenByDescending(x => x.TotalDebt);
                 }
-                else if (sortItem.ColumnName == "CreatedAt")
+                else if (sortItem.Path == "CreatedAt")
                 {
-                    if (orderedQuery == null) orderedQuery = sortItem.IsAscending ? query.OrderBy(x => x.CreatedAt) : query.OrderByDescending(x => x.CreatedAt);
-                    else orderedQuery = sortItem.IsAscending ? orderedQuery.ThenBy(x => x.CreatedAt) : orderedQuery.ThenByDescending(x => x.CreatedAt);
+                    if (orderedQuery == null) orderedQuery = !sortItem.Descending ? query.OrderBy(x => x.CreatedAt) : query.OrderByDescending(x => x.CreatedAt);
+                    else orderedQuery = !sortItem.Descending ? orderedQuery.ThenBy(x => x.CreatedAt) : orderedQuery.ThenByDescending(x => x.CreatedAt);
                 }
             }
             if (orderedQuery != null) query = orderedQuery;

@@ -16,7 +16,7 @@ namespace JalneVik.Application.Services;
 /// stays I/O-free; callers map key-to-text through a localize function. The base message is the
 /// already-formatted text.
 /// </summary>
-public static class UserErrors
+public static partial class UserErrors
 {
     private const string TextKey = "JalneVik.TextKey";
     private const string TextArgs = "JalneVik.TextArgs";
@@ -50,7 +50,7 @@ public static class UserErrors
 /// <summary>
 /// Persists per-user UI preferences into the existing user.Preferences JSON object.
 /// </summary>
-public class UserPreferencesService : IUserPreferencesService
+public partial class UserPreferencesService : IUserPreferencesService
 {
     private readonly IDbContextFactory<JalneVikDbContext> _contextFactory;
     private readonly IAuthService _authService;

@@ -1,0 +1,9 @@
+namespace JalneVik.Application.DTOs;
+
+/// <summary>
+/// Filter value of the sales list that applies no filter.
+/// </summary>
+public static class SalesListValues
+{
+    public const string All = "All";
+}

@@ -1,0 +1,26 @@
+namespace JalneVik.Application.Services;
+
+public partial class UserPreferencesService
+{
+    public Task<T?> GetPreferenceAsync<T>(string key, T? defaultValue = default)
+    {
+        var user = _authService.CurrentUser;
+        if (user is null)
+            return Task.FromResult(defaultValue);
+
+        var json = Parse(user.Preferences);
+        // A missing key and a stored JSON null both give the caller's default.
+        if (!json.TryGetPropertyValue(key, out var node) || node is null)
+            return Task.FromResult(defaultValue);
+
+        try
+        {
+            // A value of the wrong JSON kind for T falls back to the default instead of failing.
+            return Task.FromResult(node.GetValue<T>());
+        }
+        catch
+        {
+            return Task.FromResult(defaultValue);
+        }
+    }
+}
