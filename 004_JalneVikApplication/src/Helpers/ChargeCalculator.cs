@@ -25,7 +25,7 @@ namespace JalneVik.Application.Helpers
         public static decimal ProfitEffect(ChargeType type, decimal amount) => type.ProfitEffect switch
         {
             Core.Entities.ChargeProfitEffect.Adds => amount,
-            Core.Entities.ChargeProfitEffect.Subtracts => -amount,
+            Core.Entities.ChargeProfitEffect.Reduces => -amount,
             _ => 0m
         };
     }

@@ -3,4 +3,4 @@ using JalneVik.Core.Entities;
 namespace JalneVik.Application.Interfaces;
 
 /// <summary>Outcome of attempting to delete a catalog entry that may still be referenced.</summary>
-public enum CatalogDeleteResult { Deleted, Disabled }
+public enum CatalogDeleteResult { Deleted, Deactivated }

@@ -143,14 +143,14 @@ public class LoyaltyService : ILoyaltyService
                 await _auditService.LogAsync(
                     AuditActionType.UpdatedInvoice, "Loyalty", "Loyalty",
                     _localizer.Get("SET_LOYALTY", "Loyalty discount redemption recorded"),
-                    additionalInfo: afterJson);
+                    newValues: afterJson);
             }
             else
             {
                 await _auditService.LogAsync(
                     AuditActionType.UpdatedInvoice, "Loyalty", "Loyalty",
                     _localizer.Get("UPD_LOYALTY", "Loyalty discount redemption recorded"),
-                    details: beforeJson, additionalInfo: afterJson);
+                    oldValues: beforeJson, newValues: afterJson);
             }
 
             return settings;
@@ -266,7 +266,7 @@ public class LoyaltyService : ILoyaltyService
         await _auditService.LogAsync(
             AuditActionType.CreatedInvoice, "Loyalty", customerId.ToString(),
             _localizer.Get("REDEMPTION_RECORDED", "Loyalty discount redemption recorded"),
-            additionalInfo: $"Invoice #{invoiceId}, Discount: {discountApplied:C}");
+            newValues: $"Invoice #{invoiceId}, Discount: {discountApplied:C}");
         return redemption;
     }
 

@@ -95,7 +95,7 @@ public class SettingsService : ISettingsService
                 WriteStartupConfig(key, value);
                 if (_authService.CurrentUser != null)
                 {
-                    await _auditService.LogAsync(AuditActionType.Settings, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
+                    await _auditService.LogAsync(AuditActionType.SettingsChanged, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
                 }
             }
             catch (Exception) { await tx.RollbackAsync(); throw; }
@@ -137,7 +137,7 @@ public class SettingsService : ISettingsService
                 WriteStartupConfig(key, value);
             }
 
-            await _auditService.LogAsync(AuditActionType.Settings, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
+            await _auditService.LogAsync(AuditActionType.SettingsChanged, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
         }
         catch (Exception)
         {
