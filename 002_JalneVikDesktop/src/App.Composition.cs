@@ -69,5 +69,7 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<FirstRunViewModel>();
+        services.AddTransient<LoginViewModel>();
     }
 }

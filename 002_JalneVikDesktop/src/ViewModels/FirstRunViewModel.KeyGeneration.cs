@@ -3,10 +3,8 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Core.Constants;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Models.Features.Users;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Shared;
-using JalneVik.Infrastructure.Persistence.Context;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 

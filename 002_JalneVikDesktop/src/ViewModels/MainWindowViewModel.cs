@@ -2,8 +2,13 @@ using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Material.Icons;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
 using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
 using Serilog;
@@ -52,7 +57,7 @@ public partial class MainWindowViewModel : ViewModelBase
         ("QuickButtons", "Quick buttons", MaterialIconKind.GestureTap, "QuickButtons.QuickButtonListViewModel", null),
         ("ItemNotes", "Item notes", MaterialIconKind.NoteText, "ItemNotes.ItemNotesViewModel", null),
         ("Charges", "Charges", MaterialIconKind.CashPlus, "Charges.ChargesViewModel", null),
-        ("Stations", "Stations", MaterialIconKind.Printer, "Stations.StationsViewModel", p => p.UsesPrintCenter),
+        ("Stations", "Stations", MaterialIconKind.Printer, "Stations.StationsViewModel", p => p.UsesOrderDetails),
         ("Users", "Users", MaterialIconKind.AccountKey, "Users.UsersViewModel", null),
         ("AuditLog", "Audit log", MaterialIconKind.History, "Audit.AuditLogViewModel", null),
         ("Settings", "Settings", MaterialIconKind.Cog, "Settings.GeneralSettingsViewModel", null),
@@ -132,21 +137,85 @@ public partial class MainWindowViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Runs once the window is shown.
+    /// Runs once the window is shown: the first run while no business is set up or no user
+    /// exists, else the database is brought up to date and the login is shown.
     /// </summary>
-    public Task StartAsync()
+    public async Task StartAsync()
     {
+        if (!DatabaseWorkspace.HasExplicitChoice)
+        {
+            ShowFirstRun(null);
+            return;
+        }
+
+        IsBusy = true;
+        try
+        {
+            var contextFactory = _services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+            await using (var context = await contextFactory.CreateDbContextAsync())
+            {
+                await DatabaseUpgrade.MigrateAsync(context);
+            }
+
+            // A Host serves the other PCs from here on, once its database is up to date:
+            // JalneVikServerHost.StartAsync (the host issue).
+
+            var type = await _services.GetRequiredService<IBusinessProfileService>().LoadAsync();
+            _loc.SetBusinessType(type);
+
+            if (!await _services.GetRequiredService<IAuthService>().HasAnyUserAsync())
+            {
+                ShowFirstRun(type);
+                return;
+            }
+        }
+        finally
+        {
+            IsBusy = false;
+        }
+
+        await ShowLoginAsync();
+    }
+
+    private void ShowFirstRun(BusinessType? type)
+    {
+        var firstRun = _services.GetRequiredService<FirstRunViewModel>();
+        if (type is { } chosen) firstRun.StartAtUserStep(chosen);
+        firstRun.Completed += async (_, _) => await ShowLoginAsync();
+        CurrentView = firstRun;
+    }
+
+    private async Task ShowLoginAsync()
+    {
+        var login = _services.GetRequiredService<LoginViewModel>();
+        login.LoggedIn += async (_, user) => await OnLoggedInAsync(user);
+        await login.LoadAsync();
+        CurrentView = login;
+    }
+
+    private async Task OnLoggedInAsync(User user)
+    {
+        var settings = _services.GetRequiredService<ISettingsService>();
+        _loc.SetLanguage(await StartupLanguage.ForDatabaseAsync(settings, _loc.CurrentLanguage));
+
+        CurrentUserName = user.FullName;
+        IsLoggedIn = true;
         BuildNavigation();
-        return Task.CompletedTask;
+        CurrentView = null;
+        if (NavigationItems.FirstOrDefault(i => i.IsAvailable) is { } first) NavigateTo(first.Key);
     }
 
     public string LogoutText => _loc.Get("Log out");
 
     [RelayCommand]
-    private void Logout()
+    private async Task LogoutAsync()
     {
+        await _services.GetRequiredService<IAuthService>().Logout();
         IsLoggedIn = false;
-        CurrentView = null;
+        CurrentUserName = string.Empty;
+        SelectedNavigationItem = null;
+        NavigationItems.Clear();
+        await ShowLoginAsync();
     }
 
     [RelayCommand]
