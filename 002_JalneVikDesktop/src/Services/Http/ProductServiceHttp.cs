@@ -1,6 +1,4 @@
 using System.Net.Http.Json;
-using JalneVik.Application.Abstractions.Services;
-using JalneVik.Application.Abstractions.Services.CatalogEvents;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
