@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Desktop.Services;
 
@@ -33,7 +34,9 @@ public partial class BrandsViewModel : CatalogListViewModel<BrandRowViewModel>
         var user = _authService?.CurrentUser;
         // Worked out once at construction. A later change of user or permissions is not picked up
         // by this instance.
-        _canManage = user != null && _authService!.HasPermission(user, PermissionKeys.ManageCatalog);
+        _canManage = user != null && _authService!.HasPermission(user, PermissionKeys.ClothingCatalogManage);
+        // The screen reads its rows when it is opened.
+        _ = LoadAsync();
     }
 
     public bool CanManage => _canManage;
@@ -43,7 +46,7 @@ public partial class BrandsViewModel : CatalogListViewModel<BrandRowViewModel>
         if (_catalogService == null) return;
         try
         {
-            var rows = await _catalogService.GetBrandsAsync(activeOnly: true);
+            var rows = await _catalogService.GetBrandsAsync(includeInactive: false);
             SetAll(rows.Select(ev => new BrandRowViewModel(this, ev)));
         }
         catch (Exception ex)

@@ -122,10 +122,10 @@ public partial class ColorRowViewModel : ObservableObject, ICatalogRow
     public bool CanManage => _owner.CanManage;
 
     [RelayCommand]
-    private void Edit() => _owner.EditRowAsync(this);
+    private void Edit() => _owner.Edit(this);
 
     [RelayCommand]
-    private Task DeleteAsync() => _owner.DeleteRowAsync(this);
+    private Task DeleteAsync() => _owner.RemoveAsync(this);
 
     public ProductColor ToEntity() => new()
     {

@@ -6,6 +6,7 @@ using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using Serilog;
 using JalneVik.Desktop.Services;
@@ -36,7 +37,9 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
         var user = _auth?.CurrentUser;
         // Permission is read once at construction, so a later change of user or rights is not
         // reflected. Without an auth service or a signed-in user, managing stays off.
-        _canManage = user != null && _auth!.HasPermission(user, Permissions.ManageCatalog);
+        _canManage = user != null && _auth!.HasPermission(user, PermissionKeys.ClothingCatalogManage);
+        // The screen reads its rows when it is opened.
+        _ = LoadAsync();
     }
 
     public bool CanManage => _canManage;
@@ -59,7 +62,7 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
     {
         if (!CanManage) return;
         Form = new ColorRowViewModel(this, null);
-        DialogTitle = Translate(Loc.Keys.ColorsTitleAdd);
+        DialogTitle = Translate(LocalizationKeys.ColorsTitleAdd);
         IsDialogOpen = true;
     }
 
@@ -69,7 +72,7 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
         // The form is a new row view model, so edits are discarded when the dialog closes without
         // saving.
         Form = new ColorRowViewModel(this, color.ToEntity());
-        DialogTitle = Translate(Loc.Keys.ColorsTitleEdit);
+        DialogTitle = Translate(LocalizationKeys.ColorsTitleEdit);
         IsDialogOpen = true;
     }
 
@@ -88,7 +91,7 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
         if (_service == null || form == null) return;
         if (string.IsNullOrWhiteSpace(form.Name))
         {
-            _dialog?.ShowToast(Translate(Loc.Keys.SizesDialogTitle), Translate(Loc.Keys.ColorsValidationNameRequired), NotificationType.Warning);
+            _dialog?.ShowToast(Translate(LocalizationKeys.SizesDialogTitle), Translate(LocalizationKeys.ColorsValidationNameRequired), NotificationType.Warning);
             return;
         }
 
@@ -96,14 +99,14 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
         {
             await _service.SaveColorAsync(form.ToEntity());
             CloseDialog();
-            _dialog?.ShowToast(Translate(Loc.Keys.SizesDialogTitle), Translate(Loc.Keys.ColorsRecordSaved), NotificationType.Success);
+            _dialog?.ShowToast(Translate(LocalizationKeys.SizesDialogTitle), Translate(LocalizationKeys.ColorsRecordSaved), NotificationType.Success);
             await LoadAsync();
         }
         catch (Exception ex)
         {
             // On failure the dialog stays open with its entries, so the user can correct them and
             // save again.
-            _dialog?.ShowToast(Translate(Loc.Keys.SizesDialogTitle), ex.Message, NotificationType.Error);
+            _dialog?.ShowToast(Translate(LocalizationKeys.SizesDialogTitle), ex.Message, NotificationType.Error);
         }
     }
 
@@ -112,19 +115,19 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
         // Rows with Id 0 are never sent for deletion.
         if (_service == null || color.Id == 0 || !CanManage) return;
         // Without a dialog service, deletion proceeds with no confirmation.
-        if (_dialog != null && !await _dialog.ShowConfirmationAsync(Translate(Loc.Keys.SizesDialogTitle), string.Format(Translate(Loc.Keys.ColorsDeleteConfirm), color.Name))) return;
+        if (_dialog != null && !await _dialog.ShowConfirmationAsync(Translate(LocalizationKeys.SizesDialogTitle), string.Format(Translate(LocalizationKeys.ColorsDeleteConfirm), color.Name))) return;
 
         try
         {
             var result = await _service.DeleteColorAsync(color.Id);
             // Only a deactivation gets its own toast. The list is reloaded after either outcome.
-            if (result == CatalogDeleteResult.Deactivated)
-                _dialog?.ShowToast(Translate(Loc.Keys.SizesDialogTitle), string.Format(Translate(Loc.Keys.ColorsDeactivated), color.Name), NotificationType.Information);
+            if (result == CatalogDeleteResult.Disabled)
+                _dialog?.ShowToast(Translate(LocalizationKeys.SizesDialogTitle), string.Format(Translate(LocalizationKeys.ColorsDeactivated), color.Name), NotificationType.Information);
             await LoadAsync();
         }
         catch (Exception ex)
         {
-            _dialog?.ShowToast(Translate(Loc.Keys.SizesDialogTitle), ex.Message, NotificationType.Error);
+            _dialog?.ShowToast(Translate(LocalizationKeys.SizesDialogTitle), ex.Message, NotificationType.Error);
         }
     }
 
