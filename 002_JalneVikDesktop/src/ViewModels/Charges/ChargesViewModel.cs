@@ -37,6 +37,8 @@ public partial class ChargesViewModel : ViewModelBase
             new(ChargeProfitEffect.Negative, T("Reduces project profit")),
             new(ChargeProfitEffect.Neutral, T("No profit effect"))
         ];
+        // The screen reads its rows when it is opened.
+        _ = LoadAsync();
     }
 
     public ChargeModeOption[] ModeOptions => _modeOptions;
