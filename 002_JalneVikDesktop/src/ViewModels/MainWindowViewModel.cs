@@ -32,18 +32,18 @@ public partial class MainWindowViewModel : ViewModelBase
         ("Dashboard", "Dashboard", MaterialIconKind.ViewDashboard, "DashboardViewModel", null),
         ("POS", "Sale", MaterialIconKind.CashRegister, "POS.PosViewModel", null),
         ("Tables", "Tables", MaterialIconKind.TableFurniture, "Tables.TablesViewModel", p => p.UsesOrderDetails),
-        ("ServiceOrders", "Service orders", MaterialIconKind.Wrench, "ServiceOrders.ServiceOrdersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("ServiceOrders", "Service orders", MaterialIconKind.Wrench, "ServiceOrders.ServiceOrdersViewModel", p => p.UsesServiceOrders),
         ("Products", "Products", MaterialIconKind.PackageVariant, "Products.ProductListViewModel", null),
-        ("Categories", "Categories", MaterialIconKind.FileTree, "Catalog.CategoriesViewModel", null),
-        ("Brands", "Brands", MaterialIconKind.TagMultiple, "Catalog.BrandsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
-        ("Colors", "Colours", MaterialIconKind.Palette, "Catalog.ColorsViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
-        ("Sizes", "Sizes", MaterialIconKind.Resize, "Catalog.SizesViewModel", p => p.UsesPosCategoryTabs && !p.UsesOrderDetails),
-        ("Services", "Services", MaterialIconKind.RoomService, "ServiceCatalog.ServicesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("AssetTypes", "Asset types", MaterialIconKind.Devices, "ServiceCatalog.AssetTypesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("OrderStatuses", "Order statuses", MaterialIconKind.ListStatus, "ServiceCatalog.OrderStatusesViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("Workers", "Workers", MaterialIconKind.AccountHardHat, "ServiceCatalog.WorkersViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("WorkerEarnings", "Worker earnings", MaterialIconKind.AccountCash, "ServiceOrders.WorkerEarningsViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
-        ("ServiceReport", "Service report", MaterialIconKind.FileChart, "ServiceOrders.ServiceReportViewModel", p => !p.UsesWholesale && !p.UsesOrderDetails),
+        ("Categories", "Categories", MaterialIconKind.FileTree, "Categories.CategoriesViewModel", null),
+        ("Brands", "Brands", MaterialIconKind.TagMultiple, "Catalog.BrandsViewModel", p => p.UsesVariants),
+        ("Colors", "Colours", MaterialIconKind.Palette, "Catalog.ColorsViewModel", p => p.UsesVariants),
+        ("Sizes", "Sizes", MaterialIconKind.Resize, "Catalog.SizesViewModel", p => p.UsesVariants),
+        ("Services", "Services", MaterialIconKind.RoomService, "ServiceCatalog.ServicesViewModel", p => p.UsesServiceOrders),
+        ("AssetTypes", "Asset types", MaterialIconKind.Devices, "ServiceCatalog.AssetTypesViewModel", p => p.UsesServiceOrders),
+        ("OrderStatuses", "Order statuses", MaterialIconKind.ListStatus, "ServiceCatalog.OrderStatusesViewModel", p => p.UsesServiceOrders),
+        ("Workers", "Workers", MaterialIconKind.AccountHardHat, "ServiceCatalog.WorkersViewModel", p => p.UsesServiceOrders),
+        ("WorkerEarnings", "Worker earnings", MaterialIconKind.AccountCash, "ServiceOrders.WorkerEarningsViewModel", p => p.UsesServiceOrders),
+        ("ServiceReport", "Service report", MaterialIconKind.FileChart, "ServiceOrders.ServiceReportViewModel", p => p.UsesServiceOrders),
         ("Inventory", "Inventory", MaterialIconKind.Warehouse, "Inventory.InventoryViewModel", null),
         ("LabelPrinting", "Labels", MaterialIconKind.BarcodeScan, "Products.LabelPrintingViewModel", p => p.UsesBarcode),
         ("PurchaseOrders", "Purchase orders", MaterialIconKind.TruckDelivery, "PurchaseOrders.PurchaseOrdersViewModel", p => p.UsesPurchaseOrders),
@@ -102,12 +102,13 @@ public partial class MainWindowViewModel : ViewModelBase
     public void BuildNavigation()
     {
         var profile = _services.GetService<IBusinessProfileService>();
+        var registered = _services.GetRequiredService<IServiceProviderIsService>();
         NavigationItems.Clear();
         foreach (var screen in Screens)
         {
             if (profile != null && screen.ShownWhen != null && !screen.ShownWhen(profile)) continue;
             var type = Type.GetType(ScreenNamespace + screen.ViewModel);
-            var available = type != null && _services.GetService(type) is not null;
+            var available = type != null && registered.IsService(type);
             NavigationItems.Add(new NavigationItem(screen.Key, _loc.Get(screen.Title), screen.Icon, ScreenNamespace + screen.ViewModel, available));
         }
     }
