@@ -101,7 +101,7 @@ public class AuditService : IAuditService
          if (entityName == "Invoice" || entityName == "PurchaseOrder")
          {
              // Only show 'Details' on the actions which carry meaningful snapshots
-             if (actionType == AuditActionType.SystemUpdate || actionType == AuditActionType.SystemPasswordChangeFailed)
+             if (actionType == AuditActionType.Update)
              {
                  return true;
              }
@@ -119,34 +119,31 @@ public class AuditService : IAuditService
      {
          return type switch
          {
-             AuditActionType.SystemLogin or AuditActionType.SystemLogout => "Login",
-             AuditActionType.SystemLoginFail => "AlertCircle",
-             AuditActionType.SystemPasswordReset or AuditActionType.SystemPasswordChangeFailed => "AccountKey",
+             AuditActionType.Login or AuditActionType.Logout => "Login",
+             AuditActionType.LoginFailed => "AlertCircle",
+             AuditActionType.ChangePassword => "AccountKey",
              
-             AuditActionType.SystemCreate => "PlusCircle",
-             AuditActionType.SystemUpdate => "Pencil",
+             AuditActionType.Create => "PlusCircle",
+             AuditActionType.Update => "Pencil",
              // Hard Delete (Source operation)
-             AuditActionType.SystemDelete or AuditActionType.SystemDeleteProcessed => "Delete",
-             AuditActionType.SystemRestore => "Restore",
+             AuditActionType.Delete or AuditActionType.SoftDelete => "Delete",
+             AuditActionType.Restore => "Restore",
              
-             AuditActionType.InvoiceCancel => "Cancel",
-             AuditActionType.InvoicePara => "PauseCircle",    
-             AuditActionType.InvoiceResume => "PlayCircle",
-             AuditActionType.POComplete => "CheckCircle",
-             AuditActionType.POReceiveAll => "TruckDelivery",
-             AuditActionType.POPartialReceive => "ClipboardList",
-             AuditActionType.POCancel => "TrashCan",
+             AuditActionType.Void => "Cancel",
+             AuditActionType.Suspend => "PauseCircle",    
+             AuditActionType.Unsuspend => "PlayCircle",
+             AuditActionType.Approve => "CheckCircle",
+             AuditActionType.Receive => "TruckDelivery",
              
-             AuditActionType.SessionOpen => "CashRegister",
-             AuditActionType.SessionClose => "CashRegister",
-             AuditActionType.CashDeposit => "CashPlus",
-             AuditActionType.CashWithdrawal => "CashMinus",
-             AuditActionType.CashDisburse => "CashMinus",
+             AuditActionType.OpenSession => "CashRegister",
+             AuditActionType.CloseSession => "CashRegister",
+             AuditActionType.ManualIn => "CashPlus",
+             AuditActionType.ManualOut => "CashMinus",
+             AuditActionType.Expense => "CashMinus",
              
-             AuditActionType.BackupSettingsModified => "Cog",
-             AuditActionType.BackupManual or AuditActionType.BackupScheduled => "Database",
+             AuditActionType.SettingsChange => "Cog",
+             AuditActionType.Backup => "Database",
 
-             AuditActionType.POFreeItems => "GiftOutline",
              
              _ => "Information"
          };
@@ -156,9 +153,9 @@ public class AuditService : IAuditService
      {
          return type switch
          {
-             AuditActionType.SystemLoginFail or AuditActionType.SystemDelete or AuditActionType.InvoiceCancel or AuditActionType.POCancel or AuditActionType.CashWithdrawal => "Danger",
-             AuditActionType.SystemCreate or AuditActionType.SystemRestore or AuditActionType.POComplete or AuditActionType.POReceiveAll or AuditActionType.POFreeItems or AuditActionType.CashDeposit => "Success", 
-             AuditActionType.SystemUpdate or AuditActionType.InvoicePara or AuditActionType.POPartialReceive or AuditActionType.BackupSettingsModified => "Warning", 
+             AuditActionType.LoginFailed or AuditActionType.Delete or AuditActionType.Void or AuditActionType.ManualOut => "Danger",
+             AuditActionType.Create or AuditActionType.Restore or AuditActionType.Approve or AuditActionType.Receive or AuditActionType.ManualIn => "Success", 
+             AuditActionType.Update or AuditActionType.Suspend or AuditActionType.SettingsChange => "Warning", 
              _ => "Primary"
          };
      }
