@@ -120,7 +120,7 @@ namespace JalneVik.Application.Services
 
             // Runs after SaveChangesAsync so the database-generated Id is available for the log.
             await _auditService.LogAsync(
-                AuditActionType.ChargeType_Create,
+                AuditActionType.Create,
                 "ChargeType",
                 chargeType.Id.ToString(),
                 $"Created charge type: {chargeType.Name}");
@@ -162,7 +162,7 @@ namespace JalneVik.Application.Services
             await ctx.SaveChangesAsync();
 
             await _auditService.LogAsync(
-                AuditActionType.ChargeType_Update,
+                AuditActionType.Update,
                 "ChargeType",
                 entity.Id.ToString(),
                 $"Updated charge type: {entity.Name}");
@@ -186,7 +186,7 @@ namespace JalneVik.Application.Services
                 await ctx.SaveChangesAsync();
 
                 await _auditService.LogAsync(
-                    AuditActionType.ChargeType_Delete,
+                    AuditActionType.Delete,
                     "ChargeType",
                     id.ToString(),
                     $"Deleted charge type: {chargeType.Name}");

@@ -92,7 +92,7 @@ public class FloorService : IFloorService
             await context.SaveChangesAsync();
 
             // Logged after saving so the generated Id is available.
-            await _auditService.LogAsync(AuditActionType.TableCreated, "Kat", newFloor.Id.ToString(),
+            await _auditService.LogAsync(AuditActionType.Create, "Kat", newFloor.Id.ToString(),
                 $"Yeni kat: {name}");
             return newFloor;
         }
@@ -102,7 +102,7 @@ public class FloorService : IFloorService
         existing.Name = name;
         await context.SaveChangesAsync();
 
-        await _auditService.LogAsync(AuditActionType.TableUpdated, "Kat", existing.Id.ToString(),
+        await _auditService.LogAsync(AuditActionType.Update, "Kat", existing.Id.ToString(),
             $"Kat güncellendi: {name}");
         return existing;
     }
@@ -123,7 +123,7 @@ public class FloorService : IFloorService
             table.IsDeleted = true;
         await context.SaveChangesAsync();
 
-        await _auditService.LogAsync(AuditActionType.TableDeleted, "Kat", id.ToString(),
+        await _auditService.LogAsync(AuditActionType.Delete, "Kat", id.ToString(),
             $"Kat silindi: {floor.Name}");
     }
 
@@ -192,7 +192,7 @@ public class FloorService : IFloorService
         // If every number in the range already existed, nothing is saved and no audit entry is
         // written.
         if (created.Count > 0)
-            await _auditService.LogAsync(AuditActionType.TableCreated, "Kat", floorId.ToString(),
+            await _auditService.LogAsync(AuditActionType.Create, "Kat", floorId.ToString(),
                 $"{created.Count} masa ({from}-{to}), kat: {floor.Name}");
 
         return created;
@@ -227,7 +227,7 @@ public class FloorService : IFloorService
             context.DiningTables.Add(newTable);
             await context.SaveChangesAsync();
 
-            await _auditService.LogAsync(AuditActionType.TableCreated, "Masa", newTable.Id.ToString(),
+            await _auditService.LogAsync(AuditActionType.Create, "Masa", newTable.Id.ToString(),
                 $"Yeni masa: {name}");
             return newTable;
         }
@@ -238,7 +238,7 @@ public class FloorService : IFloorService
         existing.Name = name;
         await context.SaveChangesAsync();
 
-        await _auditService.LogAsync(AuditActionType.TableUpdated, "Masa", existing.Id.ToString(),
+        await _auditService.LogAsync(AuditActionType.Update, "Masa", existing.Id.ToString(),
             $"Masa güncellendi: {name}");
         return existing;
     }
@@ -252,7 +252,7 @@ public class FloorService : IFloorService
         table.IsDeleted = true;
         await context.SaveChangesAsync();
 
-        await _auditService.LogAsync(AuditActionType.TableDeleted, "Masa", id.ToString(),
+        await _auditService.LogAsync(AuditActionType.Delete, "Masa", id.ToString(),
             $"Masa silindi: {table.Name}");
     }
 

@@ -59,10 +59,10 @@ namespace JalneVik.Application.Services
             var (_, newData) = AuditHelper.GetChanges<QuickButton>(new QuickButton(), button);
 
             await _auditService.LogAsync(
-                AuditActionType.RecordCreated, 
+                AuditActionType.Create, 
                 nameof(QuickButton), 
                 button.Id.ToString(),
-                description: _localizer.Get("QuickButton_Legacy_222"),
+                details: _localizer.Get("QuickButton_Legacy_222"),
                 newValues: newData
             );
 
@@ -103,10 +103,10 @@ namespace JalneVik.Application.Services
             var (_, newData) = AuditHelper.GetChanges<QuickButton>(new QuickButton(), button);
 
             await _auditService.LogAsync(
-                AuditActionType.RecordCreated,
+                AuditActionType.Create,
                 nameof(QuickButton),
                 button.Id.ToString(),
-                description: "Created category quick button: " + category.Name,
+                details: "Created category quick button: " + category.Name,
                 newValues: newData
             );
 
@@ -160,10 +160,10 @@ namespace JalneVik.Application.Services
                 try
                 {
                     await _auditService.LogAsync(
-                        AuditActionType.RecordCreated,
+                        AuditActionType.Create,
                         nameof(QuickButton),
                         "BATCH",
-                        description: $"Created {createdButtons.Count} quick buttons in batch");
+                        details: $"Created {createdButtons.Count} quick buttons in batch");
                 }
                 catch (Exception auditEx)
                 {
@@ -190,10 +190,10 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             await _auditService.LogAsync(
-                AuditActionType.RecordUpdated, 
+                AuditActionType.Update, 
                 nameof(QuickButton), 
                 button.Id.ToString(),
-                description: _localizer.Get("QuickButton_Legacy_223"),
+                details: _localizer.Get("QuickButton_Legacy_223"),
                 oldValues: oldValues,
                 newValues: newValues
             );
@@ -211,10 +211,10 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             await _auditService.LogAsync(
-                AuditActionType.RecordDeleted, 
+                AuditActionType.Delete, 
                 nameof(QuickButton), 
                 id.ToString(),
-                description: _localizer.Get("QuickButton_Legacy_224")
+                details: _localizer.Get("QuickButton_Legacy_224")
             );
 
             return true;
@@ -234,10 +234,10 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             await _auditService.LogAsync(
-                AuditActionType.RecordUpdated, 
+                AuditActionType.Update, 
                 nameof(QuickButton), 
                 "BATCH",
-                description: _localizer.Get("QuickButton_Legacy_225")
+                details: _localizer.Get("QuickButton_Legacy_225")
             );
         }
     }
