@@ -1,0 +1,28 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Application;
+
+[Collection(DataFolderCollection.Name)]
+public class QuickButtonsAndNotesTests
+{
+    [Fact]
+    public async Task A_quick_button_and_an_item_note_are_saved_and_listed()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var buttons = scope.ServiceProvider.GetRequiredService<IQuickButtonService>();
+        var notes = scope.ServiceProvider.GetRequiredService<IItemNoteService>();
+
+        await buttons.CreateAsync(new QuickButton { Name = "Tea", Label = "Tea", RetailPrice = 1.5m });
+        var second = await buttons.CreateAsync(new QuickButton { Name = "Coffee", Label = "Coffee" });
+        await notes.CreateAsync(new ItemNote { Text = "No sugar", Price = 0.25m });
+
+        Assert.Equal(new[] { "Tea", "Coffee" }, (await buttons.GetAllAsync()).Select(b => b.Name));
+        Assert.Equal(2, second.DisplayOrder);
+        Assert.Equal("No sugar", Assert.Single(await notes.GetAllAsync()).Text);
+    }
+}
