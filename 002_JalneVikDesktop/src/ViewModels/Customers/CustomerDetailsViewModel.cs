@@ -1,13 +1,11 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Interfaces.Invoices;
-using JalneVik.Application.Interfaces.Payments;
+using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
-using JalneVik.Desktop.ViewModels.Sales;
-using JalneVik.Infrastructure.Services;
+using JalneVik.Desktop.Services;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -17,13 +15,14 @@ namespace JalneVik.Desktop.ViewModels.Customers;
 public partial class CustomerDetailsViewModel(
     Customer customer,
     Func<Task> closeAction,
-    IPaymentService? paymentService = null,
+    IDebtService? paymentService = null,
     int cashierId = 0,
-    ILoggingService? logger = null,
-    Func<IRecordPaymentViewModel>? recordPaymentViewModelFactory = null,
+    Serilog.ILogger? logger = null,
     bool isCreditProcessor = false,
     IInvoiceService? invoiceService = null,
-    Func<Task>? onRefreshCustomersList = null)
+    Func<Task>? onRefreshCustomersList = null,
+    ICustomerService? customerService = null,
+    int? cashDrawerSessionId = null)
     : ViewModelBase
 {
     /// <summary>
@@ -31,17 +30,12 @@ public partial class CustomerDetailsViewModel(
     /// payment, payout, history and void actions do nothing.
     /// </summary>
     private readonly Func<Task> _closeAction = closeAction;
-    private readonly IPaymentService? _paymentService = paymentService;
+    private readonly IDebtService? _paymentService = paymentService;
+    private readonly ICustomerService? _customerService = customerService;
     private readonly IInvoiceService? _invoiceService = invoiceService;
     private readonly int _cashierId = cashierId;
-    private readonly ILoggingService? _logger = logger;
-    private readonly Func<IRecordPaymentViewModel>? _recordPaymentViewModelFactory = recordPaymentViewModelFactory;
+    private readonly Serilog.ILogger? _logger = logger;
     private readonly Func<Task>? _onRefreshCustomersList = onRefreshCustomersList;
-
-    /// <summary>
-    /// Static, so one debounce window is shared by every details window, not kept per customer.
-    /// </summary>
-    private static readonly ImportantLogDebounceService _logDebounce = new();
 
     #region Properties
 
@@ -49,10 +43,10 @@ public partial class CustomerDetailsViewModel(
     private Customer _customer = customer;
 
     [ObservableProperty]
-    private decimal _totalPurchases = customer.TotalPurchases;
+    private decimal _totalPurchases;
 
     [ObservableProperty]
-    private decimal _expectedProfit = customer.ExpectedProfit;
+    private decimal _expectedProfit;
 
     /// <summary>
     /// Profit visibility is fixed at construction and never changes afterwards.
@@ -98,6 +92,17 @@ public partial class CustomerDetailsViewModel(
 
     [ObservableProperty]
     private bool _hasCredit;
+
+    [ObservableProperty]
+    private string? _dialogTitle;
+
+    /// <summary>The service's message when a payment, debt or void is refused.</summary>
+    [ObservableProperty]
+    private string? _errorMessage;
+
+    /// <summary>Loyalty progress shown on the card, e.g. "3 / 5".</summary>
+    [ObservableProperty]
+    private string? _loyaltyStatus;
     #endregion
 
     [RelayCommand]
@@ -133,7 +138,7 @@ public partial class CustomerDetailsViewModel(
         if (_invoiceService is null)
             return;
 
-        var invoice = await _invoiceService.GetInvoiceWithItemsAsync(item.InvoiceId.Value);
+        var invoice = await _invoiceService.GetByIdAsync(item.InvoiceId.Value);
         // If the invoice is not found, any details panel already open is closed rather than left
         // showing a stale invoice.
         if (invoice is null)
@@ -148,71 +153,77 @@ public partial class CustomerDetailsViewModel(
     }
 
     [RelayCommand]
-    private Task OpenPaymentDialogAsync()
+    private async Task OpenPaymentDialogAsync()
     {
-        if (_paymentService is null || _recordPaymentViewModelFactory is null)
-            return Task.CompletedTask;
+        if (_paymentService is null)
+            return;
 
-        // The factory must return a RecordPaymentViewModel; any other implementation throws
-        // InvalidCastException here.
-        PaymentViewModel = (RecordPaymentViewModel)_recordPaymentViewModelFactory();
-        PaymentViewModel.Initialize(Customer.Id, _cashierId);
+        var openInvoices = _invoiceService is null ? [] : await _invoiceService.GetUnpaidByCustomerIdAsync(Customer.Id);
 
-        PaymentViewModel.PaymentRecorded += (_, _) =>
+        PaymentViewModel = new RecordPaymentViewModel(Customer.TotalDebt, async (amount, notes, method, affectsDrawer, invoiceIds) =>
         {
-            // The remaining debt is read through the property, so this must run before the
-            // property is cleared below.
-            Customer!.TotalDebt = PaymentViewModel.RemainingDebtAfterPayment;
+            ErrorMessage = null;
+            try
+            {
+                await _paymentService.RecordPaymentAsync(Customer.Id, amount, notes ?? string.Empty, _cashierId, method, affectsDrawer, invoiceIds);
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+                return;
+            }
+
+            Customer!.TotalDebt = await _paymentService.GetCurrentBalanceAsync(Customer.Id);
 
             // The totals are zeroed until the reload below brings in fresh stats.
             TotalPurchases = 0;
             ExpectedProfit = 0;
 
-            _ = LoadDebtHistoryAsync();
+            await LoadDebtHistoryAsync();
 
             IsPaymentDialogOpen = false;
             PaymentViewModel = null;
 
             _ = _onRefreshCustomersList?.Invoke();
-        };
-
-        PaymentViewModel.Closed += (_, _) =>
+        },
+        () =>
         {
             IsPaymentDialogOpen = false;
             PaymentViewModel = null;
-        };
+        });
+        PaymentViewModel.SetOpenInvoices(openInvoices.OrderBy(i => i.Date).Select(i => new OpenInvoiceChoice
+        {
+            InvoiceId = i.Id,
+            InvoiceNumber = i.InvoiceNumber,
+            Date = i.Date,
+            Total = i.Total,
+            Remaining = i.Total - i.PaidAmount
+        }));
 
         IsPaymentDialogOpen = true;
-        return Task.CompletedTask;
     }
 
     [RelayCommand]
     private async Task PayOutCreditAsync()
     {
-        if (_paymentService is null || _recordPaymentViewModelFactory is null)
+        if (_paymentService is null)
             return;
         // Credit exists only while TotalDebt is negative. For example, TotalDebt -25 pays out 25
         // in cash.
         if (!HasCredit || Customer!.TotalDebt >= 0)
             return;
 
-        var dto = new RecordPaymentDto
+        ErrorMessage = null;
+        try
         {
-            CustomerId = Customer.Id,
-            Amount = Math.Abs(Customer.TotalDebt),
-            PaymentMethod = PaymentMethod.Cash,
-            Notes = "Cash payout"
-        };
-
-        var createdBy = _cashierId > 0
-            ? $"{TranslationService.Translate("Processed_By")}: {_cashierId}"
-            : "System";
-
-        var result = await _paymentService.RecordPaymentAsync(dto, createdBy);
-
-        // On failure the balance is left as it was.
-        if (!result.IsSuccess)
+            await _paymentService.PayOutCreditAsync(Customer.Id, Math.Abs(Customer.TotalDebt), cashDrawerSessionId);
+        }
+        catch (Exception ex)
+        {
+            // On failure the balance is left as it was.
+            ErrorMessage = ex.Message;
             return;
+        }
 
         // Only the local balance is reset here; the history is not reloaded.
         Customer.TotalDebt = 0;
@@ -221,31 +232,37 @@ public partial class CustomerDetailsViewModel(
     [RelayCommand]
     private void OpenManualDebtDialog()
     {
-        ManualDebtViewModel = new AddManualDebtViewModel();
-
-        ManualDebtViewModel.SetContext(Customer.Id,
-            customerName => DialogTitle = string.Format(
-                TranslationService.Translate("Manual_Add_Debt_for"), customerName));
-
-        ManualDebtViewModel.DebtAdded += (_, _) =>
+        if (_paymentService is null)
+            return;
+        DialogTitle = string.Format((App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService)?.Get("Manual_Add_Debt_for") ?? "Manual_Add_Debt_for", Customer.Name);
+        ManualDebtViewModel = new AddManualDebtViewModel(async (amount, reason) =>
         {
-            // NewTotalDebt is read before ManualDebtViewModel is set to null below.
-            Customer.TotalDebt = ManualDebtViewModel.NewTotalDebt;
+            ErrorMessage = null;
+            try
+            {
+                await _paymentService!.AddManualDebtAsync(Customer.Id, amount, reason, _cashierId);
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+                return;
+            }
+
+            Customer.TotalDebt = await _paymentService.GetCurrentBalanceAsync(Customer.Id);
             TotalPurchases = 0;
             ExpectedProfit = 0;
-            _ = LoadDebtHistoryAsync();
+            await LoadDebtHistoryAsync();
 
             IsManualDebtDialogOpen = false;
             ManualDebtViewModel = null;
 
             _ = _onRefreshCustomersList?.Invoke();
-        };
-
-        ManualDebtViewModel.Closed += (_, _) =>
+        },
+        () =>
         {
             IsManualDebtDialogOpen = false;
             ManualDebtViewModel = null;
-        };
+        });
 
         IsManualDebtDialogOpen = true;
     }
@@ -261,11 +278,7 @@ public partial class CustomerDetailsViewModel(
         }
         catch (Exception ex)
         {
-            _ = LogImportantAsync(
-                LogLevelEnum.Error,
-                $"CustomerDetailsViewModel: Close failed for CustomerId={Customer!.Id}. Error: {ex.Message}",
-                nameof(Close),
-                key: $"close_details_{Customer.Id}");
+            _logger?.Error(ex, "CustomerDetailsViewModel: Close failed for CustomerId={CustomerId}", Customer!.Id);
         }
     }
 
@@ -284,9 +297,8 @@ public partial class CustomerDetailsViewModel(
             DebtHistory.Add(item);
         DebtHistoryCount = DebtHistory.Count;
 
-        var stats = await _paymentService.GetCustomerHistoryStatsAsync(Customer.Id);
-        TotalPurchases = stats.TotalPurchases;
-        ExpectedProfit = stats.ExpectedProfit;
+        if (_customerService is not null)
+            TotalPurchases = await _customerService.GetTotalPurchasesAsync(Customer.Id);
 
         // Use the summed amounts from history items instead of Customer.TotalDebt,
         // which may not reflect the actual balance (includes manual debits without payments).
@@ -315,8 +327,17 @@ public partial class CustomerDetailsViewModel(
         if (item is null || item.Date == default || _paymentService is null)
             return;
 
-        await _paymentService.ClearDebtHistoryItemAsync(
-            Customer!.Id, item.Date, item.SettlementType, item.PaymentMethod);
+        if (_customerService is null)
+            return;
+        ErrorMessage = null;
+        try
+        {
+            await _customerService.VoidPaymentAsync(item.Id, _cashierId, item.Reference, cashDrawerSessionId);
+        }
+        catch (Exception ex)
+        {
+            ErrorMessage = ex.Message;
+        }
 
         _ = LoadDebtHistoryAsync();
         _ = _onRefreshCustomersList?.Invoke();
@@ -328,27 +349,18 @@ public partial class CustomerDetailsViewModel(
         if (item is null || item.Date == default || _paymentService is null)
             return;
 
-        // Manual debts are cleared by the "manual_debit" type, with no payment method.
-        await _paymentService.ClearDebtHistoryItemAsync(
-            Customer!.Id, item.Date, "manual_debit");
+        ErrorMessage = null;
+        try
+        {
+            await _paymentService.VoidManualDebtAsync(item.Id, item.Reference, _cashierId);
+        }
+        catch (Exception ex)
+        {
+            ErrorMessage = ex.Message;
+        }
 
         _ = LoadDebtHistoryAsync();
         _ = _onRefreshCustomersList?.Invoke();
     }
 
-    /// <summary>
-    /// Logs an important, reportable event via <see cref="ILoggingService"/> with full
-    /// stack-trace reporting. Debounced so the same log event
-    /// produces at most one report per 20-second window.
-    /// </summary>
-    private Task LogImportantAsync(
-        LogLevelEnum level,
-        string message,
-        string callerContext,
-        int? entityId = null,
-        string? entityType = null,
-        string? key = null)
-    {
-        return _logDebounce.LogImportantAsync(_logger, level, message, callerContext, entityId, entityType, key);
-    }
 }

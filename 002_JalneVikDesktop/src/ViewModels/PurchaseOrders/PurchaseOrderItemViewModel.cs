@@ -262,8 +262,8 @@ namespace JalneVik.Desktop.ViewModels.PurchaseOrders
                         if (current != null && !activeOpts.Any(s => s.Id == current.Id))
                             activeOpts.Add(current);
 
-                        var pick = new SizePickViewModel(grp.Name, activeOpts, showClear: true,
-                            onSelectionChanged: RefreshSelection);
+                        var pick = new SizePickViewModel(grp.Name, activeOpts, isEditable: true,
+                            changed: RefreshSelection);
                         _sizePicks.Add(pick);
 
                         // Auto-select the matching size in this group so

@@ -1,0 +1,136 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using JalneVik.Application.DTOs;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+
+namespace JalneVik.Desktop.ViewModels.CashDrawer;
+
+/// <summary>
+/// The cash drawer screen: the current user's shift (open, manual entries, close) and the
+/// history of shifts, whose details open from the list.
+/// </summary>
+public partial class CashDrawerViewModel : ViewModelBase
+{
+    private readonly ICashDrawerService _cashDrawerService;
+    private readonly IAuthService _authService;
+
+    [ObservableProperty]
+    private CashDrawerSession? _currentSession;
+
+    [ObservableProperty]
+    private CashDrawerSessionSummaryDto? _currentSummary;
+
+    [ObservableProperty]
+    private decimal _openingBalance;
+
+    [ObservableProperty]
+    private decimal _actualBalance;
+
+    [ObservableProperty]
+    private decimal _transactionAmount;
+
+    [ObservableProperty]
+    private string _transactionReason = string.Empty;
+
+    [ObservableProperty]
+    private CashDrawerTransactionType _transactionType = CashDrawerTransactionType.ManualIn;
+
+    [ObservableProperty]
+    private string? _notes;
+
+    [ObservableProperty]
+    private string? _errorMessage;
+
+    [ObservableProperty]
+    private CashDrawerSessionDetailsDto? _selectedSessionDetails;
+
+    [ObservableProperty]
+    private bool _isSessionDetailsOpen;
+
+    public ObservableCollection<CashDrawerSession> Sessions { get; } = new();
+    public ObservableCollection<CashDrawerTransaction> Transactions { get; } = new();
+    public CashDrawerTransactionType[] ManualTransactionTypes { get; } =
+        [CashDrawerTransactionType.ManualIn, CashDrawerTransactionType.ManualOut];
+
+    public bool HasOpenSession => CurrentSession != null;
+
+    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService)
+    {
+        _cashDrawerService = cashDrawerService;
+        _authService = authService;
+    }
+
+    partial void OnCurrentSessionChanged(CashDrawerSession? value) => OnPropertyChanged(nameof(HasOpenSession));
+
+    private int UserId => _authService.CurrentUser?.Id ?? 0;
+
+    public void OnActivated() => _ = LoadAsync();
+
+    public void OnDeactivated() => IsSessionDetailsOpen = false;
+
+    public async Task LoadAsync()
+    {
+        CurrentSession = await _cashDrawerService.GetCurrentSessionAsync(UserId);
+        CurrentSummary = CurrentSession == null ? null : await _cashDrawerService.GetSessionSummaryAsync(CurrentSession.Id);
+        ActualBalance = CurrentSummary?.ExpectedBalance ?? 0m;
+
+        Transactions.Clear();
+        if (CurrentSession != null)
+        {
+            var details = await _cashDrawerService.GetSessionDetailsAsync(CurrentSession.Id);
+            foreach (var t in details?.Transactions ?? []) Transactions.Add(t);
+        }
+
+        Sessions.Clear();
+        foreach (var s in await _cashDrawerService.GetSessionHistoryAsync(UserId)) Sessions.Add(s);
+    }
+
+    private async Task RunAsync(Func<Task> action)
+    {
+        ErrorMessage = null;
+        try
+        {
+            await action();
+            await LoadAsync();
+        }
+        catch (Exception ex)
+        {
+            ErrorMessage = ex.Message;
+        }
+    }
+
+    [RelayCommand]
+    private Task OpenShiftAsync() => RunAsync(() => _cashDrawerService.StartSessionAsync(OpeningBalance, UserId, Notes));
+
+    [RelayCommand]
+    private Task AddTransactionAsync() => RunAsync(async () =>
+    {
+        if (CurrentSession == null) return;
+        await _cashDrawerService.RecordTransactionAsync(CurrentSession.Id, TransactionAmount, TransactionType, TransactionReason);
+        TransactionAmount = 0;
+        TransactionReason = string.Empty;
+    });
+
+    [RelayCommand]
+    private Task CloseShiftAsync() => RunAsync(async () =>
+    {
+        if (CurrentSession == null) return;
+        var sessionId = CurrentSession.Id;
+        await _cashDrawerService.EndSessionAsync(sessionId, ActualBalance, Notes);
+        SelectedSessionDetails = await _cashDrawerService.GetSessionDetailsAsync(sessionId);
+        IsSessionDetailsOpen = SelectedSessionDetails != null;
+    });
+
+    [RelayCommand]
+    private async Task ViewSessionDetailsAsync(CashDrawerSession? session)
+    {
+        if (session == null) return;
+        SelectedSessionDetails = await _cashDrawerService.GetSessionDetailsAsync(session.Id);
+        IsSessionDetailsOpen = SelectedSessionDetails != null;
+    }
+
+    [RelayCommand]
+    private void CloseSessionDetails() => IsSessionDetailsOpen = false;
+}

@@ -1,0 +1,97 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+
+namespace JalneVik.Desktop.ViewModels.Customers;
+
+/// <summary>
+/// The customer list: read a page at a time with a search, and the details of the chosen
+/// customer (debt history, payments, manual debts) over the list.
+/// </summary>
+public partial class CustomersViewModel : ViewModelBase
+{
+    private const int PageSize = 30;
+    private readonly ICustomerService _customerService;
+    private readonly IDebtService _debtService;
+    private readonly IInvoiceService _invoiceService;
+    private readonly ICashDrawerService _cashDrawerService;
+    private readonly IAuthService _authService;
+    private readonly ILoyaltyService? _loyaltyService;
+    private int _page;
+    private int _totalCount;
+
+    public ObservableCollection<Customer> Customers { get; } = new();
+
+    [ObservableProperty]
+    private string? _searchText;
+
+    [ObservableProperty]
+    private CustomerDetailsViewModel? _detailsViewModel;
+
+    [ObservableProperty]
+    private bool _isDetailsOpen;
+
+    public CustomersViewModel(ICustomerService customerService, IDebtService debtService, IInvoiceService invoiceService,
+        ICashDrawerService cashDrawerService, IAuthService authService, ILoyaltyService? loyaltyService = null)
+    {
+        _customerService = customerService;
+        _debtService = debtService;
+        _invoiceService = invoiceService;
+        _cashDrawerService = cashDrawerService;
+        _authService = authService;
+        _loyaltyService = loyaltyService;
+    }
+
+    public Task InitializeAsync() => ReloadAsync();
+
+    partial void OnSearchTextChanged(string? value) => _ = ReloadAsync();
+
+    [RelayCommand]
+    private async Task ReloadAsync()
+    {
+        _page = 0;
+        _totalCount = 0;
+        Customers.Clear();
+        await LoadNextPageAsync();
+    }
+
+    private bool CanLoadNextPage() => _page == 0 || Customers.Count < _totalCount;
+
+    [RelayCommand(CanExecute = nameof(CanLoadNextPage))]
+    private async Task LoadNextPageAsync()
+    {
+        var (items, total) = await _customerService.GetPagedCustomersAsync(SearchText, null, null, null, _page + 1, PageSize);
+        _page++;
+        _totalCount = total;
+        foreach (var c in items) Customers.Add(c);
+        LoadNextPageCommand.NotifyCanExecuteChanged();
+    }
+
+    [RelayCommand]
+    private async Task OpenDetailsAsync(Customer? customer)
+    {
+        if (customer == null) return;
+        var userId = _authService.CurrentUser?.Id ?? 0;
+        var session = await _cashDrawerService.GetCurrentSessionAsync(userId);
+        DetailsViewModel = new CustomerDetailsViewModel(
+            customer,
+            () => { IsDetailsOpen = false; DetailsViewModel = null; return Task.CompletedTask; },
+            _debtService,
+            userId,
+            Serilog.Log.Logger,
+            _authService.CurrentUser?.IsAdmin == true,
+            _invoiceService,
+            ReloadAsync,
+            _customerService,
+            session?.Id);
+        if (_loyaltyService != null)
+        {
+            var (current, required) = await _loyaltyService.GetLoyaltyStatusAsync(customer.Id);
+            DetailsViewModel.LoyaltyStatus = $"{current} / {required}";
+        }
+        await DetailsViewModel.LoadDebtHistoryAsync();
+        IsDetailsOpen = true;
+    }
+}
