@@ -104,10 +104,9 @@ public partial class InvoiceItemViewModel : ObservableObject
     public bool IsReadOnly => SentQuantity > 0 && SentQuantity >= Quantity;
 
     /// <summary>
-    /// What identifies the line on a station ticket: product, variant, notes and order type.
+    /// What identifies the line on a station ticket (TicketLine.Key): product, trimmed note and order type.
     /// </summary>
-    public string StationSignature =>
-        string.Join("|", ProductId, ProductVariantId, ProductUnitId, Notes?.Trim() ?? string.Empty, OrderType ?? string.Empty);
+    public string StationSignature => $"{ProductId}|{Notes?.Trim() ?? string.Empty}|{OrderType ?? string.Empty}";
 
     public string QuantityText => Quantity.ToString("0.###", CultureInfo.InvariantCulture);
     public string UnitPriceText => UnitPrice.ToString("0.00", CultureInfo.InvariantCulture);

@@ -85,11 +85,11 @@ namespace JalneVik.Desktop.ViewModels.POS
             SelectedTableId = table.Id;
             SelectedTableName = table.Name;
             IsTablePickerOpen = false;
-            _notificationService.ShowToast(
-                Loc(Str.Common_Information),
+            _dialogService.ShowToast(
+                L(Str.Common_Information),
                 previousName != null
-                    ? string.Format(Loc(Str.Pos_TableSwitched), previousName, table.Name)
-                    : string.Format(Loc(Str.Pos_TableSelected), table.Name),
+                    ? string.Format(L(Str.Pos_TableSwitched), previousName, table.Name)
+                    : string.Format(L(Str.Pos_TableSelected), table.Name),
                 NotificationType.Success);
             WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
         }
@@ -125,9 +125,9 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             if (match == null)
             {
-                _notificationService.ShowToast(
-                    Loc(Str.Common_Information),
-                    string.Format(Loc(Str.Pos_TableNumberNotFound), tableNumber),
+                _dialogService.ShowToast(
+                    L(Str.Common_Information),
+                    string.Format(L(Str.Pos_TableNumberNotFound), tableNumber),
                     NotificationType.Warning);
                 return;
             }
@@ -165,14 +165,14 @@ namespace JalneVik.Desktop.ViewModels.POS
                     return true;
                 }
 
-                var choice = await _notificationService.ShowChoiceAsync(
-                    Loc(Str.Pos_UnsentChangesTitle),
-                    Loc(Str.Pos_UnsentChangesMessage),
+                var choice = await _dialogService.ShowChoiceAsync(
+                    L(Str.Pos_UnsentChangesTitle),
+                    L(Str.Pos_UnsentChangesMessage),
                     new[]
                     {
-                        Loc(Str.Pos_UnsentChangesSend),
-                        Loc(Str.Pos_UnsentChangesDiscard),
-                        Loc(Str.Pos_UnsentChangesCancel)
+                        L(Str.Pos_UnsentChangesSend),
+                        L(Str.Pos_UnsentChangesDiscard),
+                        L(Str.Pos_UnsentChangesCancel)
                     });
                 if (choice == 0)
                 {
@@ -227,9 +227,9 @@ namespace JalneVik.Desktop.ViewModels.POS
         /// </summary>
         private async Task ResumeSuspendedInvoiceAsync(SuspendedInvoice invoice)
         {
-            var confirm = await _notificationService.ShowConfirmationAsync(
-                Loc(Str.Common_Confirm),
-                Loc(Str.Pos_ResumeConfirm));
+            var confirm = await _dialogService.ShowConfirmationAsync(
+                L(Str.Common_Confirm),
+                L(Str.Pos_ResumeConfirm));
 
             if (!confirm)
                 return;
@@ -244,11 +244,11 @@ namespace JalneVik.Desktop.ViewModels.POS
         {
             try
             {
-                await _suspendedInvoiceService.DeleteSuspendedInvoiceAsync(invoice.Id);
+                await _invoiceService.DeleteSuspendedInvoiceAsync(invoice.Id);
             }
             catch (Exception ex)
             {
-                _notificationService.ShowToast(Loc(Str.Common_Error), _errorMapper.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L(Str.Common_Error), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                 return;
             }
 

@@ -145,7 +145,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
             catch (Exception ex)
             {
-                _dialogService.ShowToast(L("PosError"), _globalExceptionHandler.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L("PosError"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                 WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
             }
         }
@@ -202,7 +202,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 catch (Exception ex)
                 {
                     // A failed stock check leaves the quantity unchanged.
-                    _dialogService.ShowToast(L("PosStockCheckError"), _globalExceptionHandler.GetFriendlyMessage(ex), NotificationType.Error);
+                    _dialogService.ShowToast(L("PosStockCheckError"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                     return;
                 }
             }

@@ -38,12 +38,12 @@ namespace JalneVik.Desktop.ViewModels.POS
         {
             try
             {
-                var storedName = await _configService.GetSettingAsync(AppSettingsKeys.PrinterStoreName);
+                var storedName = await _settingsService.GetSettingAsync(AppSettingsKeys.PrinterStoreName);
                 StoreName = !string.IsNullOrWhiteSpace(storedName)
                     ? storedName
                     : LocalizationService.Instance.Get(AppSettingsKeys.StoreName);
 
-                var logoPath = await _configService.GetSettingAsync(AppSettingsKeys.PrinterLogoPath);
+                var logoPath = await _settingsService.GetSettingAsync(AppSettingsKeys.PrinterLogoPath);
                 // A missing file leaves the current logo as it is, but a file that cannot be read
                 // clears it.
                 if (!string.IsNullOrWhiteSpace(logoPath) && File.Exists(logoPath))
@@ -122,7 +122,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
             catch (Exception ex)
             {
-                _notificationService.ShowToast(LocalizationService.Instance.Get("S.pos.ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(LocalizationService.Instance.Get("S.pos.ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
             }
         }
 
@@ -214,13 +214,13 @@ namespace JalneVik.Desktop.ViewModels.POS
                     PosGridDiagnostics.Write(LocalizationService.Instance.GetFormatted("S.pos.GridReadyDiag", new object?[] { gridReadyAt, diagnostics.ElapsedMilliseconds }));
                 }, Avalonia.Threading.DispatcherPriority.Background);
 
-                var rounding = await _configService.GetSettingAsync<bool>(AppSettingsKeys.RoundToNearest5, false);
+                var rounding = await _settingsService.GetSettingAsync<bool>(AppSettingsKeys.RoundToNearest5, false);
                 _isRoundingEnabled = rounding;
                 App.IsRoundingEnabled = _isRoundingEnabled;
                 // The step is always 5; the setting only turns rounding on or off.
                 _roundingStep = 5m;
 
-                var cashPaymentAccount = await _configService.GetSettingAsync(AppSettingsKeys.CashPaymentAccount);
+                var cashPaymentAccount = await _settingsService.GetSettingAsync(AppSettingsKeys.CashPaymentAccount);
                 // Only the spellings listed here map to Cash or Card. Any other value, including a
                 // missing setting, becomes Credit.
                 _cashPaymentAccount = cashPaymentAccount == "Cash" || cashPaymentAccount == "cash" || cashPaymentAccount == "CASH"
@@ -231,7 +231,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
                 // The default payment type is mapped the same way, so an unknown or missing value
                 // also becomes Credit.
-                var paymentTypeValue = await _configService.GetSettingAsync(AppSettingsKeys.DefaultPaymentTypeId);
+                var paymentTypeValue = await _settingsService.GetSettingAsync(AppSettingsKeys.DefaultPaymentTypeId);
                 _defaultPaymentType = paymentTypeValue == "Cash" || paymentTypeValue == "cash" || paymentTypeValue == "CASH"
                     ? "Cash"
                     : paymentTypeValue == "Card" || paymentTypeValue == "card"

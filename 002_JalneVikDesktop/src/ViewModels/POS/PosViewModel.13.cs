@@ -18,9 +18,9 @@ public partial class PosViewModel : ViewModelBase
     {
         try
         {
-            var a4PrinterName = await settingsService.GetSettingAsync(SettingKeys.A4PrinterName);
-            var receiptPrinterName = await settingsService.GetSettingAsync(SettingKeys.ReceiptPrinterName);
-            var isNetworkReceiptConfigured = await PrinterConfigurationHelper.IsReceiptPrinterNetworkConfiguredAsync(settingsService);
+            var a4PrinterName = await _settingsService.GetSettingAsync(SettingKeys.A4PrinterName);
+            var receiptPrinterName = await _settingsService.GetSettingAsync(SettingKeys.ReceiptPrinterName);
+            var isNetworkReceiptConfigured = await PrinterConfigurationHelper.IsReceiptPrinterNetworkConfiguredAsync(_settingsService);
             // Printer enumeration runs on a thread-pool thread so the screen stays responsive
             // while it loads.
             var installedPrinters = await Task.Run(() => GetInstalledPrinterNames());
@@ -34,11 +34,11 @@ public partial class PosViewModel : ViewModelBase
                 || !string.IsNullOrEmpty(receiptPrinterName) && installedPrinters.Contains(receiptPrinterName);
             WeightUnitLabel = ResolveWeightUnit();
 
-            IsGrandTotalDark = await preferencesService.GetPreferenceAsync(IsGrandTotalDarkPreferenceKey, true);
+            IsGrandTotalDark = await _preferencesService.GetPreferenceAsync(IsGrandTotalDarkPreferenceKey, true);
             PosDividerWidth = Services.PosDividerSettings.ParseOrDefault(
-                await preferencesService.GetPreferenceAsync(PosDividerWidthPreferenceKey));
+                await _preferencesService.GetPreferenceAsync(PosDividerWidthPreferenceKey));
 
-            var wholesaleLicensed = await settingsService.GetSettingAsync<bool>(SettingKeys.LicenseIncludesWholesale, false);
+            var wholesaleLicensed = await _settingsService.GetSettingAsync<bool>(SettingKeys.LicenseIncludesWholesale, false);
             // Wholesale becomes the default only when the business feature and the license both
             // allow it.
             defaultSaleMode = BusinessFeatures.Instance.UsesWholesale & wholesaleLicensed ? PriceType.Wholesale : PriceType.Retail;
@@ -48,7 +48,7 @@ public partial class PosViewModel : ViewModelBase
                 SaleMode = defaultSaleMode;
             }
 
-            var isUiFeedbackEnabled = await settingsService.GetSettingAsync<bool>(SettingKeys.UiFeedbackEnabled, false);
+            var isUiFeedbackEnabled = await _settingsService.GetSettingAsync<bool>(SettingKeys.UiFeedbackEnabled, false);
             ApplyUiFeedbackSetting(isUiFeedbackEnabled);
         }
         catch (Exception ex)

@@ -25,7 +25,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             if (!InvoiceItems.Any())
             {
-                _toastService.ShowToast(L("ProformaNotWaitingCustomer"), L("ProformaCannotSaveMessage"), NotificationType.Warning);
+                _dialogService.ShowToast(L("ProformaNotWaitingCustomer"), L("ProformaCannotSaveMessage"), NotificationType.Warning);
                 return;
             }
 
@@ -91,16 +91,16 @@ namespace JalneVik.Desktop.ViewModels.POS
                 if (IsA4PrinterConfigured)
                 {
                     await _invoiceService.PrintA4InvoiceAsync(invoice, true);
-                    _toastService.ShowToast(L("InvoiceSavedTitle"), L("InvoiceSavedMessage"), NotificationType.Success);
+                    _dialogService.ShowToast(L("InvoiceSavedTitle"), L("InvoiceSavedMessage"), NotificationType.Success);
                 }
                 else
                 {
                     // The default file name uses the PDF print language, which may differ from the
                     // UI language.
-                    var lang = await PrintLanguages.ResolveAsync(_settingsService, _localization, PrintTarget.Pdf);
+                    var lang = await PrintLanguages.ResolveAsync(_settingsService, _localizationService, PrintTarget.Pdf);
 
-                    var defaultFileName = $"{_localization.Get("ExportArchiveTitle", lang)}-{invoice.InvoiceNumber}-{invoice.Date:dd-MM-yyyy}.pdf";
-                    var filePath = await _toastService.SaveFilePickerAsync(
+                    var defaultFileName = $"{_localizationService.Get("ExportArchiveTitle", lang)}-{invoice.InvoiceNumber}-{invoice.Date:dd-MM-yyyy}.pdf";
+                    var filePath = await _dialogService.SaveFilePickerAsync(
                         L("ExportArchiveSaveTitle"),
                         defaultFileName,
                         new[] { ".pdf" });
@@ -110,7 +110,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     if (!string.IsNullOrEmpty(filePath))
                     {
                         await _invoiceService.ExportA4InvoiceToPdfAsync(invoice, filePath, true);
-                        _toastService.ShowToast(L("InvoiceSavedTitle"), L("InvoiceSavedMessage"), NotificationType.Success);
+                        _dialogService.ShowToast(L("InvoiceSavedTitle"), L("InvoiceSavedMessage"), NotificationType.Success);
                     }
                 }
             }
@@ -119,7 +119,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 // Errors are logged and shown rather than rethrown, because the command has no
                 // caller to handle them.
                 Serilog.Log.Error(ex, "Failed to save invoice");
-                _toastService.ShowToast(L("ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L("ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
             }
         }
 
@@ -283,7 +283,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, "Failed to load rounding settings");
-                _toastService.ShowToast(L("ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L("ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
             }
         }
     }

@@ -17,7 +17,6 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Desktop.Helpers;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.ViewModels.Barcode;
 
 namespace JalneVik.Desktop.ViewModels.POS;
 
@@ -28,7 +27,7 @@ public partial class PosViewModel : ViewModelBase
             if (newActiveItem != null)
             {
                 // Sauvegarde l'item en staging
-                if (_itemInEditing != null)
+                if (_stagedInvoiceItem != null)
                 {
                     // Only one item is staged at a time, so any item already in editing is saved
                     // before another is taken.
@@ -36,10 +35,10 @@ public partial class PosViewModel : ViewModelBase
                 }
 
                 // Met en staging l'item qu'on va éditer
-                _itemInEditing = newActiveItem;
+                _stagedInvoiceItem = newActiveItem;
                 // Read the index before Remove, because IndexOf returns -1 once the item is out of
                 // the list.
-                _itemInEditingIndex = InvoiceItems.IndexOf(newActiveItem);
+                _stagedInvoiceItemIndex = InvoiceItems.IndexOf(newActiveItem);
                 InvoiceItems.Remove(newActiveItem);
                 UpdateTotals();
                 OnPropertyChanged(nameof(InvoiceItems));
@@ -55,10 +54,10 @@ public partial class PosViewModel : ViewModelBase
                     InvoiceItems.Add(newActiveItem);
                     // On a lookup failure the item goes back at the end of the list, not at its
                     // former index, and staging is cleared.
-                    _itemInEditing = null;
+                    _stagedInvoiceItem = null;
                     UpdateTotals();
                     OnPropertyChanged(nameof(InvoiceItems));
-                    _notificationService.ShowToast(Lf("ErrorTitle"), _friendlyErrorService.GetFriendlyMessage(ex), NotificationType.Error);
+                    _dialogService.ShowToast(L("ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                     return;
                 }
 
@@ -76,20 +75,20 @@ public partial class PosViewModel : ViewModelBase
                     // This is the fallback when the async apply fails. The unit is matched by the
                     // item's unit id and is null if none matches.
                     var u = prod.Units?.FirstOrDefault(u => u.Id == newActiveItem.ProductUnitId);
-                    ApplyProductToStaging(prod, null, u, newActiveItem.PriceType);
+                    StageProduct(prod, null, u, newActiveItem.PriceType);
                 }
 
                 StagedUnitType = newActiveItem.UnitType;
                 UpdateStagedUnitLabel();
                 // Invariant culture keeps '.' as the decimal separator whatever the user's locale
                 // is.
-                StagedQuantityText = newActiveItem.Quantity.ToString(Lf("QuantityFormat"), System.Globalization.CultureInfo.InvariantCulture);
+                StagedQuantityText = newActiveItem.Quantity.ToString(L("QuantityFormat"), System.Globalization.CultureInfo.InvariantCulture);
                 // Only a manually overridden price is carried over. Otherwise the price comes
                 // again from the product.
                 _stagedUnitPriceOverride = newActiveItem.IsPriceOverridden ? newActiveItem.UnitPrice : null;
                 _stagedNotesExtra = newActiveItem.NotesExtra;
                 RefreshStagingUnitOptions();
-                StatusMessage = string.Format(Lf("EditArticleFormat"), newActiveItem.ProductName);
+                StatusMessage = string.Format(L("EditArticleFormat"), newActiveItem.ProductName);
             }
         }
 
@@ -101,7 +100,7 @@ public partial class PosViewModel : ViewModelBase
 
             // The staged item is saved before Last() is read, so the check below sees the list as
             // it stands after saving.
-            if (_itemInEditing != null)
+            if (_stagedInvoiceItem != null)
                 SaveBarcodeToActiveItem();
 
             // N'édite pas "Autre Article" avec sa mémoire libre
@@ -109,8 +108,8 @@ public partial class PosViewModel : ViewModelBase
                 return;
 
             var lastItem = InvoiceItems.Last();
-            _itemInEditing = lastItem;
-            _itemInEditingIndex = InvoiceItems.IndexOf(lastItem);
+            _stagedInvoiceItem = lastItem;
+            _stagedInvoiceItemIndex = InvoiceItems.IndexOf(lastItem);
             InvoiceItems.Remove(lastItem);
             UpdateTotals();
             OnPropertyChanged(nameof(InvoiceItems));
@@ -123,10 +122,10 @@ public partial class PosViewModel : ViewModelBase
             catch (Exception ex)
             {
                 InvoiceItems.Add(lastItem);
-                _itemInEditing = null;
+                _stagedInvoiceItem = null;
                 UpdateTotals();
                 OnPropertyChanged(nameof(InvoiceItems));
-                _notificationService.ShowToast(Lf("ErrorTitle"), _friendlyErrorService.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L("ErrorTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                 return;
             }
 
@@ -139,16 +138,16 @@ public partial class PosViewModel : ViewModelBase
             if (!await ApplyProductToStagingAsync(prod, lastItem))
             {
                 var unit = prod.Units?.FirstOrDefault(x => x.Id == lastItem.ProductUnitId);
-                ApplyProductToStaging(prod, null, unit, lastItem.PriceType);
+                StageProduct(prod, null, unit, lastItem.PriceType);
             }
 
             StagedUnitType = lastItem.UnitType;
             UpdateStagedUnitLabel();
-            StagedQuantityText = lastItem.Quantity.ToString(Lf("QuantityFormat"), System.Globalization.CultureInfo.InvariantCulture);
+            StagedQuantityText = lastItem.Quantity.ToString(L("QuantityFormat"), System.Globalization.CultureInfo.InvariantCulture);
             _stagedUnitPriceOverride = lastItem.IsPriceOverridden ? lastItem.UnitPrice : null;
             _stagedNotesExtra = lastItem.NotesExtra;
             RefreshStagingUnitOptions();
-            StatusMessage = string.Format(Lf("EditLastArticleFormat"), lastItem.ProductName);
+            StatusMessage = string.Format(L("EditLastArticleFormat"), lastItem.ProductName);
         }
 
         private async Task ProcessProductFromQrCode(System.Text.Json.JsonElement data)
@@ -167,8 +166,8 @@ public partial class PosViewModel : ViewModelBase
                 : null;
 
             // Le client est automatiquement attaché à la vente comme informé
-            _customerOnSale = customer != null && customer.IsActive ? customer : null;
-            OnPropertyChanged(nameof(CustomerOnSale));
+            SelectedCustomer = customer != null && customer.IsActive ? customer : null;
+            OnPropertyChanged(nameof(SelectedCustomer));
 
             // A manual discount counts only when the loyaltyEligible flag is present and not true.
             // With no flag, no warning is raised.
@@ -177,15 +176,15 @@ public partial class PosViewModel : ViewModelBase
             bool hasManualDiscount = hasLoyaltyFlag && !loyaltyEligible
                 && (JsonHasNonZeroString(data, "discountAmount") || JsonHasNonZeroString(data, "discountPercentage"));
 
-            if (_customerOnSale != null)
-                await ApplySmartLoyaltyDiscountAsync(_customerOnSale.Id);
+            if (SelectedCustomer != null)
+                await ApplyLoyaltyDiscountAsync(SelectedCustomer.Id);
 
             // An applied loyalty discount takes precedence over a manual one, which is only
             // reported.
             if (IsLoyaltyDiscountApplied)
             {
                 if (hasManualDiscount)
-                    _notificationService.ShowToast(Lf("WarningTitle"), Lf("LoyaltyReplacedManualMessage"), NotificationType.Warning);
+                    _dialogService.ShowToast(L("WarningTitle"), L("LoyaltyReplacedManualMessage"), NotificationType.Warning);
             }
             else if (!loyaltyEligible)
             {
@@ -193,9 +192,9 @@ public partial class PosViewModel : ViewModelBase
                 // eligible code whose loyalty discount was not applied sets neither.
                 UpdateTotals();
                 if (data.TryGetProperty("discountAmount", out var da))
-                    DiscountAmountText = da.GetString() ?? Lf("EmptyPlaceholder");
+                    DiscountAmountText = da.GetString() ?? L("EmptyPlaceholder");
                 if (data.TryGetProperty("discountPercentage", out var dp))
-                    DiscountPercentageText = dp.GetString() ?? Lf("EmptyPlaceholder");
+                    DiscountPercentageText = dp.GetString() ?? L("EmptyPlaceholder");
             }
         }
 
@@ -259,7 +258,7 @@ public partial class PosViewModel : ViewModelBase
             // The permission check comes before any validation.
             if (!CanAddCustomer)
             {
-                _notificationService.ShowToast(Lf("WarningTitle"), Lf("QuickCustomerPermissionDenied"), NotificationType.Error);
+                _dialogService.ShowToast(L("WarningTitle"), L("QuickCustomerPermissionDenied"), NotificationType.Error);
                 return;
             }
 
@@ -267,7 +266,7 @@ public partial class PosViewModel : ViewModelBase
             if (!string.IsNullOrWhiteSpace(QuickCustomerPhone) &&
                 !System.Text.RegularExpressions.Regex.Match(QuickCustomerPhone, JalneVik.Desktop.Helpers.ValidationPatterns.Phone).Success)
             {
-                _notificationService.ShowToast(Lf("WarningTitleShort"), Lf("InvalidPhoneToast"), NotificationType.Warning);
+                _dialogService.ShowToast(L("WarningTitleShort"), L("InvalidPhoneToast"), NotificationType.Warning);
                 return;
             }
 
@@ -301,11 +300,11 @@ public partial class PosViewModel : ViewModelBase
 
                 // The dialog closes only on success. On an error it stays open with its inputs.
                 IsQuickAddCustomerOpen = false;
-                _notificationService.ShowToast(Lf("NewCustomerTitle"), string.Format(Lf("CustomerAttachedFormat"), customer.Name), NotificationType.Success);
+                _dialogService.ShowToast(L("NewCustomerTitle"), string.Format(L("CustomerAttachedFormat"), customer.Name), NotificationType.Success);
             }
             catch (Exception ex)
             {
-                _notificationService.ShowToast(Lf("WarningTitle"), _friendlyErrorService.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L("WarningTitle"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
             }
         }
 

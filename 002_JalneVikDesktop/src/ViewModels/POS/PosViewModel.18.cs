@@ -34,6 +34,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         /// - If product found, automatically add to cart with appropriate mode
         /// - If product not found, offer to search by name
         /// </summary>
+        [RelayCommand]
         private async Task HandleBarcodeInputAsync()
         {
             if (!string.IsNullOrWhiteSpace(BarcodeInput))
@@ -99,7 +100,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     {
                         // The unlimited text search is a fallback. A result is accepted only if
                         // one of its barcodes equals the code exactly.
-                        var products = await _productService.SearchAsync(normalizedBarcodeInput, false, false, false, limit: null);
+                        var products = await _productService.SearchAsync(normalizedBarcodeInput, false, false, false, take: null);
                         product = products.FirstOrDefault(p => p.Barcodes != null && p.Barcodes.Any(b => b.Barcode == normalizedBarcodeInput));
                     }
 
@@ -132,7 +133,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                             {
                                 Log.Warning("Approximate price barcode detected, but approximate price item is not configured");
                                 StatusMessage = L("Pos.ProductNotFound");
-                                _notificationService.ShowToast(L("Common.Warning"), L("Pos.Status.OpenPriceUnavailableMessage"), NotificationType.Error);
+                                _dialogService.ShowToast(L("Common.Warning"), L("Pos.Status.OpenPriceUnavailableMessage"), NotificationType.Error);
                                 return;
                             }
 
@@ -181,7 +182,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                         // not staged over it.
                         if (HasStagedItem)
                         {
-                            await AddToInvoiceAsync();
+                            await AddItemAsync();
 
                             if (HasStagedItem)
                             {
@@ -208,7 +209,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                         if (IsInventoryReportItem(product))
                         {
                             StatusMessage = string.Format(L("Pos.Barcode.InventoryReportBlocked"), product.Name);
-                            _notificationService.ShowToast(
+                            _dialogService.ShowToast(
                                 L("Common.Information"),
                                 StatusMessage,
                                 NotificationType.Warning);
@@ -223,7 +224,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                         StatusMessage = string.Format(L("Pos.Barcode.Staged"), product.Name, modeText);
                         // Found products are committed straight away, so a scan needs no second
                         // confirmation.
-                        await AddToInvoiceAsync();
+                        await AddItemAsync();
                     }
                     else
                     {
@@ -232,7 +233,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                         // Manual entry by name is offered only when the business uses barcodes.
                         // Otherwise the search box regains focus.
                         if (BusinessFeatures.Instance.UsesBarcode
-                            && await _notificationService.ShowConfirmationAsync(
+                            && await _dialogService.ShowConfirmationAsync(
                                 L("Pos.Barcode.ManualEntryTitle"),
                                 string.Format(L("Pos.Barcode.ManualEntryPrompt"), barcodeInput)))
                         {
@@ -249,7 +250,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 {
                     // Any failure is shown as a status message. The finally block still clears the
                     // input and the busy flag.
-                    StatusMessage = _messageFormatter.GetFriendlyMessage(ex);
+                    StatusMessage = _errorHandler.GetFriendlyMessage(ex);
                 }
                 finally
                 {
@@ -286,7 +287,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     searchInput = normalizedInput[..^1];
                 }
 
-                var products = await _productService.SearchAsync(searchInput, false, false, false, limit: 50);
+                var products = await _productService.SearchAsync(searchInput, false, false, false, take: 50);
 
                 // When the text search finds nothing, an exact barcode lookup is tried, so pure
                 // barcodes still show a suggestion.
@@ -321,7 +322,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             catch (Exception ex)
             {
                 Log.Warning(ex, "Search lookup failed for term '{SearchTerm}'", input);
-                var message = _messageFormatter.GetFriendlyMessage(ex);
+                var message = _errorHandler.GetFriendlyMessage(ex);
 
                 // Errors from superseded queries are logged but not shown.
                 if (cancellationToken.IsCancellationRequested || BarcodeInput != input)
@@ -355,7 +356,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
             catch (Exception ex)
             {
-                var message = _messageFormatter.GetFriendlyMessage(ex);
+                var message = _errorHandler.GetFriendlyMessage(ex);
                 // A failed search empties the list rather than keeping results from an earlier
                 // query.
                 CustomerSearchResults.Clear();

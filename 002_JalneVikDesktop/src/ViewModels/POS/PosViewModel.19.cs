@@ -137,7 +137,7 @@ public partial class PosViewModel : ViewModelBase
             {
                 if (notify)
                 {
-                    _notifications.ShowToast(L(PosStrings.StationsUnavailableTitle), L(PosStrings.StationsUnavailable), NotificationType.Warning);
+                    _dialogService.ShowToast(L(PosStrings.StationsUnavailableTitle), L(PosStrings.StationsUnavailable), NotificationType.Warning);
                 }
 
                 // No stations is reported as success, so callers carry on as if nothing needed
@@ -165,7 +165,7 @@ public partial class PosViewModel : ViewModelBase
             {
                 if (notify)
                 {
-                    _notifications.ShowToast(L(PosStrings.StationTicketTitle), L(PosStrings.StationTicketNothingNew), NotificationType.Information);
+                    _dialogService.ShowToast(L(PosStrings.StationTicketTitle), L(PosStrings.StationTicketNothingNew), NotificationType.Information);
                 }
 
                 return true;
@@ -175,10 +175,10 @@ public partial class PosViewModel : ViewModelBase
             // may print with none.
             if (ReservedOrderNumber is null && !refreshOnly)
             {
-                ReservedOrderNumber = await _orders.ReserveOrderNumberAsync();
+                ReservedOrderNumber = await _invoiceService.ReserveOrderNumberAsync();
             }
 
-            var storeName = _auth.CurrentUser?.FullName;
+            var storeName = _authService.CurrentUser?.FullName;
 
             var printed = new List<string>();
             var failed = new List<string>();
@@ -187,7 +187,7 @@ public partial class PosViewModel : ViewModelBase
                 // A refresh prints under the table the order was last sent to, so a table change
                 // is not shown until the next full send.
                 var table = refreshOnly ? _lastSentTableName ?? SelectedTableName : SelectedTableName;
-                var ok = await _printing.PrintStationTicketAsync(
+                var ok = await _printService.PrintStationTicketAsync(
                     plan.Station,
                     plan.Kind,
                     plan.Added,
@@ -224,7 +224,7 @@ public partial class PosViewModel : ViewModelBase
 
             if (printed.Count > 0 && notify)
             {
-                _notifications.ShowToast(
+                _dialogService.ShowToast(
                     L(PosStrings.StationTicketTitle),
                     string.Format(L(PosStrings.StationTicketSentFormat), string.Join(", ", printed)),
                     NotificationType.Success);
@@ -232,7 +232,7 @@ public partial class PosViewModel : ViewModelBase
 
             if (failed.Count > 0)
             {
-                _notifications.ShowToast(
+                _dialogService.ShowToast(
                     L(PosStrings.StationTicketTitle),
                     string.Format(L(PosStrings.StationTicketFailedFormat), string.Join(", ", failed)),
                     NotificationType.Error);
@@ -244,17 +244,17 @@ public partial class PosViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            _notifications.ShowToast(L(PosStrings.StationTicketTitle), _friendlyErrors.GetFriendlyMessage(ex), NotificationType.Error);
+            _dialogService.ShowToast(L(PosStrings.StationTicketTitle), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
             // Stations recorded before the exception keep their new records.
             return false;
         }
     }
 
-    private async Task ShowHelpAsync() => await _notifications.ShowHelpAsync(L(PosStrings.HelpGuideTitle), L(PosStrings.HelpGuideMessage) + HelpCommands.Separator + L(HelpCommands.HelpGuideSuffix));
+    private async Task ShowHelpAsync() => await _dialogService.ShowHelpAsync(L(PosStrings.HelpGuideTitle), L(PosStrings.HelpGuideMessage) + HelpCommands.Separator + L(HelpCommands.HelpGuideSuffix));
 
-    private async Task ShowStationHelpAsync() => await _notifications.ShowHelpAsync(L(PosStrings.HelpStationsTitle), L(PosStrings.HelpStationsMessage) + HelpCommands.Separator + L(HelpCommands.HelpStationsSuffix));
+    private async Task ShowStationHelpAsync() => await _dialogService.ShowHelpAsync(L(PosStrings.HelpStationsTitle), L(PosStrings.HelpStationsMessage) + HelpCommands.Separator + L(HelpCommands.HelpStationsSuffix));
 
-    private async Task ShowTableHelpAsync() => await _notifications.ShowHelpAsync(L(PosStrings.HelpTablesTitle), L(PosStrings.HelpTablesMessage) + HelpCommands.Separator + L(HelpCommands.HelpTablesSuffix));
+    private async Task ShowTableHelpAsync() => await _dialogService.ShowHelpAsync(L(PosStrings.HelpTablesTitle), L(PosStrings.HelpTablesMessage) + HelpCommands.Separator + L(HelpCommands.HelpTablesSuffix));
 
     private async Task UpdateGridAsync(int? displayType)
     {

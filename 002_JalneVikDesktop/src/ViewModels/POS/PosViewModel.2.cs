@@ -34,7 +34,7 @@ public partial class PosViewModel : ViewModelBase
         decimal extra = NoteChoices.Where(choice => choice.IsSelected).Sum(choice => choice.Price);
         // Whole amounts drop the decimals: 5 shows as "5" and 5.5 as "5.50".
         NoteExtraText = extra > decimal.Zero
-            ? string.Format(this.A("Pos_NoteExtraFormat"),
+            ? string.Format(L("Pos_NoteExtraFormat"),
                 extra.ToString(extra % decimal.One == decimal.Zero ? "0" : "0.00", CultureInfo.CurrentCulture))
             : string.Empty;
     }
@@ -59,7 +59,7 @@ public partial class PosViewModel : ViewModelBase
     [RelayCommand]
     private void ConfirmNotes()
     {
-        InvoiceItemViewModel? item = msr;
+        InvoiceItemViewModel? item = _activeNoteItem;
         // With no target line the window just closes and nothing is written.
         if (item == null)
         {
@@ -85,7 +85,7 @@ public partial class PosViewModel : ViewModelBase
         if (freeNote.Length > 0)
             item.NoteDetails.Add(new NoteDetail { Text = freeNote });
 
-        Y();
+        UpdateTotals();
         CloseNoteWindow();
     }
 
@@ -93,7 +93,7 @@ public partial class PosViewModel : ViewModelBase
     private void CloseNoteWindow()
     {
         IsNoteWindowOpen = false;
-        msr = null;
+        _activeNoteItem = null;
         WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
     }
 
@@ -163,7 +163,7 @@ public partial class PosViewModel : ViewModelBase
         DefaultOrderType = OrderTypes.DineIn;
         AppliedCharges.Clear();
         ClearStationState();
-        aQ();
+        ClearSelectedTable();
     }
 
     private string? UniqueOrderType
@@ -182,14 +182,14 @@ public partial class PosViewModel : ViewModelBase
 
     public DateTime LastTileMenuAt
     {
-        get => mtf;
-        set => mtf = value;
+        get => _lastTileMenuAt;
+        set => _lastTileMenuAt = value;
     }
 
     public bool IsTileMenuOpen
     {
-        get => mtg;
-        set => mtg = value;
+        get => _isTileMenuOpen;
+        set => _isTileMenuOpen = value;
     }
 
     private bool IsTileTapBlocked(QuickButtonViewModel tile)
@@ -200,7 +200,7 @@ public partial class PosViewModel : ViewModelBase
             return true;
         if (UsesOrderDetails && tile.IsSoldOut)
         {
-            mnd.ShowToast(this.A("Pos_SoldOutTitle"), string.Format(this.A("Pos_SoldOutMessage"), tile.Name), NotificationType.Warning);
+            _dialogService.ShowToast(L("Pos_SoldOutTitle"), string.Format(L("Pos_SoldOutMessage"), tile.Name), NotificationType.Warning);
             return true;
         }
         return false;
@@ -222,7 +222,7 @@ public partial class PosViewModel : ViewModelBase
         AllowPriceChange = deposit;
         if (!deposit)
         {
-            mtj = null;
+            _stagedUnitPriceOverride = null;
             // ToList snapshots the matching lines before their overrides are cleared.
             foreach (InvoiceItemViewModel item in InvoiceItems.Where(i => i.IsElectronicOverrideApplied).ToList())
                 item.ClearPriceOverride();
@@ -231,7 +231,7 @@ public partial class PosViewModel : ViewModelBase
 
     private void ApplyStagedTotal(string? totalText)
     {
-        if (mtk || !CanEditStagedPrice) return;
+        if (_suppressPriceUpdate || !CanEditStagedPrice) return;
         // A comma is read as a decimal point, so "1,5" parses as 1.5. Zero or negative quantities
         // are ignored, which also keeps the division below from dividing by zero.
         if (!decimal.TryParse((StagedQuantityText ?? string.Empty).Replace(",", ".").Trim(),
@@ -245,25 +245,25 @@ public partial class PosViewModel : ViewModelBase
         // 10 for quantity 3 gives 3.33. A result equal to the rounded staged price stores no
         // override.
         decimal unit = Math.Round(total / quantity, 2);
-        mtj = unit == Math.Round(StagedUnitPrice, 2) ? null : unit;
+        _stagedUnitPriceOverride = unit == Math.Round(StagedUnitPrice, 2) ? null : unit;
     }
 
     /// <summary>سعر قطعة الصنف المحضّر مع دفعة مفتوحة.</summary>
-    private decimal StagedSaleUnitPrice => mtj ?? StagedUnitPrice;
+    private decimal StagedSaleUnitPrice => _stagedUnitPriceOverride ?? StagedUnitPrice;
 
     /// <summary>
     /// The notes surcharge is shown only when no staged price override is set and no weight unit is
     /// selected.
     /// </summary>
-    private decimal ShownNotesExtra => mtj == null && !IsWeightUnitSelected ? mtl : decimal.Zero;
+    private decimal ShownNotesExtra => _stagedUnitPriceOverride == null && !IsWeightUnitSelected ? _stagedNotesExtra : decimal.Zero;
 
     private string? OriginalInvoiceText()
     {
         // Returns the original table name only when it differs from the selected one, compared
         // ordinally and case-sensitively. Returns null when either name is missing.
-        if (mto == null || SelectedTableName == null || string.Equals(mto, SelectedTableName, StringComparison.Ordinal))
+        if (_lastSentTableName == null || SelectedTableName == null || string.Equals(_lastSentTableName, SelectedTableName, StringComparison.Ordinal))
             return null;
-        return mto;
+        return _lastSentTableName;
     }
 
     public bool HasReservedOrderNumber => ReservedOrderNumber.HasValue;
@@ -279,7 +279,7 @@ public partial class PosViewModel : ViewModelBase
     /// <summary>
     /// Stations holding only empty line lists do not count as sent.
     /// </summary>
-    public bool HasSentToStations => mtn.Values.Any(lines => lines.Count > 0);
+    public bool HasSentToStations => _sentToStations.Values.Any(lines => lines.Count > 0);
 
     public bool CanPrintToStations => HasInvoiceItems || HasSentToStations;
 
@@ -292,7 +292,7 @@ public partial class PosViewModel : ViewModelBase
     [RelayCommand]
     private Task PrintToStations()
     {
-        if (!g())
+        if (!IsCheckoutBlocked())
             return SendToStationsAsync(false, true);
         return Task.CompletedTask;
     }
@@ -301,7 +301,7 @@ public partial class PosViewModel : ViewModelBase
     {
         // Lines are matched by signature across all stations. A matching item counts as fully sent
         // at its current quantity, and any other item is reset to unsent.
-        HashSet<string?> sent = mtn.Values.SelectMany(lines => lines).Select(line => line.Signature).ToHashSet();
+        HashSet<string?> sent = _sentToStations.Values.SelectMany(lines => lines).Select(line => line.Key).ToHashSet();
         foreach (InvoiceItemViewModel item in InvoiceItems)
         {
             string signature = item.StationSignature;
@@ -320,8 +320,8 @@ public partial class PosViewModel : ViewModelBase
 
     private void ClearStationState()
     {
-        mtn.Clear();
-        mto = null;
+        _sentToStations.Clear();
+        _lastSentTableName = null;
         ReservedOrderNumber = null;
         NotifyStationState();
     }
@@ -332,8 +332,8 @@ public partial class PosViewModel : ViewModelBase
         return new
         {
             ReservedOrderNumber,
-            OriginalTableName = mto,
-            Stations = mtn.Select(pair => new { StationId = pair.Key, Lines = pair.Value })
+            OriginalTableName = _lastSentTableName,
+            Stations = _sentToStations.Select(pair => new { StationId = pair.Key, Lines = pair.Value })
         };
     }
 
@@ -344,14 +344,14 @@ public partial class PosViewModel : ViewModelBase
     /// </summary>
     private void RestoreStationState(JsonElement state)
     {
-        mtn.Clear();
-        mto = null;
+        _sentToStations.Clear();
+        _lastSentTableName = null;
 
         ReservedOrderNumber = state.TryGetProperty("ReservedOrderNumber", out JsonElement number)
             && number.ValueKind == JsonValueKind.Number
                 ? number.GetInt32()
                 : null;
-        mto = state.TryGetProperty("OriginalTableName", out JsonElement table)
+        _lastSentTableName = state.TryGetProperty("OriginalTableName", out JsonElement table)
             && table.ValueKind == JsonValueKind.String
                 ? table.GetString()
                 : null;
@@ -374,7 +374,7 @@ public partial class PosViewModel : ViewModelBase
                         && parentValue.ValueKind == JsonValueKind.Number ? parentValue.GetInt32() : null;
                     lines.Add(new TicketLine(productId, name, quantity, notes, signature, parentId));
                 }
-                mtn[station.GetProperty("StationId").GetInt32()] = lines;
+                _sentToStations[station.GetProperty("StationId").GetInt32()] = lines;
             }
         }
 
@@ -393,22 +393,22 @@ public partial class PosViewModel : ViewModelBase
     private void RefreshTableButton()
     {
         if (!TableApplies && SelectedTableId.HasValue)
-            aQ();
+            ClearSelectedTable();
         OnPropertyChanged("TableStateProperty");
     }
 
     public string TableButtonText =>
         HasSelectedTable
-            ? string.Format(this.A("Pos_TableButtonSelected"), SelectedTableName)
-            : this.A("Pos_TableButtonEmpty");
+            ? string.Format(L("Pos_TableButtonSelected"), SelectedTableName)
+            : L("Pos_TableButtonEmpty");
 
     public string TableButtonAutomationName =>
         HasSelectedTable
-            ? string.Format(this.A("Pos_TableButtonSelectedAutomation"), SelectedTableName)
-            : this.A("Pos_TableButtonEmptyAutomation");
+            ? string.Format(L("Pos_TableButtonSelectedAutomation"), SelectedTableName)
+            : L("Pos_TableButtonEmptyAutomation");
 
     public string PickerFreeSummary =>
-        string.Format(this.A("Pos_PickerFreeSummary"),
+        string.Format(L("Pos_PickerFreeSummary"),
             PickerFloors.Sum(floor => floor.FreeCount),
             PickerFloors.Sum(floor => floor.TableCount));
 }

@@ -83,11 +83,11 @@ namespace JalneVik.Desktop.ViewModels.POS
                 Notes = string.Format(A(LocalizationClass.AppLanguage.SuspendedInvoiceNoteWithTotalKey), InvoiceItems.Count, Total.ToString(LocalizationClass.AppLanguage.CurrentCurrencyFormat))
             };
 
-            await _invoiceCoordinator.SuspendInvoiceAsync(suspended);
+            await _invoiceService.SuspendInvoiceAsync(suspended);
 
             // The list is reloaded from the coordinator so it includes the newly suspended
             // invoice.
-            SuspendedInvoices = new ObservableCollection<SuspendedInvoice>(await _invoiceCoordinator.GetSuspendedInvoicesAsync());
+            SuspendedInvoices = new ObservableCollection<SuspendedInvoice>(await _invoiceService.GetSuspendedInvoicesAsync());
             HasSuspendedInvoices = SuspendedInvoices.Any();
 
             CancelSuspendedInvoicePickerTransparent();
@@ -113,7 +113,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             // command is run without that check.
             if (!CanSuspend)
             {
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), A(LocalizationClass.AppLanguage.Can_not_Suspend_Invoice_key), NotificationType.Error);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), A(LocalizationClass.AppLanguage.Can_not_Suspend_Invoice_key), NotificationType.Error);
                 return;
             }
 
@@ -121,12 +121,12 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             if (!InvoiceItems.Any())
             {
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.warningTitle_key), A(LocalizationClass.AppLanguage.CanNotSuspendEmptyInvoice_key), NotificationType.Warning);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.warningTitle_key), A(LocalizationClass.AppLanguage.CanNotSuspendEmptyInvoice_key), NotificationType.Warning);
                 WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
                 return;
             }
 
-            if (await _confirmationService.ConfirmAsync(A(LocalizationClass.AppLanguage.confirmSuspendInvoiceTitle_key), A(LocalizationClass.AppLanguage.confirmSuspendInvoiceMessage_key)))
+            if (await _dialogService.ConfirmAsync(A(LocalizationClass.AppLanguage.confirmSuspendInvoiceTitle_key), A(LocalizationClass.AppLanguage.confirmSuspendInvoiceMessage_key)))
             {
                 try
                 {
@@ -135,7 +135,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 }
                 catch (Exception ex)
                 {
-                    _notificationService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), _httpErrorMapper.GetFriendlyMessage(ex), NotificationType.Error);
+                    _dialogService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                 }
                 finally
                 {
@@ -151,7 +151,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             if (button.IsCategoryButton) return;
             if (!CanToggleSoldOut)
             {
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), A(LocalizationClass.AppLanguage.MarkAsUnavailable_ProductWithNoStockAreAlreadyUnavailable_Error_key), NotificationType.Error);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), A(LocalizationClass.AppLanguage.MarkAsUnavailable_ProductWithNoStockAreAlreadyUnavailable_Error_key), NotificationType.Error);
                 return;
             }
 
@@ -160,11 +160,11 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             try
             {
-                await _productCoordinator.SetSoldOutTodayAsync(productId, newState);
+                await _productService.SetSoldOutTodayAsync(productId, newState);
             }
             catch (Exception ex)
             {
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), _httpErrorMapper.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.errorTitle_key), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                 return;
             }
 
@@ -194,7 +194,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
 
             button.IsSoldOut = newState;
-            _notificationService.ShowToast(A(LocalizationClass.AppLanguage.warningTitle_key), string.Format(A(newState ? LocalizationClass.AppLanguage.ProductMarkedUnavailable_Text_key : LocalizationClass.AppLanguage.ProductMarkedAvailable_Text_key), button.Name), NotificationType.Information);
+            _dialogService.ShowToast(A(LocalizationClass.AppLanguage.warningTitle_key), string.Format(A(newState ? LocalizationClass.AppLanguage.ProductMarkedUnavailable_Text_key : LocalizationClass.AppLanguage.ProductMarkedAvailable_Text_key), button.Name), NotificationType.Information);
         }
 
         private async Task<bool> TryHandleScaleBarcodeAsync(string barcode)
@@ -209,12 +209,12 @@ namespace JalneVik.Desktop.ViewModels.POS
                 return false;
 
             var parsed = outcome.Result!;
-            var scaleProduct = await ScaleBarcodeSettings.FindProductAsync(_productCoordinator, parsed);
+            var scaleProduct = await ScaleBarcodeSettings.FindProductAsync(_productService, parsed);
 
             if (scaleProduct == null)
             {
                 StatusMessage = string.Format(A(LocalizationClass.AppLanguage.ScaleProductNotFound_Format_key), parsed.Code);
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.notFoundTitle_key), StatusMessage, NotificationType.Error);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.notFoundTitle_key), StatusMessage, NotificationType.Error);
                 // Returning true marks the barcode as handled, even though nothing was added.
                 return true;
             }
@@ -222,7 +222,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             if (!scaleProduct.IsSoldByWeight && !scaleProduct.IsBreakableBulk)
             {
                 StatusMessage = string.Format(A(LocalizationClass.AppLanguage.ScaleProductNotWeighted_Format_key), scaleProduct.Name);
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.notFoundTitle_key), StatusMessage, NotificationType.Error);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.notFoundTitle_key), StatusMessage, NotificationType.Error);
                 return true;
             }
 
@@ -265,7 +265,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     // it warns.
                     if (Math.Abs(derived - parsed.Price.Value) > 0.5m)
                     {
-                        _notificationService.ShowToast(A(LocalizationClass.AppLanguage.warningTitle_key),
+                        _dialogService.ShowToast(A(LocalizationClass.AppLanguage.warningTitle_key),
                             string.Format(A(LocalizationClass.AppLanguage.ScalePriceMismatch_Format_key), scaleProduct.Name, parsed.Price.Value, derived),
                             NotificationType.Warning);
                     }
@@ -285,7 +285,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 // discarded so no item with a guessed quantity is added.
                 CancelStagedItem();
                 StatusMessage = string.Format(A(LocalizationClass.AppLanguage.ScaleWeightNotFound_Format_key), scaleProduct.Name);
-                _notificationService.ShowToast(A(LocalizationClass.AppLanguage.notFoundTitle_key), StatusMessage, NotificationType.Error);
+                _dialogService.ShowToast(A(LocalizationClass.AppLanguage.notFoundTitle_key), StatusMessage, NotificationType.Error);
                 return true;
             }
 

@@ -11,10 +11,7 @@ using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.Services.Pos;
-using JalneVik.Desktop.Services.Reports;
 using JalneVik.Desktop.ViewModels.Inventory;
-using JalneVik.Desktop.ViewModels.Office;
 using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Desktop.ViewModels.POS

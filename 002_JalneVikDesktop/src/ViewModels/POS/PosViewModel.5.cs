@@ -9,18 +9,15 @@ using QuestPDF.Drawing;
 using QuestPDF.Fluent;
 using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.Models;
-using JalneVik.Desktop.Services.Hardware;
-using JalneVik.Desktop.Services.Licensing;
-using JalneVik.Desktop.Services.Threading;
 using JalneVik.Desktop.ViewModels.Customers;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.Settings;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Infrastructure.Services;
 
 namespace JalneVik.Desktop.ViewModels.POS;
 
@@ -98,7 +95,7 @@ public partial class PosViewModel : ViewModelBase
     /// refresh.
     /// </summary>
     [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasShownNoteChoices))]
+    [NotifyPropertyChangedFor(nameof(HasNoteChoices))]
     private ObservableCollection<NoteChoice> _shownNoteChoices = new();
 
     [ObservableProperty]
@@ -111,7 +108,7 @@ public partial class PosViewModel : ViewModelBase
     private bool _showNoteSearch;
 
     [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasNoteExtraText))]
+    [NotifyPropertyChangedFor(nameof(HasNoteExtra))]
     private string _noteExtraText = string.Empty;
 
     [ObservableProperty]
@@ -131,7 +128,7 @@ public partial class PosViewModel : ViewModelBase
     [NotifyPropertyChangedFor(nameof(IsDefaultDineIn))]
     [NotifyPropertyChangedFor(nameof(IsDefaultTakeaway))]
     [NotifyPropertyChangedFor(nameof(IsDefaultDelivery))]
-    private string _defaultOrderType = InvoiceOrderType.DineIn;
+    private string _defaultOrderType = OrderTypes.DineIn;
 
     [ObservableProperty]
     private bool _canToggleSoldOut;

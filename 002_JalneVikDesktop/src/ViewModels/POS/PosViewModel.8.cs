@@ -8,9 +8,9 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Application.Stations;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using static JalneVik.Desktop.StringsHelper.Strings;
 using JalneVik.Desktop.Services;
 using Serilog;
+using static JalneVik.Desktop.StringsHelper.Strings;
 using CommunityToolkit.Mvvm.Messaging;
 using JalneVik.Desktop.Messages;
 
@@ -30,7 +30,7 @@ public partial class PosViewModel : ViewModelBase
         // instead of doing nothing.
         if (!CanAddItem)
         {
-            _dialogService.ShowToast(Localize(LADT_ABH), Localize(A_WARNING), NotificationType.Error);
+            _dialogService.ShowToast(L(LADT_ABH), L(A_WARNING), NotificationType.Error);
             return;
         }
         if (!HasStagedItem) return;
@@ -39,7 +39,7 @@ public partial class PosViewModel : ViewModelBase
         // unparsable text, zero and negatives are all rejected.
         if (!decimal.TryParse((StagedQuantityText ?? LADT_ADE).Replace(ASAH_ABI, L_AU).Trim(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var quantity) || quantity <= 0)
         {
-            _dialogService.ShowToast(Localize(LADT_ABH), Localize(LADT_ABL), NotificationType.Error);
+            _dialogService.ShowToast(L(LADT_ABH), L(LADT_ABL), NotificationType.Error);
             return;
         }
         try
@@ -60,7 +60,7 @@ public partial class PosViewModel : ViewModelBase
             {
                 // This runs before the sold-out and stock checks so they read current flags. If
                 // the product is no longer found, the staged instance is kept.
-                var dbProduct = await _productRepository.GetByIdAsync(StagedProduct.Id);
+                var dbProduct = await _productService.GetByIdAsync(StagedProduct.Id);
                 if (dbProduct != null)
                 {
                     StagedProduct = dbProduct;
@@ -71,7 +71,7 @@ public partial class PosViewModel : ViewModelBase
             if (UsesOrderDetails &&
                 StagedProduct is { IsSoldOutToday: true })
             {
-                _dialogService.ShowToast(Localize(LADT_ABN), string.Format(Localize(SSAC_BCN), StagedProduct.Name), NotificationType.Warning);
+                _dialogService.ShowToast(L(LADT_ABN), string.Format(L(SSAC_BCN), StagedProduct.Name), NotificationType.Warning);
                 UpdateInventoryDisplayAndState();
                 WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
                 return;
@@ -91,7 +91,7 @@ public partial class PosViewModel : ViewModelBase
                     var currentBalance = await GetCurrentInventoryQuantityAsync(soldOutCheck.Id, StagedProductVariant.Id);
                     // A null balance falls back to the variant's stored quantity.
                     soBase = currentBalance ?? StagedProductVariant.Quantity;
-                    soUnitLabel = (soldOutCheck.BaseUnitName ?? Localize(K_QUICK_PIECE))
+                    soUnitLabel = (soldOutCheck.BaseUnitName ?? L(K_QUICK_PIECE))
                                   + I_ARABIC_LAM
                                   + StagedProductVariant.DisplayName
                                   + I_ARABIC_PE_2;
@@ -103,8 +103,8 @@ public partial class PosViewModel : ViewModelBase
                 if (additional > soBase)
                 {
                     _dialogService.ShowPersistentToast(
-                        Localize(LADT_ABM),
-                        string.Format(Localize(LADT_ABJ), additional, soUnitLabel, soBase, soUnitLabel),
+                        L(LADT_ABM),
+                        string.Format(L(LADT_ABJ), additional, soUnitLabel, soBase, soUnitLabel),
                         NotificationType.Warning);
 
                     // If this setting is off, the persistent warning stays and the item is still
@@ -133,7 +133,7 @@ public partial class PosViewModel : ViewModelBase
                 !allowsPartialQuantities &&
                 quantity % 1 != 0)
             {
-                _dialogService.ShowToast(Localize(LADT_ABN), Localize(LADT_ABO), NotificationType.Warning);
+                _dialogService.ShowToast(L(LADT_ABN), L(LADT_ABO), NotificationType.Warning);
                 return;
             }
 
@@ -172,10 +172,10 @@ public partial class PosViewModel : ViewModelBase
             // A custom price is scaled by the built line's unit price over the staged unit price,
             // e.g. custom 9, line price 4, staged price 3 gives 12.00. A staged price of zero or
             // less uses the custom price as is, which avoids dividing by zero.
-            decimal? priceOverride = StagedCustomPrice.HasValue && CanEditStagedPrice
+            decimal? priceOverride = _stagedUnitPriceOverride.HasValue && CanEditStagedPrice
                 ? (StagedUnitPrice > 0
-                    ? Math.Round((StagedCustomPrice!.Value * itemToAddOrMerge.UnitPrice) / StagedUnitPrice, 2)
-                    : StagedCustomPrice.Value)
+                    ? Math.Round((_stagedUnitPriceOverride!.Value * itemToAddOrMerge.UnitPrice) / StagedUnitPrice, 2)
+                    : _stagedUnitPriceOverride.Value)
                 : (decimal?)null;
 
             // The price override runs after the staged details are copied, so it is the final
@@ -210,14 +210,14 @@ public partial class PosViewModel : ViewModelBase
                 $"Type={itemToAddOrMerge.UnitType}, UnitId={itemToAddOrMerge.ProductUnitId}");
 
             OnPropertyChanged(nameof(CurrentInvoiceTotalDisplay));
-            StatusMessage = string.Format(Localize(LADT_RM), itemToAddOrMerge.ProductName);
+            StatusMessage = string.Format(L(LADT_RM), itemToAddOrMerge.ProductName);
 
             // Auto-focus back to search box so barcode scanner can continue scanning
             WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
         }
         catch (Exception ex)
         {  
-            _dialogService.ShowToast(Localize(LADT_ACE), _exceptionMessageService.GetFriendlyMessage(ex), NotificationType.Error);
+            _dialogService.ShowToast(L(LADT_ACE), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
         }
     }
 
@@ -229,7 +229,7 @@ public partial class PosViewModel : ViewModelBase
     {
         if (!CanClearCart)
         {
-            _dialogService.ShowToast(Localize(LADT_ABH), Localize(LADT_ABP), NotificationType.Error);
+            _dialogService.ShowToast(L(LADT_ABH), L(LADT_ABP), NotificationType.Error);
             return;
         }
         // An empty cart skips the confirmation and only refreshes state.
@@ -242,7 +242,7 @@ public partial class PosViewModel : ViewModelBase
 
         try
         {
-            var confirm = await _dialogService.ShowConfirmationAsync(Localize(LADT_ACI), Localize(LADT_ACJ) + LINE_FEED + Localize(LADT_ACK));
+            var confirm = await _dialogService.ShowConfirmationAsync(L(LADT_ACI), L(LADT_ACJ) + LINE_FEED + L(LADT_ACK));
             if (confirm)
             {
                 await PersistEmptyCartToCustomerDisplayAsync();
@@ -257,7 +257,7 @@ public partial class PosViewModel : ViewModelBase
                 DiscountAmountText = null;
                 DiscountPercentageText = null;
                 ResetDiscountPresetSelection();
-                StatusMessage = Localize(AADTLWA_K);
+                StatusMessage = L(AADTLWA_K);
             }
         }
         finally
@@ -302,7 +302,7 @@ public partial class PosViewModel : ViewModelBase
             return cachedCategoryId;
         }
 
-        var product = await _productRepository.GetByIdAsync(productId);
+        var product = await _productService.GetByIdAsync(productId);
         _productCategoryCache[productId] = product?.CategoryId;
         return product?.CategoryId;
     }
@@ -333,21 +333,21 @@ public partial class PosViewModel : ViewModelBase
             if (discountPercentage > 0)
             {
                 IsLoyaltyDiscountApplied = true;
-                LoyaltyMessage = string.Format(Localize(LOYALTY_PERCENT_DISCOUNT_MESSAGE), discountPercentage);
+                LoyaltyMessage = string.Format(L(LOYALTY_PERCENT_DISCOUNT_MESSAGE), discountPercentage);
                 DiscountPercentageText = discountPercentage.ToString(DISCOUNT_NUMBER_FORMAT);
                 UpdateTotals();
             }
             else if (discountAmount > 0)
             {
                 IsLoyaltyDiscountApplied = true;
-                LoyaltyMessage = string.Format(Localize(LOYALTY_AMOUNT_DISCOUNT_MESSAGE), discountAmount.ToString(CURRENCY_NUMBER_FORMAT));
+                LoyaltyMessage = string.Format(L(LOYALTY_AMOUNT_DISCOUNT_MESSAGE), discountAmount.ToString(CURRENCY_NUMBER_FORMAT));
                 DiscountAmountText = discountAmount.ToString(DISCOUNT_NUMBER_FORMAT);
                 UpdateTotals();
             }
         }
         catch (Exception ex)
         {
-            _dialogService.ShowToast(Localize(LADT_ACE), _exceptionMessageService.GetFriendlyMessage(ex), NotificationType.Error);
+            _dialogService.ShowToast(L(LADT_ACE), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
         }
         finally
         {
@@ -362,7 +362,7 @@ public partial class PosViewModel : ViewModelBase
     /// </summary>
     private async Task QuickCheckoutAsync()
     {
-        await CheckoutAsync(null, true, true);
+        await ProcessCheckoutAsync(null);
     }
 
     #endregion

@@ -6,11 +6,11 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.Localization;
 
 namespace JalneVik.Desktop.ViewModels.POS
 {
@@ -33,9 +33,9 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             if (!InvoiceItems.Any())
             {
-                _notificationService.ShowToast(
-                    T(LocalizationKeys.Pos.CartEmpty),
-                    T(LocalizationKeys.Pos.CartEmptyMessage),
+                _dialogService.ShowToast(
+                    L(LocalizationKeys.Pos.CartEmpty),
+                    L(LocalizationKeys.Pos.CartEmptyMessage),
                     NotificationType.Warning
                 );
                 return;
@@ -44,7 +44,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             var currentUser = _authService.CurrentUser;
             if (currentUser == null)
             {
-                _notificationService.ShowToast(T(LocalizationKeys.Pos.SessionError), T(LocalizationKeys.Pos.SessionErrorMessage), NotificationType.Error);
+                _dialogService.ShowToast(L(LocalizationKeys.Pos.SessionError), L(LocalizationKeys.Pos.SessionErrorMessage), NotificationType.Error);
                 return;
             }
 
@@ -62,32 +62,33 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
             catch (Exception ex)
             {
-                _notificationService.ShowToast(T(LocalizationKeys.Pos.CheckError), _logSanitizer.GetFriendlyMessage(ex), NotificationType.Error);
+                _dialogService.ShowToast(L(LocalizationKeys.Pos.CheckError), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
                 return;
             }
-            // Both flags follow only whether the current user has an open cash drawer session, so
-            // with drawer sessions disabled or no open session nothing is printed and the invoice
-            // does not count against the drawer.
-            var printReceipt = sessionOpen;
+            // Both flags follow whether the current user has an open cash drawer session, so with
+            // drawer sessions disabled or no open session nothing is printed and the invoice does
+            // not count against the drawer. With a receipt printer set up the receipt goes there;
+            // without one the invoice is printed on A4 (or exported to PDF).
+            var printReceipt = sessionOpen && !IsReceiptPrinterConfigured;
             var printStatus = sessionOpen;
             var effectivePaymentType = paymentTypeOverride ?? SelectedPaymentType;
 
             if (effectivePaymentType == PaymentType.Cash && !CanCheckoutCash)
             {
-                _notificationService.ShowToast(T(LocalizationKeys.Pos.AccessDenied), T(LocalizationKeys.Pos.AccessDeniedCheckoutCash), NotificationType.Error);
+                _dialogService.ShowToast(L(LocalizationKeys.Pos.AccessDenied), L(LocalizationKeys.Pos.AccessDeniedCheckoutCash), NotificationType.Error);
                 return;
             }
 
             if (effectivePaymentType == PaymentType.Debt && !CanCheckoutDebt)
             {
-                _notificationService.ShowToast(T(LocalizationKeys.Pos.AccessDenied), T(LocalizationKeys.Pos.AccessDeniedCheckoutDebt), NotificationType.Error);
+                _dialogService.ShowToast(L(LocalizationKeys.Pos.AccessDenied), L(LocalizationKeys.Pos.AccessDeniedCheckoutDebt), NotificationType.Error);
                 return;
             }
 
             // A debt sale needs a customer to carry the debt.
             if (effectivePaymentType == PaymentType.Debt && SelectedCustomer == null)
             {
-                _notificationService.ShowToast(T(LocalizationKeys.Pos.AccessDenied), T(LocalizationKeys.Pos.DebtNoCustomer), NotificationType.Error);
+                _dialogService.ShowToast(L(LocalizationKeys.Pos.AccessDenied), L(LocalizationKeys.Pos.DebtNoCustomer), NotificationType.Error);
                 return;
             }
 
@@ -126,12 +127,12 @@ namespace JalneVik.Desktop.ViewModels.POS
 
                 // Rule: Manual discounts by users without permission need confirmation
                 if ((Math.Round(effectiveDiscountAmount, 2) > 0 || effectiveDiscountPercentage > 0) && 
-                    (_authService.CurrentUser != null && !_authService.HasPermission(_authService.CurrentUser, SystemPermissions.Pos_ManualDiscount)))
+                    (_authService.CurrentUser != null && !_authService.HasPermission(_authService.CurrentUser, PermissionKeys.PosDiscount)))
                 {
                     // This is the figure shown in the prompt. For example, 5 plus 10% of 40 gives
                     // 9.00.
                     var finalDisc = Math.Round(effectiveDiscountAmount + (SubTotal * (effectiveDiscountPercentage / 100m)), 2);
-                    if (await _notificationService.ShowConfirmationAsync(T(LocalizationKeys.Pos.ManualDiscountTitle), string.Format(T(LocalizationKeys.Pos.ManualDiscountBody), finalDisc.ToString(InvoiceMonetaryText.DisplayFormat))))
+                    if (await _dialogService.ShowConfirmationAsync(L(LocalizationKeys.Pos.ManualDiscountTitle), string.Format(L(LocalizationKeys.Pos.ManualDiscountBody), finalDisc.ToString(InvoiceMonetaryText.DisplayFormat))))
                     {
                         DiscountAmountText = null;
                         DiscountPercentageText = null;
@@ -151,7 +152,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     InvoiceNumber = invoiceNum,
                     OrderNumber = ReservedOrderNumber,
                     Date = DateTime.Now,
-                    UserId = _authService.CurrentUser?.Id ?? throw new UnauthorizedAccessException(T(LocalizationKeys.Pos.AuthenticatedUserRequired)),
+                    UserId = _authService.CurrentUser?.Id ?? throw new UnauthorizedAccessException(L(LocalizationKeys.Pos.AuthenticatedUserRequired)),
                     CustomerId = SelectedCustomer?.Id,
                     SubTotal = SubTotal,
                     DiscountAmount = effectiveDiscountAmount,
@@ -205,15 +206,15 @@ namespace JalneVik.Desktop.ViewModels.POS
                         {
                             if (!invoice.CustomerId.HasValue)
                             {
-                                loyaltySummary = T(LocalizationKeys.Pos.LoyaltyReceiptAnonymous);
+                                loyaltySummary = L(LocalizationKeys.Pos.LoyaltyReceiptAnonymous);
                             }
                             else if (invoice.PaymentType == PaymentType.Debt)
                             {
-                                loyaltySummary = T(LocalizationKeys.Pos.LoyaltyReceiptDebt);
+                                loyaltySummary = L(LocalizationKeys.Pos.LoyaltyReceiptDebt);
                             }
                             else if (invoice.Total < loyaltySettings.MinimumInvoiceAmount)
                             {
-                                loyaltySummary = string.Format(T(LocalizationKeys.Pos.LoyaltyReceiptBelowMinimum), loyaltySettings.MinimumInvoiceAmount.ToString(InvoiceMonetaryText.DisplayFormat));
+                                loyaltySummary = string.Format(L(LocalizationKeys.Pos.LoyaltyReceiptBelowMinimum), loyaltySettings.MinimumInvoiceAmount.ToString(InvoiceMonetaryText.DisplayFormat));
                             }
                             else
                             {
@@ -225,13 +226,13 @@ namespace JalneVik.Desktop.ViewModels.POS
                                 {
                                     var discountText = loyaltySettings.IsPercentageDiscount
                                         ? $"{loyaltySettings.DiscountPercentage.ToString(InvoiceMonetaryText.DisplayFormat)}%"
-                                        : $"{loyaltySettings.DiscountAmount.ToString(InvoiceMonetaryText.DisplayFormat)} {T(LocalizationKeys.Common.Currency)}";
+                                        : $"{loyaltySettings.DiscountAmount.ToString(InvoiceMonetaryText.DisplayFormat)} {L(LocalizationKeys.Common.Currency)}";
                                     var threshold = loyaltySettings.MinimumInvoiceAmount.ToString(InvoiceMonetaryText.DisplayFormat);
-                                    loyaltySummary = string.Format(T(LocalizationKeys.Pos.LoyaltyReceiptProgress), remaining, threshold, discountText);
+                                    loyaltySummary = string.Format(L(LocalizationKeys.Pos.LoyaltyReceiptProgress), remaining, threshold, discountText);
                                 }
                                 else
                                 {
-                                    loyaltySummary = T(LocalizationKeys.Pos.LoyaltyReceiptEligible);
+                                    loyaltySummary = L(LocalizationKeys.Pos.LoyaltyReceiptEligible);
                                 }
                             }
                         }
@@ -248,18 +249,18 @@ namespace JalneVik.Desktop.ViewModels.POS
                         }
                         else
                         {
-                            var printLanguage = await PrintLanguages.ResolveAsync(_settingsService, _localeService, PrintTarget.Pdf);
-                            var fileName = $"{_localeService.Get(LocalizationKeys.Invoice.File, printLanguage)}_{invoice.InvoiceNumber}_{invoice.Date:yyyy-MM-dd}.pdf";
+                            var printLanguage = _localizationService.CurrentLanguage;
+                            var fileName = $"{_localizationService.Get(LocalizationKeys.Invoice.File, printLanguage)}_{invoice.InvoiceNumber}_{invoice.Date:yyyy-MM-dd}.pdf";
                             // If the user cancels the picker, nothing is exported and no toast is
                             // shown.
-                            var outputPath = await _notificationService.SaveFilePickerAsync(T(LocalizationKeys.Pos.ExportInvoicePdf), fileName, new[] { ".pdf" });
+                            var outputPath = await _dialogService.SaveFilePickerAsync(L(LocalizationKeys.Pos.ExportInvoicePdf), fileName, new[] { ".pdf" });
 
                             if (!string.IsNullOrEmpty(outputPath))
                             {
                                 await _a4InvoicePrintService.ExportA4InvoiceToPdfAsync(invoice, outputPath);
-                                _notificationService.ShowToast(
-                                    T(LocalizationKeys.Pos.ToastSaleSuccess),
-                                    T(LocalizationKeys.Pos.InvoicesWillPrint),
+                                _dialogService.ShowToast(
+                                    L(LocalizationKeys.Pos.ToastSaleSuccess),
+                                    L(LocalizationKeys.Pos.InvoicesWillPrint),
                                     NotificationType.Success
                                 );
                             }
@@ -327,7 +328,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 // The sale state is cleared only after the invoice has been processed.
                 // UpdateTotals runs last so the totals reflect the emptied cart and cleared
                 // discounts.
-                string successMsg = string.Format(T(LocalizationKeys.Pos.InvoiceSaved), invoiceNum);
+                string successMsg = string.Format(L(LocalizationKeys.Pos.InvoiceSaved), invoiceNum);
                 StatusMessage = successMsg;
                 InvoiceItems.Clear();
                 _activeOrderDocumentId = null;
@@ -342,14 +343,14 @@ namespace JalneVik.Desktop.ViewModels.POS
                 UpdateTotals();
 
                 // Add the order number to the toast message when there is one
-                var notificationMessage = string.Format(T(LocalizationKeys.Pos.ToastOrderCreated), invoiceNum);
+                var notificationMessage = string.Format(L(LocalizationKeys.Pos.ToastOrderCreated), invoiceNum);
                 if (invoice.OrderNumber.HasValue)
                 {
-                    notificationMessage += $" - {T(LocalizationKeys.Pos.OrderNumber)} {invoice.OrderNumber.Value}";
+                    notificationMessage += $" - {L(LocalizationKeys.Pos.OrderNumber)} {invoice.OrderNumber.Value}";
                 }
 
-                _notificationService.ShowToast(
-                    T(LocalizationKeys.Pos.ToastSaleSuccess),
+                _dialogService.ShowToast(
+                    L(LocalizationKeys.Pos.ToastSaleSuccess),
                     notificationMessage,
                     NotificationType.Success
                 );
@@ -365,9 +366,9 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
             catch (Exception ex)
             {
-                var friendlyMessage = _logSanitizer.GetFriendlyMessage(ex);
-                StatusMessage = string.Format(T(LocalizationKeys.Pos.SaleError), friendlyMessage);
-                _notificationService.ShowToast(T(LocalizationKeys.Pos.AccessDenied), string.Format(T(LocalizationKeys.Pos.ToastSaleError), friendlyMessage), NotificationType.Error);
+                var friendlyMessage = _errorHandler.GetFriendlyMessage(ex);
+                StatusMessage = string.Format(L(LocalizationKeys.Pos.SaleError), friendlyMessage);
+                _dialogService.ShowToast(L(LocalizationKeys.Pos.AccessDenied), string.Format(L(LocalizationKeys.Pos.ToastSaleError), friendlyMessage), NotificationType.Error);
             }
             finally
             {

@@ -4,7 +4,6 @@ using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
 using JalneVik.Desktop.Services;
-using JalneVik.Infrastructure.Services;
 
 namespace JalneVik.Desktop.ViewModels.POS;
 
@@ -12,10 +11,10 @@ public partial class PosViewModel
 {
     private async Task LoadCategoriesAsync()
         {
-            var allCategories = await categoryService.GetAllAsync();
+            var allCategories = await _categoryService.GetAllAsync();
             // Only active categories are offered. Errors from the category service reach the
             // caller.
-            Categories = allCategories.Where(category => category.IsActive)
+            _categoryList = allCategories.Where(category => !category.IsDeleted)
                 .ToList();
     }
 }

@@ -7,12 +7,8 @@ using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Helpers;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Exceptions;
 using JalneVik.Core.Interfaces;
-using JalneVik.Desktop.ViewModels.POS.Dialogs;
-using JalneVik.Infrastructure.Services;
 using Serilog;
-using JalneVik.Desktop.Infrastructure;
 
 namespace JalneVik.Desktop.ViewModels.POS;
 

@@ -30,8 +30,8 @@ public partial class PosViewModel
             var owner = await variantService.FindBarcodeOwnerAsync(barcode, null);
             if (owner != null && owner.Kind == BarcodeOwnerKinds.Variant && owner.IsInactiveOrRemoved)
             {
-                StatusMessage = string.Format(T(I18n.VariantBarcodeInactiveFormat), owner.Describe());
-                _notificationService.ShowToast(T(I18n.VariantBarcodeInactiveTitle), StatusMessage, NotificationType.Warning);
+                StatusMessage = string.Format(L(I18n.VariantBarcodeInactiveFormat), owner.Describe());
+                _dialogService.ShowToast(L(I18n.VariantBarcodeInactiveTitle), StatusMessage, NotificationType.Warning);
                 WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
                 return true;
             }
@@ -50,8 +50,8 @@ public partial class PosViewModel
 
         // Stage and then add at once, so a scan puts the variant straight onto the invoice.
         StageVariant(variant.Product, variant, priceType);
-        string priceLabel = priceType == PriceType.Wholesale ? T(I18n.PriceWholesale) : T(I18n.PriceRetail);
-        StatusMessage = string.Format(T(I18n.VariantAddedFormat), variant.Product.Name + " · " + variant.DisplayName, priceLabel);
+        string priceLabel = priceType == PriceType.Wholesale ? L(I18n.PriceWholesale) : L(I18n.PriceRetail);
+        StatusMessage = string.Format(L(I18n.VariantAddedFormat), variant.Product.Name + " · " + variant.DisplayName, priceLabel);
         await AddToInvoiceAsync();
         return true;
     }

@@ -8,29 +8,19 @@ using Avalonia.Media.Imaging;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Serilog;
-using JalneVik.Application.Documents;
 
 using JalneVik.Application.DTOs;
-using JalneVik.Application.DTOs.PrintDTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Stations;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
-using JalneVik.Desktop.Helper;
-using JalneVik.Desktop.Localization;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.QuickButtons;
-using JalneVik.Desktop.ViewModels.RecentInvoices;
 using JalneVik.Desktop.Views.Customers;
-using JalneVik.Desktop.Views.Floors;
-using JalneVik.Desktop.Views.Items;
-using JalneVik.Desktop.Views.POS;
-using JalneVik.Desktop.Views.Products;
-using JalneVik.Desktop.Views.Tables;
 using JalneVik.Infrastructure.Data;
 
 
@@ -38,6 +28,26 @@ namespace JalneVik.Desktop.ViewModels.POS
 {
     public partial class PosViewModel : ViewModelBase
     {
+        private readonly IInvoiceService _invoiceService;
+        private readonly IProductService _productService;
+        private readonly IQuickButtonService _quickButtonService;
+        private readonly ICategoryService _categoryService;
+        private readonly IDialogService _dialogService;
+        private readonly IAuthService _authService;
+        private readonly ICustomerService _customerService;
+        private readonly IHardwarePrintingService _printService;
+        private readonly ICashDrawerService _cashDrawerService;
+        private readonly IPosDiagnosticService _diagnosticLogService;
+        private readonly ILoyaltyService _loyaltyService;
+        private readonly ISettingsService _settingsService;
+        private readonly IUserPreferencesService _preferencesService;
+        private readonly IA4DocumentService _a4InvoicePrintService;
+        private readonly IShortcutService _shortcutService;
+        private readonly IBarcodeService _barcodeService;
+        private readonly IViewNavigationService _navigationService;
+        private readonly ILocalizationService _localizationService;
+        private readonly IErrorTranslationService _errorHandler;
+
         public PosViewModel(
             IInvoiceService invoiceService,
             IProductService productService,
@@ -59,33 +69,33 @@ namespace JalneVik.Desktop.ViewModels.POS
             IErrorTranslationService errorTranslationService,
             IUserPreferencesService userPreferencesService)
         {
-            mnq = errorTranslationService;
+            _errorHandler = errorTranslationService;
             // The localization service must be set before the header, status and hint texts are
             // built on the next lines.
-            mmy = localizationService;
+            _localizationService = localizationService;
             _headerText = BuildHeaderText();
-            _statusText = LocalizeString("");
+            _statusText = L("");
             _primaryAmountText = "";
             _secondaryAmountText = "";
-            _hintText = LocalizeString("");
-            mmz = invoiceService;
-            mna = productService;
-            mnb = quickButtonService;
-            mnc = categoryService;
-            mnd = dialogService;
-            mne = authService;
+            _hintText = L("");
+            _invoiceService = invoiceService;
+            _productService = productService;
+            _quickButtonService = quickButtonService;
+            _categoryService = categoryService;
+            _dialogService = dialogService;
+            _authService = authService;
             InitializeCurrentUser();
-            mnf = customerService;
-            mng = receiptService;
-            mnh = cashDrawerService;
-            mni = posDiagnosticService;
-            mnj = loyaltyService;
-            mnk = settingsService;
-            mnl = userPreferencesService;
-            mnm = a4Service;
-            mnn = shortcutService;
-            mno = barcodeService;
-            mnp = navigationService;
+            _customerService = customerService;
+            _printService = receiptService;
+            _cashDrawerService = cashDrawerService;
+            _diagnosticLogService = posDiagnosticService;
+            _loyaltyService = loyaltyService;
+            _settingsService = settingsService;
+            _preferencesService = userPreferencesService;
+            _a4InvoicePrintService = a4Service;
+            _shortcutService = shortcutService;
+            _barcodeService = barcodeService;
+            _navigationService = navigationService;
             // These run only after every service field above has been assigned.
             InitializeLayout();
             InitializeShortcuts();
@@ -114,7 +124,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             {
                 parentCategory != null
                     ? NewCategoryTile(parentCategory.Id, parentCategory.Name)
-                    : NewCategoryTile(-1, LocalizeString(AppLanguageResources.GlobalCaptions.Global()))
+                    : NewCategoryTile(-1, L("Pos.Category.Global"))
             };
 
             // Child category tiles
@@ -174,10 +184,10 @@ namespace JalneVik.Desktop.ViewModels.POS
             // Null entries are dropped. OrderBy is a stable sort, so buttons with equal SortOrder
             // keep their input order. Badge numbers then run from 1 without gaps across everything
             // added below.
-            var qbSorted = quickButtons.Where(qb => qb != null).OrderBy(qb => qb.SortOrder).ToList();
+            var qbSorted = quickButtons.Where(qb => qb != null).OrderBy(qb => qb.DisplayOrder).ToList();
 
             // 1. Filter out category header entries (IsHeader == true)
-            var actionButtons = qbSorted.Where(qb => !qb.IsHeader).ToList();
+            var actionButtons = qbSorted.Where(qb => !qb.IsCategoryButton).ToList();
 
             // With no action buttons, the header/action grouping below has nothing to anchor to.
             // Every entry is numbered in plain sort order instead.
@@ -196,12 +206,12 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
 
             // 2. Build sorted list: headers first, then each action button in sort order.
-            var headerOrders = actionButtons.Select(qb => qb.SortOrder).ToHashSet();
+            var headerOrders = actionButtons.Select(qb => qb.DisplayOrder).ToHashSet();
             var items = new List<PosGridItemBase>();
             int num = 1;
 
             // Headers that do not share a sort order with an action button
-            foreach (var header in qbSorted.Where(qb => qb.IsHeader && !headerOrders.Contains(qb.SortOrder)))
+            foreach (var header in qbSorted.Where(qb => qb.IsCategoryButton && !headerOrders.Contains(qb.DisplayOrder)))
             {
                 var vm = new QuickButtonViewModel(header, resetColor: true) { BadgeNumber = num++ };
                 items.Add(new PosButtonItem { ButtonVm = vm });
@@ -212,7 +222,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             {
                 // This picks up every entry with the action's sort order, including the action
                 // itself and any headers tied to it, in their stable sorted order.
-                foreach (var entry in qbSorted.Where(qb => qb.SortOrder == action.SortOrder))
+                foreach (var entry in qbSorted.Where(qb => qb.DisplayOrder == action.DisplayOrder))
                 {
                     var hVm = new QuickButtonViewModel(entry, resetColor: true) { BadgeNumber = num++ };
                     items.Add(new PosButtonItem { ButtonVm = hVm });
@@ -231,12 +241,11 @@ namespace JalneVik.Desktop.ViewModels.POS
             // PrepareCategoryTiles. A missing label becomes empty text rather than null.
             return new ObservableCollection<PosSectionHeaderItem>(
                 qbSorted
-                    .Where(qb => qb.IsHeader)
-                    .OrderBy(qb => qb.SortOrder)
+                    .Where(qb => qb.IsCategoryButton)
+                    .OrderBy(qb => qb.DisplayOrder)
                     .Select(qb => new PosSectionHeaderItem
                     {
-                        CategoryId = qb.CategoryId ?? -1,
-                        Label = qb.Label ?? string.Empty
+                        CategoryButton = qb
                     }));
         }
 
@@ -268,7 +277,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                             ? osEl.GetInt32()
                             : (int?)null;
 
-                    var (tableId, tableName) = ExtractTableInfo(invoiceData);
+                    var (tableId, tableName) = TableAssignmentFromJson(invoiceData);
 
                     summaries.Add(new SuspendedInvoiceSummary
                     {
@@ -280,14 +289,14 @@ namespace JalneVik.Desktop.ViewModels.POS
                         ItemCount = items.Count,
                         Total = items.Sum(i => i.GetProperty("TotalWithVat").GetDecimal()),
                         CustomerName = string.IsNullOrWhiteSpace(customerName)
-                            ? LocalizeString(AppLanguageResources.InvoiceStationResources.Walkin_Customer())
+                            ? L("Pos.WalkInCustomer")
                             : customerName,
                         Index = summaries.Count + 1
                     });
                 }
                 catch (Exception ex)
                 {
-                    Log.Warning(ex, AppLanguageResources.PosResources.Failed_deserialization(), suspended.Id);
+                    Log.Warning(ex, "Suspended invoice {Id} could not be read", suspended.Id);
                 }
             }
 
@@ -303,13 +312,13 @@ namespace JalneVik.Desktop.ViewModels.POS
         {
             // Re-fetch from DB to guard against concurrent pickup by another station
             // (event-driven summary list could be a few ms stale).
-            var fresh = await mmz.GetSuspendedInvoiceByIdAsync(invoice.Id);
+            var fresh = await _invoiceService.GetSuspendedInvoiceByIdAsync(invoice.Id);
             // A null result means the record no longer exists. The list is refreshed so the stale
             // row disappears.
             if (fresh == null)
             {
                 RefreshSuspendedInvoiceSummaries();
-                StickyNoteText = LocalizeString(AppLanguageResources.PosResources.Failed_load());
+                StickyNoteText = L("Pos.Suspended.LoadFailed");
                 return;
             }
 
@@ -320,7 +329,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         [RelayCommand]
         private async Task DeleteSuspendedInvoiceAsync(SuspendedInvoice invoice)
         {
-            await mmz.DeleteSuspendedInvoiceAsync(invoice);
+            await _invoiceService.DeleteSuspendedInvoiceAsync(invoice.Id);
             // The list is reloaded after deletion so it matches the store.
             await LoadSuspendedInvoicesAsync();
         }

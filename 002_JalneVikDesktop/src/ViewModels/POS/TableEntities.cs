@@ -110,6 +110,9 @@ public sealed partial class PickerFloor : ObservableObject
 
     [ObservableProperty]
     private bool _isSelected;
+
+    public int FreeCount => Tables.Count(t => t.IsFree);
+    public int TableCount => Tables.Count;
 }
 
 /// <summary>

@@ -1,0 +1,118 @@
+using JalneVik.Desktop.Services;
+
+namespace JalneVik.Desktop.ViewModels.POS
+{
+    /// <summary>The setting keys the POS screen reads (key = name).</summary>
+    internal static class SettingKeys
+    {
+        public const string EnableCashDrawerSessions = nameof(EnableCashDrawerSessions);
+        public const string OpenCashDrawerCashPrinted = nameof(OpenCashDrawerCashPrinted);
+        public const string OpenCashDrawerCashNotPrinted = nameof(OpenCashDrawerCashNotPrinted);
+        public const string OpenCashDrawerDebtPrinted = nameof(OpenCashDrawerDebtPrinted);
+        public const string OpenCashDrawerDebtNotPrinted = nameof(OpenCashDrawerDebtNotPrinted);
+        public const string AllowNegativeStock = nameof(AllowNegativeStock);
+        public const string A4PrinterName = JalneVik.Core.Constants.SettingsKeys.A4PrinterName;
+        public const string ReceiptPrinterName = nameof(ReceiptPrinterName);
+        public const string LicenseIncludesWholesale = nameof(LicenseIncludesWholesale);
+        public const string UiFeedbackEnabled = nameof(UiFeedbackEnabled);
+    }
+
+    /// <summary>Characters the search box normalises (Arabic-Indic digits and separators).</summary>
+    internal static class LocalizationConstants
+    {
+        public const char ArabicDigit0 = '\u0660';
+        public const char ArabicDigit1 = '\u0661';
+        public const char ArabicDigit2 = '\u0662';
+        public const char ArabicDigit3 = '\u0663';
+        public const char ArabicDecimalSeparator = '\u066B';
+        public const char ArabicDecimalSeparator2 = '\u066C';
+        public const string WesternDigit0 = "0";
+        public const string WesternDigit1 = "1";
+        public const string ArabicComma = "\u060C";
+        public const string WesternComma = ",";
+        public const string WesternDot = ".";
+    }
+
+    /// <summary>Barcode conventions of the POS box.</summary>
+    internal static class AppConstants
+    {
+        /// <summary>A trailing marker asks for the wholesale price.</summary>
+        public const string WholesalePriceBarcodeMarker = "*";
+        /// <summary>A trailing marker asks for the retail price.</summary>
+        public const string RetailPriceBarcodeMarker = "/";
+        /// <summary>An amount with this marker before or after it is an open-price line.</summary>
+        public const string OpenPriceBarcodeMarker = "+";
+        /// <summary>The barcode of the product that open-price lines are booked on.</summary>
+        public const string OpenPriceBarcode = "OPENPRICE";
+        public const string OpenPriceUnitName = "Piece";
+    }
+
+    internal static class InvoiceMonetaryText
+    {
+        public const string DisplayFormat = "0.00";
+    }
+
+    internal static class MeasureConstants
+    {
+        public const string Pecentage = "%";
+    }
+
+    internal static class PosDividerWidthConstants
+    {
+        public const int Minimum = 360;
+    }
+
+    /// <summary>Reads the discount boxes (comma or point as decimal separator).</summary>
+    internal sealed class InvoiceDecimalTextParser
+    {
+        public bool TryNormalize(string? text, out decimal value) =>
+            decimal.TryParse((text ?? string.Empty).Replace(",", ".").Trim(), System.Globalization.NumberStyles.Number,
+                System.Globalization.CultureInfo.InvariantCulture, out value);
+    }
+}
+
+namespace JalneVik.Desktop.Services
+{
+    /// <summary>Text keys of the sale screen (the key is the text until translations ship).</summary>
+    public static partial class LocalizationKeys
+    {
+        public static class Pos
+        {
+            public const string CartEmpty = "Pos.CartEmpty";
+            public const string CartEmptyMessage = "Pos.CartEmptyMessage";
+            public const string SessionError = "Pos.SessionError";
+            public const string SessionErrorMessage = "Pos.SessionErrorMessage";
+            public const string CheckError = "Pos.CheckError";
+            public const string AccessDenied = "Pos.AccessDenied";
+            public const string AccessDeniedCheckoutCash = "Pos.AccessDeniedCheckoutCash";
+            public const string AccessDeniedCheckoutDebt = "Pos.AccessDeniedCheckoutDebt";
+            public const string DebtNoCustomer = "Pos.DebtNoCustomer";
+            public const string ManualDiscountTitle = "Pos.ManualDiscountTitle";
+            public const string ManualDiscountBody = "Pos.ManualDiscountBody {0}";
+            public const string AuthenticatedUserRequired = "Pos.AuthenticatedUserRequired";
+            public const string LoyaltyReceiptAnonymous = "Pos.LoyaltyReceiptAnonymous";
+            public const string LoyaltyReceiptDebt = "Pos.LoyaltyReceiptDebt";
+            public const string LoyaltyReceiptBelowMinimum = "Pos.LoyaltyReceiptBelowMinimum {0}";
+            public const string LoyaltyReceiptProgress = "Pos.LoyaltyReceiptProgress {0} {1} {2}";
+            public const string LoyaltyReceiptEligible = "Pos.LoyaltyReceiptEligible";
+            public const string ExportInvoicePdf = "Pos.ExportInvoicePdf";
+            public const string ToastSaleSuccess = "Pos.ToastSaleSuccess";
+            public const string InvoicesWillPrint = "Pos.InvoicesWillPrint";
+            public const string InvoiceSaved = "Pos.InvoiceSaved {0}";
+            public const string ToastOrderCreated = "Pos.ToastOrderCreated {0}";
+            public const string OrderNumber = "Pos.OrderNumber";
+            public const string SaleError = "Pos.SaleError {0}";
+            public const string ToastSaleError = "Pos.ToastSaleError {0}";
+        }
+
+        public static class Invoice
+        {
+            public const string File = "Invoice";
+        }
+
+        public static class Common
+        {
+            public const string Currency = "Common.Currency";
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Globalization;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using CommunityToolkit.Mvvm.Messaging;
+using JalneVik.Desktop.Messages;
+using JalneVik.Desktop.ViewModels.POS;
+
+namespace JalneVik.Desktop.Views.POS;
+
+/// <summary>
+/// The sale screen. The view model asks for the search box focus through FocusSearchBoxMessage.
+/// </summary>
+public partial class PosView : UserControl
+{
+    public PosView()
+    {
+        InitializeComponent();
+        WeakReferenceMessenger.Default.Register<FocusSearchBoxMessage>(this,
+            (_, _) => Dispatcher.UIThread.Post(() => SearchBox.Focus()));
+        AttachedToVisualTree += (_, _) => SearchBox.Focus();
+    }
+
+    /// <summary>A price typed in a cart line is applied as that line's price.</summary>
+    private void OnLinePriceLostFocus(object? sender, RoutedEventArgs e)
+    {
+        if (sender is not TextBox { DataContext: InvoiceItemViewModel item } box || DataContext is not PosViewModel vm)
+            return;
+        if (decimal.TryParse((box.Text ?? string.Empty).Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var price)
+            && price != item.UnitPrice)
+            vm.ApplyLineEdit(item, null, price);
+    }
+}
