@@ -11,7 +11,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Serilog;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Desktop.Infrastructure;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
@@ -240,6 +239,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         /// <summary>
         /// Deletes a suspended invoice.
         /// </summary>
+        [RelayCommand]
         private async Task DeleteSuspendedInvoiceAsync(SuspendedInvoice invoice)
         {
             try
@@ -256,7 +256,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             // it was.
             SuspendedInvoices.Remove(invoice);
             HasSuspendedInvoices = SuspendedInvoices.Any();
-            O();
+            RefreshSuspendedInvoiceSummaries();
 
             // An emptied list closes the overlay and returns focus to search. Otherwise the first
             // summary becomes the selection.

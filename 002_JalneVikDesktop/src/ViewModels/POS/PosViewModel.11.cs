@@ -11,13 +11,10 @@ using CommunityToolkit.Mvvm.Messaging;
 using Serilog;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
-using JalneVik.Core.Extensions;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Utilities;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
-using JalneVik.Desktop.Views.Production;
 
 namespace JalneVik.Desktop.ViewModels.POS
 {
@@ -35,7 +32,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             if (SelectedTableId.HasValue)
                 return true;
 
-            await EnsureOrderTypeOptionsAsync();
+            await LoadFloorStateAsync();
 
             // With no tables, or a cart empty or holding only other items, checkout goes ahead
             // without a table.
@@ -73,10 +70,10 @@ namespace JalneVik.Desktop.ViewModels.POS
                             // below turns into an empty preset list.
                             var categoryById = categories
                                 .Where(category => category.Id > 0)
-                                .ToDictionary(category => category.Id, category => category.ParentId);
-                            var productCategoryId = await ResolveProductCategoryIdAsync(item.ProductId);
+                                .ToDictionary(category => category.Id, category => category.ParentCategoryId);
+                            var productCategoryId = await GetCachedCategoryIdAsync(item.ProductId);
 
-                            foreach (var note in notes.Where(note => DoesNoteMatchProductCategory(note, productCategoryId, categoryById)))
+                            foreach (var note in notes.Where(note => note.AppliesTo(productCategoryId, categoryById)))
                             {
                                 // Choices are numbered from 1 in the order the notes were loaded.
                                 available.Add(new NoteChoice(note, available.Count + 1)
@@ -101,12 +98,12 @@ namespace JalneVik.Desktop.ViewModels.POS
             NoteSearchText = string.Empty;
             // The search box shows only when there are more than 8 choices.
             ShowNoteSearch = available.Count > 8;
-            UpdateNoteChoiceVisuals();
+            UpdateNoteExtraText();
             // With presets chosen, the text box gets only the free part; otherwise it gets the
             // whole stored note.
             FreeNoteText = item.PresetNoteIds.Count > 0 ? item.FreeNote ?? string.Empty : item.Notes ?? string.Empty;
             NoteWindowTitle = string.Format(L("PosNoteDialogTitle"), item.ProductName);
-            RaiseNoteFilterProperties();
+            ApplyNoteFilter();
             IsNoteWindowOpen = true;
         }
 
@@ -136,11 +133,11 @@ namespace JalneVik.Desktop.ViewModels.POS
                 // A staged item is added first, so the staged slot holds only this product when it
                 // is added below.
                 if (HasStagedItem)
-                    await AddToInvoiceAsync();
+                    await AddItemAsync();
 
-                AddProductFromSearch(productToAdd, null, null, PriceType.RetailPrice);
+                StageProduct(productToAdd, null, null, PriceType.Retail);
 
-                await AddToInvoiceAsync();
+                await AddItemAsync();
                 _dialogService.ShowToast(L("PosSuccess"), string.Format(L("PosAddedToCart"), productToAdd.Name), NotificationType.Success);
             }
             catch (Exception ex)

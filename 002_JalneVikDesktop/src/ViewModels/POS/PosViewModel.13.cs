@@ -3,12 +3,9 @@ using CommunityToolkit.Mvvm.Input;
 using Serilog;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Exceptions;
 using JalneVik.Core.Interfaces;
 using JalneVik.Desktop.Helpers;
-using JalneVik.Desktop.Infrastructure;
 using JalneVik.Desktop.Services;
-using JalneVik.Infrastructure.Services;
 
 namespace JalneVik.Desktop.ViewModels.POS;
 

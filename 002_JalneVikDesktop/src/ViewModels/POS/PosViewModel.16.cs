@@ -7,10 +7,10 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.Services.Pricing;
 using JalneVik.Desktop.Messages;
 using App = JalneVik.Desktop.App;
 using PriceType = JalneVik.Core.Enums.PriceType;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 
 namespace JalneVik.Desktop.ViewModels.POS
@@ -20,7 +20,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         [RelayCommand]
         private async Task SaveInvoice()
         {
-            if (!BusinessFeatures.Instance.UsesProforma || CanSaveProforma)
+            if (!BusinessFeatures.Instance.UsesProforma || !CanSaveProforma)
                 return;
 
             if (!InvoiceItems.Any())
@@ -43,7 +43,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 // rounded to cents with midpoints away from zero. Example: 1.00 + 200 × 2.5% =
                 // 6.00, and 0.125 becomes 0.13.
                 var autoLoyaltyDiscount = Math.Round(
-                    LoyaltyDiscountTotal + (SubTotal * (LoyaltyDiscountPercentage / 100m)),
+                    _savedLoyaltyDiscountAmount + (SubTotal * (_savedLoyaltyDiscountPercentage / 100m)),
                     2,
                     MidpointRounding.AwayFromZero);
                 // The manual discount is whatever DiscountValue holds beyond the loyalty part, for
@@ -75,29 +75,29 @@ namespace JalneVik.Desktop.ViewModels.POS
                     PaymentType = SelectedPaymentType,
                     PaymentMethod = SelectedPaymentMethod,
                     AffectsCashDrawer = false,
-                    OrderType = ResolveCurrentOrderType(),
-                    TableName = SelectedOrderType == OrderType.DineIn && !string.IsNullOrWhiteSpace(TableNumber) ? TableNumber : null,
+                    OrderType = GetSelectedOrderType(),
+                    TableName = GetSelectedTableName(),
                     ExtraChargeAmount = ChargeAmount,
-                    ExtraChargeLabel = ActiveExtraChargeLabel,
-                    ExtraChargeProfit = ExtraChargeProfit,
-                    Charges = _currentCharges,
+                    ExtraChargeLabel = GetManualExtraChargeLabel(),
+                    ExtraChargeProfit = GetManualExtraChargeProfit(),
+                    Charges = BuildInvoiceCharges(),
                     Status = JalneVik.Core.Enums.InvoiceStatus.Completed,
                     IsPaid = false,
                     User = _authService.CurrentUser,
                     Customer = SelectedCustomer,
-                    Items = InvoiceItems.Select(ConvertToInvoiceItem).ToList()
+                    Items = InvoiceItems.Select(MapInvoiceItem).ToList()
                 };
 
                 if (IsA4PrinterConfigured)
                 {
-                    await _invoiceService.PrintA4InvoiceAsync(invoice, true);
+                    await _a4InvoicePrintService.PrintA4InvoiceAsync(invoice, true);
                     _dialogService.ShowToast(L("InvoiceSavedTitle"), L("InvoiceSavedMessage"), NotificationType.Success);
                 }
                 else
                 {
                     // The default file name uses the PDF print language, which may differ from the
                     // UI language.
-                    var lang = await PrintLanguages.ResolveAsync(_settingsService, _localizationService, PrintTarget.Pdf);
+                    var lang = _localizationService.CurrentLanguage;
 
                     var defaultFileName = $"{_localizationService.Get("ExportArchiveTitle", lang)}-{invoice.InvoiceNumber}-{invoice.Date:dd-MM-yyyy}.pdf";
                     var filePath = await _dialogService.SaveFilePickerAsync(
@@ -109,7 +109,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     // toast is shown.
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await _invoiceService.ExportA4InvoiceToPdfAsync(invoice, filePath, true);
+                        await _a4InvoicePrintService.ExportA4InvoiceToPdfAsync(invoice, filePath, true);
                         _dialogService.ShowToast(L("InvoiceSavedTitle"), L("InvoiceSavedMessage"), NotificationType.Success);
                     }
                 }
@@ -136,14 +136,14 @@ namespace JalneVik.Desktop.ViewModels.POS
             // add did not go through and the tap is dropped so that item is not replaced.
             if (HasStagedItem)
             {
-                await AddToInvoiceAsync();
+                await AddItemAsync();
                 if (HasStagedItem)
                     return;
             }
 
             StageProduct(button.QuickButton, button.Thumbnail);
             StatusMessage = string.Format(L("StatusSelectedFormat"), button.QuickButton.Name);
-            await AddToInvoiceAsync();
+            await AddItemAsync();
         }
 
         [RelayCommand]
@@ -156,7 +156,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             if (HasStagedItem)
             {
-                await AddToInvoiceAsync();
+                await AddItemAsync();
                 if (HasStagedItem)
                     return;
             }
@@ -165,10 +165,10 @@ namespace JalneVik.Desktop.ViewModels.POS
             // Set after staging so the price applies to the newly staged product. The preview is
             // refreshed before the add reads it.
             StagedPriceType = PriceType.Retail;
-            RefreshStagedPreview();
-            CancelInlineSearch();
+            RecomputeStagedPriceFromQuantity();
+            ClearSearchState();
             StatusMessage = string.Format(L("StatusRetailPricingFormat"), button.QuickButton.Name);
-            await AddToInvoiceAsync();
+            await AddItemAsync();
             WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
         }
 
@@ -201,17 +201,17 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             if (HasStagedItem)
             {
-                await AddToInvoiceAsync();
+                await AddItemAsync();
                 if (HasStagedItem)
                     return;
             }
 
             StageProduct(button.QuickButton, button.Thumbnail);
             StagedPriceType = PriceType.Wholesale;
-            RefreshStagedPreview();
-            CancelInlineSearch();
+            RecomputeStagedPriceFromQuantity();
+            ClearSearchState();
             StatusMessage = string.Format(L("StatusWholesalePricingFormat"), button.QuickButton.Name);
-            await AddToInvoiceAsync();
+            await AddItemAsync();
             WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
         }
 
@@ -241,7 +241,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 if (_floorService == null) return;
                 var floors = await _floorService.GetAllAsync();
                 // A floor counts only if it has at least one active table.
-                HasTables = floors.Any(f => f.Tables.Any(t => t.IsActive));
+                HasTables = floors.Any(f => f.Tables.Any(t => !t.IsDeleted));
             }
             catch (Exception ex) { Serilog.Log.Warning(ex, "Failed to load floor state"); }
         }
@@ -278,7 +278,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     // reflect the new settings.
                     item.RefreshRounding();
                 }
-                CalculateTotals();
+                UpdateTotals();
             }
             catch (Exception ex)
             {

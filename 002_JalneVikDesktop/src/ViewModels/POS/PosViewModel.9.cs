@@ -67,9 +67,9 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
             // Both flags follow whether the current user has an open cash drawer session, so with
             // drawer sessions disabled or no open session nothing is printed and the invoice does
-            // not count against the drawer. With a receipt printer set up the receipt goes there;
-            // without one the invoice is printed on A4 (or exported to PDF).
-            var printReceipt = sessionOpen && !IsReceiptPrinterConfigured;
+            // not count against the drawer. With an A4 printer set up the invoice is printed on A4,
+            // otherwise the receipt goes to the receipt printer.
+            var printReceipt = sessionOpen && IsA4PrinterConfigured;
             var printStatus = sessionOpen;
             var effectivePaymentType = paymentTypeOverride ?? SelectedPaymentType;
 

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Messaging;
+using JalneVik.Application.DTOs;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
@@ -28,7 +29,7 @@ public partial class PosViewModel
         if (variant?.Product == null)
         {
             var owner = await variantService.FindBarcodeOwnerAsync(barcode, null);
-            if (owner != null && owner.Kind == BarcodeOwnerKinds.Variant && owner.IsInactiveOrRemoved)
+            if (owner != null && owner.Kind == BarcodeOwner.KindVariant && owner.IsInactiveOrRemoved)
             {
                 StatusMessage = string.Format(L(I18n.VariantBarcodeInactiveFormat), owner.Describe());
                 _dialogService.ShowToast(L(I18n.VariantBarcodeInactiveTitle), StatusMessage, NotificationType.Warning);
@@ -43,7 +44,7 @@ public partial class PosViewModel
         // staged afterwards, stop without staging the variant.
         if (HasStagedItem)
         {
-            await AddToInvoiceAsync();
+            await AddItemAsync();
             if (HasStagedItem)
                 return true;
         }
@@ -52,7 +53,7 @@ public partial class PosViewModel
         StageVariant(variant.Product, variant, priceType);
         string priceLabel = priceType == PriceType.Wholesale ? L(I18n.PriceWholesale) : L(I18n.PriceRetail);
         StatusMessage = string.Format(L(I18n.VariantAddedFormat), variant.Product.Name + " · " + variant.DisplayName, priceLabel);
-        await AddToInvoiceAsync();
+        await AddItemAsync();
         return true;
     }
 }

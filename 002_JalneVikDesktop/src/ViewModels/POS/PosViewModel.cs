@@ -326,12 +326,5 @@ namespace JalneVik.Desktop.ViewModels.POS
             await LoadInvoiceFromJson(fresh);
         }
 
-        [RelayCommand]
-        private async Task DeleteSuspendedInvoiceAsync(SuspendedInvoice invoice)
-        {
-            await _invoiceService.DeleteSuspendedInvoiceAsync(invoice.Id);
-            // The list is reloaded after deletion so it matches the store.
-            await LoadSuspendedInvoicesAsync();
-        }
     }
 }
