@@ -1,7 +1,7 @@
 namespace JalneVik.Desktop.Messages
 {
     /// <summary>
-    /// Sent when the business profile or its display settings (name, logo, units) change.
+    /// Sent when the shop's branding (name, logo, currency) was changed, so open screens show it.
     /// </summary>
     public class BrandingUpdatedMessage
     {

@@ -95,7 +95,7 @@ public class SettingsService : ISettingsService
                 WriteStartupConfig(key, value);
                 if (_authService.CurrentUser != null)
                 {
-                    await _auditService.LogAsync(AuditActionType.Settings, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
+                    await _auditService.LogAsync(AuditActionType.SettingsChanged, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
                 }
             }
             catch (Exception) { await tx.RollbackAsync(); throw; }
@@ -137,7 +137,7 @@ public class SettingsService : ISettingsService
                 WriteStartupConfig(key, value);
             }
 
-            await _auditService.LogAsync(AuditActionType.Settings, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
+            await _auditService.LogAsync(AuditActionType.SettingsChanged, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
         }
         catch (Exception)
         {
@@ -175,5 +175,25 @@ public class SettingsService : ISettingsService
         {
             Serilog.Log.Error(ex, "SettingsService: Failed to write startup.json config");
         }
+    }
+
+    public async Task<string> SaveLogoAsync(byte[] imageBytes, string extension)
+    {
+        var user = _authService.CurrentUser;
+        if (user == null || !user.IsActive || (!user.IsAdmin && !_authService.HasPermission(user, JalneVik.Core.Constants.PermissionKeys.SettingsManage)))
+        {
+            throw new UnauthorizedAccessException(_localizer.Get("SettingsService_PermissionMissing"));
+        }
+
+        // "png" becomes ".png"; the base name is always "logo", so a new upload with the same
+        // extension overwrites the file.
+        var safeExtension = extension.StartsWith('.') ? extension : "." + extension;
+        var branding = Path.Combine(JalneVik.Core.Constants.AppFolders.LocalApplicationData, JalneVik.Core.Constants.AppFolders.Branding, JalneVik.Core.Constants.AppFolders.Logos);
+        Directory.CreateDirectory(branding);
+        var fileName = Path.Combine(branding, "logo" + safeExtension);
+        await File.WriteAllBytesAsync(fileName, imageBytes);
+
+        await SetSettingAsync("StoreLogoPath", fileName);
+        return fileName;
     }
 }
