@@ -13,7 +13,7 @@ public static class DependencyInjection
     {
         // Registers every validator in this assembly. Each one needs an IStringLocalizer, so
         // resolving any validator fails unless a localizer is also registered.
-        services.AddValidatorsFromAssembly(typeof(DependencyInjection).Assembly);
+        services.AddValidatorsFromAssembly(typeof(DependencyInjection).Assembly, ServiceLifetime.Singleton);
         // Singletons live for the whole app, so one session is shared by every scope. They must
         // not take the scoped services below.
         services.AddSingleton<Interfaces.IUserSession, UserSession>();

@@ -18,5 +18,10 @@ namespace JalneVik.Application.DTOs
         public bool IsPaid { get; set; } = false; // For Installments
         public bool IsVoided { get; set; } = false; // For Invoice Cancellation
         public PaymentMethod? PaymentMethod { get; set; } // To check if it is a REFUND
+        public decimal PaidAmount { get; set; } // Of a charge: how much of it is paid
+        public decimal RemainingAmount { get; set; }
+        public string? SettlementStatus { get; set; } // Null where no settlement applies
+        public string? Settles { get; set; } // Of a payment: which charges it settled
+        public bool MovedDrawerCash { get; set; }
     }
 }

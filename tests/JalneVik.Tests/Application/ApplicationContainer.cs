@@ -14,19 +14,21 @@ namespace JalneVik.Tests.Application;
 /// </summary>
 internal static class ApplicationContainer
 {
-    public static async Task<ServiceProvider> CreateAsync()
+    public static async Task<ServiceProvider> CreateAsync() => (await CreateServicesAsync()).BuildServiceProvider();
+
+    public static async Task<IServiceCollection> CreateServicesAsync()
     {
         await FreshDatabase.CreateAsync();
         var services = new ServiceCollection().AddJalneVikInfrastructure();
         // The program's own text lookup (registered by the desktop's start).
         services.AddSingleton<JalneVik.Core.Interfaces.IStringLocalizer, JalneVik.Desktop.Services.LocalizationService>();
 
-        services.AddValidatorsFromAssembly(typeof(AuthService).Assembly);
+        services.AddValidatorsFromAssembly(typeof(AuthService).Assembly, ServiceLifetime.Singleton);
         services.AddSingleton<IUserSession, UserSession>();
         services.AddSingleton<IAuthService, AuthService>();
         services.AddSingleton<IAuditService, AuditService>();
         services.AddScoped<IQuickButtonService, QuickButtonService>();
         services.AddScoped<IItemNoteService, ItemNoteService>();
-        return services.BuildServiceProvider();
+        return services;
     }
 }

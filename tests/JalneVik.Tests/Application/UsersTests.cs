@@ -41,6 +41,15 @@ public class UsersTests
     }
 
     [Fact]
+    public async Task A_password_shorter_than_four_characters_is_refused()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+
+        await Assert.ThrowsAsync<FluentValidation.ValidationException>(() => auth.CreateUserAsync("12", "Admin", "Manager", isAdmin: true));
+    }
+
+    [Fact]
     public async Task A_login_is_read_back_from_the_audit_log()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
