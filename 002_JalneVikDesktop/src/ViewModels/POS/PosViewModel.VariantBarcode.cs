@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Messaging;
+using JalneVik.Application.DTOs;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Messages;
 using JalneVik.Desktop.Services;
@@ -28,10 +29,10 @@ public partial class PosViewModel
         if (variant?.Product == null)
         {
             var owner = await variantService.FindBarcodeOwnerAsync(barcode, null);
-            if (owner != null && owner.Kind == BarcodeOwnerKinds.Variant && owner.IsInactiveOrRemoved)
+            if (owner != null && owner.Kind == BarcodeOwner.KindVariant && owner.IsInactiveOrRemoved)
             {
-                StatusMessage = string.Format(T(I18n.VariantBarcodeInactiveFormat), owner.Describe());
-                _notificationService.ShowToast(T(I18n.VariantBarcodeInactiveTitle), StatusMessage, NotificationType.Warning);
+                StatusMessage = string.Format(L(I18n.VariantBarcodeInactiveFormat), owner.Describe());
+                _dialogService.ShowToast(L(I18n.VariantBarcodeInactiveTitle), StatusMessage, NotificationType.Warning);
                 WeakReferenceMessenger.Default.Send(new FocusSearchBoxMessage());
                 return true;
             }
@@ -43,16 +44,16 @@ public partial class PosViewModel
         // staged afterwards, stop without staging the variant.
         if (HasStagedItem)
         {
-            await AddToInvoiceAsync();
+            await AddItemAsync();
             if (HasStagedItem)
                 return true;
         }
 
         // Stage and then add at once, so a scan puts the variant straight onto the invoice.
         StageVariant(variant.Product, variant, priceType);
-        string priceLabel = priceType == PriceType.Wholesale ? T(I18n.PriceWholesale) : T(I18n.PriceRetail);
-        StatusMessage = string.Format(T(I18n.VariantAddedFormat), variant.Product.Name + " · " + variant.DisplayName, priceLabel);
-        await AddToInvoiceAsync();
+        string priceLabel = priceType == PriceType.Wholesale ? L(I18n.PriceWholesale) : L(I18n.PriceRetail);
+        StatusMessage = string.Format(L(I18n.VariantAddedFormat), variant.Product.Name + " · " + variant.DisplayName, priceLabel);
+        await AddItemAsync();
         return true;
     }
 }
