@@ -1,0 +1,47 @@
+using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Application.Interfaces;
+
+namespace JalneVik.Desktop.Services.Http;
+
+/// <summary>
+/// A terminal's data services (Client and PriceChecker roles): each Application interface is
+/// answered by its *ServiceHttp class against the host named in network_config.json, over one
+/// HttpClient that sends the host's headers.
+/// </summary>
+public static class ServiceHttpRegistration
+{
+    public static IServiceCollection AddServiceHttpClients(this IServiceCollection services, NetworkConfig config)
+    {
+        services.AddSingleton(sp => new HttpClient(
+            new ServerHeadersHandler(config.ApiKey, sp.GetRequiredService<IUserSession>()) { InnerHandler = new HttpClientHandler() })
+        {
+            BaseAddress = NetworkConfigService.HostBaseAddress(config.HostAddress)
+        });
+        services.AddSingleton<IAuditService, AuditServiceHttp>();
+        services.AddSingleton<IAuthService, AuthServiceHttp>();
+        services.AddSingleton<ICashDrawerService, CashDrawerServiceHttp>();
+        services.AddSingleton<ICategoryService, CategoryServiceHttp>();
+        services.AddSingleton<IChargeTypeService, ChargeTypeServiceHttp>();
+        services.AddSingleton<IClothingCatalogService, ClothingCatalogServiceHttp>();
+        services.AddSingleton<ICustomerService, CustomerServiceHttp>();
+        services.AddSingleton<IDebtService, DebtServiceHttp>();
+        services.AddSingleton<IExpenseService, ExpenseServiceHttp>();
+        services.AddSingleton<IFloorService, FloorServiceHttp>();
+        services.AddSingleton<IImageCacheService, ImageCacheHttpService>();
+        services.AddSingleton<IInventoryService, InventoryServiceHttp>();
+        services.AddSingleton<IInvoiceService, InvoiceServiceHttp>();
+        services.AddSingleton<IItemNoteService, ItemNoteServiceHttp>();
+        services.AddSingleton<ILoyaltyService, LoyaltyServiceHttp>();
+        services.AddSingleton<IPosDiagnosticService, PosDiagnosticServiceHttp>();
+        services.AddSingleton<IProductService, ProductServiceHttp>();
+        services.AddSingleton<IProductVariantService, ProductVariantServiceHttp>();
+        services.AddSingleton<IPurchaseOrderService, PurchaseOrderServiceHttp>();
+        services.AddSingleton<IServicesCatalogService, ServicesCatalogServiceHttp>();
+        services.AddSingleton<IStationService, StationServiceHttp>();
+        services.AddSingleton<ISupplierDebtService, SupplierDebtServiceHttp>();
+        services.AddSingleton<ISupplierService, SupplierServiceHttp>();
+        services.AddSingleton<IUserPreferencesService, UserPreferencesServiceHttp>();
+        services.AddSingleton<IWorkerEarningsService, WorkerEarningsServiceHttp>();
+        return services;
+    }
+}
