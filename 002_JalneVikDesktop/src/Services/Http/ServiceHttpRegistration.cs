@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
 
 namespace JalneVik.Desktop.Services.Http;
 
@@ -12,6 +13,8 @@ public static class ServiceHttpRegistration
 {
     public static IServiceCollection AddServiceHttpClients(this IServiceCollection services, NetworkConfig config)
     {
+        // The signed-in user and the host's session token of this terminal.
+        services.AddSingleton<IUserSession, UserSession>();
         services.AddSingleton(sp => new HttpClient(
             new ServerHeadersHandler(config.ApiKey, sp.GetRequiredService<IUserSession>()) { InnerHandler = new HttpClientHandler() })
         {
