@@ -1,0 +1,143 @@
+using System.Reflection;
+using CommunityToolkit.Mvvm.Messaging;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.Messages;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.Services.Http;
+using JalneVik.Server;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Clients;
+
+/// <summary>
+/// The terminal's side against a running host: the connection test, the clients' headers and
+/// error reading, the hub's notifications and discovery.
+/// </summary>
+[Collection(DataFolderCollection.Name)]
+public class ClientsTests : IClassFixture<HostFixture>
+{
+    private readonly HostFixture _host;
+
+    public ClientsTests(HostFixture host) => _host = host;
+
+    [Fact]
+    public async Task The_connection_test_passes_with_the_key_and_reports_a_wrong_one()
+    {
+        Assert.Equal(HostConnectionTestResult.WrongKey,
+            await NetworkConfigService.TestHostConnectionAsync(_host.HostAddress, "BADBAD00"));
+        Assert.Equal(HostConnectionTestResult.Success,
+            await NetworkConfigService.TestHostConnectionAsync(_host.HostAddress, HostFixture.ApiKey));
+    }
+
+    [Fact]
+    public async Task A_terminal_with_a_wrong_key_is_refused()
+    {
+        var categories = _host.Terminal("BADBAD00").GetRequiredService<ICategoryService>();
+
+        var refused = await Assert.ThrowsAsync<ServerBusinessException>(() => categories.CreateAsync(new() { Name = "Tea" }));
+        Assert.Contains("401", refused.Message);
+        // The right key clears the address's count of wrong ones.
+        Assert.Equal(HostConnectionTestResult.Success,
+            await NetworkConfigService.TestHostConnectionAsync(_host.HostAddress, HostFixture.ApiKey));
+    }
+
+    [Fact]
+    public async Task Without_a_session_the_host_refuses_with_its_error_text()
+    {
+        var categories = _host.Terminal().GetRequiredService<ICategoryService>();
+
+        var refused = await Assert.ThrowsAsync<ServerBusinessException>(() => categories.CreateAsync(new() { Name = "Tea" }));
+
+        Assert.Equal(_host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Network_SignInAgain"),
+            refused.Message);
+    }
+
+    [Fact]
+    public async Task Signing_in_gives_the_terminal_a_session_the_host_accepts()
+    {
+        var terminal = await _host.SignedInTerminalAsync();
+
+        Assert.False(string.IsNullOrEmpty(terminal.GetRequiredService<IUserSession>().SessionToken));
+        Assert.Contains(await terminal.GetRequiredService<IAuthService>().GetAllUsersAsync(), u => u.IsAdmin);
+    }
+
+    [Fact]
+    public async Task Categories_and_brands_are_created_and_read_on_the_host()
+    {
+        var terminal = await _host.SignedInTerminalAsync();
+        var categories = terminal.GetRequiredService<ICategoryService>();
+        var catalog = terminal.GetRequiredService<IClothingCatalogService>();
+
+        var hot = await categories.GetOrCreateByPathAsync("Drinks/Hot");
+        var brand = await catalog.SaveBrandAsync(new Brand { Name = "Nile" });
+
+        Assert.Equal("Hot", (await categories.GetByIdAsync(hot.Id))!.Name);
+        Assert.Contains(await catalog.GetBrandsAsync(), b => b.Id == brand.Id);
+    }
+
+    [Fact]
+    public async Task Floors_tables_stations_and_item_notes_are_kept_on_the_host()
+    {
+        var terminal = await _host.SignedInTerminalAsync();
+        var floors = terminal.GetRequiredService<IFloorService>();
+
+        var floor = await floors.SaveFloorAsync(new Floor { Name = "Terrace" });
+        await floors.AddTablesAsync(floor.Id, 1, 3);
+        await terminal.GetRequiredService<IStationService>().CreateAsync(new Station { Name = "Kitchen" });
+        await terminal.GetRequiredService<IItemNoteService>().CreateAsync(new ItemNote { Text = "No sugar" });
+
+        Assert.Equal(3, (await floors.GetAllAsync()).Single(f => f.Id == floor.Id).Tables.Count);
+        Assert.Contains(await terminal.GetRequiredService<IStationService>().GetAllAsync(), s => s.Name == "Kitchen");
+        Assert.Contains(await terminal.GetRequiredService<IItemNoteService>().GetAllAsync(), n => n.Text == "No sugar");
+    }
+
+    [Fact]
+    public async Task Preferences_audit_entries_and_diagnostics_reach_the_host()
+    {
+        var terminal = await _host.SignedInTerminalAsync();
+        var preferences = terminal.GetRequiredService<IUserPreferencesService>();
+        var audit = terminal.GetRequiredService<IAuditService>();
+
+        await preferences.SetPreferenceAsync("Pos_GridColumns", "6");
+        await audit.LogAsync(AuditActionType.Update, "Terminal", "1", "From a till");
+        await terminal.GetRequiredService<IPosDiagnosticService>().LogAsync(new PosDiagnosticLog { Action = "Add", ProductName = "Tea" });
+
+        Assert.Equal(6, await preferences.GetPreferenceAsync("Pos_GridColumns", 0));
+        Assert.Contains(await audit.GetAuditLogsAsync(), l => l.EntityName == "Terminal");
+    }
+
+    [Fact]
+    public async Task A_setting_changed_on_the_host_reaches_the_terminal()
+    {
+        var received = new TaskCompletionSource<SettingChangedMessage>();
+        var recipient = new object();
+        WeakReferenceMessenger.Default.Register<SettingChangedMessage>(recipient, (_, m) => received.TrySetResult(m));
+        await NetworkHubClientService.StartAsync("127.0.0.1", _host.Port, HostFixture.ApiKey);
+
+        await _host.HostServices.GetRequiredService<INetworkChangeNotifier>().NotifySettingChangedAsync("Company_Name", "Corner Shop");
+
+        var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(("Company_Name", "Corner Shop"), (message.Key, message.Value));
+        WeakReferenceMessenger.Default.UnregisterAll(recipient);
+    }
+
+    [Fact]
+    public async Task Discovery_finds_the_host_on_the_address_of_its_setting()
+    {
+        Environment.SetEnvironmentVariable(NetworkDiscoveryService.AddressesSetting, "127.0.0.1");
+        NetworkDiscoveryResponder.Start(_host.Port, "127.0.0.1");
+
+        var hosts = await NetworkDiscoveryService.DiscoverHostsAsync(TimeSpan.FromSeconds(2));
+
+        Assert.Contains(hosts, h => h.IpAddress == "127.0.0.1" && h.MachineName == Environment.MachineName);
+        // The responder lives for the process and answers with this host's port; its socket is
+        // closed so that another host's test starts a responder of its own.
+        var listener = typeof(NetworkDiscoveryResponder).GetField("_listener", BindingFlags.NonPublic | BindingFlags.Static)!;
+        ((IDisposable?)listener.GetValue(null))?.Dispose();
+        listener.SetValue(null, null);
+    }
+}
