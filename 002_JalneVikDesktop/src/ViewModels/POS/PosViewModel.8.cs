@@ -196,8 +196,10 @@ public partial class PosViewModel : ViewModelBase
                 InvoiceItems.Add(itemToAddOrMerge);
             }
             
-            // The staged line is cleared so the next add cannot copy its details again.
+            // The staged line is cleared so the next add cannot copy its details again, and the
+            // staging area is emptied: an added item no longer counts as staged.
             _stagedInvoiceItem = null;
+            ResetStagedProductVariantState();
             UpdateInventoryDisplayAndState();
             UpdateTotals();
 
