@@ -116,3 +116,23 @@ namespace JalneVik.Desktop.Services
         }
     }
 }
+
+namespace JalneVik.Desktop.ViewModels.POS
+{
+    /// <summary>Text keys of the table and parked-sale prompts (the key is the text until translations ship).</summary>
+    internal static class Str
+    {
+        public const string Common_Information = "Common.Information";
+        public const string Common_Confirm = "Common.Confirm";
+        public const string Common_Error = "Common.Error";
+        public const string Pos_TableSwitched = "Pos.TableSwitched {0} {1}";
+        public const string Pos_TableSelected = "Pos.TableSelected {0}";
+        public const string Pos_TableNumberNotFound = "Pos.TableNumberNotFound {0}";
+        public const string Pos_UnsentChangesTitle = "Pos.UnsentChangesTitle";
+        public const string Pos_UnsentChangesMessage = "Pos.UnsentChangesMessage";
+        public const string Pos_UnsentChangesSend = "Pos.UnsentChangesSend";
+        public const string Pos_UnsentChangesDiscard = "Pos.UnsentChangesDiscard";
+        public const string Pos_UnsentChangesCancel = "Pos.UnsentChangesCancel";
+        public const string Pos_ResumeConfirm = "Pos.ResumeConfirm";
+    }
+}

@@ -27,25 +27,30 @@ namespace JalneVik.Desktop.ViewModels.POS
     {
         #region Quick payment
 
+        [RelayCommand]
         private async Task PayCashAsync()
         {
-            await CheckoutAsync(PaymentType.Cash, false, false);
+            await ProcessCheckoutAsync(PaymentType.Cash);
         }
 
         private async Task PayCashAndPrintAsync()
         {
-            // The second argument turns on printing.
-            await CheckoutAsync(PaymentType.Cash, true, false);
+            // The sale prints as ProcessCheckoutAsync decides (open shift, printers set up).
+            await ProcessCheckoutAsync(PaymentType.Cash);
         }
 
+        [RelayCommand]
         private async Task PayCardAsync()
         {
-            await CheckoutAsync(PaymentType.Card, false, false);
+            // A card sale is paid at once: a cash-type sale with the card as its method.
+            SelectedPaymentMethod = PaymentMethod.Card;
+            await ProcessCheckoutAsync(PaymentType.Cash);
         }
 
         private async Task PayCardAndPrintAsync()
         {
-            await CheckoutAsync(PaymentType.Card, true, false);
+            SelectedPaymentMethod = PaymentMethod.Card;
+            await ProcessCheckoutAsync(PaymentType.Cash);
         }
 
         #endregion
@@ -74,7 +79,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             if (table.IsOccupied && table.Held != null)
             {
                 IsTablePickerOpen = false;
-                await ResumeHeldInvoiceAsync(table.Held.Invoice);
+                await RestoreSuspendedInvoiceAsync(table.Held.Invoice);
                 return;
             }
 
@@ -133,7 +138,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             // The matched table's floor is selected first, then the same flow as a click in the
             // picker runs.
-            SelectFloor(matchFloor!);
+            SelectPickerFloor(matchFloor!);
             await SelectTableAsync(match);
         }
 
@@ -177,7 +182,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 {
                     // The changes are sent before returning, so the caller leaves only after the
                     // send finishes.
-                    await SendPendingKitchenChangesAsync(false, true);
+                    await SendToStationsAsync(false, true);
                 }
 
                 // Index 0 is Send and 1 is Discard. Cancel, or any other result the dialog
@@ -214,7 +219,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             // The same token goes to the search, so a later query can still cancel it while it
             // runs.
-            await SearchProductsAsync(query, cts.Token);
+            await LoadSearchResultsAsync(query, cts.Token);
         }
 
         #endregion
@@ -233,7 +238,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             if (!confirm)
                 return;
 
-            await ResumeSuspendedInvoice(invoice);
+            await RestoreSuspendedInvoiceAsync(invoice);
         }
 
         /// <summary>
