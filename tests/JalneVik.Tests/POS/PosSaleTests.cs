@@ -1,0 +1,147 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Desktop;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
+using JalneVik.Desktop.ViewModels.POS;
+using JalneVik.Desktop.ViewModels.Shared;
+using JalneVik.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using JalneVik.Tests.Infrastructure;
+
+namespace JalneVik.Tests.POS;
+
+/// <summary>
+/// The sale screen as the container builds it, on a fresh data folder with a cashier, two
+/// products and an open shift.
+/// </summary>
+[Collection(DataFolderCollection.Name)]
+public class PosSaleTests
+{
+    /// <summary>Takes the dialogs' place: records toasts, confirms every question, picks no file.</summary>
+    private sealed class RecordingDialogs : IDialogService
+    {
+        public List<(string Title, string Message)> Toasts { get; } = new();
+        public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
+        public Task<int> ShowChoiceAsync(string title, string message, string[] options) => Task.FromResult(0);
+        public Task<int> ShowChoiceAsync(string title, string message, IEnumerable<IDialogService.ChoiceItem> options) => Task.FromResult(0);
+        public Task<string?> ShowInputAsync(string title, string message, string defaultText = "", bool isRequired = false) => Task.FromResult<string?>(null);
+        public Task ShowInfoAsync(string title, string message) => Task.CompletedTask;
+        public Task ShowHelpAsync(string title, string message) => Task.CompletedTask;
+        public Task ShowErrorAsync(string title, string message) => Task.CompletedTask;
+        public Task ShowWarningAsync(string title, string message) => Task.CompletedTask;
+        public Task<string?> OpenFilePickerAsync(string title, string[]? filters = null) => Task.FromResult<string?>(null);
+        public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult<string?>(null);
+        public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
+        public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
+        public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) => Toasts.Add((title, message));
+        public void ShowPersistentToast(string title, string message, NotificationType type = NotificationType.Warning) => Toasts.Add((title, message));
+        public Task ShowPrinterSetupDialogAsync() => Task.CompletedTask;
+        public Task ShowModalAsync(ViewModelBase modal, Task completion) => Task.CompletedTask;
+        public Task ShowConnectionLostDialogAsync() => Task.CompletedTask;
+    }
+
+    private sealed record Shop(IServiceProvider Services, PosViewModel Pos, RecordingDialogs Dialogs, User Cashier, CashDrawerSession Shift);
+
+    private static async Task<Shop> OpenShopAsync()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-pos-").FullName);
+        var dialogs = new RecordingDialogs();
+        var collection = new ServiceCollection();
+        App.ConfigureServices(collection);
+        collection.AddSingleton<IDialogService>(dialogs);
+        var services = collection.BuildServiceProvider();
+
+        await using (var db = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            await DatabaseUpgrade.MigrateAsync(db);
+
+        var auth = services.GetRequiredService<IAuthService>();
+        var cashier = await auth.CreateUserAsync("1234", "Cashier", isAdmin: true);
+        auth.SetCurrentUser(cashier);
+
+        var products = services.GetRequiredService<IProductService>();
+        await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
+        await products.CreateAsync(new Product { Name = "Sugar", RetailPrice = 3m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1002", IsDefault = true } } });
+
+        var shift = await services.GetRequiredService<ICashDrawerService>().StartSessionAsync(100m, cashier.Id);
+
+        var pos = services.GetRequiredService<PosViewModel>();
+        await pos.LoadScreenDataAsync();
+        return new Shop(services, pos, dialogs, cashier, shift);
+    }
+
+    private static async Task ScanAsync(PosViewModel pos, string barcode)
+    {
+        pos.BarcodeInput = barcode;
+        await pos.HandleBarcodeInputCommand.ExecuteAsync(null);
+    }
+
+    [Fact]
+    public async Task A_cash_sale_found_by_barcode_and_by_name_is_saved_moves_stock_and_the_drawer()
+    {
+        var shop = await OpenShopAsync();
+        var pos = shop.Pos;
+
+        await ScanAsync(pos, "1001");
+        pos.InvoiceItems.Single().Quantity = 2;
+        pos.BarcodeInput = "Sugar";
+        for (var i = 0; i < 50 && !pos.ShowSearchResults; i++) await Task.Delay(50);
+        pos.SelectedSearchResult = pos.SearchResults.Single();
+        for (var i = 0; i < 50 && pos.InvoiceItems.Count < 2; i++) await Task.Delay(50);
+
+        Assert.Equal(13m, pos.Total);
+        await pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+        Assert.Equal(13m, invoice.Total);
+        Assert.Empty(pos.InvoiceItems);
+        var products = shop.Services.GetRequiredService<IProductService>();
+        Assert.Equal(8m, (await products.GetByBarcodeAsync("1001"))!.Quantity);
+        Assert.Equal(9m, (await products.GetByBarcodeAsync("1002"))!.Quantity);
+        var summary = await shop.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shop.Shift.Id);
+        Assert.Equal(113m, summary!.ExpectedBalance);
+    }
+
+    [Fact]
+    public async Task A_sale_on_account_raises_the_customers_debt()
+    {
+        var shop = await OpenShopAsync();
+        var customers = shop.Services.GetRequiredService<ICustomerService>();
+        var customer = await customers.CreateAsync(new Customer { Name = "Amal" });
+
+        await shop.Pos.SelectCustomerFromSearchCommand.ExecuteAsync(customer);
+        await ScanAsync(shop.Pos, "1001");
+        await shop.Pos.PayOnAccountCommand.ExecuteAsync(null);
+
+        Assert.Equal(5m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
+    }
+
+    [Fact]
+    public async Task A_parked_sale_is_listed_and_resumed()
+    {
+        var shop = await OpenShopAsync();
+        var pos = shop.Pos;
+        await ScanAsync(pos, "1002");
+
+        await pos.SuspendInvoiceCommand.ExecuteAsync(null);
+        Assert.Empty(pos.InvoiceItems);
+        var parked = Assert.Single(pos.SuspendedInvoiceSummaries);
+
+        await pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(parked.Invoice);
+        Assert.Equal("Sugar", Assert.Single(pos.InvoiceItems).ProductName);
+        Assert.Empty(pos.SuspendedInvoiceSummaries);
+    }
+
+    [Fact]
+    public async Task An_empty_cart_is_refused_with_the_codes_message()
+    {
+        var shop = await OpenShopAsync();
+
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        Assert.Contains(shop.Dialogs.Toasts, t => t.Message == LocalizationKeys.Pos.CartEmptyMessage);
+        Assert.Empty(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+    }
+}
