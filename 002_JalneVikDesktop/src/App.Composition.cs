@@ -69,5 +69,11 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<ViewModels.Products.ProductListViewModel>();
+        services.AddTransient<ViewModels.Products.AddEditProductViewModel>();
+        services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
+        services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
+        services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Charges.ChargesViewModel>();
     }
 }

@@ -121,7 +121,7 @@ public partial class ColorsViewModel : CatalogListViewModel<ColorRowViewModel>
         {
             var result = await _service.DeleteColorAsync(color.Id);
             // Only a deactivation gets its own toast. The list is reloaded after either outcome.
-            if (result == CatalogDeleteResult.Disabled)
+            if (result == CatalogDeleteResult.Deactivated)
                 _dialog?.ShowToast(Translate(LocalizationKeys.SizesDialogTitle), string.Format(Translate(LocalizationKeys.ColorsDeactivated), color.Name), NotificationType.Information);
             await LoadAsync();
         }
