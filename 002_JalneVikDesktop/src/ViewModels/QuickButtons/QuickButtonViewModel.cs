@@ -9,10 +9,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Helpers;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.ViewModels.Dialogs;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Services;
 
 namespace JalneVik.Desktop.ViewModels.QuickButtons;
 
