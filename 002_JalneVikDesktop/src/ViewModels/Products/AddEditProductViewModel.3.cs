@@ -63,6 +63,7 @@ public partial class AddEditProductViewModel : ViewModelBase
 
     [LocalizedRequired("AddEditProduct_Legacy_530")]
     [ObservableProperty]
+    [NotifyDataErrorInfo]
     [NotifyCanExecuteChangedFor(nameof(SaveCommand))]
     private string _name = null!;
 

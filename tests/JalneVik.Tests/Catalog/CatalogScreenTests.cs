@@ -1,0 +1,121 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Desktop;
+using JalneVik.Desktop.ViewModels.Catalog;
+using JalneVik.Desktop.ViewModels.Categories;
+using JalneVik.Desktop.ViewModels.Products;
+using JalneVik.Infrastructure;
+using JalneVik.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Catalog;
+
+/// <summary>
+/// The catalog screens through their view models as the program's container builds them, on a
+/// database of their own.
+/// </summary>
+[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+public class CatalogScreenTests
+{
+    /// <summary>Until App.ConfigureServices registers the Application services (AddApplication).</summary>
+    private const string Pending = "waits for the Application services in the container";
+
+    /// <summary>A fresh data folder and database, the container as at start, an admin signed in.</summary>
+    private static async Task<IServiceProvider> StartAsync()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-catalog-").FullName);
+        var services = App.BuildServices();
+        var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        await using (var context = await factory.CreateDbContextAsync())
+            await DatabaseUpgrade.MigrateAsync(context);
+        var auth = services.GetRequiredService<IAuthService>();
+        auth.SetCurrentUser(await auth.CreateUserAsync("admin-pass", "Admin", isAdmin: true));
+        return services;
+    }
+
+    [Fact(Skip = Pending)]
+    public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
+    {
+        var services = await StartAsync();
+        var form = services.GetRequiredService<AddEditProductViewModel>();
+        await form.LoadDataCommand.ExecuteAsync(null);
+        form.Name = "Mineral water";
+        form.Barcode = "600123456789";
+        form.PurchasePrice = 1m;
+        form.RetailPrice = 2m;
+        form.Quantity = 48m;
+        form.AddUnitCommand.Execute(null);
+        form.Units[0].UnitName = "Pack";
+        form.Units[0].ConversionFactor = 6m;
+        form.AddUnitCommand.Execute(null);
+        form.Units[1].UnitName = "Carton";
+        form.Units[1].ConversionFactor = 24m;
+        await form.SaveCommand.ExecuteAsync(null);
+
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+        var row = Assert.Single(list.Products);
+
+        await list.EditCommand.ExecuteAsync(row);
+        var editor = list.Editor!;
+        await editor.LoadDataCommand.ExecuteAsync(null);
+        editor.RetailPrice = 2.5m;
+        await editor.SaveCommand.ExecuteAsync(null);
+
+        var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("600123456789");
+        Assert.Equal(2.5m, stored!.RetailPrice);
+        Assert.Equal(2, stored.Units.Count);
+    }
+
+    [Fact(Skip = Pending)]
+    public async Task An_empty_product_name_is_refused_with_the_validator_message()
+    {
+        var services = await StartAsync();
+        var form = services.GetRequiredService<AddEditProductViewModel>();
+        await form.LoadDataCommand.ExecuteAsync(null);
+        form.PurchasePrice = 1m;
+        form.RetailPrice = 2m;
+        form.Quantity = 1m;
+        form.Name = "Tea";
+
+        form.Name = "";
+
+        Assert.False(form.SaveCommand.CanExecute(null));
+        Assert.Contains(form.GetErrors(nameof(AddEditProductViewModel.Name)), e => e.ErrorMessage == "AddEditProduct_Legacy_530");
+    }
+
+    [Fact(Skip = Pending)]
+    public async Task A_category_is_added_under_another()
+    {
+        var services = await StartAsync();
+        var screen = services.GetRequiredService<CategoriesViewModel>();
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Drinks";
+        await screen.SaveCommand.ExecuteAsync(null);
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Juice";
+        screen.SelectedParent = screen.ParentOptions.Single(c => c.Name == "Drinks");
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        var drinks = screen.Categories.Single(c => c.Name == "Drinks");
+        Assert.Equal(drinks.Id, screen.Categories.Single(c => c.Name == "Juice").ParentCategoryId);
+    }
+
+    [Fact(Skip = Pending)]
+    public async Task A_brand_and_a_colour_are_added()
+    {
+        await StartAsync();
+        var brands = App.Services.GetRequiredService<BrandsViewModel>();
+        brands.AddCommand.Execute(null);
+        brands.Form!.Name = "Northwind";
+        await brands.SaveFormCommand.ExecuteAsync(null);
+        var colors = App.Services.GetRequiredService<ColorsViewModel>();
+        colors.AddCommand.Execute(null);
+        colors.Form!.Name = "Sea blue";
+        await colors.SaveFormCommand.ExecuteAsync(null);
+
+        Assert.Contains(brands.Items, b => b.Name == "Northwind");
+        Assert.Contains(colors.Items, c => c.Name == "Sea blue");
+    }
+}
