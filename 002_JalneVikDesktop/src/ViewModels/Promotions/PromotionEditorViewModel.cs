@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Enums;
 using JalneVik.Application.Interfaces;
 using JalneVik.Desktop.Messages;
@@ -154,9 +155,9 @@ namespace JalneVik.Desktop.ViewModels.Promotions
             // refused.
             if (user != null)
             {
-                CanAdd = _authService.HasPermission(user, Permissions.ManagePromotionsAdd);
-                CanEdit = _authService.HasPermission(user, Permissions.ManagePromotionsEdit);
-                CanDelete = _authService.HasPermission(user, Permissions.ManagePromotionsDelete);
+                CanAdd = _authService.HasPermission(user, PermissionKeys.PromotionAdd);
+                CanEdit = _authService.HasPermission(user, PermissionKeys.PromotionEdit);
+                CanDelete = _authService.HasPermission(user, PermissionKeys.PromotionDelete);
             }
         }
 
