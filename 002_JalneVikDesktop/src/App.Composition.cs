@@ -69,6 +69,8 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<FirstRunViewModel>();
+        services.AddTransient<LoginViewModel>();
         services.AddTransient<ViewModels.Products.ProductListViewModel>();
         services.AddTransient<ViewModels.Products.AddEditProductViewModel>();
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
