@@ -71,5 +71,11 @@ public partial class App
         services.AddSingleton<MainWindowViewModel>();
         services.AddTransient<FirstRunViewModel>();
         services.AddTransient<LoginViewModel>();
+        services.AddTransient<ViewModels.Products.ProductListViewModel>();
+        services.AddTransient<ViewModels.Products.AddEditProductViewModel>();
+        services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
+        services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
+        services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Charges.ChargesViewModel>();
     }
 }
