@@ -6,35 +6,42 @@ using JalneVik.Core.Interfaces;
 using JalneVik.Desktop.Services;
 using JalneVik.Infrastructure;
 using JalneVik.Server;
-using JalneVik.Tests.Infrastructure;
+using JalneVik.Tests.Application;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace JalneVik.Tests.Server;
 
 /// <summary>
-/// The embedded host on 127.0.0.1 on a free port, over a fresh database in a data folder of its
-/// own.
+/// The embedded host on 127.0.0.1 on a free port, over the program's services on a fresh database
+/// in a data folder of its own, with the first user (an admin) created and signed in.
 /// </summary>
 public sealed class HostOnLoopback : IAsyncLifetime
 {
     public const string Key = "AB12CD34";
+    public const string AdminPassword = "Admin1234";
 
     public IServiceProvider Services { get; private set; } = null!;
     public int Port { get; private set; }
+    public int AdminId { get; private set; }
+    public string AdminToken { get; private set; } = "";
 
     public async Task InitializeAsync()
     {
-        await FreshDatabase.CreateAsync();
-        var services = new ServiceCollection().AddJalneVikInfrastructure();
-        services.AddSingleton<IStringLocalizer, LocalizationService>();
-        Services = services.BuildServiceProvider();
+        Services = await ApplicationContainer.CreateAsync();
 
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         Port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         await JalneVikServerHost.StartAsync(Services, Port, Key, "127.0.0.1");
+
+        using var http = Client();
+        var created = await http.PostAsJsonAsync("/api/auth/create-user",
+            new { Password = AdminPassword, FullName = "Owner", JobTitle = (string?)null, IsAdmin = true, Permissions = (object?)null });
+        Assert.True(created.IsSuccessStatusCode, await created.Content.ReadAsStringAsync());
+        AdminId = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetInt32();
+        AdminToken = await LoginAsync(AdminId, AdminPassword);
     }
 
     public async Task DisposeAsync() => await JalneVikServerHost.StopAsync();
@@ -46,5 +53,13 @@ public sealed class HostOnLoopback : IAsyncLifetime
         if (key is not null) http.DefaultRequestHeaders.Add("X-Api-Key", key);
         if (token is not null) http.DefaultRequestHeaders.Add("X-Session-Token", token);
         return http;
+    }
+
+    public async Task<string> LoginAsync(int userId, string password)
+    {
+        using var http = Client();
+        var login = await http.PostAsJsonAsync("/api/auth/login", new { UserId = userId, Password = password });
+        Assert.True(login.IsSuccessStatusCode, await login.Content.ReadAsStringAsync());
+        return login.Headers.GetValues("X-Session-Token").Single();
     }
 }

@@ -38,6 +38,62 @@ public class ServerHostTests(HostOnLoopback host) : IClassFixture<HostOnLoopback
     }
 
     [Fact]
+    public async Task Login_with_a_wrong_password_gives_no_session()
+    {
+        using var http = host.Client();
+        var login = await http.PostAsJsonAsync("/api/auth/login", new { UserId = host.AdminId, Password = "not-it" });
+        Assert.Equal(HttpStatusCode.NotFound, login.StatusCode);
+        Assert.False(login.Headers.Contains("X-Session-Token"));
+    }
+
+    [Fact]
+    public async Task A_money_write_from_a_till_without_the_ledger_header_is_asked_to_update()
+    {
+        using var http = host.Client(host.AdminToken);
+        var reply = await http.PostAsync("/api/invoices/reserve-order-number", null);
+        Assert.Equal(HttpStatusCode.UpgradeRequired, reply.StatusCode);
+    }
+
+    [Fact]
+    public async Task A_user_without_the_right_is_refused_a_write_the_route_rules_close()
+    {
+        using var admin = host.Client(host.AdminToken);
+        var clerk = await admin.PostAsJsonAsync("/api/auth/create-user",
+            new { Password = "Clerk1234", FullName = "Clerk", JobTitle = (string?)null, IsAdmin = false, Permissions = (object?)null });
+        Assert.True(clerk.IsSuccessStatusCode, await clerk.Content.ReadAsStringAsync());
+        var token = await host.LoginAsync((await clerk.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetInt32(), "Clerk1234");
+
+        using var http = host.Client(token);
+        var reply = await http.PostAsJsonAsync("/api/item-notes", new { Text = "Spicy" });
+        Assert.Equal(HttpStatusCode.Forbidden, reply.StatusCode);
+        Assert.Equal("Permission_Denied", (await reply.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error").GetString());
+    }
+
+    /// <summary>One call per route group whose services the container registers, as the admin.</summary>
+    [Theory]
+    [InlineData("/api/network/status")]
+    [InlineData("/api/auth/all-users")]
+    [InlineData("/api/item-notes?includeInactive=false")]
+    [InlineData("/api/quick-buttons")]
+    [InlineData("/api/audit?page=1&pageSize=20&ascending=false")]
+    public async Task Each_route_group_answers_a_read(string path)
+    {
+        using var http = host.Client(host.AdminToken);
+        var reply = await http.GetAsync(path);
+        Assert.True(reply.IsSuccessStatusCode, $"{path}: {(int)reply.StatusCode} {await reply.Content.ReadAsStringAsync()}");
+    }
+
+    [Fact]
+    public async Task An_item_note_written_through_the_host_is_read_back()
+    {
+        using var http = host.Client(host.AdminToken);
+        var created = await http.PostAsJsonAsync("/api/item-notes", new { Text = "No onions" });
+        Assert.True(created.IsSuccessStatusCode, await created.Content.ReadAsStringAsync());
+        var notes = await http.GetFromJsonAsync<JsonElement>("/api/item-notes?includeInactive=true");
+        Assert.Contains(notes.EnumerateArray(), n => n.GetProperty("text").GetString() == "No onions");
+    }
+
+    [Fact]
     public async Task Discovery_answers_a_probe_on_the_listen_address_with_the_http_port()
     {
         NetworkDiscoveryResponder.Start(host.Port, "127.0.0.1");
@@ -60,7 +116,7 @@ public class ServerKeyLimitTests(HostOnLoopback host) : IClassFixture<HostOnLoop
         for (var i = 0; i < 10; i++)
             Assert.Equal(HttpStatusCode.Unauthorized, (await wrong.GetAsync("/api/network/status")).StatusCode);
 
-        using var right = host.Client();
+        using var right = host.Client(host.AdminToken);
         var reply = await right.GetAsync("/api/network/status");
         Assert.Equal(HttpStatusCode.TooManyRequests, reply.StatusCode);
         Assert.Equal("Network_TooManyWrongKeys", (await reply.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error").GetString());
