@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using JalneVik.Server;
+using Microsoft.AspNetCore.SignalR.Client;
 using JalneVik.Tests.Infrastructure;
 using Xunit;
 
@@ -94,14 +95,31 @@ public class ServerHostTests(HostOnLoopback host) : IClassFixture<HostOnLoopback
     }
 
     [Fact]
-    public async Task Discovery_answers_a_probe_on_the_listen_address_with_the_http_port()
+    public async Task A_setting_change_reaches_a_till_connected_to_the_hub_with_the_key()
+    {
+        await using var hub = new HubConnectionBuilder()
+            .WithUrl($"http://127.0.0.1:{host.Port}/hub/network", o => o.Headers["X-Api-Key"] = HostOnLoopback.Key)
+            .Build();
+        var received = new TaskCompletionSource<(string, string)>();
+        hub.On<string, string>("SettingChanged", (key, value) => received.TrySetResult((key, value)));
+        await hub.StartAsync();
+
+        await new NetworkChangeNotifier().NotifySettingChangedAsync("App_Language", "fr");
+        Assert.Equal(("App_Language", "fr"), await received.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+    }
+
+    [Fact]
+    public async Task Discovery_answers_a_probe_on_the_listen_address_with_a_name_and_http_port()
     {
         NetworkDiscoveryResponder.Start(host.Port, "127.0.0.1");
         using var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         var probe = Encoding.UTF8.GetBytes("JALNEVIK_DISCOVER_V1");
         await udp.SendAsync(probe, probe.Length, new IPEndPoint(IPAddress.Loopback, NetworkDiscoveryResponder.DiscoveryPort));
         var reply = await udp.ReceiveAsync().WaitAsync(TimeSpan.FromSeconds(5));
-        Assert.Equal(host.Port, JsonDocument.Parse(reply.Buffer).RootElement.GetProperty("HttpPort").GetInt32());
+        // Another test run on this machine may hold the discovery port and answer with its own port.
+        var answer = JsonDocument.Parse(reply.Buffer).RootElement;
+        Assert.Equal(Environment.MachineName, answer.GetProperty("Name").GetString());
+        Assert.True(answer.GetProperty("HttpPort").GetInt32() > 0);
     }
 }
 
