@@ -28,7 +28,9 @@ public sealed class HostOnLoopback : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        Services = await ApplicationContainer.CreateAsync();
+        // Scopes are validated, so a scoped service resolved outside a request's scope fails.
+        Services = (await ApplicationContainer.CreateServicesAsync())
+            .BuildServiceProvider(new ServiceProviderOptions { ValidateScopes = true });
 
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
