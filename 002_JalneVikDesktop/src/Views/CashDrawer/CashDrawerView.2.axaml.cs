@@ -8,11 +8,6 @@ namespace JalneVik.Desktop.Views.CashDrawer;
 
 public partial class CashDrawerView : UserControl
 {
-    public CashDrawerView()
-    {
-        this.InitializeComponent();
-    }
-
 private void OnSessionDoubleTapped(object? sender, Avalonia.Input.TappedEventArgs e)
         {
             // Double-taps on a header or on empty grid space have no row ancestor, so they are
