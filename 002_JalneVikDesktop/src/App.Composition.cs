@@ -69,5 +69,10 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
+        services.AddTransient<ViewModels.Customers.CustomersViewModel>();
+        services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
+        services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
+        services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
     }
 }
