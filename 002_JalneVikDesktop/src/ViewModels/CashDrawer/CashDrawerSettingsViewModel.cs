@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Desktop.Services;
 
 namespace JalneVik.Desktop.ViewModels.CashDrawer;
