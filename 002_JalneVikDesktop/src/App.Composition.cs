@@ -69,6 +69,8 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<FirstRunViewModel>();
+        services.AddTransient<LoginViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
