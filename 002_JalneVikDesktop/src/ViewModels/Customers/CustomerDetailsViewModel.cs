@@ -227,6 +227,7 @@ public partial class CustomerDetailsViewModel(
 
         // Only the local balance is reset here; the history is not reloaded.
         Customer.TotalDebt = 0;
+        OnPropertyChanged(nameof(Customer));
     }
 
     [RelayCommand]
@@ -317,6 +318,8 @@ public partial class CustomerDetailsViewModel(
         CanPayDebt = totalDebtAmount > 0;
         CanAddDebt = true;
         HasCredit = totalCreditAmount > 0;
+        // The entity does not notify, so the card reads its balance again.
+        OnPropertyChanged(nameof(Customer));
     }
 
     [RelayCommand]
