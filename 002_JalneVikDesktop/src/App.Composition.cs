@@ -77,5 +77,10 @@ public partial class App
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
+        services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
+        services.AddTransient<ViewModels.Customers.CustomersViewModel>();
+        services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
+        services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
+        services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
     }
 }
