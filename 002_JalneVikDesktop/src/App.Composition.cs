@@ -1,6 +1,9 @@
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using FluentValidation;
 using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
 using JalneVik.Core.Interfaces;
 using JalneVik.Infrastructure;
 using JalneVik.Desktop.Services;
@@ -65,6 +68,24 @@ public partial class App
             // Standalone and Host: the local services on this PC's database. A Host also starts
             // JalneVikServerHost once the database is ready (the host issue).
             services.AddJalneVikInfrastructure();
+            // AddApplication does not compile yet: its lines for the services that do, until it
+            // does (then services.AddApplication()).
+            services.AddValidatorsFromAssembly(typeof(AuthService).Assembly, ServiceLifetime.Singleton);
+            services.AddSingleton<IUserSession, UserSession>();
+            services.AddSingleton<IAuthService, AuthService>();
+            services.AddSingleton<IAuditService, AuditService>();
+            services.AddScoped<IQuickButtonService, QuickButtonService>();
+            services.AddScoped<ICategoryService, CategoryService>();
+            services.AddScoped<IBarcodeService, BarcodeService>();
+            services.AddScoped<IClothingCatalogService, ClothingCatalogService>();
+            services.AddScoped<IServiceReportService, ServiceReportService>();
+            services.AddScoped<IStationService, StationService>();
+            services.AddScoped<IFloorService, FloorService>();
+            services.AddScoped<IItemNoteService, ItemNoteService>();
+            services.AddScoped<IPosDiagnosticService, PosDiagnosticService>();
+            services.AddScoped<IUserPreferencesService, UserPreferencesService>();
+            services.AddScoped<ISettingsService, SettingsService>();
+            services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
         }
 
         // Shell

@@ -137,7 +137,7 @@ public sealed partial class FirstRunViewModel : ViewModelBase
                 await DatabaseUpgrade.MigrateAsync(context);
             }
 
-            await _services.GetRequiredService<IBusinessProfileService>().SetAsync(type);
+            if (_services.GetService<IBusinessProfileService>() is { } profile) await profile.SetAsync(type);
             _services.GetRequiredService<ILocalizationService>().SetBusinessType(type);
 
             var auth = _services.GetRequiredService<IAuthService>();

@@ -161,7 +161,10 @@ public partial class MainWindowViewModel : ViewModelBase
             // A Host serves the other PCs from here on, once its database is up to date:
             // JalneVikServerHost.StartAsync (the host issue).
 
-            var type = await _services.GetRequiredService<IBusinessProfileService>().LoadAsync();
+            // The database file is the active type's own; the profile (when registered) reads the
+            // type stored in it and gives the screens' flags.
+            if (_services.GetService<IBusinessProfileService>() is { } profile) await profile.LoadAsync();
+            var type = DatabaseWorkspace.Active;
             _loc.SetBusinessType(type);
 
             if (!await _services.GetRequiredService<IAuthService>().HasAnyUserAsync())
