@@ -7,6 +7,7 @@ using JalneVik.Application.Services;
 using JalneVik.Core.Interfaces;
 using JalneVik.Infrastructure;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.Services.Http;
 using JalneVik.Desktop.ViewModels;
 
 namespace JalneVik.Desktop;
@@ -61,7 +62,9 @@ public partial class App
         if (role is MachineRole.Client or MachineRole.PriceChecker)
         {
             // A terminal: the *ServiceHttp clients against the host named in network_config.json
-            // (HostAddress, ApiKey) go here (the terminal issue).
+            // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
+            // after login) is the terminal issue.
+            services.AddServiceHttpClients(networkConfigService.Load());
         }
         else
         {
