@@ -33,20 +33,6 @@ namespace JalneVik.Desktop.ViewModels.POS
         public const string WesternDot = ".";
     }
 
-    /// <summary>Barcode conventions of the POS box.</summary>
-    internal static class AppConstants
-    {
-        /// <summary>A trailing marker asks for the wholesale price.</summary>
-        public const string WholesalePriceBarcodeMarker = "*";
-        /// <summary>A trailing marker asks for the retail price.</summary>
-        public const string RetailPriceBarcodeMarker = "/";
-        /// <summary>An amount with this marker before or after it is an open-price line.</summary>
-        public const string OpenPriceBarcodeMarker = "+";
-        /// <summary>The barcode of the product that open-price lines are booked on.</summary>
-        public const string OpenPriceBarcode = "OPENPRICE";
-        public const string OpenPriceUnitName = "Piece";
-    }
-
     internal static class InvoiceMonetaryText
     {
         public const string DisplayFormat = "0.00";

@@ -198,7 +198,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 int n = 1;
                 foreach (var qb in qbSorted)
                 {
-                    var vm = new QuickButtonViewModel(qb, resetColor: true) { BadgeNumber = n++ };
+                    var vm = new QuickButtonViewModel(qb, lazyThumbnail: true) { BadgeNumber = n++ };
                     simpleItems.Add(new PosButtonItem { ButtonVm = vm });
                 }
 
@@ -213,7 +213,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             // Headers that do not share a sort order with an action button
             foreach (var header in qbSorted.Where(qb => qb.IsCategoryButton && !headerOrders.Contains(qb.DisplayOrder)))
             {
-                var vm = new QuickButtonViewModel(header, resetColor: true) { BadgeNumber = num++ };
+                var vm = new QuickButtonViewModel(header, lazyThumbnail: true) { BadgeNumber = num++ };
                 items.Add(new PosButtonItem { ButtonVm = vm });
             }
 
@@ -224,7 +224,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 // itself and any headers tied to it, in their stable sorted order.
                 foreach (var entry in qbSorted.Where(qb => qb.DisplayOrder == action.DisplayOrder))
                 {
-                    var hVm = new QuickButtonViewModel(entry, resetColor: true) { BadgeNumber = num++ };
+                    var hVm = new QuickButtonViewModel(entry, lazyThumbnail: true) { BadgeNumber = num++ };
                     items.Add(new PosButtonItem { ButtonVm = hVm });
                 }
             }
