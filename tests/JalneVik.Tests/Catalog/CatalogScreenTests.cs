@@ -34,12 +34,19 @@ public class CatalogScreenTests
         return services;
     }
 
+    /// <summary>The form reads its lists in the background when it is made; saving waits for that.</summary>
+    private static async Task LoadedAsync(AddEditProductViewModel form)
+    {
+        for (var i = 0; i < 100 && !form.IsCategoryDataLoaded; i++) await Task.Delay(50);
+        Assert.True(form.IsCategoryDataLoaded);
+    }
+
     [Fact(Skip = Pending)]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
     {
         var services = await StartAsync();
         var form = services.GetRequiredService<AddEditProductViewModel>();
-        await form.LoadDataCommand.ExecuteAsync(null);
+        await LoadedAsync(form);
         form.Name = "Mineral water";
         form.Barcode = "600123456789";
         form.PurchasePrice = 1m;
@@ -59,7 +66,7 @@ public class CatalogScreenTests
 
         await list.EditCommand.ExecuteAsync(row);
         var editor = list.Editor!;
-        await editor.LoadDataCommand.ExecuteAsync(null);
+        await LoadedAsync(editor);
         editor.RetailPrice = 2.5m;
         await editor.SaveCommand.ExecuteAsync(null);
 
@@ -73,7 +80,7 @@ public class CatalogScreenTests
     {
         var services = await StartAsync();
         var form = services.GetRequiredService<AddEditProductViewModel>();
-        await form.LoadDataCommand.ExecuteAsync(null);
+        await LoadedAsync(form);
         form.PurchasePrice = 1m;
         form.RetailPrice = 2m;
         form.Quantity = 1m;

@@ -183,7 +183,7 @@ public partial class AddEditProductViewModel : ViewModelBase
 
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(SaveCommand))]
-    private string _scaleCode;
+    private string _scaleCode = string.Empty;
 
     #endregion
 

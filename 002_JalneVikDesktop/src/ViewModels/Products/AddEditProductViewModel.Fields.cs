@@ -166,8 +166,10 @@ public partial class AddEditProductViewModel
                 ? await clothing.GetSizeGroupsForCategoryAsync(_product?.CategoryId)
                 : new List<SizeGroup>();
             var variantService = App.Services?.GetService<IProductVariantService>();
-            var variants = UsesVariants && variantService != null && _variantsProduct != null
-                ? await variantService.GetByProductAsync(_variantsProduct.Id, includeInactive: true)
+            // The constructor starts this before it names the product whose variants to read.
+            var variantsProduct = _variantsProduct ?? _product;
+            var variants = UsesVariants && variantService != null && variantsProduct != null
+                ? await variantService.GetByProductAsync(variantsProduct.Id, includeInactive: true)
                 : new List<ProductVariant>();
 
             await OnUiAsync(() =>
