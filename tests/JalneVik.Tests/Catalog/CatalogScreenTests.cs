@@ -18,7 +18,8 @@ namespace JalneVik.Tests.Catalog;
 [Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
 public class CatalogScreenTests
 {
-    /// <summary>Until App.ConfigureServices registers the Application services (AddApplication).</summary>
+    /// <summary>Until App.ConfigureServices registers the product service and the desktop services the
+    /// product form takes (dialogs, printing, error texts).</summary>
     private const string Pending = "waits for the Application services in the container";
 
     /// <summary>A fresh data folder and database, the container as at start, an admin signed in.</summary>
@@ -92,7 +93,7 @@ public class CatalogScreenTests
         Assert.Contains(form.GetErrors(nameof(AddEditProductViewModel.Name)), e => e.ErrorMessage == "AddEditProduct_Legacy_530");
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_category_is_added_under_another()
     {
         var services = await StartAsync();
@@ -109,7 +110,7 @@ public class CatalogScreenTests
         Assert.Equal(drinks.Id, screen.Categories.Single(c => c.Name == "Juice").ParentCategoryId);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_brand_and_a_colour_are_added()
     {
         await StartAsync();
