@@ -89,7 +89,13 @@ public partial class App
             services.AddScoped<IUserPreferencesService, UserPreferencesService>();
             services.AddScoped<ISettingsService, SettingsService>();
             services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
+            // Product images stay on this PC.
+            services.AddSingleton<IImageCacheService, NullImageCacheService>();
         }
+
+        // Printing and A4 documents
+        services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
+        services.AddScoped<IA4DocumentService, A4DocumentService>();
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();

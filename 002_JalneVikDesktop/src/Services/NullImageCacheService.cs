@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using JalneVik.Application.Helpers;
-using JalneVik.Application.Services.Caching;
 using JalneVik.Core.Constants;
 
 namespace JalneVik.Desktop.Services;
