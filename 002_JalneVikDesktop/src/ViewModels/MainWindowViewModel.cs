@@ -120,7 +120,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// Shows the screen of the given key ("Inventory/Adjustments" opens Inventory). A screen whose
-    /// view model is not in the container is left as it is.
+    /// view model is not in the container, or cannot be made yet, is left as it is.
     /// </summary>
     public void NavigateTo(string key)
     {
@@ -133,7 +133,16 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         var type = Type.GetType(item.ViewModelType)!;
-        CurrentView = (ViewModelBase)_services.GetRequiredService(type);
+        try
+        {
+            CurrentView = (ViewModelBase)_services.GetRequiredService(type);
+        }
+        catch (InvalidOperationException ex)
+        {
+            // A screen whose services are not all in the container yet stays closed.
+            Log.Error(ex, "Screen {Key} could not be opened", key);
+            return;
+        }
         if (SelectedNavigationItem != item) SelectedNavigationItem = item;
     }
 
