@@ -20,6 +20,7 @@ public class LoginTests
         var done = false;
         firstRun.Completed += (_, _) => done = true;
         firstRun.SelectFreshStartCommand.Execute(null);
+        // The default type: DatabaseWorkspace.Active is cached per process, and another type would ask for a restart.
         firstRun.SelectedBusinessType = BusinessType.Supermarket;
         firstRun.AdminName = "Admin";
         firstRun.Password = firstRun.ConfirmPassword = "Secret#123";
