@@ -38,7 +38,7 @@ public partial class AdditionalExpensesViewModel : ViewModelBase
     private decimal _amount;
 
     [ObservableProperty]
-    private DateTimeOffset? _date = DateTimeOffset.Now;
+    private DateTime? _date = DateTime.Today;
 
     [ObservableProperty]
     private string _notes = string.Empty;
@@ -110,7 +110,7 @@ public partial class AdditionalExpensesViewModel : ViewModelBase
         if (Amount <= 0 || SelectedCategory == null) return;
         await RunAsync(async () =>
         {
-            await _expenseService.AddExpenseAsync(Amount, (Date ?? DateTimeOffset.Now).DateTime, SelectedCategory.Name, Notes, _authService.CurrentUser?.Id);
+            await _expenseService.AddExpenseAsync(Amount, Date ?? DateTime.Now, SelectedCategory.Name, Notes, _authService.CurrentUser?.Id);
             Amount = 0;
             Notes = string.Empty;
             await ReloadAsync();
