@@ -1,9 +1,13 @@
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using FluentValidation;
 using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
 using JalneVik.Core.Interfaces;
 using JalneVik.Infrastructure;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.Services.Http;
 using JalneVik.Desktop.ViewModels;
 
 namespace JalneVik.Desktop;
@@ -58,19 +62,45 @@ public partial class App
         if (role is MachineRole.Client or MachineRole.PriceChecker)
         {
             // A terminal: the *ServiceHttp clients against the host named in network_config.json
-            // (HostAddress, ApiKey) go here (the terminal issue).
+            // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
+            // after login) is the terminal issue.
+            services.AddServiceHttpClients(networkConfigService.Load());
         }
         else
         {
             // Standalone and Host: the local services on this PC's database. A Host also starts
             // JalneVikServerHost once the database is ready (the host issue).
             services.AddJalneVikInfrastructure();
+            // AddApplication does not compile yet: its lines for the services that do, until it
+            // does (then services.AddApplication()).
+            services.AddValidatorsFromAssembly(typeof(AuthService).Assembly, ServiceLifetime.Singleton);
+            services.AddSingleton<IUserSession, UserSession>();
+            services.AddSingleton<IAuthService, AuthService>();
+            services.AddSingleton<IAuditService, AuditService>();
+            services.AddScoped<IQuickButtonService, QuickButtonService>();
+            services.AddScoped<ICategoryService, CategoryService>();
+            services.AddScoped<IBarcodeService, BarcodeService>();
+            services.AddScoped<IClothingCatalogService, ClothingCatalogService>();
+            services.AddScoped<IServiceReportService, ServiceReportService>();
+            services.AddScoped<IStationService, StationService>();
+            services.AddScoped<IFloorService, FloorService>();
+            services.AddScoped<IItemNoteService, ItemNoteService>();
+            services.AddScoped<IPosDiagnosticService, PosDiagnosticService>();
+            services.AddScoped<IUserPreferencesService, UserPreferencesService>();
+            services.AddScoped<ISettingsService, SettingsService>();
+            services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
         }
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
         services.AddTransient<FirstRunViewModel>();
         services.AddTransient<LoginViewModel>();
+        services.AddTransient<ViewModels.Products.ProductListViewModel>();
+        services.AddTransient<ViewModels.Products.AddEditProductViewModel>();
+        services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
+        services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
+        services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Charges.ChargesViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
