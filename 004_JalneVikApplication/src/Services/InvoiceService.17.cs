@@ -8,7 +8,7 @@ using JalneVik.Core.Enums;
 
 namespace JalneVik.Application.Services;
 
-public class InvoiceService : IInvoiceService
+public partial class InvoiceService : IInvoiceService
 {
     private readonly IStringLocalizer _localizer;
     private readonly IDbContextFactory<JalneVikDbContext> _contextFactory;
@@ -112,7 +112,7 @@ public class InvoiceService : IInvoiceService
             if (invoice.PaymentType == PaymentType.Debt)
             {
                 invoice.IsPaid = false;
-                invoice.Status = InvoiceStatus.Posted;
+                invoice.Status = InvoiceStatus.Completed;
                 // Update Customer's Total Debt
                 if (invoice.CustomerId.HasValue)
                 {
@@ -128,7 +128,7 @@ public class InvoiceService : IInvoiceService
             else
             {
                 invoice.IsPaid = true;
-                invoice.Status = InvoiceStatus.Posted;
+                invoice.Status = InvoiceStatus.Completed;
                 
                 // Auto-Record Cash Drawer Transaction
                 if (invoice.AffectsCashDrawer)
@@ -140,7 +140,7 @@ public class InvoiceService : IInvoiceService
                         {
                             CashDrawerSessionId = session.Id,
                             Amount = invoice.Total,
-                            Type = CashDrawerTransactionType.SaleIn,
+                            Type = CashDrawerTransactionType.Sale,
                             Reason = string.Format(_localizer.Get("Invoice_Legacy_191", "en"), invoice.InvoiceNumber), // Invoice #{InvoiceNumber}
                             Date = DateTime.UtcNow,
                             UserId = invoice.UserId.ToString(),
@@ -159,7 +159,7 @@ public class InvoiceService : IInvoiceService
             await context.SaveChangesAsync();
             
             var cdtTracked = context.ChangeTracker.Entries<CashDrawerTransaction>()
-                .FirstOrDefault(e => e.Entity.Type == CashDrawerTransactionType.SaleIn && !e.Entity.InvoiceId.HasValue);
+                .FirstOrDefault(e => e.Entity.Type == CashDrawerTransactionType.Sale && !e.Entity.InvoiceId.HasValue);
             if (cdtTracked != null)
             {
                 cdtTracked.Entity.InvoiceId = invoice.Id;
@@ -181,7 +181,7 @@ public class InvoiceService : IInvoiceService
                 "Invoice", 
                 invoice.Id.ToString(), 
                 _localizer.Get("Invoice_Legacy_192", "en"), // Sale created
-                itemsSnapshot: itemsSnapshot
+                newValues: itemsSnapshot
             );
 
             return invoice;
@@ -226,7 +226,7 @@ public class InvoiceService : IInvoiceService
                 .ThenInclude(it => it.Product)
                 .ThenInclude(p => p.Units)
             .Include(i => i.Customer)
-            .Where(i => i.Date >= today && i.Date < tomorrow && i.Status == InvoiceStatus.Posted)
+            .Where(i => i.Date >= today && i.Date < tomorrow && i.Status == InvoiceStatus.Completed)
             .OrderByDescending(i => i.Date)
             .ToListAsync();
 
@@ -318,11 +318,11 @@ public class InvoiceService : IInvoiceService
         });
 
         await _auditService.LogAsync(
-            AuditActionType.InvoiceSuspended, 
+            AuditActionType.Suspend, 
             "SuspendedInvoice", 
             suspended.Id.ToString(), 
             _localizer.Get("Invoice_Legacy_193", "en"), // Invoice suspended
-            itemsSnapshot: snapshot
+            newValues: snapshot
         );
 
         return suspended;
@@ -374,7 +374,7 @@ public class InvoiceService : IInvoiceService
             });
 
             await _auditService.LogAsync(
-                AuditActionType.SaleCancelled, 
+                AuditActionType.Delete, 
                 "Invoice", 
                 id.ToString(), 
                 _localizer.Get("Invoice_Legacy_194", "en"), // Suspended sale deleted
@@ -601,7 +601,7 @@ public class InvoiceService : IInvoiceService
                 {
                     CashDrawerSessionId = currentSessionId.Value,
                     Amount = -invoice.Total,
-                    Type = CashDrawerTransactionType.SaleVoid,
+                    Type = CashDrawerTransactionType.VoidSale,
                     Reason = string.Format(_localizer.Get("Invoice_Legacy_198", "en"), invoice.InvoiceNumber, reason), // Void Invoice #{InvoiceNumber}: {reason}
                     Date = DateTime.UtcNow,
                     UserId = userId.ToString(),
@@ -640,9 +640,9 @@ public class InvoiceService : IInvoiceService
             userId,
             "User",
             AuditActionType.InvoiceVoided,
-            tableName: "Invoice",
+            entityName: "Invoice",
             entityId: invoice.Id.ToString(),
-            description: _localizer.Get("Invoice_Legacy_199", "en"), // Invoice cancelled (permanent operation)
+            details: _localizer.Get("Invoice_Legacy_199", "en"), // Invoice cancelled (permanent operation)
             newValues: itemsSnapshot
         );
     }
@@ -679,10 +679,10 @@ public class InvoiceService : IInvoiceService
             await _auditService.LogExplicitAsync(
                 userId,
                 "User",
-                AuditActionType.InvoiceDeleted,
-                tableName: "Invoice",
+                AuditActionType.DeleteInvoice,
+                entityName: "Invoice",
                 entityId: invoice.Id.ToString(),
-                description: "Soft Delete Invoice #" + invoice.InvoiceNumber + " (Previously Voided)",
+                details: "Soft Delete Invoice #" + invoice.InvoiceNumber + " (Previously Voided)",
                 newValues: itemsSnapshot2
             );
             return;
@@ -762,7 +762,7 @@ public class InvoiceService : IInvoiceService
                 {
                     CashDrawerSessionId = currentSessionId.Value,
                     Amount = -invoice.Total,
-                    Type = CashDrawerTransactionType.SaleVoid,
+                    Type = CashDrawerTransactionType.VoidSale,
                     Reason = "Delete Invoice #" + invoice.InvoiceNumber + ": " + reason,
                     Date = DateTime.UtcNow,
                     UserId = userId.ToString(),
@@ -802,10 +802,10 @@ public class InvoiceService : IInvoiceService
         await _auditService.LogExplicitAsync(
             userId,
             "User",
-            AuditActionType.InvoiceDeleted,
-            tableName: "Invoice",
+            AuditActionType.DeleteInvoice,
+            entityName: "Invoice",
             entityId: invoice.Id.ToString(),
-            description: "Soft Delete Invoice #" + invoice.InvoiceNumber,
+            details: "Soft Delete Invoice #" + invoice.InvoiceNumber,
             newValues: itemsSnapshot
         );
     }
@@ -826,7 +826,7 @@ public class InvoiceService : IInvoiceService
         await using var context = await _contextFactory.CreateDbContextAsync();
         return await context.Invoices
             .AsNoTracking()
-            .Where(i => i.CustomerId == customerId && i.PaymentType == PaymentType.Debt && i.Status == InvoiceStatus.Posted)
+            .Where(i => i.CustomerId == customerId && i.PaymentType == PaymentType.Debt && i.Status == InvoiceStatus.Completed)
             .OrderByDescending(i => i.Date)
             .ToListAsync();
     }
