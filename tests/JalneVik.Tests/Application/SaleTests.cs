@@ -1,0 +1,54 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Application;
+
+[Collection(DataFolderCollection.Name)]
+public class SaleTests
+{
+    // No ICashDrawerService implementation is in the build yet, so the service is made without one
+    // and the sale does not touch the drawer (AffectsCashDrawer = false).
+    private static IInvoiceService Invoices(IServiceProvider sp) => new InvoiceService(
+        sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>(), sp.GetRequiredService<ISettingsService>(),
+        sp.GetRequiredService<IAuditService>(), sp.GetRequiredService<IAuthService>(), null!,
+        sp.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>());
+
+    [Fact]
+    public async Task A_cash_sale_saves_the_invoice_and_lowers_stock_and_a_return_puts_it_back_once()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var factory = scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
+        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        var invoices = Invoices(scope.ServiceProvider);
+
+        var sale = await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
+            Items = { new InvoiceItem { ProductId = product.Id, ProductName = "Tea", Quantity = 3, UnitPrice = 2m, Total = 6m } }
+        });
+
+        var saved = await invoices.GetByIdAsync(sale.Id);
+        Assert.True(saved!.IsPaid);
+        await using (var db = await factory.CreateDbContextAsync())
+            Assert.Equal(7, (await db.Products.FindAsync(product.Id))!.Quantity);
+
+        var line = saved.Items.Single().Id;
+        Assert.True((await invoices.ReturnItemAsync(line, 2, true, "damaged", null)).Success);
+        Assert.False((await invoices.ReturnItemAsync(line, 2, true, "again", null)).Success);
+        await using (var db = await factory.CreateDbContextAsync())
+            Assert.Equal(9, (await db.Products.FindAsync(product.Id))!.Quantity);
+    }
+}
