@@ -10,6 +10,7 @@ public enum MovementType
     Adjustment = 2,   // تسوية جرد
     WriteOff = 3,     // إتلاف
     Return = 4,       // مرتجع مبيعات
+    Set = 5,          // a stock count: sets the quantity
     Purchase = In,
     StockIn = In,
     Sale = Out,
