@@ -465,7 +465,7 @@ namespace JalneVik.Application.Services;
 
             // The sync runs after the opening stock is added, so product totals include the new
             // quantities.
-            ProductStockSync.SyncFromVariants(product, product.Variants);
+            Validation.StockHelper.RecalculateQuantity(product, product.Variants);
             // Products.HasVariants mirrors "are there any non-deleted
             // variants left?" for fast filtering on POS screens.
             product.HasVariants = product.Variants.Any(v => !v.IsDeleted);
