@@ -29,6 +29,9 @@ internal static class ApplicationContainer
         services.AddSingleton<IAuditService, AuditService>();
         services.AddScoped<IQuickButtonService, QuickButtonService>();
         services.AddScoped<IItemNoteService, ItemNoteService>();
+        services.AddScoped<IInventoryService, InventoryService>();
+        services.AddScoped<IProductVariantService, ProductVariantService>();
+        services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
         return services;
     }
 }
