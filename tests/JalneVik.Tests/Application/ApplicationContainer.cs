@@ -31,6 +31,9 @@ internal static class ApplicationContainer
         services.AddScoped<IItemNoteService, ItemNoteService>();
         services.AddScoped<ISettingsService, SettingsService>();
         services.AddScoped<ILoyaltyService, LoyaltyService>();
+        services.AddScoped<IInventoryService, InventoryService>();
+        services.AddScoped<IProductVariantService, ProductVariantService>();
+        services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
         return services;
     }
 }
