@@ -1,5 +1,7 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Interfaces;
+using JalneVik.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore;
 
 namespace JalneVik.Application.Services;
 
@@ -15,5 +17,18 @@ internal static class PermissionGuard
         // Inactive users are refused before their permission is checked.
         if (!user.IsActive || !authService.HasPermission(user, permission))
             throw new JalneVik.Application.Services.PermissionDeniedException(localizer.Get("Common.NoPermission"));
+    }
+
+    /// <summary>Checks the given user (the signed-in one when none is given) for the permission.</summary>
+    public static async Task EnsureUserHasPermissionAsync(IDbContextFactory<JalneVikDbContext> contextFactory, IAuthService authService, int? userId, string permission)
+    {
+        var user = authService.CurrentUser;
+        if (userId.HasValue)
+        {
+            using var context = await contextFactory.CreateDbContextAsync();
+            user = await context.Users.AsNoTracking().FirstOrDefaultAsync(u => u.Id == userId.Value);
+        }
+        if (user is null || !user.IsActive || !authService.HasPermission(user, permission))
+            throw new PermissionDeniedException(permission);
     }
 }

@@ -10,6 +10,7 @@
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
@@ -108,7 +109,7 @@ public partial class WorkerEarningsService : IWorkerEarningsService
             .Select(o => new WorkerEarningLineDto
             {
                 OrderId = o.OrderId,
-                OrderNumber = o.OrderNumber,
+                OrderNumber = o.OrderNumber.ToString(),
                 Date = o.ClosedAt!.Value,
                 Name = o.Name,
                 Quantity = o.Quantity,
@@ -189,7 +190,7 @@ public partial class WorkerEarningsService : IWorkerEarningsService
         {
             // When this setting is true, any open session qualifies. When it is false, only a
             // session opened by the paying user qualifies.
-            var hasCashDrawer = await _settings.GetSettingAsync<bool>(SettingKeys.MuteDrawerSessionNotRequiredError, false);
+            var hasCashDrawer = await _settings.GetSettingAsync<bool>(SettingsKeys.CashDrawerIsShared, false);
             var activeSession = await context.CashDrawerSessions
                 .FirstOrDefaultAsync(s => s.ClosedAt == null && (hasCashDrawer || s.UserId == userId.Value));
 
@@ -223,6 +224,22 @@ public partial class WorkerEarningsService : IWorkerEarningsService
             workerId.ToString(),
             $"Pago a repartidor registrado por ${amount:N2} para {worker.Name}.");
     }
+
+    // Lines of closed service orders that carry a worker's commission.
+    private static IQueryable<OrderEarningRow> QueryOrderRows(JalneVikDbContext context) =>
+        context.ServiceOrderLines.AsNoTracking()
+            .Where(l => l.CommissionWorkerId != null)
+            .Join(context.ServiceOrders.Where(o => o.ClosedAt != null), l => l.ServiceOrderId, o => o.Id, (l, o) => new OrderEarningRow
+            {
+                WorkerId = l.CommissionWorkerId!.Value,
+                OrderId = o.Id,
+                OrderNumber = o.OrderNumber,
+                ClosedAt = o.ClosedAt,
+                Name = l.Name,
+                Quantity = l.Quantity,
+                LineTotal = l.LineTotal,
+                Commission = l.CommissionAmount
+            });
 
     /// <summary>
     /// This is one order line attributed to a worker, the shape QueryOrderRows projects into.
