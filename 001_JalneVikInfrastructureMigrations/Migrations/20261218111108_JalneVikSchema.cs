@@ -12,24 +12,6 @@ namespace JalneVik.Infrastructure.Migrations
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
-                name: "AdditionalExpenses",
-                columns: table => new
-                {
-                    Id = table.Column<int>(type: "INTEGER", nullable: false)
-                        .Annotation("Sqlite:Autoincrement", true),
-                    Amount = table.Column<decimal>(type: "TEXT", nullable: false),
-                    Date = table.Column<DateTime>(type: "TEXT", nullable: false),
-                    CategoryId = table.Column<int>(type: "INTEGER", nullable: true),
-                    CategoryName = table.Column<string>(type: "TEXT", nullable: false),
-                    Notes = table.Column<string>(type: "TEXT", nullable: true),
-                    UserId = table.Column<int>(type: "INTEGER", nullable: false)
-                },
-                constraints: table =>
-                {
-                    table.PrimaryKey("PK_AdditionalExpenses", x => x.Id);
-                });
-
-            migrationBuilder.CreateTable(
                 name: "AssetTypes",
                 columns: table => new
                 {
@@ -628,34 +610,6 @@ namespace JalneVik.Infrastructure.Migrations
                 });
 
             migrationBuilder.CreateTable(
-                name: "DebtPayments",
-                columns: table => new
-                {
-                    Id = table.Column<int>(type: "INTEGER", nullable: false)
-                        .Annotation("Sqlite:Autoincrement", true),
-                    CustomerId = table.Column<int>(type: "INTEGER", nullable: false),
-                    Amount = table.Column<decimal>(type: "TEXT", nullable: false),
-                    PaymentDate = table.Column<DateTime>(type: "TEXT", nullable: false),
-                    PaymentMethod = table.Column<int>(type: "INTEGER", nullable: false),
-                    AffectsCashDrawer = table.Column<bool>(type: "INTEGER", nullable: false),
-                    InvoiceId = table.Column<int>(type: "INTEGER", nullable: true),
-                    CashDrawerSessionId = table.Column<int>(type: "INTEGER", nullable: true),
-                    UserId = table.Column<int>(type: "INTEGER", nullable: false),
-                    Notes = table.Column<string>(type: "TEXT", nullable: true),
-                    IsVoided = table.Column<bool>(type: "INTEGER", nullable: false)
-                },
-                constraints: table =>
-                {
-                    table.PrimaryKey("PK_DebtPayments", x => x.Id);
-                    table.ForeignKey(
-                        name: "FK_DebtPayments_Customers_CustomerId",
-                        column: x => x.CustomerId,
-                        principalTable: "Customers",
-                        principalColumn: "Id",
-                        onDelete: ReferentialAction.Cascade);
-                });
-
-            migrationBuilder.CreateTable(
                 name: "DiningTables",
                 columns: table => new
                 {
@@ -782,6 +736,36 @@ namespace JalneVik.Infrastructure.Migrations
                         principalTable: "Stations",
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AdditionalExpenses",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    Amount = table.Column<decimal>(type: "TEXT", nullable: false),
+                    Date = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    CategoryId = table.Column<int>(type: "INTEGER", nullable: true),
+                    CategoryName = table.Column<string>(type: "TEXT", nullable: false),
+                    Notes = table.Column<string>(type: "TEXT", nullable: true),
+                    UserId = table.Column<int>(type: "INTEGER", nullable: true),
+                    IsDeleted = table.Column<bool>(type: "INTEGER", nullable: false),
+                    CreatedAt = table.Column<DateTime>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AdditionalExpenses", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_AdditionalExpenses_ExpenseCategories_CategoryId",
+                        column: x => x.CategoryId,
+                        principalTable: "ExpenseCategories",
+                        principalColumn: "Id");
+                    table.ForeignKey(
+                        name: "FK_AdditionalExpenses_Users_UserId",
+                        column: x => x.UserId,
+                        principalTable: "Users",
+                        principalColumn: "Id");
                 });
 
             migrationBuilder.CreateTable(
@@ -1377,6 +1361,45 @@ namespace JalneVik.Infrastructure.Migrations
                 });
 
             migrationBuilder.CreateTable(
+                name: "DebtPayments",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    CustomerId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Amount = table.Column<decimal>(type: "TEXT", nullable: false),
+                    PaymentDate = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    PaymentMethod = table.Column<int>(type: "INTEGER", nullable: false),
+                    AffectsCashDrawer = table.Column<bool>(type: "INTEGER", nullable: false),
+                    InvoiceId = table.Column<int>(type: "INTEGER", nullable: true),
+                    CashDrawerSessionId = table.Column<int>(type: "INTEGER", nullable: true),
+                    UserId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Notes = table.Column<string>(type: "TEXT", nullable: true),
+                    IsVoided = table.Column<bool>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_DebtPayments", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_DebtPayments_Customers_CustomerId",
+                        column: x => x.CustomerId,
+                        principalTable: "Customers",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                    table.ForeignKey(
+                        name: "FK_DebtPayments_Invoices_InvoiceId",
+                        column: x => x.InvoiceId,
+                        principalTable: "Invoices",
+                        principalColumn: "Id");
+                    table.ForeignKey(
+                        name: "FK_DebtPayments_Users_UserId",
+                        column: x => x.UserId,
+                        principalTable: "Users",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
                 name: "InvoiceCharges",
                 columns: table => new
                 {
@@ -1729,6 +1752,16 @@ namespace JalneVik.Infrastructure.Migrations
                 });
 
             migrationBuilder.CreateIndex(
+                name: "IX_AdditionalExpenses_CategoryId",
+                table: "AdditionalExpenses",
+                column: "CategoryId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_AdditionalExpenses_UserId",
+                table: "AdditionalExpenses",
+                column: "UserId");
+
+            migrationBuilder.CreateIndex(
                 name: "IX_AssetFields_AssetTypeId",
                 table: "AssetFields",
                 column: "AssetTypeId");
@@ -1777,6 +1810,16 @@ namespace JalneVik.Infrastructure.Migrations
                 name: "IX_DebtPayments_CustomerId",
                 table: "DebtPayments",
                 column: "CustomerId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_DebtPayments_InvoiceId",
+                table: "DebtPayments",
+                column: "InvoiceId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_DebtPayments_UserId",
+                table: "DebtPayments",
+                column: "UserId");
 
             migrationBuilder.CreateIndex(
                 name: "IX_DiningTables_FloorId",
@@ -2118,9 +2161,6 @@ namespace JalneVik.Infrastructure.Migrations
                 name: "DiningTables");
 
             migrationBuilder.DropTable(
-                name: "ExpenseCategories");
-
-            migrationBuilder.DropTable(
                 name: "InvoiceCharges");
 
             migrationBuilder.DropTable(
@@ -2203,6 +2243,9 @@ namespace JalneVik.Infrastructure.Migrations
 
             migrationBuilder.DropTable(
                 name: "WorkerPayments");
+
+            migrationBuilder.DropTable(
+                name: "ExpenseCategories");
 
             migrationBuilder.DropTable(
                 name: "CashDrawerSessions");

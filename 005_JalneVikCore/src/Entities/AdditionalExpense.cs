@@ -13,5 +13,11 @@ public class AdditionalExpense
     public int? CategoryId { get; set; }
     public string CategoryName { get; set; } = string.Empty;
     public string? Notes { get; set; }
-    public int UserId { get; set; }
+    public int? UserId { get; set; }
+    public bool IsDeleted { get; set; }
+    public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
+
+    // Navigation
+    public User? User { get; set; }
+    public ExpenseCategory? Category { get; set; }
 }

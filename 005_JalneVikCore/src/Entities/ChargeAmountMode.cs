@@ -18,6 +18,8 @@ namespace JalneVik.Core.Entities
 
         Percentage = Percent,
         FixedPerInvoice = Fixed,
-        Waived = Ask
+        Waived = Ask,
+
+        GrossProfit = 3
     }
 }

@@ -23,4 +23,6 @@ public class DebtPayment
 
     // Navigation
     public Customer Customer { get; set; } = null!;
+    public Invoice? Invoice { get; set; }
+    public User User { get; set; } = null!;
 }
