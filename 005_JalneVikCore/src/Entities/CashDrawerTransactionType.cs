@@ -23,6 +23,7 @@ public enum CashDrawerTransactionType
     SessionClosed = CloseSession,
     InvoiceVoidAdjustment = VoidSale,
     VoidSale = 11,
+    PurchasePayment = SupplierPayment,
 
 
 }
