@@ -178,7 +178,7 @@ public class SupplierService : ISupplierService
                     SupplierId = supplier.Id,
                     Amount = initialDebt,
                     Kind = SupplierDebtAdjustment.AdjustmentKind.ExistingDebt,
-                    Reason = _localizer.Get("Invoice_SupplierPayment_New_Payment_Method_Other", LocalizationHelper.CurrentLanguage),
+                    Reason = _localizer.Get("Invoice_SupplierPayment_New_Payment_Method_Other", _localizer.CurrentLanguage),
                     Date = supplier.CreatedAt,
                     UserId = currentUserId
                 });
@@ -197,7 +197,7 @@ public class SupplierService : ISupplierService
                 AuditActionType.Create, 
                 "Supplier", 
                 supplier.Id.ToString(), 
-                _localizer.Get("Supplier_Audit_Action_Create", LocalizationHelper.CurrentLanguage), 
+                _localizer.Get("Supplier_Audit_Action_Create", _localizer.CurrentLanguage), 
                 null, 
                 newValues);
 
@@ -217,7 +217,7 @@ public class SupplierService : ISupplierService
         
         var existing = await _context.Suppliers.FirstOrDefaultAsync(s => s.Id == supplier.Id);
         // A missing supplier throws instead of being created.
-        if (existing == null) throw new Exception(_localizer.Get("Supplier_ErrorNotFound", LocalizationHelper.CurrentLanguage));
+        if (existing == null) throw new Exception(_localizer.Get("Supplier_ErrorNotFound", _localizer.CurrentLanguage));
 
         // Balance, status and creation time always keep their stored values, so an update cannot
         // change them. Debt changes through the ledger, and status through delete.
@@ -236,7 +236,7 @@ public class SupplierService : ISupplierService
             AuditActionType.Update, 
             "Supplier", 
             supplier.Id.ToString(), 
-            string.Format(_localizer.Get("Supplier_Audit_Action_Update", LocalizationHelper.CurrentLanguage), supplier.Name), 
+            string.Format(_localizer.Get("Supplier_Audit_Action_Update", _localizer.CurrentLanguage), supplier.Name), 
             oldValues, 
             newValues);
 
@@ -267,7 +267,7 @@ public class SupplierService : ISupplierService
                 AuditActionType.Delete, 
                 "Supplier", 
                 supplier.Id.ToString(), 
-                _localizer.Get("Supplier_Audit_Action_Delete", LocalizationHelper.CurrentLanguage), 
+                _localizer.Get("Supplier_Audit_Action_Delete", _localizer.CurrentLanguage), 
                 oldValues);
         }
     }

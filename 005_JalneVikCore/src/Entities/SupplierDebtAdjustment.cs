@@ -14,4 +14,13 @@ public class SupplierDebtAdjustment
 
     public Supplier Supplier { get; set; } = null!;
     public User User { get; set; } = null!;
+
+    // Values stored in Kind.
+    public const string KindCredit = "Credit";
+    public const string KindDebit = "Debit";
+
+    public static class AdjustmentKind
+    {
+        public const string ExistingDebt = "ExistingDebt";
+    }
 }
