@@ -57,6 +57,8 @@ public partial class App
         services.AddSingleton<ILocalizationService>(sp => sp.GetRequiredService<LocalizationService>());
         services.AddSingleton<IStringLocalizer>(sp => sp.GetRequiredService<LocalizationService>());
         services.AddSingleton<IViewNavigationService, ViewNavigationService>();
+        // The licence server is not part of this program: a stand-in that refuses every key (stubs/Licensing).
+        services.AddSingleton<ILicensingService, JalneVik.LicensingStub.RefusingLicensingService>();
 
         // The role from network_config.json chooses where the data services live.
         if (role is MachineRole.Client or MachineRole.PriceChecker)

@@ -23,8 +23,7 @@ public sealed partial class FirstRunViewModel : ViewModelBase
     private readonly ILicensingService? _licensing;
 
     /// <summary>
-    /// This build carries no licensing service, so there is no key step to go through; with one
-    /// registered, the key step is shown.
+    /// Never set: the activation step is not skipped.
     /// </summary>
     private readonly bool allowActivationSkip;
 
@@ -63,7 +62,6 @@ public sealed partial class FirstRunViewModel : ViewModelBase
     {
         _services = services;
         _licensing = services.GetService<ILicensingService>();
-        allowActivationSkip = _licensing == null;
         BusinessTypes = Enum.GetValues<BusinessType>();
     }
 
@@ -86,7 +84,7 @@ public sealed partial class FirstRunViewModel : ViewModelBase
     {
         SetupMode = SetupMode.FreshStart;
         SelectedBusinessType = type;
-        CurrentStep = FirstRunStep.SetupUser;
+        CurrentStep = allowActivationSkip ? FirstRunStep.SetupUser : FirstRunStep.GenerateKey;
     }
 
     private void NavigateToStep(FirstRunStep step)
@@ -98,9 +96,9 @@ public sealed partial class FirstRunViewModel : ViewModelBase
     [RelayCommand]
     private void Activate()
     {
-        if (CurrentStep != FirstRunStep.GenerateKey || _licensing == null) return;
+        if (CurrentStep != FirstRunStep.GenerateKey) return;
 
-        if (!_licensing.ValidateKey(ActivationKey.Trim()))
+        if (_licensing is null || !_licensing.ValidateKey(ActivationKey.Trim()))
         {
             ErrorMessage = "The activation key is not valid for this PC.";
             return;

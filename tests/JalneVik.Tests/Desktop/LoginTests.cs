@@ -1,7 +1,11 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels;
+using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -11,21 +15,33 @@ namespace JalneVik.Tests.Desktop;
 public class LoginTests
 {
     [Fact]
-    public async Task First_run_makes_the_admin_who_logs_in_and_a_wrong_password_is_refused()
+    public void First_run_asks_for_the_activation_key_and_the_licence_server_refuses_it()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-firstrun-").FullName);
+        var firstRun = App.BuildServices().GetRequiredService<FirstRunViewModel>();
+
+        firstRun.SelectFreshStartCommand.Execute(null);
+        Assert.True(firstRun.IsGenerateKeyStep);
+
+        firstRun.ActivationKey = "AAAA-BBBB-CCCC";
+        firstRun.ActivateCommand.Execute(null);
+        Assert.True(firstRun.IsGenerateKeyStep);
+        Assert.NotEmpty(firstRun.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task The_admin_of_a_business_set_up_behind_activation_logs_in_and_a_wrong_password_is_refused()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-login-").FullName);
+        // The test begins behind the activation step, as the first run leaves a PC: the type chosen,
+        // the database made, the first admin created.
+        DatabaseWorkspace.SetActiveForNextStart(BusinessType.Supermarket);
         var services = App.BuildServices();
-
-        var firstRun = services.GetRequiredService<FirstRunViewModel>();
-        var done = false;
-        firstRun.Completed += (_, _) => done = true;
-        firstRun.SelectFreshStartCommand.Execute(null);
-        // The default type: DatabaseWorkspace.Active is cached per process, and another type would ask for a restart.
-        firstRun.SelectedBusinessType = BusinessType.Supermarket;
-        firstRun.AdminName = "Admin";
-        firstRun.Password = firstRun.ConfirmPassword = "Secret#123";
-        await firstRun.FinishCommand.ExecuteAsync(null);
-        Assert.True(done, firstRun.ErrorMessage);
+        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            await DatabaseUpgrade.MigrateAsync(context);
+        }
+        await services.GetRequiredService<IAuthService>().CreateUserAsync("Secret#123", "Admin", isAdmin: true);
 
         var login = services.GetRequiredService<LoginViewModel>();
         string? loggedIn = null;
