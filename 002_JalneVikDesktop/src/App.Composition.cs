@@ -90,6 +90,15 @@ public partial class App
             services.AddScoped<IPosDiagnosticService, PosDiagnosticService>();
             services.AddScoped<IUserPreferencesService, UserPreferencesService>();
             services.AddScoped<ISettingsService, SettingsService>();
+            services.AddScoped<ILoyaltyService, LoyaltyService>();
+            services.AddScoped<IInvoiceService, InvoiceService>();
+            services.AddScoped<ISupplierService, SupplierService>();
+            services.AddScoped<IInventoryService, InventoryService>();
+            services.AddScoped<ICashDrawerService, CashDrawerService>();
+            services.AddScoped<IExpenseService, ExpenseService>();
+            services.AddScoped<IChargeTypeService, ChargeTypeService>();
+            services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
+            services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
             services.AddSingleton<IImageCacheService, NullImageCacheService>();
