@@ -99,7 +99,8 @@ public partial class App
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
-            services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
+            if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
+            else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
             services.AddSingleton<IImageCacheService, NullImageCacheService>();
         }

@@ -28,6 +28,7 @@ public partial class App : Avalonia.Application
             // Startup runs InitializeAsync only after this window has been assigned as the main
             // window. The event is subscribed only under the classic desktop lifetime.
             desktop.Startup += Desktop_Startup;
+            desktop.Exit += (_, _) => JalneVik.Server.JalneVikServerHost.StopAsync().GetAwaiter().GetResult();
         }
 
         base.OnFrameworkInitializationCompleted();

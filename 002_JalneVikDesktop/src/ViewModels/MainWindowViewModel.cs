@@ -167,8 +167,13 @@ public partial class MainWindowViewModel : ViewModelBase
                 await DatabaseUpgrade.MigrateAsync(context);
             }
 
-            // A Host serves the other PCs from here on, once its database is up to date:
-            // JalneVikServerHost.StartAsync (the host issue).
+            // A Host serves the other PCs from here on, once its database is up to date.
+            var network = _services.GetRequiredService<INetworkConfigService>().Load();
+            if (network.Role == MachineRole.Host)
+            {
+                await JalneVik.Server.JalneVikServerHost.StartAsync(_services, NetworkConfigService.DefaultPort, network.ApiKey, network.ListenAddress);
+                JalneVik.Server.NetworkDiscoveryResponder.Start(NetworkConfigService.DefaultPort, network.ListenAddress);
+            }
 
             // The database file is the active type's own; the profile (when registered) reads the
             // type stored in it and gives the screens' flags.
