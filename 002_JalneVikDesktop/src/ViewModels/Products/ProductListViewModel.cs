@@ -6,6 +6,7 @@ using Serilog;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Desktop.ViewModels.Promotions;
 
 namespace JalneVik.Desktop.ViewModels.Products;
 
@@ -43,6 +44,9 @@ public partial class ProductListViewModel : ViewModelBase
 
     /// <summary>The product form shown over the list, or null.</summary>
     [ObservableProperty] private AddEditProductViewModel? _editor;
+
+    /// <summary>The discounts (retail and wholesale promotions) of a product, shown over the list, or null.</summary>
+    [ObservableProperty] private DiscountViewModel? _discount;
 
     public ProductListViewModel(IProductService productService, ICategoryService categoryService, IServiceProvider services)
     {
@@ -141,6 +145,20 @@ public partial class ProductListViewModel : ViewModelBase
         if (item == null) return;
         await _productService.RestoreAsync(item.Product.Id);
         await LoadAsync();
+    }
+
+    [RelayCommand]
+    private async Task OpenDiscountAsync(ProductListItemViewModel? item)
+    {
+        if (item == null) return;
+        var product = await _productService.GetByIdAsync(item.Product.Id) ?? item.Product;
+        var discount = ActivatorUtilities.CreateInstance<DiscountViewModel>(_services, product);
+        discount.RequestClose += () =>
+        {
+            Discount = null;
+            _ = LoadAsync();
+        };
+        Discount = discount;
     }
 
     private void OpenEditor(Product? product)
