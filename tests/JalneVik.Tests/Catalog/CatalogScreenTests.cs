@@ -18,7 +18,8 @@ namespace JalneVik.Tests.Catalog;
 [Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
 public class CatalogScreenTests
 {
-    /// <summary>Until App.ConfigureServices registers the Application services (AddApplication).</summary>
+    /// <summary>Until App.ConfigureServices registers the product service and the desktop services the
+    /// product form takes (dialogs, printing, error texts).</summary>
     private const string Pending = "waits for the Application services in the container";
 
     /// <summary>A fresh data folder and database, the container as at start, an admin signed in.</summary>
@@ -34,12 +35,19 @@ public class CatalogScreenTests
         return services;
     }
 
+    /// <summary>The form reads its lists in the background when it is made; saving waits for that.</summary>
+    private static async Task LoadedAsync(AddEditProductViewModel form)
+    {
+        for (var i = 0; i < 100 && !form.IsCategoryDataLoaded; i++) await Task.Delay(50);
+        Assert.True(form.IsCategoryDataLoaded);
+    }
+
     [Fact(Skip = Pending)]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
     {
         var services = await StartAsync();
         var form = services.GetRequiredService<AddEditProductViewModel>();
-        await form.LoadDataCommand.ExecuteAsync(null);
+        await LoadedAsync(form);
         form.Name = "Mineral water";
         form.Barcode = "600123456789";
         form.PurchasePrice = 1m;
@@ -59,7 +67,7 @@ public class CatalogScreenTests
 
         await list.EditCommand.ExecuteAsync(row);
         var editor = list.Editor!;
-        await editor.LoadDataCommand.ExecuteAsync(null);
+        await LoadedAsync(editor);
         editor.RetailPrice = 2.5m;
         await editor.SaveCommand.ExecuteAsync(null);
 
@@ -73,7 +81,7 @@ public class CatalogScreenTests
     {
         var services = await StartAsync();
         var form = services.GetRequiredService<AddEditProductViewModel>();
-        await form.LoadDataCommand.ExecuteAsync(null);
+        await LoadedAsync(form);
         form.PurchasePrice = 1m;
         form.RetailPrice = 2m;
         form.Quantity = 1m;
@@ -85,7 +93,7 @@ public class CatalogScreenTests
         Assert.Contains(form.GetErrors(nameof(AddEditProductViewModel.Name)), e => e.ErrorMessage == "AddEditProduct_Legacy_530");
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_category_is_added_under_another()
     {
         var services = await StartAsync();
@@ -102,7 +110,7 @@ public class CatalogScreenTests
         Assert.Equal(drinks.Id, screen.Categories.Single(c => c.Name == "Juice").ParentCategoryId);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_brand_and_a_colour_are_added()
     {
         await StartAsync();
