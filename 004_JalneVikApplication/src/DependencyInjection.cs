@@ -48,6 +48,9 @@ public static class DependencyInjection
         services.AddScoped<Interfaces.IItemNoteService, ItemNoteService>();
         services.AddScoped<Interfaces.IPosDiagnosticService, PosDiagnosticService>();
         services.AddScoped<Interfaces.IUserPreferencesService, UserPreferencesService>();
+        services.AddScoped<Interfaces.ISettingsService, SettingsService>();
+        services.AddScoped<Interfaces.IBusinessProfileService, BusinessProfileService>();
+        services.AddScoped<Interfaces.ILoyaltyService, LoyaltyService>();
         // A later AddSingleton for this interface wins on single resolution, so a host can replace
         // this default.
         services.AddSingleton<Interfaces.INetworkChangeNotifier, NullNetworkChangeNotifier>();

@@ -28,7 +28,17 @@ internal static class ApplicationContainer
         services.AddSingleton<IAuthService, AuthService>();
         services.AddSingleton<IAuditService, AuditService>();
         services.AddScoped<IQuickButtonService, QuickButtonService>();
+        services.AddScoped<ICategoryService, CategoryService>();
+        services.AddScoped<IBarcodeService, BarcodeService>();
+        services.AddScoped<IClothingCatalogService, ClothingCatalogService>();
+        services.AddScoped<IServiceReportService, ServiceReportService>();
+        services.AddScoped<IStationService, StationService>();
+        services.AddScoped<IFloorService, FloorService>();
         services.AddScoped<IItemNoteService, ItemNoteService>();
+        services.AddScoped<IPosDiagnosticService, PosDiagnosticService>();
+        services.AddScoped<IUserPreferencesService, UserPreferencesService>();
+        services.AddScoped<ISettingsService, SettingsService>();
+        services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
         return services;
     }
 }
