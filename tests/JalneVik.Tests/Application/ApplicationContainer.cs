@@ -29,6 +29,8 @@ internal static class ApplicationContainer
         services.AddSingleton<IAuditService, AuditService>();
         services.AddScoped<IQuickButtonService, QuickButtonService>();
         services.AddScoped<IItemNoteService, ItemNoteService>();
+        services.AddSingleton<ISettingsService, SettingsService>();
+        services.AddScoped<ICashDrawerService, CashDrawerService>();
         return services;
     }
 }

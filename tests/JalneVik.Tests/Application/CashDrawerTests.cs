@@ -1,0 +1,31 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Application;
+
+[Collection(DataFolderCollection.Name)]
+public class CashDrawerTests
+{
+    [Fact]
+    public async Task A_drawer_shift_is_opened_and_closed_with_its_variance()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        using var scope = sp.CreateScope();
+        var drawer = scope.ServiceProvider.GetRequiredService<ICashDrawerService>();
+
+        var session = await drawer.StartSessionAsync(100m, admin.Id);
+        await Assert.ThrowsAsync<InvalidOperationException>(() => drawer.StartSessionAsync(50m, admin.Id));
+        await drawer.EndSessionAsync(session.Id, 90m);
+
+        Assert.False(await drawer.HasOpenSessionAsync(admin.Id));
+        var closed = Assert.Single(await drawer.GetSessionHistoryAsync(admin.Id));
+        Assert.Equal(100m, closed.ExpectedBalance);
+        Assert.Equal(-10m, closed.Variance);
+    }
+}
