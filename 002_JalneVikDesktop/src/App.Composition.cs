@@ -98,6 +98,7 @@ public partial class App
             services.AddScoped<IExpenseService, ExpenseService>();
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
+            services.AddScoped<IServiceOrderService, ServiceOrderService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();

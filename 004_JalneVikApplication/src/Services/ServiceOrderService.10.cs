@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
 
@@ -8,11 +9,11 @@ namespace JalneVik.Application.Services;
 
 public partial class ServiceOrderService : IServiceOrderService
 {
-    public async Task<ServiceOrder> CreateReworkOrderAsync(int originalOrderId, string? notes, int? userId, string? userName)
+    public async Task<ServiceOrder> CreateReworkAsync(int originalOrderId, string? notes = null, int? userId = null, string? userName = null)
     {
-        await PermissionGuard.EnsureAsync(_dbFactory, _permissions, userId, "PERMISSION_PLACEHOLDER");
+        await PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, PermissionKeys.ServiceOrderManage);
 
-        using var db = await _dbFactory.CreateDbContextAsync();
+        using var db = await _contextFactory.CreateDbContextAsync();
         // The next order number is read inside the same transaction that inserts the order.
         using var transaction = await db.Database.BeginTransactionAsync();
 
@@ -37,7 +38,7 @@ public partial class ServiceOrderService : IServiceOrderService
             ?? throw UserErrors.WithText(new ArgumentException("No active service order status found."), "No active service order status found.");
 
         // Generate new order number
-        var nextOrderNumber = await GetNextOrderNumberAsync(db);
+        var nextOrderNumber = await GenerateOrderNumberAsync(db);
         var newOrder = new ServiceOrder
         {
             OrderNumber = nextOrderNumber,
@@ -66,7 +67,7 @@ public partial class ServiceOrderService : IServiceOrderService
         }
 
         // Copy all lines & materials (no progress carried over — re‑do all)
-        foreach (var origLine in original.Lines.OrderBy(l => l.SortOrder))
+        foreach (var origLine in original.Lines.OrderBy(l => l.Id))
         {
             // UnitPrice and LineTotal start at zero, which matches Total = 0m on the order. Costs,
             // quantities and materials are copied as they were.
@@ -111,11 +112,11 @@ public partial class ServiceOrderService : IServiceOrderService
         // newOrder.Id is only set once SaveChangesAsync has run.
         await transaction.CommitAsync();
 
-        await _audit.LogAsync(AuditActionType.ServiceOrderCreated,
+        await _audit.LogAsync(AuditActionType.Create,
             "ServiceOrder", newOrder.Id.ToString(),
             $"خدمة معدلة #{newOrder.OrderNumber} - أصل #{original.OrderNumber}");
         // The order is reloaded by its new Id so the caller gets it as LoadOrderAsync shapes it,
         // not as the object built here.
-        return await LoadOrderAsync(db, o => o.Id == newOrder.Id);
+        return (await LoadOrderAsync(db, o => o.Id == newOrder.Id))!;
     }
 }

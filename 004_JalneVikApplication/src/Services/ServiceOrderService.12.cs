@@ -1,11 +1,10 @@
 using Microsoft.EntityFrameworkCore;
-using JalneVik.Application.Common;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Infrastructure.Ledger;
+using JalneVik.Core.Constants;
 
 namespace JalneVik.Application.Services;
 
@@ -22,7 +21,7 @@ public partial class ServiceOrderService : IServiceOrderService
     /// </summary>
     public async Task<ServiceOrder> FinishOrderAsync(FinishOrderRequest request, int? userId = null, string? userName = null)
     {
-        await PermissionGuard.EnsureAsync(_contextFactory, _permissionService, userId, "Finalizar órdenes");
+        await PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, PermissionKeys.ServiceOrderManage);
 
         using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
@@ -82,7 +81,7 @@ public partial class ServiceOrderService : IServiceOrderService
             if (prepaid > 0)
             {
                 await EnsureCanReversePaymentsAsync(userId);
-                await AddOrderPaymentAsync(context, order, -prepaid, ServiceOrderPaymentKind.Refund,
+                await AddPaymentEntityAsync(context, order, -prepaid, ServiceOrderPaymentKind.Refund,
                     "Devolución de seña al cerrar sin factura", userId, userName);
             }
 
@@ -116,7 +115,7 @@ public partial class ServiceOrderService : IServiceOrderService
             if (prepaid > totalAfterDiscount)
             {
                 await EnsureCanReversePaymentsAsync(userId);
-                await AddOrderPaymentAsync(context, order, -(prepaid - totalAfterDiscount), ServiceOrderPaymentKind.Refund,
+                await AddPaymentEntityAsync(context, order, -(prepaid - totalAfterDiscount), ServiceOrderPaymentKind.Refund,
                     "Devolución de excedente de seña", userId, userName);
                 prepaid = totalAfterDiscount;
             }
@@ -153,7 +152,7 @@ public partial class ServiceOrderService : IServiceOrderService
             // reference it.
             await context.SaveChangesAsync();
 
-            var drawerSession = await GetActiveCashDrawerSessionAsync(context, userId);
+            var drawerSession = await GetOpenCashDrawerSessionAsync(context, userId);
 
             if (debt > 0)
             {
@@ -215,7 +214,7 @@ public partial class ServiceOrderService : IServiceOrderService
                 {
                     CashDrawerSessionId = drawerSession.Id,
                     Amount = paidNow,
-                    Type = CashDrawerTransactionType.OrigenIngesoServicioTecnico,
+                    Type = CashDrawerTransactionType.Sale,
                     Reason = $"Factura {invoice.InvoiceNumber} — orden #{order.OrderNumber}",
                     Date = DateTime.UtcNow,
                     UserId = userId.ToString(),
@@ -233,7 +232,7 @@ public partial class ServiceOrderService : IServiceOrderService
                     {
                         CashDrawerSessionId = drawerSession.Id,
                         Amount = -prepaid,
-                        Type = CashDrawerTransactionType.Adjustment,
+                        Type = CashDrawerTransactionType.ManualOut,
                         Reason = $"Seña ya ingresada aplicada a factura {invoice.InvoiceNumber} — orden #{order.OrderNumber}",
                         Date = DateTime.UtcNow,
                         UserId = userId.ToString(),
@@ -271,8 +270,8 @@ public partial class ServiceOrderService : IServiceOrderService
         // logged.
         await transaction.CommitAsync();
 
-        await _auditService.LogAsync(
-            AuditActionType.OrderFinished,
+        await _audit.LogAsync(
+            AuditActionType.EditOrder,
             "ServiceOrder",
             order.Id.ToString(),
             createInvoice
@@ -281,6 +280,6 @@ public partial class ServiceOrderService : IServiceOrderService
         );
 
         // The order is reloaded so the caller gets the saved state with its related data.
-        return await LoadOrderAsync(context, o => o.Id == request.OrderId);
+        return (await LoadOrderAsync(context, o => o.Id == request.OrderId))!;
     }
 }

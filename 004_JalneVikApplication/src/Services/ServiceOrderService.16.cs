@@ -30,12 +30,12 @@ namespace JalneVik.Application.Services
                 : await db.Products.AsNoTracking().Where(p => productIds.Contains(p.Id)).ToDictionaryAsync(p => p.Id, p => p.Name);
 
             var lines = new List<ServiceOrderReceiptLine>();
-            foreach (var line in order.Lines.OrderBy(l => l.Position))
+            foreach (var line in order.Lines.OrderBy(l => l.Id))
             {
                 lines.Add(new ServiceOrderReceiptLine { Name = line.Name, Quantity = line.Quantity, UnitPrice = line.UnitPrice, Total = line.LineTotal });
                 // Only active materials are listed, each directly under its service line. Totals
                 // are rounded to even at 2 places, e.g. 3 × 1.335 = 4.005 → 4.00.
-                foreach (var mat in line.Materials.OrderBy(m => m.Position).Where(m => m.IsActive))
+                foreach (var mat in line.Materials.OrderBy(m => m.Id))
                     lines.Add(new ServiceOrderReceiptLine { Name = productNames.GetValueOrDefault(mat.ProductId) ?? $"#{mat.ProductId}", Quantity = mat.Quantity, UnitPrice = mat.UnitPrice, Total = Math.Round(mat.Quantity * mat.UnitPrice, 2) });
             }
 
@@ -44,7 +44,7 @@ namespace JalneVik.Application.Services
                 OrderNumber = order.OrderNumber,
                 CreatedAt = order.CreatedAt,
                 AssetTypeName = order.AssetTypeName,
-                AssetFields = order.AssetValues.Where(a => a.IsActive).OrderBy(a => a.Position).Select(a => new ServiceOrderReceiptField { Label = a.Label, Value = a.Value }).ToList(),
+                AssetFields = order.AssetValues.OrderBy(a => a.SortOrder).Select(a => new ServiceOrderReceiptField { Name = a.FieldName, Value = a.Value ?? string.Empty }).ToList(),
                 Lines = lines,
                 Total = order.Total,
                 Adjustment = order.Adjustment,

@@ -9,9 +9,9 @@ namespace JalneVik.Application.Services;
 
 public partial class ServiceOrderService : IServiceOrderService
 {
-    private async Task<List<ServiceStockDto>> BuildServiceStockDtosAsync(List<int> materialIds, int serviceOrderId)
+    public async Task<List<ServiceStockDto>> GetStockAsync(List<int> materialIds, int serviceOrderId)
     {
-        using var db = await _dbFactory.CreateDbContextAsync();
+        using var db = await _contextFactory.CreateDbContextAsync();
         var ids = materialIds.Distinct().ToList();
         var productSnapshots = await db.Products.AsNoTracking()
             .Where(p => ids.Contains(p.Id))
@@ -41,11 +41,10 @@ public partial class ServiceOrderService : IServiceOrderService
         // order.
         return productSnapshots.Select(p => new ServiceStockDto
         {
-            MaterialId = p.Id,
-            ProductName = p.Name,
+            ProductId = p.Id,
+            Name = p.Name,
             TrackStock = p.TrackStock,
-            CurrentQuantity = p.Quantity,
-            LocalizedReceivedQuantity = returnedQtyByMaterialId.GetValueOrDefault(p.Id, 0m)
+            Available = p.Quantity + returnedQtyByMaterialId.GetValueOrDefault(p.Id, 0m)
         }).ToList();
     }
 }

@@ -1,20 +1,15 @@
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
-using JalneVik.Application.Extensions;
-using JalneVik.Application.Exceptions;
 using JalneVik.Application.Interfaces;
-using JalneVik.Core.Exceptions;
-using JalneVik.Application.Models;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Models;
 using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Application.Services;
 
 public partial class ServiceOrderService : IServiceOrderService
 {
-    private static async Task<ServiceOrder?> GetServiceOrderWithDetailsAsync(
+    private static async Task<ServiceOrder?> LoadOrderAsync(
         JalneVikDbContext context,
         Expression<Func<ServiceOrder, bool>> predicate)
     {

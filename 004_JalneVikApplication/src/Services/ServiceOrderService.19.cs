@@ -2,13 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using JalneVik.Application.DTOs.ServiceOrders;
-using JalneVik.Application.DTOs.Warehouses;
 using JalneVik.Application.Interfaces;
-using JalneVik.Application.Mappings;
-using JalneVik.Application.Services.Warehouses;
 using JalneVik.Core.Entities;
-using JalneVik.Core.Models;
 using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Application.Services
@@ -41,7 +36,7 @@ namespace JalneVik.Application.Services
             return lastNumber + 1L;
         }
 
-        private async Task<CashDrawerSession> GetOpenCashDrawerSessionAsync(JalneVikDbContext db, int? userId)
+        private async Task<CashDrawerSession?> GetOpenCashDrawerSessionAsync(JalneVikDbContext db, int? userId)
         {
             // Without a user, no lookup happens and the setting is never read.
             if (!userId.HasValue)

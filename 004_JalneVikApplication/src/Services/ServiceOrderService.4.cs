@@ -1,6 +1,6 @@
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
-using JalneVik.Application.Common;
+using JalneVik.Core.Constants;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
@@ -11,11 +11,11 @@ namespace JalneVik.Application.Services;
 
 public partial class ServiceOrderService : IServiceOrderService
 {
-    public async Task<ServiceOrder> AddPaymentAsync(
-        int id, decimal amount, string? note,
-        int? registeredByUserId, string? registeredByUserName)
+    public async Task<ServiceOrder> AddDepositAsync(
+        int id, decimal amount, string? note = null,
+        int? registeredByUserId = null, string? registeredByUserName = null)
     {
-        await AuthorizationGuard.EnsureAllowedAsync(_factory, _permissionService, registeredByUserId, "<permission-key>");
+        await PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, registeredByUserId, PermissionKeys.ServiceOrderManage);
 
         // Rounding happens before the positive check, so 0.004 becomes 0 and is refused; the
         // rounded value is what gets capped, stored and audited.
@@ -25,7 +25,7 @@ public partial class ServiceOrderService : IServiceOrderService
                 new ArgumentException(T.T_ServiceOrders_PaymentMustBePositive),
                 nameof(T.T_ServiceOrders_PaymentMustBePositive));
 
-        using var context = await _factory.CreateDbContextAsync();
+        using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
 
         // Payments are loaded with the order so GetPaidAmount can count the earlier payments.
@@ -51,21 +51,21 @@ public partial class ServiceOrderService : IServiceOrderService
                 nameof(T.T_ServiceOrders_PaymentExceedsTotal));
 
         await EnsureCashDrawerOpenAsync(registeredByUserId);
-        await AddPaymentEntityAsync(context, order, amount, ServiceOrderPaymentKind.Payment, note, registeredByUserId, registeredByUserName);
+        await AddPaymentEntityAsync(context, order, amount, ServiceOrderPaymentKind.Deposit, note, registeredByUserId, registeredByUserName);
 
         order.UpdatedAt = DateTime.UtcNow;
         await context.SaveChangesAsync();
         await transaction.CommitAsync();
 
         // The audit runs after the commit, so a failure here leaves the payment saved.
-        await _auditService.LogAsync(
-            AuditActionType.ServiceOrder_AddPayment,
+        await _audit.LogAsync(
+            AuditActionType.EditOrder,
             T.T_ServiceOrders_TitleSingular,
             order.Id.ToString(),
             $"#{order.OrderNumber} {amount:N2}",
             null, null, null);
 
-        return await LoadOrderAsync(context, o => o.Id == id);
+        return (await LoadOrderAsync(context, o => o.Id == id))!;
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public partial class ServiceOrderService : IServiceOrderService
             Note = string.IsNullOrWhiteSpace(note) ? null : note.Trim()
         });
 
-        var session = await GetCurrentOpenSessionAsync(context, registeredByUserId);
+        var session = await GetOpenCashDrawerSessionAsync(context, registeredByUserId);
         // With no open session, the payment is still recorded but no drawer transaction is
         // written.
         if (session != null) {
@@ -94,8 +94,8 @@ public partial class ServiceOrderService : IServiceOrderService
                 CashDrawerSessionId = session.Id,
                 Amount = amount,
                 Type = amount >= 0
-                    ? CashDrawerTransactionType.Income
-                    : CashDrawerTransactionType.Adjustment,
+                    ? CashDrawerTransactionType.ManualIn
+                    : CashDrawerTransactionType.ManualOut,
                 Reason = amount >= 0
                     ? $"{T.T_CashDrawer_OrderPayment}{order.OrderNumber}"
                     : $"{T.T_CashDrawer_OrderRefund}{order.OrderNumber}",

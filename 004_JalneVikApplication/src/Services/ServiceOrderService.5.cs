@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Exceptions;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
@@ -39,7 +38,7 @@ public partial class ServiceOrderService : IServiceOrderService
         // ── Carregar tipo com campos ativos, ordenados ────────────
         var assetType = await db.AssetTypes
             .Include(t => t.Fields)
-            .FirstOrDefaultAsync(t => t.Id == assetTypeId && !t.IsDeleted)
+            .FirstOrDefaultAsync(t => t.Id == assetTypeId)
             ?? throw UserErrors.WithText(
                 new ArgumentException("Tipo de ativo não encontrado."),
                 AppErrorDefinitions.InvalidServiceHomeSchedule);
@@ -104,7 +103,7 @@ public partial class ServiceOrderService : IServiceOrderService
 
     // Pré-carregar ServiceItems das linhas de serviço (1 query)
     var serviceIds = entity.Lines
-        .Where(l => l.LineType == ServiceOrderLineType.Service && l.ServiceItemId.HasValue)
+        .Where(l => l.ProductId == null && l.ServiceItemId.HasValue)
         .Select(l => l.ServiceItemId!.Value)
         .Distinct()
         .ToList();

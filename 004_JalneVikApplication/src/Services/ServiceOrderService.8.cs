@@ -1,5 +1,5 @@
 using Microsoft.EntityFrameworkCore;
-using JalneVik.Application.Common;
+using JalneVik.Core.Constants;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
@@ -14,9 +14,9 @@ namespace JalneVik.Application.Services
         /// path; an invoiced order keeps the status it has.
         /// </summary>
         public async Task<ServiceOrder> ChangeStatusAsync(
-            int id, int statusId, int? userId = null, string? notes = null, string? ip = null)
+            int id, int statusId, string? notes = null, int? userId = null, string? ip = null)
         {
-            await PermissionGuard.RequireAsync(_contextFactory, _access, userId, "ServiceOrders.ChangeStatus");
+            await PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, PermissionKeys.ServiceOrderManage);
 
             using var ctx = await _contextFactory.CreateDbContextAsync();
             using var transaction = await ctx.Database.BeginTransactionAsync();
@@ -35,7 +35,7 @@ namespace JalneVik.Application.Services
 
             // Already there: nothing to change.
             if (order.StatusId == statusId)
-                return (await LoadAsync(ctx, o => o.Id == id))!;
+                return (await LoadOrderAsync(ctx, o => o.Id == id))!;
 
             // These checks come after the no-op return, so resubmitting the current status
             // succeeds even when it is inactive or closed, or the order is invoiced.
@@ -59,11 +59,11 @@ namespace JalneVik.Application.Services
             // Closed statuses are refused above, so any order moved here is open again and loses
             // its close time.
             order.ClosedAt = null;
-            RecordStatusChange(ctx, order, status, notes, userId, ip);
+            AddStatusHistory(ctx, order, status, notes, userId, ip);
 
             // Parts leave the shelf once, the first time a stock-taking status is reached.
             if (status.DeductsStock && order.StockDeductedAt == null)
-                await DeductStockAsync(ctx, order, userId, false);
+                await UpdateStockAsync(ctx, order, userId, false);
 
             // The status change, its history entry and any stock deduction are saved and committed
             // together, or not at all.
@@ -72,10 +72,10 @@ namespace JalneVik.Application.Services
 
             // The audit entry is written only after the commit, so it never records a change that
             // was rolled back.
-            await _audit.LogAsync(AuditActionType.ServiceOrderStatusChanged, nameof(ServiceOrder),
+            await _audit.LogAsync(AuditActionType.EditOrder, nameof(ServiceOrder),
                 order.Id.ToString(), $"Service order {order.OrderNumber} moved to {status.Name}");
 
-            return (await LoadAsync(ctx, o => o.Id == id))!;
+            return (await LoadOrderAsync(ctx, o => o.Id == id))!;
         }
     }
 }

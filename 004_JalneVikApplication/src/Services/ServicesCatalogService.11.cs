@@ -8,7 +8,7 @@ using JalneVik.Infrastructure.Data;
 namespace JalneVik.Application.Services;
 
 // Service catalog administration (master data).
-public class ServicesCatalogService : IServicesCatalogService
+public partial class ServicesCatalogService : IServicesCatalogService
 {
     public ServicesCatalogService(
         IDbContextFactory<JalneVikDbContext> contextFactory,

@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace JalneVik.Core.Entities;
 
 /// <summary>
@@ -11,4 +13,8 @@ public class ServiceOrderMaterial
     public decimal Quantity { get; set; }
     public decimal UnitPrice { get; set; }
     public decimal UnitCost { get; set; }
+
+    /// <summary>The product's name, filled when the order is loaded (not stored).</summary>
+    [NotMapped]
+    public string? ProductName { get; set; }
 }

@@ -1,0 +1,109 @@
+using JalneVik.Application.DTOs;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.ServiceOrders;
+
+[Collection(DataFolderCollection.Name)]
+public class ServiceOrderTests
+{
+    private sealed record Setup(ServiceProvider Services, IServiceOrderService Orders, User Admin, Worker Worker, ServiceItem Service,
+        ServiceOrderStatus Open, ServiceOrderStatus InWork, ServiceOrderStatus Done);
+
+    private static async Task<Setup> SetUpAsync()
+    {
+        var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await using var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+        var worker = new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m };
+        var service = new ServiceItem { Name = "Screen repair", Price = 200m };
+        var open = new ServiceOrderStatus { Name = "Received", SortOrder = 1 };
+        var inWork = new ServiceOrderStatus { Name = "In work", SortOrder = 2 };
+        var done = new ServiceOrderStatus { Name = "Delivered", SortOrder = 3, IsClosed = true, DeductsStock = true };
+        db.AddRange(worker, service, open, inWork, done);
+        await db.SaveChangesAsync();
+        return new Setup(sp, sp.GetRequiredService<IServiceOrderService>(), admin, worker, service, open, inWork, done);
+    }
+
+    private static ServiceOrder NewOrder(Setup s) => new()
+    {
+        WorkerId = s.Worker.Id,
+        Lines = { new ServiceOrderLine { ServiceItemId = s.Service.Id, Name = s.Service.Name, Quantity = 1, UnitPrice = 200m } }
+    };
+
+    [Fact]
+    public async Task An_order_with_a_deposit_is_moved_through_statuses_finished_and_pays_its_worker()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        await s.Services.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        await s.Services.GetRequiredService<ICashDrawerService>().StartSessionAsync(100m, s.Admin.Id);
+
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+        Assert.Equal(s.Open.Id, order.StatusId);
+        Assert.Equal(200m, order.Total);
+        order = await s.Orders.AddDepositAsync(order.Id, 50m, null, s.Admin.Id, "Admin");
+        order = await s.Orders.ChangeStatusAsync(order.Id, s.InWork.Id, null, s.Admin.Id, "Admin");
+        Assert.Equal(s.InWork.Id, order.StatusId);
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 150m }, s.Admin.Id, "Admin");
+
+        Assert.NotNull(order.ClosedAt);
+        Assert.NotNull(order.InvoiceId);
+        var receipt = await s.Orders.GetReceiptAsync(order.Id);
+        Assert.Equal(200m, receipt.PaidTotal);
+        var line = Assert.Single(await s.Services.GetRequiredService<IWorkerEarningsService>().GetLinesAsync(s.Worker.Id, DateTime.Today, DateTime.Today));
+        Assert.Equal(20m, line.Commission);
+    }
+
+    [Fact]
+    public async Task A_rework_of_an_invoiced_order_links_back_to_it()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        await using (var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            db.Add(new Customer { Name = "Omar" });
+            await db.SaveChangesAsync();
+        }
+        var draft = NewOrder(s);
+        draft.CustomerId = 1;
+        var order = await s.Orders.SaveOrderAsync(draft, s.Admin.Id, "Admin");
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
+
+        var rework = await s.Orders.CreateReworkAsync(order.Id, null, s.Admin.Id, "Admin");
+
+        Assert.Equal(order.Id, rework.ReworkOfOrderId);
+        Assert.Equal(s.Open.Id, rework.StatusId);
+        Assert.Equal(0m, Assert.Single(rework.Lines).UnitPrice);
+        Assert.Contains((await s.Orders.GetOrdersAsync(new ServiceOrderFilter())), r => r.Id == rework.Id && r.IsRework);
+    }
+
+    [Fact]
+    public async Task An_order_closed_without_invoice_cannot_be_reworked()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, CreateInvoice = false }, s.Admin.Id, "Admin");
+
+        await Assert.ThrowsAsync<ArgumentException>(() => s.Orders.CreateReworkAsync(order.Id, null, s.Admin.Id, "Admin"));
+    }
+
+    [Fact]
+    public async Task An_order_with_no_lines_is_refused()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+
+        await Assert.ThrowsAsync<ArgumentException>(() => s.Orders.SaveOrderAsync(new ServiceOrder(), s.Admin.Id, "Admin"));
+    }
+}
