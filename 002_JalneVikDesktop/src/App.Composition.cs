@@ -99,6 +99,7 @@ public partial class App
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IServiceOrderService, ServiceOrderService>();
+            services.AddScoped<IServicesCatalogService, ServicesCatalogService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();

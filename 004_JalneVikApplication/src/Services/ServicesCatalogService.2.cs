@@ -11,7 +11,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
-using Validation;
+using JalneVik.Core.Constants;
 
 namespace JalneVik.Application.Services;
 
@@ -144,9 +144,9 @@ public partial class ServicesCatalogService : IServicesCatalogService
     /// While any ServiceOrder references the asset type, the shared catalog
     /// delete path decides; otherwise it is soft-deleted and audited.
     /// </summary>
-    public async Task<CatalogDeleteResult> TryDeleteServiceTypeAsync(int serviceTypeId)
+    public async Task<CatalogDeleteResult> DeleteAssetTypeAsync(int serviceTypeId)
     {
-        PermissionGuard.RequirePermission(authService, "Catalog.Manage");
+        PermissionGuard.EnsurePermission(authService, localizer, PermissionKeys.ServicesCatalogManage);
 
         using var context = await dbContextFactory.CreateDbContextAsync();
         // A missing or already-deleted type returns Deleted, so repeated calls succeed.

@@ -35,7 +35,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
 
         foreach (var field in assetType.Fields)
         {
-            if (field.FieldType != AssetFieldType.List)
+            if (field.FieldType != AssetFieldType.Choice)
             {
                 continue;
             }
@@ -49,7 +49,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
             }
         }
 
-        await using var dbContext = await dbFactory.CreateDbContextAsync();
+        await using var dbContext = await dbContextFactory.CreateDbContextAsync();
         // Deleted types and the type being edited do not block the name.
         var nameExists = await dbContext.AssetTypes
             .AnyAsync(existingType => !existingType.IsDeleted
@@ -111,7 +111,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
             trackedField.FieldType = field.FieldType;
             // List options are stored normalized, one per line, and other field kinds keep no
             // options.
-            trackedField.Options = field.FieldType == AssetFieldType.List
+            trackedField.Options = field.FieldType == AssetFieldType.Choice
                 ? string.Join(Environment.NewLine, ParseOptions(field.Options))
                 : null;
             trackedField.IsRequired = field.IsRequired;
@@ -149,7 +149,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
         // The incoming Id tells create from update, because the tracked entity gets its key only
         // after SaveChanges.
         await auditService.LogAsync(
-            assetType.Id == 0 ? AuditActionType.AssetTypeCreated : AuditActionType.AssetTypeUpdated,
+            assetType.Id == 0 ? AuditActionType.CatalogTypeAdded : AuditActionType.CatalogTypeUpdated,
             "AssetType",
             trackedAssetType.Id.ToString(),
             $"Tipo de equipo '{trackedAssetType.Name}' guardado.");
@@ -167,7 +167,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
 
         var trimmedName = status.Name.Trim();
 
-        await using var dbContext = await dbFactory.CreateDbContextAsync();
+        await using var dbContext = await dbContextFactory.CreateDbContextAsync();
         var exists = await dbContext.ServiceOrderStatuses
             .AnyAsync(existingStatus => !existingStatus.IsDeleted
                 && existingStatus.Id != status.Id

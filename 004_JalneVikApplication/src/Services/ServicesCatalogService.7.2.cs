@@ -1,6 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.Interfaces;
-using JalneVik.Application.Models;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
@@ -9,16 +9,16 @@ namespace JalneVik.Application.Services;
 
 public partial class ServicesCatalogService : IServicesCatalogService
 {
-    public async Task<ServiceOrderStatus> SaveStatusAsync(ServiceOrderStatus status)
+    public async Task<ServiceOrderStatus> SaveOrderStatusAsync(ServiceOrderStatus status)
     {
-        _context.EnsureCompanyAccess(StatusesPermission);
-        var name = RequireName(status.Name, StatusNameField);
+        PermissionGuard.EnsurePermission(authService, localizer, PermissionKeys.ServicesCatalogManage);
+        var name = TrimRequiredName(status.Name, StatusNameField);
         // A null or whitespace-only color gets the fallback color.
         var requestedColor = (status.Color ?? "").Trim();
         var color = requestedColor.Length == 0
             ? FallbackStatusColor
             : requestedColor;
-        using var context = await _contextFactory.CreateDbContextAsync();
+        using var context = await dbContextFactory.CreateDbContextAsync();
         // Reject dupes before writing. Exclude the row being edited (status.Id != 0 on
         // an update) so renaming yourself back to the same name doesn't self-conflict.
         var nameTaken = await context.ServiceOrderStatuses.AnyAsync(s =>
@@ -59,8 +59,8 @@ public partial class ServicesCatalogService : IServicesCatalogService
         await context.SaveChangesAsync();
         // This runs after saving so a new row's generated Id is logged. status.Id stays 0 for new
         // rows, which picks the created action.
-        await _auditLog.LogAsync(
-            status.Id == 0 ? AuditActionType.ServiceStatusCreated : AuditActionType.ServiceStatusUpdated,
+        await auditService.LogAsync(
+            status.Id == 0 ? AuditActionType.ServiceOrderStatusCreated : AuditActionType.ServiceOrderStatusUpdated,
             "ServiceOrderStatus", existing.Id.ToString(),
             $"Service status saved: {existing.Name}");
         return existing;

@@ -8,10 +8,9 @@
  */
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.Interfaces;
-using JalneVik.Application.Services.AuditHelper;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Core.Resources;
+using JalneVik.Core.Constants;
 using JalneVik.Infrastructure.Data;
 using Validation;
 
@@ -23,7 +22,7 @@ namespace JalneVik.Application.Services
         {
             // The permission check runs before any validation or database access, so a caller
             // without it learns nothing about their input.
-            PermissionGuard.RequirePermission(authService, "ManageServices");
+            PermissionGuard.EnsurePermission(authService, localizer, PermissionKeys.ServicesCatalogManage);
             // The trimmed name is used both for the duplicate lookup and as the stored value, so
             // names differing only in surrounding spaces count as duplicates.
             var trimmedName = TrimRequiredName(service.Name, SSD.SSD_ServicesCatalogService_SaveServiceAsync_عفوا);

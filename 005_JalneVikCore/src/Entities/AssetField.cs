@@ -15,4 +15,5 @@ public class AssetField
     public bool IsRequired { get; set; }
     public int SortOrder { get; set; }
     public bool IsActive { get; set; } = true;
+    public bool IsDeleted { get; set; }
 }

@@ -12,6 +12,7 @@ public class AssetType
     public string Name { get; set; } = string.Empty;
     public int SortOrder { get; set; }
     public bool IsActive { get; set; } = true;
+    public bool IsDeleted { get; set; }
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
 
     public ICollection<AssetField> Fields { get; set; } = new List<AssetField>();

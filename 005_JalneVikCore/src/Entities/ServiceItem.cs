@@ -19,6 +19,7 @@ public class ServiceItem
     public int? DurationMinutes { get; set; }
     public int SortOrder { get; set; }
     public bool IsActive { get; set; } = true;
+    public bool IsDeleted { get; set; }
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
 
     public ICollection<ServiceResource> Resources { get; set; } = new List<ServiceResource>();

@@ -11,6 +11,7 @@ public class ServiceOption
     public int ServiceItemId { get; set; }
     public string Name { get; set; } = string.Empty;
     public decimal Price { get; set; }
+    public int SortOrder { get; set; }
 
     public ICollection<ServiceOptionPart> Parts { get; set; } = new List<ServiceOptionPart>();
 }

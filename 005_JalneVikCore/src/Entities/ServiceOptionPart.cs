@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace JalneVik.Core.Entities;
 
 public class ServiceOptionPart
@@ -7,4 +9,8 @@ public class ServiceOptionPart
     public int ProductId { get; set; }
     public string? ProductName { get; set; }
     public decimal Quantity { get; set; } = 1;
+
+    /// <summary>The product's retail price, filled when the catalog is read (not stored).</summary>
+    [NotMapped]
+    public decimal? RetailPrice { get; set; }
 }

@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace JalneVik.Core.Entities;
 
 /// <summary>
@@ -10,6 +12,10 @@ public class ServiceResource
     public int ProductId { get; set; }
     public string? ProductName { get; set; }
     public decimal Quantity { get; set; } = 1;
+
+    /// <summary>The product's retail price, filled when the catalog is read (not stored).</summary>
+    [NotMapped]
+    public decimal? RetailPrice { get; set; }
 
     public Product? Product { get; set; }
 }

@@ -23,21 +23,25 @@ public class ServiceOrderTests
         var auth = sp.GetRequiredService<IAuthService>();
         var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
         await auth.LoginAsync(admin.Id, "1234");
-        await using var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
-        var worker = new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m };
-        var service = new ServiceItem { Name = "Screen repair", Price = 200m };
-        var open = new ServiceOrderStatus { Name = "Received", SortOrder = 1 };
-        var inWork = new ServiceOrderStatus { Name = "In work", SortOrder = 2 };
-        var done = new ServiceOrderStatus { Name = "Delivered", SortOrder = 3, IsClosed = true, DeductsStock = true };
-        db.AddRange(worker, service, open, inWork, done);
-        await db.SaveChangesAsync();
-        return new Setup(sp, sp.GetRequiredService<IServiceOrderService>(), admin, worker, service, open, inWork, done);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            db.Add(new Product { Name = "Screen", RetailPrice = 80m, PurchasePrice = 50m, Quantity = 5m });
+            await db.SaveChangesAsync();
+        }
+        var catalog = sp.GetRequiredService<IServicesCatalogService>();
+        var worker = await catalog.SaveWorkerAsync(new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m });
+        var service = await catalog.SaveServiceAsync(new ServiceItem { Name = "Screen repair", Price = 200m, Resources = { new ServiceResource { ProductId = 1 } } });
+        var open = await catalog.SaveOrderStatusAsync(new ServiceOrderStatus { Name = "Received" });
+        var inWork = await catalog.SaveOrderStatusAsync(new ServiceOrderStatus { Name = "Parts fitted", DeductsStock = true });
+        var done = await catalog.SaveOrderStatusAsync(new ServiceOrderStatus { Name = "Delivered", IsClosed = true });
+        return new Setup(sp, sp.GetRequiredService<IServiceOrderService>(), admin, worker!, service!, open!, inWork!, done!);
     }
 
     private static ServiceOrder NewOrder(Setup s) => new()
     {
         WorkerId = s.Worker.Id,
-        Lines = { new ServiceOrderLine { ServiceItemId = s.Service.Id, Name = s.Service.Name, Quantity = 1, UnitPrice = 200m } }
+        Lines = { new ServiceOrderLine { ServiceItemId = s.Service.Id, Name = s.Service.Name, Quantity = 1, UnitPrice = 200m, MaterialsSet = true,
+            Materials = { new ServiceOrderMaterial { ProductId = 1, Quantity = 1, UnitPrice = 0m } } } }
     };
 
     [Fact]
@@ -54,6 +58,8 @@ public class ServiceOrderTests
         order = await s.Orders.AddDepositAsync(order.Id, 50m, null, s.Admin.Id, "Admin");
         order = await s.Orders.ChangeStatusAsync(order.Id, s.InWork.Id, null, s.Admin.Id, "Admin");
         Assert.Equal(s.InWork.Id, order.StatusId);
+        await using (var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            Assert.Equal(4m, (await db.Products.SingleAsync()).Quantity);
         order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 150m }, s.Admin.Id, "Admin");
 
         Assert.NotNull(order.ClosedAt);
