@@ -127,5 +127,9 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.AssetTypesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.OrderStatusesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.WorkersViewModel>();
     }
 }

@@ -1,3 +1,5 @@
+using Keys = JalneVik.Core.L;
+
 namespace JalneVik.Desktop.Services;
 
 /// <summary>

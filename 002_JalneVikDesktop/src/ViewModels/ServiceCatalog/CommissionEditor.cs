@@ -69,7 +69,7 @@ public partial class CommissionEditor : ObservableObject
     public static string Describe(CommissionType type, decimal value) => type switch
     {
         CommissionType.Percent => $"{value:0.##}%",
-        CommissionType.FixedDirham => $"{value:0.##} {Tr(Keys.Manat)}",
+        CommissionType.Fixed => $"{value:0.##} {Tr(Keys.Manat)}",
         _ => string.Empty
     };
 

@@ -45,8 +45,10 @@ public abstract partial class ManagedCatalogViewModel<TRow>
         // Computed once here, so CanManage keeps this value for the whole life of the view model.
         // It is false when there is no auth service or no current user.
         _canManage = _authService?.CurrentUser is { } user
-                     && _authService.HasPermission(user, Permission.CanManageCatalog);
+                     && _authService.HasPermission(user, JalneVik.Core.Constants.PermissionKeys.ServicesCatalogManage);
         _dialogTitle = string.Empty;
+        // Each visit makes a new view model, so entering the page reads the catalog afresh.
+        _ = LoadAsync();
     }
 
     // Whether this session may change the catalog. The CRUD surface is bound to
@@ -149,7 +151,7 @@ public abstract partial class ManagedCatalogViewModel<TRow>
         }
         catch (Exception ex)
         {
-            _dialogService?.ShowToast(L(TitleKey), ex.FriendlyMessage(), NotificationType.Error);
+            _dialogService?.ShowToast(L(TitleKey), ErrorMessages.Translate(ex), NotificationType.Error);
         }
     }
 
@@ -176,7 +178,7 @@ public abstract partial class ManagedCatalogViewModel<TRow>
         }
         catch (Exception ex)
         {
-            _dialogService?.ShowToast(L(TitleKey), ex.FriendlyMessage(), NotificationType.Error);
+            _dialogService?.ShowToast(L(TitleKey), ErrorMessages.Translate(ex), NotificationType.Error);
         }
     }
 

@@ -10,6 +10,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
+using Keys = JalneVik.Core.L;
 
 namespace JalneVik.Desktop.ViewModels.ServiceCatalog;
 

@@ -1,0 +1,80 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Desktop;
+using JalneVik.Desktop.ViewModels.ServiceCatalog;
+using JalneVik.Infrastructure;
+using JalneVik.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.ServiceOrders;
+
+/// <summary>The service catalog screens through their view models as the program's container builds them.</summary>
+[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+public class ServiceCatalogScreenTests
+{
+    private static async Task<IServiceProvider> StartAsync()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-services-").FullName);
+        var services = App.BuildServices();
+        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            await DatabaseUpgrade.MigrateAsync(context);
+            context.Add(new Product { Name = "Screen", RetailPrice = 80m, Quantity = 5m });
+            await context.SaveChangesAsync();
+        }
+        var auth = services.GetRequiredService<IAuthService>();
+        auth.SetCurrentUser(await auth.CreateUserAsync("admin-pass", "Admin", isAdmin: true));
+        return services;
+    }
+
+    [Fact]
+    public async Task A_worker_with_a_commission_a_service_with_a_part_and_a_stock_status_are_defined()
+    {
+        var services = await StartAsync();
+
+        var workers = services.GetRequiredService<WorkersViewModel>();
+        workers.AddCommand.Execute(null);
+        workers.Form!.Name = "Sami";
+        workers.Form.Commission.TypeIndex = 1;
+        workers.Form.Commission.ValueText = "10";
+        await workers.SaveFormCommand.ExecuteAsync(null);
+
+        var catalog = services.GetRequiredService<ServicesViewModel>();
+        catalog.AddCommand.Execute(null);
+        catalog.Form!.Name = "Screen repair";
+        catalog.Form.PriceText = "200";
+        catalog.Form.AddResource(1, "Screen");
+        await catalog.SaveFormCommand.ExecuteAsync(null);
+
+        var statuses = services.GetRequiredService<OrderStatusesViewModel>();
+        statuses.AddCommand.Execute(null);
+        statuses.Form!.Name = "Parts fitted";
+        statuses.Form.DeductsStock = true;
+        await statuses.SaveFormCommand.ExecuteAsync(null);
+
+        var saved = services.GetRequiredService<IServicesCatalogService>();
+        var worker = Assert.Single(await saved.GetWorkersAsync());
+        Assert.Equal((JalneVik.Core.Enums.CommissionType.Percentage, 10m), (worker.CommissionType, worker.CommissionValue));
+        var service = Assert.Single(await saved.GetServicesAsync());
+        Assert.Equal((200m, 1), (service.Price, Assert.Single(service.Resources).ProductId));
+        Assert.Contains(await saved.GetOrderStatusesAsync(), s => s.Name == "Parts fitted" && s.DeductsStock);
+    }
+
+    [Fact]
+    public async Task A_percent_commission_above_100_is_refused_by_the_form()
+    {
+        var services = await StartAsync();
+        var workers = services.GetRequiredService<WorkersViewModel>();
+        workers.AddCommand.Execute(null);
+        workers.Form!.Name = "Sami";
+        workers.Form.Commission.TypeIndex = 1;
+        workers.Form.Commission.ValueText = "150";
+
+        await workers.SaveFormCommand.ExecuteAsync(null);
+
+        Assert.True(workers.IsDialogOpen);
+        Assert.Empty(await services.GetRequiredService<IServicesCatalogService>().GetWorkersAsync());
+    }
+}
