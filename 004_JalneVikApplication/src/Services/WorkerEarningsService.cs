@@ -135,7 +135,7 @@ public partial class WorkerEarningsService : IWorkerEarningsService
 
     public async Task PayAsync(int workerId, decimal amount, string? note = null, int? userId = null, string? userName = null)
     {
-        await PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, "registrar pagos a repartidores");
+        await PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, PermissionKeys.ServiceOrderManage);
 
         // Rounding comes before the zero check, so an input such as 0.004 becomes 0 and is
         // rejected. Math.Round uses banker's rounding by default at the midpoint.

@@ -10,7 +10,7 @@ using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using Serilog;
-using JalneVik.Desktop.Strings;
+using static JalneVik.Desktop.Strings;
 
 namespace JalneVik.Desktop.ViewModels.ServiceOrders;
 
@@ -88,7 +88,7 @@ public partial class OrderLineViewModel : ObservableObject
             productId2 => StockIncreased?.Invoke(new[] { productId2 }) ?? true);
 
     /// <summary>(product, quantity) pairs the line takes from stock.</summary>
-    public IEnumerable<(int ProductId, decimal Order)> StockUsage()
+    public IEnumerable<(int ProductId, decimal Quantity)> StockUsage()
     {
         // A part line consumes its own product at the line quantity.
         if (ProductId is { } productId)
@@ -136,8 +136,7 @@ public partial class OrderLineViewModel : ObservableObject
         if (_productService is null || search.Trim().Length < 1) return;
         try
         {
-            var results = await _productService.SearchAsync(search.Trim(), batchesOnly: false,
-                onlyTrackStock: false, onlyWithStock: false, maxResults: 8);
+            var results = await _productService.SearchAsync(search.Trim(), take: 8);
             // The text may have changed while the lookup ran, so results for an outdated search
             // are dropped and the newer search fills the list.
             if (!string.Equals(search, MaterialSearch, StringComparison.Ordinal)) return;

@@ -383,9 +383,9 @@ public partial class ServiceOrderEditorViewModel : ObservableObject
     /// </summary>
     public DiscountScope DiscountScope => DiscountScopeIndex switch
     {
-        1 => DiscountScope.Before,
-        2 => DiscountScope.After,
-        _ => DiscountScope.Both,
+        1 => DiscountScope.PartsFirst,
+        2 => DiscountScope.ServiceOnly,
+        _ => DiscountScope.Proportional,
     };
 
     public bool FinishShowsDiscountScope => FinishShowsPayment && Discount > 0m;

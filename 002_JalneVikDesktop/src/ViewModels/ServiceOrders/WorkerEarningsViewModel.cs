@@ -29,7 +29,7 @@ public partial class WorkerEarningsViewModel : ViewModelBase
         var u = _auth?.CurrentUser;
         // Evaluated once at construction, so a later change of user or permissions does not update
         // CanPay.
-        _canPay = u != null && _auth!.HasPermission(u, JalneVik.Application.Permissions.CanPayWorker);
+        _canPay = u != null && _auth!.HasPermission(u, JalneVik.Core.Constants.PermissionKeys.ServiceOrderManage);
 
         var today = DateTime.Today;
         // Setting From first runs LoadAsync while To is still null, so it returns early; setting
