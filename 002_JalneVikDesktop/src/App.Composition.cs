@@ -131,5 +131,7 @@ public partial class App
         services.AddTransient<ViewModels.ServiceCatalog.AssetTypesViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.OrderStatusesViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.WorkersViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.WorkerEarningsViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceReportViewModel>();
     }
 }

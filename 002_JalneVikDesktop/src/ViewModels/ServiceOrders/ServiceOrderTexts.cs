@@ -101,3 +101,64 @@ public partial class WorkerEarningsViewModel
         return FormText.ParseMoney(text).HasValue;
     }
 }
+
+/// <summary>Keys of the filter options of the order list.</summary>
+public static class OrderFilterKeys
+{
+    public const string Pending = "pending";
+    public const string All = "all";
+    public const string StatusPrefix = "status:";
+}
+
+/// <summary>Keys of the order list's messages.</summary>
+public static class OrderResources
+{
+    public const string Count_Many = "ServiceOrders.Count_Many";
+    public const string Count_One = "ServiceOrders.Count_One";
+    public const string Error_InvalidDeposit = "ServiceOrders.Error_InvalidDeposit";
+    public const string Error_LabelPrint = "ServiceOrders.Error_LabelPrint";
+    public const string Error_NeedsCustomer = "ServiceOrders.Error_NeedsCustomer";
+    public const string Error_NoOpenStatus = "ServiceOrders.Error_NoOpenStatus";
+    public const string Filter_All = "ServiceOrders.Filter_All";
+    public const string Filter_Pending = "ServiceOrders.Filter_Pending";
+    public const string Finish_InvalidPayment = "ServiceOrders.Finish_InvalidPayment";
+    public const string Info_Created = "ServiceOrders.Info_Created";
+    public const string Info_Delivered = "ServiceOrders.Info_Delivered";
+    public const string Info_DepositAdded = "ServiceOrders.Info_DepositAdded";
+    public const string Info_ExceedsTotal = "ServiceOrders.Info_ExceedsTotal";
+    public const string Info_Finished = "ServiceOrders.Info_Finished";
+    public const string Info_LabelPrinted = "ServiceOrders.Info_LabelPrinted";
+    public const string Info_NoOrderWithNumber = "ServiceOrders.Info_NoOrderWithNumber";
+    public const string Info_ReceiptPrinted = "ServiceOrders.Info_ReceiptPrinted";
+    public const string Info_RefundConfirm = "ServiceOrders.Info_RefundConfirm";
+    public const string Info_Refunded = "ServiceOrders.Info_Refunded";
+    public const string Info_Reworked = "ServiceOrders.Info_Reworked";
+    public const string Info_Saved = "ServiceOrders.Info_Saved";
+    public const string Option_NoWorker = "ServiceOrders.Option_NoWorker";
+    public const string Stock_Title = "ServiceOrders.Stock_Title";
+}
+
+/// <summary>Keys shared by the screens' messages.</summary>
+public static class SharedResources
+{
+    public const string Title_Information = "Common.Information";
+}
+
+/// <summary>The settings the order list reads.</summary>
+public static class StoreSetting
+{
+    public const string ServicesBlockOnShortage = "Services.BlockOnShortage";
+}
+
+/// <summary>Number formats of the order list.</summary>
+public static class Formats
+{
+    public const string Money = "0.00";
+    public const string Quantity = "0.###";
+}
+
+/// <summary>Words of the order list's part picks.</summary>
+public static class OrderTexts
+{
+    public static string UntrackedStock => Localizer.Get("ServiceOrders.UntrackedStock");
+}

@@ -61,14 +61,14 @@ public partial class ServiceOrdersViewModel : ViewModelBase
         var me = _auth?.CurrentUser;
         // Computed once, so a permission change takes effect only in a new instance of this view
         // model.
-        _canManage = me is not null && _auth!.HasPermission(me, nameof(Permissions.ServiceOrdersManage));
+        _canManage = me is not null && _auth!.HasPermission(me, JalneVik.Core.Constants.PermissionKeys.ServiceOrderManage);
     }
 
     public bool CanManage => _canManage;
 
     public bool IsCustomerFormOpen => CustomerForm is not null;
 
-    private static string L(string key) => Localizer.Get(key);
+    private static string L(string key) => JalneVik.Desktop.Helpers.Localizer.Get(key);
 
     partial void OnSelectedFilterChanged(OrderFilterOption? value)
     {
@@ -99,7 +99,7 @@ public partial class ServiceOrdersViewModel : ViewModelBase
         try
         {
             await _catalog.EnsureDefaultsAsync();
-            _statuses = await _catalog.GetOrderStatusesAsync(activeOnly: true);
+            _statuses = await _catalog.GetOrderStatusesAsync(includeInactive: false);
 
             // The key is read before the list is rebuilt because the rebuilt options are new
             // instances; the match has to be made by key, not by reference.
@@ -169,7 +169,7 @@ public partial class ServiceOrdersViewModel : ViewModelBase
     {
         if (_catalog is null) return null;
 
-        var workers = await _catalog.GetWorkersAsync(activeOnly: true);
+        var workers = await _catalog.GetWorkersAsync(includeInactive: false);
         // An inactive worker stays listed while the order still refers to them.
         var workerOptions = workers
             .Where(w => w.IsActive || w.Id == order?.WorkerId || (order?.Lines.Any(l => l.WorkerId == w.Id) ?? false))
@@ -195,7 +195,7 @@ public partial class ServiceOrdersViewModel : ViewModelBase
 
         var meLookup = _auth?.CurrentUser;
         editor.CanAddCustomer = meLookup is not null
-            && _auth!.HasPermission(meLookup, nameof(Permissions.CustomersAdd));
+            && _auth!.HasPermission(meLookup, JalneVik.Core.Constants.PermissionKeys.CustomerAdd);
         editor.StockLookup = async (productIds, customerId) =>
             _orders is null
                 ? new List<ServiceStockDto>()
@@ -234,7 +234,7 @@ public partial class ServiceOrdersViewModel : ViewModelBase
             CustomerForm = null;
         }, () => CustomerForm = null);
         var me = _auth?.CurrentUser;
-        form.ShowInitialDebt = me is not null && _auth!.HasPermission(me, nameof(Permissions.CustomerDebtAdjust));
+        form.ShowInitialDebt = me is not null && _auth!.HasPermission(me, JalneVik.Core.Constants.PermissionKeys.CustomerAddDebt);
         CustomerForm = form;
     }
 

@@ -37,16 +37,16 @@ namespace JalneVik.Desktop.Views.ServiceOrders
                     comboBox.SelectedItem = null;
                 }
 
-                FindControl<TextBox>("OrderNumberTextBox")?.Focus();
+                this.FindControl<TextBox>("OrderNumberTextBox")?.Focus();
             });
         }
 
         private void OnViewModelPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ServiceOrdersViewModel.IsEditPanelOpen))
+            if (e.PropertyName == nameof(ServiceOrdersViewModel.IsDialogOpen))
             {
                 // Runs on both opening and closing, so the panel always starts at the top.
-                FindControl<ScrollViewer>("EditPanelScroll")?.ScrollToHome();
+                this.FindControl<ScrollViewer>("EditPanelScroll")?.ScrollToHome();
             }
         }
 
