@@ -133,5 +133,6 @@ public partial class App
         services.AddTransient<ViewModels.ServiceCatalog.WorkersViewModel>();
         services.AddTransient<ViewModels.ServiceOrders.WorkerEarningsViewModel>();
         services.AddTransient<ViewModels.ServiceOrders.ServiceReportViewModel>();
+        services.AddTransient<ViewModels.Tables.TablesViewModel>();
     }
 }

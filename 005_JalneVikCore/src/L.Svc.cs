@@ -40,3 +40,31 @@ public static partial class L
         public const string Generic = "Errors.Generic";
     }
 }
+
+public static partial class L
+{
+    /// <summary>Keys of the floors and tables screen.</summary>
+    public static partial class Tables
+    {
+        public const string DialogAddFloorTitle = "Tables.DialogAddFloorTitle";
+        public const string DialogAddTableTitle = "Tables.DialogAddTableTitle";
+        public const string DialogDeleteFloorMessageFmt = "Tables.DialogDeleteFloorMessageFmt";
+        public const string DialogDeleteFloorTitle = "Tables.DialogDeleteFloorTitle";
+        public const string DialogDeleteTableMessageFmt = "Tables.DialogDeleteTableMessageFmt";
+        public const string DialogDeleteTableTitle = "Tables.DialogDeleteTableTitle";
+        public const string DialogFloorNamePrompt = "Tables.DialogFloorNamePrompt";
+        public const string DialogRenameFloorTitle = "Tables.DialogRenameFloorTitle";
+        public const string DialogTableNamePrompt = "Tables.DialogTableNamePrompt";
+        public const string ErrorRange = "Tables.ErrorRange";
+        public const string ErrorTableNameEmpty = "Tables.ErrorTableNameEmpty";
+        public const string LabelsTableCountFmt = "Tables.LabelsTableCountFmt";
+        public const string RangeAddedFmt = "Tables.RangeAddedFmt";
+        public const string RangeAddedPartialFmt = "Tables.RangeAddedPartialFmt";
+    }
+
+    /// <summary>Keys shared by the screens' message boxes.</summary>
+    public static partial class Ui
+    {
+        public const string ModalInfoTitle = "Ui.ModalInfoTitle";
+    }
+}

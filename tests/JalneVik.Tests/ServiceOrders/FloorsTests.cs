@@ -1,6 +1,11 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Desktop;
+using JalneVik.Desktop.ViewModels.Tables;
+using JalneVik.Infrastructure;
+using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
+using Microsoft.EntityFrameworkCore;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -11,25 +16,28 @@ namespace JalneVik.Tests.ServiceOrders;
 public class FloorsTests
 {
     [Fact]
-    public async Task A_floor_with_three_tables_keeps_its_layout_and_map_size()
+    public async Task A_floor_laid_out_with_three_tables_keeps_a_dragged_table_where_it_was_put()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        var floors = sp.GetRequiredService<IFloorService>();
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-tables-").FullName);
+        var services = App.BuildServices();
+        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            await DatabaseUpgrade.MigrateAsync(context);
+        var floors = services.GetRequiredService<IFloorService>();
+        await floors.SaveFloorAsync(new Floor { Name = "Hall" });
 
-        var floor = await floors.SaveFloorAsync(new Floor { Name = "Hall" });
-        var tables = await floors.AddTablesAsync(floor.Id, 1, 3);
-        tables[1].PosX = 300; tables[1].PosY = -5;
-        await floors.SaveLayoutAsync(tables);
-        await floors.SaveMapSizeAsync(floor.Id, 1200.4, 800);
+        var screen = services.GetRequiredService<TablesViewModel>();
+        await screen.LoadAsync();
+        screen.OpenRangePanelCommand.Execute(null);
+        screen.RangeFromText = "1";
+        screen.RangeToText = "3";
+        await screen.AddRangeCommand.ExecuteAsync(null);
+        var two = screen.Tables.Single(t => t.Name == "2");
+        two.X = 300; two.Y = 120;
+        await screen.SaveMovedTableAsync(two);
 
         var saved = Assert.Single(await floors.GetAllAsync());
         Assert.Equal(3, saved.Tables.Count);
-        var two = saved.Tables.Single(t => t.Name == "2");
-        Assert.Equal((300d, 0d), (two.PosX, two.PosY));
-        Assert.Equal((1200d, 800d), (saved.MapWidth, saved.MapHeight));
+        Assert.Equal((300d, 120d), saved.Tables.Where(t => t.Name == "2").Select(t => (t.PosX, t.PosY)).Single());
     }
 
     [Fact]

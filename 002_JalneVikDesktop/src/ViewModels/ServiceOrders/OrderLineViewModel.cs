@@ -10,7 +10,6 @@ using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using Serilog;
-using static JalneVik.Desktop.Strings;
 
 namespace JalneVik.Desktop.ViewModels.ServiceOrders;
 

@@ -9,6 +9,7 @@ using JalneVik.Desktop.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Serilog;
+using L = JalneVik.Core.L;
 
 namespace JalneVik.Desktop.ViewModels.Tables;
 
@@ -29,6 +30,9 @@ public partial class TablesViewModel : ViewModelBase
     /// </summary>
     internal static string A(string key) =>
         (App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService)?.Get(key) ?? key;
+
+    /// <summary>Each visit makes a new view model, so entering the screen reads the floors afresh.</summary>
+    public TablesViewModel() => _ = LoadAsync();
 
     // ------------------------------------------------------------ collections
     public ObservableCollection<FloorItemViewModel> Floors { get; } = new();
