@@ -1,6 +1,6 @@
 /*
  * Lists catalogue products page by page and applies product rules for this part of ProductService.
- * GetPagedAsync filters, counts, sorts and pages products from a fresh context, loading related
+ * QueryProductsAsync filters, counts, sorts and pages products from a fresh context, loading related
  * collections and optional totals. SaveProductAsync normalises the scale code and checks it is
  * unique, and IsProductInUseAsync reports whether any record refers to a product.
  */
@@ -16,18 +16,6 @@ namespace JalneVik.Application.Services;
 
 public partial class ProductService : IProductService
 {
-    private async Task ProcessAsync(int productId)
-    {
-        try
-        {
-            await changeNotifier.NotifyProductPromotionsChangedAsync(productId);
-        }
-        catch
-        {
-            // Do not block the write flow if the notification fails.
-        }
-    }
-
     private async Task SaveProductAsync(JalneVikDbContext db, Product product)
     {
         // Blank codes become null and others are trimmed, so " 12 " and "12" count as the same
@@ -44,14 +32,14 @@ public partial class ProductService : IProductService
         {
             throw new ValidationException(new[]
             {
-                new FluentValidation.Results.ValidationFailure(nameof(Product.ScaleCode), localizer.Get("product.scaleCodeInUse"))
+                new FluentValidation.Results.ValidationFailure(nameof(Product.ScaleCode), _localizer.Get("product.scaleCodeInUse"))
             });
         }
     }
 
-    public async Task<ProductListPage> GetPagedAsync(ProductListQuery query)
+    public async Task<ProductListPage> QueryProductsAsync(ProductListQuery query)
     {
-        using var db = await contextFactory.CreateDbContextAsync();
+        using var db = await _contextFactory.CreateDbContextAsync();
 
         var q = ProductFilter(db, query);
 
@@ -102,5 +90,62 @@ public partial class ProductService : IProductService
             return true;
 
         return false;
+    }
+
+    /// <summary>
+    /// The query runs here, loading every matching product with its promotions and opened items,
+    /// and all totals are then computed in memory.
+    /// </summary>
+    private static async Task<ProductListTotals> ComputeTotalsAsync(
+      IQueryable<Product> query,
+      bool isWholesale)
+    {
+        List<Product> items = await query.Include(pr => pr.Promotions).Include(pr => pr.OpenedItems).ToListAsync(default);
+        decimal totalInv = 0M;
+        decimal totalSales = 0M;
+        decimal totalRemnants = 0M;
+        int lowStockCount = 0;
+        foreach (Product p in items)
+        {
+            // Stock equal to the minimum level also counts as low.
+            if (p.Quantity <= p.MinStockLevel)
+                lowStockCount++;
+            // Remnant weight counts only for breakable bulk products; for any other product it is
+            // zero.
+            decimal remnantWeight = p.OpenedItems != null && p.IsBreakableBulk
+                ? p.OpenedItems.Sum(o => o.RemainingWeight) : 0M;
+            totalRemnants += remnantWeight;
+
+            // For wholesale, the retail price is used whenever the wholesale price is zero or
+            // less.
+            decimal effectivePriceForInfo = isWholesale
+                ? (p.EffectiveWholesalePrice > 0 ? p.EffectiveWholesalePrice : p.EffectiveRetailPrice)
+                : p.EffectiveRetailPrice;
+
+            decimal investment = p.Quantity * p.PurchasePrice;
+            decimal salesValue = p.Quantity * effectivePriceForInfo;
+
+            // Remnants count as fractions of a unit by product weight. For example, 2 units of
+            // 1000 g with 500 g left gives 2.5 units, and a purchase price of 4 gives an
+            // investment of 10.
+            if (p.IsBreakableBulk && (p.WeightInGrams ?? 0m) > 0)
+            {
+                decimal remainingUnits = remnantWeight / (p.WeightInGrams ?? 1m);
+                investment += remainingUnits * p.PurchasePrice;
+                salesValue += remainingUnits * effectivePriceForInfo;
+            }
+            totalInv += investment;
+            totalSales += salesValue;
+        }
+        // Money figures are rounded to 2 decimals only after summing, and profit uses the
+        // unrounded totals. Remnants are grams divided by 1000, so 2500 g gives 2.5 kg.
+        return new ProductListTotals()
+        {
+            TotalInvestment = Math.Round(totalInv, 2),
+            TotalSalesValue = Math.Round(totalSales, 2),
+            NetProfit = Math.Round(totalSales - totalInv, 2),
+            LowStockCount = lowStockCount,
+            WeightRemnantsKg = totalRemnants / 1000m
+        };
     }
 }

@@ -16,7 +16,7 @@ using JalneVik.Application.Helpers;
 
 namespace JalneVik.Application.Services
 {
-    public class ProductService : IProductService
+    public partial class ProductService : IProductService
     {
         private readonly IStringLocalizer _localizer;
 
@@ -115,7 +115,7 @@ namespace JalneVik.Application.Services
                         || p.Units.Any(u => u.Barcode == normalizedBarcode)));
         }
 
-        public async Task<List<Product>> SearchAsync(string term, bool onlyDiscounted = false, bool includeInactive = false, bool includeDeleted = false)
+        public async Task<List<Product>> SearchAsync(string term, bool onlyDiscounted = false, bool includeInactive = false, bool includeDeleted = false, int? take = null)
         {
             using var context = await _contextFactory.CreateDbContextAsync();
             var query = context.Products.AsQueryable();
@@ -148,10 +148,13 @@ namespace JalneVik.Application.Services
                 query = query.Where(p => p.Promotions.Any(pr => pr.IsActive && pr.StartDate <= now && (pr.EndDate == null || pr.EndDate >= now)));
             }
 
-            return await query.OrderBy(p => p.Name).ToListAsync();
+            query = query.OrderBy(p => p.Name);
+            if (take.HasValue)
+                query = query.Take(take.Value);
+            return await query.ToListAsync();
         }
 
-        public async Task<(List<Product> Products, int TotalCount)> GetPagedProductsAsync(string search, int page, int pageSize)
+        public async Task<(List<Product> Items, int TotalCount)> GetPagedProductsAsync(string? search, int page, int pageSize)
         {
             using var context = await _contextFactory.CreateDbContextAsync();
 
@@ -336,7 +339,7 @@ namespace JalneVik.Application.Services
 
             await context.SaveChangesAsync();
             await _auditService.LogAsync(
-                hasHistory ? AuditActionType.Archive : AuditActionType.Delete,
+                hasHistory ? AuditActionType.SoftDelete : AuditActionType.Delete,
                 "Product",
                 id.ToString(),
                 _localizer.Get("Product_Legacy_206", "en"),
@@ -348,7 +351,7 @@ namespace JalneVik.Application.Services
         {
             using var context = await _contextFactory.CreateDbContextAsync();
             var hasHistory = await HasHistoricalReferencesAsync(context, id);
-            return hasHistory ? ProductDeletionMode.Archive : ProductDeletionMode.PermanentDelete;
+            return hasHistory ? ProductDeletionMode.Archive : ProductDeletionMode.Permanent;
         }
 
         private static async Task<bool> HasHistoricalReferencesAsync(JalneVikDbContext context, int productId)
@@ -498,11 +501,12 @@ namespace JalneVik.Application.Services
                 .ToListAsync();
         }
 
-        public async Task DeactivatePromotionsAsync(int productId, PromotionTarget target)
+        public async Task DeactivatePromotionsAsync(int productId, PromotionTarget target, int? variantId = null)
         {
             using var context = await _contextFactory.CreateDbContextAsync();
             var activePromotions = await context.Promotions
-                .Where(p => p.ProductId == productId && p.IsActive && (p.AppliesTo == target || p.AppliesTo == PromotionTarget.Both))
+                .Where(p => p.ProductId == productId && p.IsActive && (p.AppliesTo == target || p.AppliesTo == PromotionTarget.Both)
+                    && (variantId == null || p.ProductVariantId == variantId))
                 .ToListAsync();
 
             if (!activePromotions.Any())
