@@ -109,6 +109,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();

@@ -71,7 +71,7 @@ public class ErrorTranslationService : IErrorTranslationService
 
             // Raw server text is shown only for these types; any other message falls through to
             // the inner exception.
-            if (current is ServerBusinessException || current is IUserMessage)
+            if (current is ServerBusinessException || current is JalneVik.Core.Exceptions.IUserMessage)
             {
                 return message;
             }

@@ -1,5 +1,6 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Desktop;
+using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
@@ -18,15 +19,16 @@ namespace JalneVik.Tests.Catalog;
 [Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
 public class CatalogScreenTests
 {
-    /// <summary>Until App.ConfigureServices registers the product service and the desktop services the
-    /// product form takes (dialogs, printing, error texts).</summary>
-    private const string Pending = "waits for the Application services in the container";
-
-    /// <summary>A fresh data folder and database, the container as at start, an admin signed in.</summary>
-    private static async Task<IServiceProvider> StartAsync()
+    /// <summary>A fresh data folder and database, the container as at start, an admin signed in.
+    /// The product form takes IDialogService, which is not in the build: withDialogs adds a double
+    /// (that container is not App.Services).</summary>
+    private static async Task<IServiceProvider> StartAsync(bool withDialogs = false)
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-catalog-").FullName);
-        var services = App.BuildServices();
+        var collection = new ServiceCollection();
+        App.ConfigureServices(collection);
+        collection.AddSingleton<IDialogService, AgreeingDialogs>();
+        var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
         var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         await using (var context = await factory.CreateDbContextAsync())
             await DatabaseUpgrade.MigrateAsync(context);
@@ -42,10 +44,10 @@ public class CatalogScreenTests
         Assert.True(form.IsCategoryDataLoaded);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
     {
-        var services = await StartAsync();
+        var services = await StartAsync(withDialogs: true);
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.Name = "Mineral water";
@@ -76,10 +78,10 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task An_empty_product_name_is_refused_with_the_validator_message()
     {
-        var services = await StartAsync();
+        var services = await StartAsync(withDialogs: true);
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.PurchasePrice = 1m;
@@ -113,12 +115,12 @@ public class CatalogScreenTests
     [Fact]
     public async Task A_brand_and_a_colour_are_added()
     {
-        await StartAsync();
-        var brands = App.Services.GetRequiredService<BrandsViewModel>();
+        var services = await StartAsync();
+        var brands = services.GetRequiredService<BrandsViewModel>();
         brands.AddCommand.Execute(null);
         brands.Form!.Name = "Northwind";
         await brands.SaveFormCommand.ExecuteAsync(null);
-        var colors = App.Services.GetRequiredService<ColorsViewModel>();
+        var colors = services.GetRequiredService<ColorsViewModel>();
         colors.AddCommand.Execute(null);
         colors.Form!.Name = "Sea blue";
         await colors.SaveFormCommand.ExecuteAsync(null);

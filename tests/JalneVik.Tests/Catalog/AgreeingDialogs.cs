@@ -1,0 +1,27 @@
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
+using JalneVik.Desktop.ViewModels.Shared;
+
+namespace JalneVik.Tests.Catalog;
+
+/// <summary>Takes the dialogs' place in the catalog tests: confirms every question, picks no file.</summary>
+internal sealed class AgreeingDialogs : IDialogService
+{
+    public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
+    public Task<int> ShowChoiceAsync(string title, string message, string[] options) => Task.FromResult(0);
+    public Task<int> ShowChoiceAsync(string title, string message, IEnumerable<IDialogService.ChoiceItem> options) => Task.FromResult(0);
+    public Task<string?> ShowInputAsync(string title, string message, string defaultText = "", bool isRequired = false) => Task.FromResult<string?>(null);
+    public Task ShowInfoAsync(string title, string message) => Task.CompletedTask;
+    public Task ShowHelpAsync(string title, string message) => Task.CompletedTask;
+    public Task ShowErrorAsync(string title, string message) => Task.CompletedTask;
+    public Task ShowWarningAsync(string title, string message) => Task.CompletedTask;
+    public Task<string?> OpenFilePickerAsync(string title, string[]? filters = null) => Task.FromResult<string?>(null);
+    public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult<string?>(null);
+    public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
+    public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
+    public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) { }
+    public void ShowPersistentToast(string title, string message, NotificationType type = NotificationType.Warning) { }
+    public Task ShowPrinterSetupDialogAsync() => Task.CompletedTask;
+    public Task ShowModalAsync(ViewModelBase modal, Task completion) => Task.CompletedTask;
+    public Task ShowConnectionLostDialogAsync() => Task.CompletedTask;
+}
