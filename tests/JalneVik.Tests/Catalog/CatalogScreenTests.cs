@@ -1,4 +1,6 @@
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
@@ -76,6 +78,26 @@ public class CatalogScreenTests
         var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("600123456789");
         Assert.Equal(2.5m, stored!.RetailPrice);
         Assert.Equal(2, stored.Units.Count);
+    }
+
+    [Fact]
+    public async Task A_product_with_stock_history_is_archived_and_restored_from_the_list()
+    {
+        var services = await StartAsync(withDialogs: true);
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
+        await products.AdjustStockAsync(tea.Id, 10m, "count", services.GetRequiredService<IAuthService>().CurrentUser!.Id);
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        await list.ArchiveCommand.ExecuteAsync(Assert.Single(list.Products));
+        Assert.Empty(list.Products);
+        list.ShowArchived = true;
+        for (var i = 0; i < 100 && (list.IsLoading || list.Products.Count == 0); i++) await Task.Delay(50);
+        await list.RestoreCommand.ExecuteAsync(Assert.Single(list.Products));
+
+        Assert.False((await products.GetByIdAsync(tea.Id))!.IsDeleted);
+        Assert.Equal(ProductDeletionMode.Archive, await products.GetDeletionModeAsync(tea.Id));
     }
 
     [Fact]
