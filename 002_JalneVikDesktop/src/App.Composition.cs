@@ -121,6 +121,7 @@ public partial class App
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
+        services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();

@@ -6,6 +6,7 @@ using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
+using JalneVik.Desktop.ViewModels.QuickButtons;
 using JalneVik.Infrastructure;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
@@ -98,6 +99,21 @@ public class CatalogScreenTests
 
         Assert.False((await products.GetByIdAsync(tea.Id))!.IsDeleted);
         Assert.Equal(ProductDeletionMode.Archive, await products.GetDeletionModeAsync(tea.Id));
+    }
+
+    [Fact]
+    public async Task A_quick_button_is_added_for_a_ticked_product()
+    {
+        var services = await StartAsync();
+        var tea = await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+        var screen = services.GetRequiredService<QuickButtonListViewModel>();
+        screen.IsBulkMode = true;
+        for (var i = 0; i < 100 && screen.Products.Count == 0; i++) await Task.Delay(50);
+
+        screen.Products.Single().IsSelected = true;
+        await screen.AddSelectedCommand.ExecuteAsync(null);
+
+        Assert.Equal(tea.Id, Assert.Single(screen.Buttons).ProductId);
     }
 
     [Fact]
