@@ -4,6 +4,7 @@ using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
+using JalneVik.Desktop.ViewModels.Charges;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.QuickButtons;
@@ -114,6 +115,25 @@ public class CatalogScreenTests
         await screen.AddSelectedCommand.ExecuteAsync(null);
 
         Assert.Equal(tea.Id, Assert.Single(screen.Buttons).ProductId);
+    }
+
+    [Fact]
+    public async Task A_percentage_charge_type_is_saved_and_read_back()
+    {
+        await StartAsync();
+        var screen = new ChargesViewModel();
+        screen.AddCommand.Execute(null);
+        var row = screen.Items.Single();
+        row.Name = "Service";
+        row.Mode = ChargeAmountMode.Percentage;
+        row.ValueText = "12,5";
+        await row.SaveCommand.ExecuteAsync(null);
+
+        // The screen reads its rows when it is made.
+        var reopened = new ChargesViewModel();
+        for (var i = 0; i < 100 && !reopened.HasItems; i++) await Task.Delay(50);
+        var stored = Assert.Single(reopened.Items);
+        Assert.Equal(("Service", ChargeAmountMode.Percentage, "12.5"), (stored.Name, stored.Mode, stored.ValueText));
     }
 
     [Fact]
