@@ -137,6 +137,24 @@ public class CatalogScreenTests
     }
 
     [Fact]
+    public async Task A_retail_discount_set_from_the_list_lowers_the_sale_price()
+    {
+        var services = await StartAsync(withDialogs: true);
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 50m });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        await list.OpenDiscountCommand.ExecuteAsync(Assert.Single(list.Products));
+        var retail = list.Discount!.Retail;
+        retail.StartCreateCommand.Execute(null);
+        retail.DiscountValue = 10m;
+        await retail.SaveCommand.ExecuteAsync(null);
+
+        Assert.Equal(45m, (await products.GetByIdAsync(tea.Id))!.EffectiveRetailPrice);
+    }
+
+    [Fact]
     public async Task An_empty_product_name_is_refused_with_the_validator_message()
     {
         var services = await StartAsync(withDialogs: true);
