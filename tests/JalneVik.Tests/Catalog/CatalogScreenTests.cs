@@ -1,3 +1,4 @@
+using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
@@ -152,6 +153,26 @@ public class CatalogScreenTests
         await retail.SaveCommand.ExecuteAsync(null);
 
         Assert.Equal(45m, (await products.GetByIdAsync(tea.Id))!.EffectiveRetailPrice);
+    }
+
+    [Fact]
+    public async Task A_clothing_product_with_two_variants_is_found_by_size()
+    {
+        var services = (await StartAsync()).CreateScope().ServiceProvider;
+        var catalog = services.GetRequiredService<IClothingCatalogService>();
+        var group = await catalog.SaveSizeGroupAsync(new SizeGroup { Name = "Shirts", Sizes = { new ProductSize { Name = "M" }, new ProductSize { Name = "L" } } });
+        var red = await catalog.SaveColorAsync(new ProductColor { Name = "Red" });
+        var products = services.GetRequiredService<IProductService>();
+        var shirt = await products.CreateAsync(new Product { Name = "Shirt", RetailPrice = 20m, HasVariants = true });
+        await products.CreateAsync(new Product { Name = "Scarf", RetailPrice = 9m });
+        var sizes = group.Sizes.OrderBy(z => z.Name).ToList();
+        await services.GetRequiredService<IProductVariantService>().SaveVariantsAsync(shirt.Id, sizes
+            .Select(z => new ProductVariant { SizeId = z.Id, ColorId = red.Id, Quantity = 3 }).ToList());
+
+        var page = await products.QueryProductsAsync(new ProductListQuery { SizeIds = { sizes[0].Id }, ColorId = red.Id });
+
+        Assert.Equal("Shirt", Assert.Single(page.Items).Name);
+        Assert.Equal(2, (await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id)).Count);
     }
 
     [Fact]
