@@ -138,7 +138,7 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_retail_discount_set_from_the_list_lowers_the_sale_price()
+    public async Task A_retail_discount_set_from_the_list_lowers_the_sale_price_and_is_listed_as_active()
     {
         var services = await StartAsync(withDialogs: true);
         var products = services.GetRequiredService<IProductService>();
@@ -153,6 +153,12 @@ public class CatalogScreenTests
         await retail.SaveCommand.ExecuteAsync(null);
 
         Assert.Equal(45m, (await products.GetByIdAsync(tea.Id))!.EffectiveRetailPrice);
+
+        // The active promotions list shows it; hiding it from the customer display is stored.
+        list.OpenActivePromotionsCommand.Execute(null);
+        await list.ActivePromotions!.LoadPromotionsCommand.ExecutionTask!;
+        await list.ActivePromotions.ToggleDisplayCommand.ExecuteAsync(Assert.Single(list.ActivePromotions.DiscountedProducts));
+        Assert.True((await products.GetByIdAsync(tea.Id))!.Promotions.Single(p => p.IsActive).IsHiddenFromDisplay);
     }
 
     [Fact]

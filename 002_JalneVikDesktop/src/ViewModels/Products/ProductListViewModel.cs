@@ -48,6 +48,9 @@ public partial class ProductListViewModel : ViewModelBase
     /// <summary>The discounts (retail and wholesale promotions) of a product, shown over the list, or null.</summary>
     [ObservableProperty] private DiscountViewModel? _discount;
 
+    /// <summary>The products on promotion now, shown over the list, or null.</summary>
+    [ObservableProperty] private ActivePromotionsViewModel? _activePromotions;
+
     public ProductListViewModel(IProductService productService, ICategoryService categoryService, IServiceProvider services)
     {
         _productService = productService;
@@ -159,6 +162,14 @@ public partial class ProductListViewModel : ViewModelBase
             _ = LoadAsync();
         };
         Discount = discount;
+    }
+
+    [RelayCommand]
+    private void OpenActivePromotions()
+    {
+        var promotions = ActivatorUtilities.CreateInstance<ActivePromotionsViewModel>(_services);
+        promotions.RequestClose += () => ActivePromotions = null;
+        ActivePromotions = promotions;
     }
 
     private void OpenEditor(Product? product)

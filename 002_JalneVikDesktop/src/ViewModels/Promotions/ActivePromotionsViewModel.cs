@@ -44,7 +44,7 @@ public partial class ActivePromotionsViewModel : ViewModelBase
         var currentUser = authService.CurrentUser;
         // Permission is read once. A null user gets no edit rights, and later login changes do not
         // update CanEdit.
-        _canEdit = currentUser is not null && authService.HasPermission(currentUser, Permissions.EditProducts);
+        _canEdit = currentUser is not null && authService.HasPermission(currentUser, JalneVik.Core.Constants.PermissionKeys.ProductEdit);
         
         _productService = productService;
         _dialogService = dialogService;
@@ -105,12 +105,12 @@ public partial class ActivePromotionsViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Every target other than All and Cash is labelled as terminal.
+    /// Every target other than Both (all) and Retail (cash) is labelled as terminal.
     /// </summary>
     private string GetTargetName(PromotionTarget target) => target switch
     {
-        PromotionTarget.All => T(LocalizationKeys.PROMOTION_TARGET_ALL),
-        PromotionTarget.Cash => T(LocalizationKeys.PROMOTION_TARGET_CASH),
+        PromotionTarget.Both => T(LocalizationKeys.PROMOTION_TARGET_ALL),
+        PromotionTarget.Retail => T(LocalizationKeys.PROMOTION_TARGET_CASH),
         _ => T(LocalizationKeys.PROMOTION_TARGET_TERMINAL)
     };
 
