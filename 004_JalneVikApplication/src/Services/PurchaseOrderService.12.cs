@@ -10,7 +10,7 @@ using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Application.Services
 {
-    public class PurchaseOrderService : IPurchaseOrderService
+    public partial class PurchaseOrderService : IPurchaseOrderService
     {
         private readonly IDbContextFactory<JalneVikDbContext> _contextFactory;
         private readonly IAuthService _authService;
@@ -98,7 +98,7 @@ namespace JalneVik.Application.Services
                 OrderDate = order.OrderDate,
                 ItemsCount = order.Items?.Count ?? 0
             });
-            await _auditService.LogAsync(AuditActionType.PurchaseOrderCreate, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_092", "en"), null, newValues);
+            await _auditService.LogAsync(AuditActionType.PurchaseOrderCreated, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_092", "en"), null, newValues);
             Console.WriteLine($"[PERF] PO Create - Audit Log: {sw.ElapsedMilliseconds}ms");
             sw.Stop();
 
@@ -296,7 +296,7 @@ namespace JalneVik.Application.Services
                     details = System.Text.Json.JsonSerializer.Serialize(detailsObj);
                 }
 
-                await _auditService.LogAsync(AuditActionType.PurchaseOrderUpdate, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_063", "en"), null, details);
+                await _auditService.LogAsync(AuditActionType.Update, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_063", "en"), null, details);
                 Console.WriteLine($"[PERF] PO Update - Audit Log: {sw.ElapsedMilliseconds}ms");
                 sw.Stop();
             }
@@ -321,7 +321,7 @@ namespace JalneVik.Application.Services
                 await context.SaveChangesAsync();
 
                 var deleteLog = new { Id = order.Id, OrderNumber = order.OrderNumber, Supplier = order.SupplierId, Total = order.Total, Status = order.Status.ToString(), Date = DateTime.UtcNow };
-                await _auditService.LogAsync(AuditActionType.PurchaseOrderDelete, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_214", "en"), System.Text.Json.JsonSerializer.Serialize(deleteLog), null, null);
+                await _auditService.LogAsync(AuditActionType.Delete, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_214", "en"), System.Text.Json.JsonSerializer.Serialize(deleteLog), null, null);
             }
         }
 
@@ -489,7 +489,7 @@ namespace JalneVik.Application.Services
                                 {
                                     CashDrawerSessionId = cashDrawerSessionId.Value,
                                     Amount = -expense.Amount,
-                                    Type = CashDrawerTransactionType.PurchaseExpense,
+                                    Type = CashDrawerTransactionType.Expense,
                                     Reason = string.Format(_localizer.Get("PurchaseOrder_Legacy_218", "en"), expense.Description, order.OrderNumber),
                                     Date = DateTime.UtcNow,
                                     PurchaseOrderId = order.Id
@@ -594,7 +594,7 @@ namespace JalneVik.Application.Services
                 }
 
                 var details = System.Text.Json.JsonSerializer.Serialize(auditDetails);
-                await _auditService.LogAsync(AuditActionType.PurchaseOrderReceive, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_093", "en"), null, details);
+                await _auditService.LogAsync(AuditActionType.PurchaseOrderReceived, "PurchaseOrder", order.Id.ToString(), _localizer.Get("PurchaseOrder_Legacy_093", "en"), null, details);
                 Console.WriteLine($"[PERF] PO Receive - Audit Log: {sw.ElapsedMilliseconds}ms");
                 sw.Stop();
             }
@@ -708,7 +708,7 @@ namespace JalneVik.Application.Services
                         {
                             CashDrawerSessionId = currentSession.Id,
                             Amount = totalCashRefund,
-                            Type = CashDrawerTransactionType.SaleReturn,
+                            Type = CashDrawerTransactionType.VoidSupplierPayment,
                             Reason = string.Format(_localizer.Get("PurchaseOrder_Legacy_220", "en"), order.OrderNumber, reason),
                             Date = DateTime.UtcNow,
                             PurchaseOrderId = orderId,
@@ -731,7 +731,7 @@ namespace JalneVik.Application.Services
                     total = order.Total, 
                     date = DateTime.UtcNow 
                 });
-                await _auditService.LogAsync(AuditActionType.PurchaseOrderVoid, "PurchaseOrder", orderId.ToString(), _localizer.Get("PurchaseOrder_Legacy_221", "en"), null, details);
+                await _auditService.LogAsync(AuditActionType.PurchaseOrderCancelled, "PurchaseOrder", orderId.ToString(), _localizer.Get("PurchaseOrder_Legacy_221", "en"), null, details);
             }
             catch (Exception)
             {
@@ -754,7 +754,7 @@ namespace JalneVik.Application.Services
                     await _cashDrawerService.RecordTransactionAsync(
                         session.Id, 
                         amount ?? 0, 
-                        CashDrawerTransactionType.PurchaseSettlement, 
+                        CashDrawerTransactionType.PurchaseOrderAction, 
                         action, 
                         purchaseOrderId);
                 }

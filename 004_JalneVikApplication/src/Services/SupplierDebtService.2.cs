@@ -96,7 +96,7 @@ public partial class SupplierDebtService : ISupplierDebtService
                 {
                     CashDrawerSessionId = currentSession.Id,
                     Amount = -amount,
-                    Type = CashDrawerTransactionType.SupplierPaymentOut,
+                    Type = CashDrawerTransactionType.SupplierPayment,
                     Reason = string.Format(_localizer.Get("Debt_Log_DrawerOutReason", ""), supplier.Name),
                     Date = DateTime.UtcNow,
                     UserId = user.Id.ToString(),
@@ -118,7 +118,7 @@ public partial class SupplierDebtService : ISupplierDebtService
                 Notes = notes,
                 Date = DateTime.UtcNow
             });
-            await _auditService.LogExplicitAsync(user.Id, "Suppliers", AuditActionType.SupplierPaymentAdded, "SupplierPayment", supplierId.ToString(), _localizer.Get("Debt_Log_PaymentSubject", ""), null, payloadSafe);
+            await _auditService.LogExplicitAsync(user.Id, "Suppliers", AuditActionType.SupplierPayment, "SupplierPayment", supplierId.ToString(), _localizer.Get("Debt_Log_PaymentSubject", ""), null, payloadSafe);
 
             return payment;
         }
@@ -170,7 +170,7 @@ public partial class SupplierDebtService : ISupplierDebtService
             NewBalance = supplier.TotalDebt,
             Date = DateTime.UtcNow
         });
-        await _auditService.LogExplicitAsync(user.Id, "Suppliers", AuditActionType.SupplierDebtAdjusted, "SupplierDebtAdjustment", supplierId.ToString(), _localizer.Get("Debt_Log_ManualAdjustSubject", ""), null, payloadSafe);
+        await _auditService.LogExplicitAsync(user.Id, "Suppliers", AuditActionType.ManualDebtAdded, "SupplierDebtAdjustment", supplierId.ToString(), _localizer.Get("Debt_Log_ManualAdjustSubject", ""), null, payloadSafe);
     }
 
     public async Task VoidManualDebtAsync(int adjustmentId, string voidReason, int userId)
@@ -210,7 +210,7 @@ public partial class SupplierDebtService : ISupplierDebtService
             NewBalance = supplier.TotalDebt,
             Date = DateTime.UtcNow
         });
-        await _auditService.LogExplicitAsync(user.Id, "Suppliers", AuditActionType.SupplierDebtAdjustmentVoided, "SupplierDebtAdjustment", adjustmentId.ToString(), _localizer.Get("Debt_Log_VoidSubject", ""), null, payloadSafe);
+        await _auditService.LogExplicitAsync(user.Id, "Suppliers", AuditActionType.ManualDebtVoided, "SupplierDebtAdjustment", adjustmentId.ToString(), _localizer.Get("Debt_Log_VoidSubject", ""), null, payloadSafe);
     }
 
     /// <summary>
@@ -239,10 +239,10 @@ public partial class SupplierDebtService : ISupplierDebtService
             .ToListAsync();
 
         // Only open orders carry a settlement state. Remaining never goes negative, so Total 100
-        // with Paid 120 shows 0 remaining and counts as paid. Cancelled and reversed orders are
+        // with Paid 120 shows 0 remaining and counts as paid. Cancelled and deleted orders are
         // flagged as voided.
         var orderHistory = orders.Select(o => {
-            var open = o.Status == PurchaseOrderStatus.Open;
+            var open = o.Status == PurchaseOrderStatus.Completed;
             return new DebtHistoryItemDto
             {
                 Id = o.Id,
@@ -252,7 +252,7 @@ public partial class SupplierDebtService : ISupplierDebtService
                 Amount = o.Total,
                 Notes = o.Notes,
                 InvoiceId = o.Id,
-                IsVoided = o.Status == PurchaseOrderStatus.Cancelled || o.Status == PurchaseOrderStatus.Reversed,
+                IsVoided = o.Status == PurchaseOrderStatus.Cancelled || o.Status == PurchaseOrderStatus.Deleted,
                 PaymentMethod = o.PaymentMethod,
                 // Only open orders carry a settlement state.
                 IsPaid = open && o.PaidAmount >= o.Total,
@@ -431,7 +431,7 @@ public partial class SupplierDebtService : ISupplierDebtService
                 context.CashDrawerTransactions.Add(new CashDrawerTransaction
                 {
                     CashDrawerSessionId = currentSession!.Id, Amount = payment.Amount,
-                    Type = CashDrawerTransactionType.SupplierPaymentRefundInPreviousSession,
+                    Type = CashDrawerTransactionType.VoidSupplierPayment,
                     Reason = string.Format(_localizer.Get("Drawer_Reason_SupplierPaymentReturn", ""), payment.Id, reason),
                     Date = DateTime.UtcNow, UserId = user.Id.ToString(), UserName = user.FullName, SupplierPaymentId = payment.Id
                 });
@@ -453,7 +453,7 @@ public partial class SupplierDebtService : ISupplierDebtService
             await _auditService.LogExplicitAsync(
                 user.Id,
                 "Suppliers",
-                AuditActionType.SupplierDebtAdjustmentVoided,
+                AuditActionType.SupplierPaymentVoided,
                 "SupplierPayment",
                 paymentId.ToString(),
                 _localizer.Get("Debt_Log_PaymentVoidSubject", ""),

@@ -58,7 +58,7 @@ public class PurchaseOrderServiceHttp : IPurchaseOrderService
     public async Task ReceiveOrderAsync(
         int orderId,
         decimal? paidAmount = null,
-        Dictionary<int, (decimal Quantity, decimal UnitPrice, int? PriceMode, string? ExpiryDate, decimal Tax)>? updatedItems = null,
+        Dictionary<int, (decimal Quantity, decimal Cost, int? ProductUnitId, string? UnitName, decimal ConversionFactor)>? updatedItems = null,
         int? cashDrawerSessionId = null,
         PaymentMethod paymentMethod = PaymentMethod.Cash,
         bool affectsCashDrawer = true,
