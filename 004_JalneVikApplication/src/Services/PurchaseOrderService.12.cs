@@ -525,7 +525,8 @@ namespace JalneVik.Application.Services
                             AffectsCashDrawer = affectsCashDrawer, 
                             PaymentDate = DateTime.UtcNow,
                             Notes = string.Format(_localizer.Get("PO_PaymentOnReceipt"), order.OrderNumber),
-                            UserId = (int)order.UserId
+                            UserId = (int)order.UserId,
+                            PurchaseOrderId = order.Id
                         };
                         context.SupplierPayments.Add(payment);
                         createdPayment = payment; // Capture for transaction log
@@ -663,9 +664,9 @@ namespace JalneVik.Application.Services
                     }
                 }
 
-                // 2. Reverse Supplier Debt
+                // 2. Reverse Supplier Debt (only a received order added to it)
                 var supplier = await context.Suppliers.FindAsync(order.SupplierId);
-                if (supplier != null)
+                if (supplier != null && order.Status == PurchaseOrderStatus.Received)
                 {
                     var effectiveDebt = order.Total - order.PaidAmount;
                     supplier.TotalDebt -= effectiveDebt;
@@ -673,7 +674,7 @@ namespace JalneVik.Application.Services
 
                 // 3. Handle Payment Reversal & Refund
                 var supplierPayments = await context.SupplierPayments
-                    .Where(p => p.SupplierId == order.SupplierId && p.Notes != null && p.Notes.Contains(order.OrderNumber))
+                    .Where(p => p.SupplierId == order.SupplierId && (p.PurchaseOrderId == order.Id || (p.Notes != null && p.Notes.Contains(order.OrderNumber))))
                     .ToListAsync();
                 
                 foreach (var sp in supplierPayments)

@@ -1,0 +1,124 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.PurchaseOrders;
+
+/// <summary>
+/// Purchase orders and supplier debts through the services of the program's container: an admin
+/// logged in, a product with 5 in stock, a supplier, and an open drawer shift of 500.
+/// </summary>
+[Collection(DataFolderCollection.Name)]
+public class PurchaseOrderTests
+{
+    private sealed record Shop(ServiceProvider Services, IServiceProvider Scope, User Admin, Product Product,
+        Supplier Supplier, CashDrawerSession Session, IDbContextFactory<JalneVikDbContext> Factory) : IAsyncDisposable
+    {
+        public T Get<T>() where T : notnull => Scope.GetRequiredService<T>();
+        public async Task<decimal> StockAsync() { await using var db = await Factory.CreateDbContextAsync(); return (await db.Products.FindAsync(Product.Id))!.Quantity; }
+        public Task<decimal> DebtAsync() => Get<ISupplierDebtService>().GetCurrentBalanceAsync(Supplier.Id);
+        public async Task<decimal> DrawerAsync() => (await Get<ICashDrawerService>().GetSessionSummaryAsync(Session.Id))!.ExpectedBalance;
+        public ValueTask DisposeAsync() => Services.DisposeAsync();
+    }
+
+    private static async Task<Shop> OpenShopAsync(decimal openingDebt = 0m)
+    {
+        var sp = await ApplicationContainer.CreateAsync();
+        var scope = sp.CreateScope().ServiceProvider;
+        var auth = scope.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await scope.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var factory = scope.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var product = new Product { Name = "Flour", Quantity = 5 };
+        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        var supplier = await scope.GetRequiredService<ISupplierService>()
+            .CreateAsync(new Supplier { Name = "Mill", Phone = "0555 123 456", TotalDebt = openingDebt });
+        var session = await scope.GetRequiredService<ICashDrawerService>().StartSessionAsync(500m, admin.Id);
+        return new Shop(sp, scope, admin, product, supplier, session, factory);
+    }
+
+    /// <summary>10 of the product at 8 each, saved as pending.</summary>
+    private static Task<PurchaseOrder> CreateOrderAsync(Shop shop) =>
+        shop.Get<IPurchaseOrderService>().CreateAsync(new PurchaseOrder
+        {
+            SupplierId = shop.Supplier.Id,
+            UserId = shop.Admin.Id,
+            Items = { new PurchaseOrderItem { ProductId = shop.Product.Id, Quantity = 10, UnitCost = 8, Total = 80 } },
+            Total = 80
+        });
+
+    [Fact]
+    public async Task An_order_received_with_a_transport_expense_and_a_part_payment_moves_stock_debt_and_drawer()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        Assert.Equal(5m, await shop.StockAsync());
+
+        await orders.ReceiveOrderAsync(order.Id, paidAmount: 30m, cashDrawerSessionId: shop.Session.Id,
+            expenses: new List<PurchaseOrderExpense> { new() { Description = "Transport", Amount = 20m, IsCashPayment = true } });
+
+        Assert.Equal(15m, await shop.StockAsync());
+        var received = (await orders.GetByIdAsync(order.Id))!;
+        Assert.Equal(PurchaseOrderStatus.Received, received.Status);
+        Assert.Equal(100m, received.Total);
+        // The goods (80) less the part payment (30); the transport was paid in cash.
+        Assert.Equal(50m, await shop.DebtAsync());
+        await shop.Get<ISupplierDebtService>().RecalculateDebtAsync(shop.Supplier.Id);
+        Assert.Equal(50m, await shop.DebtAsync());
+        Assert.Equal(450m, await shop.DrawerAsync());
+    }
+
+    [Fact]
+    public async Task A_supplier_payment_lowers_a_manual_debt_and_takes_cash_from_the_drawer()
+    {
+        await using var shop = await OpenShopAsync();
+        var debts = shop.Get<ISupplierDebtService>();
+        await debts.AddManualDebtAsync(shop.Supplier.Id, 200m, "Old invoice", shop.Admin.Id);
+
+        await debts.RecordPaymentAsync(shop.Supplier.Id, 50m, "part", shop.Admin.Id);
+
+        Assert.Equal(150m, await shop.DebtAsync());
+        Assert.Equal(450m, await shop.DrawerAsync());
+        var payment = Assert.Single(await debts.GetDebtStatementLedgerAsync(shop.Supplier.Id), r => r.Amount < 0);
+        Assert.Equal("Old invoice", payment.Settles);
+    }
+
+    [Fact]
+    public async Task Voiding_a_received_order_reverses_stock_debt_and_drawer()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        await orders.ReceiveOrderAsync(order.Id, paidAmount: 30m, cashDrawerSessionId: shop.Session.Id);
+
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
+
+        Assert.Equal(5m, await shop.StockAsync());
+        Assert.Equal(PurchaseOrderStatus.Cancelled, (await orders.GetByIdAsync(order.Id))!.Status);
+        Assert.Equal(500m, await shop.DrawerAsync());
+        Assert.Equal(0m, await shop.DebtAsync());
+        // The payment made on receipt goes with the order: the ledger finds no credit left.
+        await shop.Get<ISupplierDebtService>().RecalculateDebtAsync(shop.Supplier.Id);
+        Assert.Equal(0m, await shop.DebtAsync());
+    }
+
+    [Fact]
+    public async Task Voiding_a_pending_order_leaves_the_suppliers_debt()
+    {
+        await using var shop = await OpenShopAsync(openingDebt: 100m);
+        var order = await CreateOrderAsync(shop);
+
+        await shop.Get<IPurchaseOrderService>().VoidOrderAsync(order.Id, shop.Admin.Id, "not needed");
+
+        Assert.Equal(100m, await shop.DebtAsync());
+        Assert.Equal(5m, await shop.StockAsync());
+    }
+}
