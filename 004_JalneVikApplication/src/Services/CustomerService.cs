@@ -5,6 +5,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
+using JalneVik.Core.Localization;
 using JalneVik.Infrastructure.Ledger;
 
 namespace JalneVik.Application.Services;
@@ -208,7 +209,7 @@ public class CustomerService(
             {
                 CustomerId = customer.Id,
                 Amount = legacyDebt,
-                Kind = DebtAdjustmentKind.Migration,
+                Kind = DebtAdjustmentKind.Opening,
                 Reason = localizer.Get(Loc.Migratedfromlegacycacheddebt, Loc.CurrentLanguageCode),
                 Date = DateTime.UtcNow,
                 UserId = currentUser.Id
@@ -391,7 +392,7 @@ public class CustomerService(
                 {
                     CashDrawerSessionId = currentSession.Id,
                     Amount = -payment.Amount,
-                    Type = CashDrawerTransactionType.DebtPaymentVoid,
+                    Type = CashDrawerTransactionType.VoidCustomerPayment,
                     Reason = string.Format(localizer.Get(Loc.Changecancellationofpaymentforclient, Loc.CurrentLanguageCode), customer?.Name ?? localizer.Get(Loc.Unknown, Loc.CurrentLanguageCode)) + Loc.VoidReasonColon + reason,
                     Date = DateTime.UtcNow,
                     UserId = currentUser.Id.ToString(),

@@ -11,6 +11,7 @@ using JalneVik.Infrastructure.Data;
 using JalneVik.Infrastructure.Ledger;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Interfaces;
+using JalneVik.Core.Constants;
 using Validation;
 
 namespace JalneVik.Application.Services
@@ -34,7 +35,7 @@ namespace JalneVik.Application.Services
         {
             amount = Math.Round(amount, 2, MidpointRounding.AwayFromZero);
             if (amount <= 0) throw UserErrors.WithText(new ArgumentException("Debt payment amount must be greater than zero."), "debt.payment.positive");
-            AccessGuard.RequirePermission(_authService, _localizer, Permissions.ManageDebt);
+            AccessGuard.RequirePermission(_authService, _localizer, PermissionKeys.CustomerPayDebt);
 
             await using var context = await _contextFactory.CreateDbContextAsync();
             await using var transaction = await context.Database.BeginTransactionAsync();
@@ -69,7 +70,7 @@ namespace JalneVik.Application.Services
 
         public async Task AddManualDebtAsync(int customerId, decimal amount, string reason, int userId)
         {
-            AccessGuard.RequirePermission(_authService, _localizer, Permissions.ManageDebt);
+            AccessGuard.RequirePermission(_authService, _localizer, PermissionKeys.CustomerAddDebt);
             amount = Math.Round(amount, 2, MidpointRounding.AwayFromZero);
             if (amount <= 0) throw new InvalidOperationException(_localizer.Get("debt.positive"));
 
@@ -144,7 +145,7 @@ namespace JalneVik.Application.Services
 
             var invoiceRows = await context.Invoices
                                   .AsNoTracking()
-                                  .Where(invoice => invoice.CustomerId == customerId && !invoice.IsDeleted && invoice.Status != InvoiceStatus.Voided)
+                                  .Where(invoice => invoice.CustomerId == customerId && !invoice.IsDeleted && invoice.Status != InvoiceStatus.Cancelled)
                                   .Select(invoice => new { invoice.Id, invoice.Date, invoice.InvoiceNumber, invoice.Total, invoice.PaymentType, invoice.Notes, invoice.PaymentMethod, invoice.PaidAmount, invoice.ReturnedAmount, invoice.IsPaid })
                                   .ToListAsync();
 
@@ -369,7 +370,7 @@ namespace JalneVik.Application.Services
 
         public async Task PayOutCreditAsync(int customerId, decimal amount, int? cashDrawerSessionId)
         {
-            AccessGuard.RequirePermission(_authService, _localizer, Permissions.ManageDebt);
+            AccessGuard.RequirePermission(_authService, _localizer, PermissionKeys.CustomerPayDebt);
             var actingUser = _authService.CurrentUser ?? throw new UnauthorizedAccessException(_localizer.Get("auth.notAuthenticated"));
 
             amount = Math.Round(amount, 2, MidpointRounding.AwayFromZero);
@@ -407,7 +408,7 @@ namespace JalneVik.Application.Services
                 {
                     CashDrawerSessionId = session.Id,
                     Amount = -amount,
-                    Type = CashDrawerTransactionType.Payout,
+                    Type = CashDrawerTransactionType.ManualOut,
                     Reason = "drawer.debtPayoutReason" + customer.Name,
                     Date = DateTime.UtcNow,
                     UserId = actingUser.Id.ToString(),

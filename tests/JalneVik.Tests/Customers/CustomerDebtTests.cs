@@ -1,0 +1,128 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Customers;
+
+[Collection(DataFolderCollection.Name)]
+public class CustomerDebtTests
+{
+    private static async Task<(IServiceProvider Sp, User Admin)> LoggedInAsync(ServiceProvider root)
+    {
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        return (sp, admin);
+    }
+
+    private static async Task<Invoice> SellOnAccountAsync(IServiceProvider sp, int userId, int customerId, decimal total, DateTime date)
+    {
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        return await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = userId, CustomerId = customerId,
+            PaymentType = PaymentType.OnAccount, AffectsCashDrawer = false, SubTotal = total, Total = total, Date = date
+        });
+    }
+
+    [Fact]
+    public async Task A_payment_on_account_settles_the_oldest_invoice_first()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amina", Phone = "0770 123 4567" });
+        var older = await SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-2));
+        var newer = await SellOnAccountAsync(sp, admin.Id, customer.Id, 50m, DateTime.Now.AddDays(-1));
+        var debts = sp.GetRequiredService<IDebtService>();
+
+        await debts.RecordPaymentAsync(customer.Id, 120m, "cash", admin.Id);
+
+        Assert.Equal(30m, await debts.GetCurrentBalanceAsync(customer.Id));
+        var history = (await debts.GetDebtHistoryAsync(customer.Id)).ToList();
+        Assert.Equal(0m, history.Single(h => h.InvoiceId == older.Id).RemainingAmount);
+        Assert.Equal(30m, history.Single(h => h.InvoiceId == newer.Id).RemainingAmount);
+        var payment = history.Single(h => h.Amount == -120m);
+        Assert.Equal($"{older.InvoiceNumber}, {newer.InvoiceNumber}", payment.Settles);
+    }
+
+    [Fact]
+    public async Task A_payment_to_a_chosen_invoice_settles_that_one_and_more_than_the_debt_is_refused()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Bilal" });
+        var older = await SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-2));
+        var newer = await SellOnAccountAsync(sp, admin.Id, customer.Id, 50m, DateTime.Now.AddDays(-1));
+        var debts = sp.GetRequiredService<IDebtService>();
+
+        await debts.RecordPaymentAsync(customer.Id, 50m, "", admin.Id, invoiceIds: [newer.Id]);
+
+        var history = (await debts.GetDebtHistoryAsync(customer.Id)).ToList();
+        Assert.Equal(100m, history.Single(h => h.InvoiceId == older.Id).RemainingAmount);
+        Assert.True(history.Single(h => h.InvoiceId == newer.Id).IsPaid);
+        var refused = await Assert.ThrowsAsync<BusinessRuleException>(() => debts.RecordPaymentAsync(customer.Id, 100.01m, "", admin.Id));
+        Assert.Equal("debt.exceedsBalance", refused.Message);
+        Assert.Equal(100m, await debts.GetCurrentBalanceAsync(customer.Id));
+    }
+
+    [Fact]
+    public async Task A_manual_debt_raises_the_balance_and_its_void_takes_it_back()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Chiara" });
+        var debts = sp.GetRequiredService<IDebtService>();
+
+        await debts.AddManualDebtAsync(customer.Id, 40m, "old tab", admin.Id);
+        Assert.Equal(40m, await debts.GetCurrentBalanceAsync(customer.Id));
+
+        var debt = Assert.Single(await debts.GetManualDebtsAsync(customer.Id));
+        await debts.VoidManualDebtAsync(debt.Id, "written by mistake", admin.Id);
+
+        Assert.Equal(0m, await debts.GetCurrentBalanceAsync(customer.Id));
+        Assert.Empty(await debts.GetManualDebtsAsync(customer.Id));
+    }
+
+    [Fact]
+    public async Task Credit_is_paid_out_from_the_open_shift_and_no_more_than_the_credit()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        // Credit: an on-account sale paid in full, then returned.
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Dario" });
+        var product = new Product { Name = "Tea", RetailPrice = 10m, Quantity = 10 };
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        { db.Products.Add(product); await db.SaveChangesAsync(); }
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, CustomerId = customer.Id,
+            PaymentType = PaymentType.OnAccount, AffectsCashDrawer = false, SubTotal = 30m, Total = 30m,
+            Items = { new InvoiceItem { ProductId = product.Id, ProductName = "Tea", Quantity = 3, UnitPrice = 10m, Total = 30m } }
+        });
+        var debts = sp.GetRequiredService<IDebtService>();
+        await debts.RecordPaymentAsync(customer.Id, 30m, "", admin.Id);
+        await invoices.ReturnItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, 3, true, "unwanted", null);
+        await debts.RecalculateDebtAsync(customer.Id);
+        Assert.Equal(-30m, await debts.GetCurrentBalanceAsync(customer.Id));
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
+        var shift = await drawer.StartSessionAsync(100m, admin.Id);
+
+        await debts.PayOutCreditAsync(customer.Id, 20m, shift.Id);
+
+        Assert.Equal(-10m, await debts.GetCurrentBalanceAsync(customer.Id));
+        await Assert.ThrowsAsync<BusinessRuleException>(() => debts.PayOutCreditAsync(customer.Id, 20m, shift.Id));
+        await drawer.EndSessionAsync(shift.Id, 80m);
+        var closed = Assert.Single(await drawer.GetSessionHistoryAsync(admin.Id));
+        Assert.Equal(80m, closed.ExpectedBalance);
+    }
+}
