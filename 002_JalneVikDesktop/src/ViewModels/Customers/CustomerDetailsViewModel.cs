@@ -191,13 +191,13 @@ public partial class CustomerDetailsViewModel(
             IsPaymentDialogOpen = false;
             PaymentViewModel = null;
         });
-        PaymentViewModel.SetOpenInvoices(openInvoices.OrderBy(i => i.Date).Select(i => new OpenInvoiceChoice
+        PaymentViewModel.SetOpenInvoices(openInvoices.Where(i => !i.IsPaid).OrderBy(i => i.Date).Select(i => new OpenInvoiceChoice
         {
             InvoiceId = i.Id,
             InvoiceNumber = i.InvoiceNumber,
             Date = i.Date,
             Total = i.Total,
-            Remaining = i.Total - i.PaidAmount
+            Remaining = Math.Max(0, i.Total - i.ReturnedAmount) - i.PaidAmount
         }));
 
         IsPaymentDialogOpen = true;

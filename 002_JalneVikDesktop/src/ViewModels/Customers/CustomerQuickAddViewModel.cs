@@ -38,7 +38,7 @@ public partial class CustomerQuickAddViewModel : ViewModelBase, ICustomerForm
         // Typed digits go to the phone field and anything else goes to the name. For example, "05
         // 12 34 56 78" becomes phone "0512345678", while "Ali" or "05-12" becomes the name.
         var typed = (initialTypedText ?? string.Empty).Trim();
-        var digitsOnly = typed.ToWesternArabicNumerals().Replace(" ", string.Empty);
+        var digitsOnly = LocalText.NormalizeDigits(typed).Replace(" ", string.Empty);
         // The check runs after numeral conversion and space removal, so only ASCII digits count.
         // Blank input leaves both fields empty.
         if (digitsOnly.Length > 0 && digitsOnly.All(char.IsAsciiDigit))
@@ -49,7 +49,7 @@ public partial class CustomerQuickAddViewModel : ViewModelBase, ICustomerForm
 
     private static string L(string key)
     {
-        return key.TryTranslate();
+        return LocalText.Resolve(key);
     }
 
     public string DialogTitle => L("Customers.Legacy.117");

@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Desktop.Services;
 
 namespace JalneVik.Desktop.ViewModels.Customers;
 
@@ -32,6 +33,10 @@ public partial class CustomersViewModel : ViewModelBase
 
     [ObservableProperty]
     private bool _isDetailsOpen;
+
+    /// <summary>The quick-add form over the list, while it is open.</summary>
+    [ObservableProperty]
+    private CustomerQuickAddViewModel? _customerForm;
 
     public CustomersViewModel(ICustomerService customerService, IDebtService debtService, IInvoiceService invoiceService,
         ICashDrawerService cashDrawerService, IAuthService authService, ILoyaltyService? loyaltyService = null)
@@ -67,6 +72,20 @@ public partial class CustomersViewModel : ViewModelBase
         _totalCount = total;
         foreach (var c in items) Customers.Add(c);
         LoadNextPageCommand.NotifyCanExecuteChanged();
+    }
+
+    /// <summary>Opens the quick-add form; a saved customer is shown in the list.</summary>
+    [RelayCommand]
+    private void OpenQuickAdd()
+    {
+        var user = _authService.CurrentUser;
+        CustomerForm = new CustomerQuickAddViewModel(_customerService,
+            App.Services?.GetService(typeof(IDialogService)) as IDialogService,
+            App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService,
+            SearchText, saved => { CustomerForm = null; _ = ReloadAsync(); }, () => CustomerForm = null)
+        {
+            ShowInitialDebt = user != null && _authService.HasPermission(user, Core.Constants.PermissionKeys.CustomerAddDebt)
+        };
     }
 
     [RelayCommand]

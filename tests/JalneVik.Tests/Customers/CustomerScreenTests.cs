@@ -1,0 +1,60 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.ViewModels.Customers;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Customers;
+
+[Collection(DataFolderCollection.Name)]
+public class CustomerScreenTests
+{
+    [Fact]
+    public async Task A_customer_added_from_the_list_pays_against_two_on_account_invoices_and_the_debt_falls()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+
+        list.OpenQuickAddCommand.Execute(null);
+        list.CustomerForm!.FormName = "Hana";
+        list.CustomerForm.FormPhone = "0612345678";
+        await list.CustomerForm.SaveCustomerCommand.ExecuteAsync(null);
+        Assert.Null(list.CustomerForm);
+        await list.ReloadCommand.ExecuteAsync(null);
+        var customer = Assert.Single(list.Customers);
+
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        foreach (var (total, daysAgo) in new[] { (100m, 2), (50m, 1) })
+            await invoices.CreateInvoiceAsync(new Invoice
+            {
+                InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, CustomerId = customer.Id,
+                PaymentType = PaymentType.OnAccount, AffectsCashDrawer = false, SubTotal = total, Total = total, Date = DateTime.Now.AddDays(-daysAgo)
+            });
+        await list.ReloadCommand.ExecuteAsync(null);
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var details = list.DetailsViewModel!;
+        Assert.Equal(150m, details.Customer.TotalDebt);
+
+        await details.OpenPaymentDialogCommand.ExecuteAsync(null);
+        var payment = details.PaymentViewModel!;
+        payment.IsChooseInvoices = true;
+        foreach (var invoice in payment.OpenInvoices) invoice.IsSelected = true;
+        Assert.Equal(150m, payment.Amount);
+        payment.AmountText = "120";
+        payment.ConfirmCommand.Execute(null);
+        for (var i = 0; i < 100 && details.IsPaymentDialogOpen; i++) await Task.Delay(50);
+
+        Assert.Equal(30m, details.Customer.TotalDebt);
+        await details.OpenPaymentDialogCommand.ExecuteAsync(null);
+        var left = Assert.Single(details.PaymentViewModel!.OpenInvoices);
+        Assert.Equal(30m, left.Remaining);
+    }
+}
