@@ -102,6 +102,8 @@ public partial class App
             services.AddScoped<IProductService, ProductService>();
             services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
             services.AddScoped<ISupplierDebtService, SupplierDebtService>();
+            services.AddScoped<ICustomerService, CustomerService>();
+            services.AddScoped<IDebtService, DebtService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
