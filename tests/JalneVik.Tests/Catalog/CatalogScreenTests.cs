@@ -33,6 +33,7 @@ public class CatalogScreenTests
         var collection = new ServiceCollection();
         App.ConfigureServices(collection);
         collection.AddSingleton<IDialogService, AgreeingDialogs>();
+        collection.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
         var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
         var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         await using (var context = await factory.CreateDbContextAsync())
