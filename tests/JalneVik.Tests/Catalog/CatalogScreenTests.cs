@@ -84,7 +84,7 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_product_with_stock_history_is_archived_and_restored_from_the_list()
+    public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
     {
         var services = await StartAsync(withDialogs: true);
         var products = services.GetRequiredService<IProductService>();
@@ -101,6 +101,13 @@ public class CatalogScreenTests
 
         Assert.False((await products.GetByIdAsync(tea.Id))!.IsDeleted);
         Assert.Equal(ProductDeletionMode.Archive, await products.GetDeletionModeAsync(tea.Id));
+
+        // A product nothing refers to is removed, with its barcode and unit.
+        var unused = await products.CreateAsync(new Product { Name = "Mint", RetailPrice = 3m, Barcodes = { new ProductBarcode { Barcode = "1002" } }, Units = { new ProductUnit { UnitName = "Box", ConversionFactor = 10m } } });
+        Assert.Equal(ProductDeletionMode.Permanent, await products.GetDeletionModeAsync(unused.Id));
+        Assert.True(await products.DeleteAsync(unused.Id));
+        Assert.Null(await products.GetByIdAsync(unused.Id));
+        Assert.False(await products.BarcodeExistsAsync("1002"));
     }
 
     [Fact]
