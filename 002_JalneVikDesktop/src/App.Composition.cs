@@ -120,6 +120,7 @@ public partial class App
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Catalog.SizesViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
         services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();

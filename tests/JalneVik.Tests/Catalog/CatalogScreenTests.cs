@@ -238,4 +238,18 @@ public class CatalogScreenTests
         Assert.Contains(brands.Items, b => b.Name == "Northwind");
         Assert.Contains(colors.Items, c => c.Name == "Sea blue");
     }
+
+    [Fact]
+    public async Task A_size_group_is_added_with_its_sizes()
+    {
+        var services = await StartAsync();
+        var sizes = services.GetRequiredService<SizesViewModel>();
+        sizes.AddCommand.Execute(null);
+        sizes.Form!.Name = "Shoes";
+        sizes.Form.NewSizesText = "40, 41";
+        await sizes.SaveFormCommand.ExecuteAsync(null);
+
+        var shoes = Assert.Single(await services.GetRequiredService<IClothingCatalogService>().GetSizeGroupsAsync(), g => g.Name == "Shoes");
+        Assert.Equal(new[] { "40", "41" }, shoes.Sizes.Select(z => z.Name).OrderBy(n => n));
+    }
 }

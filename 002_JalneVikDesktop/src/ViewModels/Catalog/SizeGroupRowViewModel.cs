@@ -60,7 +60,7 @@ public partial class SizeGroupRowViewModel : ObservableObject, ICatalogRow
 
     private void RemoveSize(SizeChipViewModel s) => Sizes.Remove(s);
 
-    [RelayCommand] private void Edit() => _owner.EditRow(this);
-    [RelayCommand] private Task CopyAsync() => _owner.DuplicateRowAsync(this);
-    [RelayCommand] private Task DeleteAsync() => _owner.DeleteRowAsync(this);
+    [RelayCommand] private void Edit() => _owner.Edit(this);
+    [RelayCommand] private Task CopyAsync() => _owner.CopyAsync(this);
+    [RelayCommand] private Task DeleteAsync() => _owner.DeleteAsync(this);
 }

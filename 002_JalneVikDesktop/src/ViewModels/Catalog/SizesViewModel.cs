@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.Strings;
+using static JalneVik.Desktop.Strings;
 using System.Collections.ObjectModel;
 
 namespace JalneVik.Desktop.ViewModels.Catalog;
@@ -28,7 +28,9 @@ public partial class SizesViewModel : CatalogListViewModel<SizeGroupRowViewModel
         var me = _auth?.CurrentUser;
         // Permission is read once here. A user who signs in later keeps the old value until a new
         // view model is made, and no current user means no manage rights.
-        _canManage = me != null && _auth!.HasPermission(me, Permissions.Catalog.Manage);
+        _canManage = me != null && _auth!.HasPermission(me, JalneVik.Core.Constants.PermissionKeys.ClothingCatalogManage);
+        // The screen reads its rows when it is opened.
+        _ = LoadAsync();
     }
 
     /// <summary>
@@ -46,7 +48,7 @@ public partial class SizesViewModel : CatalogListViewModel<SizeGroupRowViewModel
         {
             await _service.EnsureDefaultsAsync();
             // Disabled groups are included so they can still be listed and edited.
-            var all = await _service.GetSizeGroupsAsync(includeDisabled: true);
+            var all = await _service.GetSizeGroupsAsync(includeInactive: true);
             SetAll(all.Select(Map));
         }
         catch (Exception ex)
