@@ -100,6 +100,8 @@ public partial class App
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddScoped<IProductService, ProductService>();
+            services.AddScoped<ICustomerService, CustomerService>();
+            services.AddScoped<IDebtService, DebtService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
