@@ -101,6 +101,9 @@ public partial class App
             services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
             services.AddScoped<ISupplierDebtService, SupplierDebtService>();
+            services.AddScoped<IProductService, ProductService>();
+            services.AddScoped<ICustomerService, CustomerService>();
+            services.AddScoped<IDebtService, DebtService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -110,6 +113,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -121,6 +125,7 @@ public partial class App
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
+        services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
