@@ -9,6 +9,7 @@ public class SalesReportDto
 {
     public int InvoiceId { get; set; }
     public string InvoiceNumber { get; set; } = string.Empty;
+    public int? OrderNumber { get; set; }
     public DateTime Date { get; set; }
     public string? CustomerName { get; set; }
     public decimal TotalAmount { get; set; }

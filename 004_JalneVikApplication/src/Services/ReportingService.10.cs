@@ -49,7 +49,7 @@ public partial class ReportingService : IReportingService
             .ToDictionary(
                 g => g.Key,
                 g => g.Sum(r => latestInvoiceDate == null || r.ReturnDate <= latestInvoiceDate.Value
-                    ? r.ProfitEffect ?? 0m
+                    ? r.ProfitEffect
                     : 0m));
 
         return rows
@@ -65,8 +65,8 @@ public partial class ReportingService : IReportingService
                     p.Id,
                     p.PaymentType,
                     p.Total - p.ReturnedAmount,
-                    p.PaidAmount,
-                    p.Profit + profitReversal
+                    p.Profit + profitReversal,
+                    p.Total - p.ReturnedAmount - p.PaidAmount
                 );
             })
             .ToList();

@@ -33,7 +33,7 @@ public partial class ReportingService : IReportingService
         return ordered;
     }
 
-    public async Task<SalesListPage> GetCompanySalesReportPageAsync(SalesListQuery query)
+    public async Task<SalesListPage> QuerySalesAsync(SalesListQuery query)
     {
         using JalneVikDbContext context = await contextFactory.CreateDbContextAsync();
 
@@ -83,8 +83,8 @@ public partial class ReportingService : IReportingService
         {
             InvoiceStatus status = query.Status switch
             {
-                "paid"    => InvoiceStatus.Paid,
-                "deleted" => InvoiceStatus.Deleted,
+                "paid"    => InvoiceStatus.Completed,
+                "deleted" => InvoiceStatus.Cancelled,
                 _         => InvoiceStatus.Active
             };
             invoicesQ = invoicesQ.Where(i => i.Status == status);
@@ -97,7 +97,7 @@ public partial class ReportingService : IReportingService
         // for deleted ones.
         IQueryable<Invoice> activeQ = (query.Status == "deleted" || query.OnlyDeleted)
             ? invoicesQ
-            : invoicesQ.Where(i => i.Status != InvoiceStatus.Deleted);
+            : invoicesQ.Where(i => i.Status != InvoiceStatus.Cancelled);
 
         // The cast to decimal? lets an empty set sum to null and become 0 rather than throw.
         decimal totalRevenue = await activeQ.SumAsync(i => (decimal?)i.Total) ?? 0m;

@@ -12,9 +12,9 @@ namespace JalneVik.Application.Services;
 
 public partial class ReportingService : IReportingService
 {
-    public async Task<List<PricePointDto>> GetPriceHistoryAsync(int productId, DateTime start, DateTime end, int? unitId = null)
+    public async Task<List<PricePointDto>> GetProductPriceHistoryAsync(int productId, int? unitId, DateTime start, DateTime end)
     {
-        using var context = await _contextFactory.CreateDbContextAsync();
+        using var context = await contextFactory.CreateDbContextAsync();
         // 1. Sell Prices from Invoices
         var sellQuery = context.InvoiceItems
             .AsNoTracking()

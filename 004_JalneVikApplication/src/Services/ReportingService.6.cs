@@ -15,7 +15,7 @@ using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Application.Services;
 
-public partial class ReportingService(IDbContextFactory<JalneVikDbContext> contextFactory) : IReportingService
+public partial class ReportingService(IDbContextFactory<JalneVikDbContext> contextFactory, JalneVik.Core.Interfaces.IStringLocalizer stringLocalizer, IAuthService authService) : IReportingService
 {
     public async Task<CustomerAccountsReportDto> GetCustomerAccountsAsync(DateTime from, DateTime to)
     {
@@ -132,7 +132,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
             .OrderByDescending(c => c.TotalDebt)
             .ThenBy(c => c.Name)
             .Take(20)
-            .Select(c => new TopDebtorDto(c.Id, c.Name, c.Phone, c.TotalDebt))
+            .Select(c => new TopDebtorDto { CustomerId = c.Id, Name = c.Name, Phone = c.Phone, Balance = c.TotalDebt })
             .ToList();
 
         return report;

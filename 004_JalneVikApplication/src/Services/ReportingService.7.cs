@@ -15,7 +15,7 @@ namespace JalneVik.Application.Services;
 
 public partial class ReportingService : IReportingService
 {
-    public async Task<List<SalesTrendPointDto>> GetCustomerSalesTrendAsync(int customerId, DateTime fromDate, DateTime toDate)
+    public async Task<List<SalesTrendPointDto>> GetCustomerBehaviorAsync(int customerId, DateTime fromDate, DateTime toDate)
     {
         using var context = await contextFactory.CreateDbContextAsync();
 
@@ -36,7 +36,7 @@ public partial class ReportingService : IReportingService
     public async Task<decimal> GetCustomerBalanceAsync(int customerId)
     {
         // Runs before the context is created, so the check precedes any database access.
-        AccessGuard.RequirePermission(authService, stringLocalizer, PermissionConstants.ViewCashDrawer);
+        AccessGuard.RequirePermission(authService, stringLocalizer, JalneVik.Core.Constants.PermissionKeys.CashDrawerAccess);
 
         using var context = await contextFactory.CreateDbContextAsync();
 
@@ -44,6 +44,6 @@ public partial class ReportingService : IReportingService
             .Where(x => x.CustomerId == customerId && x.PaymentType == PaymentType.Credit && x.Status == InvoiceStatus.Completed && !x.IsDeleted));
 
         // An empty set sums to 0, and 12.345 rounds to 12.35.
-        return Math.Round(accounts.Sum(x => x.owed), 2, MidpointRounding.AwayFromZero);
+        return Math.Round(accounts.Sum(x => x.Owed), 2, MidpointRounding.AwayFromZero);
     }
 }

@@ -8,6 +8,7 @@
  */
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.DTOs;
+using JalneVik.Core.Enums;
 using JalneVik.Application.Helpers;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
@@ -33,13 +34,13 @@ public partial class ReportingService : IReportingService
         // keeps the loaded entities read-only.
         using var context = await contextFactory.CreateDbContextAsync();
         var todayInvoices = await context.Invoices.AsNoTracking()
-            .Where(x => x.Date >= dateUtcStart && x.Date < tomorrowUtcStart && x.Status == InvoiceStatus.Posted
+            .Where(x => x.Date >= dateUtcStart && x.Date < tomorrowUtcStart && x.Status == InvoiceStatus.Completed
                         && !x.IsDeleted)
             .Include(x => x.Items)
             .ToListAsync();
 
         var todayRevenue = todayInvoices.Sum(x => x.Total);
-        var todayCogs = todayInvoices.Sum(x => x.TotalCogs);
+        var todayCogs = todayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity));
         // This is only gross profit at this point; the row-based adjustments below are added to
         // it.
         var todayProfit = todayRevenue - todayCogs;
@@ -48,13 +49,13 @@ public partial class ReportingService : IReportingService
 
         var yesterdayInvoices = await context.Invoices.AsNoTracking()
             .Where(x => x.Date >= yesterdayUtcStart && x.Date < dateUtcStart
-                        && x.Status == InvoiceStatus.Posted
+                        && x.Status == InvoiceStatus.Completed
                         && !x.IsDeleted)
             .Include(x => x.Items)
             .ToListAsync();
 
         var yesterdayRevenue = yesterdayInvoices.Sum(x => x.Total);
-        var yesterdayCogs = yesterdayInvoices.Sum(x => x.TotalCogs);
+        var yesterdayCogs = yesterdayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity));
         var yesterdayProfit = yesterdayRevenue - yesterdayCogs;
 
         // One fetch covers both days; the end is one tick before tomorrow's start, and the rows
@@ -76,7 +77,7 @@ public partial class ReportingService : IReportingService
         // Refunds are always counted, but expenses tied to an invoice or a return are excluded.
         var transactions = await context.CashDrawerTransactions.AsNoTracking()
             .Where(x => x.Date >= dateUtcStart && x.Date < tomorrowUtcStart &&
-                        (x.Type == CashDrawerTransactionType.Expense || x.Type == CashDrawerTransactionType.Refund) &&
+                        (x.Type == CashDrawerTransactionType.Expense || x.Type == CashDrawerTransactionType.Return) &&
                         !(x.Type == CashDrawerTransactionType.Expense && (x.InvoiceId != null || x.InvoiceReturnId != null)))
             .ToListAsync();
 
@@ -84,7 +85,7 @@ public partial class ReportingService : IReportingService
         // return of 20 and a refund of 5, both in hour 14, become one entry of 25.
         var returnsByHour = todayReturns
             .GroupBy(x => x.ReturnDate.Hour)
-            .Select(x => new { Hour = x.Key, Amount = x.Sum(r => r.TotalCost) })
+            .Select(x => new { Hour = x.Key, Amount = x.Sum(r => r.Amount) })
             .Concat(transactions
                 .GroupBy(x => x.Date.Hour)
                 .Select(x => new { Hour = x.Key, Amount = x.Sum(t => t.Amount) }))
@@ -97,7 +98,7 @@ public partial class ReportingService : IReportingService
             .Select(x => new PeakHourDto
             {
                 Hour = x.Key,
-                Sales = x.Sum(i => i.Total),
+                TotalSales = x.Sum(i => i.Total),
                 ReturnSales = returnsByHour.Where(r => r.Hour == x.Key).Sum(r => r.Amount)
             })
             .OrderBy(x => x.Hour)
@@ -124,7 +125,7 @@ public partial class ReportingService : IReportingService
         // The group key prefers the source product, then a negated service item id, then the
         // product id, so service item 7 becomes key -7.
         var topSellingQuery = FilterValidInvoiceItems(context.InvoiceItems.AsNoTracking())
-            .Where(x => x.Invoice.Date >= ninetyDaysUtcStart && x.ProductId > 0 && x.Invoice.Status == InvoiceStatus.Posted && !x.Invoice.IsDeleted)
+            .Where(x => x.Invoice.Date >= ninetyDaysUtcStart && x.ProductId > 0 && x.Invoice.Status == InvoiceStatus.Completed && !x.Invoice.IsDeleted)
             .GroupBy(x => x.SourceProductId ?? (x.SourceServiceItemId != null ? -x.SourceServiceItemId.Value : x.ProductId))
             .Select(x => new
             {

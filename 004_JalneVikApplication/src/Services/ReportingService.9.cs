@@ -19,7 +19,7 @@ public partial class ReportingService : IReportingService
     // ══════════════════════════════════════
     // Sales Report
     // ══════════════════════════════════════
-    public async Task<List<SalesReportDto>> GetSalesReportAsync(DateTime from, DateTime to, bool isDeleted)
+    public async Task<List<SalesReportDto>> GetSalesByDateRangeAsync(DateTime from, DateTime to, bool isDeleted)
     {
         // The context is disposed when the method returns, after the list has been fully
         // materialized.

@@ -1,0 +1,247 @@
+/*
+ * The members of ReportingService that its kept pieces call or that IReportingService names and no
+ * kept piece defines (the pieces that hold them belong to other data models: README). Written from
+ * their callers: the dashboard (.8), the customer pieces (.6, .7, .10) and the analytics tabs.
+ */
+using Microsoft.EntityFrameworkCore;
+using JalneVik.Application.DTOs;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+
+namespace JalneVik.Application.Services;
+
+public partial class ReportingService : IReportingService
+{
+    /// <summary>
+    /// Rows that change a period's profit besides the sold lines: customer returns (their stored
+    /// profit effect) and expenses paid from the drawer that belong to no invoice or return.
+    /// </summary>
+    private static async Task<List<ReportRow>> GetSoldItemRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
+    {
+        var rows = await context.InvoiceReturns.AsNoTracking()
+            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
+            .Select(r => new ReportRow(r.ReturnDate, r.UserId.ToString(), r.Amount, r.ProfitEffect))
+            .ToListAsync();
+
+        var expenses = await context.CashDrawerTransactions.AsNoTracking()
+            .Where(t => t.Type == CashDrawerTransactionType.Expense && t.Date >= from && t.Date <= to
+                        && t.InvoiceId == null && t.InvoiceReturnId == null)
+            .Select(t => new { t.Date, t.UserId, t.Amount })
+            .ToListAsync();
+        rows.AddRange(expenses.Select(t => new ReportRow(t.Date, t.UserId ?? string.Empty, Math.Abs(t.Amount), -Math.Abs(t.Amount))));
+        return rows;
+    }
+
+    /// <summary>
+    /// Profit moved between days by the credit-profit rule. The kept rule counts a credit sale's
+    /// whole profit on its own day, so no profit is moved.
+    /// </summary>
+    private static Task<List<DailyProfit>> GetPeriodRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
+        => Task.FromResult(new List<DailyProfit>());
+
+    /// <summary>Lines that count as sold goods: a quantity above zero on a product or service.</summary>
+    private static IQueryable<InvoiceItem> FilterValidInvoiceItems(IQueryable<InvoiceItem> items)
+        => items.Where(i => i.Quantity > 0 && (i.ProductId != null || i.SourceServiceItemId != null));
+
+    /// <summary>The date of the newest non-deleted invoice, or null when there is none.</summary>
+    private static async Task<DateTime?> GetLatestInvoiceDateAsync(JalneVikDbContext context)
+        => await context.Invoices.AsNoTracking().Where(i => !i.IsDeleted).MaxAsync(i => (DateTime?)i.Date);
+
+    /// <summary>0–30 days map to 0, 31–60 to 1, 61–90 to 2, and over 90 to 3.</summary>
+    private static int GetAgeBucket(int days) => days > 90 ? 3 : days > 60 ? 2 : days > 30 ? 1 : 0;
+
+    private IQueryable<InvoiceItem> SoldLines(JalneVikDbContext context, DateTime start, DateTime end)
+    {
+        var (from, to) = Helpers.ReportDays.Range(start, end);
+        return FilterValidInvoiceItems(context.InvoiceItems.AsNoTracking())
+            .Where(i => i.Invoice.Date >= from && i.Invoice.Date <= to
+                        && i.Invoice.Status == InvoiceStatus.Completed && !i.Invoice.IsDeleted);
+    }
+
+    public async Task<List<SoldProductDto>> GetSoldProductsAsync(DateTime start, DateTime end)
+    {
+        using var context = await contextFactory.CreateDbContextAsync();
+        var lines = await SoldLines(context, start, end)
+            .Select(i => new
+            {
+                ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, i.Quantity, i.Total, i.CostPrice,
+                CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : null,
+            })
+            .ToListAsync();
+
+        var result = new List<SoldProductDto>();
+        foreach (var g in lines.GroupBy(l => l.ProductId))
+        {
+            var first = g.First();
+            var product = new SoldProductDto
+            {
+                ProductId = g.Key,
+                Name = first.ProductName,
+                CategoryName = first.CategoryName,
+                BaseUnitName = first.BaseUnitName ?? first.UnitName ?? string.Empty,
+                Quantity = g.Sum(l => l.Quantity * (l.ConversionFactor > 0 ? l.ConversionFactor : 1m)),
+                Revenue = g.Sum(l => l.Total),
+                Cost = g.Sum(l => l.CostPrice * l.Quantity),
+            };
+            foreach (var l in g)
+            {
+                var factor = l.ConversionFactor > 0 ? l.ConversionFactor : 1m;
+                var name = factor > 1m && !string.IsNullOrWhiteSpace(l.UnitName) ? l.UnitName! : product.BaseUnitName;
+                var unit = product.Units.FirstOrDefault(u => u.UnitName == name && u.ConversionFactor == factor);
+                if (unit == null) product.Units.Add(unit = new SoldUnitDto { UnitName = name, ConversionFactor = factor });
+                unit.Quantity += l.Quantity;
+            }
+            result.Add(product);
+        }
+        return result.OrderByDescending(p => p.Revenue).ToList();
+    }
+
+    public async Task<List<VariantSalesLineDto>> GetVariantSalesAsync(DateTime start, DateTime end)
+    {
+        using var context = await contextFactory.CreateDbContextAsync();
+        var lines = await SoldLines(context, start, end)
+            .Where(i => i.ProductVariantId != null)
+            .Select(i => new
+            {
+                ProductId = i.ProductId ?? 0, i.ProductName,
+                BrandName = context.Brands.Where(b => i.Product != null && b.Id == i.Product.BrandId).Select(b => b.Name).FirstOrDefault() ?? string.Empty,
+                CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : string.Empty,
+                SizeName = i.VariantSizeName ?? string.Empty, ColorName = i.VariantColorName ?? string.Empty,
+                i.Quantity, i.ConversionFactor, i.Total, i.CostPrice,
+            })
+            .ToListAsync();
+
+        return lines
+            .GroupBy(l => new { l.ProductId, l.ProductName, l.BrandName, l.CategoryName, l.SizeName, l.ColorName })
+            .Select(g => new VariantSalesLineDto
+            {
+                ProductId = g.Key.ProductId, ProductName = g.Key.ProductName, BrandName = g.Key.BrandName,
+                CategoryName = g.Key.CategoryName, SizeName = g.Key.SizeName, ColorName = g.Key.ColorName,
+                Quantity = g.Sum(l => l.Quantity * (l.ConversionFactor > 0 ? l.ConversionFactor : 1m)),
+                Revenue = g.Sum(l => l.Total),
+                Cost = g.Sum(l => l.CostPrice * l.Quantity),
+            })
+            .OrderByDescending(l => l.Quantity)
+            .ToList();
+    }
+
+    /// <summary>The part of the profit of the customer's credit invoices that is still owed.</summary>
+    public async Task<decimal> GetCustomerExpectedProfitAsync(int customerId)
+    {
+        using var context = await contextFactory.CreateDbContextAsync();
+        var accounts = await ProjectInvoiceRowsAsync(context, context.Invoices
+            .Where(x => x.CustomerId == customerId && x.PaymentType == PaymentType.Credit && x.Status == InvoiceStatus.Completed && !x.IsDeleted));
+        return Math.Round(accounts.Where(a => a.Total > 0 && a.Owed > 0).Sum(a => a.Profit * a.Owed / a.Total), 2, MidpointRounding.AwayFromZero);
+    }
+
+    public async Task<AnalyticsDataDto> GetAnalyticsDataAsync(DateTime start, DateTime end)
+    {
+        using var context = await contextFactory.CreateDbContextAsync();
+        var (from, to) = Helpers.ReportDays.Range(start, end);
+        var invoices = await context.Invoices.AsNoTracking()
+            .Where(i => i.Date >= from && i.Date <= to && i.Status == InvoiceStatus.Completed && !i.IsDeleted)
+            .Select(i => new
+            {
+                i.Id, i.Date, i.Total, i.PaymentType, i.CustomerId, i.UserId,
+                CustomerName = i.Customer != null ? i.Customer.Name : null,
+                UserName = i.User.FullName,
+                Cost = i.Items.Sum(li => li.CostPrice * li.Quantity),
+            })
+            .ToListAsync();
+        var returns = await context.InvoiceReturns.AsNoTracking()
+            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
+            .Select(r => new { r.ReturnDate, r.Amount, r.ProfitEffect, r.UserId })
+            .ToListAsync();
+        var expenses = (await GetSoldItemRowsAsync(context, from, to)).Where(r => r.Amount > 0 && r.ProfitEffect == -r.Amount).Sum(r => r.Amount) - 0m;
+        var sold = await GetSoldProductsAsync(start, end);
+        var data = new AnalyticsDataDto
+        {
+            TotalSales = invoices.Sum(i => i.Total),
+            TotalProfit = invoices.Sum(i => i.Total - i.Cost) + returns.Sum(r => r.ProfitEffect),
+            TransactionCount = invoices.Count,
+            TotalAdditionalExpenses = expenses,
+        };
+        data.AvgInvoice = data.TransactionCount > 0 ? data.TotalSales / data.TransactionCount : 0;
+        data.NetProfit = data.TotalProfit - data.TotalAdditionalExpenses;
+
+        data.SalesTrend = invoices.GroupBy(i => Helpers.ReportDays.LocalDay(i.Date))
+            .Select(g => new SalesTrendPointDto { Date = g.Key, Sales = g.Sum(i => i.Total), Profit = g.Sum(i => i.Total - i.Cost), InvoicesCount = g.Count() })
+            .OrderBy(p => p.Date).ToList();
+        foreach (var r in returns.GroupBy(r => Helpers.ReportDays.LocalDay(r.ReturnDate)))
+        {
+            var point = data.SalesTrend.FirstOrDefault(p => p.Date == r.Key);
+            if (point == null) data.SalesTrend.Add(point = new SalesTrendPointDto { Date = r.Key });
+            point.Returns += r.Sum(x => x.Amount);
+        }
+        data.SalesTrend = data.SalesTrend.OrderBy(p => p.Date).ToList();
+
+        data.PaymentMethods = invoices.GroupBy(i => i.PaymentType)
+            .Select(g => new PaymentMethodDto
+            {
+                Method = g.Key.ToString(), Amount = g.Sum(i => i.Total),
+                Percentage = data.TotalSales > 0 ? (double)(g.Sum(i => i.Total) / data.TotalSales * 100) : 0,
+            }).ToList();
+
+        data.PeakHours = invoices.GroupBy(i => Helpers.ReportDays.LocalHour(i.Date))
+            .Select(g => new PeakHourDto
+            {
+                Hour = g.Key, TotalSales = g.Sum(i => i.Total),
+                CashSales = g.Where(i => i.PaymentType == PaymentType.Cash).Sum(i => i.Total),
+                DebtSales = g.Where(i => i.PaymentType == PaymentType.Debt).Sum(i => i.Total),
+                ReturnSales = returns.Where(r => Helpers.ReportDays.LocalHour(r.ReturnDate) == g.Key).Sum(r => r.Amount),
+            }).OrderBy(h => h.Hour).ToList();
+
+        data.CategoryPerformance = sold.GroupBy(p => p.CategoryName ?? string.Empty)
+            .Select(g => new CategorySalesDto { Name = g.Key, TotalRevenue = g.Sum(p => p.Revenue), TotalQuantity = g.Sum(p => p.Quantity), TotalProfit = g.Sum(p => p.Profit) })
+            .OrderByDescending(c => c.TotalRevenue).ToList();
+        data.CategoryDistribution = data.CategoryPerformance.ToDictionary(c => c.Name, c => c.TotalRevenue);
+
+        // ABC: products by profit, A up to 80% of the total profit, B up to 95%, C the rest.
+        decimal totalProfit = sold.Where(p => p.Profit > 0).Sum(p => p.Profit), running = 0;
+        foreach (var p in sold.OrderByDescending(p => p.Profit))
+        {
+            running += Math.Max(0, p.Profit);
+            var share = totalProfit > 0 ? running / totalProfit : 1m;
+            data.AbcProducts.Add(new AbcProductDto
+            {
+                Name = p.Name, Category = p.CategoryName ?? string.Empty, ProfitContribution = p.Profit,
+                Class = share <= 0.8m ? "A" : share <= 0.95m ? "B" : "C",
+            });
+        }
+
+        data.CashierPerformance = invoices.GroupBy(i => i.UserName)
+            .Select(g => new CashierPerformanceDto
+            {
+                Name = g.Key, TotalSales = g.Count(), TotalRevenue = g.Sum(i => i.Total),
+                TotalReturns = returns.Count(r => g.Any(i => i.UserId == r.UserId)),
+                ReturnAmount = returns.Where(r => g.Any(i => i.UserId == r.UserId)).Sum(r => r.Amount),
+            }).OrderByDescending(c => c.TotalRevenue).ToList();
+
+        data.TopCustomers = invoices.Where(i => i.CustomerId != null).GroupBy(i => i.CustomerName ?? string.Empty)
+            .Select(g => new CustomerLoyaltyDto { Name = g.Key, Visits = g.Count(), TotalSpent = g.Sum(i => i.Total), TotalProfit = g.Sum(i => i.Total - i.Cost) })
+            .OrderByDescending(c => c.TotalSpent).Take(20).ToList();
+
+        var suppliers = await context.Suppliers.AsNoTracking()
+            .Select(s => new
+            {
+                s.Name, s.TotalDebt,
+                Orders = s.PurchaseOrders.Where(o => o.OrderDate >= from && o.OrderDate <= to).Select(o => new { TotalAmount = o.Total, o.PaidAmount, o.Status }).ToList(),
+            }).ToListAsync();
+        data.SupplierAnalytics = suppliers
+            .Select(s => new SupplierAnalyticsDto
+            {
+                Name = s.Name, TotalDebt = s.TotalDebt, TotalPurchases = s.Orders.Sum(o => o.TotalAmount), PaidAmount = s.Orders.Sum(o => o.PaidAmount),
+                OrderCount = s.Orders.Count, ReceivedOrderCount = s.Orders.Count(o => o.Status == PurchaseOrderStatus.Received),
+                DeliveryRatePercent = s.Orders.Count > 0 ? s.Orders.Count(o => o.Status == PurchaseOrderStatus.Received) * 100 / s.Orders.Count : 0,
+            }).OrderByDescending(s => s.TotalPurchases).ToList();
+
+        var stock = await context.Products.AsNoTracking().Where(p => p.IsActive && p.TrackStock)
+            .Select(p => new { p.Quantity, p.MinStockLevel }).ToListAsync();
+        data.OutOfStockCount = stock.Count(p => p.Quantity <= 0);
+        data.LowStockCount = stock.Count(p => p.Quantity > 0 && p.Quantity <= p.MinStockLevel);
+        data.HealthyStockCount = stock.Count(p => p.Quantity > p.MinStockLevel);
+        return data;
+    }
+}

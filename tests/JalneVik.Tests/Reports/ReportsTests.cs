@@ -1,0 +1,77 @@
+using JalneVik.Application.DTOs;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.Services;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using UglyToad.PdfPig;
+using Xunit;
+
+namespace JalneVik.Tests.Reports;
+
+/// <summary>The reports as the program's container builds them, after a sale made through IInvoiceService.</summary>
+[Collection(DataFolderCollection.Name)]
+public class ReportsTests
+{
+    [Fact]
+    public async Task A_sale_shows_on_the_dashboard_and_in_the_sales_report()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        await SellTeaAsync(scope.ServiceProvider);
+        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+
+        var dashboard = await reports.GetDashboardStatsAsync();
+        Assert.Equal(6m, dashboard.TodayRevenue);
+        Assert.Equal(3m, dashboard.TodayProfit);
+        Assert.Equal(1, dashboard.TodayInvoiceCount);
+        Assert.Equal("Tea", Assert.Single(dashboard.TopSellingProducts).Product.Name);
+
+        var page = await reports.QuerySalesAsync(new SalesListQuery { StartDate = DateTime.Today, EndDate = DateTime.Today });
+        Assert.Equal(6m, page.TotalRevenue);
+        Assert.Equal(6m, Assert.Single(page.Items).TotalAmount);
+        Assert.Single(await reports.GetSalesByDateRangeAsync(DateTime.Today, DateTime.Today));
+    }
+
+    [Fact]
+    public async Task Sold_products_export_to_an_a4_pdf_that_names_the_sale()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        await SellTeaAsync(scope.ServiceProvider);
+        var sold = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today);
+        var path = Path.Combine(Path.GetTempPath(), $"jalnevik-sold-{Guid.NewGuid():N}.pdf");
+
+        await scope.ServiceProvider.GetRequiredService<IA4DocumentService>().ExportSoldProductsReportToPdfAsync(DateTime.Today, DateTime.Today, sold, path);
+
+        using (var pdf = PdfDocument.Open(path))
+        {
+            var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
+            Assert.Contains("Tea", text);
+            Assert.Contains("6.00", text);
+        }
+        File.Delete(path);
+    }
+
+    /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
+    internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
+    {
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
+        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        return await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
+            Items = { new InvoiceItem { ProductId = product.Id, ProductName = "Tea", Quantity = 3, UnitPrice = 2m, CostPrice = 1m, Total = 6m, ConversionFactor = 1m } }
+        });
+    }
+}
