@@ -10,6 +10,7 @@ using Xunit;
 namespace JalneVik.Tests.Printing;
 
 /// <summary>The A4 documents through A4DocumentService, exported as PDF files and read back.</summary>
+[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
 public class A4DocumentTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("jalnevik-a4-").FullName;
@@ -24,7 +25,8 @@ public class A4DocumentTests : IDisposable
             Items = { new InvoiceItem { ProductName = "Green tea", Quantity = 3, UnitPrice = 12.5m, Total = 37.5m } }
         };
 
-        await Service(new()).ExportA4InvoiceToPdfAsync(invoice, path);
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        await printing.A4.ExportA4InvoiceToPdfAsync(invoice, path);
 
         var text = PdfText(path);
         Assert.Contains("INV-42", text);
@@ -37,7 +39,8 @@ public class A4DocumentTests : IDisposable
     {
         var path = Path.Combine(_folder, "zakat.pdf");
 
-        await Service(new()).ExportZakatSummaryToPdfAsync(10000m, 2500m, 500m, 1000m, 2000m, 0m, 12000m, 300m, 5000m, false, path);
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        await printing.A4.ExportZakatSummaryToPdfAsync(10000m, 2500m, 500m, 1000m, 2000m, 0m, 12000m, 300m, 5000m, false, path);
 
         var text = PdfText(path);
         Assert.Contains("12,000.00", text);
@@ -50,7 +53,8 @@ public class A4DocumentTests : IDisposable
         var path = Path.Combine(_folder, "sold.pdf");
         var items = new List<SoldProductDto> { new() { Name = "Coffee", Quantity = 4, Revenue = 20m, Cost = 12m } };
 
-        await Service(new()).ExportSoldProductsReportToPdfAsync(DateTime.Today.AddDays(-7), DateTime.Today, items, path);
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        await printing.A4.ExportSoldProductsReportToPdfAsync(DateTime.Today.AddDays(-7), DateTime.Today, items, path);
 
         var text = PdfText(path);
         Assert.Contains("Coffee", text);
@@ -66,17 +70,10 @@ public class A4DocumentTests : IDisposable
         listener.Stop();
         var invoice = new Invoice { InvoiceNumber = "INV-43" };
 
-        var error = await Assert.ThrowsAsync<InvalidOperationException>(() =>
-            Service(new() { [SettingsKeys.A4PrinterName] = $"127.0.0.1:{port}" }).PrintA4InvoiceAsync(invoice));
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.A4PrinterName] = $"127.0.0.1:{port}" });
+        var error = await Assert.ThrowsAsync<InvalidOperationException>(() => printing.A4.PrintA4InvoiceAsync(invoice));
 
         Assert.Equal("Printing.PrintFailedFormat", error.Message);
-    }
-
-    private static A4DocumentService Service(Dictionary<string, string> settings)
-    {
-        var memory = new PrintingTests.MemorySettings(settings);
-        var localizer = new PrintingTests.KeyLocalizer();
-        return new A4DocumentService(memory, new HardwarePrintingService(memory, localizer), localizer);
     }
 
     private static string PdfText(string path)

@@ -17,13 +17,15 @@ namespace JalneVik.Tests.Printing;
 /// The thermal jobs through HardwarePrintingService, with a TcpListener on 127.0.0.1 standing in
 /// for the network printer whose address the settings give.
 /// </summary>
+[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
 public class PrintingTests
 {
     [Fact]
     public async Task Receipt_arrives_as_escpos_raster_with_cut()
     {
         using var printer = new FakePrinter();
-        var service = Service(new() { [SettingsKeys.InvoicePrinterName] = printer.Address });
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.InvoicePrinterName] = printer.Address });
+        var service = printing.Hardware;
         var invoice = new Invoice
         {
             InvoiceNumber = "INV-1", SubTotal = 30m, Total = 30m, PaidAmount = 30m,
@@ -44,11 +46,12 @@ public class PrintingTests
     public async Task Cash_drawer_kick_goes_to_its_network_address()
     {
         using var drawer = new FakePrinter();
-        var service = Service(new()
+        await using var printing = await PrintingContainer.CreateAsync(new()
         {
             [SettingsKeys.CashDrawerConnectionType] = CashDrawerConnectionTypes.Network,
             [SettingsKeys.CashDrawerIpAddress] = drawer.Address
         });
+        var service = printing.Hardware;
 
         await service.OpenCashDrawerAsync();
 
@@ -59,7 +62,8 @@ public class PrintingTests
     public async Task Product_label_carries_code128_of_its_barcode()
     {
         using var printer = new FakePrinter();
-        var service = Service(new() { [SettingsKeys.LabelPrinterName] = printer.Address });
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.LabelPrinterName] = printer.Address });
+        var service = printing.Hardware;
         var product = new Product { Id = 7, Name = "Tea", RetailPrice = 12.5m, Barcodes = { new ProductBarcode { Barcode = "6111234567890", IsDefault = true } } };
 
         await service.PrintProductLabelAsync(product);
@@ -72,7 +76,8 @@ public class PrintingTests
     {
         using var printer = new FakePrinter();
 
-        Assert.True(await Service(new()).PrintStationTestAsync(printer.Address, 80, "Kitchen", null));
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        Assert.True(await printing.Hardware.PrintStationTestAsync(printer.Address, 80, "Kitchen", null));
         Assert.NotNull(FindRaster(await printer.JobAsync()).Bits);
     }
 
@@ -84,7 +89,8 @@ public class PrintingTests
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
 
-        Assert.False(await Service(new()).PrintStationTestAsync($"127.0.0.1:{port}", 80, "Kitchen", null));
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        Assert.False(await printing.Hardware.PrintStationTestAsync($"127.0.0.1:{port}", 80, "Kitchen", null));
     }
 
     [Fact]
@@ -94,7 +100,8 @@ public class PrintingTests
         var station = new Station { Id = 3, Name = "Grill", PrinterIp = printer.Address };
         var lines = new List<TicketLine> { new(1, "Burger", 2, "no onion", "DineIn", null) };
 
-        Assert.True(await Service(new()).PrintStationTicketAsync(station, StationTicketKind.New, lines, [], 12, "Sam", "5", null));
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        Assert.True(await printing.Hardware.PrintStationTicketAsync(station, StationTicketKind.New, lines, [], 12, "Sam", "5", null));
         Assert.Contains(FindRaster(await printer.JobAsync()).Bits, b => b != 0);
     }
 
@@ -104,7 +111,8 @@ public class PrintingTests
         using var printer = new FakePrinter();
         var receipt = new ServiceOrderReceiptDto { OrderNumber = 1042, CustomerName = "Ana", CustomerPhone = "555 0101" };
 
-        Assert.True(await Service(new() { [SettingsKeys.LabelPrinterName] = printer.Address }).PrintServiceOrderLabelAsync(receipt));
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.LabelPrinterName] = printer.Address });
+        Assert.True(await printing.Hardware.PrintServiceOrderLabelAsync(receipt));
 
         Assert.Equal("1042", Decode(FindRaster(await printer.JobAsync()), BarcodeFormat.QR_CODE));
     }
@@ -119,15 +127,13 @@ public class PrintingTests
             Lines = { new ServiceOrderReceiptLine { Name = "Screen repair", Quantity = 1, UnitPrice = 40m, Total = 40m } }
         };
 
-        await Service(new() { [SettingsKeys.InvoicePrinterName] = printer.Address }).PrintServiceOrderReceiptAsync(receipt);
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.InvoicePrinterName] = printer.Address });
+        await printing.Hardware.PrintServiceOrderReceiptAsync(receipt);
 
         var job = await printer.JobAsync();
         Assert.Contains(FindRaster(job).Bits, b => b != 0);
         Assert.Equal(new byte[] { 0x1D, 0x56, 0x42, 0x00 }, job[^4..]);
     }
-
-    private static HardwarePrintingService Service(Dictionary<string, string> settings) =>
-        new(new MemorySettings(settings), new KeyLocalizer());
 
     /// <summary>Reads the one code of the given format in a raster, or null.</summary>
     private static string? Decode(Raster raster, BarcodeFormat format)
@@ -190,30 +196,5 @@ public class PrintingTests
         }
 
         public void Dispose() => _listener.Stop();
-    }
-
-    internal sealed class MemorySettings(Dictionary<string, string> values) : ISettingsService
-    {
-        public Task<string?> GetSettingAsync(string key) => Task.FromResult(values.TryGetValue(key, out var v) ? v : null);
-
-        public Task<T?> GetSettingAsync<T>(string key, T? defaultValue = default) =>
-            Task.FromResult(values.TryGetValue(key, out var v) ? (T?)Convert.ChangeType(v, typeof(T)) : defaultValue);
-
-        public Task SetSettingAsync<T>(string key, T? value) { values[key] = value?.ToString() ?? ""; return Task.CompletedTask; }
-        public Task SetSettingAsync(string key, string? value) { values[key] = value ?? ""; return Task.CompletedTask; }
-        public Task<string> SaveLogoAsync(byte[] imageBytes, string extension) => Task.FromResult(string.Empty);
-    }
-
-    internal sealed class KeyLocalizer : ILocalizationService
-    {
-        public string CurrentLanguage => "en";
-        public string Get(string key) => key;
-        public string Get(string key, string languageCode) => key;
-        public void SetLanguage(string languageCode, bool force = false) { }
-        public event EventHandler? LanguageChanged { add { } remove { } }
-        public IReadOnlyList<LanguageModel> AvailableLanguages => [];
-        public string TranslateSystemNotes(string notes) => notes;
-        public string TranslateLogDetails(string details, string fromLang, string toLang) => details;
-        public void SetBusinessType(BusinessType type) { }
     }
 }

@@ -1,0 +1,43 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Desktop.Services;
+using JalneVik.Tests.Application;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace JalneVik.Tests.Printing;
+
+/// <summary>
+/// The printing services as the program's container builds them, on a fresh database whose
+/// settings an admin has set to the given values.
+/// </summary>
+internal sealed class PrintingContainer : IAsyncDisposable
+{
+    private readonly ServiceProvider _root;
+    private readonly AsyncServiceScope _scope;
+
+    private PrintingContainer(ServiceProvider root)
+    {
+        _root = root;
+        _scope = root.CreateAsyncScope();
+    }
+
+    public IHardwarePrintingService Hardware => _scope.ServiceProvider.GetRequiredService<IHardwarePrintingService>();
+    public IA4DocumentService A4 => _scope.ServiceProvider.GetRequiredService<IA4DocumentService>();
+
+    public static async Task<PrintingContainer> CreateAsync(Dictionary<string, string> settings)
+    {
+        var container = new PrintingContainer(await ApplicationContainer.CreateAsync());
+        var sp = container._scope.ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        foreach (var (key, value) in settings)
+            await sp.GetRequiredService<ISettingsService>().SetSettingAsync(key, value);
+        return container;
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        await _scope.DisposeAsync();
+        await _root.DisposeAsync();
+    }
+}
