@@ -3,6 +3,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
@@ -55,6 +56,24 @@ public class ReportsTests
             Assert.Contains("6.00", text);
         }
         File.Delete(path);
+    }
+
+    [Fact]
+    public async Task The_sales_report_screen_lists_the_sale_and_refuses_a_range_that_ends_before_it_starts()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+
+        var screen = scope.ServiceProvider.GetRequiredService<ReportsViewModel>();
+        await screen.LoadNextPageCommand.ExecutionTask!;
+        Assert.Equal(sale.InvoiceNumber, Assert.Single(screen.Sales).InvoiceNumber);
+        Assert.Equal(6m, screen.TotalRevenue);
+
+        screen.StartDate = DateTime.Today.AddDays(1);
+        await screen.ReloadCommand.ExecuteAsync(null);
+        Assert.Equal("Validation_EndDateAfterStartDate", screen.ErrorMessage);
+        Assert.Empty(screen.Sales);
     }
 
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
