@@ -104,6 +104,7 @@ public partial class App
             services.AddScoped<ISupplierDebtService, SupplierDebtService>();
             services.AddScoped<ICustomerService, CustomerService>();
             services.AddScoped<IDebtService, DebtService>();
+            services.AddScoped<IReportingService, ReportingService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -135,5 +136,6 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.Reports.ReportsViewModel>();
     }
 }
