@@ -5,6 +5,7 @@ using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Core.Constants;
+using JalneVik.Infrastructure.Ledger;
 
 namespace JalneVik.Application.Services;
 

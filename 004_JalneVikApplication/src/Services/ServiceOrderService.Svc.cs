@@ -418,15 +418,3 @@ public partial class ServiceOrderService : IServiceOrderService
         }
     }
 }
-
-/// <summary>Books a finished order's unpaid rest on the customer's balance.</summary>
-internal static class CustomerLedger
-{
-    public static async Task SettleAsync(JalneVikDbContext context, int customerId)
-    {
-        var customer = await context.Customers.FirstAsync(c => c.Id == customerId);
-        customer.TotalDebt += context.Invoices.Local
-            .Where(i => i.CustomerId == customerId && i.ServiceOrderId != null && !i.IsPaid)
-            .Sum(i => i.Total - i.PaidAmount);
-    }
-}

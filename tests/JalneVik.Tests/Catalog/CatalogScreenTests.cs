@@ -1,8 +1,14 @@
+using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Desktop;
+using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
+using JalneVik.Desktop.ViewModels.Charges;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
+using JalneVik.Desktop.ViewModels.QuickButtons;
 using JalneVik.Infrastructure;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
@@ -18,15 +24,17 @@ namespace JalneVik.Tests.Catalog;
 [Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
 public class CatalogScreenTests
 {
-    /// <summary>Until App.ConfigureServices registers the product service and the desktop services the
-    /// product form takes (dialogs, printing, error texts).</summary>
-    private const string Pending = "waits for the Application services in the container";
-
-    /// <summary>A fresh data folder and database, the container as at start, an admin signed in.</summary>
-    private static async Task<IServiceProvider> StartAsync()
+    /// <summary>A fresh data folder and database, the container as at start, an admin signed in.
+    /// The product form takes IDialogService, which is not in the build: withDialogs adds a double
+    /// (that container is not App.Services).</summary>
+    private static async Task<IServiceProvider> StartAsync(bool withDialogs = false)
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-catalog-").FullName);
-        var services = App.BuildServices();
+        var collection = new ServiceCollection();
+        App.ConfigureServices(collection);
+        collection.AddSingleton<IDialogService, AgreeingDialogs>();
+        collection.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
         var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         await using (var context = await factory.CreateDbContextAsync())
             await DatabaseUpgrade.MigrateAsync(context);
@@ -42,10 +50,10 @@ public class CatalogScreenTests
         Assert.True(form.IsCategoryDataLoaded);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
     {
-        var services = await StartAsync();
+        var services = await StartAsync(withDialogs: true);
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.Name = "Mineral water";
@@ -76,10 +84,115 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
-    [Fact(Skip = Pending)]
-    public async Task An_empty_product_name_is_refused_with_the_validator_message()
+    [Fact]
+    public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
+    {
+        var services = await StartAsync(withDialogs: true);
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
+        await products.AdjustStockAsync(tea.Id, 10m, "count", services.GetRequiredService<IAuthService>().CurrentUser!.Id);
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        await list.ArchiveCommand.ExecuteAsync(Assert.Single(list.Products));
+        Assert.Empty(list.Products);
+        list.ShowArchived = true;
+        for (var i = 0; i < 100 && (list.IsLoading || list.Products.Count == 0); i++) await Task.Delay(50);
+        await list.RestoreCommand.ExecuteAsync(Assert.Single(list.Products));
+
+        Assert.False((await products.GetByIdAsync(tea.Id))!.IsDeleted);
+        Assert.Equal(ProductDeletionMode.Archive, await products.GetDeletionModeAsync(tea.Id));
+
+        // A product nothing refers to is removed, with its barcode and unit.
+        var unused = await products.CreateAsync(new Product { Name = "Mint", RetailPrice = 3m, Barcodes = { new ProductBarcode { Barcode = "1002" } }, Units = { new ProductUnit { UnitName = "Box", ConversionFactor = 10m } } });
+        Assert.Equal(ProductDeletionMode.Permanent, await products.GetDeletionModeAsync(unused.Id));
+        Assert.True(await products.DeleteAsync(unused.Id));
+        Assert.Null(await products.GetByIdAsync(unused.Id));
+        Assert.False(await products.BarcodeExistsAsync("1002"));
+    }
+
+    [Fact]
+    public async Task A_quick_button_is_added_for_a_ticked_product()
     {
         var services = await StartAsync();
+        var tea = await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+        var screen = services.GetRequiredService<QuickButtonListViewModel>();
+        screen.IsBulkMode = true;
+        for (var i = 0; i < 100 && screen.Products.Count == 0; i++) await Task.Delay(50);
+
+        screen.Products.Single().IsSelected = true;
+        await screen.AddSelectedCommand.ExecuteAsync(null);
+
+        Assert.Equal(tea.Id, Assert.Single(screen.Buttons).ProductId);
+    }
+
+    [Fact]
+    public async Task A_percentage_charge_type_is_saved_and_read_back()
+    {
+        await StartAsync();
+        var screen = new ChargesViewModel();
+        screen.AddCommand.Execute(null);
+        var row = screen.Items.Single();
+        row.Name = "Service";
+        row.Mode = ChargeAmountMode.Percentage;
+        row.ValueText = "12,5";
+        await row.SaveCommand.ExecuteAsync(null);
+
+        // The screen reads its rows when it is made.
+        var reopened = new ChargesViewModel();
+        for (var i = 0; i < 100 && !reopened.HasItems; i++) await Task.Delay(50);
+        var stored = Assert.Single(reopened.Items);
+        Assert.Equal(("Service", ChargeAmountMode.Percentage, "12.5"), (stored.Name, stored.Mode, stored.ValueText));
+    }
+
+    [Fact]
+    public async Task A_retail_discount_set_from_the_list_lowers_the_sale_price_and_is_listed_as_active()
+    {
+        var services = await StartAsync(withDialogs: true);
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 50m });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        await list.OpenDiscountCommand.ExecuteAsync(Assert.Single(list.Products));
+        var retail = list.Discount!.Retail;
+        retail.StartCreateCommand.Execute(null);
+        retail.DiscountValue = 10m;
+        await retail.SaveCommand.ExecuteAsync(null);
+
+        Assert.Equal(45m, (await products.GetByIdAsync(tea.Id))!.EffectiveRetailPrice);
+
+        // The active promotions list shows it; hiding it from the customer display is stored.
+        list.OpenActivePromotionsCommand.Execute(null);
+        await list.ActivePromotions!.LoadPromotionsCommand.ExecutionTask!;
+        await list.ActivePromotions.ToggleDisplayCommand.ExecuteAsync(Assert.Single(list.ActivePromotions.DiscountedProducts));
+        Assert.True((await products.GetByIdAsync(tea.Id))!.Promotions.Single(p => p.IsActive).IsHiddenFromDisplay);
+    }
+
+    [Fact]
+    public async Task A_clothing_product_with_two_variants_is_found_by_size()
+    {
+        var services = (await StartAsync()).CreateScope().ServiceProvider;
+        var catalog = services.GetRequiredService<IClothingCatalogService>();
+        var group = await catalog.SaveSizeGroupAsync(new SizeGroup { Name = "Shirts", Sizes = { new ProductSize { Name = "M" }, new ProductSize { Name = "L" } } });
+        var red = await catalog.SaveColorAsync(new ProductColor { Name = "Red" });
+        var products = services.GetRequiredService<IProductService>();
+        var shirt = await products.CreateAsync(new Product { Name = "Shirt", RetailPrice = 20m, HasVariants = true });
+        await products.CreateAsync(new Product { Name = "Scarf", RetailPrice = 9m });
+        var sizes = group.Sizes.OrderBy(z => z.Name).ToList();
+        await services.GetRequiredService<IProductVariantService>().SaveVariantsAsync(shirt.Id, sizes
+            .Select(z => new ProductVariant { SizeId = z.Id, ColorId = red.Id, Quantity = 3 }).ToList());
+
+        var page = await products.QueryProductsAsync(new ProductListQuery { SizeIds = { sizes[0].Id }, ColorId = red.Id });
+
+        Assert.Equal("Shirt", Assert.Single(page.Items).Name);
+        Assert.Equal(2, (await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id)).Count);
+    }
+
+    [Fact]
+    public async Task An_empty_product_name_is_refused_with_the_validator_message()
+    {
+        var services = await StartAsync(withDialogs: true);
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.PurchasePrice = 1m;
@@ -113,17 +226,31 @@ public class CatalogScreenTests
     [Fact]
     public async Task A_brand_and_a_colour_are_added()
     {
-        await StartAsync();
-        var brands = App.Services.GetRequiredService<BrandsViewModel>();
+        var services = await StartAsync();
+        var brands = services.GetRequiredService<BrandsViewModel>();
         brands.AddCommand.Execute(null);
         brands.Form!.Name = "Northwind";
         await brands.SaveFormCommand.ExecuteAsync(null);
-        var colors = App.Services.GetRequiredService<ColorsViewModel>();
+        var colors = services.GetRequiredService<ColorsViewModel>();
         colors.AddCommand.Execute(null);
         colors.Form!.Name = "Sea blue";
         await colors.SaveFormCommand.ExecuteAsync(null);
 
         Assert.Contains(brands.Items, b => b.Name == "Northwind");
         Assert.Contains(colors.Items, c => c.Name == "Sea blue");
+    }
+
+    [Fact]
+    public async Task A_size_group_is_added_with_its_sizes()
+    {
+        var services = await StartAsync();
+        var sizes = services.GetRequiredService<SizesViewModel>();
+        sizes.AddCommand.Execute(null);
+        sizes.Form!.Name = "Shoes";
+        sizes.Form.NewSizesText = "40, 41";
+        await sizes.SaveFormCommand.ExecuteAsync(null);
+
+        var shoes = Assert.Single(await services.GetRequiredService<IClothingCatalogService>().GetSizeGroupsAsync(), g => g.Name == "Shoes");
+        Assert.Equal(new[] { "40", "41" }, shoes.Sizes.Select(z => z.Name).OrderBy(n => n));
     }
 }

@@ -228,13 +228,15 @@ public partial class ServiceOrdersViewModel : ViewModelBase
         var errors = App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService;
         // Saving passes the new customer to the editor and closes the form. Cancelling only closes
         // it.
+        var me = _auth?.CurrentUser;
         var form = new CustomerQuickAddViewModel(_customers, _dialogs, errors, name, c =>
         {
             editor.UseNewCustomer(c.Id, c.Name, c.Phone);
             CustomerForm = null;
-        }, () => CustomerForm = null);
-        var me = _auth?.CurrentUser;
-        form.ShowInitialDebt = me is not null && _auth!.HasPermission(me, JalneVik.Core.Constants.PermissionKeys.CustomerAddDebt);
+        }, () => CustomerForm = null)
+        {
+            ShowInitialDebt = me is not null && _auth!.HasPermission(me, JalneVik.Core.Constants.PermissionKeys.CustomerAddDebt)
+        };
         CustomerForm = form;
     }
 
