@@ -1,0 +1,56 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop;
+using JalneVik.Desktop.ViewModels.ServiceOrders;
+using JalneVik.Infrastructure;
+using JalneVik.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.ServiceOrders;
+
+/// <summary>The service orders and worker earnings screens through their view models as the container builds them.</summary>
+[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+public class ServiceOrderScreenTests
+{
+    [Fact]
+    public async Task An_order_taken_on_the_screen_with_a_deposit_is_finished_and_shows_in_the_worker_earnings()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-orders-").FullName);
+        var services = App.BuildServices();
+        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            await DatabaseUpgrade.MigrateAsync(context);
+        var auth = services.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("admin-pass", "Admin", isAdmin: true);
+        auth.SetCurrentUser(admin);
+        await services.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        await services.GetRequiredService<ICashDrawerService>().StartSessionAsync(0m, admin.Id);
+        var catalog = services.GetRequiredService<IServicesCatalogService>();
+        var worker = await catalog.SaveWorkerAsync(new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m });
+        await catalog.SaveServiceAsync(new ServiceItem { Name = "Screen repair", Price = 200m });
+
+        var screen = services.GetRequiredService<ServiceOrdersViewModel>();
+        await screen.LoadAsync();
+        await screen.NewOrderCommand.ExecuteAsync(null);
+        var editor = screen.Editor!;
+        editor.PickedService = editor.Services.Single();
+        await editor.ServiceAdding;
+        editor.WorkerId = worker!.Id;
+        editor.DepositText = "50";
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        var row = Assert.Single(screen.Items);
+        var order = (await services.GetRequiredService<IServiceOrderService>().GetOrderAsync(row.Id))!;
+        Assert.Equal(50m, order.Payments.Sum(p => p.Amount));
+        var closed = (await catalog.GetOrderStatusesAsync()).First(s => s.IsClosed);
+        await services.GetRequiredService<IServiceOrderService>().FinishOrderAsync(
+            new JalneVik.Application.DTOs.FinishOrderRequest { OrderId = order.Id, StatusId = closed.Id, PaidNow = 150m }, admin.Id, "Admin");
+
+        var earnings = services.GetRequiredService<WorkerEarningsViewModel>();
+        await earnings.LoadAsync();
+        Assert.Equal("Sami", Assert.Single(earnings.Items).Name);
+        Assert.Equal(20m, earnings.Items[0].Balance);
+    }
+}
