@@ -112,4 +112,26 @@ public class ServiceOrderTests
 
         await Assert.ThrowsAsync<ArgumentException>(() => s.Orders.SaveOrderAsync(new ServiceOrder(), s.Admin.Id, "Admin"));
     }
+
+    [Fact]
+    public async Task An_edit_made_on_an_older_copy_of_the_order_is_refused()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+        var stale = await s.Orders.GetOrderAsync(order.Id);
+        await s.Orders.SaveOrderAsync(order, s.Admin.Id, "Admin");
+
+        await Assert.ThrowsAsync<ArgumentException>(() => s.Orders.SaveOrderAsync(stale!, s.Admin.Id, "Admin"));
+    }
+
+    [Fact]
+    public async Task A_deposit_above_the_order_total_is_refused()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+
+        await Assert.ThrowsAsync<ArgumentException>(() => s.Orders.AddDepositAsync(order.Id, 250m, null, s.Admin.Id, "Admin"));
+    }
 }
