@@ -99,6 +99,7 @@ public partial class App
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
+            services.AddScoped<IBackupService, BackupService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.

@@ -62,7 +62,8 @@ public sealed partial class FirstRunViewModel : ViewModelBase
     {
         _services = services;
         _licensing = services.GetService<ILicensingService>();
-        BusinessTypes = Enum.GetValues<BusinessType>();
+        // None marks a backup of unknown type; it is no business to start.
+        BusinessTypes = Enum.GetValues<BusinessType>().Where(t => t != BusinessType.None).ToArray();
     }
 
     public IReadOnlyList<BusinessType> BusinessTypes { get; }

@@ -240,7 +240,7 @@ public class ExcelService : IExcelService
         }
 
         // The audit text always uses the English summary, counting created plus updated rows.
-        await _auditService.LogAsync(AuditActionType.CREATE, LocalizationKeys.Log.ImportProducts, LocalizationKeys.Audit.DataImported, 
+        await _auditService.LogAsync(AuditActionType.Create, LocalizationKeys.Log.ImportProducts, LocalizationKeys.Audit.DataImported, 
             string.Format(_localizer.Get(LocalizationKeys.Status.ImportSummary, "en"), created + updated, Path.GetFileName(filePath)));
 
         return new ExcelImportSummary(created, updated, skippedCount);
@@ -316,7 +316,7 @@ public class ExcelService : IExcelService
             }
 
             await Task.Run(() => MiniExcel.SaveAs(filePath, rows, printHeader: true));
-            await _auditService.LogAsync(AuditActionType.EXPORT, LocalizationKeys.Log.ExportProducts, LocalizationKeys.Audit.DataExported, 
+            await _auditService.LogAsync(AuditActionType.Export, LocalizationKeys.Log.ExportProducts, LocalizationKeys.Audit.DataExported, 
                 string.Format(_localizer.Get(LocalizationKeys.Status.ExportProducts, "en"), rows.Count, Path.GetFileName(filePath)));
         }
     }
@@ -364,7 +364,7 @@ public class ExcelService : IExcelService
         }
 
         await Task.Run(() => MiniExcel.SaveAs(filePath, rows, printHeader: true));
-        await _auditService.LogAsync(AuditActionType.EXPORT, LocalizationKeys.Log.ExportProducts, LocalizationKeys.Audit.DataExported, 
+        await _auditService.LogAsync(AuditActionType.Export, LocalizationKeys.Log.ExportProducts, LocalizationKeys.Audit.DataExported, 
             string.Format(_localizer.Get(LocalizationKeys.Status.ExportProducts, "en"), rows.Count, Path.GetFileName(filePath)));
     }
 
@@ -492,7 +492,7 @@ public class ExcelService : IExcelService
         }
 
         // Only created products are counted in the audit text.
-        await _auditService.LogAsync(AuditActionType.CREATE, LocalizationKeys.Log.ImportProducts, LocalizationKeys.Audit.DataImported, 
+        await _auditService.LogAsync(AuditActionType.Create, LocalizationKeys.Log.ImportProducts, LocalizationKeys.Audit.DataImported, 
             string.Format(_localizer.Get(LocalizationKeys.Status.ImportSummary, "en"), created, Path.GetFileName(filePath)));
 
         return created;

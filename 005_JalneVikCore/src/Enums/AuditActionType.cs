@@ -25,6 +25,7 @@ namespace JalneVik.Core.Enums
         /// </summary>
         [Display(Name = "Archive")] SoftDelete = 204, // Soft Delete
         [Display(Name = "Restore")] Restore = 205,
+        [Display(Name = "Export")] Export = 206,
 
         // Business Operations (Code 301-399)
         [Display(Name = "Void")] Void = 301, // إلغاء فاتورة

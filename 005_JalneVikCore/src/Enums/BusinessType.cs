@@ -8,5 +8,7 @@ public enum BusinessType
     Supermarket = 0,
     Restaurant = 1,
     Clothing = 2,
-    Services = 3
+    Services = 3,
+    /// <summary>A backup whose type marker is missing or unknown.</summary>
+    None = -1
 }
