@@ -1,4 +1,6 @@
+using System.IO.Compression;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Enums;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,5 +32,25 @@ public class BackupTests
 
         using var next = sp.CreateScope();
         Assert.Equal("Before", await next.ServiceProvider.GetRequiredService<ISettingsService>().GetSettingAsync("CompanyName"));
+    }
+
+    [Fact]
+    public async Task A_backup_of_another_business_type_is_not_restored()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        var backup = sp.CreateScope().ServiceProvider.GetRequiredService<IBackupService>();
+        var file = Path.Combine(folder, "shop.slbak");
+        Assert.True(await backup.BackupDatabaseAsync(file));
+        using (var zip = ZipFile.Open(file, ZipArchiveMode.Update))
+        {
+            zip.GetEntry("business_type.txt")!.Delete();
+            using var writer = new StreamWriter(zip.CreateEntry("business_type.txt").Open());
+            writer.Write(nameof(BusinessType.Restaurant));
+        }
+
+        Assert.Equal(BusinessType.Restaurant, await backup.GetBackupBusinessTypeAsync(file));
+        Assert.False(await backup.RestoreDatabaseAsync(file));
     }
 }
