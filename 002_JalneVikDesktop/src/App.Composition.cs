@@ -126,5 +126,7 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.Users.UsersViewModel>();
+        services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
     }
 }

@@ -4,7 +4,7 @@ using JalneVik.Application.Services;
 using Microsoft.Extensions.DependencyInjection;
 namespace JalneVik.Desktop.ViewModels.Settings
 {
-    public partial class GeneralSettingsViewModel : ObservableObject
+    public partial class GeneralSettingsViewModel : ViewModelBase
     {
         [ObservableProperty]
         private bool _isSaving;

@@ -1,0 +1,59 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
+using JalneVik.Desktop.ViewModels.Settings;
+using JalneVik.Desktop.ViewModels.Users;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Settings;
+
+[Collection(DataFolderCollection.Name)]
+public class SettingsScreenTests
+{
+    [Fact]
+    public async Task An_admin_creates_a_cashier_without_the_discount_permission_on_the_users_screen()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var users = sp.GetRequiredService<UsersViewModel>();
+        await users.LoadAsync();
+
+        users.SelectedUser = null;
+        users.PermissionGroups.Single(g => g.Permissions.Any(p => p.Key == PermissionKeys.PosAccess)).IsSelected = true;
+        users.PermissionGroups.SelectMany(g => g.Permissions).Single(p => p.Key == PermissionKeys.PosDiscount).IsSelected = false;
+        users.NewFullName = "Cashier";
+        users.NewPassword = "5678";
+        await users.CreateUserCommand.ExecuteAsync(null);
+
+        Assert.Null(users.ErrorMessage);
+        var cashier = await auth.LoginAsync(users.SelectedUser!.Id, "5678");
+        Assert.True(auth.HasPermission(cashier, PermissionKeys.PosAccess));
+        Assert.False(auth.HasPermission(cashier, PermissionKeys.PosDiscount));
+    }
+
+    [Fact]
+    public async Task A_business_profile_saved_on_the_settings_screen_is_read_back_by_a_new_screen()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+
+        var screen = sp.GetRequiredService<GeneralSettingsViewModel>();
+        await screen.LoadAsync();
+        screen.CompanyName = "Corner shop";
+        screen.CompanyNif = "NIF-42";
+        screen.IsWeightInKilograms = true;
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        var again = sp.GetRequiredService<GeneralSettingsViewModel>();
+        await again.LoadAsync();
+        Assert.Equal("Corner shop", again.CompanyName);
+        Assert.Equal("NIF-42", again.CompanyNif);
+        Assert.True(again.IsWeightInKilograms);
+    }
+}
