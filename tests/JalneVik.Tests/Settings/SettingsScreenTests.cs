@@ -56,4 +56,26 @@ public class SettingsScreenTests
         Assert.Equal("NIF-42", again.CompanyNif);
         Assert.True(again.IsWeightInKilograms);
     }
+
+    [Fact]
+    public async Task A_theme_preference_is_kept_for_the_user_and_a_bad_own_password_change_is_refused()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var screen = sp.CreateScope().ServiceProvider.GetRequiredService<UsersViewModel>();
+
+        screen.SelectedThemeMode = "dark";
+        await screen.SavePreferencesCommand.ExecuteAsync(null);
+        screen.CurrentPassword = "0000";
+        screen.OwnNewPassword = "4321";
+        await screen.ChangeOwnPasswordCommand.ExecuteAsync(null);
+
+        Assert.NotNull(screen.ErrorMessage);
+        Assert.NotNull(await auth.LoginAsync(admin.Id, "1234"));
+        var again = sp.CreateScope().ServiceProvider.GetRequiredService<UsersViewModel>();
+        await again.LoadPreferencesAsync();
+        Assert.Equal("dark", again.SelectedThemeMode);
+    }
 }

@@ -17,6 +17,7 @@ namespace JalneVik.Desktop.ViewModels.Users;
 public partial class UsersViewModel : ViewModelBase
 {
     private readonly IAuthService _auth;
+    private readonly IUserPreferencesService _preferences;
 
     public ObservableCollection<User> Users { get; } = new();
     public ObservableCollection<PermissionGroupViewModel> PermissionGroups { get; } = new();
@@ -45,9 +46,10 @@ public partial class UsersViewModel : ViewModelBase
     [ObservableProperty]
     private string? _statusMessage;
 
-    public UsersViewModel(IAuthService auth)
+    public UsersViewModel(IAuthService auth, IUserPreferencesService preferences)
     {
         _auth = auth;
+        _preferences = preferences;
         foreach (var group in PermissionKeys.Groups)
         {
             var groupVm = new PermissionGroupViewModel(group.Key);

@@ -13,6 +13,10 @@ public partial class UsersView : UserControl
     protected override async void OnDataContextChanged(EventArgs e)
     {
         base.OnDataContextChanged(e);
-        if (DataContext is ViewModels.Users.UsersViewModel vm) await vm.LoadAsync();
+        if (DataContext is ViewModels.Users.UsersViewModel vm)
+        {
+            await vm.LoadAsync();
+            await vm.LoadPreferencesAsync();
+        }
     }
 }
