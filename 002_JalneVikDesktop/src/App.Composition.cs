@@ -99,6 +99,11 @@ public partial class App
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
+            services.AddScoped<IProductService, ProductService>();
+            services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
+            services.AddScoped<ISupplierDebtService, SupplierDebtService>();
+            services.AddScoped<ICustomerService, CustomerService>();
+            services.AddScoped<IDebtService, DebtService>();
             services.AddScoped<IBackupService, BackupService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
@@ -109,6 +114,9 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        // ErrorTranslationService needs IDialogService, which has no implementation in the build
+        // (DialogService is blocked on hidden strings): it is not registered, and its callers that
+        // ask for it with GetService get none.
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -119,7 +127,9 @@ public partial class App
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Catalog.SizesViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
+        services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
