@@ -105,6 +105,7 @@ public partial class App
             services.AddScoped<ICustomerService, CustomerService>();
             services.AddScoped<IDebtService, DebtService>();
             services.AddScoped<IReportingService, ReportingService>();
+            services.AddScoped<IBackupService, BackupService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -137,5 +138,7 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
+        services.AddTransient<ViewModels.Users.UsersViewModel>();
+        services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
     }
 }
