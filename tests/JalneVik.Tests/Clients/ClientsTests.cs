@@ -66,6 +66,21 @@ public class ClientsTests : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task A_user_without_the_permission_is_refused_through_the_client()
+    {
+        var admin = await _host.SignedInTerminalAsync();
+        var clerk = await admin.GetRequiredService<IAuthService>().CreateUserAsync("Clerk-1234", "Clerk " + Guid.NewGuid().ToString("N")[..6]);
+        var till = _host.Terminal();
+        Assert.NotNull(await till.GetRequiredService<IAuthService>().LoginAsync(clerk.Id, "Clerk-1234"));
+
+        var refused = await Assert.ThrowsAsync<ServerBusinessException>(
+            () => till.GetRequiredService<ICategoryService>().CreateAsync(new() { Name = "Tea" }));
+
+        Assert.Equal(_host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Permission_Denied"),
+            refused.Message);
+    }
+
+    [Fact]
     public async Task Categories_and_brands_are_created_and_read_on_the_host()
     {
         var terminal = await _host.SignedInTerminalAsync();

@@ -4,7 +4,6 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Interfaces;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.Services.Http;
-using JalneVik.Application.Services;
 using JalneVik.Tests.Application;
 using JalneVik.Server;
 using JalneVik.Tests.Infrastructure;
@@ -29,15 +28,8 @@ public sealed class HostFixture : IAsyncLifetime
     public async Task InitializeAsync()
     {
         // The services as the program registers them (the Application tests' container), with
-        // the ones this host's routes reach.
+        // the notifier a Host registers.
         var services = await ApplicationContainer.CreateServicesAsync();
-        services.AddScoped<ICategoryService, CategoryService>();
-        services.AddScoped<IClothingCatalogService, ClothingCatalogService>();
-        services.AddScoped<IStationService, StationService>();
-        services.AddScoped<IFloorService, FloorService>();
-        services.AddScoped<IPosDiagnosticService, PosDiagnosticService>();
-        services.AddScoped<IUserPreferencesService, UserPreferencesService>();
-        services.AddScoped<ISettingsService, SettingsService>();
         services.AddSingleton<INetworkChangeNotifier, NetworkChangeNotifier>();
         HostServices = services.BuildServiceProvider();
 
