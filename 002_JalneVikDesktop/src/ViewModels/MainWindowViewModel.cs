@@ -152,6 +152,15 @@ public partial class MainWindowViewModel : ViewModelBase
     /// </summary>
     public async Task StartAsync()
     {
+        // A terminal (Client, PriceChecker) keeps no database of its own: its data is the host's,
+        // so it goes straight to the login against the host.
+        var network = _services.GetRequiredService<INetworkConfigService>().Load();
+        if (network.Role is MachineRole.Client or MachineRole.PriceChecker)
+        {
+            await ShowLoginAsync();
+            return;
+        }
+
         if (!DatabaseWorkspace.HasExplicitChoice)
         {
             ShowFirstRun(null);
@@ -168,7 +177,6 @@ public partial class MainWindowViewModel : ViewModelBase
             }
 
             // A Host serves the other PCs from here on, once its database is up to date.
-            var network = _services.GetRequiredService<INetworkConfigService>().Load();
             if (network.Role == MachineRole.Host)
             {
                 await JalneVik.Server.JalneVikServerHost.StartAsync(_services, NetworkConfigService.DefaultPort, network.ApiKey, network.ListenAddress);
@@ -213,8 +221,18 @@ public partial class MainWindowViewModel : ViewModelBase
 
     private async Task OnLoggedInAsync(User user)
     {
-        var settings = _services.GetRequiredService<ISettingsService>();
-        _loc.SetLanguage(await StartupLanguage.ForDatabaseAsync(settings, _loc.CurrentLanguage));
+        // A terminal has no settings client yet (SettingsServiceHttp is not in the build); it keeps
+        // its start language.
+        if (_services.GetService<ISettingsService>() is { } settings)
+            _loc.SetLanguage(await StartupLanguage.ForDatabaseAsync(settings, _loc.CurrentLanguage));
+
+        // A terminal hears the host's changes (settings, preferences, promotions) from here on.
+        var network = _services.GetRequiredService<INetworkConfigService>().Load();
+        if (network.Role is MachineRole.Client or MachineRole.PriceChecker)
+        {
+            var host = NetworkConfigService.HostBaseAddress(network.HostAddress);
+            await NetworkHubClientService.StartAsync(host.Host, host.Port, network.ApiKey);
+        }
 
         CurrentUserName = user.FullName;
         IsLoggedIn = true;

@@ -3,7 +3,10 @@ using CommunityToolkit.Mvvm.Messaging;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
+using JalneVik.Core.Constants;
+using JalneVik.Desktop;
 using JalneVik.Desktop.Messages;
+using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.Services.Http;
 using JalneVik.Server;
@@ -123,6 +126,39 @@ public class ClientsTests : IClassFixture<HostFixture>
 
         Assert.Equal(6, await preferences.GetPreferenceAsync("Pos_GridColumns", 0));
         Assert.Contains(await audit.GetAuditLogsAsync(), l => l.EntityName == "Terminal");
+    }
+
+    [Fact]
+    public async Task A_terminal_starts_without_a_database_and_its_user_logs_in_against_the_host()
+    {
+        await _host.SignedInTerminalAsync();
+        // The terminal's own data folder (the host's database stays where the host opened it).
+        var hostFolder = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-terminal-").FullName);
+        var config = new NetworkConfigService();
+        config.Save(new NetworkConfig { Role = MachineRole.Client, HostAddress = _host.HostAddress, ApiKey = HostFixture.ApiKey });
+        try
+        {
+            var shell = App.BuildServices().GetRequiredService<MainWindowViewModel>();
+
+            await shell.StartAsync();
+            var login = Assert.IsType<LoginViewModel>(shell.CurrentView);
+            login.SelectedUser = login.Users.First(u => u.IsAdmin);
+            login.Password = HostFixture.AdminPassword;
+            var loggedIn = new TaskCompletionSource();
+            shell.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(shell.IsLoggedIn)) loggedIn.TrySetResult(); };
+            await login.LoginCommand.ExecuteAsync(null);
+
+            Assert.Empty(login.ErrorMessage);
+            await loggedIn.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal("Admin", shell.CurrentUserName);
+            Assert.False(File.Exists(DatabaseWorkspace.DatabasePath));
+        }
+        finally
+        {
+            config.Save(new NetworkConfig());
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", hostFolder);
+        }
     }
 
     [Fact]
