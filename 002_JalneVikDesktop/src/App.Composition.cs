@@ -67,6 +67,8 @@ public partial class App
             // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
             // after login) is the terminal issue.
             services.AddServiceHttpClients(networkConfigService.Load());
+            // Barcode images are drawn on this PC; the host has no route for them.
+            services.AddScoped<IBarcodeService, BarcodeService>();
         }
         else
         {
