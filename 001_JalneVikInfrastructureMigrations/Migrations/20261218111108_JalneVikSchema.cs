@@ -1438,7 +1438,10 @@ namespace JalneVik.Infrastructure.Migrations
                     ReturnDate = table.Column<DateTime>(type: "TEXT", nullable: false),
                     Restocked = table.Column<bool>(type: "INTEGER", nullable: true),
                     ExchangeVariantId = table.Column<int>(type: "INTEGER", nullable: true),
-                    ExchangeAmount = table.Column<decimal>(type: "TEXT", nullable: false)
+                    ExchangeAmount = table.Column<decimal>(type: "TEXT", nullable: false),
+                    IsVoided = table.Column<bool>(type: "INTEGER", nullable: false),
+                    VoidedAt = table.Column<DateTime>(type: "TEXT", nullable: true),
+                    VoidedByUserId = table.Column<int>(type: "INTEGER", nullable: true)
                 },
                 constraints: table =>
                 {

@@ -849,6 +849,9 @@ namespace JalneVik.Infrastructure.Migrations
                     b.Property<int>("InvoiceItemId")
                         .HasColumnType("INTEGER");
 
+                    b.Property<bool>("IsVoided")
+                        .HasColumnType("INTEGER");
+
                     b.Property<decimal>("ProfitEffect")
                         .HasColumnType("TEXT");
 
@@ -865,6 +868,12 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasColumnType("TEXT");
 
                     b.Property<int>("UserId")
+                        .HasColumnType("INTEGER");
+
+                    b.Property<DateTime?>("VoidedAt")
+                        .HasColumnType("TEXT");
+
+                    b.Property<int?>("VoidedByUserId")
                         .HasColumnType("INTEGER");
 
                     b.HasKey("Id");

@@ -52,6 +52,11 @@ public interface IInvoiceService
         int newVariantId,
         decimal quantity,
         int? cashDrawerSessionId);
+    /// <summary>
+    /// Undoes one return or exchange (stock, drawer money, the invoice's returned amount).
+    /// </summary>
+    Task<UndoReturnResult> UndoReturnAsync(int invoiceReturnId, int? cashDrawerSessionId);
+    Task<InvoiceReturnsInfo> GetInvoiceReturnsAsync(int invoiceId);
 
     Task<IEnumerable<Invoice>> GetUnpaidByCustomerIdAsync(int customerId);
 }

@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
@@ -46,7 +47,7 @@ public partial class InvoiceService
             ?? throw new ArgumentException("Invoice item not found");
         var inv = await v.Invoices.FirstOrDefaultAsync(i => i.Id == orig.InvoiceId)
             ?? throw new ArgumentException("Invoice not found");
-        var returned = await v.InvoiceReturns.Where(r => r.InvoiceItemId == invoiceItemId)
+        var returned = await v.InvoiceReturns.Where(r => r.InvoiceItemId == invoiceItemId && !r.IsVoided)
             .SumAsync(r => (decimal?)r.Quantity) ?? 0;
         return (orig, inv, orig.Quantity - returned);
     }
@@ -151,6 +152,11 @@ public partial class InvoiceService
         ret.ExchangeAmount = price * quantity;
         variant.Quantity -= quantity;
         variant.Product.Quantity -= quantity;
+        // The replacement is paid into the drawer as the refund was paid out of it, so the drawer
+        // holds the difference.
+        var inv = await v.Invoices.FindAsync(returnResult.InvoiceId);
+        if (ret.ExchangeAmount > 0 && cashDrawerSessionId.HasValue && inv!.PaymentType == PaymentType.Cash)
+            v.CashDrawerTransactions.Add(DrawerEntry(cashDrawerSessionId.Value, ret.ExchangeAmount, ret.Reason, inv.Id, ret));
         await v.SaveChangesAsync();
 
         return new ExchangeItemResult
@@ -162,5 +168,136 @@ public partial class InvoiceService
             NewStockUnitFactor = 1,
             QuantityChange = quantity,
         };
+    }
+
+    // Money in (positive) or out (negative) of the drawer for a return's exchange or undo.
+    private CashDrawerTransaction DrawerEntry(int sessionId, decimal amount, string? reason, int invoiceId, InvoiceReturn ret) => new()
+    {
+        CashDrawerSessionId = sessionId,
+        Amount = amount,
+        Type = amount < 0 ? CashDrawerTransactionType.ManualOut : CashDrawerTransactionType.ManualIn,
+        Reason = reason,
+        UserId = (_authService.CurrentUser?.Id ?? ret.UserId).ToString(),
+        UserName = _authService.CurrentUser?.FullName ?? "Unknown",
+        InvoiceId = invoiceId,
+        InvoiceReturn = ret
+    };
+
+    /// <summary>
+    /// Undoes one return or exchange: the stock goes back as it was before the return, the return
+    /// is voided and the money moves back through the drawer.
+    /// </summary>
+    public async Task<UndoReturnResult> UndoReturnAsync(int invoiceReturnId, int? cashDrawerSessionId)
+    {
+        var currentUser = _authService.CurrentUser
+            ?? throw new UnauthorizedAccessException("User not logged in");
+        if (!_authService.HasPermission(currentUser, PermissionKeys.PosReturn))
+            throw new UnauthorizedAccessException("Permission denied: " + PermissionKeys.PosReturn);
+
+        await using var v = await _contextFactory.CreateDbContextAsync();
+        await using var transaction = await v.Database.BeginTransactionAsync();
+        var ret = await v.InvoiceReturns.FirstOrDefaultAsync(r => r.Id == invoiceReturnId)
+            ?? throw new ArgumentException("InvoiceReturn not found.");
+        var inv = await v.Invoices.FirstAsync(i => i.Id == ret.InvoiceId);
+        var item = await v.InvoiceItems.FirstAsync(i => i.Id == ret.InvoiceItemId);
+        if (ret.IsVoided)
+            throw new InvalidOperationException("This return has already been undone.");
+        if (inv.IsDeleted || inv.Status == InvoiceStatus.Cancelled)
+            throw new InvalidOperationException("Cannot modify a cancelled or deleted invoice.");
+
+        var isExchange = ret.ExchangeVariantId.HasValue;
+        var reference = inv.InvoiceNumber;
+        // An exchange gives the replacement back to stock; the returned item leaves stock again
+        // wherever the return had put it back.
+        if (isExchange)
+        {
+            var variant = await v.ProductVariants.Include(pv => pv.Product).FirstAsync(pv => pv.Id == ret.ExchangeVariantId);
+            variant.Quantity += ret.Quantity;
+            variant.Product.Quantity += ret.Quantity;
+        }
+        var product = item.ProductId.HasValue ? await v.Products.FindAsync(item.ProductId.Value) : null;
+        if (ret.Restocked == true && product != null)
+        {
+            var oldBalance = product.Quantity;
+            var quantityInBaseUnits = ret.Quantity * item.ConversionFactor;
+            product.Quantity -= quantityInBaseUnits;
+            v.StockMovements.Add(new StockMovement
+            {
+                ProductId = product.Id,
+                ProductVariantId = item.ProductVariantId,
+                Type = MovementType.Sale,
+                Quantity = -quantityInBaseUnits,
+                BalanceBefore = oldBalance,
+                BalanceAfter = product.Quantity,
+                Reason = $"Undo return #{ret.Id}",
+                UserId = currentUser.Id,
+                Reference = reference
+            });
+        }
+
+        ret.IsVoided = true;
+        ret.VoidedAt = DateTime.UtcNow;
+        ret.VoidedByUserId = currentUser.Id;
+        inv.ReturnedAmount -= ret.Amount;
+
+        // For an exchange the sign flips: with ExchangeAmount 120 and Amount 100 the result is
+        // -(120 - 100) = -20 (paid back out), while a plain return of 100 gives 100 (paid back in).
+        var moneyRefunded = isExchange ? -(ret.ExchangeAmount - ret.Amount) : ret.Amount;
+        if (moneyRefunded != 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash)
+            v.CashDrawerTransactions.Add(DrawerEntry(cashDrawerSessionId.Value, moneyRefunded,
+                $"Undo return #{ret.Id} {reference} {item.ProductName} x{ret.Quantity:G}", inv.Id, ret));
+
+        await v.SaveChangesAsync();
+        await transaction.CommitAsync();
+
+        // The audit entry comes after the commit, so a failure here does not undo the reversal.
+        await _auditService.LogExplicitAsync(currentUser.Id, currentUser.FullName, AuditActionType.InvoiceReturnUndone,
+            entityName: "Invoice", entityId: inv.Id.ToString(),
+            details: $"Reversed return from invoice {reference} for {item.ProductName} x{ret.Quantity:G}: {moneyRefunded:F2}");
+
+        return new UndoReturnResult(ret.Quantity, moneyRefunded);
+    }
+
+    /// <summary>
+    /// An invoice's returns as lines plus totals; voided returns are listed but count for nothing.
+    /// </summary>
+    public async Task<InvoiceReturnsInfo> GetInvoiceReturnsAsync(int invoiceId)
+    {
+        await using var v = await _contextFactory.CreateDbContextAsync();
+        var inv = await v.Invoices.AsNoTracking().Include(i => i.Items)
+            .FirstOrDefaultAsync(i => i.Id == invoiceId) ?? throw new ArgumentException("Invoice not found.");
+        var returns = await v.InvoiceReturns.AsNoTracking().Where(r => r.InvoiceId == invoiceId)
+            .OrderBy(r => r.ReturnDate).ThenBy(r => r.Id).ToListAsync();
+        var userIds = returns.Select(r => r.UserId).Concat(returns.Where(r => r.VoidedByUserId.HasValue).Select(r => r.VoidedByUserId!.Value)).Distinct().ToList();
+        var userNames = await v.Users.AsNoTracking().Where(u => userIds.Contains(u.Id)).ToDictionaryAsync(u => u.Id, u => u.FullName);
+        var variantIds = returns.Where(r => r.ExchangeVariantId.HasValue).Select(r => r.ExchangeVariantId!.Value).ToList();
+        var variants = await v.ProductVariants.AsNoTracking().Include(pv => pv.Product).Include(pv => pv.Size).Include(pv => pv.Color)
+            .Where(pv => variantIds.Contains(pv.Id)).ToDictionaryAsync(pv => pv.Id);
+        var items = inv.Items.ToDictionary(i => i.Id);
+        var canUndo = !inv.IsDeleted && inv.Status != InvoiceStatus.Cancelled;
+
+        var profit = inv.Items.Sum(i => i.Total - i.CostPrice * i.Quantity * i.ConversionFactor) + inv.ExtraChargeProfit
+            - returns.Where(r => !r.IsVoided).Sum(r => r.ProfitEffect);
+        var user = _authService.CurrentUser;
+        return new InvoiceReturnsInfo(
+            inv.Total,
+            inv.ReturnedAmount,
+            Math.Round(inv.Total - inv.ReturnedAmount, 2),
+            // Profit is reported as 0 unless the signed-in user may see profits.
+            user is not null && _authService.HasPermission(user, PermissionKeys.ReportsProfits) ? Math.Round(profit, 2) : 0,
+            returns.Select(r =>
+            {
+                var item = items.GetValueOrDefault(r.InvoiceItemId);
+                var exchanged = r.ExchangeVariantId.HasValue ? variants.GetValueOrDefault(r.ExchangeVariantId.Value) : null;
+                return new InvoiceReturnLine(
+                    r.Id, r.InvoiceItemId, item?.ProductName ?? "",
+                    VariantText.Join(item?.VariantSizeName, item?.VariantColorName),
+                    r.ReturnDate, r.Quantity, r.Amount,
+                    r.Restocked == false, r.ExchangeVariantId.HasValue,
+                    exchanged == null ? null : $"{exchanged.Product.Name} {exchanged.DisplayName}".Trim(),
+                    userNames.GetValueOrDefault(r.UserId), r.IsVoided, r.VoidedAt,
+                    r.VoidedByUserId.HasValue ? userNames.GetValueOrDefault(r.VoidedByUserId.Value) : null,
+                    canUndo && !r.IsVoided);
+            }).ToList());
     }
 }

@@ -22,6 +22,10 @@ public class InvoiceReturn
     public int? ExchangeVariantId { get; set; }
     /// <summary>Value of the replacement given in an exchange.</summary>
     public decimal ExchangeAmount { get; set; }
+    /// <summary>Set when the return was undone; a voided return no longer counts.</summary>
+    public bool IsVoided { get; set; }
+    public DateTime? VoidedAt { get; set; }
+    public int? VoidedByUserId { get; set; }
 
     // Navigation
     public Invoice Invoice { get; set; } = null!;

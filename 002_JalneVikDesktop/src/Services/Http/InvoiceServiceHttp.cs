@@ -147,4 +147,17 @@ public class InvoiceServiceHttp(HttpClient http) : IInvoiceService
         await response.EnsureSuccess();
         return await response.Content.ReadFromJsonAsync<ExchangeItemResult>(ServerApiClient.JsonOptions);
     }
+
+    public async Task<UndoReturnResult> UndoReturnAsync(int invoiceReturnId, int? cashDrawerSessionId)
+    {
+        var response = await http.PostAsJsonAsync($"api/invoices/returns/{invoiceReturnId}/undo", new
+        {
+            CashDrawerSessionId = cashDrawerSessionId
+        }, ServerApiClient.JsonOptions);
+        await response.EnsureSuccess();
+        return await response.Content.ReadFromJsonAsync<UndoReturnResult>(ServerApiClient.JsonOptions);
+    }
+
+    public async Task<InvoiceReturnsInfo> GetInvoiceReturnsAsync(int invoiceId)
+        => await http.GetFromJsonAsync<InvoiceReturnsInfo>($"api/invoices/{invoiceId}/returns", ServerApiClient.JsonOptions);
 }

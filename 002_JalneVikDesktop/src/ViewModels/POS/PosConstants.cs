@@ -105,6 +105,18 @@ namespace JalneVik.Desktop.Services
 
 namespace JalneVik.Desktop.ViewModels.POS
 {
+    /// <summary>Text keys of the station tickets (PosViewModel.19); each is its own name until translations ship.</summary>
+    internal static class PosStrings
+    {
+        public const string StationsUnavailableTitle = "Pos.StationsUnavailableTitle";
+        public const string StationsUnavailable = "Pos.StationsUnavailable";
+        public const string StationTicketTitle = "Pos.StationTicketTitle";
+        public const string StationTicketNothingNew = "Pos.StationTicketNothingNew";
+        public const string StationTicketSentFormat = "Pos.StationTicketSentFormat";
+        public const string StationTicketFailedFormat = "Pos.StationTicketFailedFormat";
+        public const string StationMovedFrom = "Pos.StationMovedFrom";
+    }
+
     /// <summary>Text keys of the table and parked-sale prompts (the key is the text until translations ship).</summary>
     internal static class Str
     {

@@ -161,7 +161,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             try
             {
-                var (_, _, _, ticketPlans) = await BuildPendingStationPlansAsync(false);
+                var (_, _, _, ticketPlans) = await LoadStationPlansAsync(false);
                 // With no pending ticket plans and no pending cancellations there is nothing to
                 // ask about.
                 if (ticketPlans.Count == 0 && GetPendingCancellationSummary() == null)
