@@ -99,6 +99,7 @@ public partial class App
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
+            services.AddScoped<IProductService, ProductService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -108,6 +109,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -118,7 +120,9 @@ public partial class App
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Catalog.SizesViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
+        services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
