@@ -136,6 +136,7 @@ public partial class App
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+        services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();

@@ -20,9 +20,6 @@ namespace JalneVik.Tests.POS;
 [Collection(DataFolderCollection.Name)]
 public class PosSaleTests
 {
-    /// <summary>Until App.ConfigureServices registers the Application services (AddApplication).</summary>
-    private const string Pending = "waits for the Application services in the container";
-
     /// <summary>Takes the dialogs' place: records toasts, confirms every question, picks no file.</summary>
     private sealed class RecordingDialogs : IDialogService
     {
@@ -55,6 +52,7 @@ public class PosSaleTests
         var collection = new ServiceCollection();
         App.ConfigureServices(collection);
         collection.AddSingleton<IDialogService>(dialogs);
+        collection.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
         var services = collection.BuildServiceProvider();
 
         await using (var db = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
@@ -68,6 +66,7 @@ public class PosSaleTests
         await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
         await products.CreateAsync(new Product { Name = "Sugar", RetailPrice = 3m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1002", IsDefault = true } } });
 
+        await services.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
         var shift = await services.GetRequiredService<ICashDrawerService>().StartSessionAsync(100m, cashier.Id);
 
         var pos = services.GetRequiredService<PosViewModel>();
@@ -81,7 +80,7 @@ public class PosSaleTests
         await pos.HandleBarcodeInputCommand.ExecuteAsync(null);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_cash_sale_found_by_barcode_and_by_name_is_saved_moves_stock_and_the_drawer()
     {
         var shop = await OpenShopAsync();
@@ -107,7 +106,7 @@ public class PosSaleTests
         Assert.Equal(113m, summary!.ExpectedBalance);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_sale_on_account_raises_the_customers_debt()
     {
         var shop = await OpenShopAsync();
@@ -121,7 +120,7 @@ public class PosSaleTests
         Assert.Equal(5m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task A_parked_sale_is_listed_and_resumed()
     {
         var shop = await OpenShopAsync();
@@ -137,7 +136,7 @@ public class PosSaleTests
         Assert.Empty(pos.SuspendedInvoiceSummaries);
     }
 
-    [Fact(Skip = Pending)]
+    [Fact]
     public async Task An_empty_cart_is_refused_with_the_codes_message()
     {
         var shop = await OpenShopAsync();
