@@ -100,6 +100,8 @@ public partial class App
             services.AddScoped<IExpenseService, ExpenseService>();
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
+            services.AddScoped<IServiceOrderService, ServiceOrderService>();
+            services.AddScoped<IServicesCatalogService, ServicesCatalogService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddScoped<IProductService, ProductService>();
             services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
@@ -140,6 +142,14 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.AssetTypesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.OrderStatusesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.WorkersViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.WorkerEarningsViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceReportViewModel>();
+        services.AddTransient<ViewModels.Tables.TablesViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceOrdersViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
