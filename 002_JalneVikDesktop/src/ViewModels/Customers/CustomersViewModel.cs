@@ -79,9 +79,11 @@ public partial class CustomersViewModel : ViewModelBase
     private void OpenQuickAdd()
     {
         var user = _authService.CurrentUser;
-        CustomerForm = new CustomerQuickAddViewModel(_customerService,
-            App.Services?.GetService(typeof(IDialogService)) as IDialogService,
-            App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService,
+        // The error translation service is built on the dialog service, so it is asked for only
+        // when a dialog service is there.
+        var dialogs = App.Services?.GetService(typeof(IDialogService)) as IDialogService;
+        CustomerForm = new CustomerQuickAddViewModel(_customerService, dialogs,
+            dialogs is null ? null : App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService,
             SearchText, saved => { CustomerForm = null; _ = ReloadAsync(); }, () => CustomerForm = null)
         {
             ShowInitialDebt = user != null && _authService.HasPermission(user, Core.Constants.PermissionKeys.CustomerAddDebt)
