@@ -92,6 +92,25 @@ public class CustomerDebtTests
     }
 
     [Fact]
+    public async Task The_statement_lists_the_account_oldest_first_without_voided_lines_and_sums_to_the_balance()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Emre" });
+        var sale = await SellOnAccountAsync(sp, admin.Id, customer.Id, 80m, DateTime.Now.AddDays(-1));
+        var debts = sp.GetRequiredService<IDebtService>();
+        await debts.RecordPaymentAsync(customer.Id, 30m, "", admin.Id);
+        await debts.AddManualDebtAsync(customer.Id, 10m, "tab", admin.Id);
+        await debts.VoidManualDebtAsync(Assert.Single(await debts.GetManualDebtsAsync(customer.Id)).Id, "mistake", admin.Id);
+
+        var statement = await debts.GetDebtStatementLedgerAsync(customer.Id);
+
+        Assert.Equal([80m, -30m], statement.Select(l => l.Amount));
+        Assert.Equal(sale.InvoiceNumber, statement[0].Reference);
+        Assert.Equal(await debts.GetCurrentBalanceAsync(customer.Id), statement.Sum(l => l.Amount));
+    }
+
+    [Fact]
     public async Task Credit_is_paid_out_from_the_open_shift_and_no_more_than_the_credit()
     {
         await using var root = await ApplicationContainer.CreateAsync();

@@ -42,6 +42,7 @@ public class CustomerScreenTests
         await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
         var details = list.DetailsViewModel!;
         Assert.Equal(150m, details.Customer.TotalDebt);
+        Assert.Equal("0 / 0", details.LoyaltyStatus); // no loyalty programme set up
 
         await details.OpenPaymentDialogCommand.ExecuteAsync(null);
         var payment = details.PaymentViewModel!;
