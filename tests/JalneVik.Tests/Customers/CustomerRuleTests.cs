@@ -37,6 +37,25 @@ public class CustomerRuleTests
     }
 
     [Fact]
+    public async Task Search_finds_a_customer_by_part_of_the_phone_and_the_debt_filter_keeps_those_who_owe()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var customers = sp.GetRequiredService<ICustomerService>();
+        var owes = await customers.CreateAsync(new Customer { Name = "Hana", Phone = "0612345678" });
+        await customers.CreateAsync(new Customer { Name = "Ivo", Phone = "0798765432" });
+        await sp.GetRequiredService<IDebtService>().AddManualDebtAsync(owes.Id, 5m, "tab", admin.Id);
+
+        Assert.Equal(["Hana"], (await customers.SearchAsync("2345")).Select(c => c.Name));
+        var (items, total) = await customers.GetPagedCustomersAsync(null, null, JalneVik.Core.Localization.Loc.Debt_WithDebt, null, 1, 10);
+        Assert.Equal(1, total);
+        Assert.Equal("Hana", Assert.Single(items).Name);
+    }
+
+    [Fact]
     public async Task A_customer_who_owes_is_not_deleted_and_a_voided_payment_puts_the_debt_back()
     {
         await using var root = await ApplicationContainer.CreateAsync();
