@@ -104,6 +104,7 @@ public partial class App
             services.AddScoped<ISupplierDebtService, SupplierDebtService>();
             services.AddScoped<ICustomerService, CustomerService>();
             services.AddScoped<IDebtService, DebtService>();
+            services.AddScoped<IReportingService, ReportingService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -113,7 +114,9 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
-        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        // ErrorTranslationService needs IDialogService, which has no implementation in the build
+        // (DialogService is blocked on hidden strings): it is not registered, and its callers that
+        // ask for it with GetService get none.
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -124,6 +127,7 @@ public partial class App
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();
         services.AddTransient<ViewModels.Catalog.ColorsViewModel>();
+        services.AddTransient<ViewModels.Catalog.SizesViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
         services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
@@ -132,5 +136,6 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.Reports.ReportsViewModel>();
     }
 }

@@ -33,6 +33,7 @@ public class CatalogScreenTests
         var collection = new ServiceCollection();
         App.ConfigureServices(collection);
         collection.AddSingleton<IDialogService, AgreeingDialogs>();
+        collection.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
         var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
         var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         await using (var context = await factory.CreateDbContextAsync())
@@ -84,7 +85,7 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_product_with_stock_history_is_archived_and_restored_from_the_list()
+    public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
     {
         var services = await StartAsync(withDialogs: true);
         var products = services.GetRequiredService<IProductService>();
@@ -101,6 +102,13 @@ public class CatalogScreenTests
 
         Assert.False((await products.GetByIdAsync(tea.Id))!.IsDeleted);
         Assert.Equal(ProductDeletionMode.Archive, await products.GetDeletionModeAsync(tea.Id));
+
+        // A product nothing refers to is removed, with its barcode and unit.
+        var unused = await products.CreateAsync(new Product { Name = "Mint", RetailPrice = 3m, Barcodes = { new ProductBarcode { Barcode = "1002" } }, Units = { new ProductUnit { UnitName = "Box", ConversionFactor = 10m } } });
+        Assert.Equal(ProductDeletionMode.Permanent, await products.GetDeletionModeAsync(unused.Id));
+        Assert.True(await products.DeleteAsync(unused.Id));
+        Assert.Null(await products.GetByIdAsync(unused.Id));
+        Assert.False(await products.BarcodeExistsAsync("1002"));
     }
 
     [Fact]
@@ -230,5 +238,19 @@ public class CatalogScreenTests
 
         Assert.Contains(brands.Items, b => b.Name == "Northwind");
         Assert.Contains(colors.Items, c => c.Name == "Sea blue");
+    }
+
+    [Fact]
+    public async Task A_size_group_is_added_with_its_sizes()
+    {
+        var services = await StartAsync();
+        var sizes = services.GetRequiredService<SizesViewModel>();
+        sizes.AddCommand.Execute(null);
+        sizes.Form!.Name = "Shoes";
+        sizes.Form.NewSizesText = "40, 41";
+        await sizes.SaveFormCommand.ExecuteAsync(null);
+
+        var shoes = Assert.Single(await services.GetRequiredService<IClothingCatalogService>().GetSizeGroupsAsync(), g => g.Name == "Shoes");
+        Assert.Equal(new[] { "40", "41" }, shoes.Sizes.Select(z => z.Name).OrderBy(n => n));
     }
 }
