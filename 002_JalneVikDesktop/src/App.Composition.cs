@@ -67,6 +67,8 @@ public partial class App
             // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
             // after login) is the terminal issue.
             services.AddServiceHttpClients(networkConfigService.Load());
+            // Barcode images are drawn on this PC; the host has no route for them.
+            services.AddScoped<IBarcodeService, BarcodeService>();
         }
         else
         {
@@ -107,6 +109,7 @@ public partial class App
             services.AddScoped<ICustomerService, CustomerService>();
             services.AddScoped<IDebtService, DebtService>();
             services.AddScoped<IReportingService, ReportingService>();
+            services.AddScoped<IBackupService, BackupService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -137,6 +140,7 @@ public partial class App
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+        services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.AssetTypesViewModel>();
@@ -147,5 +151,7 @@ public partial class App
         services.AddTransient<ViewModels.Tables.TablesViewModel>();
         services.AddTransient<ViewModels.ServiceOrders.ServiceOrdersViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
+        services.AddTransient<ViewModels.Users.UsersViewModel>();
+        services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
     }
 }
