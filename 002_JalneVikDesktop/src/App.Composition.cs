@@ -131,6 +131,7 @@ public partial class App
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+        services.AddTransient<ViewModels.Suppliers.SuppliersViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
     }
 }

@@ -1,0 +1,107 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.ViewModels.Products;
+using JalneVik.Desktop.ViewModels.PurchaseOrders;
+using JalneVik.Desktop.ViewModels.Suppliers;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.PurchaseOrders;
+
+/// <summary>
+/// The purchase order and supplier screens as the container builds them, with an admin logged in
+/// and an open drawer shift of 500.
+/// </summary>
+[Collection(DataFolderCollection.Name)]
+public class PurchaseOrderScreenTests
+{
+    private static async Task<(ServiceProvider Services, IServiceProvider Scope, User Admin)> OpenAsync()
+    {
+        var sp = await ApplicationContainer.CreateAsync();
+        var scope = sp.CreateScope().ServiceProvider;
+        var auth = scope.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await scope.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        await scope.GetRequiredService<ICashDrawerService>().StartSessionAsync(500m, admin.Id);
+        return (sp, scope, admin);
+    }
+
+    [Fact]
+    public async Task A_supplier_added_from_the_form_gets_a_manual_debt_and_pays_part_of_it()
+    {
+        var (sp, scope, _) = await OpenAsync();
+        await using var _ = sp;
+        var vm = scope.GetRequiredService<SuppliersViewModel>();
+        await vm.InitializeAsync();
+
+        vm.NewSupplierCommand.Execute(null);
+        vm.EditingSupplier!.Name = "Mill";
+        vm.EditingSupplier.Phone = "0555 123 456";
+        await vm.SaveSupplierCommand.ExecuteAsync(null);
+        Assert.Null(vm.ErrorMessage);
+        Assert.Equal("Mill", vm.SelectedSupplier!.Name);
+
+        vm.OpenManualDebtCommand.Execute(null);
+        vm.ManualDebtDialog!.Amount = 200m;
+        vm.ManualDebtDialog.Reason = "Old invoice";
+        vm.ManualDebtDialog.ConfirmCommand.Execute(null);
+        await vm.ConfirmManualDebtCommand.ExecutionTask!;
+        Assert.Equal(200m, vm.Balance);
+
+        await vm.OpenPaymentCommand.ExecuteAsync(null);
+        vm.PaymentDialog!.Amount = 50m;
+        vm.PaymentDialog.ConfirmCommand.Execute(null);
+        await vm.ConfirmPaymentCommand.ExecutionTask!;
+
+        Assert.Null(vm.ErrorMessage);
+        Assert.Null(vm.PaymentDialog);
+        Assert.Equal(150m, vm.Balance);
+        Assert.Equal(150m, Assert.Single(vm.Suppliers).TotalDebt);
+        Assert.Equal(2, vm.Ledger.Count);
+    }
+
+    [Fact]
+    public async Task An_order_made_on_the_screen_is_received_with_a_transport_expense_and_a_part_payment()
+    {
+        var (sp, scope, _) = await OpenAsync();
+        await using var _ = sp;
+        var factory = scope.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var product = new Product { Name = "Flour", Quantity = 5 };
+        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        var supplier = await scope.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = "Mill", Phone = "0555 123 456" });
+        var vm = scope.GetRequiredService<PurchaseOrdersViewModel>();
+        await vm.InitializeAsync();
+
+        await vm.NewOrderCommand.ExecuteAsync(null);
+        var create = vm.CreateOrderViewModel;
+        create.SelectedSupplier = create.Suppliers.Single(s => s.Id == supplier.Id);
+        create.PickSearchResultCommand.Execute(new ProductListItemViewModel(product));
+        create.Items[0].Quantity = 10;
+        create.Items[0].UnitCost = 8;
+        await create.SaveOrderCommand.ExecuteAsync(null);
+        var order = Assert.Single(vm.Orders);
+        Assert.Equal(80m, order.Total);
+
+        await vm.OpenReceiveCommand.ExecuteAsync(order);
+        vm.ExpenseDescription = "Transport";
+        vm.ExpenseAmount = 20m;
+        vm.AddReceiveExpenseCommand.Execute(null);
+        vm.ReceiveDialog!.IsFullPayment = false;
+        vm.ReceiveDialog.PaymentAmount = 30m;
+        vm.ReceiveDialog.IsPayFromDrawer = true;
+        await vm.ReceiveDialog.ConfirmCommand.ExecuteAsync(null);
+
+        Assert.Null(vm.ErrorMessage);
+        Assert.False(vm.IsReceiveDialogOpen);
+        Assert.Equal(PurchaseOrderStatus.Received, Assert.Single(vm.Orders).Status);
+        await using var check = await factory.CreateDbContextAsync();
+        Assert.Equal(15m, (await check.Products.FindAsync(product.Id))!.Quantity);
+        Assert.Equal(50m, await scope.GetRequiredService<ISupplierDebtService>().GetCurrentBalanceAsync(supplier.Id));
+    }
+}
