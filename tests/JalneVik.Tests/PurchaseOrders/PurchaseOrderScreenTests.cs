@@ -89,9 +89,11 @@ public class PurchaseOrderScreenTests
         Assert.Equal(80m, order.Total);
 
         await vm.OpenReceiveCommand.ExecuteAsync(order);
-        vm.ExpenseDescription = "Transport";
-        vm.ExpenseAmount = 20m;
-        vm.AddReceiveExpenseCommand.Execute(null);
+        var expenses = vm.ExpenseDialog!;
+        expenses.SelectedExpenseType = expenses.ExpenseTypes[0];
+        expenses.NewAmount = 20m;
+        expenses.AddExpenseCommand.Execute(null);
+        Assert.True(Assert.Single(vm.ReceiveExpenses).AffectsCashDrawer);
         vm.ReceiveDialog!.IsFullPayment = false;
         vm.ReceiveDialog.PaymentAmount = 30m;
         vm.ReceiveDialog.IsPayFromDrawer = true;

@@ -43,14 +43,9 @@ public partial class PurchaseOrdersViewModel : ViewModelBase
     [ObservableProperty]
     private bool _isReceiveDialogOpen;
 
+    /// <summary>The expense dialog of the order being received; it fills ReceiveExpenses.</summary>
     [ObservableProperty]
-    private string _expenseDescription = string.Empty;
-
-    [ObservableProperty]
-    private decimal _expenseAmount;
-
-    [ObservableProperty]
-    private bool _expenseIsCash = true;
+    private PurchaseOrderExpenseDialogViewModel? _expenseDialog;
 
     [ObservableProperty]
     private string _voidReason = string.Empty;
@@ -123,22 +118,8 @@ public partial class PurchaseOrdersViewModel : ViewModelBase
         ReceiveDialog = new ReceivePurchaseOrderDialogViewModel(order.Total, order.Total, true, session != null);
         ReceiveDialog.RequestClose = () => IsReceiveDialogOpen = false;
         ReceiveDialog.OnConfirmPayment = () => ReceiveAsync(order, session?.Id);
+        ExpenseDialog = new PurchaseOrderExpenseDialogViewModel(ReceiveExpenses, isDrawerEnabled: ReceiveDialog.IsDrawerEnabled);
         IsReceiveDialogOpen = true;
-    }
-
-    [RelayCommand]
-    private void AddReceiveExpense()
-    {
-        if (ExpenseAmount <= 0 || string.IsNullOrWhiteSpace(ExpenseDescription)) return;
-        ReceiveExpenses.Add(new PurchaseOrderExpense
-        {
-            Description = ExpenseDescription.Trim(),
-            Amount = ExpenseAmount,
-            IsCashPayment = ExpenseIsCash,
-            AffectsCashDrawer = ExpenseIsCash && (ReceiveDialog?.IsDrawerEnabled ?? false)
-        });
-        ExpenseDescription = string.Empty;
-        ExpenseAmount = 0;
     }
 
     private async Task ReceiveAsync(PurchaseOrder order, int? sessionId)

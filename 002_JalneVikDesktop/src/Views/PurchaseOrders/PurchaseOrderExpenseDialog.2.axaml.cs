@@ -22,7 +22,7 @@ public partial class PurchaseOrderExpenseDialog : UserControl
                     // Posted at Input priority so focus moves after the combo finishes its
                     // selection handling. Clearing the selection leaves focus where it is.
                     Dispatcher.UIThread.Post(
-                        () => AutoFocus.Request(amountBox, delayMs: 0),
+                        () => AutoFocus.Request(amountBox, 0),
                         DispatcherPriority.Input);
                 }
             };
