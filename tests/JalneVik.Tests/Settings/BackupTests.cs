@@ -1,0 +1,56 @@
+using System.IO.Compression;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Enums;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Settings;
+
+[Collection(DataFolderCollection.Name)]
+public class BackupTests
+{
+    [Fact]
+    public async Task A_backup_restored_over_changed_data_brings_the_old_data_back()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        using var scope = sp.CreateScope();
+        var settings = scope.ServiceProvider.GetRequiredService<ISettingsService>();
+        var backup = scope.ServiceProvider.GetRequiredService<IBackupService>();
+        var file = Path.Combine(folder, "shop.slbak");
+
+        await settings.SetSettingAsync("CompanyName", "Before");
+        Assert.True(await backup.BackupDatabaseAsync(file));
+        await settings.SetSettingAsync("CompanyName", "After");
+        Assert.True(await backup.RestoreDatabaseAsync(file));
+
+        using var next = sp.CreateScope();
+        Assert.Equal("Before", await next.ServiceProvider.GetRequiredService<ISettingsService>().GetSettingAsync("CompanyName"));
+    }
+
+    [Fact]
+    public async Task A_backup_of_another_business_type_is_not_restored()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        var backup = sp.CreateScope().ServiceProvider.GetRequiredService<IBackupService>();
+        var file = Path.Combine(folder, "shop.slbak");
+        Assert.True(await backup.BackupDatabaseAsync(file));
+        using (var zip = ZipFile.Open(file, ZipArchiveMode.Update))
+        {
+            zip.GetEntry("business_type.txt")!.Delete();
+            using var writer = new StreamWriter(zip.CreateEntry("business_type.txt").Open());
+            writer.Write(nameof(BusinessType.Restaurant));
+        }
+
+        Assert.Equal(BusinessType.Restaurant, await backup.GetBackupBusinessTypeAsync(file));
+        Assert.False(await backup.RestoreDatabaseAsync(file));
+    }
+}
