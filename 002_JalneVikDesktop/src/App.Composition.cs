@@ -140,6 +140,7 @@ public partial class App
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+        services.AddTransient<ViewModels.Suppliers.SuppliersViewModel>();
         services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();
