@@ -109,6 +109,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -127,5 +128,6 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
+        services.AddTransient<ViewModels.Analytics.AnalyticsViewModel>();
     }
 }

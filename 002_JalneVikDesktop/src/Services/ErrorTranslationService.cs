@@ -1,5 +1,6 @@
 using Avalonia.Threading;
 using JalneVik.Application.Services;
+using JalneVik.Core.Exceptions;
 using JalneVik.Desktop.Services.Http;
 using System.Net.Http;
 using System.Net.Sockets;

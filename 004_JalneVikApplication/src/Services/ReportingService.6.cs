@@ -95,6 +95,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
         report.Ageing = Enumerable.Range(0, 4)
             .Select(bucket => new DebtAgeBucketDto
             {
+                Bucket = bucket,
                 Amount = customerDebts
                     .Where(d => GetAgeBucket(DaysOverdue(d.Date)) == bucket)
                     .Sum(d => d.Owed)

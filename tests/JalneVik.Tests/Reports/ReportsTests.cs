@@ -3,6 +3,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
@@ -74,6 +75,32 @@ public class ReportsTests
         await screen.ReloadCommand.ExecuteAsync(null);
         Assert.Equal("Validation_EndDateAfterStartDate", screen.ErrorMessage);
         Assert.Empty(screen.Sales);
+    }
+
+    [Fact]
+    public async Task The_analytics_tabs_show_the_sale_by_category_and_in_customer_accounts()
+    {
+        var services = await ApplicationContainer.CreateServicesAsync();
+        var dialogs = new NoDialogs();
+        services.AddSingleton<IDialogService>(dialogs);
+        await using var sp = services.BuildServiceProvider();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var category = new Category { Name = "Drinks" };
+            db.Categories.Add(category);
+            await db.SaveChangesAsync();
+            await db.Products.Where(p => p.Id == sale.Items.First().ProductId).ExecuteUpdateAsync(p => p.SetProperty(x => x.CategoryId, category.Id));
+        }
+
+        var screen = scope.ServiceProvider.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        var row = Assert.Single(screen.CategoryPerformance.Categories);
+        Assert.Equal(("Drinks", 6m, 3m), (row.Name, row.TotalRevenue, row.TotalProfit));
+        Assert.Equal(6m, screen.CustomerAccounts.Sales);
+        Assert.Empty(dialogs.Toasts);
     }
 
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>

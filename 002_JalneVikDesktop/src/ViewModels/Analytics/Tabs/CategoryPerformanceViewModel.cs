@@ -81,7 +81,7 @@ public partial class CategoryPerformanceViewModel : ViewModelBase
             {
                 Values = new[] { (double)s.TotalRevenue },
                 Name = s.Name,
-                TooltipLabelFormatter = p => p.Coordinate.PrimaryValue.ToString("N2"),
+                ToolTipLabelFormatter = p => p.Coordinate.PrimaryValue.ToString("N2"),
                 InnerRadius = 65, HoverPushout = 0, Pushout = 0, Stroke = null,
                 Fill = AnalyticsChartTheme.CategoricalFill(idx)
             }));

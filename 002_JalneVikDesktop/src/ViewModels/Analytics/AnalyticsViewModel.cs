@@ -1,0 +1,72 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using FluentValidation;
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Validators;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Analytics.Tabs;
+
+namespace JalneVik.Desktop.ViewModels.Analytics;
+
+/// <summary>
+/// The analytics screen: one date range for its tabs, loaded when the view is shown
+/// (AnalyticsView calls OnActivated/OnDeactivated) and again on request. The tabs whose view
+/// models are in the build: category performance, customer accounts and variant sales (README).
+/// </summary>
+public partial class AnalyticsViewModel : ViewModelBase
+{
+    private readonly IReportingService _reportingService;
+    private readonly IValidator<DateRangeFilter> _dateRangeValidator;
+
+    public CategoryPerformanceViewModel CategoryPerformance { get; } = new();
+    public CustomerAccountsViewModel CustomerAccounts { get; } = new();
+    public VariantSalesViewModel VariantSales { get; } = new();
+
+    [ObservableProperty]
+    private DateTime? _startDate = DateTime.Today.AddDays(-30);
+
+    [ObservableProperty]
+    private DateTime? _endDate = DateTime.Today;
+
+    [ObservableProperty]
+    private string? _errorMessage;
+
+    public AnalyticsViewModel(IReportingService reportingService, IDialogService dialogService,
+        IErrorTranslationService errorTranslationService, IValidator<DateRangeFilter> dateRangeValidator)
+    {
+        _reportingService = reportingService;
+        _dateRangeValidator = dateRangeValidator;
+        CustomerAccounts.Initialize(reportingService, dialogService, errorTranslationService);
+        VariantSales.Initialize(reportingService, dialogService, errorTranslationService);
+    }
+
+    public void OnActivated() => LoadCommand.Execute(null);
+
+    public void OnDeactivated()
+    {
+    }
+
+    [RelayCommand]
+    private async Task LoadAsync()
+    {
+        ErrorMessage = null;
+        var range = await _dateRangeValidator.ValidateAsync(new DateRangeFilter { StartDate = StartDate, EndDate = EndDate });
+        if (!range.IsValid)
+        {
+            ErrorMessage = range.Errors[0].ErrorMessage;
+            return;
+        }
+        var start = StartDate ?? DateTime.Today;
+        var end = EndDate ?? DateTime.Today;
+        try
+        {
+            CategoryPerformance.LoadData(await _reportingService.GetAnalyticsDataAsync(start, end));
+        }
+        catch (Exception ex)
+        {
+            ErrorMessage = ex.Message;
+        }
+        await CustomerAccounts.LoadAsync(start, end);
+        await VariantSales.LoadAsync(start, end);
+    }
+}
