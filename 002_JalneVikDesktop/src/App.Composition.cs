@@ -129,5 +129,6 @@ public partial class App
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
         services.AddTransient<ViewModels.Analytics.AnalyticsViewModel>();
+        services.AddTransient<ViewModels.Audit.AuditLogViewModel>();
     }
 }

@@ -159,6 +159,17 @@ namespace JalneVik.Core.Enums
         CashDrawerSessionClosed = 704,
         CashDrawerSessionOpened = 705,
         ExpenseRecorded = 706,
-        ReturnCreated = 707
+        ReturnCreated = 707,
+
+        // Actions the audit log's filter offers that no member above means (AuditLogViewModel)
+        StockTransfer = 708,
+        Activate = 709,
+        Deactivate = 710,
+        Prints = 711,
+        Emails = 712,
+        Assign = 713,
+        Unassign = 714,
+        RateSet = 715,
+        RateChange = 716
     }
 }

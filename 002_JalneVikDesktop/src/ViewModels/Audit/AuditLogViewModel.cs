@@ -312,7 +312,7 @@ namespace JalneVik.Desktop.ViewModels.Audit
                 var pageSize = PageSize;
 
                 // Execute service in background
-                List<AuditLogListItemDto> items = await Task.Run(() => _auditService.GetAuditLogsAsync(startDate, endDate, actionType: actionType, entityName: entityName, searchTerm: searchTerm, page: currentPage, pageSize: pageSize));
+                List<AuditLogListItemDto> items = await Task.Run(() => _auditService.GetAuditLogsAsync(startDate, endDate, type: actionType, entity: entityName, search: searchTerm, page: currentPage, pageSize: pageSize));
 
                 // Populate collection on UI thread
                 if (reset || CurrentPage == 1)
@@ -470,7 +470,7 @@ namespace JalneVik.Desktop.ViewModels.Audit
             switch (entityName)
             {
                 case "Product": 
-                    return new List<AuditActionType> { AuditActionType.StockIncrease, AuditActionType.StockDecrease, AuditActionType.StockAdjust, AuditActionType.PriceChange, AuditActionType.StockTransfer, AuditActionType.Create, AuditActionType.Update, AuditActionType.Delete };
+                    return new List<AuditActionType> { AuditActionType.InventoryReceived, AuditActionType.InventoryDeducted, AuditActionType.StockAdjusted, AuditActionType.PriceOverride, AuditActionType.StockTransfer, AuditActionType.Create, AuditActionType.Update, AuditActionType.Delete };
                 case "Customer": 
                     return new List<AuditActionType> { AuditActionType.Create, AuditActionType.Update, AuditActionType.Delete, AuditActionType.Activate, AuditActionType.Deactivate, AuditActionType.Prints, AuditActionType.Emails };
                 case "DiscountGroup": 
@@ -478,11 +478,11 @@ namespace JalneVik.Desktop.ViewModels.Audit
                 case "PaymentPlan": 
                     return new List<AuditActionType> { AuditActionType.Create, AuditActionType.Update, AuditActionType.Delete, AuditActionType.Assign, AuditActionType.Unassign };
                 case "CustomerCredit": 
-                    return new List<AuditActionType> { AuditActionType.Create, AuditActionType.Update, AuditActionType.Payment, AuditActionType.CreditIncrease, AuditActionType.CreditDecrease };
+                    return new List<AuditActionType> { AuditActionType.Create, AuditActionType.Update, AuditActionType.CustomerPaymentRecord, AuditActionType.ManualDebtAdded, AuditActionType.ManualDebtAdjusted };
                 case "ExchangeRate": 
-                    return new List<AuditActionType> { AuditActionType.Create, AuditActionType.Update, AuditActionType.RateSet, AuditActionType.Payment, AuditActionType.RateChange };
+                    return new List<AuditActionType> { AuditActionType.Create, AuditActionType.Update, AuditActionType.RateSet, AuditActionType.CustomerPaymentRecord, AuditActionType.RateChange };
                 case "Invoice": 
-                    return new List<AuditActionType> { AuditActionType.Cancel, AuditActionType.Create, AuditActionType.Delete };
+                    return new List<AuditActionType> { AuditActionType.InvoiceVoided, AuditActionType.Create, AuditActionType.Delete };
                 case "LoginAttempt": 
                     return new List<AuditActionType> { AuditActionType.Login };
                 case "System": 
