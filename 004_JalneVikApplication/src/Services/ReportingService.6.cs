@@ -66,7 +66,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
         // with a customer counts toward ageing.
         var debtInvoices = await db.Invoices.AsNoTracking()
             .Where(i => i.CustomerId != null && i.PaymentType == PaymentType.OnAccount && !i.IsDeleted &&
-                        i.Status != InvoiceStatus.Draft && !i.IsPaid)
+                        i.Status != InvoiceStatus.Suspended && !i.IsPaid)
             .Select(i => new { CustomerId = i.CustomerId!.Value, i.Date, i.Total, i.ReturnedAmount, i.PaidAmount })
             .ToListAsync();
 

@@ -70,7 +70,7 @@ public partial class ReportingService : IReportingService
 
         var todayReturns = await context.InvoiceReturns.AsNoTracking()
             .Where(x => x.ReturnDate >= dateUtcStart && x.ReturnDate < tomorrowUtcStart
-                        && x.Invoice.Status != InvoiceStatus.Draft
+                        && x.Invoice.Status != InvoiceStatus.Suspended
                         && !x.Invoice.IsDeleted)
             .ToListAsync();
 

@@ -103,6 +103,47 @@ public class ReportsTests
         Assert.Empty(dialogs.Toasts);
     }
 
+    [Fact]
+    public async Task An_unpaid_credit_invoice_of_45_days_ages_into_the_31_to_60_band()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var customer = new Customer { Name = "Amina", TotalDebt = 100m };
+            db.Customers.Add(customer);
+            db.Invoices.Add(new Invoice
+            {
+                InvoiceNumber = "INV-OLD", CustomerId = customer.Id, Customer = customer, UserId = admin.Id, PaymentType = PaymentType.Debt,
+                Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-45),
+            });
+            await db.SaveChangesAsync();
+        }
+
+        var report = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today.AddDays(-60), DateTime.Today);
+
+        Assert.Equal(100m, Assert.Single(report.Ageing, a => a.Amount > 0).Amount);
+        Assert.Equal(1, Assert.Single(report.Ageing, a => a.Amount > 0).Bucket);
+        Assert.Equal("Amina", Assert.Single(report.TopDebtors).Name);
+    }
+
+    [Fact]
+    public async Task A_return_shows_in_the_dashboards_hourly_returns()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+        var invoices = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
+        var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
+        Assert.True((await invoices.ReturnItemAsync(line, 1, true, "damaged", null)).Success);
+
+        var dashboard = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+
+        Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
+    }
+
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
     internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
     {
