@@ -31,11 +31,12 @@ public partial class AnalyticsViewModel : ViewModelBase
     [ObservableProperty]
     private string? _errorMessage;
 
-    public AnalyticsViewModel(IReportingService reportingService, IDialogService dialogService,
-        IErrorTranslationService errorTranslationService, IValidator<DateRangeFilter> dateRangeValidator)
+    public AnalyticsViewModel(IReportingService reportingService, IDialogService dialogService, IValidator<DateRangeFilter> dateRangeValidator)
     {
         _reportingService = reportingService;
         _dateRangeValidator = dateRangeValidator;
+        // Not registered while IDialogService has no implementation; the tabs then show the raw message.
+        var errorTranslationService = (App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService)!;
         CustomerAccounts.Initialize(reportingService, dialogService, errorTranslationService);
         VariantSales.Initialize(reportingService, dialogService, errorTranslationService);
     }

@@ -1,0 +1,56 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Desktop;
+using JalneVik.Desktop.ViewModels.Tables;
+using JalneVik.Infrastructure;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using Microsoft.EntityFrameworkCore;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.ServiceOrders;
+
+[Collection(DataFolderCollection.Name)]
+public class FloorsTests
+{
+    [Fact]
+    public async Task A_floor_laid_out_with_three_tables_keeps_a_dragged_table_where_it_was_put()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-tables-").FullName);
+        var services = App.BuildServices();
+        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            await DatabaseUpgrade.MigrateAsync(context);
+        var floors = services.GetRequiredService<IFloorService>();
+        await floors.SaveFloorAsync(new Floor { Name = "Hall" });
+
+        var screen = services.GetRequiredService<TablesViewModel>();
+        await screen.LoadAsync();
+        screen.OpenRangePanelCommand.Execute(null);
+        screen.RangeFromText = "1";
+        screen.RangeToText = "3";
+        await screen.AddRangeCommand.ExecuteAsync(null);
+        var two = screen.Tables.Single(t => t.Name == "2");
+        two.X = 300; two.Y = 120;
+        await screen.SaveMovedTableAsync(two);
+
+        var saved = Assert.Single(await floors.GetAllAsync());
+        Assert.Equal(3, saved.Tables.Count);
+        Assert.Equal((300d, 120d), saved.Tables.Where(t => t.Name == "2").Select(t => (t.PosX, t.PosY)).Single());
+    }
+
+    [Fact]
+    public async Task A_table_number_used_on_another_floor_is_skipped_when_adding_a_range()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var floors = sp.GetRequiredService<IFloorService>();
+        var hall = await floors.SaveFloorAsync(new Floor { Name = "Hall" });
+        var terrace = await floors.SaveFloorAsync(new Floor { Name = "Terrace" });
+        await floors.AddTablesAsync(hall.Id, 1, 2);
+
+        var added = await floors.AddTablesAsync(terrace.Id, 2, 4);
+
+        Assert.Equal(new[] { "3", "4" }, added.Select(t => t.Name));
+    }
+}
