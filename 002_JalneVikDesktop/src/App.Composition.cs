@@ -119,6 +119,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddScoped<IZakatService, ZakatService>();
         // ErrorTranslationService needs IDialogService, which has no implementation in the build
         // (DialogService is blocked on hidden strings): it is not registered, and its callers that
         // ask for it with GetService get none.

@@ -144,6 +144,28 @@ public class ReportsTests
         Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
     }
 
+    [Fact]
+    public async Task Zakat_reads_stock_at_retail_price_receivables_and_pending_purchases()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        await SellTeaAsync(scope.ServiceProvider);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var supplier = new Supplier { Name = "Mill" };
+            db.Customers.Add(new Customer { Name = "Amina", TotalDebt = 150m });
+            db.Suppliers.Add(supplier);
+            await db.SaveChangesAsync();
+            db.PurchaseOrders.Add(new PurchaseOrder { SupplierId = supplier.Id, UserId = db.Users.First().Id, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
+            await db.SaveChangesAsync();
+        }
+        var zakat = scope.ServiceProvider.GetRequiredService<IZakatService>();
+
+        Assert.Equal(14m, await zakat.GetInventoryMarketValueAsync());
+        Assert.Equal(150m, Assert.Single(await zakat.GetReceivablesAsync()).DebtAmount);
+        Assert.Equal(40m, await zakat.GetTotalPayablesAsync());
+    }
+
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
     internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
     {
