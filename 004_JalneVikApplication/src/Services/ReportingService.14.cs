@@ -65,9 +65,9 @@ public partial class ReportingService : IReportingService
             invoicesQ = hasExactInvoiceNumber
                 ? context.Invoices.AsNoTracking()
                     .Where(i => i.InvoiceNumber == search && i.IsDeleted == query.OnlyDeleted)
-                : invoicesQ.Where(i => EF.Functions.Like(i.InvoiceNumber, string.Format("{0}", search))
+                : invoicesQ.Where(i => EF.Functions.Like(i.InvoiceNumber, string.Format("%{0}%", search))
                     || (i.Customer != null
-                        ? EF.Functions.Like(i.Customer.Name, string.Format("{0}", search))
+                        ? EF.Functions.Like(i.Customer.Name, string.Format("%{0}%", search))
                         : matchesCustomerName));
         }
 

@@ -166,6 +166,28 @@ public class ReportsTests
         Assert.Equal(40m, await zakat.GetTotalPayablesAsync());
     }
 
+    [Fact]
+    public async Task The_sales_query_finds_a_sale_by_part_of_its_customers_name_and_filters_by_payment()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var customer = new Customer { Name = "Amina" };
+            db.Customers.Add(customer);
+            await db.SaveChangesAsync();
+            await db.Invoices.Where(i => i.Id == sale.Id).ExecuteUpdateAsync(i => i.SetProperty(x => x.CustomerId, customer.Id));
+        }
+        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+        var today = new SalesListQuery { StartDate = DateTime.Today, EndDate = DateTime.Today };
+
+        today.Search = "mIn";
+        Assert.Equal(sale.Id, Assert.Single((await reports.QuerySalesAsync(today)).Items).InvoiceId);
+        today.PaymentType = "credit";
+        Assert.Empty((await reports.QuerySalesAsync(today)).Items);
+    }
+
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
     internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
     {
