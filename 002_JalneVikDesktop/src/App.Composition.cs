@@ -119,6 +119,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddScoped<IZakatService, ZakatService>();
         // ErrorTranslationService needs IDialogService, which has no implementation in the build
         // (DialogService is blocked on hidden strings): it is not registered, and its callers that
         // ask for it with GetService get none.
@@ -152,6 +153,8 @@ public partial class App
         services.AddTransient<ViewModels.Tables.TablesViewModel>();
         services.AddTransient<ViewModels.ServiceOrders.ServiceOrdersViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
+        services.AddTransient<ViewModels.Analytics.AnalyticsViewModel>();
+        services.AddTransient<ViewModels.Audit.AuditLogViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
     }

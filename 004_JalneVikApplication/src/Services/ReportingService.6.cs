@@ -66,7 +66,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
         // with a customer counts toward ageing.
         var debtInvoices = await db.Invoices.AsNoTracking()
             .Where(i => i.CustomerId != null && i.PaymentType == PaymentType.OnAccount && !i.IsDeleted &&
-                        i.Status != InvoiceStatus.Draft && !i.IsPaid)
+                        i.Status != InvoiceStatus.Suspended && !i.IsPaid)
             .Select(i => new { CustomerId = i.CustomerId!.Value, i.Date, i.Total, i.ReturnedAmount, i.PaidAmount })
             .ToListAsync();
 
@@ -95,6 +95,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
         report.Ageing = Enumerable.Range(0, 4)
             .Select(bucket => new DebtAgeBucketDto
             {
+                Bucket = bucket,
                 Amount = customerDebts
                     .Where(d => GetAgeBucket(DaysOverdue(d.Date)) == bucket)
                     .Sum(d => d.Owed)
