@@ -138,5 +138,7 @@ public partial class App
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
+        services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
+        services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
     }
 }

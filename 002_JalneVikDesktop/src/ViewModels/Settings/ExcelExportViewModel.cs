@@ -7,7 +7,7 @@ using JalneVik.Application.Services;
 using System.Collections.Generic;
 namespace JalneVik.Desktop.ViewModels.Settings
 {
-    public partial class ExcelExportViewModel : ObservableObject
+    public partial class ExcelExportViewModel : ViewModelBase
     {
         public IRelayCommand CloseCommand { get; }
         /// <summary>

@@ -7,7 +7,7 @@ using JalneVik.Application.Services;
 using System.Collections.Generic;
 namespace JalneVik.Desktop.ViewModels.Settings
 {
-    public partial class ExcelImportViewModel : ObservableObject
+    public partial class ExcelImportViewModel : ViewModelBase
     {
         public IRelayCommand CloseCommand { get; }
         [ObservableProperty]

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Application.Helpers;
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Services;
@@ -10,12 +11,18 @@ namespace JalneVik.Desktop.ViewModels.Settings;
 
 /// <summary>
 /// Loads and saves the company fields of the general settings screen through ISettingsService,
-/// and runs its backup, restore, logo, weight unit and data-wipe actions.
+/// and runs its backup, restore, logo, weight unit and data-wipe actions; opens the Excel export and
+/// import panels.
 /// </summary>
 public partial class GeneralSettingsViewModel
 {
     private readonly ISettingsService _settings;
     private readonly IBackupService _backup;
+    private readonly IServiceProvider _services;
+
+    /// <summary>The Excel export or import panel shown on the screen, or null.</summary>
+    [ObservableProperty]
+    private ViewModelBase? _excelPanel;
 
     [ObservableProperty]
     private string _logoFile = string.Empty;
@@ -35,10 +42,11 @@ public partial class GeneralSettingsViewModel
     [ObservableProperty]
     private string? _statusMessage;
 
-    public GeneralSettingsViewModel(ISettingsService settings, IBackupService backup)
+    public GeneralSettingsViewModel(ISettingsService settings, IBackupService backup, IServiceProvider services)
     {
         _settings = settings;
         _backup = backup;
+        _services = services;
         BackupFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
             $"JalnevikDB_{DateTime.Now:yyyyMMdd_HHmmss}.slbak");
     }
@@ -110,6 +118,26 @@ public partial class GeneralSettingsViewModel
             ? "The data file is deleted. The program starts a new business at the next start."
             : null;
         ConfirmReset = false;
+    });
+
+    [RelayCommand]
+    private Task OpenExcelExportAsync() => RunAsync(() =>
+    {
+        var panel = _services.GetRequiredService<ExcelExportViewModel>();
+        panel.CloseRequested += (_, _) => ExcelPanel = null;
+        ExcelPanel = panel;
+        StatusMessage = "Excel export";
+        return Task.CompletedTask;
+    });
+
+    [RelayCommand]
+    private Task OpenExcelImportAsync() => RunAsync(() =>
+    {
+        var panel = _services.GetRequiredService<ExcelImportViewModel>();
+        panel.CloseRequested += (_, _) => ExcelPanel = null;
+        ExcelPanel = panel;
+        StatusMessage = "Excel import";
+        return Task.CompletedTask;
     });
 
     private async Task RunAsync(Func<Task> action)

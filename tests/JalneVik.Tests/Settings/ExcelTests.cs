@@ -1,0 +1,83 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.ViewModels.Settings;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Settings;
+
+[Collection(DataFolderCollection.Name)]
+public class ExcelTests
+{
+    /// <summary>
+    /// BusinessProfileService is not in the build (the trial rule's strings); a shop's profile
+    /// stands in for it so the program's ExcelService can be built.
+    /// </summary>
+    private sealed class ShopProfile : IBusinessProfileService
+    {
+        public BusinessType Current => BusinessType.Supermarket;
+        public bool UsesWholesale => true;
+        public bool UsesPackaging => true;
+        public bool UsesWeight => true;
+        public bool UsesProductReference => true;
+        public bool UsesPosCategoryTabs => false;
+        public bool UsesBarcode => true;
+        public bool UsesPrintCenter => true;
+        public bool UsesOrderDetails => false;
+        public bool UsesProforma => true;
+        public bool UsesPurchaseOrders => true;
+        public bool UsesSuppliers => true;
+        public bool UsesZakat => true;
+        public bool UsesVariants => false;
+        public bool UsesServiceOrders => false;
+        public IReadOnlyList<BusinessType> AvailableTypes => [Current];
+        public bool IsAvailable(BusinessType type) => type == Current;
+        public Task<BusinessType> LoadAsync() => Task.FromResult(Current);
+        public Task SetAsync(BusinessType type) => Task.CompletedTask;
+        public event EventHandler? Changed { add { } remove { } }
+    }
+
+    private static async Task<ServiceProvider> ShopAsync()
+    {
+        var services = await ApplicationContainer.CreateServicesAsync();
+        services.AddSingleton<IBusinessProfileService, ShopProfile>();
+        services.AddScoped<IExcelService, ExcelService>();
+        var sp = services.BuildServiceProvider();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        return sp;
+    }
+
+    [Fact]
+    public async Task Products_exported_to_xlsx_are_imported_into_a_fresh_database()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
+        await using (var shop = await ShopAsync())
+        {
+            await shop.GetRequiredService<IProductService>().CreateAsync(new Product
+            {
+                Name = "Tea", RetailPrice = 5m, PurchasePrice = 3m, Quantity = 10,
+                Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } }
+            });
+            var export = shop.GetRequiredService<ExcelExportViewModel>();
+            export.FilePath = file;
+            await export.ExportCommand.ExecuteAsync(null);
+            Assert.Null(export.ErrorMessage);
+        }
+
+        await using var fresh = await ShopAsync();
+        var import = fresh.GetRequiredService<ExcelImportViewModel>();
+        import.FilePath = file;
+        await import.ImportCommand.ExecuteAsync(null);
+
+        Assert.Null(import.ErrorMessage);
+        var tea = Assert.Single(await fresh.GetRequiredService<IProductService>().GetAllAsync());
+        Assert.Equal(("Tea", 5m, 3m, 10m), (tea.Name, tea.RetailPrice, tea.PurchasePrice, tea.Quantity));
+        Assert.Equal("Tea", (await fresh.GetRequiredService<IProductService>().GetByBarcodeAsync("1001"))?.Name);
+    }
+}
