@@ -53,4 +53,24 @@ public class BackupTests
         Assert.Equal(BusinessType.Restaurant, await backup.GetBackupBusinessTypeAsync(file));
         Assert.False(await backup.RestoreDatabaseAsync(file));
     }
+
+    [Fact]
+    public async Task A_file_that_is_no_backup_is_refused_on_the_settings_screen()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var file = Path.Combine(folder, "notes.txt");
+        await File.WriteAllTextAsync(file, "not a backup");
+        var screen = sp.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+
+        screen.BackupFile = file;
+        await screen.RestoreCommand.ExecuteAsync(null);
+
+        Assert.NotNull(screen.ErrorMessage);
+        Assert.Null(screen.StatusMessage);
+        Assert.NotNull(await auth.LoginAsync(admin.Id, "1234"));
+    }
 }

@@ -41,4 +41,18 @@ public class UserAccountTests
         await Assert.ThrowsAsync<InvalidOperationException>(() => auth.UpdateUserAdminStatusAsync(admin.Id, false));
         Assert.True((await auth.GetUserByIdAsync(admin.Id))!.IsActive);
     }
+
+    [Fact]
+    public async Task A_cashier_cannot_reset_another_users_password()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier");
+        await auth.LoginAsync(cashier.Id, "5678");
+
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => auth.ResetPasswordAsync(admin.Id, "0000"));
+        Assert.NotNull(await auth.LoginAsync(admin.Id, "1234"));
+    }
 }
