@@ -75,6 +75,9 @@ namespace JalneVik.Infrastructure.Migrations
                     b.Property<bool>("IsActive")
                         .HasColumnType("INTEGER");
 
+                    b.Property<bool>("IsDeleted")
+                        .HasColumnType("INTEGER");
+
                     b.Property<bool>("IsRequired")
                         .HasColumnType("INTEGER");
 
@@ -107,6 +110,9 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasColumnType("TEXT");
 
                     b.Property<bool>("IsActive")
+                        .HasColumnType("INTEGER");
+
+                    b.Property<bool>("IsDeleted")
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("Name")
@@ -852,6 +858,9 @@ namespace JalneVik.Infrastructure.Migrations
                     b.Property<int>("InvoiceItemId")
                         .HasColumnType("INTEGER");
 
+                    b.Property<bool>("IsVoided")
+                        .HasColumnType("INTEGER");
+
                     b.Property<decimal>("ProfitEffect")
                         .HasColumnType("TEXT");
 
@@ -868,6 +877,12 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasColumnType("TEXT");
 
                     b.Property<int>("UserId")
+                        .HasColumnType("INTEGER");
+
+                    b.Property<DateTime?>("VoidedAt")
+                        .HasColumnType("TEXT");
+
+                    b.Property<int?>("VoidedByUserId")
                         .HasColumnType("INTEGER");
 
                     b.HasKey("Id");
@@ -1733,6 +1748,9 @@ namespace JalneVik.Infrastructure.Migrations
                     b.Property<bool>("IsActive")
                         .HasColumnType("INTEGER");
 
+                    b.Property<bool>("IsDeleted")
+                        .HasColumnType("INTEGER");
+
                     b.Property<string>("Name")
                         .IsRequired()
                         .HasMaxLength(150)
@@ -1766,6 +1784,9 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasColumnType("numeric(18,2)");
 
                     b.Property<int>("ServiceItemId")
+                        .HasColumnType("INTEGER");
+
+                    b.Property<int>("SortOrder")
                         .HasColumnType("INTEGER");
 
                     b.HasKey("Id");

@@ -67,6 +67,8 @@ public partial class App
             // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
             // after login) is the terminal issue.
             services.AddServiceHttpClients(networkConfigService.Load());
+            // Barcode images are drawn on this PC; the host has no route for them.
+            services.AddScoped<IBarcodeService, BarcodeService>();
         }
         else
         {
@@ -98,12 +100,15 @@ public partial class App
             services.AddScoped<IExpenseService, ExpenseService>();
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
+            services.AddScoped<IServiceOrderService, ServiceOrderService>();
+            services.AddScoped<IServicesCatalogService, ServicesCatalogService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddScoped<IProductService, ProductService>();
             services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
             services.AddScoped<ISupplierDebtService, SupplierDebtService>();
             services.AddScoped<ICustomerService, CustomerService>();
             services.AddScoped<IDebtService, DebtService>();
+            services.AddScoped<IReportingService, ReportingService>();
             services.AddScoped<IBackupService, BackupService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
@@ -135,7 +140,18 @@ public partial class App
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+        services.AddTransient<ViewModels.Suppliers.SuppliersViewModel>();
+        services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.AssetTypesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.OrderStatusesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.WorkersViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.WorkerEarningsViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceReportViewModel>();
+        services.AddTransient<ViewModels.Tables.TablesViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceOrdersViewModel>();
+        services.AddTransient<ViewModels.Reports.ReportsViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
