@@ -157,5 +157,7 @@ public partial class App
         services.AddTransient<ViewModels.Audit.AuditLogViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
+        services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
+        services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
     }
 }
