@@ -21,7 +21,8 @@ public class RouteGroupTests : IClassFixture<HostFixture>
     public static TheoryData<string> Groups => new()
     {
         "charge-types", "suppliers", "inventory", "cash-drawer", "expenses", "invoices", "loyalty",
-        "worker-earnings", "product-variants",
+        "worker-earnings", "product-variants", "products", "customers", "debts", "supplier-debts",
+        "purchase-orders", "services-catalog",
     };
 
     [Theory]
@@ -69,6 +70,46 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 break;
             case "worker-earnings":
                 Assert.NotNull(await t.GetRequiredService<IWorkerEarningsService>().GetEarningsAsync(DateTime.Today.AddDays(-7), DateTime.Today));
+                break;
+            case "products":
+                var products = t.GetRequiredService<IProductService>();
+                var product = await products.CreateAsync(new Product { Name = name, RetailPrice = 5m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = name, IsDefault = true } } });
+                Assert.Equal(product.Id, (await products.GetByBarcodeAsync(name))!.Id);
+                break;
+            case "customers":
+                var customers = t.GetRequiredService<ICustomerService>();
+                var customer = await customers.CreateAsync(new Customer { Name = name });
+                Assert.Contains(await customers.SearchAsync(name), c => c.Id == customer.Id);
+                break;
+            case "debts":
+                var debtor = await t.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = name });
+                var debts = t.GetRequiredService<IDebtService>();
+                await debts.AddManualDebtAsync(debtor.Id, 30m, "Old tab", userId);
+                Assert.Equal(30m, await debts.GetCurrentBalanceAsync(debtor.Id));
+                break;
+            case "supplier-debts":
+                var owed = await t.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = name, Phone = "0100000000" });
+                var supplierDebts = t.GetRequiredService<ISupplierDebtService>();
+                await supplierDebts.AddManualDebtAsync(owed.Id, 40m, "Old invoice", userId);
+                Assert.Equal(40m, await supplierDebts.GetCurrentBalanceAsync(owed.Id));
+                break;
+            case "purchase-orders":
+                var from = await t.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = name, Phone = "0100000000" });
+                var flour = await t.GetRequiredService<IProductService>().CreateAsync(new Product { Name = name, RetailPrice = 2m, Quantity = 5 });
+                var orders = t.GetRequiredService<IPurchaseOrderService>();
+                var order = await orders.CreateAsync(new PurchaseOrder
+                {
+                    SupplierId = from.Id,
+                    UserId = userId,
+                    Items = { new PurchaseOrderItem { ProductId = flour.Id, Quantity = 10, UnitCost = 8, Total = 80 } },
+                    Total = 80,
+                });
+                Assert.Contains(await orders.GetPendingAsync(), o => o.Id == order.Id);
+                break;
+            case "services-catalog":
+                var catalog = t.GetRequiredService<IServicesCatalogService>();
+                await catalog.SaveWorkerAsync(new Worker { Name = name });
+                Assert.Contains(await catalog.GetWorkersAsync(), w => w.Name == name);
                 break;
             case "product-variants":
                 Assert.NotNull(await t.GetRequiredService<IProductVariantService>().GetLastReceivedOrderLinesAsync());
