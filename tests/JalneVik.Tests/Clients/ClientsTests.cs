@@ -162,17 +162,18 @@ public class ClientsTests : IClassFixture<HostFixture>
     }
 
     [Fact]
-    public async Task A_setting_changed_on_the_host_reaches_the_terminal()
+    public async Task A_preference_saved_through_one_terminal_reaches_the_terminals_over_the_hub()
     {
-        var received = new TaskCompletionSource<SettingChangedMessage>();
+        var received = new TaskCompletionSource<UserPreferenceChangedMessage>();
         var recipient = new object();
-        WeakReferenceMessenger.Default.Register<SettingChangedMessage>(recipient, (_, m) => received.TrySetResult(m));
+        WeakReferenceMessenger.Default.Register<UserPreferenceChangedMessage>(recipient, (_, m) => { if (m.Key == "Theme") received.TrySetResult(m); });
         await NetworkHubClientService.StartAsync("127.0.0.1", _host.Port, HostFixture.ApiKey);
+        var terminal = await _host.SignedInTerminalAsync();
 
-        await _host.HostServices.GetRequiredService<INetworkChangeNotifier>().NotifySettingChangedAsync("Company_Name", "Corner Shop");
+        await terminal.GetRequiredService<IUserPreferencesService>().SetPreferenceAsync("Theme", "Dark");
 
         var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        Assert.Equal(("Company_Name", "Corner Shop"), (message.Key, message.Value));
+        Assert.Equal((terminal.GetRequiredService<IUserSession>().CurrentUser!.Id, "Dark"), (message.UserId, message.Value));
         WeakReferenceMessenger.Default.UnregisterAll(recipient);
     }
 
