@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -61,7 +62,17 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 Assert.Contains(await expenses.GetCategoriesAsync(), c => c.Name == name);
                 break;
             case "invoices":
-                Assert.NotNull(await t.GetRequiredService<IInvoiceService>().GetByDateRangeAsync(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)));
+                // A cash sale made on the terminal: the host keeps the invoice and lowers its stock.
+                var tea = await t.GetRequiredService<IProductService>().CreateAsync(new Product { Name = name, RetailPrice = 2m, Quantity = 10 });
+                var invoices = t.GetRequiredService<IInvoiceService>();
+                var sale = await invoices.ProcessInvoiceAsync(new Invoice
+                {
+                    InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = userId, PaymentType = PaymentType.Cash,
+                    AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
+                    Items = { new InvoiceItem { ProductId = tea.Id, ProductName = name, Quantity = 3, UnitPrice = 2m, Total = 6m } }
+                });
+                Assert.Contains(await invoices.GetByDateRangeAsync(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)), i => i.Id == sale.Id);
+                Assert.Equal(7, (await t.GetRequiredService<IProductService>().GetByIdAsync(tea.Id))!.Quantity);
                 break;
             case "loyalty":
                 var loyalty = t.GetRequiredService<ILoyaltyService>();
