@@ -23,7 +23,7 @@ public class RouteGroupTests : IClassFixture<HostFixture>
     {
         "charge-types", "suppliers", "inventory", "cash-drawer", "expenses", "invoices", "loyalty",
         "worker-earnings", "product-variants", "products", "customers", "debts", "supplier-debts",
-        "purchase-orders", "services-catalog",
+        "purchase-orders", "services-catalog", "images",
     };
 
     [Theory]
@@ -121,6 +121,14 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 var catalog = t.GetRequiredService<IServicesCatalogService>();
                 await catalog.SaveWorkerAsync(new Worker { Name = name });
                 Assert.Contains(await catalog.GetWorkersAsync(), w => w.Name == name);
+                break;
+            case "images":
+                var images = t.GetRequiredService<JalneVik.Desktop.Services.IImageCacheService>();
+                var picture = Path.Combine(Directory.CreateTempSubdirectory("jv-image-").FullName, "tea.png");
+                await File.WriteAllBytesAsync(picture, [1, 2, 3]);
+                var cached = await images.UploadAsync(picture);
+                File.Delete(cached!);
+                Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync((await images.ResolveAndCacheAsync(cached!))!));
                 break;
             case "product-variants":
                 Assert.NotNull(await t.GetRequiredService<IProductVariantService>().GetLastReceivedOrderLinesAsync());
