@@ -10,6 +10,7 @@ using JalneVik.Core.Enums;
 using FluentValidation;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Interfaces;
+using JalneVik.Core.Localization;
 
 using JalneVik.Application.Helpers;
 namespace JalneVik.Application.Services;
@@ -76,23 +77,23 @@ public class CustomerService : ICustomerService
             .ToListAsync();
     }
 
-    public async Task<(IEnumerable<Customer> Customers, int TotalCount)> GetPagedCustomersAsync(string search, string statusFilter, string debtFilter, System.Collections.Generic.List<(string Property, bool IsDescending)>? sorts, int page, int pageSize)
+    public async Task<(IEnumerable<Customer> Items, int TotalCount)> GetPagedCustomersAsync(string? search, string? statusFilter, string? debtFilter, System.Collections.Generic.List<(string Column, bool Descending)>? sorts, int page, int pageSize)
     {
         using var context = await _contextFactory.CreateDbContextAsync();
         var queryable = context.Customers.Include(c => c.Invoices).AsQueryable();
 
         // Apply Status Filter
-        if (statusFilter == "Active")
+        if (statusFilter == Loc.Status_Active)
             queryable = queryable.Where(c => c.IsActive);
-        else if (statusFilter == "Inactive")
+        else if (statusFilter == Loc.Status_Inactive)
             queryable = queryable.Where(c => !c.IsActive);
         else
             queryable = queryable.Where(c => c.IsActive); // Defaults to active customers
 
         // Apply Debt Filter
-        if (debtFilter == "WithDebt")
+        if (debtFilter == Loc.Debt_WithDebt)
             queryable = queryable.Where(c => c.TotalDebt > 0);
-        else if (debtFilter == "NoDebt")
+        else if (debtFilter == Loc.Debt_NoDebt)
             queryable = queryable.Where(c => c.TotalDebt == 0);
 
         // Apply Search
@@ -108,29 +109,29 @@ public class CustomerService : ICustomerService
             IOrderedQueryable<Customer>? orderedQuery = null;
             foreach (var sort in sorts)
             {
-                if (sort.Property == "Name")
+                if (sort.Column == Loc.Column_Name)
                 {
                     orderedQuery = orderedQuery == null 
-                        ? (sort.IsDescending ? queryable.OrderByDescending(c => c.Name) : queryable.OrderBy(c => c.Name))
-                        : (sort.IsDescending ? orderedQuery.ThenByDescending(c => c.Name) : orderedQuery.ThenBy(c => c.Name));
+                        ? (sort.Descending ? queryable.OrderByDescending(c => c.Name) : queryable.OrderBy(c => c.Name))
+                        : (sort.Descending ? orderedQuery.ThenByDescending(c => c.Name) : orderedQuery.ThenBy(c => c.Name));
                 }
-                else if (sort.Property == "TotalDebt")
+                else if (sort.Column == Loc.Column_Debt)
                 {
                     orderedQuery = orderedQuery == null 
-                        ? (sort.IsDescending ? queryable.OrderByDescending(c => c.TotalDebt) : queryable.OrderBy(c => c.TotalDebt))
-                        : (sort.IsDescending ? orderedQuery.ThenByDescending(c => c.TotalDebt) : orderedQuery.ThenBy(c => c.TotalDebt));
+                        ? (sort.Descending ? queryable.OrderByDescending(c => c.TotalDebt) : queryable.OrderBy(c => c.TotalDebt))
+                        : (sort.Descending ? orderedQuery.ThenByDescending(c => c.TotalDebt) : orderedQuery.ThenBy(c => c.TotalDebt));
                 }
-                else if (sort.Property == "TotalPurchases")
+                else if (sort.Column == Loc.Column_Sold)
                 {
                     orderedQuery = orderedQuery == null 
-                        ? (sort.IsDescending ? queryable.OrderByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0) : queryable.OrderBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0))
-                        : (sort.IsDescending ? orderedQuery.ThenByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0) : orderedQuery.ThenBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0));
+                        ? (sort.Descending ? queryable.OrderByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0) : queryable.OrderBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0))
+                        : (sort.Descending ? orderedQuery.ThenByDescending(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0) : orderedQuery.ThenBy(c => c.Invoices.Sum(i => (decimal?)i.Total) ?? 0));
                 }
-                else if (sort.Property == "CreatedAt")
+                else if (sort.Column == Loc.Column_Date)
                 {
                     orderedQuery = orderedQuery == null 
-                        ? (sort.IsDescending ? queryable.OrderByDescending(c => c.CreatedAt) : queryable.OrderBy(c => c.CreatedAt))
-                        : (sort.IsDescending ? orderedQuery.ThenByDescending(c => c.CreatedAt) : orderedQuery.ThenBy(c => c.CreatedAt));
+                        ? (sort.Descending ? queryable.OrderByDescending(c => c.CreatedAt) : queryable.OrderBy(c => c.CreatedAt))
+                        : (sort.Descending ? orderedQuery.ThenByDescending(c => c.CreatedAt) : orderedQuery.ThenBy(c => c.CreatedAt));
                 }
             }
             if (orderedQuery != null) queryable = orderedQuery;
@@ -182,7 +183,7 @@ public class CustomerService : ICustomerService
         await context.SaveChangesAsync();
 
         var (_, newVals) = JalneVik.Application.Helpers.AuditHelper.GetChanges(new Customer(), customer);
-        await _auditService.LogAsync(AuditActionType.CreateCustomer, nameof(Customer), customer.Id.ToString(), 
+        await _auditService.LogAsync(AuditActionType.CustomerCreate, nameof(Customer), customer.Id.ToString(), 
             _localizer.Get("Customer_Legacy_086", "en"), null, newVals);
 
         return customer;
@@ -215,7 +216,7 @@ public class CustomerService : ICustomerService
         context.Customers.Update(customer);
         await context.SaveChangesAsync();
 
-        await _auditService.LogAsync(AuditActionType.ModifyCustomer, nameof(Customer), customer.Id.ToString(), 
+        await _auditService.LogAsync(AuditActionType.CustomerEdit, nameof(Customer), customer.Id.ToString(), 
             string.Format(_localizer.Get("Audit_ModifyCustomerFormat", "en"), customer.Name), oldVals, newVals);
 
         return customer;
@@ -236,7 +237,7 @@ public class CustomerService : ICustomerService
             await context.SaveChangesAsync();
 
             var oldValues = new { customer.Name, customer.Phone, customer.TotalDebt };
-            await _auditService.LogAsync(AuditActionType.DeactivateCustomer, nameof(Customer), customer.Id.ToString(), 
+            await _auditService.LogAsync(AuditActionType.CustomerDelete, nameof(Customer), customer.Id.ToString(), 
                 _localizer.Get("Customer_Legacy_178", "en"), System.Text.Json.JsonSerializer.Serialize(oldValues));
         }
     }
@@ -286,7 +287,7 @@ public class CustomerService : ICustomerService
                 {
                     CashDrawerSessionId = session.Id,
                     Amount = amount, // Positive for payment in
-                    Type = CashDrawerTransactionType.DebtCollection,
+                    Type = CashDrawerTransactionType.DebtPayment,
                     Reason = string.Format(_localizer.Get("Customer_Legacy_087", "en"), customer.Name),
                     Date = DateTime.UtcNow,
                     UserId = currentUser.Id.ToString(),
@@ -300,7 +301,7 @@ public class CustomerService : ICustomerService
             await transaction.CommitAsync();
             
             var newValues = System.Text.Json.JsonSerializer.Serialize(new { Customer = customer.Name, Amount = amount, NewDebt = customer.TotalDebt, Notes = notes, Timestamp = DateTime.UtcNow });
-            await _auditService.LogExplicitAsync(currentUser.Id, "User", AuditActionType.RecordDebtPayment, nameof(Customer), customer.Id.ToString(), 
+            await _auditService.LogExplicitAsync(currentUser.Id, "User", AuditActionType.CustomerPaymentRecord, nameof(Customer), customer.Id.ToString(), 
                 string.Format(_localizer.Get("Customer_Legacy_087", "en"), customer.Name), null, newValues);
         }
         catch (Exception)
@@ -339,7 +340,7 @@ public class CustomerService : ICustomerService
                 {
                     CashDrawerSessionId = session.Id,
                     Amount = -payment.Amount, // Negative
-                    Type = CashDrawerTransactionType.ExpenseAdjustment,
+                    Type = CashDrawerTransactionType.VoidCustomerPayment,
                     Reason = string.Format(_localizer.Get("Customer_Legacy_089", "en"), customer?.Name ?? _localizer.Get("CashDrawer_Legacy_168", "en")) + " - " + reason,
                     Date = DateTime.UtcNow,
                     UserId = currentUser.Id.ToString(),
@@ -363,7 +364,7 @@ public class CustomerService : ICustomerService
             await transaction.CommitAsync();
 
             var newValues = System.Text.Json.JsonSerializer.Serialize(new { Reason = reason, RefundedAmount = payment.Amount, Timestamp = DateTime.UtcNow });
-            await _auditService.LogExplicitAsync(currentUser.Id, "User", AuditActionType.VoidDebtPayment, nameof(DebtPayment), paymentId.ToString(), 
+            await _auditService.LogExplicitAsync(currentUser.Id, "User", AuditActionType.CustomerPaymentVoid, nameof(DebtPayment), paymentId.ToString(), 
                 string.Format(_localizer.Get("Customer_Legacy_089", "en"), customer?.Name ?? _localizer.Get("CashDrawer_Legacy_168", "en")), null, newValues);
         }
         catch (Exception)

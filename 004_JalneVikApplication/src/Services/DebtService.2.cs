@@ -4,6 +4,7 @@ using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Core.Interfaces;
 using JalneVik.Infrastructure.Data;
+using JalneVik.Infrastructure.Ledger;
 using JalneVik.Application.DTOs;
 using System.Text.Json;
 
@@ -22,7 +23,7 @@ public class DebtService : IDebtService
         _auditService = auditService;
     }
 
-    public async Task RecordPaymentAsync(int customerId, decimal amount, string notes, int userId, PaymentMethod paymentMethod = PaymentMethod.Cash, bool affectsCashDrawer = true)
+    public async Task RecordPaymentAsync(int customerId, decimal amount, string notes, int userId, PaymentMethod paymentMethod = PaymentMethod.Cash, bool affectsCashDrawer = true, IReadOnlyList<int>? invoiceIds = null)
     {
         using var context = await _contextFactory.CreateDbContextAsync();
         var customer = await context.Customers.FindAsync(customerId);
@@ -43,6 +44,9 @@ public class DebtService : IDebtService
         customer.TotalDebt -= amount;
         
         await context.SaveChangesAsync();
+        await CustomerLedger.ChooseAsync(context, payment, invoiceIds ?? Array.Empty<int>());
+        await CustomerLedger.SettleAsync(context, customerId);
+        await context.SaveChangesAsync();
 
         var newValuesJson = JsonSerializer.Serialize(new { 
             Customer = customer.Name, 
@@ -55,7 +59,7 @@ public class DebtService : IDebtService
         await _auditService.LogExplicitAsync(
             userId, 
             "User", 
-            AuditActionType.DebtPaymentRecorded, 
+            AuditActionType.DebtPaymentReceived, 
             "Customer", 
             customerId.ToString(), 
             _localizer.Get("Debt_Legacy_180", "en"), 
@@ -95,7 +99,7 @@ public class DebtService : IDebtService
         await _auditService.LogExplicitAsync(
             userId, 
             "User", 
-            AuditActionType.DebtAdjustment, 
+            AuditActionType.ManualDebtAdded, 
             "Customer", 
             customerId.ToString(), 
             _localizer.Get("Debt_ManualEntryAudit", "en"), 
@@ -133,7 +137,7 @@ public class DebtService : IDebtService
         await _auditService.LogExplicitAsync(
             userId, 
             "User", 
-            AuditActionType.DebtAdjustmentVoided, 
+            AuditActionType.ManualDebtVoided, 
             "DebtAdjustment", 
             adjustmentId.ToString(), 
             _localizer.Get("Debt_ManualEntryVoidAudit", "en"), 
