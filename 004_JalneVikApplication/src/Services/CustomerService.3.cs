@@ -179,6 +179,9 @@ public class CustomerService : ICustomerService
              throw new Exception(_localizer.Get("Customer_Legacy_085"));
 
         customer.CreatedAt = DateTime.UtcNow;
+        // The ledger recomputes TotalDebt from its lines: a debt given at creation is its opening line.
+        if (customer.TotalDebt != 0)
+            customer.DebtAdjustments.Add(new DebtAdjustment { Amount = customer.TotalDebt, Kind = DebtAdjustmentKind.Opening, Reason = DebtAdjustmentKind.Opening, UserId = _authService.CurrentUser.Id });
         context.Customers.Add(customer);
         await context.SaveChangesAsync();
 

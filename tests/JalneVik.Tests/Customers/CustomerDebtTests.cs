@@ -91,6 +91,19 @@ public class CustomerDebtTests
     }
 
     [Fact]
+    public async Task A_debt_given_at_creation_stays_on_the_account_after_a_payment()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Elif", TotalDebt = 25m });
+        var debts = sp.GetRequiredService<IDebtService>();
+
+        await debts.RecordPaymentAsync(customer.Id, 5m, "", admin.Id);
+
+        Assert.Equal(20m, await debts.GetCurrentBalanceAsync(customer.Id));
+    }
+
+    [Fact]
     public async Task The_statement_lists_the_account_oldest_first_without_voided_lines_and_sums_to_the_balance()
     {
         await using var root = await ApplicationContainer.CreateAsync();
