@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using JalneVik.Core.Entities;
 using JalneVik.Infrastructure.Data;
+using JalneVik.Infrastructure.Ledger;
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Core.Enums;
 using FluentValidation;
@@ -363,6 +364,9 @@ public class CustomerService : ICustomerService
             else
                 payment.Notes += "\n" + voidNote;
 
+            await context.SaveChangesAsync();
+            // The ledger takes the voided payment off the invoices and debts it had settled.
+            await CustomerLedger.SettleAsync(context, payment.CustomerId);
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
 

@@ -51,5 +51,6 @@ public class CustomerRuleTests
 
         Assert.Equal(65m, await debts.GetCurrentBalanceAsync(customer.Id));
         Assert.True((await debts.GetDebtHistoryAsync(customer.Id)).Single(h => h.Amount == -60m).IsVoided);
+        Assert.Equal(0m, (await debts.GetManualDebtsAsync(customer.Id)).Sum(d => d.PaidAmount));
     }
 }
