@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Desktop.Services;
 
 namespace JalneVik.Desktop.ViewModels.CashDrawer;
 
@@ -48,6 +49,12 @@ public partial class CashDrawerViewModel : ViewModelBase
 
     [ObservableProperty]
     private bool _isSessionDetailsOpen;
+
+    [ObservableProperty]
+    private CashDrawerSession? _selectedSession;
+
+    [ObservableProperty]
+    private TransactionDetailsViewModel? _currentTransactionDetails;
 
     public ObservableCollection<CashDrawerSession> Sessions { get; } = new();
     public ObservableCollection<CashDrawerTransaction> Transactions { get; } = new();
@@ -127,10 +134,21 @@ public partial class CashDrawerViewModel : ViewModelBase
     private async Task ViewSessionDetailsAsync(CashDrawerSession? session)
     {
         if (session == null) return;
+        SelectedSession = session;
         SelectedSessionDetails = await _cashDrawerService.GetSessionDetailsAsync(session.Id);
         IsSessionDetailsOpen = SelectedSessionDetails != null;
     }
 
     [RelayCommand]
     private void CloseSessionDetails() => IsSessionDetailsOpen = false;
+
+    [RelayCommand]
+    private async Task ViewTransactionDetailsAsync(CashDrawerTransaction? transaction)
+    {
+        if (transaction == null) return;
+        var details = await _cashDrawerService.GetTransactionDetailsAsync(transaction.Id, "CashDrawerTransaction");
+        CurrentTransactionDetails = details == null ? null
+            : new TransactionDetailsViewModel(details, () => CurrentTransactionDetails = null,
+                App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService);
+    }
 }

@@ -32,7 +32,7 @@ public partial class TransactionDetailsViewModel : ViewModelBase
     /// <summary>
     /// A missing or unrecognised IconKey falls back to the default icon instead of failing.
     /// </summary>
-    public MaterialIconKind IconKind => Enum.TryParse<MaterialIconKind>(Transaction.IconKey, out var kind) ? kind : MaterialIconKind.ArrowRotateLeftVariant;
+    public MaterialIconKind IconKind => Enum.TryParse<MaterialIconKind>(Transaction.IconKey, out var kind) ? kind : MaterialIconKind.ArrowRotateLeft;
 
     /// <summary>
     /// Counts as manual if either the transaction type or the icon key matches, and is false when

@@ -1,0 +1,47 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Desktop.ViewModels.CashDrawer;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.CashDrawer;
+
+[Collection(DataFolderCollection.Name)]
+public class CashDrawerScreenTests
+{
+    [Fact]
+    public async Task A_shift_opened_on_the_screen_takes_cash_in_and_its_closed_summary_and_movement_details_show()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        screen.OpeningBalance = 100m;
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+        Assert.True(screen.HasOpenSession, screen.ErrorMessage);
+        screen.TransactionType = CashDrawerTransactionType.ManualIn;
+        screen.TransactionAmount = 25m;
+        screen.TransactionReason = "Change";
+        await screen.AddTransactionCommand.ExecuteAsync(null);
+        var movement = Assert.Single(screen.Transactions);
+
+        await screen.ViewTransactionDetailsCommand.ExecuteAsync(movement);
+        Assert.Equal(25m, screen.CurrentTransactionDetails!.Transaction.Amount);
+        screen.CurrentTransactionDetails.CloseCommand.Execute(null);
+        Assert.Null(screen.CurrentTransactionDetails);
+
+        screen.ActualBalance = 120m;
+        await screen.CloseShiftCommand.ExecuteAsync(null);
+        Assert.False(screen.HasOpenSession);
+        Assert.True(screen.IsSessionDetailsOpen);
+        Assert.Equal(125m, screen.SelectedSessionDetails!.Summary.ExpectedBalance);
+        var closed = Assert.Single(screen.Sessions);
+        Assert.Equal(-5m, closed.Variance);
+    }
+}
