@@ -52,4 +52,7 @@ public class Invoice
     public User User { get; set; } = null!;
     public ICollection<InvoiceItem> Items { get; set; } = new List<InvoiceItem>();
     public ICollection<InvoiceCharge> Charges { get; set; } = new List<InvoiceCharge>();
+
+    /// <summary>Not stored: the sale less the charge, plus the charge's profit, less the items' cost (as the reports count it).</summary>
+    public decimal Profit => Total - ExtraChargeAmount + ExtraChargeProfit - Items.Sum(i => i.CostPrice * i.Quantity);
 }

@@ -1,5 +1,6 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.CashDrawer;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
@@ -36,12 +37,25 @@ public class CashDrawerScreenTests
         screen.CurrentTransactionDetails.CloseCommand.Execute(null);
         Assert.Null(screen.CurrentTransactionDetails);
 
-        screen.ActualBalance = 120m;
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            SubTotal = 6m, Total = 6m,
+            Items = { new InvoiceItem { ProductName = "Tea", Quantity = 3, UnitPrice = 2m, CostPrice = 1m, Total = 6m } }
+        });
+
+        screen.ActualBalance = 126m;
         await screen.CloseShiftCommand.ExecuteAsync(null);
         Assert.False(screen.HasOpenSession);
         Assert.True(screen.IsSessionDetailsOpen);
-        Assert.Equal(125m, screen.SelectedSessionDetails!.Summary.ExpectedBalance);
+        Assert.Equal(131m, screen.SelectedSessionDetails!.Summary.ExpectedBalance);
         var closed = Assert.Single(screen.Sessions);
         Assert.Equal(-5m, closed.Variance);
+
+        await screen.ViewInvoiceDetailsCommand.ExecuteAsync(Assert.Single(screen.SelectedSessionDetails.Invoices));
+        Assert.Equal(3m, screen.CurrentInvoiceDetails!.TotalCost);
+        Assert.Equal(3m, screen.CurrentInvoiceDetails.AbsProfit);
+        Assert.False(screen.CurrentInvoiceDetails.IsLoss);
     }
 }

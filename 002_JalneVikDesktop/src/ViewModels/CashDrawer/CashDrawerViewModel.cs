@@ -16,6 +16,7 @@ public partial class CashDrawerViewModel : ViewModelBase
 {
     private readonly ICashDrawerService _cashDrawerService;
     private readonly IAuthService _authService;
+    private readonly IInvoiceService _invoiceService;
 
     [ObservableProperty]
     private CashDrawerSession? _currentSession;
@@ -56,6 +57,9 @@ public partial class CashDrawerViewModel : ViewModelBase
     [ObservableProperty]
     private TransactionDetailsViewModel? _currentTransactionDetails;
 
+    [ObservableProperty]
+    private InvoiceDetailsViewModel? _currentInvoiceDetails;
+
     public ObservableCollection<CashDrawerSession> Sessions { get; } = new();
     public ObservableCollection<CashDrawerTransaction> Transactions { get; } = new();
     public CashDrawerTransactionType[] ManualTransactionTypes { get; } =
@@ -63,8 +67,9 @@ public partial class CashDrawerViewModel : ViewModelBase
 
     public bool HasOpenSession => CurrentSession != null;
 
-    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService)
+    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService, IInvoiceService invoiceService)
     {
+        _invoiceService = invoiceService;
         _cashDrawerService = cashDrawerService;
         _authService = authService;
     }
@@ -150,5 +155,13 @@ public partial class CashDrawerViewModel : ViewModelBase
         CurrentTransactionDetails = details == null ? null
             : new TransactionDetailsViewModel(details, () => CurrentTransactionDetails = null,
                 App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService);
+    }
+
+    [RelayCommand]
+    private async Task ViewInvoiceDetailsAsync(SalesReportDto? row)
+    {
+        if (row == null) return;
+        var invoice = await _invoiceService.GetByIdAsync(row.InvoiceId);
+        CurrentInvoiceDetails = invoice == null ? null : new InvoiceDetailsViewModel(invoice, () => CurrentInvoiceDetails = null);
     }
 }

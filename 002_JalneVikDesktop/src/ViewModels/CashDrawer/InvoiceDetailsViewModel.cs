@@ -34,7 +34,7 @@ public partial class InvoiceDetailsViewModel : ViewModelBase
             ? T("Loss")
             : T("Profit");
             
-    public MaterialIconKind ProfitIcon => IsLoss ? MaterialIconKind.AlertCircleOutline : MaterialIconKind.CurrencyUsdCircle;
+    public MaterialIconKind ProfitIcon => IsLoss ? MaterialIconKind.AlertCircleOutline : MaterialIconKind.CurrencyUsd;
 
     [ObservableProperty]
     private Invoice _invoice;
