@@ -58,4 +58,39 @@ public class CashDrawerScreenTests
         Assert.Equal(3m, screen.CurrentInvoiceDetails.AbsProfit);
         Assert.False(screen.CurrentInvoiceDetails.IsLoss);
     }
+
+    [Fact]
+    public async Task With_the_drawer_switched_off_opening_a_shift_is_refused_with_the_services_message()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", false);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+
+        Assert.False(screen.HasOpenSession);
+        Assert.Equal("Cash Drawer system is disabled.", screen.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task A_closed_shift_takes_no_more_entries_and_cannot_be_closed_twice()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
+        var session = await drawer.StartSessionAsync(50m, admin.Id);
+        await drawer.EndSessionAsync(session.Id, 50m);
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() =>
+            drawer.RecordTransactionAsync(session.Id, 10m, CashDrawerTransactionType.ManualIn, "late"));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => drawer.EndSessionAsync(session.Id, 50m));
+    }
 }
