@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Desktop.Services;
 
 namespace JalneVik.Desktop.ViewModels.CashDrawer;
 
@@ -15,6 +16,7 @@ public partial class CashDrawerViewModel : ViewModelBase
 {
     private readonly ICashDrawerService _cashDrawerService;
     private readonly IAuthService _authService;
+    private readonly IInvoiceService _invoiceService;
 
     [ObservableProperty]
     private CashDrawerSession? _currentSession;
@@ -49,6 +51,15 @@ public partial class CashDrawerViewModel : ViewModelBase
     [ObservableProperty]
     private bool _isSessionDetailsOpen;
 
+    [ObservableProperty]
+    private CashDrawerSession? _selectedSession;
+
+    [ObservableProperty]
+    private TransactionDetailsViewModel? _currentTransactionDetails;
+
+    [ObservableProperty]
+    private InvoiceDetailsViewModel? _currentInvoiceDetails;
+
     public ObservableCollection<CashDrawerSession> Sessions { get; } = new();
     public ObservableCollection<CashDrawerTransaction> Transactions { get; } = new();
     public CashDrawerTransactionType[] ManualTransactionTypes { get; } =
@@ -56,8 +67,9 @@ public partial class CashDrawerViewModel : ViewModelBase
 
     public bool HasOpenSession => CurrentSession != null;
 
-    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService)
+    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService, IInvoiceService invoiceService)
     {
+        _invoiceService = invoiceService;
         _cashDrawerService = cashDrawerService;
         _authService = authService;
     }
@@ -127,10 +139,29 @@ public partial class CashDrawerViewModel : ViewModelBase
     private async Task ViewSessionDetailsAsync(CashDrawerSession? session)
     {
         if (session == null) return;
+        SelectedSession = session;
         SelectedSessionDetails = await _cashDrawerService.GetSessionDetailsAsync(session.Id);
         IsSessionDetailsOpen = SelectedSessionDetails != null;
     }
 
     [RelayCommand]
     private void CloseSessionDetails() => IsSessionDetailsOpen = false;
+
+    [RelayCommand]
+    private async Task ViewTransactionDetailsAsync(CashDrawerTransaction? transaction)
+    {
+        if (transaction == null) return;
+        var details = await _cashDrawerService.GetTransactionDetailsAsync(transaction.Id, "CashDrawerTransaction");
+        CurrentTransactionDetails = details == null ? null
+            : new TransactionDetailsViewModel(details, () => CurrentTransactionDetails = null,
+                App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService);
+    }
+
+    [RelayCommand]
+    private async Task ViewInvoiceDetailsAsync(SalesReportDto? row)
+    {
+        if (row == null) return;
+        var invoice = await _invoiceService.GetByIdAsync(row.InvoiceId);
+        CurrentInvoiceDetails = invoice == null ? null : new InvoiceDetailsViewModel(invoice, () => CurrentInvoiceDetails = null);
+    }
 }

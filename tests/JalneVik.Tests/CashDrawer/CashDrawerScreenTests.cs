@@ -1,0 +1,96 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.ViewModels.CashDrawer;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.CashDrawer;
+
+[Collection(DataFolderCollection.Name)]
+public class CashDrawerScreenTests
+{
+    [Fact]
+    public async Task A_shift_opened_on_the_screen_takes_cash_in_and_its_closed_summary_and_movement_details_show()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        screen.OpeningBalance = 100m;
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+        Assert.True(screen.HasOpenSession, screen.ErrorMessage);
+        screen.TransactionType = CashDrawerTransactionType.ManualIn;
+        screen.TransactionAmount = 25m;
+        screen.TransactionReason = "Change";
+        await screen.AddTransactionCommand.ExecuteAsync(null);
+        var movement = Assert.Single(screen.Transactions);
+
+        await screen.ViewTransactionDetailsCommand.ExecuteAsync(movement);
+        Assert.Equal(25m, screen.CurrentTransactionDetails!.Transaction.Amount);
+        screen.CurrentTransactionDetails.CloseCommand.Execute(null);
+        Assert.Null(screen.CurrentTransactionDetails);
+
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            SubTotal = 6m, Total = 6m,
+            Items = { new InvoiceItem { ProductName = "Tea", Quantity = 3, UnitPrice = 2m, CostPrice = 1m, Total = 6m } }
+        });
+
+        screen.ActualBalance = 126m;
+        await screen.CloseShiftCommand.ExecuteAsync(null);
+        Assert.False(screen.HasOpenSession);
+        Assert.True(screen.IsSessionDetailsOpen);
+        Assert.Equal(131m, screen.SelectedSessionDetails!.Summary.ExpectedBalance);
+        var closed = Assert.Single(screen.Sessions);
+        Assert.Equal(-5m, closed.Variance);
+
+        await screen.ViewInvoiceDetailsCommand.ExecuteAsync(Assert.Single(screen.SelectedSessionDetails.Invoices));
+        Assert.Equal(3m, screen.CurrentInvoiceDetails!.TotalCost);
+        Assert.Equal(3m, screen.CurrentInvoiceDetails.AbsProfit);
+        Assert.False(screen.CurrentInvoiceDetails.IsLoss);
+    }
+
+    [Fact]
+    public async Task With_the_drawer_switched_off_opening_a_shift_is_refused_with_the_services_message()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", false);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+
+        Assert.False(screen.HasOpenSession);
+        Assert.Equal("Cash Drawer system is disabled.", screen.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task A_closed_shift_takes_no_more_entries_and_cannot_be_closed_twice()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
+        var session = await drawer.StartSessionAsync(50m, admin.Id);
+        await drawer.EndSessionAsync(session.Id, 50m);
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() =>
+            drawer.RecordTransactionAsync(session.Id, 10m, CashDrawerTransactionType.ManualIn, "late"));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => drawer.EndSessionAsync(session.Id, 50m));
+    }
+}
