@@ -110,6 +110,7 @@ public partial class App
             services.AddScoped<IDebtService, DebtService>();
             services.AddScoped<IReportingService, ReportingService>();
             services.AddScoped<IBackupService, BackupService>();
+            services.AddScoped<IBusinessProfileService, BusinessProfileService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.

@@ -13,13 +13,13 @@ public class BusinessProfileService : IBusinessProfileService
     private readonly ISettingsService _settings;
 
     // Only shop and restaurant are user-selectable; any other type is withheld from selection.
-    private static readonly BusinessType[] ReleaseTypes = [BusinessType.Shop, BusinessType.Restaurant];
+    private static readonly BusinessType[] ReleaseTypes = [BusinessType.Supermarket, BusinessType.Restaurant];
 
     /// <summary>
     /// Shop until LoadAsync adopts the persisted setting, so predicates read before loading answer
     /// for a shop.
     /// </summary>
-    private BusinessType _current = BusinessType.Shop;
+    private BusinessType _current = BusinessType.Supermarket;
 
     public BusinessProfileService(ISettingsService settings)
     {
@@ -47,14 +47,14 @@ public class BusinessProfileService : IBusinessProfileService
     /// </summary>
     public async Task<BusinessType> LoadAsync()
     {
-        var raw = await _settings.GetSettingAsync(BusinessProfileConstants.SettingKey);
+        var raw = await _settings.GetSettingAsync(IBusinessProfileService.SettingKey);
         // IsDefined rejects numeric strings that TryParse accepts but match no named value;
         // IsAvailable then limits the result to the selectable types.
         var parsed = Enum.TryParse<BusinessType>(raw, ignoreCase: true, out var type)
                      && Enum.IsDefined(type)
                      && IsAvailable(type)
             ? type
-            : BusinessType.Shop;
+            : BusinessType.Supermarket;
 
         // Changed is not raised when loading confirms the current type, so subscribers are not
         // refreshed needlessly.
@@ -76,7 +76,7 @@ public class BusinessProfileService : IBusinessProfileService
 
         // The setting is written even when the type is unchanged; if the write throws, the
         // in-memory type stays as it was.
-        await _settings.SetSettingAsync(BusinessProfileConstants.SettingKey, type.ToString());
+        await _settings.SetSettingAsync(IBusinessProfileService.SettingKey, type.ToString());
 
         if (type != _current)
         {
@@ -124,4 +124,10 @@ public class BusinessProfileService : IBusinessProfileService
 
     /// <inheritdoc />
     public bool UsesZakat => IsShop;
+
+    /// <inheritdoc />
+    public bool UsesVariants => _current == BusinessType.Clothing;
+
+    /// <inheritdoc />
+    public bool UsesServiceOrders => _current == BusinessType.Services;
 }
