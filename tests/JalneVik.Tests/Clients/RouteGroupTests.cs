@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -21,7 +22,8 @@ public class RouteGroupTests : IClassFixture<HostFixture>
     public static TheoryData<string> Groups => new()
     {
         "charge-types", "suppliers", "inventory", "cash-drawer", "expenses", "invoices", "loyalty",
-        "worker-earnings", "product-variants",
+        "worker-earnings", "product-variants", "products", "customers", "debts", "supplier-debts",
+        "purchase-orders", "services-catalog", "images",
     };
 
     [Theory]
@@ -60,7 +62,17 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 Assert.Contains(await expenses.GetCategoriesAsync(), c => c.Name == name);
                 break;
             case "invoices":
-                Assert.NotNull(await t.GetRequiredService<IInvoiceService>().GetByDateRangeAsync(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)));
+                // A cash sale made on the terminal: the host keeps the invoice and lowers its stock.
+                var tea = await t.GetRequiredService<IProductService>().CreateAsync(new Product { Name = name, RetailPrice = 2m, Quantity = 10 });
+                var invoices = t.GetRequiredService<IInvoiceService>();
+                var sale = await invoices.ProcessInvoiceAsync(new Invoice
+                {
+                    InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = userId, PaymentType = PaymentType.Cash,
+                    AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
+                    Items = { new InvoiceItem { ProductId = tea.Id, ProductName = name, Quantity = 3, UnitPrice = 2m, Total = 6m } }
+                });
+                Assert.Contains(await invoices.GetByDateRangeAsync(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)), i => i.Id == sale.Id);
+                Assert.Equal(7, (await t.GetRequiredService<IProductService>().GetByIdAsync(tea.Id))!.Quantity);
                 break;
             case "loyalty":
                 var loyalty = t.GetRequiredService<ILoyaltyService>();
@@ -69,6 +81,54 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 break;
             case "worker-earnings":
                 Assert.NotNull(await t.GetRequiredService<IWorkerEarningsService>().GetEarningsAsync(DateTime.Today.AddDays(-7), DateTime.Today));
+                break;
+            case "products":
+                var products = t.GetRequiredService<IProductService>();
+                var product = await products.CreateAsync(new Product { Name = name, RetailPrice = 5m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = name, IsDefault = true } } });
+                Assert.Equal(product.Id, (await products.GetByBarcodeAsync(name))!.Id);
+                break;
+            case "customers":
+                var customers = t.GetRequiredService<ICustomerService>();
+                var customer = await customers.CreateAsync(new Customer { Name = name });
+                Assert.Contains(await customers.SearchAsync(name), c => c.Id == customer.Id);
+                break;
+            case "debts":
+                var debtor = await t.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = name });
+                var debts = t.GetRequiredService<IDebtService>();
+                await debts.AddManualDebtAsync(debtor.Id, 30m, "Old tab", userId);
+                Assert.Equal(30m, await debts.GetCurrentBalanceAsync(debtor.Id));
+                break;
+            case "supplier-debts":
+                var owed = await t.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = name, Phone = "0100000000" });
+                var supplierDebts = t.GetRequiredService<ISupplierDebtService>();
+                await supplierDebts.AddManualDebtAsync(owed.Id, 40m, "Old invoice", userId);
+                Assert.Equal(40m, await supplierDebts.GetCurrentBalanceAsync(owed.Id));
+                break;
+            case "purchase-orders":
+                var from = await t.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = name, Phone = "0100000000" });
+                var flour = await t.GetRequiredService<IProductService>().CreateAsync(new Product { Name = name, RetailPrice = 2m, Quantity = 5 });
+                var orders = t.GetRequiredService<IPurchaseOrderService>();
+                var order = await orders.CreateAsync(new PurchaseOrder
+                {
+                    SupplierId = from.Id,
+                    UserId = userId,
+                    Items = { new PurchaseOrderItem { ProductId = flour.Id, Quantity = 10, UnitCost = 8, Total = 80 } },
+                    Total = 80,
+                });
+                Assert.Contains(await orders.GetPendingAsync(), o => o.Id == order.Id);
+                break;
+            case "services-catalog":
+                var catalog = t.GetRequiredService<IServicesCatalogService>();
+                await catalog.SaveWorkerAsync(new Worker { Name = name });
+                Assert.Contains(await catalog.GetWorkersAsync(), w => w.Name == name);
+                break;
+            case "images":
+                var images = t.GetRequiredService<JalneVik.Desktop.Services.IImageCacheService>();
+                var picture = Path.Combine(Directory.CreateTempSubdirectory("jv-image-").FullName, "tea.png");
+                await File.WriteAllBytesAsync(picture, [1, 2, 3]);
+                var cached = await images.UploadAsync(picture);
+                File.Delete(cached!);
+                Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync((await images.ResolveAndCacheAsync(cached!))!));
                 break;
             case "product-variants":
                 Assert.NotNull(await t.GetRequiredService<IProductVariantService>().GetLastReceivedOrderLinesAsync());
