@@ -2,6 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using FluentValidation;
 using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Application;
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Services;
 using JalneVik.Core.Interfaces;
@@ -75,44 +76,9 @@ public partial class App
             // Standalone and Host: the local services on this PC's database. A Host also starts
             // JalneVikServerHost once the database is ready (the host issue).
             services.AddJalneVikInfrastructure();
-            // AddApplication does not compile yet: its lines for the services that do, until it
-            // does (then services.AddApplication()).
-            services.AddValidatorsFromAssembly(typeof(AuthService).Assembly, ServiceLifetime.Singleton);
-            services.AddSingleton<IUserSession, UserSession>();
-            services.AddSingleton<IAuthService, AuthService>();
-            services.AddSingleton<IAuditService, AuditService>();
-            services.AddScoped<IQuickButtonService, QuickButtonService>();
-            services.AddScoped<ICategoryService, CategoryService>();
-            services.AddScoped<IBarcodeService, BarcodeService>();
-            services.AddScoped<IClothingCatalogService, ClothingCatalogService>();
-            services.AddScoped<IServiceReportService, ServiceReportService>();
-            services.AddScoped<IStationService, StationService>();
-            services.AddScoped<IFloorService, FloorService>();
-            services.AddScoped<IItemNoteService, ItemNoteService>();
-            services.AddScoped<IPosDiagnosticService, PosDiagnosticService>();
-            services.AddScoped<IUserPreferencesService, UserPreferencesService>();
-            services.AddScoped<ISettingsService, SettingsService>();
-            services.AddScoped<ILoyaltyService, LoyaltyService>();
-            services.AddScoped<IInvoiceService, InvoiceService>();
-            services.AddScoped<ISupplierService, SupplierService>();
-            services.AddScoped<IInventoryService, InventoryService>();
-            services.AddScoped<ICashDrawerService, CashDrawerService>();
-            services.AddScoped<IExpenseService, ExpenseService>();
-            services.AddScoped<IChargeTypeService, ChargeTypeService>();
-            services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
-            services.AddScoped<IServiceOrderService, ServiceOrderService>();
-            services.AddScoped<IServicesCatalogService, ServicesCatalogService>();
-            services.AddScoped<IProductVariantService, ProductVariantService>();
-            services.AddScoped<IProductService, ProductService>();
-            services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
-            services.AddScoped<ISupplierDebtService, SupplierDebtService>();
-            services.AddScoped<ICustomerService, CustomerService>();
-            services.AddScoped<IDebtService, DebtService>();
-            services.AddScoped<IReportingService, ReportingService>();
-            services.AddScoped<IBackupService, BackupService>();
-            services.AddScoped<IBusinessProfileService, BusinessProfileService>();
+            services.AddApplication();
+            // A Host's notifier tells the terminals of each change (a later registration wins).
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
-            else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
             services.AddSingleton<IImageCacheService, NullImageCacheService>();
         }
