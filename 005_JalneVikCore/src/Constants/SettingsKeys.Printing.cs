@@ -9,7 +9,8 @@ public static partial class SettingsKeys
     public const string CompanyAddress = "CompanyAddress";
     public const string CompanyPhone = "CompanyPhone";
     public const string CompanyTaxNumber = "CompanyTaxNumber";
-    public const string LogoPath = "LogoPath";
+    /// <summary>Where SettingsService.SaveLogoAsync stores the logo's path.</summary>
+    public const string LogoPath = "StoreLogoPath";
     public const string CurrencySymbol = "CurrencySymbol";
     public const string CurrencyPosition = "CurrencyPosition";
     public const string Language = "Language";
