@@ -1,0 +1,59 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.POS;
+
+/// <summary>Return, exchange and undo of a cash sale, in an open shift.</summary>
+[Collection(DataFolderCollection.Name)]
+public class ReturnTests
+{
+    [Fact]
+    public async Task A_return_and_an_exchange_move_stock_and_drawer_and_the_return_is_undone_once()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
+        var shift = await drawer.StartSessionAsync(100m, admin.Id);
+        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var shirt = new Product { Name = "Shirt", RetailPrice = 10m, PurchasePrice = 4m, Quantity = 10 };
+        var large = new ProductVariant { Product = shirt, Quantity = 5, RetailPrice = 12m, Barcode = "L" };
+        await using (var db = await factory.CreateDbContextAsync()) { db.ProductVariants.Add(large); await db.SaveChangesAsync(); }
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            SubTotal = 20m, Total = 20m,
+            Items = { new InvoiceItem { ProductId = shirt.Id, ProductName = "Shirt", Quantity = 2, UnitPrice = 10m, Total = 20m } }
+        }, shift.Id);
+        var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
+
+        Assert.True((await invoices.ReturnItemAsync(line, 1, true, "too small", shift.Id)).Success);
+        await invoices.ExchangeItemAsync(line, large.Id, 1, shift.Id);
+        var returns = await invoices.GetInvoiceReturnsAsync(sale.Id);
+        Assert.Equal(10m, returns.Refunded);
+        Assert.True(returns.Returns[1].IsExchange);
+
+        await invoices.UndoReturnAsync(returns.Returns[0].Id, shift.Id);
+        await Assert.ThrowsAsync<InvalidOperationException>(() => invoices.UndoReturnAsync(returns.Returns[0].Id, shift.Id));
+
+        Assert.Equal(1m, (await invoices.GetReturnableInfoAsync(line))!.ReturnableQuantity);
+        await using (var db = await factory.CreateDbContextAsync())
+        {
+            Assert.Equal(8m, (await db.Products.FindAsync(shirt.Id))!.Quantity);
+            Assert.Equal(4m, (await db.ProductVariants.FindAsync(large.Id))!.Quantity);
+        }
+        // 100 + 20 sold - 10 and 10 refunded + 12 for the large shirt + 10 given back on the undo.
+        Assert.Equal(122m, (await drawer.GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+    }
+}
