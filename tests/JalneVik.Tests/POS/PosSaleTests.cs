@@ -21,7 +21,7 @@ namespace JalneVik.Tests.POS;
 public class PosSaleTests
 {
     /// <summary>Takes the dialogs' place: records toasts, confirms every question, picks no file.</summary>
-    private sealed class RecordingDialogs : IDialogService
+    internal sealed class RecordingDialogs : IDialogService
     {
         public List<(string Title, string Message)> Toasts { get; } = new();
         public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
@@ -43,9 +43,9 @@ public class PosSaleTests
         public Task ShowConnectionLostDialogAsync() => Task.CompletedTask;
     }
 
-    private sealed record Shop(IServiceProvider Services, PosViewModel Pos, RecordingDialogs Dialogs, User Cashier, CashDrawerSession Shift);
+    internal sealed record Shop(IServiceProvider Services, PosViewModel Pos, RecordingDialogs Dialogs, User Cashier, CashDrawerSession Shift);
 
-    private static async Task<Shop> OpenShopAsync()
+    internal static async Task<Shop> OpenShopAsync()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-pos-").FullName);
         var dialogs = new RecordingDialogs();
@@ -74,7 +74,7 @@ public class PosSaleTests
         return new Shop(services, pos, dialogs, cashier, shift);
     }
 
-    private static async Task ScanAsync(PosViewModel pos, string barcode)
+    internal static async Task ScanAsync(PosViewModel pos, string barcode)
     {
         pos.BarcodeInput = barcode;
         await pos.HandleBarcodeInputCommand.ExecuteAsync(null);
