@@ -67,6 +67,8 @@ public partial class App
             // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
             // after login) is the terminal issue.
             services.AddServiceHttpClients(networkConfigService.Load());
+            // Barcode images are drawn on this PC; the host has no route for them.
+            services.AddScoped<IBarcodeService, BarcodeService>();
         }
         else
         {
@@ -98,6 +100,8 @@ public partial class App
             services.AddScoped<IExpenseService, ExpenseService>();
             services.AddScoped<IChargeTypeService, ChargeTypeService>();
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
+            services.AddScoped<IServiceOrderService, ServiceOrderService>();
+            services.AddScoped<IServicesCatalogService, ServicesCatalogService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddScoped<IProductService, ProductService>();
             services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
@@ -115,6 +119,7 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
+        services.AddScoped<IZakatService, ZakatService>();
         // ErrorTranslationService needs IDialogService, which has no implementation in the build
         // (DialogService is blocked on hidden strings): it is not registered, and its callers that
         // ask for it with GetService get none.
@@ -136,10 +141,23 @@ public partial class App
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+        services.AddTransient<ViewModels.Suppliers.SuppliersViewModel>();
         services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.AssetTypesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.OrderStatusesViewModel>();
+        services.AddTransient<ViewModels.ServiceCatalog.WorkersViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.WorkerEarningsViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceReportViewModel>();
+        services.AddTransient<ViewModels.Tables.TablesViewModel>();
+        services.AddTransient<ViewModels.ServiceOrders.ServiceOrdersViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
+        services.AddTransient<ViewModels.Analytics.AnalyticsViewModel>();
+        services.AddTransient<ViewModels.Audit.AuditLogViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
+        services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
+        services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
     }
 }

@@ -3,6 +3,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
@@ -74,6 +75,117 @@ public class ReportsTests
         await screen.ReloadCommand.ExecuteAsync(null);
         Assert.Equal("Validation_EndDateAfterStartDate", screen.ErrorMessage);
         Assert.Empty(screen.Sales);
+    }
+
+    [Fact]
+    public async Task The_analytics_tabs_show_the_sale_by_category_and_in_customer_accounts()
+    {
+        var services = await ApplicationContainer.CreateServicesAsync();
+        var dialogs = new NoDialogs();
+        services.AddSingleton<IDialogService>(dialogs);
+        await using var sp = services.BuildServiceProvider();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var category = new Category { Name = "Drinks" };
+            db.Categories.Add(category);
+            await db.SaveChangesAsync();
+            await db.Products.Where(p => p.Id == sale.Items.First().ProductId).ExecuteUpdateAsync(p => p.SetProperty(x => x.CategoryId, category.Id));
+        }
+
+        var screen = scope.ServiceProvider.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        var row = Assert.Single(screen.CategoryPerformance.Categories);
+        Assert.Equal(("Drinks", 6m, 3m), (row.Name, row.TotalRevenue, row.TotalProfit));
+        Assert.Equal(6m, screen.CustomerAccounts.Sales);
+        Assert.Empty(dialogs.Toasts);
+    }
+
+    [Fact]
+    public async Task An_unpaid_credit_invoice_of_45_days_ages_into_the_31_to_60_band()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var customer = new Customer { Name = "Amina", TotalDebt = 100m };
+            db.Customers.Add(customer);
+            db.Invoices.Add(new Invoice
+            {
+                InvoiceNumber = "INV-OLD", CustomerId = customer.Id, Customer = customer, UserId = admin.Id, PaymentType = PaymentType.Debt,
+                Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-45),
+            });
+            await db.SaveChangesAsync();
+        }
+
+        var report = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today.AddDays(-60), DateTime.Today);
+
+        Assert.Equal(100m, Assert.Single(report.Ageing, a => a.Amount > 0).Amount);
+        Assert.Equal(1, Assert.Single(report.Ageing, a => a.Amount > 0).Bucket);
+        Assert.Equal("Amina", Assert.Single(report.TopDebtors).Name);
+    }
+
+    [Fact]
+    public async Task A_return_shows_in_the_dashboards_hourly_returns()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+        var invoices = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
+        var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
+        Assert.True((await invoices.ReturnItemAsync(line, 1, true, "damaged", null)).Success);
+
+        var dashboard = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+
+        Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
+    }
+
+    [Fact]
+    public async Task Zakat_reads_stock_at_retail_price_receivables_and_pending_purchases()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        await SellTeaAsync(scope.ServiceProvider);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var supplier = new Supplier { Name = "Mill" };
+            db.Customers.Add(new Customer { Name = "Amina", TotalDebt = 150m });
+            db.Suppliers.Add(supplier);
+            await db.SaveChangesAsync();
+            db.PurchaseOrders.Add(new PurchaseOrder { SupplierId = supplier.Id, UserId = db.Users.First().Id, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
+            await db.SaveChangesAsync();
+        }
+        var zakat = scope.ServiceProvider.GetRequiredService<IZakatService>();
+
+        Assert.Equal(14m, await zakat.GetInventoryMarketValueAsync());
+        Assert.Equal(150m, Assert.Single(await zakat.GetReceivablesAsync()).DebtAmount);
+        Assert.Equal(40m, await zakat.GetTotalPayablesAsync());
+    }
+
+    [Fact]
+    public async Task The_sales_query_finds_a_sale_by_part_of_its_customers_name_and_filters_by_payment()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var sale = await SellTeaAsync(scope.ServiceProvider);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var customer = new Customer { Name = "Amina" };
+            db.Customers.Add(customer);
+            await db.SaveChangesAsync();
+            await db.Invoices.Where(i => i.Id == sale.Id).ExecuteUpdateAsync(i => i.SetProperty(x => x.CustomerId, customer.Id));
+        }
+        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+        var today = new SalesListQuery { StartDate = DateTime.Today, EndDate = DateTime.Today };
+
+        today.Search = "mIn";
+        Assert.Equal(sale.Id, Assert.Single((await reports.QuerySalesAsync(today)).Items).InvoiceId);
+        today.PaymentType = "credit";
+        Assert.Empty((await reports.QuerySalesAsync(today)).Items);
     }
 
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
