@@ -3,6 +3,7 @@ using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
+using JalneVik.Infrastructure.Ledger;
 using JalneVik.Application.DTOs;
 
 namespace JalneVik.Application.Services;
@@ -125,6 +126,7 @@ public partial class InvoiceService
         }
 
         await v.SaveChangesAsync();
+        await SettleOnAccountAsync(v, inv);
         return new ReturnItemResult
         {
             Success = true,
@@ -168,6 +170,15 @@ public partial class InvoiceService
             NewStockUnitFactor = 1,
             QuantityChange = quantity,
         };
+    }
+
+    // An on-account invoice owes Total - ReturnedAmount: the customer's ledger is settled again
+    // once the returned amount has changed (no drawer money moves for it).
+    private static async Task SettleOnAccountAsync(JalneVikDbContext v, Invoice inv)
+    {
+        if (inv.PaymentType != PaymentType.Debt || !inv.CustomerId.HasValue) return;
+        await CustomerLedger.SettleAsync(v, inv.CustomerId.Value);
+        await v.SaveChangesAsync();
     }
 
     // Money in (positive) or out (negative) of the drawer for a return's exchange or undo.
@@ -248,6 +259,7 @@ public partial class InvoiceService
                 $"Undo return #{ret.Id} {reference} {item.ProductName} x{ret.Quantity:G}", inv.Id, ret));
 
         await v.SaveChangesAsync();
+        await SettleOnAccountAsync(v, inv);
         await transaction.CommitAsync();
 
         // The audit entry comes after the commit, so a failure here does not undo the reversal.

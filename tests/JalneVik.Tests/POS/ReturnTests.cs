@@ -56,4 +56,30 @@ public class ReturnTests
         // 100 + 20 sold - 10 and 10 refunded + 12 for the large shirt + 10 given back on the undo.
         Assert.Equal(122m, (await drawer.GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
     }
+
+    [Fact]
+    public async Task A_return_on_an_on_account_sale_lowers_the_customers_debt_and_its_undo_raises_it_again()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var customers = sp.GetRequiredService<ICustomerService>();
+        var customer = await customers.CreateAsync(new Customer { Name = "Amal" });
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Debt,
+            CustomerId = customer.Id, AffectsCashDrawer = false, SubTotal = 30m, Total = 30m,
+            Items = { new InvoiceItem { ProductName = "Service", Quantity = 3, UnitPrice = 10m, Total = 30m } }
+        });
+        var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
+
+        await invoices.ReturnItemAsync(line, 1, false, "not needed", null);
+        Assert.Equal(20m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
+
+        await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
+        Assert.Equal(30m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
+    }
 }
