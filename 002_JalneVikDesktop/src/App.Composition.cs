@@ -123,6 +123,7 @@ public partial class App
         services.AddTransient<ViewModels.Catalog.SizesViewModel>();
         services.AddTransient<ViewModels.Charges.ChargesViewModel>();
         services.AddTransient<ViewModels.QuickButtons.QuickButtonListViewModel>();
+        services.AddTransient<ViewModels.ItemNotes.ItemNotesViewModel>();
         services.AddTransient<ViewModels.CashDrawer.CashDrawerViewModel>();
         services.AddTransient<ViewModels.Customers.CustomersViewModel>();
         services.AddTransient<ViewModels.Expenses.AdditionalExpensesViewModel>();

@@ -6,6 +6,7 @@ using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
 using JalneVik.Desktop.ViewModels.Charges;
+using JalneVik.Desktop.ViewModels.ItemNotes;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.QuickButtons;
@@ -186,6 +187,31 @@ public class CatalogScreenTests
 
         Assert.Equal("Shirt", Assert.Single(page.Items).Name);
         Assert.Equal(2, (await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id)).Count);
+    }
+
+    [Fact]
+    public async Task An_item_note_limited_to_one_section_is_saved_from_the_screen()
+    {
+        var services = await StartAsync();
+        var pizza = await services.GetRequiredService<ICategoryService>().CreateAsync(new Category { Name = "Pizza" });
+        await services.GetRequiredService<ICategoryService>().CreateAsync(new Category { Name = "Drinks" });
+        // The screen reads the notes and the sections when it is made.
+        var screen = services.GetRequiredService<ItemNotesViewModel>();
+        for (var i = 0; i < 100 && screen.Scope.SectionName(pizza.Id) != "Pizza"; i++) await Task.Delay(50);
+        screen.AddCommand.Execute(null);
+        var row = screen.Items.Single();
+        row.Text = "No onions";
+        row.PriceText = "0.5";
+        row.IncludeAllItems = false;
+        row.EditScopeCommand.Execute(null);
+        screen.Scope.VisibleNodes.Single(n => n.Name == "Pizza").ToggleCommand.Execute(null);
+        screen.Scope.CloseCommand.Execute(null);
+        await row.SaveCommand.ExecuteAsync(null);
+
+        var note = Assert.Single(await services.GetRequiredService<IItemNoteService>().GetAllAsync());
+        Assert.Equal(("No onions", 0.5m), (note.Text, note.Price));
+        var section = Assert.Single(note.Sections);
+        Assert.Equal((pizza.Id, false), (section.CategoryId, section.IsExcluded));
     }
 
     [Fact]

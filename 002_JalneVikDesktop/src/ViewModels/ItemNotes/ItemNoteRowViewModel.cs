@@ -56,10 +56,10 @@ public sealed partial class ItemNoteRowViewModel : ObservableObject
     public Dictionary<int, bool> Decisions { get; private set; } = new();
 
     public string ChooseSectionsLabel =>
-        ItemNotesViewModel.T(IncludeAllItems ? "Excepciones…" : "Escoger secciones…");
+        ItemNotesViewModel.L(IncludeAllItems ? "Excepciones…" : "Escoger secciones…");
 
     public string AllItemsHint =>
-        ItemNotesViewModel.T(IncludeAllItems
+        ItemNotesViewModel.L(IncludeAllItems
             ? "Excepciones: secciones excluidas (tiene prioridad si alguna sección con más detalle coincide)."
             : "Alcance: solo las secciones marcadas. Tiene prioridad sobre «Todos».");
 
@@ -69,23 +69,23 @@ public sealed partial class ItemNoteRowViewModel : ObservableObject
         {
             var included = Decisions
                 .Where(static kv => kv.Value)
-                .Select(a => _owner.Decode(a.Key))
+                .Select(a => _owner.SectionName(a.Key))
                 .ToList();
             var excepted = Decisions
                 .Where(static kv => !kv.Value)
-                .Select(a => _owner.Decode(a.Key))
+                .Select(a => _owner.SectionName(a.Key))
                 .ToList();
 
             if (IncludeAllItems)
             {
                 if (excepted.Count > 0)
-                    return string.Format(ItemNotesViewModel.T("Todos, excepto: {0}"), Summarize(excepted));
-                return ItemNotesViewModel.T("Todos los artículos");
+                    return string.Format(ItemNotesViewModel.L("Todos, excepto: {0}"), Summarize(excepted));
+                return ItemNotesViewModel.L("Todos los artículos");
             }
 
             if (included.Count > 0)
                 return Summarize(included);
-            return ItemNotesViewModel.T("Ninguna sección");
+            return ItemNotesViewModel.L("Ninguna sección");
         }
     }
 
@@ -94,7 +94,7 @@ public sealed partial class ItemNoteRowViewModel : ObservableObject
         // For example, five names give "A / B / C (+2 más)".
         if (path.Count > 3)
             return string.Format(
-                ItemNotesViewModel.T("{0} (+{1} más)"),
+                ItemNotesViewModel.L("{0} (+{1} más)"),
                 string.Join(" / ", path.Take(3)),
                 path.Count - 3);
 
@@ -116,13 +116,13 @@ public sealed partial class ItemNoteRowViewModel : ObservableObject
     partial void OnIncludeAllItemsChanged(bool value) => Decisions = new Dictionary<int, bool>();
 
     [RelayCommand]
-    private Task SaveAsync() => _owner.SaveAsync(this);
+    private Task SaveAsync() => _owner.Save(this);
 
     [RelayCommand]
-    private Task DeleteAsync() => _owner.DeleteAsync(this);
+    private Task DeleteAsync() => _owner.Remove(this);
 
     [RelayCommand]
-    private void EditScope() => _owner.EditScope(this);
+    private void EditScope() => _owner.CopyToCategory(this);
 
     public decimal? ParsePrice()
     {

@@ -19,6 +19,8 @@ public partial class ItemNotesViewModel : ViewModelBase
 
     public ItemNotesViewModel()
     {
+        // The screen reads its rows when it is opened.
+        _ = LoadAsync();
     }
 
     [ObservableProperty] private bool _hasItems;
@@ -41,8 +43,8 @@ public partial class ItemNotesViewModel : ViewModelBase
             // Without a category service the scope editor gets an empty category list.
             _scope.Load(_categoryService is null ? [] : await _categoryService.GetAllAsync());
 
-            // Deleted notes are listed too.
-            var items = await _itemNoteService.GetAllAsync(includeDeleted: true);
+            // Inactive notes are listed too.
+            var items = await _itemNoteService.GetAllAsync(includeInactive: true);
 
             // The list is cleared only after both fetches succeed, so a failed load keeps the rows
             // already shown.

@@ -158,7 +158,7 @@ public partial class SectionScopeEditor : ObservableObject, ISectionTreeHost
         foreach (var d in _nodes.Values)
         {
             d.CheckState = EffectiveState(d);
-            d.NotifyDescendantsChanged();
+            d.RaiseCheckState();
         }
         SelectedCountText = string.Format(
             A("Выбрано разделов: {0}"),

@@ -6,7 +6,6 @@ using Avalonia.Controls;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Threading;
-using JalneVik.Desktop.Interfaces;
 using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.ItemNotes;
