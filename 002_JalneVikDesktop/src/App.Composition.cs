@@ -100,6 +100,11 @@ public partial class App
             services.AddScoped<IWorkerEarningsService, WorkerEarningsService>();
             services.AddScoped<IProductVariantService, ProductVariantService>();
             services.AddScoped<IProductService, ProductService>();
+            services.AddScoped<IPurchaseOrderService, PurchaseOrderService>();
+            services.AddScoped<ISupplierDebtService, SupplierDebtService>();
+            services.AddScoped<ICustomerService, CustomerService>();
+            services.AddScoped<IDebtService, DebtService>();
+            services.AddScoped<IReportingService, ReportingService>();
             if (role == MachineRole.Host) services.AddSingleton<INetworkChangeNotifier, JalneVik.Server.NetworkChangeNotifier>();
             else services.AddSingleton<INetworkChangeNotifier, NullNetworkChangeNotifier>();
             // Product images stay on this PC.
@@ -109,7 +114,9 @@ public partial class App
         // Printing and A4 documents
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
-        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        // ErrorTranslationService needs IDialogService, which has no implementation in the build
+        // (DialogService is blocked on hidden strings): it is not registered, and its callers that
+        // ask for it with GetService get none.
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -130,5 +137,6 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
+        services.AddTransient<ViewModels.Reports.ReportsViewModel>();
     }
 }
