@@ -3,8 +3,6 @@ using JalneVik.Core.Entities;
 
 namespace JalneVik.Server;
 
-internal record ExchangeItemRequest(int NewVariantId, decimal Quantity, int? CashDrawerSessionId);
-
 internal static class ItemNoteEndpoints
 {
     public static void Map(WebApplication app, IServiceProvider appServices)
