@@ -236,6 +236,8 @@ public partial class MainWindowViewModel : ViewModelBase
 
         CurrentUserName = user.FullName;
         IsLoggedIn = true;
+        // The screens' business-type flags (BusinessFeatures) follow the profile from here on.
+        if (_services.GetService<IBusinessProfileService>() is { } profile) BusinessFeatures.Instance.Attach(profile);
         BuildNavigation();
         CurrentView = null;
         if (NavigationItems.FirstOrDefault(i => i.IsAvailable) is { } first) NavigateTo(first.Key);

@@ -72,7 +72,8 @@ public class SettingsService : ISettingsService
 
     public async Task SetSettingAsync(string key, string value)
     {
-        if (key == "App_Language" || key.StartsWith("Printer_"))
+        // These may be set before anyone signs in; the first run stores the business type before its admin exists.
+        if (key == "App_Language" || key.StartsWith("Printer_") || key == IBusinessProfileService.SettingKey)
         {
             using var ctx = await _contextFactory.CreateDbContextAsync();
             using var tx = await ctx.Database.BeginTransactionAsync();

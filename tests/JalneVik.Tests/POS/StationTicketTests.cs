@@ -14,46 +14,21 @@ namespace JalneVik.Tests.POS;
 
 /// <summary>
 /// An order with a line note goes to the kitchen station under a reserved order number, which the
-/// paid invoice keeps. Restaurant mode comes from the business profile, whose service is not in the
-/// build (its trial strings): a restaurant profile stands in for it here.
+/// paid invoice keeps. Restaurant mode comes from the business profile, stored as the first run does.
 /// </summary>
 [Collection(DataFolderCollection.Name)]
 public class StationTicketTests
 {
-    private sealed class Profile : IBusinessProfileService
-    {
-        public bool Restaurant = true;
-        public BusinessType Current => default;
-        public bool UsesWholesale => true;
-        public bool UsesPackaging => true;
-        public bool UsesWeight => true;
-        public bool UsesProductReference => true;
-        public bool UsesPosCategoryTabs => false;
-        public bool UsesBarcode => true;
-        public bool UsesPrintCenter => true;
-        public bool UsesOrderDetails => Restaurant;
-        public bool UsesProforma => true;
-        public bool UsesPurchaseOrders => true;
-        public bool UsesSuppliers => true;
-        public bool UsesZakat => true;
-        public bool UsesVariants => false;
-        public bool UsesServiceOrders => false;
-        public IReadOnlyList<BusinessType> AvailableTypes => [];
-        public bool IsAvailable(BusinessType type) => true;
-        public Task<BusinessType> LoadAsync() => Task.FromResult(Current);
-        public Task SetAsync(BusinessType type) => Task.CompletedTask;
-        public event EventHandler? Changed;
-        public void Close() { Restaurant = false; Changed?.Invoke(this, EventArgs.Empty); }
-    }
-
     [Fact]
     public async Task A_kitchen_ticket_reserves_the_order_number_that_the_paid_invoice_keeps()
     {
-        var profile = new Profile();
+        var shop = await PosSaleTests.OpenShopAsync();
+        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Restaurant);
         BusinessFeatures.Instance.Attach(profile);
         try
         {
-            var shop = await PosSaleTests.OpenShopAsync();
+            await shop.Pos.LoadScreenDataAsync();
             App.BuildServices();
             var kitchen = new TcpListener(IPAddress.Loopback, 0);
             kitchen.Start();
@@ -82,7 +57,7 @@ public class StationTicketTests
         }
         finally
         {
-            profile.Close();
+            await profile.SetAsync(BusinessType.Supermarket);
         }
     }
 }

@@ -1,7 +1,5 @@
 using JalneVik.Application.Interfaces;
-using JalneVik.Application.Services;
 using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.Settings;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
@@ -13,40 +11,9 @@ namespace JalneVik.Tests.Settings;
 [Collection(DataFolderCollection.Name)]
 public class ExcelTests
 {
-    /// <summary>
-    /// BusinessProfileService is not in the build (the trial rule's strings); a shop's profile
-    /// stands in for it so the program's ExcelService can be built.
-    /// </summary>
-    private sealed class ShopProfile : IBusinessProfileService
-    {
-        public BusinessType Current => BusinessType.Supermarket;
-        public bool UsesWholesale => true;
-        public bool UsesPackaging => true;
-        public bool UsesWeight => true;
-        public bool UsesProductReference => true;
-        public bool UsesPosCategoryTabs => false;
-        public bool UsesBarcode => true;
-        public bool UsesPrintCenter => true;
-        public bool UsesOrderDetails => false;
-        public bool UsesProforma => true;
-        public bool UsesPurchaseOrders => true;
-        public bool UsesSuppliers => true;
-        public bool UsesZakat => true;
-        public bool UsesVariants => false;
-        public bool UsesServiceOrders => false;
-        public IReadOnlyList<BusinessType> AvailableTypes => [Current];
-        public bool IsAvailable(BusinessType type) => type == Current;
-        public Task<BusinessType> LoadAsync() => Task.FromResult(Current);
-        public Task SetAsync(BusinessType type) => Task.CompletedTask;
-        public event EventHandler? Changed { add { } remove { } }
-    }
-
     private static async Task<ServiceProvider> ShopAsync()
     {
-        var services = await ApplicationContainer.CreateServicesAsync();
-        services.AddSingleton<IBusinessProfileService, ShopProfile>();
-        services.AddScoped<IExcelService, ExcelService>();
-        var sp = services.BuildServiceProvider();
+        var sp = await ApplicationContainer.CreateAsync();
         var auth = sp.GetRequiredService<IAuthService>();
         var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
         await auth.LoginAsync(admin.Id, "1234");
