@@ -1,0 +1,70 @@
+// Stand-in for the hidden-string class Localization.Messages (not in the first commit): every text member returns
+// the empty string; nothing is decoded and no text is held here.
+namespace Localization;
+
+public static class Messages
+{
+    public static string EX() => string.Empty;
+    public static string FA() => string.Empty;
+    public static string FB() => string.Empty;
+    public static string FC() => string.Empty;
+    public static string FG() => string.Empty;
+    public static string FH() => string.Empty;
+    public static string FI() => string.Empty;
+    public static string FJ() => string.Empty;
+    public static string FL() => string.Empty;
+    public static string FM() => string.Empty;
+    public static string FN() => string.Empty;
+    public static string FO() => string.Empty;
+    public static string FP() => string.Empty;
+    public static string FQ() => string.Empty;
+    public static string FR() => string.Empty;
+    public static string FS() => string.Empty;
+    public static string FT() => string.Empty;
+    public static string FU() => string.Empty;
+    public static string FV() => string.Empty;
+    public static string FW() => string.Empty;
+    public static string FY() => string.Empty;
+    public static string FZ() => string.Empty;
+    public static string Fa() => string.Empty;
+    public static string Fb() => string.Empty;
+    public static string Fc() => string.Empty;
+    public static string Fd() => string.Empty;
+    public static string Fe() => string.Empty;
+    public static string Fg() => string.Empty;
+    public static string Fh() => string.Empty;
+    public static string Fi() => string.Empty;
+    public static string Fj() => string.Empty;
+    public static string Fk() => string.Empty;
+    public static string Fl(params object?[] args) => string.Empty;
+    public static string Fm() => string.Empty;
+    public static string Fn(params object?[] args) => string.Empty;
+    public static string Fo(params object?[] args) => string.Empty;
+    public static string Fp() => string.Empty;
+    public static string Fq(params object?[] args) => string.Empty;
+    public static string Fr() => string.Empty;
+    public static string Fs(params object?[] args) => string.Empty;
+    public static string Ft() => string.Empty;
+    public static string Fu(params object?[] args) => string.Empty;
+    public static string Fv() => string.Empty;
+    public static string Fw() => string.Empty;
+    public static string Fx() => string.Empty;
+    public static string Gc() => string.Empty;
+    public static string Gd() => string.Empty;
+    public static string Ge() => string.Empty;
+    public static string Gi() => string.Empty;
+    public static string Gk() => string.Empty;
+    public static string Mg() => string.Empty;
+    public static string bK() => string.Empty;
+    public static string bj() => string.Empty;
+    public static string cZ() => string.Empty;
+    public static string dY() => string.Empty;
+    public static string dy() => string.Empty;
+    public static string eZ() => string.Empty;
+    public static string ey() => string.Empty;
+    public static string ez() => string.Empty;
+    public static string lF() => string.Empty;
+    public static string mY() => string.Empty;
+    public static string mx() => string.Empty;
+    public static string my() => string.Empty;
+}
