@@ -26,7 +26,6 @@ internal static class DebtEndpoints
             return Results.Ok();
         });
 
-#if DEBT_PAYOUT // pay-out of credit: no built DebtService has PayOutCreditAsync (DebtService.cs words its refusals through hidden strings via Validation/AmountValidator)
         group.MapPost("/pay-out-credit", async (PayOutCreditRequest r) =>
         {
             // Paying out to the customer is bound to a shift. If a session is named, only its owner may pay
@@ -54,7 +53,6 @@ internal static class DebtEndpoints
             await appServices.GetRequiredService<IDebtService>().PayOutCreditAsync(r.CustomerId, r.Amount, r.CashDrawerSessionId);
             return Results.Ok();
         });
-#endif
 
         group.MapPost("/add-manual", async (AddManualDebtRequest r) =>
         {

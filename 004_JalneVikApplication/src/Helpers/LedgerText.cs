@@ -35,6 +35,9 @@ public static class LedgerText
         _ => string.Empty
     };
 
+    /// <summary>The key of the line a return on an on-account invoice adds to the ledger.</summary>
+    public static string ReturnLineKey(decimal returnedAmount) => Ar.Kind_SaleReturn;
+
     /// <summary>
     /// Null marks a kind with no translation, and LineText then returns the saved reason unchanged.
     /// </summary>

@@ -15,5 +15,6 @@ public interface IDebtService
     Task<IEnumerable<DebtHistoryItemDto>> GetDebtHistoryAsync(int customerId);
     Task<List<DebtHistoryItemDto>> GetDebtStatementLedgerAsync(int customerId);
     Task RecalculateDebtAsync(int customerId);
+    Task PayOutCreditAsync(int customerId, decimal amount, int? cashDrawerSessionId);
     Task<decimal> GetCurrentBalanceAsync(int customerId);
 }

@@ -2,6 +2,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Application.Services;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
+using JalneVik.Desktop.ViewModels.Customers;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
@@ -33,13 +34,6 @@ public class CustomerDebtTests
         });
     }
 
-    private static async Task<decimal[]> PaidAsync(IServiceProvider sp, params int[] invoiceIds)
-    {
-        await using var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
-        var paid = await db.Invoices.Where(i => invoiceIds.Contains(i.Id)).ToDictionaryAsync(i => i.Id, i => i.PaidAmount);
-        return invoiceIds.Select(id => paid[id]).ToArray();
-    }
-
     [Fact]
     public async Task A_payment_on_account_settles_the_oldest_invoice_first()
     {
@@ -53,11 +47,15 @@ public class CustomerDebtTests
         await debts.RecordPaymentAsync(customer.Id, 120m, "cash", admin.Id);
 
         Assert.Equal(30m, await debts.GetCurrentBalanceAsync(customer.Id));
-        Assert.Equal([100m, 20m], await PaidAsync(sp, older.Id, newer.Id));
+        var history = (await debts.GetDebtHistoryAsync(customer.Id)).ToList();
+        Assert.Equal(0m, history.Single(h => h.InvoiceId == older.Id).RemainingAmount);
+        Assert.Equal(30m, history.Single(h => h.InvoiceId == newer.Id).RemainingAmount);
+        var payment = history.Single(h => h.Amount == -120m);
+        Assert.Equal($"{older.InvoiceNumber}, {newer.InvoiceNumber}", payment.Settles);
     }
 
     [Fact]
-    public async Task A_payment_to_a_chosen_invoice_settles_that_one()
+    public async Task A_payment_to_a_chosen_invoice_settles_that_one_and_more_than_the_debt_is_refused()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, admin) = await LoggedInAsync(root);
@@ -68,7 +66,10 @@ public class CustomerDebtTests
 
         await debts.RecordPaymentAsync(customer.Id, 50m, "", admin.Id, invoiceIds: [newer.Id]);
 
-        Assert.Equal([0m, 50m], await PaidAsync(sp, older.Id, newer.Id));
+        var history = (await debts.GetDebtHistoryAsync(customer.Id)).ToList();
+        Assert.Equal(100m, history.Single(h => h.InvoiceId == older.Id).RemainingAmount);
+        Assert.True(history.Single(h => h.InvoiceId == newer.Id).IsPaid);
+        await Assert.ThrowsAsync<BusinessRuleException>(() => debts.RecordPaymentAsync(customer.Id, 100.01m, "", admin.Id));
         Assert.Equal(100m, await debts.GetCurrentBalanceAsync(customer.Id));
     }
 
@@ -120,5 +121,45 @@ public class CustomerDebtTests
         Assert.Equal([80m, -30m], statement.Select(l => l.Amount));
         Assert.Equal(sale.InvoiceNumber, statement[0].Reference);
         Assert.Equal(await debts.GetCurrentBalanceAsync(customer.Id), statement.Sum(l => l.Amount));
+    }
+
+    [Fact]
+    public async Task Credit_is_paid_out_from_the_customers_screen_and_the_open_shift_and_no_more_than_the_credit()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await LoggedInAsync(root);
+        // Credit: an on-account sale paid in full, then returned.
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Dario" });
+        var product = new Product { Name = "Tea", RetailPrice = 10m, Quantity = 10 };
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        { db.Products.Add(product); await db.SaveChangesAsync(); }
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, CustomerId = customer.Id,
+            PaymentType = PaymentType.OnAccount, AffectsCashDrawer = false, SubTotal = 30m, Total = 30m,
+            Items = { new InvoiceItem { ProductId = product.Id, ProductName = "Tea", Quantity = 3, UnitPrice = 10m, Total = 30m } }
+        });
+        var debts = sp.GetRequiredService<IDebtService>();
+        await debts.RecordPaymentAsync(customer.Id, 30m, "", admin.Id);
+        await invoices.ReturnItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, 3, true, "unwanted", null);
+        await debts.RecalculateDebtAsync(customer.Id);
+        Assert.Equal(-30m, await debts.GetCurrentBalanceAsync(customer.Id));
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
+        var shift = await drawer.StartSessionAsync(100m, admin.Id);
+
+        await Assert.ThrowsAsync<BusinessRuleException>(() => debts.PayOutCreditAsync(customer.Id, 30.01m, shift.Id));
+        // The customers screen pays out the whole credit from the open shift.
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        await list.DetailsViewModel!.PayOutCreditCommand.ExecuteAsync(null);
+
+        Assert.Null(list.DetailsViewModel.ErrorMessage);
+        Assert.Equal(0m, await debts.GetCurrentBalanceAsync(customer.Id));
+        await drawer.EndSessionAsync(shift.Id, 70m);
+        var closed = Assert.Single(await drawer.GetSessionHistoryAsync(admin.Id));
+        Assert.Equal(70m, closed.ExpectedBalance);
     }
 }

@@ -1,6 +1,8 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Services;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,6 +13,29 @@ namespace JalneVik.Tests.Customers;
 [Collection(DataFolderCollection.Name)]
 public class CustomerRuleTests
 {
+    [Fact]
+    public async Task A_debt_given_at_creation_becomes_an_opening_line_and_only_an_admin_may_give_one()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var customers = sp.GetRequiredService<ICustomerService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier", false,
+            new Dictionary<string, bool> { [PermissionKeys.CustomerAdd] = true });
+
+        var customer = await customers.CreateAsync(new Customer { Name = "Elif", TotalDebt = 25m });
+
+        var debts = sp.GetRequiredService<IDebtService>();
+        Assert.Equal(25m, await debts.GetCurrentBalanceAsync(customer.Id));
+        Assert.Equal(DebtAdjustmentKind.Opening, Assert.Single(await debts.GetManualDebtsAsync(customer.Id)).Kind);
+        await auth.Logout();
+        await auth.LoginAsync(cashier.Id, "5678");
+        await Assert.ThrowsAsync<PermissionDeniedException>(() => customers.CreateAsync(new Customer { Name = "Farid", TotalDebt = 10m }));
+        Assert.NotNull(await customers.CreateAsync(new Customer { Name = "Farid" }));
+    }
+
     [Fact]
     public async Task Search_finds_a_customer_by_part_of_the_phone_and_the_debt_filter_keeps_those_who_owe()
     {
@@ -31,7 +56,7 @@ public class CustomerRuleTests
     }
 
     [Fact]
-    public async Task A_voided_payment_puts_the_debt_back()
+    public async Task A_customer_who_owes_is_not_deleted_and_a_voided_payment_puts_the_debt_back()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var sp = root.CreateScope().ServiceProvider;
@@ -45,6 +70,7 @@ public class CustomerRuleTests
         await debts.RecordPaymentAsync(customer.Id, 60m, "", admin.Id);
 
         await debts.AddManualDebtAsync(customer.Id, 5m, "tab", admin.Id);
+        await Assert.ThrowsAsync<BusinessRuleException>(() => customers.DeleteAsync(customer.Id));
 
         var payment = (await customers.GetByIdAsync(customer.Id))!.DebtPayments.Single();
         await customers.VoidPaymentAsync(payment.Id, admin.Id, "wrong customer");

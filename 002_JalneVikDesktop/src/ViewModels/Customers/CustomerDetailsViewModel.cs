@@ -203,7 +203,6 @@ public partial class CustomerDetailsViewModel(
         IsPaymentDialogOpen = true;
     }
 
-#if DEBT_PAYOUT // pay-out of credit: no built DebtService has PayOutCreditAsync (DebtService.cs words its refusals through hidden strings via Validation/AmountValidator)
     [RelayCommand]
     private async Task PayOutCreditAsync()
     {
@@ -230,7 +229,6 @@ public partial class CustomerDetailsViewModel(
         Customer.TotalDebt = 0;
         OnPropertyChanged(nameof(Customer));
     }
-#endif
 
     [RelayCommand]
     private void OpenManualDebtDialog()
