@@ -95,6 +95,15 @@ public class ServerHostTests(HostOnLoopback host) : IClassFixture<HostOnLoopback
     }
 
     [Fact]
+    public async Task A_setting_that_stays_on_each_device_is_refused_by_the_host()
+    {
+        using var http = host.Client(host.AdminToken);
+        var reply = await http.PostAsJsonAsync("/api/settings/", new { Key = "App_Language", Value = "fr" });
+        Assert.Equal(HttpStatusCode.Forbidden, reply.StatusCode);
+        Assert.Equal("NetErr_DeviceSetting", (await reply.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error").GetString());
+    }
+
+    [Fact]
     public async Task A_setting_change_reaches_a_till_connected_to_the_hub_with_the_key()
     {
         await using var hub = new HubConnectionBuilder()
