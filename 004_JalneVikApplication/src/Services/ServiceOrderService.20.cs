@@ -29,8 +29,8 @@ public partial class ServiceOrderService : IServiceOrderService
                         consumedByProduct.GetValueOrDefault(mat.ProductId) + mat.Quantity;
             }
 
-            var serviceLines = lines.Where(l => l.ServiceId != null).ToList();
-            var productIds = serviceLines.Select(l => l.ServiceId!.Value).Distinct().ToList();
+            var serviceLines = lines.Where(l => l.ServiceItemId != null).ToList();
+            var productIds = serviceLines.Select(l => l.ServiceItemId!.Value).Distinct().ToList();
 
             var resources = productIds.Count == 0
                 ? new List<ServiceResource>()
@@ -41,14 +41,14 @@ public partial class ServiceOrderService : IServiceOrderService
             foreach (var line in serviceLines)
             {
                 // Resource quantity is per service unit: line quantity 2 × resource 1.5 takes 3.
-                foreach (var resource in resources.Where(r => r.ServiceItemId == line.ServiceId!.Value))
+                foreach (var resource in resources.Where(r => r.ServiceItemId == line.ServiceItemId!.Value))
                     consumedByProduct[resource.ProductId] =
                         consumedByProduct.GetValueOrDefault(resource.ProductId)
                         + line.Quantity * resource.Quantity;
             }
 
             // Lines with a service are counted only through their resources.
-            foreach (var line in lines.Where(l => l.ServiceId == null && l.ProductId != null))
+            foreach (var line in lines.Where(l => l.ServiceItemId == null && l.ProductId != null))
                 consumedByProduct[line.ProductId!.Value] =
                     consumedByProduct.GetValueOrDefault(line.ProductId.Value) + line.Quantity;
         }
@@ -72,7 +72,7 @@ public partial class ServiceOrderService : IServiceOrderService
         if (allProductIds.Count == 0)
             return;
 
-        bool strictStock = await _settings.GetSettingAsync<bool>(oa.ud.JJ(), false);
+        bool strictStock = await _settingsService.GetSettingAsync<bool>(oa.ud.JJ(), false);
 
         var products = await ctx.Products
             .Where(p => allProductIds.Contains(p.Id))

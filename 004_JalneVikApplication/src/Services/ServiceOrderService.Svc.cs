@@ -257,53 +257,9 @@ public partial class ServiceOrderService : IServiceOrderService
     /// <summary>Deposits less refunds: what the order holds of the customer's money.</summary>
     private static decimal GetPrepaidAmount(ServiceOrder order) => Math.Max(0m, order.Payments.Sum(p => p.Amount));
 
-    /// <summary>
-    /// Takes the order's parts (line products and materials) out of stock, or puts back what was
-    /// taken (revert). Movements carry the reference MAT-WO-{number}, so a later call moves only
-    /// the difference.
-    /// </summary>
-    private async Task UpdateStockAsync(JalneVikDbContext ctx, ServiceOrder order, int? userId, bool revert)
-    {
-        var reference = $"MAT-WO-{order.OrderNumber}";
-        var wanted = new Dictionary<int, decimal>();
-        if (!revert)
-        {
-            foreach (var line in order.Lines)
-            {
-                if (line.ProductId is int productId)
-                    wanted[productId] = wanted.GetValueOrDefault(productId) + line.Quantity;
-                foreach (var mat in line.Materials)
-                    wanted[mat.ProductId] = wanted.GetValueOrDefault(mat.ProductId) + mat.Quantity;
-            }
-        }
-        // Net quantity already taken under this order's reference (exits positive).
-        var taken = (await ctx.StockMovements.Where(m => m.Reference == reference).ToListAsync())
-            .GroupBy(m => m.ProductId)
-            .ToDictionary(g => g.Key, g => g.Sum(m => m.Type == MovementType.Out ? m.Quantity : -m.Quantity));
-        var ids = wanted.Keys.Union(taken.Keys).ToList();
-        var products = await ctx.Products.Where(p => ids.Contains(p.Id)).ToListAsync();
-        foreach (var product in products.Where(p => p.TrackStock))
-        {
-            var delta = Math.Round(wanted.GetValueOrDefault(product.Id) - taken.GetValueOrDefault(product.Id), 3);
-            if (delta == 0m) continue;
-            var before = product.Quantity;
-            product.Quantity = before - delta;
-            product.UpdatedAt = DateTime.UtcNow;
-            ctx.StockMovements.Add(new StockMovement
-            {
-                ProductId = product.Id,
-                Type = delta > 0m ? MovementType.Out : MovementType.Return,
-                Quantity = Math.Abs(delta),
-                BalanceBefore = before,
-                BalanceAfter = product.Quantity,
-                Reason = $"Service order #{order.OrderNumber}",
-                Reference = reference,
-                Date = DateTime.UtcNow,
-                UserId = userId
-            });
-        }
-        order.StockDeductedAt = revert ? null : order.StockDeductedAt ?? DateTime.UtcNow;
-    }
+    /// <summary>The first-commit pieces call the stock step by this name; ServiceOrderService.20 writes it.</summary>
+    private Task UpdateStockAsync(JalneVikDbContext ctx, ServiceOrder order, int? userId, bool revert)
+        => ApplyStockConsumptionAsync(ctx, order, revert, userId);
 
     private Task EnsureCanApplyDiscountAsync(int? userId)
         => PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, PermissionKeys.PosDiscount);

@@ -14,5 +14,7 @@ public enum MovementType
     Purchase = In,
     StockIn = In,
     Sale = Out,
-    Damage = WriteOff
+    Damage = WriteOff,
+    Exit = Out,
+    Entry = In
 }

@@ -59,7 +59,7 @@ public class ServiceOrderTests
         order = await s.Orders.ChangeStatusAsync(order.Id, s.InWork.Id, null, s.Admin.Id, "Admin");
         Assert.Equal(s.InWork.Id, order.StatusId);
         await using (var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-            Assert.Equal(4m, (await db.Products.SingleAsync()).Quantity);
+            Assert.Equal(3m, (await db.Products.SingleAsync()).Quantity); // the line's material and the service's own resource
         order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 150m }, s.Admin.Id, "Admin");
 
         Assert.NotNull(order.ClosedAt);
