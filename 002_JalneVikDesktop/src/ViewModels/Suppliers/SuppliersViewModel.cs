@@ -46,7 +46,8 @@ public partial class SuppliersViewModel : ViewModelBase
 
     /// <summary>
     /// The manual debt dialog. AddSupplierManualDebtViewModel reads its separators through a
-    /// hidden-string class and is not built, so the customers' dialog of the same shape is used.
+    /// hidden-string class (JalneVikRuntime) whose stand-in gives the empty string, and
+    /// string.Replace refuses an empty one, so the customers' dialog of the same shape is used.
     /// </summary>
     [ObservableProperty]
     private AddManualDebtViewModel? _manualDebtDialog;
