@@ -2,7 +2,7 @@
 // the empty string; nothing is decoded and no text is held here.
 namespace eaa;
 
-public static class fkk
+public static partial class fkk
 {
     public static string BSY() => string.Empty;
     public static string BSZ() => string.Empty;

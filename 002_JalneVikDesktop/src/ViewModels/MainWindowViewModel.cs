@@ -93,7 +93,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         _services = services;
         _loc = loc;
-        navigation.NavigationRequested += (key, _) => NavigateTo(key);
+        navigation.NavigationRequested += (key, parameter) => { if (key == "NavigationKeys.AuditDetail" && parameter is int id) ShowAuditDetail(id); else NavigateTo(key); };
     }
 
     /// <summary>

@@ -171,6 +171,13 @@ namespace JalneVik.Core.Enums
         Assign = 713,
         Unassign = 714,
         RateSet = 715,
-        RateChange = 716
+        RateChange = 716,
+
+        // Actions the audit details name (AuditLogDetailsViewModel): the payments and counts the
+        // services log under the names above, and an invoice edit, which nothing logs yet
+        PaymentReceived = DebtPaymentReceived,
+        SupplierPaymentMade = SupplierPayment,
+        InventoryCount = InventoryAdjusted,
+        InvoiceEdit = 717
     }
 }

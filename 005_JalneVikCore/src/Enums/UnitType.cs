@@ -8,5 +8,6 @@ public enum UnitType
     Piece, // قطعة
     Kilogram, // كيلو
     Box, // علبة 
-    Weight = Kilogram
+    Weight = Kilogram,
+    Major = Piece
 }

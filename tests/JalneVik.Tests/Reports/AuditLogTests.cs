@@ -1,6 +1,7 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Audit;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
@@ -31,5 +32,30 @@ public class AuditLogTests
 
         Assert.Contains(screen.AuditLogs, l => l.ActionType == AuditActionType.Login);
         Assert.Empty(dialogs.Toasts);
+    }
+
+    [Fact]
+    public async Task An_entry_of_the_audit_log_opens_its_details_in_the_shell_and_closes_them()
+    {
+        var services = await ApplicationContainer.CreateServicesAsync();
+        services.AddSingleton<IDialogService>(new NoDialogs());
+        await using var sp = services.BuildServiceProvider();
+        using var scope = sp.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var shell = scope.ServiceProvider.GetRequiredService<MainWindowViewModel>();
+        var screen = scope.ServiceProvider.GetRequiredService<AuditLogViewModel>();
+        while (screen.IsLoading) await Task.Delay(20);
+        await screen.LoadLogsAsync(reset: true);
+        var login = screen.AuditLogs.First(l => l.ActionType == AuditActionType.Login);
+
+        screen.ShowDetailsCommand.Execute(login);
+
+        var details = Assert.IsType<AuditLogDetailsViewModel>(shell.CurrentModal);
+        for (var i = 0; i < 100 && details.Log == null; i++) await Task.Delay(20);
+        Assert.Equal(login.Id, details.Log!.Id);
+        details.CloseCommand.Execute(null);
+        Assert.Null(shell.CurrentModal);
     }
 }

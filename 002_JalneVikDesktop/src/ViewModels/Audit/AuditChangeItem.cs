@@ -3,7 +3,6 @@ using System.Net.Http.Json;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Material.Icons;
-using JalneVik.Desktop.DTOs;
 using JalneVik.Desktop.Services;
 using System.Text.Json;
 using Avalonia.Threading;

@@ -504,7 +504,7 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
                             SupplierId = root.TryGetProperty(EdF(), out var suppId) ? suppId.GetInt32() : 0,
                             Supplier = new Supplier
                             {
-                                Name = root.TryGetProperty(kF(), out var supp) && supp.TryGetProperty(ca(), out var sn) ? sn.GetString() ?? cHf() : cHf()
+                                Name = root.TryGetProperty(kF(), out var supp) && supp.TryGetProperty(eaa.fkk.ca(), out var sn) ? sn.GetString() ?? cHf() : cHf()
                             },
                             Items = new List<PurchaseOrderItem>()
                         };
@@ -527,7 +527,7 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
                                     Total = item.TryGetProperty(ep(), out var itot) ? itot.GetDecimal() : 0m,
                                     Product = new Product
                                     {
-                                        Name = item.TryGetProperty(EL(), out var pObj) && pObj.TryGetProperty(ca(), out var pn) ? pn.GetString() ?? att() : att(),
+                                        Name = item.TryGetProperty(EL(), out var pObj) && pObj.TryGetProperty(eaa.fkk.ca(), out var pn) ? pn.GetString() ?? att() : att(),
                                         ImagePath = item.TryGetProperty(EL(), out var pObjs) && pObjs.TryGetProperty(eT(), out var pi) ? pi.GetString() : null
                                     }
                                 });
@@ -1024,7 +1024,7 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
                 var value = prop.Value;
                 var propName = prop.Name;
 
-                if (propName == ca())
+                if (propName == eaa.fkk.ca())
                     dto.Name = value.GetString() ?? TH();
                 else if (propName == Qg())
                     dto.Username = value.GetString() ?? TH();
@@ -1229,7 +1229,7 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
     private static readonly Dictionary<string, string> FieldNameKeys = new()
     {
         [Kr()] = bpG(),
-        [ca()] = bQp(),
+        [eaa.fkk.ca()] = bQp(),
         [dTD()] = bQh(),
         [axd()] = bQI(),
         [awv()] = bQl(),

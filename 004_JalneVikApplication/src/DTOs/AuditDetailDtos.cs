@@ -1,0 +1,24 @@
+namespace JalneVik.Application.DTOs;
+
+/// <summary>
+/// The state of a user, product, customer or supplier record as the audit details show it
+/// (members as AuditLogDetailsViewModel reads and writes them).
+/// </summary>
+public class EntitySnapshotDto
+{
+    public string? Name { get; set; }
+    public string? Username { get; set; }
+    public string? Phone { get; set; }
+    public string? Address { get; set; }
+    public string? JobTitle { get; set; }
+    public string? Barcode { get; set; }
+    public decimal RetailPrice { get; set; }
+    public decimal WholesalePrice { get; set; }
+    public decimal TotalDebt { get; set; }
+    public bool IsAdmin { get; set; }
+    public bool IsActive { get; set; }
+}
+
+public class StockAdjustmentDto { }
+public class PaymentReceiptDto { }
+public class PromotionAuditDetailDto { }
