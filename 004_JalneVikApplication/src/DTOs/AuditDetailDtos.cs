@@ -19,6 +19,8 @@ public class EntitySnapshotDto
     public bool IsActive { get; set; }
 }
 
+// The audit details read these from a log's values and only test them for null; the controls that
+// would show their members (StockAdjustmentDetailsControl, PaymentReceiptControl) are not built.
 public class StockAdjustmentDto { }
 public class PaymentReceiptDto { }
 public class PromotionAuditDetailDto { }
