@@ -97,6 +97,9 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 var debts = t.GetRequiredService<IDebtService>();
                 await debts.AddManualDebtAsync(debtor.Id, 30m, "Old tab", userId);
                 Assert.Equal(30m, await debts.GetCurrentBalanceAsync(debtor.Id));
+                // The pay-out route reaches the service, which refuses more than the credit.
+                var refused = await Assert.ThrowsAnyAsync<Exception>(() => debts.PayOutCreditAsync(debtor.Id, 5m, null));
+                Assert.Equal("debt.exceedsBalance", refused.Message);
                 break;
             case "supplier-debts":
                 var owed = await t.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = name, Phone = "0100000000" });
