@@ -60,6 +60,8 @@ public partial class App
         services.AddSingleton<IViewNavigationService, ViewNavigationService>();
         // The licence server is not part of this program: a stand-in that refuses every key (stubs/Licensing).
         services.AddSingleton<ILicensingService, JalneVik.LicensingStub.RefusingLicensingService>();
+        services.AddSingleton<IDialogService, DialogService>();
+        services.AddSingleton<IDeviceSettingsService, DeviceSettingsService>();
 
         // The role from network_config.json chooses where the data services live.
         if (role is MachineRole.Client or MachineRole.PriceChecker)
@@ -87,9 +89,7 @@ public partial class App
         services.AddScoped<IHardwarePrintingService, HardwarePrintingService>();
         services.AddScoped<IA4DocumentService, A4DocumentService>();
         services.AddScoped<IZakatService, ZakatService>();
-        // ErrorTranslationService needs IDialogService, which has no implementation in the build
-        // (DialogService is blocked on hidden strings): it is not registered, and its callers that
-        // ask for it with GetService get none.
+        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
@@ -127,5 +127,7 @@ public partial class App
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
+        services.AddTransient<ViewModels.PriceChecker.PriceCheckerViewModel>();
+        services.AddTransient<ViewModels.Shared.PriceCheckerRoleConfirmViewModel>();
     }
 }

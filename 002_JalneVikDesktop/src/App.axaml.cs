@@ -1,6 +1,13 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
+using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.PriceChecker;
+using JalneVik.Desktop.ViewModels.Shared;
+using JalneVik.Desktop.Views.PriceChecker;
+using JalneVik.Desktop.Views.Shared;
 
 namespace JalneVik.Desktop;
 
@@ -21,7 +28,12 @@ public partial class App : Avalonia.Application
 
     public override void OnFrameworkInitializationCompleted()
     {
-        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime terminal
+            && new NetworkConfigService().Load().Role == MachineRole.PriceChecker)
+        {
+            terminal.MainWindow = StartPriceChecker(terminal);
+        }
+        else if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             _mainWindow = new MainWindow();
             desktop.MainWindow = _mainWindow;
@@ -32,6 +44,24 @@ public partial class App : Avalonia.Application
         }
 
         base.OnFrameworkInitializationCompleted();
+    }
+
+    /// <summary>
+    /// The PriceChecker role: the role confirmation (host and key) first, then the price checker
+    /// window as the main window, on a container built with the confirmed host.
+    /// </summary>
+    private static PriceCheckerRoleConfirmWindow StartPriceChecker(IClassicDesktopStyleApplicationLifetime desktop)
+    {
+        var confirm = BuildServices().GetRequiredService<PriceCheckerRoleConfirmViewModel>();
+        var confirmWindow = new PriceCheckerRoleConfirmWindow { DataContext = confirm };
+        confirm.Result.ContinueWith(_ => Dispatcher.UIThread.Post(() =>
+        {
+            var window = new PriceCheckerWindow { DataContext = BuildServices().GetRequiredService<PriceCheckerViewModel>() };
+            desktop.MainWindow = window;
+            window.Show();
+            confirmWindow.Close();
+        }));
+        return confirmWindow;
     }
 
     private async void Desktop_Startup(object? sender, ControlledApplicationLifetimeStartupEventArgs e)

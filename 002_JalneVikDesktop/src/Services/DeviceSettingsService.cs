@@ -55,6 +55,16 @@ public class DeviceSettingsService : IDeviceSettingsService
         }
     }
 
+    public async Task<T?> GetSettingAsync<T>(string key, T? defaultValue = default)
+    {
+        // Read back as SetSettingAsync<T> stored it (invariant culture); a missing or unreadable
+        // value gives the default.
+        var value = await GetSettingAsync(key);
+        if (string.IsNullOrEmpty(value)) return defaultValue;
+        try { return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), CultureInfo.InvariantCulture); }
+        catch { return defaultValue; }
+    }
+
     public Task SetSettingAsync<T>(string key, T value)
     {
         // Invariant culture keeps stored values the same across device locales, e.g. 1.5 stays

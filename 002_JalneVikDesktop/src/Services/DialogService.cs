@@ -487,7 +487,7 @@ public class DialogService : IDialogService
                 
                 // The price-check display gets an overlay. Its current view stays as it is, and
                 // IsConnected is cleared before the overlay appears.
-                var modal = new ConnectionLostDialogViewModel(config, loc, this, settings, isOverlay: true);
+                var modal = new ConnectionLostDialogViewModel(config, loc, this, settings, exitAppOnClose: true);
                 
                 pcVm.IsConnected = false;
                 pcVm.ConnectionLostOverlay = modal;

@@ -17,6 +17,10 @@ namespace JalneVik.Desktop.Services;
 /// </summary>
 public static class PriceSuffix
 {
+    /// <summary>The markers the sale screen reads: wholesale price and retail price.</summary>
+    public const string Wholesale = JalneVik.Core.Constants.AppConstants.WholesalePriceBarcodeMarker;
+    public const string Retail = JalneVik.Core.Constants.AppConstants.RetailPriceBarcodeMarker;
+
     /// <summary>
     /// More than one character is required, so stripping the last one never leaves an empty search
     /// term. Both endings are compared ignoring case.

@@ -26,15 +26,14 @@ namespace JalneVik.Tests.Catalog;
 public class CatalogScreenTests
 {
     /// <summary>A fresh data folder and database, the container as at start, an admin signed in.
-    /// The product form takes IDialogService, which is not in the build: withDialogs adds a double
-    /// (that container is not App.Services).</summary>
+    /// withDialogs answers the screen's questions as a person would (AgreeingDialogs in place of
+    /// the program's DialogService, which waits for one; that container is not App.Services).</summary>
     private static async Task<IServiceProvider> StartAsync(bool withDialogs = false)
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-catalog-").FullName);
         var collection = new ServiceCollection();
         App.ConfigureServices(collection);
         collection.AddSingleton<IDialogService, AgreeingDialogs>();
-        collection.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
         var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
         var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         await using (var context = await factory.CreateDbContextAsync())
@@ -54,7 +53,7 @@ public class CatalogScreenTests
     [Fact]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
     {
-        var services = await StartAsync(withDialogs: true);
+        var services = await StartAsync();
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.Name = "Mineral water";
@@ -88,7 +87,7 @@ public class CatalogScreenTests
     [Fact]
     public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
     {
-        var services = await StartAsync(withDialogs: true);
+        var services = await StartAsync();
         var products = services.GetRequiredService<IProductService>();
         var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
         await products.AdjustStockAsync(tea.Id, 10m, "count", services.GetRequiredService<IAuthService>().CurrentUser!.Id);
@@ -218,7 +217,7 @@ public class CatalogScreenTests
     [Fact]
     public async Task An_empty_product_name_is_refused_with_the_validator_message()
     {
-        var services = await StartAsync(withDialogs: true);
+        var services = await StartAsync();
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.PurchasePrice = 1m;

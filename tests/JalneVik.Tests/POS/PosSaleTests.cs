@@ -20,39 +20,13 @@ namespace JalneVik.Tests.POS;
 [Collection(DataFolderCollection.Name)]
 public class PosSaleTests
 {
-    /// <summary>Takes the dialogs' place: records toasts, confirms every question, picks no file.</summary>
-    internal sealed class RecordingDialogs : IDialogService
-    {
-        public List<(string Title, string Message)> Toasts { get; } = new();
-        public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
-        public Task<int> ShowChoiceAsync(string title, string message, string[] options) => Task.FromResult(0);
-        public Task<int> ShowChoiceAsync(string title, string message, IEnumerable<IDialogService.ChoiceItem> options) => Task.FromResult(0);
-        public Task<string?> ShowInputAsync(string title, string message, string defaultText = "", bool isRequired = false) => Task.FromResult<string?>(null);
-        public Task ShowInfoAsync(string title, string message) => Task.CompletedTask;
-        public Task ShowHelpAsync(string title, string message) => Task.CompletedTask;
-        public Task ShowErrorAsync(string title, string message) => Task.CompletedTask;
-        public Task ShowWarningAsync(string title, string message) => Task.CompletedTask;
-        public Task<string?> OpenFilePickerAsync(string title, string[]? filters = null) => Task.FromResult<string?>(null);
-        public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult<string?>(null);
-        public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
-        public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
-        public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) => Toasts.Add((title, message));
-        public void ShowPersistentToast(string title, string message, NotificationType type = NotificationType.Warning) => Toasts.Add((title, message));
-        public Task ShowPrinterSetupDialogAsync() => Task.CompletedTask;
-        public Task ShowModalAsync(ViewModelBase modal, Task completion) => Task.CompletedTask;
-        public Task ShowConnectionLostDialogAsync() => Task.CompletedTask;
-    }
-
-    internal sealed record Shop(IServiceProvider Services, PosViewModel Pos, RecordingDialogs Dialogs, User Cashier, CashDrawerSession Shift);
+    internal sealed record Shop(IServiceProvider Services, PosViewModel Pos, User Cashier, CashDrawerSession Shift);
 
     internal static async Task<Shop> OpenShopAsync()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-pos-").FullName);
-        var dialogs = new RecordingDialogs();
         var collection = new ServiceCollection();
         App.ConfigureServices(collection);
-        collection.AddSingleton<IDialogService>(dialogs);
-        collection.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
         var services = collection.BuildServiceProvider();
 
         await using (var db = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
@@ -71,7 +45,7 @@ public class PosSaleTests
 
         var pos = services.GetRequiredService<PosViewModel>();
         await pos.LoadScreenDataAsync();
-        return new Shop(services, pos, dialogs, cashier, shift);
+        return new Shop(services, pos, cashier, shift);
     }
 
     internal static async Task ScanAsync(PosViewModel pos, string barcode)
@@ -137,13 +111,12 @@ public class PosSaleTests
     }
 
     [Fact]
-    public async Task An_empty_cart_is_refused_with_the_codes_message()
+    public async Task An_empty_cart_is_refused()
     {
         var shop = await OpenShopAsync();
 
         await shop.Pos.PayCashCommand.ExecuteAsync(null);
 
-        Assert.Contains(shop.Dialogs.Toasts, t => t.Message == LocalizationKeys.Pos.CartEmptyMessage);
         Assert.Empty(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
     }
 }

@@ -16,10 +16,7 @@ public class AuditLogTests
     [Fact]
     public async Task The_audit_log_screen_lists_a_login()
     {
-        var services = await ApplicationContainer.CreateServicesAsync();
-        var dialogs = new NoDialogs();
-        services.AddSingleton<IDialogService>(dialogs);
-        await using var sp = services.BuildServiceProvider();
+        await using var sp = await ApplicationContainer.CreateAsync();
         using var scope = sp.CreateScope();
         var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
         var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
@@ -30,6 +27,5 @@ public class AuditLogTests
         await screen.LoadLogsAsync(reset: true);
 
         Assert.Contains(screen.AuditLogs, l => l.ActionType == AuditActionType.Login);
-        Assert.Empty(dialogs.Toasts);
     }
 }

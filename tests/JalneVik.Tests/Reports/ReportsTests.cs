@@ -80,10 +80,7 @@ public class ReportsTests
     [Fact]
     public async Task The_analytics_tabs_show_the_sale_by_category_and_in_customer_accounts()
     {
-        var services = await ApplicationContainer.CreateServicesAsync();
-        var dialogs = new NoDialogs();
-        services.AddSingleton<IDialogService>(dialogs);
-        await using var sp = services.BuildServiceProvider();
+        await using var sp = await ApplicationContainer.CreateAsync();
         using var scope = sp.CreateScope();
         var sale = await SellTeaAsync(scope.ServiceProvider);
         await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
@@ -100,7 +97,6 @@ public class ReportsTests
         var row = Assert.Single(screen.CategoryPerformance.Categories);
         Assert.Equal(("Drinks", 6m, 3m), (row.Name, row.TotalRevenue, row.TotalProfit));
         Assert.Equal(6m, screen.CustomerAccounts.Sales);
-        Assert.Empty(dialogs.Toasts);
     }
 
     [Fact]

@@ -13,7 +13,9 @@ public static class ServiceHttpRegistration
 {
     public static IServiceCollection AddServiceHttpClients(this IServiceCollection services, NetworkConfig config)
     {
-        // The signed-in user and the host's session token of this terminal.
+        // The signed-in user and the host's session token of this terminal. ServerErrorTranslationHandler
+        // stays out of this chain: the message field and language header it reads are hidden strings,
+        // so it would put a status-code text in place of the host's refusal that EnsureSuccess reads.
         services.AddSingleton<IUserSession, UserSession>();
         services.AddSingleton(sp => new HttpClient(
             new ServerHeadersHandler(config.ApiKey, sp.GetRequiredService<IUserSession>()) { InnerHandler = new HttpClientHandler() })
@@ -39,6 +41,11 @@ public static class ServiceHttpRegistration
         services.AddSingleton<IProductService, ProductServiceHttp>();
         services.AddSingleton<IProductVariantService, ProductVariantServiceHttp>();
         services.AddSingleton<IPurchaseOrderService, PurchaseOrderServiceHttp>();
+        services.AddSingleton<IQuickButtonService, QuickButtonServiceHttp>();
+        services.AddSingleton<IReportingService, ReportingServiceHttp>();
+        services.AddSingleton<IServiceOrderService, ServiceOrderServiceHttp>();
+        services.AddSingleton<IServiceReportService, ServiceReportServiceHttp>();
+        services.AddSingleton<ISettingsService, SettingsServiceHttp>();
         services.AddSingleton<IServicesCatalogService, ServicesCatalogServiceHttp>();
         services.AddSingleton<IStationService, StationServiceHttp>();
         services.AddSingleton<ISupplierDebtService, SupplierDebtServiceHttp>();

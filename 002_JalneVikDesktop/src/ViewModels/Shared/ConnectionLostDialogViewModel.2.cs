@@ -6,7 +6,7 @@ using System.Net.NetworkInformation;
 
 namespace JalneVik.Desktop.ViewModels.Shared;
 
-public partial class ConnectionLostDialogViewModel : ObservableObject
+public partial class ConnectionLostDialogViewModel
 {
     // ── Connection input ────────────────────────────────────────────
     [ObservableProperty] private string _hostAddress = "";
@@ -16,13 +16,7 @@ public partial class ConnectionLostDialogViewModel : ObservableObject
     /// whenever IsConnected changes. Without it they go stale.
     /// </summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(IsDisconnected))] private bool _isConnected;
-    [ObservableProperty] private bool _isTestingConnection;
     [ObservableProperty] private bool _isSaving;
-
-    public bool IsDisconnected => !IsConnected;
-
-    // ── Discovery ───────────────────────────────────────────────────
-    public JalneVik.Desktop.ViewModels.Shared.HostDiscoveryList HostDiscovery { get; }
 
     // ── Switch/promote options ──
     [ObservableProperty] private bool _isSwitchingRole;
@@ -33,12 +27,4 @@ public partial class ConnectionLostDialogViewModel : ObservableObject
 
     [ObservableProperty]
     private string? _storeName;
-
-    /// <summary>
-    /// Asynchronous and takes a string parameter. The price checker dialog's SwitchRoleCommand is
-    /// synchronous.
-    /// </summary>
-    public IAsyncRelayCommand<string> SwitchRoleCommand { get; }
-    public IAsyncRelayCommand TestConnectionCommand { get; }
-    public IRelayCommand ContinueCommand { get; }
 }

@@ -38,12 +38,6 @@ public partial class ConnectionLostDialogViewModel : ViewModelBase
         }
     }
 
-    [ObservableProperty]
-    private string _hostAddress = string.Empty;
-
-    [ObservableProperty]
-    private string _apiKey = string.Empty;
-
     public ConnectionLostDialogViewModel(INetworkConfigService networkConfigService, ILocalizationService localizationService, IDialogService dialogService, ISettingsService settingsService, bool exitAppOnClose = false)
     {
         _networkConfigService = networkConfigService;
@@ -100,11 +94,6 @@ public partial class ConnectionLostDialogViewModel : ViewModelBase
         }
     }
 
-    [CommunityToolkit.Mvvm.ComponentModel.ObservableProperty]
-    private string _storeName = string.Empty;
-    [CommunityToolkit.Mvvm.ComponentModel.ObservableProperty]
-    private Avalonia.Media.Imaging.Bitmap? _storeLogo;
-
     [RelayCommand]
     private Task DiscoverHosts()
     {
@@ -123,13 +112,6 @@ public partial class ConnectionLostDialogViewModel : ViewModelBase
     private bool _isTestingConnection;
 
     public bool IsDisconnected => !IsTestingConnection && !IsConnected;
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(IsDisconnected))]
-    private bool _isConnected;
-    [ObservableProperty]
-    private bool _isSaving;
-    [ObservableProperty]
-    private bool _isSwitchingRole;
     private readonly HostDiscoveryList _hostDiscovery = new();
 
     public HostDiscoveryList HostDiscovery => _hostDiscovery;

@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 
 namespace JalneVik.Desktop.ViewModels.Shared;
 
-public partial class PriceCheckerRoleConfirmViewModel : ObservableObject
+public partial class PriceCheckerRoleConfirmViewModel
 {
     // ── Connection to host ───────────────────────────────────────────
     [ObservableProperty] private string _hostAddress = "";
@@ -13,17 +13,7 @@ public partial class PriceCheckerRoleConfirmViewModel : ObservableObject
     /// step with IsConnected.
     /// </summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(IsDisconnected))] private bool _isConnected;
-    [ObservableProperty] private bool _isTestingConnection;
-
-    public bool IsDisconnected => !IsConnected;
 
     // ── Switch/promote options ──
     [ObservableProperty] private bool _isSwitchingRole;
-
-    /// <summary>
-    /// Synchronous here, while the connection-lost dialog's SwitchRoleCommand is asynchronous.
-    /// </summary>
-    public IRelayCommand<string> SwitchRoleCommand { get; }
-    public IAsyncRelayCommand TestConnectionCommand { get; }
-    public IRelayCommand ContinueCommand { get; }
 }

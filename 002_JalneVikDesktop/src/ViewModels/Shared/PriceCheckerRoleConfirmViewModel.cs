@@ -28,9 +28,6 @@ public partial class PriceCheckerRoleConfirmViewModel : ViewModelBase
         string.IsNullOrEmpty(key) ? "(empty)" : $"***({key.Length})";
 
     // ── Network fields ────────────────────────────────────────────────
-    [ObservableProperty] private string _hostAddress = string.Empty;
-    [ObservableProperty] private string _apiKey      = string.Empty;
-
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(IsDisconnected))]
     private bool _isTestingConnection;
@@ -39,9 +36,6 @@ public partial class PriceCheckerRoleConfirmViewModel : ViewModelBase
     [NotifyPropertyChangedFor(nameof(IsDisconnected))]
     private bool _hasTestedConnection;
 
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(IsDisconnected))]
-    private bool _isConnected;
     /// <summary>
     /// True only after a test has finished and failed. It is false before the first test and while
     /// a test is running.
@@ -78,9 +72,6 @@ public partial class PriceCheckerRoleConfirmViewModel : ViewModelBase
         // through IsConnected, HasTestedConnection and the toast.
         _ = TestConnectionAsync();
     }
-
-    // ── Accessors ─────────────────────────────────────────────────────
-    [ObservableProperty] private bool _isSwitchingRole;
 
     // ── Test connection ───────────────────────────────────────────────
     [RelayCommand]

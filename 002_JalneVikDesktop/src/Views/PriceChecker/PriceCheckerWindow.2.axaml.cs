@@ -8,27 +8,10 @@ namespace JalneVik.Desktop.Views.PriceChecker
 {
     public partial class PriceCheckerWindow : Window
     {
-        public PriceCheckerWindow()
-        {
-            InitializeComponent();
-
-            // Register for global responsive scaling
-            ResponsiveLayoutManager.RegisterWindow(this);
-
-            // Focus the barcode input on load and when activated
-            this.Opened += (s, e) => FocusBarcodeInput();
-            this.Activated += (s, e) => FocusBarcodeInput();
-        }
-
         private void Window_PointerPressed(object? sender, PointerPressedEventArgs e)
         {
             // The window is borderless, so any pointer press starts a drag move.
             BeginMoveDrag(e);
-        }
-
-        private void OnMinimizeClick(object? sender, RoutedEventArgs e)
-        {
-            this.WindowState = Avalonia.Controls.WindowState.Minimized;
         }
 
         private void OnMaximizeClick(object? sender, RoutedEventArgs e)
@@ -37,11 +20,6 @@ namespace JalneVik.Desktop.Views.PriceChecker
             this.WindowState = this.WindowState == Avalonia.Controls.WindowState.Maximized
                 ? Avalonia.Controls.WindowState.Normal
                 : Avalonia.Controls.WindowState.Maximized;
-        }
-
-        private void OnCloseClick(object? sender, RoutedEventArgs e)
-        {
-            this.Close();
         }
 
         private void FocusBarcodeInput()

@@ -1,5 +1,6 @@
 using System;
 using Avalonia.Controls;
+using Avalonia.Interactivity;
 using JalneVik.Desktop.ViewModels.Shared;
 
 namespace JalneVik.Desktop.Views.Shared;
@@ -11,7 +12,7 @@ public partial class ConnectionLostDialogView : UserControl
         InitializeComponent();
     }
 
-    private void OnLoaded(object? sender, EventArgs e)
+    private void OnLoaded(object? sender, RoutedEventArgs e)
     {
         if (DataContext is ConnectionLostDialogViewModel vm)
         {

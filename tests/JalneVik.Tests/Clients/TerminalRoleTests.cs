@@ -1,0 +1,75 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Desktop;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.PriceChecker;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Clients;
+
+/// <summary>
+/// The program's container in a terminal role (network_config.json as the role choice saves it)
+/// against a running host.
+/// </summary>
+[Collection(DataFolderCollection.Name)]
+public class TerminalRoleTests : IClassFixture<HostFixture>
+{
+    private readonly HostFixture _host;
+
+    public TerminalRoleTests(HostFixture host) => _host = host;
+
+    private async Task<T> InRoleAsync<T>(MachineRole role, Func<IServiceProvider, Task<T>> run)
+    {
+        var config = new NetworkConfigService();
+        config.Save(new NetworkConfig { Role = role, HostAddress = _host.HostAddress, ApiKey = HostFixture.ApiKey });
+        try { return await run(App.BuildServices()); }
+        finally { config.Save(new NetworkConfig()); }
+    }
+
+    [Fact]
+    public async Task The_price_checker_shows_the_retail_price_and_the_wholesale_one_for_the_marker_without_a_sign_in()
+    {
+        await _host.SignedInTerminalAsync();
+        await _host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product
+        {
+            Name = "Coffee", RetailPrice = 5m, WholesalePrice = 4m, Barcodes = { new ProductBarcode { Barcode = "7001", IsDefault = true } }
+        });
+
+        var prices = await InRoleAsync(MachineRole.PriceChecker, async services =>
+        {
+            var checker = services.GetRequiredService<PriceCheckerViewModel>();
+            var shown = new List<string>();
+            foreach (var scan in new[] { "7001", "7001" + PriceSuffix.Wholesale })
+            {
+                checker.ScanInput = scan;
+                await checker.SubmitScanCommand.ExecuteAsync(null);
+                Assert.Equal("Coffee", checker.ProductName);
+                shown.Add(checker.PriceText);
+            }
+            return shown;
+        });
+
+        Assert.StartsWith(5m.ToString("F2"), prices[0]);
+        Assert.StartsWith(4m.ToString("F2"), prices[1]);
+    }
+
+    [Fact]
+    public async Task A_client_saves_and_reads_a_setting_through_the_host()
+    {
+        await _host.SignedInTerminalAsync();
+        var admin = (await _host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var read = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var settings = services.GetRequiredService<ISettingsService>();
+            await settings.SetSettingAsync("Receipt_Footer", "Thank you");
+            return await settings.GetSettingAsync("Receipt_Footer");
+        });
+
+        Assert.Equal("Thank you", read);
+        Assert.Equal("Thank you", await _host.HostServices.GetRequiredService<ISettingsService>().GetSettingAsync("Receipt_Footer"));
+    }
+}
