@@ -221,8 +221,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
     private async Task OnLoggedInAsync(User user)
     {
-        // A terminal has no settings client yet (SettingsServiceHttp is not in the build); it keeps
-        // its start language.
+        // The language stored in the database (a terminal reads the host's through SettingsServiceHttp).
         if (_services.GetService<ISettingsService>() is { } settings)
             _loc.SetLanguage(await StartupLanguage.ForDatabaseAsync(settings, _loc.CurrentLanguage));
 

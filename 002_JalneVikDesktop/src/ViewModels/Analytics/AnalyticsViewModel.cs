@@ -35,7 +35,6 @@ public partial class AnalyticsViewModel : ViewModelBase
     {
         _reportingService = reportingService;
         _dateRangeValidator = dateRangeValidator;
-        // Not registered while IDialogService has no implementation; the tabs then show the raw message.
         var errorTranslationService = (App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService)!;
         CustomerAccounts.Initialize(reportingService, dialogService, errorTranslationService);
         VariantSales.Initialize(reportingService, dialogService, errorTranslationService);
