@@ -3,6 +3,7 @@ using JalneVik.Core.Entities;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.PriceChecker;
+using JalneVik.Desktop.ViewModels.Shared;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -31,7 +32,6 @@ public class TerminalRoleTests : IClassFixture<HostFixture>
     [Fact]
     public async Task The_price_checker_shows_the_retail_price_and_the_wholesale_one_for_the_marker_without_a_sign_in()
     {
-        await _host.SignedInTerminalAsync();
         await _host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product
         {
             Name = "Coffee", RetailPrice = 5m, WholesalePrice = 4m, Barcodes = { new ProductBarcode { Barcode = "7001", IsDefault = true } }
@@ -53,6 +53,22 @@ public class TerminalRoleTests : IClassFixture<HostFixture>
 
         Assert.StartsWith(5m.ToString("F2"), prices[0]);
         Assert.StartsWith(4m.ToString("F2"), prices[1]);
+    }
+
+    [Fact]
+    public async Task The_role_confirmation_keeps_the_role_and_saves_the_host_trimmed_and_the_key_upper_cased()
+    {
+        var saved = await InRoleAsync(MachineRole.PriceChecker, async services =>
+        {
+            var confirm = services.GetRequiredService<PriceCheckerRoleConfirmViewModel>();
+            confirm.HostAddress = " " + _host.HostAddress + " ";
+            confirm.ApiKey = HostFixture.ApiKey.ToLowerInvariant();
+            confirm.ContinueCommand.Execute(null);
+            await confirm.Result.WaitAsync(TimeSpan.FromSeconds(5));
+            return services.GetRequiredService<INetworkConfigService>().Load();
+        });
+
+        Assert.Equal((MachineRole.PriceChecker, _host.HostAddress, HostFixture.ApiKey), (saved.Role, saved.HostAddress, saved.ApiKey));
     }
 
     [Fact]
