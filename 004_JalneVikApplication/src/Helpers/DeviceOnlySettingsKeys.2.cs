@@ -24,7 +24,4 @@ public static class DeviceOnlySettingsKeys
         ia.li.BT(), ia.li.Bt(),
         ia.li.BU(), ia.li.Bu(),
     };
-
-    /// <summary>The logo's setting, which a terminal downloads from the host when missing.</summary>
-    public const string BusinessLogo = JalneVik.Core.Constants.SettingsKeys.LogoPath;
 }

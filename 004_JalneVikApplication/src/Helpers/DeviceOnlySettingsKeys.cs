@@ -34,4 +34,7 @@ public static class DeviceOnlySettingsKeys
             Core.Resources.ArabicText.Device_EnablePurchasesFooterButton,
             Core.Resources.ArabicText.Device_EnableBarcodePrintingFooterButton
         };
+
+    /// <summary>The logo's setting, which a terminal downloads from the host when missing.</summary>
+    public const string BusinessLogo = JalneVik.Core.Constants.SettingsKeys.LogoPath;
 }
