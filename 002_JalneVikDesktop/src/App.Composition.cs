@@ -95,6 +95,9 @@ public partial class App
         services.AddSingleton<MainWindowViewModel>();
         services.AddTransient<FirstRunViewModel>();
         services.AddTransient<LoginViewModel>();
+        // The PriceChecker role's windows (App.StartPriceChecker)
+        services.AddTransient<ViewModels.Shared.PriceCheckerRoleConfirmViewModel>();
+        services.AddTransient<ViewModels.PriceChecker.PriceCheckerViewModel>();
         services.AddTransient<ViewModels.Products.ProductListViewModel>();
         services.AddTransient<ViewModels.Products.AddEditProductViewModel>();
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
@@ -127,7 +130,5 @@ public partial class App
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
-        services.AddTransient<ViewModels.PriceChecker.PriceCheckerViewModel>();
-        services.AddTransient<ViewModels.Shared.PriceCheckerRoleConfirmViewModel>();
     }
 }
