@@ -26,14 +26,14 @@ namespace JalneVik.Tests.Catalog;
 public class CatalogScreenTests
 {
     /// <summary>A fresh data folder and database, the container as at start, an admin signed in.
-    /// withDialogs answers the screen's questions as a person would (NoDialogs in place of the
-    /// program's DialogService, which waits for one; that container is not App.Services).</summary>
+    /// withDialogs answers the screen's questions as a person would (AgreeingDialogs in place of
+    /// the program's DialogService, which waits for one; that container is not App.Services).</summary>
     private static async Task<IServiceProvider> StartAsync(bool withDialogs = false)
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-catalog-").FullName);
         var collection = new ServiceCollection();
         App.ConfigureServices(collection);
-        collection.AddSingleton<IDialogService, JalneVik.Tests.Reports.NoDialogs>();
+        collection.AddSingleton<IDialogService, AgreeingDialogs>();
         var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
         var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         await using (var context = await factory.CreateDbContextAsync())

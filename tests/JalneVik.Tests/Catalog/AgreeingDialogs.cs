@@ -2,12 +2,11 @@ using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Shared;
 
-namespace JalneVik.Tests.Reports;
+namespace JalneVik.Tests.Catalog;
 
-/// <summary>Answers in a person's place where the program's DialogService would wait for one (confirms every question, picks no file); records toasts.</summary>
-internal sealed class NoDialogs : IDialogService
+/// <summary>Takes the dialogs' place in the catalog tests: confirms every question, picks no file.</summary>
+internal sealed class AgreeingDialogs : IDialogService
 {
-    public List<string> Toasts { get; } = new();
     public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
     public Task<int> ShowChoiceAsync(string title, string message, string[] options) => Task.FromResult(0);
     public Task<int> ShowChoiceAsync(string title, string message, IEnumerable<IDialogService.ChoiceItem> options) => Task.FromResult(0);
@@ -20,8 +19,8 @@ internal sealed class NoDialogs : IDialogService
     public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult<string?>(null);
     public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
     public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
-    public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) => Toasts.Add(message);
-    public void ShowPersistentToast(string title, string message, NotificationType type = NotificationType.Warning) => Toasts.Add(message);
+    public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) { }
+    public void ShowPersistentToast(string title, string message, NotificationType type = NotificationType.Warning) { }
     public Task ShowPrinterSetupDialogAsync() => Task.CompletedTask;
     public Task ShowModalAsync(ViewModelBase modal, Task completion) => Task.CompletedTask;
     public Task ShowConnectionLostDialogAsync() => Task.CompletedTask;
