@@ -121,6 +121,7 @@ public partial class App
         services.AddTransient<ViewModels.Tables.TablesViewModel>();
         services.AddTransient<ViewModels.ServiceOrders.ServiceOrdersViewModel>();
         services.AddTransient<ViewModels.Reports.ReportsViewModel>();
+        services.AddTransient<ViewModels.Reports.ZakatViewModel>();
         services.AddTransient<ViewModels.Analytics.AnalyticsViewModel>();
         services.AddTransient<ViewModels.Audit.AuditLogViewModel>();
         services.AddTransient<ViewModels.Users.UsersViewModel>();

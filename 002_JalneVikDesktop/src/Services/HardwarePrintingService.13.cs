@@ -188,6 +188,6 @@ public partial class HardwarePrintingService : IHardwarePrintingService
     private async Task<bool> PrintDocumentToNetworkAsync(string printerIp, Document document, string jobName)
     {
         // Task.Run keeps document rendering and sending off the calling thread.
-        return await Task.Run(() => SendDocumentToNetworkPrinterAsync(document, printerIp, jobName));
+        return await Task.Run(() => SendRawToNetworkPrinterAsync(document, printerIp, jobName));
     }
 }

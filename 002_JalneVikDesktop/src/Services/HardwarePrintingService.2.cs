@@ -128,7 +128,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                                 // separator, e.g. 3.5 prints as "3.50" or "3,50".
                                 row.AutoItem().Text($"{price:F2}").FontSize(32).ExtraBold();
                                 row.ConstantItem(2, Unit.Millimetre);
-                                row.AutoItem().Text(_localizationService.Get("Printing.Currency", language)).FontSize(32).Bold();
+                                row.AutoItem().Text(_localizer.Get("Printing.Currency", language)).FontSize(32).Bold();
                             });
                         }
 
@@ -170,7 +170,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
     {
         row.AutoItem().Text($"{price:F2}").FontSize(14).ExtraBold();
         row.ConstantItem(1, Unit.Millimetre);
-        row.AutoItem().Text(_localizationService.Get("Printing.Currency", language)).FontSize(12).Bold();
+        row.AutoItem().Text(_localizer.Get("Printing.Currency", language)).FontSize(12).Bold();
     }
 
     private Task<bool> SendRawToNetworkPrinterAsync(Document document, string ipAddress, string label)
@@ -239,7 +239,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                             .FontSize(16)
                             .Bold();
 
-                        column.Item().AlignCenter().Text(_localizationService.Get("Printing.TestPage", language))
+                        column.Item().AlignCenter().Text(_localizer.Get("Printing.TestPage", language))
                             .FontSize(12);
 
                         column.Item().AlignCenter().Text($"{paperWidthMm} mm - {printerAddress}")
@@ -383,7 +383,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
             {
                 // Plain GDI output that bypasses QuestPDF rendering and only checks that the
                 // spooler accepts a job.
-                pd.PrintPage += (y,x) => x.Graphics?.DrawString("Test - " + _localizationService.Get("Printing.TestPrint", language), new System.Drawing.Font("Arial", 10), Brushes.Black, 10, 10);
+                pd.PrintPage += (y,x) => x.Graphics?.DrawString("Test - " + _localizer.Get("Printing.TestPrint", language), new System.Drawing.Font("Arial", 10), Brushes.Black, 10, 10);
                 pd.PrinterSettings.PrinterName = printerName;
                 pd.Print();
             }

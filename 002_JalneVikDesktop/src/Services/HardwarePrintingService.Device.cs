@@ -183,7 +183,7 @@ public partial class HardwarePrintingService
     }
 
     private Task<string> ResolvePrintLanguageAsync(PrintTarget target, string? own) =>
-        Task.FromResult(string.IsNullOrWhiteSpace(own) ? _localizer.CurrentLanguage : own);
+        PrintLanguages.ResolveAsync(_settings, _localizer, target, own);
 
     private Task<string> ResolveLanguageForTargetAsync(PrintTarget target, string? own) => ResolvePrintLanguageAsync(target, own);
 
@@ -450,58 +450,46 @@ public partial class HardwarePrintingService
     public async Task<bool> PrintStationTestAsync(string printerIp, int paperWidthMm, string stationName, string? languageCode)
     {
         var language = await ResolvePrintLanguageAsync(PrintTarget.Station, languageCode);
-        var document = Document.Create(container =>
-        {
-            container.Page(page =>
-            {
-                page.Size(paperWidthMm >= 70 ? 72 : 48, 60, Unit.Millimetre);
-                page.Margin(0);
-                page.PageColor(Colors.White);
-                page.Content().Column(column =>
-                {
-                    column.Item().AlignCenter().PaddingTop(4).Text(stationName).FontSize(16).Bold();
-                    column.Item().AlignCenter().Text(_localizer.Get("Printing.TestPage", language)).FontSize(12);
-                    column.Item().AlignCenter().Text($"{paperWidthMm} mm - {printerIp}").FontSize(10);
-                    column.Item().AlignCenter().Text(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture)).FontSize(10);
-                    column.Item().PaddingBottom(3);
-                });
-            });
-        });
-        return await Task.Run(() => SendDocumentToNetworkPrinterAsync(document, printerIp, "Station test " + stationName));
+        var document = (Document)RenderTestPageDocument(paperWidthMm, language, stationName, printerIp);
+        return await SendRawToNetworkPrinterAsync(document, printerIp, "Station test " + stationName);
     }
 
-    /// <summary>
-    /// Renders the document at 203 dpi and sends it as ESC/POS raster to a network printer.
-    /// Every failure is logged and reported as false.
-    /// </summary>
-    private static async Task<bool> SendDocumentToNetworkPrinterAsync(IDocument document, string ipAddress, string jobName)
+    // The pieces the first commit's label, test-page and spooler jobs (HardwarePrintingService.2) name.
+
+    private static byte[] GenerateQrCodePng(string? text, int sizePx) => GenerateQrPng(text ?? string.Empty, sizePx);
+
+    private static void SaveRenderedImages(IList<byte[]> images, string jobName) => SaveDebugCaptures(images, jobName);
+
+    private static Bitmap? CreateBitmapFromPngBytes(IList<byte[]> images) => CombineImagesVertically(images);
+
+    /// <summary>The page image turned by the given angle (0: an unchanged copy).</summary>
+    private static Bitmap TransformBitmap(Bitmap source, double rotationDegrees)
     {
-        try
-        {
-            var images = document.GenerateImages(new ImageGenerationSettings { RasterDpi = 203 }).ToList();
-            SaveDebugCaptures(images, jobName);
-            using var page = CombineImagesVertically(images);
-            if (page == null || page.Width <= 0 || page.Height <= 0)
-                return false;
-
-            // Rounds the width up to whole bytes for the 1-bit raster; the white fill prints blank.
-            using var padded = new Bitmap((page.Width + 7) / 8 * 8, page.Height, PixelFormat.Format32bppArgb);
-            using (var g = Graphics.FromImage(padded))
-            {
-                g.Clear(System.Drawing.Color.White);
-                g.DrawImage(page, 0, 0, page.Width, page.Height);
-            }
-            using var mono = ConvertToMonochrome(padded);
-            byte[] init = { 0x1B, 0x40 };
-            byte[] feedAndCut = { 0x0A, 0x0A, 0x1D, 0x56, 0x42, 0x00 };
-            return await NetworkRawPrinterHelper.SendReceiptAsync(ipAddress, 9100, init, mono, feedAndCut);
-        }
-        catch (Exception ex)
-        {
-            Log.Error(ex, "Failed to render/send {Job} to {Ip}", jobName, ipAddress);
-            return false;
-        }
+        var copy = new Bitmap(source);
+        if (rotationDegrees % 360 == 90) copy.RotateFlip(RotateFlipType.Rotate90FlipNone);
+        else if (rotationDegrees % 360 == 180) copy.RotateFlip(RotateFlipType.Rotate180FlipNone);
+        else if (rotationDegrees % 360 == 270) copy.RotateFlip(RotateFlipType.Rotate270FlipNone);
+        return copy;
     }
+
+    private static Bitmap ConvertTo1BitBitmap(Bitmap source) => ConvertToMonochrome(source);
+
+    /// <summary>The printable width of a roll: 72 mm on 80 mm paper, 48 mm on 58 mm paper.</summary>
+    private static float GetPageWidthMm(int paperWidthMm) => paperWidthMm >= 70 ? 72 : 48;
+
+    private static TextStyle TestPageTextStyle(TextStyle style) => style.FontSize(10).FontColor(Colors.Black);
+
+    private static int ClampValue(int value, int min, int max) => Math.Clamp(value, min, max);
+
+    private static string FormatResolution(PrinterResolution resolution) => $"{resolution.X}x{resolution.Y}";
+
+    /// <summary>A4 by its kind, or by its size of 827 x 1169 hundredths of an inch.</summary>
+    private static bool IsA4PaperSize(PaperSize size) =>
+        size.Kind == PaperKind.A4 || (Math.Abs(size.Width - 827) <= 2 && Math.Abs(size.Height - 1169) <= 2);
+
+    /// <summary>Right-to-left content for Arabic, left-to-right for the other languages.</summary>
+    private IContainer ApplyTextDirection(IContainer container, string language) =>
+        language.StartsWith("ar", StringComparison.OrdinalIgnoreCase) ? container.ContentFromRightToLeft() : container.ContentFromLeftToRight();
 
     // ── Test pages (driver) ─────────────────────────────────────────────────────────────────
 

@@ -10,6 +10,7 @@ using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -145,9 +146,13 @@ public class ReportsTests
     }
 
     [Fact]
-    public async Task Zakat_reads_stock_at_retail_price_receivables_and_pending_purchases()
+    public async Task The_zakat_screen_reads_stock_at_retail_price_receivables_and_pending_purchases_and_exports_the_result()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
+        var services = await ApplicationContainer.CreateServicesAsync();
+        var dialogs = new NoDialogs { SavePath = Path.Combine(Path.GetTempPath(), $"jalnevik-zakat-{Guid.NewGuid():N}.pdf") };
+        services.AddSingleton<IDialogService>(dialogs);
+        services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        await using var sp = services.BuildServiceProvider();
         using var scope = sp.CreateScope();
         await SellTeaAsync(scope.ServiceProvider);
         await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
@@ -159,11 +164,22 @@ public class ReportsTests
             db.PurchaseOrders.Add(new PurchaseOrder { SupplierId = supplier.Id, UserId = db.Users.First().Id, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
             await db.SaveChangesAsync();
         }
-        var zakat = scope.ServiceProvider.GetRequiredService<IZakatService>();
 
-        Assert.Equal(14m, await zakat.GetInventoryMarketValueAsync());
-        Assert.Equal(150m, Assert.Single(await zakat.GetReceivablesAsync()).DebtAmount);
-        Assert.Equal(40m, await zakat.GetTotalPayablesAsync());
+        var screen = scope.ServiceProvider.GetRequiredService<ZakatViewModel>();
+        await screen.LoadDataCommand.ExecutionTask!;
+        Assert.Equal((14m, 150m, 40m), (screen.CalculatedInventoryValue, screen.TotalGoodDebt, screen.CalculatedPayables));
+        screen.NisabAmount = 100m;
+        while (screen.NextStepCommand.CanExecute(null)) screen.NextStepCommand.Execute(null);
+        Assert.Equal((124m, 3.1m, false), (screen.ZakatBase, screen.ZakatDue, screen.IsBelowNisab));
+
+        await screen.PrintReportCommand.ExecuteAsync(null);
+        using (var pdf = PdfDocument.Open(dialogs.SavePath))
+        {
+            var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
+            Assert.Contains("124.00", text);
+            Assert.Contains("3.10", text);
+        }
+        File.Delete(dialogs.SavePath);
     }
 
     [Fact]
