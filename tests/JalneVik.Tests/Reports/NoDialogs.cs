@@ -8,7 +8,6 @@ namespace JalneVik.Tests.Reports;
 internal sealed class NoDialogs : IDialogService
 {
     public List<string> Toasts { get; } = new();
-    public string? SavePath { get; set; }
     public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
     public Task<int> ShowChoiceAsync(string title, string message, string[] options) => Task.FromResult(0);
     public Task<int> ShowChoiceAsync(string title, string message, IEnumerable<IDialogService.ChoiceItem> options) => Task.FromResult(0);
@@ -18,7 +17,7 @@ internal sealed class NoDialogs : IDialogService
     public Task ShowErrorAsync(string title, string message) => Task.CompletedTask;
     public Task ShowWarningAsync(string title, string message) => Task.CompletedTask;
     public Task<string?> OpenFilePickerAsync(string title, string[]? filters = null) => Task.FromResult<string?>(null);
-    public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult(SavePath);
+    public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult<string?>(null);
     public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
     public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
     public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) => Toasts.Add(message);

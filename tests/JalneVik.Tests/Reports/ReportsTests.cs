@@ -11,6 +11,7 @@ using JalneVik.Tests.Infrastructure;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
+using System.Reflection;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -149,8 +150,8 @@ public class ReportsTests
     public async Task The_zakat_screen_reads_stock_at_retail_price_receivables_and_pending_purchases_and_exports_the_result()
     {
         var services = await ApplicationContainer.CreateServicesAsync();
-        var dialogs = new NoDialogs { SavePath = Path.Combine(Path.GetTempPath(), $"jalnevik-zakat-{Guid.NewGuid():N}.pdf") };
-        services.AddSingleton<IDialogService>(dialogs);
+        var path = Path.Combine(Path.GetTempPath(), $"jalnevik-zakat-{Guid.NewGuid():N}.pdf");
+        services.AddSingleton(SavePickerAnswer.Create(path));
         services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
         await using var sp = services.BuildServiceProvider();
         using var scope = sp.CreateScope();
@@ -173,13 +174,30 @@ public class ReportsTests
         Assert.Equal((124m, 3.1m, false), (screen.ZakatBase, screen.ZakatDue, screen.IsBelowNisab));
 
         await screen.PrintReportCommand.ExecuteAsync(null);
-        using (var pdf = PdfDocument.Open(dialogs.SavePath))
+        using (var pdf = PdfDocument.Open(path))
         {
             var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
             Assert.Contains("124.00", text);
             Assert.Contains("3.10", text);
         }
-        File.Delete(dialogs.SavePath);
+        File.Delete(path);
+    }
+
+    /// <summary>Answers the save-file picker with a path, as a person would; every other dialog call does nothing.</summary>
+    public class SavePickerAnswer : DispatchProxy
+    {
+        private string? _path;
+
+        public static IDialogService Create(string path)
+        {
+            var dialogs = DispatchProxy.Create<IDialogService, SavePickerAnswer>();
+            ((SavePickerAnswer)(object)dialogs)._path = path;
+            return dialogs;
+        }
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args) =>
+            method!.Name == nameof(IDialogService.SaveFilePickerAsync) ? Task.FromResult(_path)
+            : method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Drawing.Printing;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
 using JalneVik.Desktop.Services;
@@ -7,35 +6,28 @@ using JalneVik.Desktop.Services;
 namespace JalneVik.Desktop.ViewModels.Shared;
 
 /// <summary>
-/// The printer setup dialog that DialogService.ShowPrinterSetupDialogAsync shows (the first commit
-/// does not hold it; written from its callers): the printers of this computer, loaded when the
-/// view asks, and a Result that completes when the dialog closes.
+/// The printer-setup dialog that DialogService.ShowPrinterSetupDialogAsync shows, written from its
+/// callers (the dialog service and PrinterSetupDialogView): the printers found on this PC, loaded
+/// when the view asks, and a result that completes when the dialog is closed.
 /// </summary>
 public partial class PrinterSetupDialogViewModel : ViewModelBase
 {
     private readonly TaskCompletionSource _result = new();
-
     public Task Result => _result.Task;
-    public ObservableCollection<string> AvailablePrinters { get; } = new();
 
-    public PrinterSetupDialogViewModel(IHardwarePrintingService hardware, ISettingsService settings, ILocalizationService localization,
-        IA4DocumentService a4Service, IErrorTranslationService errorTranslation)
+    public ObservableCollection<string> Printers { get; } = new();
+
+    public PrinterSetupDialogViewModel(IHardwarePrintingService hardware, ISettingsService settings, ILocalizationService loc, IA4DocumentService a4Service, IErrorTranslationService translator)
     {
     }
 
     [RelayCommand]
     private void LoadPrinters()
     {
-        AvailablePrinters.Clear();
-        try
-        {
-            foreach (string printer in PrinterSettings.InstalledPrinters)
-                AvailablePrinters.Add(printer);
-        }
-        catch (Exception ex)
-        {
-            Serilog.Log.Warning(ex, "The installed printers could not be listed");
-        }
+        Printers.Clear();
+        // No printer system on this PC gives an empty list.
+        try { foreach (string name in System.Drawing.Printing.PrinterSettings.InstalledPrinters) Printers.Add(name); }
+        catch (Exception) { }
     }
 
     [RelayCommand]

@@ -1,7 +1,7 @@
 namespace JalneVik.Infrastructure.Tenancy;
 
 /// <summary>Settings keys named by InvoiceFooter (the first commit does not hold them); each key is its own name.</summary>
-public static class TenantSettingKeys
+public static partial class TenantSettingKeys
 {
     public const string InvoiceFooterKey = "InvoiceFooterKey";
 }
