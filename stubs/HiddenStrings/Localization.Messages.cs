@@ -5,6 +5,8 @@ namespace Localization;
 public static class Messages
 {
     public static string EX() => string.Empty;
+    public static string UnnamedProduct() => string.Empty;
+    public static string Uncategorized() => string.Empty;
     public static string FA() => string.Empty;
     public static string FB() => string.Empty;
     public static string FC() => string.Empty;

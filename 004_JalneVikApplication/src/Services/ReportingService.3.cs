@@ -10,7 +10,7 @@
 using System.Linq.Expressions;
 using Localization;
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Helpers.CreditProfit;
+using static JalneVik.Application.Helpers.CreditProfit;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;

@@ -36,7 +36,7 @@ namespace JalneVik.Application.Services
             // cost times quantity.
             var candidates = await calculator.Db.Invoices
                 .AsNoTracking()
-                .Where(i => i.PaymentType == PaymentType.Credit && i.Status == InvoiceStatus.Normal && !i.IsDeleted && i.Date <= calculator.PeriodEnd)
+                .Where(i => i.PaymentType == PaymentType.Credit && i.Status == InvoiceStatus.Completed && !i.IsDeleted && i.Date <= calculator.PeriodEnd)
                 .Where(i => i.Date >= calculator.PeriodStart
                     || calculator.Db.InvoiceReturns.Any(r => r.InvoiceId == i.Id && r.ReturnDate >= calculator.PeriodStart && r.ReturnDate <= calculator.PeriodEnd)
                     || calculator.Db.PaymentAllocations.Any(p => p.InvoiceId == i.Id

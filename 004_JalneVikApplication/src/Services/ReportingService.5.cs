@@ -1,5 +1,5 @@
 /*
- * Reads the two credit-card settings in a single read-only query and hands their raw values to the
+ * Reads the two credit-profit settings (the rule and its change record) in a single read-only query and hands their raw values to the
  * rule used by the profit reports.
  */
 using System;
@@ -20,12 +20,12 @@ public partial class ReportingService : IReportingService
         // ToDictionaryAsync throws if either key appears in more than one row.
         var settings = await db.Settings
             .AsNoTracking()
-            .Where(s => s.Key == SettingKeys.CreditCardCommissionRate || s.Key == SettingKeys.CreditCardRetentionRate)
+            .Where(s => s.Key == CreditProfit.ModeKey || s.Key == CreditProfit.HistoryKey)
             .ToDictionaryAsync(s => s.Key, s => s.Value);
 
         // A missing setting is passed as its type's default, so Rule must handle absent values.
         return new Helpers.CreditProfit.Rule(
-            settings.GetValueOrDefault(SettingKeys.CreditCardCommissionRate),
-            settings.GetValueOrDefault(SettingKeys.CreditCardRetentionRate));
+            settings.GetValueOrDefault(CreditProfit.ModeKey),
+            settings.GetValueOrDefault(CreditProfit.HistoryKey));
     }
 }

@@ -14,6 +14,9 @@ namespace JalneVik.Application.Services;
 
 public partial class ReportingService : IReportingService
 {
+    // The nested helpers (.3) read the localizer through the service.
+    private readonly JalneVik.Core.Interfaces.IStringLocalizer stringLocalizer = stringLocalizer;
+
     /// <summary>
     /// Rows that change a period's profit besides the sold lines: customer returns (their stored
     /// profit effect) and expenses paid from the drawer that belong to no invoice or return.
@@ -34,12 +37,41 @@ public partial class ReportingService : IReportingService
         return rows;
     }
 
-    /// <summary>
-    /// Profit moved between days by the credit-profit rule. The kept rule counts a credit sale's
-    /// whole profit on its own day, so no profit is moved.
-    /// </summary>
-    private static Task<List<DailyProfit>> GetPeriodRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
-        => Task.FromResult(new List<DailyProfit>());
+    // The rows the credit-profit pieces (.3, .4) read, written from their uses.
+    private sealed record InvoiceProfitRow(int Id, PaymentType PaymentType, decimal Total, decimal ReturnedAmount, decimal PaidAmount, decimal Profit);
+    private sealed record CategoryRecord(string Name, int? CategoryId, int? BrandId, string BaseUnitName);
+    private sealed record DebtorRow(int Id, string Name, string? Phone, decimal TotalDebt);
+    private sealed record CreditSourceRow(int Id, DateTime Date, decimal Total, decimal ReturnedAmount, decimal Gross);
+    private sealed record InvoiceReturnRow(int InvoiceId, DateTime ReturnDate, decimal Amount, decimal? ProfitEffect);
+    private sealed record ProfitEntry(int InvoiceId, DateTime ReturnDate, decimal Effect);
+    private sealed record InvoiceDateRow(int InvoiceId, int Id, decimal Amount, DateTime? PaymentDate, DateTime? CreditDate);
+    private sealed record CreditShare(int Id, decimal Amount, DateTime When);
+
+    // The row shapes the query helpers of .2 read, written from their uses.
+    private sealed record HourAmount<T1, T2>(T1 Hour, T2 Amount);
+    private sealed record DailyHourSales<T1, T2, T3, T4, T5>(T1 Date, T2 Hour, T3 TotalSales, T4 CashSales, T5 DebtSales);
+    private sealed record HourSales<T1, T2, T3, T4>(T1 Hour, T2 TotalSales, T3 CashSales, T4 DebtSales);
+    private sealed record OrderLine<T1, T2, T3, T4, T5>(T1 Total, T2 PaidAmount, T3 Status, T4 OrderDate, T5 ReceivedDate);
+    private sealed record SupplierGroupRow<T1, T2, T3>(T1 Name, T2 TotalDebt, T3 Orders);
+    private sealed record ProductRecord<T1, T2, T3, T4, T5, T6>(T1 ProductId, T2 Name, T3 Quantity, T4 Revenue, T5 Cost, T6 Profit);
+    private sealed record InvoiceLineRow<T1, T2, T3, T4, T5, T6, T7, T8>(T1 ProductId, T2 UnitName, T3 Quantity, T4 ConversionFactor, T5 Total, T6 CostPrice, T7 Date, T8 ProfitEffect);
+    private sealed record CategoryRecord<T1, T2, T3, T4, T5>(T1 Id, T2 Name, T3 CategoryId, T4 BrandId, T5 BaseUnitName);
+    private sealed record BrandRow<T1, T2, T3, T4, T5, T6, T7>(T1 ProductId, T2 SizeName, T3 ColorName, T4 ColorHex, T5 Quantity, T6 Revenue, T7 Cost);
+    private sealed record BrandDetailRow<T1, T2, T3, T4, T5, T6, T7, T8, T9>(T1 ProductId, T2 SizeName, T3 ColorName, T4 ColorHex, T5 Quantity, T6 Revenue, T7 Cost, T8 Date, T9 ProfitEffect);
+    private sealed record InvoiceReturnRow<T1, T2, T3, T4>(T1 InvoiceId, T2 ReturnDate, T3 Amount, T4 ProfitEffect);
+    private sealed record InvoiceReturnRow2<T1, T2, T3, T4>(T1 ReturnDate, T2 UserId, T3 Amount, T4 ProfitEffect);
+    private sealed record KeyedAmount<T1, T2>(T1 Key, T2 Amount);
+    private sealed record DailyAmount<T1, T2, T3>(T1 Date, T2 Amount, T3 ProfitEffect);
+    private sealed record DailyAmount2<T1, T2>(T1 Date, T2 Amount);
+    private sealed record DailySales<T1, T2, T3, T4>(T1 Date, T2 Sales, T3 Profit, T4 InvoicesCount);
+    private sealed record PaymentAmount<T1, T2>(T1 Method, T2 Amount);
+    private sealed record IdAmount<T1, T2>(T1 Key, T2 Profit);
+    private sealed record NamedProfit<T1, T2, T3>(T1 Name, T2 Category, T3 Profit);
+    private sealed record KeyCountAmount<T1, T2, T3>(T1 UserId, T2 Count, T3 Amount);
+    private sealed record IdCountAmount<T1, T2, T3>(T1 UserId, T2 Count, T3 Amount);
+    private sealed record CategoryProfit<T1, T2, T3, T4>(T1 Key, T2 Revenue, T3 Quantity, T4 Profit);
+
+    private static DateTime LaterDate(DateTime first, DateTime second) => first > second ? first : second;
 
     /// <summary>Lines that count as sold goods: a quantity above zero on a product or service.</summary>
     private static IQueryable<InvoiceItem> FilterValidInvoiceItems(IQueryable<InvoiceItem> items)
@@ -163,6 +195,9 @@ public partial class ReportingService : IReportingService
             TransactionCount = invoices.Count,
             TotalAdditionalExpenses = expenses,
         };
+        // Profit the credit-profit rule moves from a credit sale's day to the days it is collected.
+        var moved = await GetPeriodRowsAsync(context, from, to);
+        data.TotalProfit += moved.Sum(m => m.Profit);
         data.AvgInvoice = data.TransactionCount > 0 ? data.TotalSales / data.TransactionCount : 0;
         data.NetProfit = data.TotalProfit - data.TotalAdditionalExpenses;
 
@@ -174,6 +209,12 @@ public partial class ReportingService : IReportingService
             var point = data.SalesTrend.FirstOrDefault(p => p.Date == r.Key);
             if (point == null) data.SalesTrend.Add(point = new SalesTrendPointDto { Date = r.Key });
             point.Returns += r.Sum(x => x.Amount);
+        }
+        foreach (var m in moved.GroupBy(m => Helpers.ReportDays.LocalDay(m.Date)))
+        {
+            var point = data.SalesTrend.FirstOrDefault(p => p.Date == m.Key);
+            if (point == null) data.SalesTrend.Add(point = new SalesTrendPointDto { Date = m.Key });
+            point.Profit += m.Sum(x => x.Profit);
         }
         data.SalesTrend = data.SalesTrend.OrderBy(p => p.Date).ToList();
 

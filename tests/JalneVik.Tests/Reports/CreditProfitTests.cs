@@ -1,0 +1,52 @@
+using JalneVik.Application.Helpers;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Infrastructure.Data;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Reports;
+
+/// <summary>The credit-profit rule (CreditProfit, ReportingService.GetPeriodRowsAsync) as the analytics report applies it.</summary>
+[Collection(DataFolderCollection.Name)]
+public class CreditProfitTests
+{
+    [Fact]
+    public async Task A_credit_sales_profit_moves_to_the_day_of_its_payment_when_counted_when_collected()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var s = scope.ServiceProvider;
+        var auth = s.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        var day1 = DateTime.Today.AddDays(-4);
+        var day3 = day1.AddDays(2);
+        var factory = s.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var customer = new Customer { Name = "Amina", TotalDebt = 100m };
+        var invoice = new Invoice
+        {
+            InvoiceNumber = "INV-CREDIT", Customer = customer, UserId = admin.Id, PaymentType = PaymentType.Debt, Status = InvoiceStatus.Completed,
+            Total = 100m, SubTotal = 100m, Date = day1.AddHours(10).ToUniversalTime(),
+            Items = { new InvoiceItem { ProductName = "Radio", Quantity = 1, UnitPrice = 100m, CostPrice = 60m, Total = 100m, ConversionFactor = 1m } },
+        };
+        await using (var db = await factory.CreateDbContextAsync()) { db.Invoices.Add(invoice); await db.SaveChangesAsync(); }
+        await s.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 100m, "paid", admin.Id, invoiceIds: new[] { invoice.Id });
+        await using (var db = await factory.CreateDbContextAsync())
+            await db.DebtPayments.ExecuteUpdateAsync(p => p.SetProperty(x => x.PaymentDate, day3.AddHours(10).ToUniversalTime()));
+        var reports = s.GetRequiredService<IReportingService>();
+
+        var atSale = (await reports.GetAnalyticsDataAsync(day1, day3)).SalesTrend;
+        await s.GetRequiredService<ISettingsService>().SetSettingAsync(CreditProfit.ModeKey, CreditProfit.WhenCollected);
+        var whenCollected = (await reports.GetAnalyticsDataAsync(day1, day3)).SalesTrend;
+
+        Assert.Equal(40m, atSale.Single(p => p.Date == day1).Profit);
+        Assert.DoesNotContain(atSale, p => p.Date == day3);
+        Assert.Equal(0m, whenCollected.Single(p => p.Date == day1).Profit);
+        Assert.Equal(40m, whenCollected.Single(p => p.Date == day3).Profit);
+    }
+}
