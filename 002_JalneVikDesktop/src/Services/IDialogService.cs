@@ -11,7 +11,7 @@ namespace JalneVik.Desktop.Services;
 public interface IDialogService
 {
     Task<bool> ShowConfirmationAsync(string title, string message);
-    Task<int> ShowChoiceAsync(string title, string message, string[] options); // Returns index
+    Task<int> ShowChoiceAsync(string title, string message, params string[] options); // Returns index
     /// <summary>
     /// ChoiceItem adds a per-option enabled flag that the string array overload cannot express.
     /// </summary>

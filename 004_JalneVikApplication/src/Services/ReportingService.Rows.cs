@@ -239,17 +239,21 @@ public partial class ReportingService : IReportingService
             .OrderByDescending(c => c.TotalRevenue).ToList();
         data.CategoryDistribution = data.CategoryPerformance.ToDictionary(c => c.Name, c => c.TotalRevenue);
 
-        // ABC: products by profit, A up to 80% of the total profit, B up to 95%, C the rest.
+        // ABC, by the rule of .2's AbcClassificationContext: products by profit; the share earned
+        // before a product decides (the first product is A, under 80% A, under 95% B, else C); a
+        // product without profit is C.
         decimal totalProfit = sold.Where(p => p.Profit > 0).Sum(p => p.Profit), running = 0;
+        var first = true;
         foreach (var p in sold.OrderByDescending(p => p.Profit))
         {
-            running += Math.Max(0, p.Profit);
-            var share = totalProfit > 0 ? running / totalProfit : 1m;
+            var share = totalProfit > 0 ? running / totalProfit : 0m;
+            running += p.Profit;
             data.AbcProducts.Add(new AbcProductDto
             {
                 Name = p.Name, Category = p.CategoryName ?? string.Empty, ProfitContribution = p.Profit,
-                Class = share <= 0.8m ? "A" : share <= 0.95m ? "B" : "C",
+                Class = p.Profit <= 0 ? "C" : first || share < 0.8m ? "A" : share < 0.95m ? "B" : "C",
             });
+            first = false;
         }
 
         data.CashierPerformance = invoices.GroupBy(i => i.UserName)

@@ -11,9 +11,9 @@ using Xunit;
 
 namespace JalneVik.Tests.Reports;
 
-/// <summary>The credit-profit rule (CreditProfit, ReportingService.GetPeriodRowsAsync) as the analytics report applies it.</summary>
+/// <summary>The rules of the analytics report: the credit-profit rule (CreditProfit, GetPeriodRowsAsync) and the ABC classes.</summary>
 [Collection(DataFolderCollection.Name)]
-public class CreditProfitTests
+public class ReportRulesTests
 {
     [Fact]
     public async Task A_credit_sales_profit_moves_to_the_day_of_its_payment_when_counted_when_collected()
@@ -48,5 +48,32 @@ public class CreditProfitTests
         Assert.DoesNotContain(atSale, p => p.Date == day3);
         Assert.Equal(0m, whenCollected.Single(p => p.Date == day1).Profit);
         Assert.Equal(40m, whenCollected.Single(p => p.Date == day3).Profit);
+    }
+
+    [Fact]
+    public async Task A_product_sold_after_80_percent_of_the_profit_is_class_B()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var admin = await scope.ServiceProvider.GetRequiredService<IAuthService>().CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            var big = new Product { Name = "Radio", RetailPrice = 100m, PurchasePrice = 20m };
+            var small = new Product { Name = "Cable", RetailPrice = 30m, PurchasePrice = 10m };
+            db.Invoices.Add(new Invoice
+            {
+                InvoiceNumber = "INV-ABC", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 130m, SubTotal = 130m, Date = DateTime.UtcNow,
+                Items =
+                {
+                    new InvoiceItem { Product = big, ProductName = "Radio", Quantity = 1, UnitPrice = 100m, CostPrice = 20m, Total = 100m, ConversionFactor = 1m },
+                    new InvoiceItem { Product = small, ProductName = "Cable", Quantity = 1, UnitPrice = 30m, CostPrice = 10m, Total = 30m, ConversionFactor = 1m },
+                },
+            });
+            await db.SaveChangesAsync();
+        }
+
+        var abc = (await scope.ServiceProvider.GetRequiredService<IReportingService>().GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).AbcProducts;
+
+        Assert.Equal(new[] { ("Radio", "A"), ("Cable", "B") }, abc.Select(p => (p.Name, p.Class)));
     }
 }
