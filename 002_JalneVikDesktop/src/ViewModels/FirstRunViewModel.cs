@@ -62,8 +62,9 @@ public sealed partial class FirstRunViewModel : ViewModelBase
     {
         _services = services;
         _licensing = services.GetService<ILicensingService>();
-        // None marks a backup of unknown type; it is no business to start.
-        BusinessTypes = Enum.GetValues<BusinessType>().Where(t => t != BusinessType.None).ToArray();
+        // The types this build offers (the business profile's); None marks a backup of unknown type.
+        BusinessTypes = services.GetService<IBusinessProfileService>()?.AvailableTypes
+            ?? Enum.GetValues<BusinessType>().Where(t => t != BusinessType.None).ToArray();
     }
 
     public IReadOnlyList<BusinessType> BusinessTypes { get; }

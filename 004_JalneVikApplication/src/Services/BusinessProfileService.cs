@@ -16,7 +16,7 @@ public class BusinessProfileService : IBusinessProfileService
     private static readonly BusinessType[] SupportedTypes = ResolveAvailable();
 
     private readonly ISettingsService _settings;
-    private BusinessType _current = BusinessType.GeneralShop;
+    private BusinessType _current = BusinessType.Supermarket;
 
     public BusinessProfileService(ISettingsService settings)
     {
@@ -33,16 +33,16 @@ public class BusinessProfileService : IBusinessProfileService
     public IReadOnlyList<BusinessType> AvailableTypes => SupportedTypes;
     private bool IsRestaurant => Current == BusinessType.Restaurant;
     /// <summary>
-    /// Every type except Restaurant counts as a shop, ServiceCenter included. UsesWholesale leaves
-    /// ServiceCenter out separately.
+    /// Every type except Restaurant counts as a shop, Services included. UsesWholesale leaves
+    /// Services out separately.
     /// </summary>
     private bool IsShop => !IsRestaurant;
 
-    public bool UsesWholesale => IsShop && Current != BusinessType.ServiceCenter;
-    public bool UsesPackaging => Current == BusinessType.GeneralShop || IsRestaurant;
-    public bool UsesWeight => Current == BusinessType.GeneralShop;
-    public bool UsesProductReference => Current == BusinessType.GeneralShop;
-    public bool UsesPosCategoryTabs => IsRestaurant || Current == BusinessType.ClothingShop;
+    public bool UsesWholesale => IsShop && Current != BusinessType.Services;
+    public bool UsesPackaging => Current == BusinessType.Supermarket || IsRestaurant;
+    public bool UsesWeight => Current == BusinessType.Supermarket;
+    public bool UsesProductReference => Current == BusinessType.Supermarket;
+    public bool UsesPosCategoryTabs => IsRestaurant || Current == BusinessType.Clothing;
 
     public bool UsesBarcode => IsShop;
     public bool UsesPrintCenter => IsShop;
@@ -51,8 +51,8 @@ public class BusinessProfileService : IBusinessProfileService
     public bool UsesPurchaseOrders => IsShop;
     public bool UsesSuppliers => IsShop;
     public bool UsesZakat => IsShop;
-    public bool UsesVariants => Current == BusinessType.ClothingShop;
-    public bool UsesServiceOrders => Current == BusinessType.ServiceCenter;
+    public bool UsesVariants => Current == BusinessType.Clothing;
+    public bool UsesServiceOrders => Current == BusinessType.Services;
 
     public event EventHandler? Changed;
 
@@ -63,14 +63,14 @@ public class BusinessProfileService : IBusinessProfileService
     {
         var raw = await _settings.GetSettingAsync(K.BusinessProfile);
         // Enum.TryParse also accepts numeric text. IsDefined rejects numbers with no named member,
-        // so empty, unknown or undefined values all become GeneralShop.
+        // so empty, unknown or undefined values all become Supermarket.
         var parsed = Enum.TryParse<BusinessType>(raw, ignoreCase: true, out var t) && Enum.IsDefined(typeof(BusinessType), t)
             ? t
-            : BusinessType.GeneralShop;
+            : BusinessType.Supermarket;
 
         // A stored type that is not available also falls back, so after loading Current is always
         // one of AvailableTypes.
-        var next = IsAvailable(parsed) ? parsed : BusinessType.GeneralShop;
+        var next = IsAvailable(parsed) ? parsed : BusinessType.Supermarket;
         // Changed fires only when the value actually moves, so repeated loads of the same type
         // notify nobody.
         if (next != Current) { Current = next; Changed?.Invoke(this, EventArgs.Empty); }
@@ -103,5 +103,5 @@ public class BusinessProfileService : IBusinessProfileService
     }
 
     private static BusinessType[] ResolveAvailable() =>
-        [BusinessType.GeneralShop, BusinessType.Restaurant, BusinessType.ClothingShop, BusinessType.ServiceCenter];
+        [BusinessType.Supermarket, BusinessType.Restaurant, BusinessType.Clothing, BusinessType.Services];
 }

@@ -28,8 +28,10 @@ public class StationTicketTests
         BusinessFeatures.Instance.Attach(profile);
         try
         {
-            await shop.Pos.LoadScreenDataAsync();
+            // The sale screen takes the station service from App.Services (static) when it loads:
+            // built first on this data folder, so no container of an earlier test is left there.
             App.BuildServices();
+            await shop.Pos.LoadScreenDataAsync();
             var kitchen = new TcpListener(IPAddress.Loopback, 0);
             kitchen.Start();
             var job = Task.Run(async () =>

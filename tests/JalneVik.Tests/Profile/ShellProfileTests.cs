@@ -15,10 +15,16 @@ namespace JalneVik.Tests.Profile;
 [Collection(DataFolderCollection.Name)]
 public class ShellProfileTests
 {
+    /// <summary>The screens the shell shows for one business type only.</summary>
+    private static readonly string[] TypeScreens =
+        ["Tables", "Stations", "Brands", "Colors", "Sizes", "ServiceOrders", "Services", "AssetTypes", "OrderStatuses", "Workers", "WorkerEarnings", "ServiceReport"];
+
     [Theory]
-    [InlineData(BusinessType.Restaurant, true)]
-    [InlineData(BusinessType.Supermarket, false)]
-    public async Task The_shell_offers_the_tables_screen_to_a_restaurant_data_folder_only(BusinessType type, bool tables)
+    [InlineData(BusinessType.Supermarket, "")]
+    [InlineData(BusinessType.Restaurant, "Tables,Stations")]
+    [InlineData(BusinessType.Clothing, "Brands,Colors,Sizes")]
+    [InlineData(BusinessType.Services, "ServiceOrders,Services,AssetTypes,OrderStatuses,Workers,WorkerEarnings,ServiceReport")]
+    public async Task The_shell_lists_the_screens_of_the_data_folders_business_type(BusinessType type, string screens)
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-profile-").FullName);
         // As the first run leaves the data folder: the type's database, the type stored before the admin exists.
@@ -38,8 +44,9 @@ public class ShellProfileTests
             await login.LoginCommand.ExecuteAsync(null);
             for (var i = 0; i < 100 && shell.NavigationItems.Count == 0; i++) await Task.Delay(50);
 
-            Assert.Equal(tables, shell.NavigationItems.Any(i => i.Key == "Tables"));
-            Assert.Equal(tables, BusinessFeatures.Instance.UsesOrderDetails);
+            Assert.Equal(screens.Split(',', StringSplitOptions.RemoveEmptyEntries),
+                shell.NavigationItems.Select(i => i.Key).Where(TypeScreens.Contains));
+            Assert.Equal(type == BusinessType.Restaurant, BusinessFeatures.Instance.UsesOrderDetails);
         }
         finally
         {
