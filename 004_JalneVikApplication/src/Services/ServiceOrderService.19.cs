@@ -42,7 +42,7 @@ namespace JalneVik.Application.Services
             if (!userId.HasValue)
                 return null;
 
-            bool sharedDrawer = await _settingsService.GetSettingAsync<bool>("CashDrawer.Shared", false);
+            bool sharedDrawer = await _settingsService.GetSettingAsync<bool>("CashDrawer.IsShared", false);
 
             // A shared drawer matches any open session, whoever opened it.
             return await db.CashDrawerSessions

@@ -4,6 +4,8 @@ using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.CashDrawer;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
+using JalneVik.Tests.Reports;
+using JalneVik.Desktop.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -74,6 +76,49 @@ public class CashDrawerScreenTests
 
         Assert.False(screen.HasOpenSession);
         Assert.Equal("Cash Drawer system is disabled.", screen.ErrorMessage);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task The_drawer_switched_on_or_off_in_its_settings_lets_a_shift_open_or_refuses_it(bool on)
+    {
+        var collection = await ApplicationContainer.CreateServicesAsync();
+        collection.AddSingleton<IDialogService>(new NoDialogs());
+        await using var root = collection.BuildServiceProvider();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.DefaultOpeningBalance", 150m);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        screen.OpenSettingsCommand.Execute(null);
+        var settings = screen.DrawerSettings!;
+        // The settings load after the view model is made; the opening balance is read last.
+        for (var i = 0; i < 100 && settings.DefaultOpeningBalance != 150m; i++) await Task.Delay(20);
+        settings.IsDrawerEnabled = on;
+        await settings.SaveCommand.ExecuteAsync(null);
+        Assert.Null(screen.DrawerSettings);
+
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+        Assert.Equal(on, screen.HasOpenSession);
+    }
+
+    [Fact]
+    public async Task A_user_without_the_drawer_settings_permission_does_not_open_them()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var auth = sp.GetRequiredService<IAuthService>();
+        var cashier = await auth.CreateUserAsync("1234", "Cashier", "Cashier", isAdmin: false);
+        await auth.LoginAsync(cashier.Id, "1234");
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        screen.OpenSettingsCommand.Execute(null);
+
+        Assert.False(screen.CanManageSettings);
+        Assert.Null(screen.DrawerSettings);
     }
 
     [Fact]

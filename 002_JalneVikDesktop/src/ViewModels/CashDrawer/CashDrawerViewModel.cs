@@ -3,20 +3,24 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
+using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Desktop.Services;
 
 namespace JalneVik.Desktop.ViewModels.CashDrawer;
 
 /// <summary>
 /// The cash drawer screen: the current user's shift (open, manual entries, close) and the
-/// history of shifts, whose details open from the list.
+/// history of shifts, whose details open from the list; a user with CashDrawer.ManageSettings opens
+/// the drawer's settings here.
 /// </summary>
 public partial class CashDrawerViewModel : ViewModelBase
 {
     private readonly ICashDrawerService _cashDrawerService;
     private readonly IAuthService _authService;
     private readonly IInvoiceService _invoiceService;
+    private readonly IServiceProvider _services;
 
     [ObservableProperty]
     private CashDrawerSession? _currentSession;
@@ -60,6 +64,10 @@ public partial class CashDrawerViewModel : ViewModelBase
     [ObservableProperty]
     private InvoiceDetailsViewModel? _currentInvoiceDetails;
 
+    /// <summary>The drawer's settings shown over the screen, or null.</summary>
+    [ObservableProperty]
+    private CashDrawerSettingsViewModel? _drawerSettings;
+
     public ObservableCollection<CashDrawerSession> Sessions { get; } = new();
     public ObservableCollection<CashDrawerTransaction> Transactions { get; } = new();
     public CashDrawerTransactionType[] ManualTransactionTypes { get; } =
@@ -67,8 +75,11 @@ public partial class CashDrawerViewModel : ViewModelBase
 
     public bool HasOpenSession => CurrentSession != null;
 
-    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService, IInvoiceService invoiceService)
+    public bool CanManageSettings => _authService.HasPermission(_authService.CurrentUser, PermissionKeys.CashDrawerManageSettings);
+
+    public CashDrawerViewModel(ICashDrawerService cashDrawerService, IAuthService authService, IInvoiceService invoiceService, IServiceProvider services)
     {
+        _services = services;
         _invoiceService = invoiceService;
         _cashDrawerService = cashDrawerService;
         _authService = authService;
@@ -146,6 +157,26 @@ public partial class CashDrawerViewModel : ViewModelBase
 
     [RelayCommand]
     private void CloseSessionDetails() => IsSessionDetailsOpen = false;
+
+    /// <summary>
+    /// The drawer's settings (on/off, shared drawer, default opening balance); once saved the
+    /// screen reads the shift again.
+    /// </summary>
+    [RelayCommand]
+    private void OpenSettings()
+    {
+        if (!CanManageSettings) return;
+        try
+        {
+            DrawerSettings = ActivatorUtilities.CreateInstance<CashDrawerSettingsViewModel>(_services,
+                (Action)(() => DrawerSettings = null), (Action)(() => _ = LoadAsync()));
+        }
+        catch (InvalidOperationException ex)
+        {
+            // Its dialog service is not in the container yet.
+            ErrorMessage = ex.Message;
+        }
+    }
 
     [RelayCommand]
     private async Task ViewTransactionDetailsAsync(CashDrawerTransaction? transaction)
