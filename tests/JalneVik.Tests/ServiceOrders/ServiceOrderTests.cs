@@ -71,6 +71,24 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task With_a_shared_drawer_a_deposit_taken_by_another_user_goes_into_the_open_shift()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var settings = s.Services.GetRequiredService<ISettingsService>();
+        await settings.SetSettingAsync("CashDrawer.IsEnabled", true);
+        await settings.SetSettingAsync("CashDrawer.IsShared", true);
+        var drawer = s.Services.GetRequiredService<ICashDrawerService>();
+        var shift = await drawer.StartSessionAsync(100m, s.Admin.Id);
+        var other = await s.Services.GetRequiredService<IAuthService>().CreateUserAsync("5678", "Nadia", isAdmin: true);
+
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), other.Id, "Nadia");
+        await s.Orders.AddDepositAsync(order.Id, 50m, null, other.Id, "Nadia");
+
+        Assert.Equal(150m, (await drawer.GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+    }
+
+    [Fact]
     public async Task A_rework_of_an_invoiced_order_links_back_to_it()
     {
         var s = await SetUpAsync();
