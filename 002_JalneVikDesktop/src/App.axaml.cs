@@ -40,7 +40,14 @@ public partial class App : Avalonia.Application
         // null here.
         if (_mainWindow is not null)
         {
+            // The splash stands while the start brings the database up to date.
+            var splash = new Views.Shared.SplashWindow();
+            splash.Show();
+            // The main window is shown and the splash drawn once this handler yields; closing the
+            // splash before that would close the program's last window.
+            await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => { }, Avalonia.Threading.DispatcherPriority.Background);
             await _mainWindow.InitializeAsync();
+            splash.Close();
         }
     }
 }

@@ -8,6 +8,8 @@ namespace JalneVik.Desktop.Converters
     internal static class Constants
     {
         public const string LangEn = "en";
+        public const string LangAr = "ar";
+        public const string LangTr = "tr";
         public const string Default = "piece";
 
         // Text keys of the unit labels.
@@ -42,5 +44,14 @@ namespace JalneVik.Desktop.Converters
         public const string UnitPackage = "package";
         public const string UnitPackage1 = "packages";
         public const string UnitBox = "carton";
+
+        // TimeSpanToReadableStringConverter: text keys and their fallbacks; Empty starts the text.
+        public const string keyJustNow = "keyJustNow";
+        public const string DefaultValue = "DefaultValue";
+        public const string Empty = "";
+        public const string SystemHourUnit = "SystemHourUnit";
+        public const string HourUnit = "HourUnit";
+        public const string SystemMinuteUnit = "SystemMinuteUnit";
+        public const string MinuteUnit = "MinuteUnit";
     }
 }

@@ -20,7 +20,7 @@ namespace JalneVik.Desktop.Converters
             if (uiFormat != null)
             {
                 var format = uiFormat;
-                if (Application.Current != null && Application.Current.TryFindResource(uiFormat, out var res) && res is string s) format = s;
+                if (Avalonia.Application.Current != null && Avalonia.Application.Current.TryFindResource(uiFormat, out var res) && res is string s) format = s;
 
                 try
                 {

@@ -9,7 +9,7 @@ internal static class ColorExtensions
 	{
 		try
 		{
-			return Color.Parse(string.IsNullOrWhiteSpace(hex) ? AppPalette.PrimaryHex() : hex);
+			return Color.Parse(string.IsNullOrWhiteSpace(hex) ? Helpers.DesignTheme.PrimaryHex : hex);
 		}
 		catch
 		{

@@ -3,6 +3,8 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop;
+using JalneVik.Desktop.Converters;
+using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Catalog;
 using JalneVik.Desktop.ViewModels.Charges;
@@ -14,6 +16,7 @@ using JalneVik.Infrastructure;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using System.Globalization;
 using Xunit;
 
 namespace JalneVik.Tests.Catalog;
@@ -278,5 +281,30 @@ public class CatalogScreenTests
 
         var shoes = Assert.Single(await services.GetRequiredService<IClothingCatalogService>().GetSizeGroupsAsync(), g => g.Name == "Shoes");
         Assert.Equal(new[] { "40", "41" }, shoes.Sizes.Select(z => z.Name).OrderBy(n => n));
+    }
+
+    /// <summary>The sort the filter-and-sort bar adds (among the size groups the program brings):
+    /// by name, then turned to descending; the bar hides an option once it is active.</summary>
+    [Fact]
+    public async Task The_size_groups_sort_by_name_both_ways()
+    {
+        var services = await StartAsync();
+        var sizes = services.GetRequiredService<SizesViewModel>();
+        var added = new[] { "Shoes", "Belts", "Hats" };
+        foreach (var name in added)
+        {
+            sizes.AddCommand.Execute(null);
+            sizes.Form!.Name = name;
+            sizes.Form.NewSizesText = "1";
+            await sizes.SaveFormCommand.ExecuteAsync(null);
+        }
+        var byName = sizes.AvailableSortOptions.Single(o => o.Key == SortOption.SortKeys.NameAlphabetical);
+
+        sizes.AddSortCommand.Execute(byName);
+        Assert.Equal(new[] { "Belts", "Hats", "Shoes" }, sizes.Items.Select(r => r.Name).Where(added.Contains));
+        Assert.Equal(false, SortOptionVisibilityConverter.Instance.Convert(new object?[] { byName, sizes.ActiveSorts }, typeof(bool), null, CultureInfo.InvariantCulture));
+
+        sizes.ToggleSortCommand.Execute(sizes.ActiveSorts[0]);
+        Assert.Equal(new[] { "Shoes", "Hats", "Belts" }, sizes.Items.Select(r => r.Name).Where(added.Contains));
     }
 }

@@ -88,7 +88,7 @@ public partial class VariantListFilter : ObservableObject
         _colors.Clear();
         _colors.Add(new VariantColorOption(0, Loc("Catalog_All"), null, true));
         foreach (var c in _allColors.Where(c => c.IsActive))
-            _colors.Add(new VariantColorOption(c.Id, c.Name, new SolidColorBrush(ColorHelper.CreateColor(c.HexValue)), false));
+            _colors.Add(new VariantColorOption(c.Id, c.Name, new SolidColorBrush(JalneVik.Desktop.Extensions.ColorExtensions.ToAvaloniaColor(c.HexValue)), false));
 
         // Setting SelectedColor raises OnSelectedColorChanged, which updates the counts and calls
         // _changed.
