@@ -127,5 +127,6 @@ public partial class App
         services.AddTransient<ViewModels.Settings.GeneralSettingsViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
+        services.AddTransient<ViewModels.Settings.ScaleSettingsViewModel>();
     }
 }

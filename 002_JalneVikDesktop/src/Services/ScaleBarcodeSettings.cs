@@ -8,6 +8,7 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Scale;
 using JalneVik.Core.Entities;
+using JalneVik.Desktop.ViewModels.POS;
 using System.Text.Json;
 
 namespace JalneVik.Desktop.Services;

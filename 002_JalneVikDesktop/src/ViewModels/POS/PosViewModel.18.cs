@@ -104,6 +104,11 @@ namespace JalneVik.Desktop.ViewModels.POS
                         product = products.FirstOrDefault(p => p.Barcodes != null && p.Barcodes.Any(b => b.Barcode == normalizedBarcodeInput));
                     }
 
+                    if (product == null && await TryHandleScaleBarcodeAsync(barcodeInput))
+                    {
+                        return;
+                    }
+
                     if (product == null)
                     {
                         decimal openPrice = 0;

@@ -131,6 +131,9 @@ public partial class GeneralSettingsViewModel
     });
 
     [RelayCommand]
+    private void OpenScaleSettings() => ExcelPanel = _services.GetRequiredService<ScaleSettingsViewModel>();
+
+    [RelayCommand]
     private Task OpenExcelImportAsync() => RunAsync(() =>
     {
         var panel = _services.GetRequiredService<ExcelImportViewModel>();

@@ -69,7 +69,7 @@ public partial class ScaleSettingsViewModel : ViewModelBase
     public bool HasPatternError => !string.IsNullOrEmpty(PatternError);
     public bool HasTestFailure => !string.IsNullOrEmpty(TestResult) && !TestSucceeded;
     public bool HasTestProduct => !string.IsNullOrEmpty(TestProduct);
-    public bool CanEdit => _authService.CurrentUser != null && _authService.HasPermission(_authService.CurrentUser, JalneVik.Core.Constants.Permissions.ManageSettings);
+    public bool CanEdit => _authService.CurrentUser != null && _authService.HasPermission(_authService.CurrentUser, JalneVik.Core.Constants.PermissionKeys.SettingsManage);
     /// <summary>
     /// Compares serialized configs, so fields are compared by value. Template and pattern are
     /// trimmed first, so edits that only add surrounding whitespace do not count as changes.
@@ -95,11 +95,11 @@ public partial class ScaleSettingsViewModel : ViewModelBase
             PresetOptions.Add(new ScaleOption(preset.Id, T(preset.NameKey)));
         PresetOptions.Add(new ScaleOption(ScaleBarcodePresets.CustomId, T(TKeys.Scale_PresetCustom)));
 
-        WeightUnitOptions.Add(new ScaleOption(ScaleWeightUnit.Kilograms.ToString(), T(TKeys.Scale_WeightUnitKg)));
-        WeightUnitOptions.Add(new ScaleOption(ScaleWeightUnit.Grams.ToString(), T(TKeys.Scale_WeightUnitGrams)));
-        PriceModeOptions.Add(new ScaleOption(ScalePriceMode.Total.ToString(), T(TKeys.Scale_PriceModeTotal)));
-        PriceModeOptions.Add(new ScaleOption(ScalePriceMode.PerKilogram.ToString(), T(TKeys.Scale_PriceModePerKg)));
-        PriceModeOptions.Add(new ScaleOption(ScalePriceMode.PerGram.ToString(), T(TKeys.Scale_PriceModePerGram)));
+        WeightUnitOptions.Add(new ScaleOption(ScaleWeightUnit.Kilogram.ToString(), T(TKeys.Scale_WeightUnitKg)));
+        WeightUnitOptions.Add(new ScaleOption(ScaleWeightUnit.Gram.ToString(), T(TKeys.Scale_WeightUnitGrams)));
+        PriceModeOptions.Add(new ScaleOption(ScalePriceMode.IgnoreCodePrice.ToString(), T(TKeys.Scale_PriceModeTotal)));
+        PriceModeOptions.Add(new ScaleOption(ScalePriceMode.UseCodePrice.ToString(), T(TKeys.Scale_PriceModePerKg)));
+        PriceModeOptions.Add(new ScaleOption(ScalePriceMode.UseCodePriceWithWarning.ToString(), T(TKeys.Scale_PriceModePerGram)));
 
         // Fills the form from the cached settings and records them as the baseline, then reloads
         // from the settings store in the background.
@@ -294,7 +294,7 @@ public partial class ScaleSettingsViewModel : ViewModelBase
                 _ = new Regex(config.Pattern);
                 // The parser needs a named group "product". This is a plain text check for that
                 // group's opening.
-                PatternError = config.Pattern.Contains("(?<product>")
+                PatternError = config.Pattern.Contains("(?<plu>")
                     ? string.Empty
                     : T(TKeys.Scale_PatternNeedsProduct);
             }
@@ -306,7 +306,7 @@ public partial class ScaleSettingsViewModel : ViewModelBase
         else
         {
             // TryBuildPattern returns an error text, or null when the template is usable.
-            PatternError = ScaleBarcodeParser.TryBuildPattern(config.Template, out var error) ?? string.Empty;
+            PatternError = ScaleBarcodeParser.TryBuildPattern(config.Template, out _) ?? string.Empty;
         }
     }
 
@@ -368,8 +368,8 @@ public partial class ScaleSettingsViewModel : ViewModelBase
             TestProduct = string.Empty;
             TestResult = outcome.Failure switch
             {
-                ScaleParseFailure.PatternMismatch => string.Format(T(TKeys.Scale_TestPatternMismatch), outcome.Detail),
-                ScaleParseFailure.InvalidChecksum => T(TKeys.Scale_TestInvalidChecksum),
+                ScaleParseFailure.NoMatch => string.Format(T(TKeys.Scale_TestPatternMismatch), outcome.Detail),
+                ScaleParseFailure.BadChecksum => T(TKeys.Scale_TestInvalidChecksum),
                 _ => T(TKeys.Scale_TestInvalidFormat)
             };
             return;

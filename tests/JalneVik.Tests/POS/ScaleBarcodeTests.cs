@@ -1,0 +1,39 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.POS;
+using JalneVik.Desktop.ViewModels.Settings;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using JalneVik.Tests.Infrastructure;
+
+namespace JalneVik.Tests.POS;
+
+/// <summary>The scale settings screen saves a format that the sale screen, opened afresh, reads from a scale barcode.</summary>
+[Collection(DataFolderCollection.Name)]
+public class ScaleBarcodeTests
+{
+    [Fact]
+    public async Task A_scale_barcode_in_the_saved_format_sells_the_weighed_product()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(
+            new Product { Name = "Cheese", RetailPrice = 4m, Quantity = 10, IsSoldByWeight = true, ScaleCode = "42" });
+
+        var settings = shop.Services.GetRequiredService<ScaleSettingsViewModel>();
+        for (var i = 0; i < 50 && settings.HasChanges; i++) await Task.Delay(50);
+        settings.IsEnabled = true;
+        for (var i = 0; i < 100 && (settings.HasChanges || settings.IsSaving); i++) await Task.Delay(50);
+        Assert.False(settings.HasChanges);
+
+        ScaleBarcodeSettings.Instance.Apply(null);
+        var pos = shop.Services.GetRequiredService<PosViewModel>();
+        await pos.LoadScreenDataAsync();
+        await PosSaleTests.ScanAsync(pos, "2000042001250" + "0");
+
+        var line = Assert.Single(pos.InvoiceItems);
+        Assert.Equal("Cheese", line.ProductName);
+        Assert.Equal(1.25m, line.Quantity);
+        ScaleBarcodeSettings.Instance.Apply(null);
+    }
+}
