@@ -28,8 +28,8 @@ public class StationTicketTests
         BusinessFeatures.Instance.Attach(profile);
         try
         {
-            await shop.Pos.LoadScreenDataAsync();
             App.BuildServices();
+            await shop.Pos.LoadScreenDataAsync();
             var kitchen = new TcpListener(IPAddress.Loopback, 0);
             kitchen.Start();
             var job = Task.Run(async () =>

@@ -61,6 +61,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         /// Applies a table chosen in the picker: the current table closes the picker,
         /// an occupied table with a held invoice resumes it, any other table is selected.
         /// </summary>
+        [RelayCommand]
         private async Task SelectTableAsync(PickerTable table)
         {
             if (table == null)
@@ -102,6 +103,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         /// Selects a table by its number: finds the table across the floor picker
         /// payload and applies the same "Choose Table" switch flow as the overlay.
         /// </summary>
+        [RelayCommand]
         private async Task SelectTableFromNumberAsync()
         {
             // A null entry is treated as empty, and blank input returns without a toast.

@@ -18,6 +18,7 @@ namespace JalneVik.Desktop.ViewModels.POS;
 
 public partial class PosViewModel : ViewModelBase
 {
+    [RelayCommand]
     private async Task BrowseTables()
     {
         if (!UsesOrderDetails) return;
@@ -47,9 +48,11 @@ public partial class PosViewModel : ViewModelBase
                     Name = f.Name,
                     MapWidth = f.MapWidth,
                     MapHeight = f.MapHeight,
-                    Tables = f.Tables.Select(t => new PickerTable(t)
+                    Tables = f.Tables.Select(t => new PickerTable
                     {
-                        UnpaidOrder = unpaidOrderCountByTableId.TryGetValue(t.Id, out var unpaidOrder) ? unpaidOrder : null,
+                        Id = t.Id, Name = t.Name, X = t.PosX, Y = t.PosY,
+                        Held = unpaidOrderCountByTableId.TryGetValue(t.Id, out var unpaidOrder) ? unpaidOrder : null,
+                        State = t.Id == SelectedTableId ? PickerTableState.Current : unpaidOrder != null ? PickerTableState.Occupied : PickerTableState.Free,
                     }).ToList()
                });
             }
@@ -58,10 +61,10 @@ public partial class PosViewModel : ViewModelBase
             HasTables = pickerFloors.Count > 0;
 
             if (!HasTables) {
-                _notificationService.ShowToast(Localize(eaa.fkk.bIo()), Localize(eaa.fkk.Bpv()), NotificationType.Information); return; }
+                _dialogService.ShowToast(L(eaa.fkk.bIo()), L(eaa.fkk.Bpv()), NotificationType.Information); return; }
 
             var defaultFloor = pickerFloors.FirstOrDefault(f => f.Tables.Any()) ?? pickerFloors.First();
-            SelectFloor(defaultFloor);
+            SelectPickerFloor(defaultFloor);
 
             // Cashier always types the table number on the screen — fresh per picker open.
             TableNumberText = string.Empty;
@@ -70,136 +73,7 @@ public partial class PosViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            _notificationService.ShowToast(Localize(eaa.fkk.bIl()), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
+            _dialogService.ShowToast(L(eaa.fkk.bIl()), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
         }
-    }
-
-    /// <summary>Opens the variant picker for a product.</summary>
-    private async Task PickVariantAsync(Product product, PriceType priceType)
-    {
-        var service = VariantService;
-        if (service == null) return;
-        try
-        {
-            var variants = await service.GetByProductAsync(product.Id, false);
-            // Product and price type are stored only after the variants load, so a failed fetch
-            // leaves the previous pick state untouched.
-            _variantPickProduct = product;
-            _variantPickPriceType = priceType;
-
-            VariantCards.Clear();
-            foreach (var v in variants)
-                VariantCards.Add(new VariantPickCard(v, product));
-            // The picker still opens with zero variants; this flag records that case.
-            VariantPickerHasCards = VariantCards.Count > 0;
-
-            VariantPickerTitle = product.Name;
-            IsVariantPickerOpen = true;
-        }
-        catch (Exception ex)
-        {
-            _notificationService.ShowToast(Localize(eaa.fkk.Bfj()), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
-        }
-    }
-
-    private async Task RePrintReceipt()
-    {
-        if (!BusinessFeatures.Instance.UsesOrderDetails) return;
-
-        // Reprinting is skipped for suspended orders and in void mode.
-        if (IsSuspendedContext || VoidMode) return;
-
-        if (!InvoiceItems.Any())
-        {
-            _notificationService.ShowToast(Localize(eaa.fkk.bIo()), Localize(eaa.fkk.bII()), NotificationType.Warning);
-            return;
-        }
-
-        if (!IsReceiptPrinterConfigured)
-        {
-            _notificationService.ShowToast(Localize(eaa.fkk.aGJ()), Localize(eaa.fkk.bCT()), NotificationType.Warning);
-            return;
-        }
-
-        try
-        {
-            // An unparsable discount leaves the percentage at 0, so the type falls back to fixed
-            // amount or none.
-            decimal.TryParse(DiscountPercentageText, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal discountPct);
-            // Loyalty is a fixed amount plus a percent of the subtotal, rounded to cents. For
-            // example, 2 + 100 × 5% gives 7.00.
-            var loyaltyDisc = Math.Round(LoyaltyDiscountRate + SubTotal * (LoyaltyDiscountPercent / 100m), 2, MidpointRounding.AwayFromZero);
-            // The loyalty part is taken out of the total discount and the result is floored at
-            // zero. For example, 15 − 7 gives 8.
-            var discValue   = Math.Max(0, DiscountValue - loyaltyDisc);
-            // A percentage takes precedence over a fixed amount.
-            var discType    = discountPct > 0 ? DiscountType.Percentage
-                            : discValue   > 0 ? DiscountType.FixedAmount
-                            : DiscountType.None;
-            // This invoice is built only for printing. It is marked unpaid and does not affect the
-            // cash drawer.
-            var invoice = new Invoice
-            {
-                InvoiceNumber    = eaa.fkk.dum() + DateTime.Now.ToString(eaa.fkk.Ecw()),
-                Date             = DateTime.Now,
-                UserId           = _sessionService.CurrentUser?.Id ?? 0,
-                CustomerId       = SelectedCustomer?.Id,
-                Customer         = SelectedCustomer,
-                User             = _sessionService.CurrentUser,
-                SubTotal         = SubTotal,
-                DiscountAmount   = discValue,
-                DiscountPercentage = discountPct,
-                DiscountType     = discType,
-                LoyaltyDiscount  = loyaltyDisc,
-                Total            = Total,
-                PaymentType      = SelectedPaymentType,
-                PaymentMethod    = SelectedPaymentMethod,
-                AffectsCashDrawer = false,
-                OrderType        = SelectedOrderType!.Type,
-                TableName        = CurrentTableName,
-                ExtraChargeAmount = ChargeAmount,
-                ExtraChargeLabel = RevenueCenterLabel,
-                ExtraChargeProfit = ExtraChargeProfit,
-                Charges = EffectiveCharges().ToList(),
-                Status           = InvoiceStatus.Issued,
-                IsPaid           = false,
-                Items            = InvoiceItems.Select(ToInvoiceItem).ToList(),
-            };
-
-            await _printService.PrintReceiptAsync(invoice);
-            _notificationService.ShowToast(Localize(eaa.fkk.aGJ()), Localize(eaa.fkk.bCU()), NotificationType.Success);
-        }
-        catch (Exception ex)
-        {
-            Serilog.Log.Error(ex, eaa.fkk.EcX());
-            _notificationService.ShowToast(Localize(eaa.fkk.bIM()), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
-        }
-    }
-
-    private async Task<(List<Station> Stations, Dictionary<int, int?> CategoryToStation, List<TicketLine> Lines, List<StationTicketPlan> Plans)> LoadStations(bool firedOnly)
-    {
-        // If the service is missing, planning runs with no stations and HasStations becomes false.
-        _stationService ??= App.Services?.GetService(typeof(IStationService)) as IStationService;
-        var stations = _stationService == null ? new List<Station>() : await _stationService.GetAllAsync(false);
-        HasStations = stations.Count > 0;
-
-        var categories = await _categoryService.GetAllAsync();
-        // Categories without a station are left out of the map. Duplicate category ids would make
-        // ToDictionary throw.
-        var categoryToStation = categories
-            .Where(c => c.StationId.HasValue)
-            .ToDictionary(c => c.Id, c => c.StationId);
-
-        // This is cleared on every load, including the fired-only path where nothing new is
-        // collected.
-        _pendingTicketLines.Clear();
-        var lines = firedOnly ? new List<TicketLine>() : await CollectTicketLinesAsync();
-
-        // The dictionary is new, but the line lists inside it are the same instances, not copies.
-        var fired = _firedLinesByStation.ToDictionary(kv => kv.Key, kv => (IReadOnlyList<TicketLine>)kv.Value);
-
-        var plans = StationTicketPlanner.Plan(stations, categoryToStation, lines, fired, firedOnly);
-
-        return (stations, categoryToStation, lines, plans);
     }
 }

@@ -1,0 +1,49 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop;
+using JalneVik.Desktop.Services;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.POS;
+
+/// <summary>In a restaurant the sale screen's table picker lists the floor's tables; picking one puts the order on it.</summary>
+[Collection(DataFolderCollection.Name)]
+public class TablePickerTests
+{
+    [Fact]
+    public async Task Picking_a_table_in_the_picker_puts_the_paid_order_on_that_table()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Restaurant);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var floors = shop.Services.GetRequiredService<IFloorService>();
+            var hall = await floors.SaveFloorAsync(new Floor { Name = "Hall" });
+            await floors.AddTablesAsync(hall.Id, 1, 3);
+            App.BuildServices();
+            var pos = shop.Pos;
+            await pos.LoadScreenDataAsync();
+
+            await pos.BrowseTablesCommand.ExecuteAsync(null);
+            Assert.True(pos.IsTablePickerOpen);
+            var table = pos.PickerTables.Single(t => t.Name == "2");
+            await pos.SelectTableCommand.ExecuteAsync(table);
+
+            Assert.False(pos.IsTablePickerOpen);
+            Assert.Equal(table.Id, pos.SelectedTableId);
+            await PosSaleTests.ScanAsync(pos, "1001");
+            await pos.PayCashCommand.ExecuteAsync(null);
+            var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+            Assert.Equal("2", invoice.TableName);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+}
