@@ -9,7 +9,8 @@ namespace JalneVik.Desktop.Services
     /// Scans the LAN for candidate network printers (RAW printing on port 9100).
     /// Uses a subnet sweep with ICMP ping, in pure managed code — no mDNS dependency.
     ///
-    /// Scan errors are logged, never thrown.
+    /// When the JALNEVIK_DISCOVERY_ADDRESSES setting (environment) names addresses (comma-separated),
+    /// only those are probed. Scan errors are logged, never thrown.
     /// </summary>
     public static class NetworkPrinterDiscoveryService
     {
@@ -51,6 +52,8 @@ namespace JalneVik.Desktop.Services
 
         private static List<string> GetLocalSubnetAddresses()
         {
+            if (Environment.GetEnvironmentVariable(NetworkDiscoveryService.AddressesSetting) is { Length: > 0 } targets)
+                return targets.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
             var candidates = new List<string>();
 
             try
