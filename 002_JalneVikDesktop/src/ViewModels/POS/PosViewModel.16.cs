@@ -85,7 +85,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     IsPaid = false,
                     User = _authService.CurrentUser,
                     Customer = SelectedCustomer,
-                    Items = InvoiceItems.Select(MapInvoiceItem).ToList()
+                    Items = InvoiceItems.Select(BuildDetailedInvoiceItem).ToList()
                 };
 
                 if (IsA4PrinterConfigured)

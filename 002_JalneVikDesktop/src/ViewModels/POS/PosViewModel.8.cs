@@ -53,7 +53,7 @@ public partial class PosViewModel : ViewModelBase
             // cart.
             InvoiceItemViewModel? mergeCandidate = !string.IsNullOrWhiteSpace(stagedDrawing?.Notes)
                 ? null
-                : InvoiceItems.FirstOrDefault(IsMergeableWithStagedItem);
+                : InvoiceItems.FirstOrDefault(MatchesStagedItem);
 
             // Re-fetch the staged product so its stock flags are current
             if (StagedProduct != null)

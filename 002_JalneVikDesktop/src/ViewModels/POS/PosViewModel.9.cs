@@ -171,7 +171,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     Charges = BuildInvoiceCharges(),
                     Status = InvoiceStatus.Open,
                     IsPaid = effectivePaymentType == PaymentType.Cash,
-                    Items = InvoiceItems.Select(MapInvoiceItem).ToList()
+                    Items = InvoiceItems.Select(BuildDetailedInvoiceItem).ToList()
                 };
 
                 // A null session means the invoice is processed without a drawer session id.
