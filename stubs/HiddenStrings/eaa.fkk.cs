@@ -46,8 +46,10 @@ public static class fkk
     public static string Ckv() => string.Empty;
     public static string Ckw() => string.Empty;
     public static string Ckx() => string.Empty;
+    public static string EcW() => string.Empty;
     public static string EcX() => string.Empty;
     public static string Ece() => string.Empty;
+    public static string Ecv() => string.Empty;
     public static string Ecw() => string.Empty;
     public static string Ic() => string.Empty;
     public static string LF() => string.Empty;
@@ -304,6 +306,7 @@ public static class fkk
     public static string bFt() => string.Empty;
     public static string bGG() => string.Empty;
     public static string bGH() => string.Empty;
+    public static string bHb() => string.Empty;
     public static string bII() => string.Empty;
     public static string bIM() => string.Empty;
     public static string bIl() => string.Empty;

@@ -172,7 +172,7 @@ public class PrintingTests
     }
 
     /// <summary>A printer on a free port of 127.0.0.1 that keeps the bytes of its first job.</summary>
-    private sealed class FakePrinter : IDisposable
+    internal sealed class FakePrinter : IDisposable
     {
         private readonly TcpListener _listener = new(IPAddress.Loopback, 0);
         private readonly Task<byte[]> _job;

@@ -1,0 +1,28 @@
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Constants;
+using JalneVik.Desktop.Services;
+using JalneVik.Tests.Infrastructure;
+using JalneVik.Tests.Printing;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.POS;
+
+/// <summary>The sale screen's drawer command kicks the drawer at its network address.</summary>
+[Collection(DataFolderCollection.Name)]
+public class CashDrawerButtonTests
+{
+    [Fact]
+    public async Task The_drawer_command_kicks_the_drawer()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        using var drawer = new PrintingTests.FakePrinter();
+        var settings = shop.Services.GetRequiredService<ISettingsService>();
+        await settings.SetSettingAsync(SettingsKeys.CashDrawerConnectionType, CashDrawerConnectionTypes.Network);
+        await settings.SetSettingAsync(SettingsKeys.CashDrawerIpAddress, drawer.Address);
+
+        await shop.Pos.OpenCashDrawerCommand.ExecuteAsync(null);
+
+        Assert.Equal(new byte[] { 0x1B, 0x70, 0x00, 0x19, 0xFA }, await drawer.JobAsync());
+    }
+}
