@@ -128,5 +128,6 @@ public partial class App
         services.AddTransient<ViewModels.Settings.ExcelExportViewModel>();
         services.AddTransient<ViewModels.Settings.ExcelImportViewModel>();
         services.AddTransient<ViewModels.Settings.ScaleSettingsViewModel>();
+        services.AddTransient<ViewModels.Stations.StationsViewModel>();
     }
 }

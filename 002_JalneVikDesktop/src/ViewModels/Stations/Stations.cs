@@ -103,10 +103,10 @@ public sealed partial class StationRowViewModel : ObservableObject
     internal bool HasOwnTicketOptions { get; private set; }
 
     /// <summary>Plain-language description of which ticket this station prints.</summary>
-    public string TicketSummary => StationsViewModel.A(UseCustomTicket ? "جانوسی تایبەت بەم بێژەیە" : "تیکەتی گشتی");
+    public string TicketSummary => StationsViewModel.Loc(UseCustomTicket ? "جانوسی تایبەت بەم بێژەیە" : "تیکەتی گشتی");
 
     [RelayCommand]
-    private void EditTicket() => _owner.EditTicket(this);
+    private void EditTicket() => _owner.OpenStationTicket(this);
 
     /// <summary>
     ///     This station's ticket format: its own when it has one, otherwise a copy of the general one.
@@ -124,9 +124,9 @@ public sealed partial class StationRowViewModel : ObservableObject
     public Dictionary<int, bool> Decisions { get; private set; } = [];
 
     public string ChooseItemsLabel =>
-        StationsViewModel.A(IncludeAllItems ? "بڕیاری هەڵبژاردەت لابردن" : "هەڵبژاردەی بڕیار");
+        StationsViewModel.Loc(IncludeAllItems ? "بڕیاری هەڵبژاردەت لابردن" : "هەڵبژاردەی بڕیار");
 
-    public string AllItemsHint => StationsViewModel.A(IncludeAllItems
+    public string AllItemsHint => StationsViewModel.Loc(IncludeAllItems
         ? "یەک بڕیار هەڵبژێرە بۆ لابردنی شتێک"
         : "یەک بڕیار هەڵبژێرە بۆ یەکخستن");
 
@@ -140,20 +140,20 @@ public sealed partial class StationRowViewModel : ObservableObject
             if (IncludeAllItems)
             {
                 return excluded.Count == 0
-                    ? StationsViewModel.A("هەموو شتەکان چاپ دەکرێن")
-                    : string.Format(StationsViewModel.A("هەموو شتەکان جگە لە {0}"), Join(excluded));
+                    ? StationsViewModel.Loc("هەموو شتەکان چاپ دەکرێن")
+                    : string.Format(StationsViewModel.Loc("هەموو شتەکان جگە لە {0}"), Join(excluded));
             }
 
             if (allowed.Count == 0)
             {
-                return StationsViewModel.A("هیچ بڕیارێک هەڵنەبژێردراوە");
+                return StationsViewModel.Loc("هیچ بڕیارێک هەڵنەبژێردراوە");
             }
 
             // With both lists present, the allowed names are shown with only a count of
             // exclusions, e.g. three names and 2.
             return excluded.Count == 0
                 ? Join(allowed)
-                : string.Format(StationsViewModel.A("{0} لە جیاتی {1}"), Join(allowed), excluded.Count);
+                : string.Format(StationsViewModel.Loc("{0} لە جیاتی {1}"), Join(allowed), excluded.Count);
         }
     }
 
@@ -199,16 +199,16 @@ public sealed partial class StationRowViewModel : ObservableObject
     };
 
     [RelayCommand]
-    private Task Save() => _owner.Save(this);
+    private Task Save() => _owner.SaveAsync(this);
 
     [RelayCommand]
-    private Task Delete() => _owner.Delete(this);
+    private Task Delete() => _owner.DeleteAsync(this);
 
     [RelayCommand]
-    private void EditItems() => _owner.ConfigureItems(this);
+    private void EditItems() => _owner.OpenItemsWindow(this);
 
     [RelayCommand]
-    private Task TestPrinter() => _owner.TestPrinter(this);
+    private Task TestPrinter() => _owner.TestPrintAsync(this);
 
     /// <summary>
     ///     For a station that is already saved, hands a newly chosen print language to the owner.
@@ -221,7 +221,7 @@ public sealed partial class StationRowViewModel : ObservableObject
             return;
         }
 
-        _owner.ConfigurePrinter(this);
+        _ = _owner.ApplyPrintLanguageAsync(this);
     }
 
     /// <summary>
@@ -253,14 +253,14 @@ public sealed partial class StationRowViewModel : ObservableObject
         HasOwnTicketOptions = true;
     }
 
-    private string Describe(KeyValuePair<int, bool> pair) => _owner.DescribeRow(pair.Key);
+    private string Describe(KeyValuePair<int, bool> pair) => _owner.GetSectionName(pair.Key);
 
     private static string Join(List<string> items)
     {
         // Shows at most three names plus the count left over: five items give three names and 2.
         if (items.Count > 3)
         {
-            return string.Format(StationsViewModel.A("{0} و {1} ترتر"), string.Join("، ", items.Take(3)), items.Count - 3);
+            return string.Format(StationsViewModel.Loc("{0} و {1} ترتر"), string.Join("، ", items.Take(3)), items.Count - 3);
         }
 
         return string.Join("، ", items);

@@ -317,7 +317,7 @@ public partial class StationsViewModel : ViewModelBase, ISectionTreeHost
         foreach (var node in _nodeById.Values)
         {
             node.CheckState = DeriveState(node);
-            node.NotifyVisualChanged();
+            node.RaiseCheckState();
         }
         // Only checked nodes whose parent is not checked are counted, so a fully checked branch
         // counts once. A checked category with three checked children adds 1, not 4.
@@ -481,7 +481,7 @@ public partial class StationsViewModel : ViewModelBase, ISectionTreeHost
     {
         // The row gets its own copy, so later toggles don't alias its map. Closing always applies
         // the edits; there is no discard path.
-        _categoryWindowRow?.ApplyDecisions(new Dictionary<int, bool>(_decisions));
+        _categoryWindowRow?.ReplaceDecisions(new Dictionary<int, bool>(_decisions));
         _categoryWindowRow = null;
         IsItemsWindowOpen = false;
     }

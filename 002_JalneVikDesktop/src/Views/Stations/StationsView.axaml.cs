@@ -9,6 +9,7 @@ public partial class StationsView : UserControl
     public StationsView()
     {
         InitializeComponent();
+        Loaded += OnLoaded;
     }
 
     private void OnLoaded(object? sender, EventArgs e)
@@ -16,6 +17,7 @@ public partial class StationsView : UserControl
         // Printer discovery runs every time this view loads with a StationsViewModel.
         if (DataContext is StationsViewModel vm)
         {
+            _ = vm.LoadAsync();
             vm.DiscoverPrintersCommand.Execute(null);
         }
     }
