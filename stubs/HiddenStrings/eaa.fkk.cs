@@ -16,6 +16,7 @@ public static class fkk
     public static string BsB() => string.Empty;
     public static string BsC() => string.Empty;
     public static string BsD() => string.Empty;
+    public static string CCD() => string.Empty;
     public static string CCW() => string.Empty;
     public static string CCX() => string.Empty;
     public static string CDU() => string.Empty;

@@ -27,6 +27,29 @@ namespace JalneVik.Desktop.ViewModels.POS;
 public partial class PosViewModel : ViewModelBase
 {
     #region Branches Commands
+
+    [RelayCommand]
+    private async Task OpenPromotionsAsync()
+    {
+        if (!CanViewPromotions)
+        {
+            _dialogService.ShowToast(L(fkk.bIo()), L(fkk.CCD()), NotificationType.Warning);
+            return;
+        }
+        // Offers are loaded before the window is shown. A failure goes to StatusMessage rather
+        // than a toast, and no window opens.
+        try
+        {
+            var vm = new CustomerOffersViewModel(_productService, _errorHandler);
+            await vm.LoadOffersAsync();
+            var window = new CustomerOffersWindow { DataContext = vm };
+            window.Show();
+        }
+        catch (Exception ex)
+        {
+            StatusMessage = _errorHandler.GetFriendlyMessage(ex);
+        }
+    }
     /// <summary>
     /// The attempt is logged before the permission check, so denied openings appear in the log too.
     /// </summary>

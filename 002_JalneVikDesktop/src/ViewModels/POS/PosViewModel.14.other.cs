@@ -270,28 +270,6 @@ public partial class PosViewModel : ViewModelBase
     }
 
     #endregion
-    [RelayCommand]
-    private async Task OpenPromotionsAsync()
-    {
-        if (!CanViewPromotions)
-        {
-            _dialogService.ShowToast(Localize(fkk.bIo()), Localize(fkk.CCD()), NotificationType.Warning);
-            return;
-        }
-        // Offers are loaded before the window is shown. A failure goes to StatusMessage rather
-        // than a toast, and no window opens.
-        try
-        {
-            var vm = new CustomerOffersViewModel(_dataService, _errorHandler);
-            await vm.LoadOffersAsync();
-            var window = new CustomerOffersWindow { DataContext = vm };
-            window.Show();
-        }
-        catch (Exception ex)
-        {
-            StatusMessage = _errorHandler.GetFriendlyMessage(ex);
-        }
-    }
     #region ProductsMethodes
 
     // إضافة منتج باستخدام الباركود

@@ -243,15 +243,15 @@ public partial class CustomerOffersViewModel : ViewModelBase
     {
         var model = new OfferDisplayModel
         {
-            ProductName = promo.Product != null ? promo.Product.PromotionName(promo) : Localize(SLKey.BundleDeal),
+            ProductName = promo.Product != null ? VariantPricing.PromotionName(promo.Product, promo) : Localize(SLKey.BundleDeal),
             ProductImage = promo.Product?.ImagePath,
             EndDate = promo.EndDate
         };
 
         if (promo.Product != null)
         {
-            model.OriginalPrice = promo.Product.PromotionBasePrice(promo);
-            model.CurrentPrice = promo.Product.PromotionalPrice(promo);
+            model.OriginalPrice = VariantPricing.PromotionBasePrice(promo.Product, promo);
+            model.CurrentPrice = VariantPricing.PromotionalPrice(promo.Product, promo);
         }
 
 

@@ -50,7 +50,7 @@ public partial class CustomerOffersWindow : Window
         // a procesar el movimiento de coordenadas.
         Avalonia.Threading.Dispatcher.UIThread.Post(() =>
         {
-            SystemDecorations = SystemDecorations.None;
+            SystemDecorations = WindowDecorations.None;
             WindowState = WindowState.FullScreen;
         }, Avalonia.Threading.DispatcherPriority.Background);
     }
@@ -64,14 +64,14 @@ public partial class CustomerOffersWindow : Window
             if (WindowState == WindowState.FullScreen)
             {
                 WindowState = WindowState.Normal;
-                SystemDecorations = SystemDecorations.Full;
+                SystemDecorations = WindowDecorations.Full;
                 // Leaving full screen brings the borders back and sets a fixed 1100 by 700 window;
                 // the earlier size is not kept.
                 Width = 1100; Height = 700;
             }
             else
             {
-                SystemDecorations = SystemDecorations.None;
+                SystemDecorations = WindowDecorations.None;
                 WindowState = WindowState.FullScreen;
             }
             // Mark as handled so the key does not reach other handlers
