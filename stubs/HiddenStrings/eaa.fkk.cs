@@ -16,6 +16,7 @@ public static partial class fkk
     public static string BsB() => string.Empty;
     public static string BsC() => string.Empty;
     public static string BsD() => string.Empty;
+    public static string CCD() => string.Empty;
     public static string CCW() => string.Empty;
     public static string CCX() => string.Empty;
     public static string CDU() => string.Empty;
@@ -46,8 +47,10 @@ public static partial class fkk
     public static string Ckv() => string.Empty;
     public static string Ckw() => string.Empty;
     public static string Ckx() => string.Empty;
+    public static string EcW() => string.Empty;
     public static string EcX() => string.Empty;
     public static string Ece() => string.Empty;
+    public static string Ecv() => string.Empty;
     public static string Ecw() => string.Empty;
     public static string Ic() => string.Empty;
     public static string LF() => string.Empty;
@@ -304,6 +307,7 @@ public static partial class fkk
     public static string bFt() => string.Empty;
     public static string bGG() => string.Empty;
     public static string bGH() => string.Empty;
+    public static string bHb() => string.Empty;
     public static string bII() => string.Empty;
     public static string bIM() => string.Empty;
     public static string bIl() => string.Empty;
