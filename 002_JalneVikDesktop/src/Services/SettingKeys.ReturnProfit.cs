@@ -5,6 +5,7 @@ public static partial class SettingKeys
 {
     public const string ReturnProfitEnabled = nameof(ReturnProfitEnabled);
     public const string ReturnProfitMode = nameof(ReturnProfitMode);
+    public const string ScaleBarcode = JalneVik.Application.Scale.ScaleBarcodeConfig.SettingKey;
 }
 
 /// <summary>The stored modes of the profit of a return: delayed, or at cost.</summary>

@@ -84,7 +84,6 @@ public class CashDrawerScreenTests
     public async Task The_drawer_switched_on_or_off_in_its_settings_lets_a_shift_open_or_refuses_it(bool on)
     {
         var collection = await ApplicationContainer.CreateServicesAsync();
-        collection.AddSingleton<IDialogService>(new NoDialogs());
         await using var root = collection.BuildServiceProvider();
         var sp = root.CreateScope().ServiceProvider;
         var auth = sp.GetRequiredService<IAuthService>();

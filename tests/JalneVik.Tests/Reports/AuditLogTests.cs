@@ -34,7 +34,6 @@ public class AuditLogTests
     public async Task An_entry_of_the_audit_log_opens_its_details_in_the_shell_and_closes_them()
     {
         var services = await ApplicationContainer.CreateServicesAsync();
-        services.AddSingleton<IDialogService>(new NoDialogs());
         await using var sp = services.BuildServiceProvider();
         using var scope = sp.CreateScope();
         var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
