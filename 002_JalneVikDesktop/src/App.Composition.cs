@@ -110,6 +110,7 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.Suppliers.SuppliersViewModel>();
+        services.AddTransient<ViewModels.Inventory.InventoryViewModel>();
         services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();

@@ -1,14 +1,8 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using JalneVik.Application.Catalog.Extensions;
-using JalneVik.Application.Inventory;
-using JalneVik.Application.Inventory.Extensions;
-using JalneVik.Application.Inventory.Models;
-using JalneVik.Application.Packaging;
-using JalneVik.Application.Variants;
+using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
-using JalneVik.Core.Utilities;
-using JalneVik.Desktop.Services.Navigation;
+using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Inventory;
 using JalneVik.Desktop.ViewModels.Products;
 using System.Collections.ObjectModel;
@@ -16,12 +10,13 @@ using System.Collections.Specialized;
 
 namespace JalneVik.Desktop.ViewModels.Inventory
 {
-    public partial class InventoryViewModel : ViewModelBase, IReloadable
+    public partial class InventoryViewModel : ViewModelBase
     {
         private readonly IProductService _productService;
-        private readonly IPackagingCalculatorService _packagingService;
-        private readonly IVariantService _variantService;
-        private readonly NavigationService _navigationService;
+        private readonly IInventoryService _inventoryService;
+        private readonly IProductVariantService _variantService;
+        private readonly IViewNavigationService _navigationService;
+        private readonly IDialogService? _dialogService = App.Services?.GetService(typeof(IDialogService)) as IDialogService;
         
         [ObservableProperty]
         private ObservableCollection<ProductListItemViewModel> _products;
@@ -72,15 +67,17 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         public IAsyncRelayCommand<Product?> ShowVariantsCommand { get; }
         public IAsyncRelayCommand<Product?> ShowPackagingCommand { get; }
         public IAsyncRelayCommand<Product?> AdjustStockCommand { get; }
+        // The list is loaded whole, so the view's paging has no next page to ask for.
+        public IRelayCommand LoadNextPageCommand { get; } = new RelayCommand(() => { }, () => false);
 
         public InventoryViewModel(
             IProductService productService,
-            IPackagingCalculatorService packagingService,
-            IVariantService variantService,
-            NavigationService navigationService)
+            IInventoryService inventoryService,
+            IProductVariantService variantService,
+            IViewNavigationService navigationService)
         {
             _productService = productService;
-            _packagingService = packagingService;
+            _inventoryService = inventoryService;
             _variantService = variantService;
             _navigationService = navigationService;
             _products = new ObservableCollection<ProductListItemViewModel>();
@@ -88,6 +85,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
             ShowVariantsCommand = new AsyncRelayCommand<Product?>(OnShowVariantsAsync);
             ShowPackagingCommand = new AsyncRelayCommand<Product?>(OnShowPackagingAsync);
             AdjustStockCommand = new AsyncRelayCommand<Product?>(OnAdjustStockAsync);
+            _ = LoadInventoryDataAsync();
         }
 
         partial void OnCanAdjustStockChanged(bool value)
@@ -102,9 +100,18 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         {
             if (product == null) return;
             
-            CurrentAdjustmentViewModel = new StockAdjustmentViewModel(product, CanAdjustStock, _productService);
+            var adjustment = CurrentAdjustmentViewModel = new StockAdjustmentViewModel(product);
             CurrentAdjustmentViewModel.CloseCommand = new RelayCommand(() => IsAdjustmentDialogOpen = false);
-            CurrentAdjustmentViewModel.StockAdjusted += async (sender, args) => await LoadInventoryDataAsync();
+            CurrentAdjustmentViewModel.SaveCommand = new AsyncRelayCommand(async () =>
+            {
+                var (isValid, error) = adjustment.Validate();
+                if (!isValid) { _dialogService?.ShowToast(error, error, NotificationType.Warning); return; }
+                await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value, adjustment.SelectedMovementType, adjustment.Reason,
+                    adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && adjustment.SelectedUnit?.Id > 0 ? adjustment.SelectedUnit.Id : null,
+                    adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id : null);
+                IsAdjustmentDialogOpen = false;
+                await LoadInventoryDataAsync();
+            });
             IsAdjustmentDialogOpen = true;
         }
 
@@ -144,8 +151,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
             // 2. Stage all ViewModels and portioned regional images listwise
             foreach (var product in productList)
             {
-                var vm = product.ToInventoryViewModel(CanAdjustStock);
-                await vm.LoadThumbnailAsync();
+                var vm = new ProductListItemViewModel(product); // its constructor loads the thumbnail
                 readyList.Add(vm);
             }
 
@@ -154,7 +160,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
 
         public async Task LoadInventoryDataAsync()
         {
-            CanAdjustStock = AuthenticationHelper.IsUserAdminOrConfigurator();
+            CanAdjustStock = (App.Services?.GetService(typeof(IAuthService)) as IAuthService)?.CurrentUser?.IsAdmin == true;
             IsLoading = true;
 
             try
@@ -192,37 +198,35 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         /// </summary>
         private void CalculateKpis()
         {
-            CanAdjustStock = AuthenticationHelper.IsUserAdminOrConfigurator();
+            CanAdjustStock = (App.Services?.GetService(typeof(IAuthService)) as IAuthService)?.CurrentUser?.IsAdmin == true;
 
             TotalInventoryInvestment = Math.Round(
-                Products.Sum(p => p.Product?.StockBalance * p.Product?.PurchasePrice ?? 0m), 2);
+                Products.Sum(p => p.Product?.Quantity * p.Product?.PurchasePrice ?? 0m), 2);
 
             TotalInventorySalesValue = Math.Round(
-                Products.Sum(p => p.Product?.StockBalance * p.Product?.RetailPrice ?? 0m), 2);
+                Products.Sum(p => p.Product?.Quantity * p.Product?.RetailPrice ?? 0m), 2);
 
             TotalInventoryNetProfit = TotalInventorySalesValue - TotalInventoryInvestment;
 
             LowStockCount = Products.Where(p =>
             {
-                var totalStock = p.Product?.StockBalance ?? 0m;
+                var totalStock = p.Product?.Quantity ?? 0m;
 
                 return totalStock > 0 &&
                     totalStock <= (p.Product?.MinStockLevel ?? 0m);
             })
         .Count();
 
-            TotalWeightRemnants = Products.Where(p => p.Product?.IsRemnantEnabled == true)
-                .Sum(p => p.Product?.GetTotalRemnantWeight() ?? 0m);
+            TotalWeightRemnants = Products.Sum(p => p.TotalLooseWeight);
         }
 
         private async Task OnShowVariantsAsync(Product? product)
         {
             if (product == null) return;
 
-            CurrentVariantsViewModel = new VariantStockDialogViewModel(product, CanAdjustStock, _productService, _variantService);
+            CurrentVariantsViewModel = new VariantStockDialogViewModel(product, _variantService, _inventoryService, _dialogService!, CanAdjustStock, LoadInventoryDataAsync);
             CurrentVariantsViewModel.CloseCommand = new RelayCommand(() => IsVariantsDialogOpen = false);
-            CurrentVariantsViewModel.StockAdjusted += async (sender, args) => await LoadInventoryDataAsync();
-            await CurrentVariantsViewModel.LoadDataAsync();
+            await CurrentVariantsViewModel.LoadAsync();
             IsVariantsDialogOpen = true;
         }
 
@@ -230,7 +234,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         {
             if (product == null) return;
 
-            CurrentPackagingViewModel = await _packagingService.GetBreakdownAsync(product);
+            CurrentPackagingViewModel = new PackagingBreakdownViewModel(product);
             CurrentPackagingViewModel.CloseCommand = new RelayCommand(() => IsPackagingDialogOpen = false);
             IsPackagingDialogOpen = true;
         }

@@ -49,5 +49,5 @@ public partial class SizeFilterViewModel : ObservableObject
     /// Every real change refreshes the owner, including a reset to "all" or null. Assigning the
     /// current value again does not.
     /// </summary>
-    partial void OnSelectedChanged(string? value) => _owner.RefreshFilteredVariants();
+    partial void OnSelectedChanged(string? value) => _owner.ApplyFilter();
 }

@@ -105,5 +105,5 @@ public partial class VariantStockRowViewModel : ObservableObject
     public bool CanAdjust => _owner.CanAdjust;
 
     [RelayCommand]
-    private void Adjust() => _owner.TryBeginAdjust(this);
+    private void Adjust() => _owner.StartAdjust(this);
 }

@@ -64,7 +64,7 @@ public partial class VariantStockDialogViewModel : ViewModelBase
         _canAdjust = canAdjust;
         _movementOptions =
         [
-            new StockAdjustmentViewModel.MovementOption(MovementType.SaleAdjustment, L("Inventory.VariantStock.Movement.Option.SaleAdjustment")),
+            new StockAdjustmentViewModel.MovementOption(MovementType.Sale, L("Inventory.VariantStock.Movement.Option.SaleAdjustment")),
             new StockAdjustmentViewModel.MovementOption(MovementType.Purchase, L("Inventory.VariantStock.Movement.Option.Purchase")),
             new StockAdjustmentViewModel.MovementOption(MovementType.Adjustment, L("Inventory.VariantStock.Movement.Option.Adjustment")),
             new StockAdjustmentViewModel.MovementOption(MovementType.Damage, L("Inventory.VariantStock.Movement.Option.Damage")),
@@ -192,7 +192,7 @@ public partial class VariantStockDialogViewModel : ViewModelBase
             {
                 MovementType.Purchase => L("Inventory.VariantStock.Movement.Label.Purchase"),
                 MovementType.Return => L("Inventory.VariantStock.Movement.Label.Return"),
-                MovementType.SaleAdjustment => L("Inventory.VariantStock.Movement.Label.SaleAdjustment"),
+                MovementType.Sale => L("Inventory.VariantStock.Movement.Label.SaleAdjustment"),
                 MovementType.Damage => L("Inventory.VariantStock.Movement.Label.Damage"),
                 MovementType.Adjustment => L("Inventory.VariantStock.Movement.Label.Adjustment"),
                 _ => L("Inventory.VariantStock.Movement.Label.Quantity")
@@ -490,7 +490,7 @@ public partial class VariantStockDialogViewModel : ViewModelBase
                 (double)value,
                 SelectedMovement.Value,
                 $"{reason} - {_adjustingRow.DisplayName}",
-                variantId: _adjustingRow.Id);
+                productVariantId: _adjustingRow.Id);
             // Close the panel and reload before notifying the caller, so this list already shows
             // the new stock.
             IsAdjusting = false;

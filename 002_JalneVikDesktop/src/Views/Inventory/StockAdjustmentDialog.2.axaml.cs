@@ -65,7 +65,7 @@ public partial class StockAdjustmentDialog : UserControl
             // Weight mode covers opened stock always, and main stock only for products sold by
             // weight. The text-changed handler repeats this rule, so the two must match.
             isWeightMode = vm.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ||
-                           (vm.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.MainStock && vm.Product.IsSoldByWeight);
+                           (vm.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && vm.Product.IsSoldByWeight);
         }
 
         // 2. Unit Mode protection (Prevent starting with zero)
@@ -135,7 +135,7 @@ public partial class StockAdjustmentDialog : UserControl
         if (this.DataContext is StockAdjustmentViewModel vm)
         {
             isWeightMode = vm.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ||
-                           (vm.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.MainStock && vm.Product.IsSoldByWeight);
+                           (vm.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && vm.Product.IsSoldByWeight);
         }
 
         // 2. Zero Start Protection (Stock Adjustment Page)

@@ -18,7 +18,6 @@ using JalneVik.Core.Entities;
 using JalneVik.Desktop.Utilities;
 using System;
 using JalneVik.Desktop.ViewModels.Analytics;
-using AppTranslations = AppResources.Localization.Translations;
 
 namespace JalneVik.Desktop.ViewModels.Analytics.Tabs;
 

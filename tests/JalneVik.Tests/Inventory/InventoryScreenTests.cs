@@ -1,0 +1,44 @@
+using CommunityToolkit.Mvvm.Input;
+using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
+using JalneVik.Desktop.ViewModels.Inventory;
+using JalneVik.Tests.Application;
+using JalneVik.Tests.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace JalneVik.Tests.Inventory;
+
+/// <summary>The inventory screen as the program's container builds it, on a fresh database.</summary>
+[Collection(DataFolderCollection.Name)]
+public class InventoryScreenTests
+{
+    [Fact]
+    public async Task An_adjustment_of_five_shows_in_the_stock_and_a_part_piece_is_refused()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
+        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
+        await auth.LoginAsync(admin.Id, "1234");
+        await scope.ServiceProvider.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+
+        var screen = scope.ServiceProvider.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        var adjustment = screen.CurrentAdjustmentViewModel!;
+        adjustment.SelectedMovementType = MovementType.StockIn;
+
+        // A count of pieces must be whole: 2.5 is refused and nothing moves.
+        adjustment.Quantity = 2.5;
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+        Assert.True(screen.IsAdjustmentDialogOpen);
+        Assert.Equal(0m, Assert.Single(screen.Products).Product.Quantity);
+
+        adjustment.Quantity = 5;
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+        Assert.False(screen.IsAdjustmentDialogOpen);
+        Assert.Equal(5m, Assert.Single(screen.Products).Product.Quantity);
+    }
+}
