@@ -78,7 +78,7 @@ public class ReportsTests
     }
 
     [Fact]
-    public async Task The_analytics_tabs_show_the_sale_by_category_and_in_customer_accounts()
+    public async Task The_analytics_tabs_show_the_sale_by_category_in_customer_accounts_abc_cashiers_and_sold_products()
     {
         var services = await ApplicationContainer.CreateServicesAsync();
         var dialogs = new NoDialogs();
@@ -100,6 +100,9 @@ public class ReportsTests
         var row = Assert.Single(screen.CategoryPerformance.Categories);
         Assert.Equal(("Drinks", 6m, 3m), (row.Name, row.TotalRevenue, row.TotalProfit));
         Assert.Equal(6m, screen.CustomerAccounts.Sales);
+        Assert.Equal("Tea", Assert.Single(screen.AbcAnalysis.TopProducts).Name);
+        Assert.Equal(6m, Assert.Single(screen.CashierAnalytics.CashierRows).TotalRevenue);
+        Assert.Equal(3m, Assert.Single(screen.SoldProducts.Rows).Profit);
         Assert.Empty(dialogs.Toasts);
     }
 

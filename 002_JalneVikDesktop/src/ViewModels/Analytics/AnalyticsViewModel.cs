@@ -10,8 +10,9 @@ namespace JalneVik.Desktop.ViewModels.Analytics;
 
 /// <summary>
 /// The analytics screen: one date range for its tabs, loaded when the view is shown
-/// (AnalyticsView calls OnActivated/OnDeactivated) and again on request. The tabs whose view
-/// models are in the build: category performance, customer accounts and variant sales (README).
+/// (AnalyticsView calls OnActivated/OnDeactivated) and again on request. Its tabs: category
+/// performance, customer accounts, variant sales, ABC products, cashiers, customers, suppliers,
+/// price fluctuation and sold products.
 /// </summary>
 public partial class AnalyticsViewModel : ViewModelBase
 {
@@ -21,6 +22,12 @@ public partial class AnalyticsViewModel : ViewModelBase
     public CategoryPerformanceViewModel CategoryPerformance { get; } = new();
     public CustomerAccountsViewModel CustomerAccounts { get; } = new();
     public VariantSalesViewModel VariantSales { get; } = new();
+    public AbcAnalysisViewModel AbcAnalysis { get; } = new();
+    public CashierAnalyticsViewModel CashierAnalytics { get; } = new();
+    public CustomerAnalyticsViewModel CustomerAnalytics { get; } = new();
+    public SupplierAnalyticsViewModel SupplierAnalytics { get; } = new();
+    public PriceFluctuationViewModel PriceFluctuation { get; } = new();
+    public SoldProductsViewModel SoldProducts { get; } = new();
 
     [ObservableProperty]
     private DateTime? _startDate = DateTime.Today.AddDays(-30);
@@ -31,7 +38,8 @@ public partial class AnalyticsViewModel : ViewModelBase
     [ObservableProperty]
     private string? _errorMessage;
 
-    public AnalyticsViewModel(IReportingService reportingService, IDialogService dialogService, IValidator<DateRangeFilter> dateRangeValidator)
+    public AnalyticsViewModel(IReportingService reportingService, IDialogService dialogService, IValidator<DateRangeFilter> dateRangeValidator,
+        IProductService productService, IA4DocumentService a4DocumentService, ISettingsService settingsService, ILocalizationService localizationService)
     {
         _reportingService = reportingService;
         _dateRangeValidator = dateRangeValidator;
@@ -39,6 +47,8 @@ public partial class AnalyticsViewModel : ViewModelBase
         var errorTranslationService = (App.Services?.GetService(typeof(IErrorTranslationService)) as IErrorTranslationService)!;
         CustomerAccounts.Initialize(reportingService, dialogService, errorTranslationService);
         VariantSales.Initialize(reportingService, dialogService, errorTranslationService);
+        PriceFluctuation.Initialize(productService, reportingService);
+        SoldProducts.Initialize(reportingService, a4DocumentService, dialogService, settingsService, localizationService, errorTranslationService);
     }
 
     public void OnActivated() => LoadCommand.Execute(null);
@@ -61,7 +71,13 @@ public partial class AnalyticsViewModel : ViewModelBase
         var end = EndDate ?? DateTime.Today;
         try
         {
-            CategoryPerformance.LoadData(await _reportingService.GetAnalyticsDataAsync(start, end));
+            var data = await _reportingService.GetAnalyticsDataAsync(start, end);
+            CategoryPerformance.LoadData(data);
+            AbcAnalysis.LoadData(data);
+            CashierAnalytics.LoadData(data);
+            CustomerAnalytics.LoadData(data);
+            SupplierAnalytics.LoadData(data);
+            PriceFluctuation.LoadData(data, start, end);
         }
         catch (Exception ex)
         {
@@ -69,5 +85,6 @@ public partial class AnalyticsViewModel : ViewModelBase
         }
         await CustomerAccounts.LoadAsync(start, end);
         await VariantSales.LoadAsync(start, end);
+        await SoldProducts.LoadAsync(start, end);
     }
 }

@@ -65,7 +65,7 @@ public partial class AbcAnalysisViewModel : ViewModelBase
                 {
                     Values = new[] { Math.Abs(value) },
                     Name = ArabicTextHelper.Fix(string.Format(T("ui.Analytics/Class."), group.Key)),
-                    TooltipLabelFormatter = (chartPoint) => chartPoint.Coordinate.PrimaryValue.ToString("0.##"),
+                    ToolTipLabelFormatter = (chartPoint) => chartPoint.Coordinate.PrimaryValue.ToString("0.##"),
                     InnerRadius = 65,
                     HoverPushout = 0,
                     Pushout = 0,

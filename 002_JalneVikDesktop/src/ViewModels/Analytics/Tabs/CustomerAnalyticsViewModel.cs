@@ -117,7 +117,7 @@ public partial class CustomerAnalyticsViewModel : ViewModelBase
                 // tooltip. The order loyal, regular, lost matches ClassificationLegends.
                 Values = new[] { (double)loyal },
                 Name = ArabicTextHelper.Fix(L(Constants.Operations.P)),
-                TooltipLabelFormatter = CustomerClassTooltip,
+                ToolTipLabelFormatter = CustomerClassTooltip,
                 InnerRadius = 65,
                 HoverPushout = 0,
                 Pushout = 0,
@@ -128,7 +128,7 @@ public partial class CustomerAnalyticsViewModel : ViewModelBase
             {
                 Values = new[] { (double)regular },
                 Name = ArabicTextHelper.Fix(L(Constants.CustomerTypes.Regular)),
-                TooltipLabelFormatter = CustomerClassTooltip,
+                ToolTipLabelFormatter = CustomerClassTooltip,
                 InnerRadius = 65,
                 HoverPushout = 0,
                 Pushout = 0,
@@ -139,7 +139,7 @@ public partial class CustomerAnalyticsViewModel : ViewModelBase
             {
                 Values = new[] { (double)lost },
                 Name = ArabicTextHelper.Fix(L(Constants.Operations.Q)),
-                TooltipLabelFormatter = CustomerClassTooltip,
+                ToolTipLabelFormatter = CustomerClassTooltip,
                 InnerRadius = 65,
                 HoverPushout = 0,
                 Pushout = 0,
@@ -214,7 +214,7 @@ public partial class CustomerAnalyticsViewModel : ViewModelBase
             {
                 Values = new[] { (double)frequent },
                 Name = ArabicTextHelper.Fix(L(Constants.AnalyticsUI.I)),
-                TooltipLabelFormatter = FreqTooltip,
+                ToolTipLabelFormatter = FreqTooltip,
                 InnerRadius = 65, HoverPushout = 0, Pushout = 0, Stroke = null,
                 Fill = AnalyticsChartTheme.SuccessFill
             },
@@ -222,7 +222,7 @@ public partial class CustomerAnalyticsViewModel : ViewModelBase
             {
                 Values = new[] { (double)regularVis },
                 Name = ArabicTextHelper.Fix(L(Constants.AnalyticsUI.J)),
-                TooltipLabelFormatter = FreqTooltip,
+                ToolTipLabelFormatter = FreqTooltip,
                 InnerRadius = 65, HoverPushout = 0, Pushout = 0, Stroke = null,
                 Fill = AnalyticsChartTheme.PrimaryFill
             },
@@ -230,7 +230,7 @@ public partial class CustomerAnalyticsViewModel : ViewModelBase
             {
                 Values = new[] { (double)sporadic },
                 Name = ArabicTextHelper.Fix(L(Constants.AnalyticsUI.K)),
-                TooltipLabelFormatter = FreqTooltip,
+                ToolTipLabelFormatter = FreqTooltip,
                 InnerRadius = 65, HoverPushout = 0, Pushout = 0, Stroke = null,
                 Fill = AnalyticsChartTheme.DangerFill
             }

@@ -72,7 +72,7 @@ public partial class SoldProductsViewModel : ViewModelBase
         {
             if (_settings != null)
             {
-                var printer = await _settings.GetSettingAsync(SettingsKeys.PrinterName);
+                var printer = await _settings.GetSettingAsync(JalneVik.Core.Constants.SettingsKeys.A4PrinterName);
                 // Reread on every load, so a printer set in settings takes effect on the next
                 // refresh; a missing name sends Print down the PDF path.
                 IsA4PrinterConfigured = !string.IsNullOrEmpty(printer);

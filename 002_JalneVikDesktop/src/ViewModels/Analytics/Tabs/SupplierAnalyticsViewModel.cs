@@ -200,7 +200,7 @@ public partial class SupplierAnalyticsViewModel : ViewModelBase
                     {
                         Values = [(double)g.TotalDebt],
                         Name = ArabicTextHelper.Fix(g.Name),
-                        TooltipLabelFormatter = point => point.Coordinate.PrimaryValue.ToString("N0"),
+                        ToolTipLabelFormatter = point => point.Coordinate.PrimaryValue.ToString("N0"),
                         InnerRadius = 60,
                         HoverPushout = 0,
                         Pushout = 0,
@@ -231,7 +231,7 @@ public partial class SupplierAnalyticsViewModel : ViewModelBase
                     {
                         Values = [(double)g.TotalPurchases],
                         Name = ArabicTextHelper.Fix(g.Name),
-                        TooltipLabelFormatter = point => point.Coordinate.PrimaryValue.ToString("N0"),
+                        ToolTipLabelFormatter = point => point.Coordinate.PrimaryValue.ToString("N0"),
                         InnerRadius = 60,
                         HoverPushout = 0,
                         Pushout = 0,
