@@ -93,6 +93,7 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<DashboardViewModel>();
         services.AddTransient<FirstRunViewModel>();
         services.AddTransient<LoginViewModel>();
         services.AddTransient<ViewModels.Products.ProductListViewModel>();

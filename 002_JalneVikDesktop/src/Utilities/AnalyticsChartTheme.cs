@@ -30,6 +30,10 @@ public static class AnalyticsChartTheme
     public static SolidColorPaint SuccessStroke(float thickness) => new(SuccessColor) { StrokeThickness = thickness };
     public static SolidColorPaint DangerStroke(float thickness) => new(DangerColor) { StrokeThickness = thickness };
     public static SolidColorPaint WarningStroke(float thickness) => new(WarningColor) { StrokeThickness = thickness };
+    public static LinearGradientPaint SuccessGradientArea => GradientArea(SuccessColor);
+    public static LinearGradientPaint PrimaryGradientArea => GradientArea(PrimaryColor);
+    public static LinearGradientPaint DangerGradientArea => GradientArea(DangerColor);
+    private static LinearGradientPaint GradientArea(SKColor color) => new([color.WithAlpha(90), color.WithAlpha(0)], new SKPoint(0.5f, 0), new SKPoint(0.5f, 1));
     public static SolidColorPaint AxisLabelsPaint => new(TextColor);
     public static SolidColorPaint AxisSeparatorsPaint => new(SKColor.Parse("#E2E8F0")) { StrokeThickness = 1 };
     public static SolidColorPaint TooltipTextPaint => new(SKColor.Parse("#0F172A"));

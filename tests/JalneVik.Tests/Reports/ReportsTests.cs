@@ -3,6 +3,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
@@ -104,6 +105,24 @@ public class ReportsTests
         Assert.Equal(6m, Assert.Single(screen.CashierAnalytics.CashierRows).TotalRevenue);
         Assert.Equal(3m, Assert.Single(screen.SoldProducts.Rows).Profit);
         Assert.Empty(dialogs.Toasts);
+    }
+
+    [Fact]
+    public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
+    {
+        var services = await ApplicationContainer.CreateServicesAsync();
+        services.AddSingleton<IDialogService>(new NoDialogs());
+        services.AddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        await using var sp = services.BuildServiceProvider();
+        using var scope = sp.CreateScope();
+        await SellTeaAsync(scope.ServiceProvider);
+
+        var screen = scope.ServiceProvider.GetRequiredService<DashboardViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+
+        Assert.Equal("1", screen.TodayInvoiceCount);
+        Assert.StartsWith("6.00", screen.TodayRevenue);
+        Assert.Equal("Tea", Assert.Single(screen.TopProducts).Name);
     }
 
     [Fact]
