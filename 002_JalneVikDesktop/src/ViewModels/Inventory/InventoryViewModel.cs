@@ -100,9 +100,10 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         {
             if (product == null) return;
             
-            var adjustment = CurrentAdjustmentViewModel = new StockAdjustmentViewModel(product);
-            CurrentAdjustmentViewModel.CloseCommand = new RelayCommand(() => IsAdjustmentDialogOpen = false);
-            CurrentAdjustmentViewModel.SaveCommand = new AsyncRelayCommand(async () =>
+            // The commands are set before the dialog gets the view model: they raise no change.
+            var adjustment = new StockAdjustmentViewModel(product);
+            adjustment.CloseCommand = new RelayCommand(() => IsAdjustmentDialogOpen = false);
+            adjustment.SaveCommand = new AsyncRelayCommand(async () =>
             {
                 var (isValid, error) = adjustment.Validate();
                 if (!isValid) { _dialogService?.ShowToast(error, error, NotificationType.Warning); return; }
@@ -112,6 +113,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
                 IsAdjustmentDialogOpen = false;
                 await LoadInventoryDataAsync();
             });
+            CurrentAdjustmentViewModel = adjustment;
             IsAdjustmentDialogOpen = true;
         }
 
@@ -224,8 +226,9 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         {
             if (product == null) return;
 
-            CurrentVariantsViewModel = new VariantStockDialogViewModel(product, _variantService, _inventoryService, _dialogService!, CanAdjustStock, LoadInventoryDataAsync);
-            CurrentVariantsViewModel.CloseCommand = new RelayCommand(() => IsVariantsDialogOpen = false);
+            var variants = new VariantStockDialogViewModel(product, _variantService, _inventoryService, _dialogService!, CanAdjustStock, LoadInventoryDataAsync);
+            variants.CloseCommand = new RelayCommand(() => IsVariantsDialogOpen = false);
+            CurrentVariantsViewModel = variants;
             await CurrentVariantsViewModel.LoadAsync();
             IsVariantsDialogOpen = true;
         }
@@ -234,8 +237,9 @@ namespace JalneVik.Desktop.ViewModels.Inventory
         {
             if (product == null) return;
 
-            CurrentPackagingViewModel = new PackagingBreakdownViewModel(product);
-            CurrentPackagingViewModel.CloseCommand = new RelayCommand(() => IsPackagingDialogOpen = false);
+            var packaging = new PackagingBreakdownViewModel(product);
+            packaging.CloseCommand = new RelayCommand(() => IsPackagingDialogOpen = false);
+            CurrentPackagingViewModel = packaging;
             IsPackagingDialogOpen = true;
         }
     }
