@@ -93,6 +93,7 @@ public partial class App
 
         // Shell
         services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<DashboardViewModel>();
         services.AddTransient<FirstRunViewModel>();
         services.AddTransient<LoginViewModel>();
         // The PriceChecker role's windows (App.StartPriceChecker)
@@ -113,6 +114,7 @@ public partial class App
         services.AddTransient<ViewModels.PurchaseOrders.PurchaseOrdersViewModel>();
         services.AddTransient<ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
         services.AddTransient<ViewModels.Suppliers.SuppliersViewModel>();
+        services.AddTransient<ViewModels.Inventory.InventoryViewModel>();
         services.AddSingleton<JalneVik.Core.Interfaces.IShortcutService, ShortcutService>();
         services.AddTransient<ViewModels.POS.PosViewModel>();
         services.AddTransient<ViewModels.ServiceCatalog.ServicesViewModel>();

@@ -3,6 +3,7 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
@@ -80,7 +81,7 @@ public class ReportsTests
     }
 
     [Fact]
-    public async Task The_analytics_tabs_show_the_sale_by_category_and_in_customer_accounts()
+    public async Task The_analytics_tabs_show_the_sale_by_category_in_customer_accounts_abc_cashiers_and_sold_products()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
         using var scope = sp.CreateScope();
@@ -99,6 +100,24 @@ public class ReportsTests
         var row = Assert.Single(screen.CategoryPerformance.Categories);
         Assert.Equal(("Drinks", 6m, 3m), (row.Name, row.TotalRevenue, row.TotalProfit));
         Assert.Equal(6m, screen.CustomerAccounts.Sales);
+        Assert.Equal("Tea", Assert.Single(screen.AbcAnalysis.TopProducts).Name);
+        Assert.Equal(6m, Assert.Single(screen.CashierAnalytics.CashierRows).TotalRevenue);
+        Assert.Equal(3m, Assert.Single(screen.SoldProducts.Rows).Profit);
+    }
+
+    [Fact]
+    public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        await SellTeaAsync(scope.ServiceProvider);
+
+        var screen = scope.ServiceProvider.GetRequiredService<DashboardViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+
+        Assert.Equal("1", screen.TodayInvoiceCount);
+        Assert.StartsWith("6.00", screen.TodayRevenue);
+        Assert.Equal("Tea", Assert.Single(screen.TopProducts).Name);
     }
 
     [Fact]
