@@ -100,6 +100,7 @@ public partial class App
         services.AddTransient<ViewModels.Shared.PriceCheckerRoleConfirmViewModel>();
         services.AddTransient<ViewModels.PriceChecker.PriceCheckerViewModel>();
         services.AddTransient<ViewModels.Products.ProductListViewModel>();
+        services.AddTransient<ViewModels.Products.LabelPrintingViewModel>();
         services.AddTransient<ViewModels.Products.AddEditProductViewModel>();
         services.AddTransient<ViewModels.Categories.CategoriesViewModel>();
         services.AddTransient<ViewModels.Catalog.BrandsViewModel>();

@@ -130,6 +130,18 @@ public class CatalogScreenTests
     }
 
     [Fact]
+    public async Task The_label_screen_lists_an_added_product()
+    {
+        var services = await StartAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+        var screen = services.GetRequiredService<LabelPrintingViewModel>();
+        // The screen hands its results to the UI thread; this thread runs those jobs.
+        for (var i = 0; i < 100 && screen.Products.Count == 0; i++) { Avalonia.Threading.Dispatcher.UIThread.RunJobs(); Thread.Sleep(50); }
+
+        Assert.Equal("Tea", Assert.Single(screen.Products).Product.Name);
+    }
+
+    [Fact]
     public async Task A_percentage_charge_type_is_saved_and_read_back()
     {
         await StartAsync();
