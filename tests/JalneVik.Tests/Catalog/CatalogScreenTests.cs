@@ -130,7 +130,7 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task The_label_screen_lists_an_added_product()
+    public async Task The_label_screen_lists_an_added_product_and_prints_its_label()
     {
         var services = await StartAsync();
         await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
@@ -139,6 +139,10 @@ public class CatalogScreenTests
         for (var i = 0; i < 100 && screen.Products.Count == 0; i++) { Avalonia.Threading.Dispatcher.UIThread.RunJobs(); Thread.Sleep(50); }
 
         Assert.Equal("Tea", Assert.Single(screen.Products).Product.Name);
+        using var printer = new JalneVik.Tests.Printing.PrintingTests.FakePrinter();
+        await services.GetRequiredService<ISettingsService>().SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.LabelPrinterName, printer.Address);
+        await screen.Products[0].PrintCommand.ExecuteAsync(null);
+        Assert.NotEmpty(await printer.JobAsync());
     }
 
     [Fact]

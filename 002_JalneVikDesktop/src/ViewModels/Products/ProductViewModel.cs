@@ -11,6 +11,8 @@ namespace JalneVik.Desktop.ViewModels.Products;
 /// <summary>One product row of the label-printing screen; a click opens its variants.</summary>
 public partial class ProductViewModel : ObservableObject
 {
+    private readonly IHardwarePrintingService _printingService;
+    private readonly Action<bool> _setPrinting;
     private readonly Func<ProductViewModel, Task> _onClicked;
 
     public ProductViewModel(Product product, IHardwarePrintingService printingService, IDialogService dialogService,
@@ -18,7 +20,9 @@ public partial class ProductViewModel : ObservableObject
         Action<bool> setPrinting, Func<ProductViewModel, Task> onClicked)
     {
         Product = product;
+        _printingService = printingService;
         _priceType = priceType;
+        _setPrinting = setPrinting;
         _onClicked = onClicked;
     }
 
@@ -31,4 +35,12 @@ public partial class ProductViewModel : ObservableObject
 
     [RelayCommand]
     private Task Open() => _onClicked(this);
+
+    [RelayCommand]
+    private async Task Print()
+    {
+        _setPrinting(true);
+        try { await _printingService.PrintProductLabelAsync(Product, null, 1, null, PriceType); }
+        finally { _setPrinting(false); }
+    }
 }
