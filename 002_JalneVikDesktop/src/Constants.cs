@@ -1,8 +1,9 @@
 namespace JalneVik.Desktop;
 
 /// <summary>
-/// The text keys of the customer analytics tab (not in the first commit; written from its
-/// callers): each the key's own name, but for the axis-title separator.
+/// The text keys of the customer analytics tab and the keys the connection-lost dialog reads (not
+/// in the first commit; written from their callers): each the key's own name, but for the axis-title
+/// separator and the settings keys.
 /// </summary>
 public static class Constants
 {
@@ -44,5 +45,12 @@ public static class Constants
     public static class States
     {
         public const string C = "C";
+    }
+
+    /// <summary>The store's branding as the settings screen saves it (the connection-lost dialog).</summary>
+    public static class SettingKeys
+    {
+        public const string STORE_NAME = JalneVik.Core.Constants.SettingsKeys.CompanyName;
+        public const string STORE_LOGO_PATH = JalneVik.Core.Constants.SettingsKeys.LogoPath;
     }
 }
