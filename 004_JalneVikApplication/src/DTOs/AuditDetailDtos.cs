@@ -19,8 +19,20 @@ public class EntitySnapshotDto
     public bool IsActive { get; set; }
 }
 
-// The audit details read these from a log's values and only test them for null; the control that
-// would show their members (PaymentReceiptControl) is not built. StockAdjustmentDto, shown by
-// StockAdjustmentDetailsControl, is in StockAdjustmentDto.cs.
-public class PaymentReceiptDto { }
+/// <summary>
+/// A customer's or supplier's payment as the audit log stores it (DebtService and
+/// SupplierDebtService write these members); PaymentReceiptControl shows it.
+/// </summary>
+public class PaymentReceiptDto
+{
+    public string? Customer { get; set; }
+    public string? Supplier { get; set; }
+    public decimal Amount { get; set; }
+    public decimal NewBalance { get; set; }
+    public string? Notes { get; set; }
+    public DateTime Date { get; set; }
+}
+
+// The audit details read this from a log's values and only test it for null. StockAdjustmentDto,
+// shown by StockAdjustmentDetailsControl, is in StockAdjustmentDto.cs.
 public class PromotionAuditDetailDto { }

@@ -12,7 +12,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         public const string OpenCashDrawerDebtNotPrinted = nameof(OpenCashDrawerDebtNotPrinted);
         public const string AllowNegativeStock = nameof(AllowNegativeStock);
         public const string A4PrinterName = JalneVik.Core.Constants.SettingsKeys.A4PrinterName;
-        public const string ReceiptPrinterName = nameof(ReceiptPrinterName);
+        public const string ReceiptPrinterName = JalneVik.Core.Constants.SettingsKeys.InvoicePrinterName;
         public const string LicenseIncludesWholesale = nameof(LicenseIncludesWholesale);
         public const string UiFeedbackEnabled = nameof(UiFeedbackEnabled);
         public const string ScaleBarcode = JalneVik.Application.Scale.ScaleBarcodeConfig.SettingKey;
