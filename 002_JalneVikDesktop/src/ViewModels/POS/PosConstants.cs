@@ -15,7 +15,6 @@ namespace JalneVik.Desktop.ViewModels.POS
         public const string ReceiptPrinterName = JalneVik.Core.Constants.SettingsKeys.InvoicePrinterName;
         public const string LicenseIncludesWholesale = nameof(LicenseIncludesWholesale);
         public const string UiFeedbackEnabled = nameof(UiFeedbackEnabled);
-        public const string ScaleBarcode = JalneVik.Application.Scale.ScaleBarcodeConfig.SettingKey;
     }
 
     /// <summary>Characters the search box normalises (Arabic-Indic digits and separators).</summary>
