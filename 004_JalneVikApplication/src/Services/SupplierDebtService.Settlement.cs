@@ -9,22 +9,12 @@ public partial class SupplierDebtService
     /// Of each payment of the supplier, what its allocations settled: the order numbers, and the
     /// manual debts by their reason, in the order they were settled.
     /// </summary>
-    private static async Task<Dictionary<int, string>> SettledByReferenceAsync(JalneVikDbContext context, int supplierId)
-    {
-        var rows = await context.SupplierPaymentAllocations
+    private static Task<Dictionary<int, string>> SettledByReferenceAsync(JalneVikDbContext context, int supplierId)
+        => DebtService.SettledByPaymentAsync(context.SupplierPaymentAllocations
             .AsNoTracking()
             .Where(a => a.SupplierId == supplierId && a.SupplierPaymentId != null)
             .OrderBy(a => a.Id)
-            .Select(a => new
-            {
-                PaymentId = a.SupplierPaymentId!.Value,
-                Order = context.PurchaseOrders.Where(o => o.Id == a.PurchaseOrderId).Select(o => o.OrderNumber).FirstOrDefault(),
-                Debt = context.SupplierDebtAdjustments.Where(d => d.Id == a.DebtAdjustmentId).Select(d => d.Reason).FirstOrDefault()
-            })
-            .ToListAsync();
-
-        return rows
-            .GroupBy(r => r.PaymentId)
-            .ToDictionary(g => g.Key, g => string.Join(", ", g.Select(r => r.Order ?? r.Debt).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
-    }
+            .Select(a => new DebtService.SettledRow(a.SupplierPaymentId!.Value,
+                context.PurchaseOrders.Where(o => o.Id == a.PurchaseOrderId).Select(o => o.OrderNumber).FirstOrDefault()
+                ?? context.SupplierDebtAdjustments.Where(d => d.Id == a.DebtAdjustmentId).Select(d => d.Reason).FirstOrDefault())));
 }
