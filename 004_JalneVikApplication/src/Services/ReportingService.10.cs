@@ -28,8 +28,8 @@ public partial class ReportingService : IReportingService
             })
             .ToListAsync();
 
-        // When this date is null, every return counts. Otherwise returns dated after it are
-        // ignored, and a null ProfitEffect counts as zero.
+        // When this date is null, every return counts its ProfitEffect. Otherwise a return dated
+        // before it counts its whole amount (the rule of ProfitCalculator.GetProfitEffect).
         var latestInvoiceDate = await GetLatestInvoiceDateAsync(db);
 
         // This stays an unexecuted query, so the Contains below runs as a subquery in the same
@@ -48,9 +48,9 @@ public partial class ReportingService : IReportingService
             .GroupBy(r => r.InvoiceId)
             .ToDictionary(
                 g => g.Key,
-                g => g.Sum(r => latestInvoiceDate == null || r.ReturnDate <= latestInvoiceDate.Value
+                g => g.Sum(r => latestInvoiceDate == null || r.ReturnDate >= latestInvoiceDate.Value
                     ? r.ProfitEffect
-                    : 0m));
+                    : -r.Amount));
 
         return rows
             .Select(p =>

@@ -18,14 +18,16 @@ public partial class ReportingService : IReportingService
     private readonly JalneVik.Core.Interfaces.IStringLocalizer stringLocalizer = stringLocalizer;
 
     /// <summary>
-    /// Rows that change a period's profit besides the sold lines: customer returns (their stored
-    /// profit effect) and expenses paid from the drawer that belong to no invoice or return.
+    /// Rows that change a period's profit besides the sold lines: customer returns (their profit
+    /// effect by the return-profit cutoff, as .2's ReportParameters.BuildReturnEntry) and expenses
+    /// paid from the drawer that belong to no invoice or return.
     /// </summary>
     private static async Task<List<ReportRow>> GetSoldItemRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
     {
+        var cutoff = await GetLatestInvoiceDateAsync(context);
         var rows = await context.InvoiceReturns.AsNoTracking()
             .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
-            .Select(r => new ReportRow(r.ReturnDate, r.UserId.ToString(), r.Amount, r.ProfitEffect))
+            .Select(r => new ReportRow(r.ReturnDate, r.UserId.ToString(), r.Amount, cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount))
             .ToListAsync();
 
         var expenses = await context.CashDrawerTransactions.AsNoTracking()
@@ -77,9 +79,18 @@ public partial class ReportingService : IReportingService
     private static IQueryable<InvoiceItem> FilterValidInvoiceItems(IQueryable<InvoiceItem> items)
         => items.Where(i => i.Quantity > 0 && (i.ProductId != null || i.SourceServiceItemId != null));
 
-    /// <summary>The date of the newest non-deleted invoice, or null when there is none.</summary>
+    /// <summary>
+    /// The return-profit cutoff (ReturnProfit's rule, as the pieces' CutoffDate reads it): a return on or
+    /// after it counts its stored profit effect, an earlier one its whole amount; null counts every
+    /// return's effect.
+    /// </summary>
     private static async Task<DateTime?> GetLatestInvoiceDateAsync(JalneVikDbContext context)
-        => await context.Invoices.AsNoTracking().Where(i => !i.IsDeleted).MaxAsync(i => (DateTime?)i.Date);
+    {
+        var rule = await context.Settings.AsNoTracking()
+            .Where(s => s.Key == Helpers.ReturnProfit.ModeKey || s.Key == Helpers.ReturnProfit.UpdateDateKey)
+            .ToDictionaryAsync(s => s.Key, s => s.Value);
+        return Helpers.ReturnProfit.MarginRuleFrom(rule.GetValueOrDefault(Helpers.ReturnProfit.ModeKey), rule.GetValueOrDefault(Helpers.ReturnProfit.UpdateDateKey));
+    }
 
     /// <summary>0–30 days map to 0, 31–60 to 1, 61–90 to 2, and over 90 to 3.</summary>
     private static int GetAgeBucket(int days) => days > 90 ? 3 : days > 60 ? 2 : days > 30 ? 1 : 0;
@@ -182,11 +193,13 @@ public partial class ReportingService : IReportingService
                 Cost = i.Items.Sum(li => li.CostPrice * li.Quantity),
             })
             .ToListAsync();
+        var cutoff = await GetLatestInvoiceDateAsync(context);
         var returns = await context.InvoiceReturns.AsNoTracking()
             .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
-            .Select(r => new { r.ReturnDate, r.Amount, r.ProfitEffect, r.UserId })
+            .Select(r => new { r.ReturnDate, r.Amount, ProfitEffect = cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount, r.UserId })
             .ToListAsync();
-        var expenses = (await GetSoldItemRowsAsync(context, from, to)).Where(r => r.Amount > 0 && r.ProfitEffect == -r.Amount).Sum(r => r.Amount) - 0m;
+        // The sold-item rows are these returns and the drawer expenses (each at minus its amount).
+        var expenses = returns.Sum(r => r.ProfitEffect) - (await GetSoldItemRowsAsync(context, from, to)).Sum(r => r.ProfitEffect);
         var sold = await GetSoldProductsAsync(start, end);
         var data = new AnalyticsDataDto
         {
@@ -209,6 +222,7 @@ public partial class ReportingService : IReportingService
             var point = data.SalesTrend.FirstOrDefault(p => p.Date == r.Key);
             if (point == null) data.SalesTrend.Add(point = new SalesTrendPointDto { Date = r.Key });
             point.Returns += r.Sum(x => x.Amount);
+            point.Profit += r.Sum(x => x.ProfitEffect);
         }
         foreach (var m in moved.GroupBy(m => Helpers.ReportDays.LocalDay(m.Date)))
         {

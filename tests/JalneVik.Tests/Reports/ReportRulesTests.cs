@@ -11,7 +11,7 @@ using Xunit;
 
 namespace JalneVik.Tests.Reports;
 
-/// <summary>The rules of the analytics report: the credit-profit rule (CreditProfit, GetPeriodRowsAsync) and the ABC classes.</summary>
+/// <summary>The rules of the analytics report: the credit-profit rule (CreditProfit, GetPeriodRowsAsync), the return-profit rule (ReturnProfit) and the ABC classes.</summary>
 [Collection(DataFolderCollection.Name)]
 public class ReportRulesTests
 {
@@ -48,6 +48,32 @@ public class ReportRulesTests
         Assert.DoesNotContain(atSale, p => p.Date == day3);
         Assert.Equal(0m, whenCollected.Single(p => p.Date == day1).Profit);
         Assert.Equal(40m, whenCollected.Single(p => p.Date == day3).Profit);
+    }
+
+    [Fact]
+    public async Task A_return_takes_its_profit_effect_on_its_day_and_its_whole_amount_before_the_return_rules_update_date()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        using var scope = sp.CreateScope();
+        var s = scope.ServiceProvider;
+        var sale = await ReportsTests.SellTeaAsync(s);
+        var yesterday = DateTime.Today.AddDays(-1);
+        await using (var db = await s.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        {
+            await db.Invoices.ExecuteUpdateAsync(i => i.SetProperty(x => x.Date, yesterday.AddHours(10).ToUniversalTime()));
+            // One tea (2, cost 1) back into stock today, its effect as the first commit's return paths store it.
+            db.InvoiceReturns.Add(new InvoiceReturn { InvoiceId = sale.Id, InvoiceItemId = sale.Items.Single().Id, Quantity = 1, Amount = 2m, UserId = sale.UserId, ProfitEffect = ReturnProfit.OfInvoiceLine(2m, 1m, true) });
+            await db.SaveChangesAsync();
+        }
+        var reports = s.GetRequiredService<IReportingService>();
+
+        var atCost = await reports.GetAnalyticsDataAsync(yesterday, DateTime.Today);
+        await s.GetRequiredService<ISettingsService>().SetSettingAsync(ReturnProfit.ModeKey, ReturnProfit.FromUpdate);
+        await s.GetRequiredService<ISettingsService>().SetSettingAsync(ReturnProfit.UpdateDateKey, DateTime.UtcNow.AddHours(1).ToString("O"));
+        var fromUpdate = await reports.GetAnalyticsDataAsync(yesterday, DateTime.Today);
+
+        Assert.Equal(new[] { 3m, -1m }, atCost.SalesTrend.Select(p => p.Profit));
+        Assert.Equal((2m, -2m, 1m), (atCost.TotalProfit, fromUpdate.SalesTrend.Last().Profit, fromUpdate.TotalProfit));
     }
 
     [Fact]
