@@ -82,7 +82,7 @@ public partial class InvoiceService
             InvoiceItemId = orig.Id,
             Quantity = absQty,
             Amount = refundAmount,
-            ProfitEffect = refundAmount - orig.CostPrice * absQty,
+            ProfitEffect = Helpers.ReturnProfit.OfInvoiceLine(refundAmount, orig.CostPrice * absQty, restock),
             Reason = reason,
             UserId = userId,
             Restocked = restock,
@@ -152,6 +152,8 @@ public partial class InvoiceService
         var price = variant.RetailPrice ?? variant.Product.RetailPrice;
         ret.ExchangeVariantId = newVariantId;
         ret.ExchangeAmount = price * quantity;
+        // The replacement's profit joins the returned item's effect (ReturnProfit.OfExchange).
+        ret.ProfitEffect = Math.Round(ret.ProfitEffect + ret.ExchangeAmount - VariantPricing.Cost(variant.Product, variant) * quantity, 2);
         variant.Quantity -= quantity;
         variant.Product.Quantity -= quantity;
         // The replacement is paid into the drawer as the refund was paid out of it, so the drawer
@@ -289,7 +291,7 @@ public partial class InvoiceService
         var canUndo = !inv.IsDeleted && inv.Status != InvoiceStatus.Cancelled;
 
         var profit = inv.Items.Sum(i => i.Total - i.CostPrice * i.Quantity * i.ConversionFactor) + inv.ExtraChargeProfit
-            - returns.Where(r => !r.IsVoided).Sum(r => r.ProfitEffect);
+            + returns.Where(r => !r.IsVoided).Sum(r => r.ProfitEffect);
         var user = _authService.CurrentUser;
         return new InvoiceReturnsInfo(
             inv.Total,

@@ -4,7 +4,8 @@ namespace JalneVik.Core.Entities;
 
 /// <summary>
 /// A returned quantity of one invoice line. ExchangeVariantId is set when the item was exchanged
-/// for another variant instead of refunded. ProfitEffect is what the return takes off the profit.
+/// for another variant instead of refunded. ProfitEffect is what the return adds to the profit
+/// (negative when it takes profit off; ReturnProfit computes it).
 /// </summary>
 public class InvoiceReturn
 {

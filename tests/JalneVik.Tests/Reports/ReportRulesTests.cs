@@ -59,12 +59,9 @@ public class ReportRulesTests
         var sale = await ReportsTests.SellTeaAsync(s);
         var yesterday = DateTime.Today.AddDays(-1);
         await using (var db = await s.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-        {
             await db.Invoices.ExecuteUpdateAsync(i => i.SetProperty(x => x.Date, yesterday.AddHours(10).ToUniversalTime()));
-            // One tea (2, cost 1) back into stock today, its effect as the first commit's return paths store it.
-            db.InvoiceReturns.Add(new InvoiceReturn { InvoiceId = sale.Id, InvoiceItemId = sale.Items.Single().Id, Quantity = 1, Amount = 2m, UserId = sale.UserId, ProfitEffect = ReturnProfit.OfInvoiceLine(2m, 1m, true) });
-            await db.SaveChangesAsync();
-        }
+        // One tea (2, cost 1) back into stock today.
+        Assert.True((await s.GetRequiredService<IInvoiceService>().ReturnItemAsync(sale.Items.Single().Id, 1, true, "back", null)).Success);
         var reports = s.GetRequiredService<IReportingService>();
 
         var atCost = await reports.GetAnalyticsDataAsync(yesterday, DateTime.Today);
