@@ -99,6 +99,8 @@ public partial class ReportingService : IReportingService
             {
                 Hour = x.Key,
                 TotalSales = x.Sum(i => i.Total),
+                CashSales = x.Where(i => i.PaymentType == PaymentType.Cash).Sum(i => i.Total),
+                DebtSales = x.Where(i => i.PaymentType == PaymentType.Debt).Sum(i => i.Total),
                 ReturnSales = returnsByHour.Where(r => r.Hour == x.Key).Sum(r => r.Amount)
             })
             .OrderBy(x => x.Hour)

@@ -118,6 +118,7 @@ public class ReportsTests
         Assert.Equal("1", screen.TodayInvoiceCount);
         Assert.StartsWith("6.00", screen.TodayRevenue);
         Assert.Equal("Tea", Assert.Single(screen.TopProducts).Name);
+        Assert.True(screen.HasHourlyData);
     }
 
     [Fact]

@@ -175,6 +175,7 @@ public partial class AddEditProductViewModel : ViewModelBase
 
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(SaveCommand))]
+    [NotifyPropertyChangedFor(nameof(IsWeightGroupVisible), nameof(IsUnitVisible), nameof(IsManualPriceEnabled))]
     private bool _isSoldByWeight;
 
     [ObservableProperty]
