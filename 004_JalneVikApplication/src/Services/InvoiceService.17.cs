@@ -128,6 +128,7 @@ public partial class InvoiceService : IInvoiceService
             else
             {
                 invoice.IsPaid = true;
+                invoice.PaidAmount = invoice.Total;
                 invoice.Status = InvoiceStatus.Completed;
                 
                 // Auto-Record Cash Drawer Transaction

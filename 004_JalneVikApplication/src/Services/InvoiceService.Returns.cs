@@ -89,6 +89,7 @@ public partial class InvoiceService
         };
         v.InvoiceReturns.Add(ret);
         inv.ReturnedAmount += refundAmount;
+        KeepPaidAmount(inv);
 
         var product = orig.ProductId.HasValue ? await v.Products.FindAsync(orig.ProductId.Value) : null;
         if (restock && product != null)
@@ -134,6 +135,12 @@ public partial class InvoiceService
             InvoiceId = inv.Id,
             StockRestocked = restock && product != null,
         };
+    }
+
+    // A paid invoice has paid what is left of it after its returns (Total 100 with 25 returned: 75).
+    private static void KeepPaidAmount(Invoice inv)
+    {
+        if (inv.PaymentType != PaymentType.Debt) inv.PaidAmount = Math.Round(inv.Total - inv.ReturnedAmount, 2);
     }
 
     public async Task<ExchangeItemResult> ExchangeItemAsync(
@@ -252,6 +259,7 @@ public partial class InvoiceService
         ret.VoidedAt = DateTime.UtcNow;
         ret.VoidedByUserId = currentUser.Id;
         inv.ReturnedAmount -= ret.Amount;
+        KeepPaidAmount(inv);
 
         // For an exchange the sign flips: with ExchangeAmount 120 and Amount 100 the result is
         // -(120 - 100) = -20 (paid back out), while a plain return of 100 gives 100 (paid back in).

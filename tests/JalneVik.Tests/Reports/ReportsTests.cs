@@ -99,7 +99,7 @@ public class ReportsTests
 
         var row = Assert.Single(screen.CategoryPerformance.Categories);
         Assert.Equal(("Drinks", 6m, 3m), (row.Name, row.TotalRevenue, row.TotalProfit));
-        Assert.Equal(6m, screen.CustomerAccounts.Sales);
+        Assert.Equal((6m, 3m), (screen.CustomerAccounts.Sales, screen.CustomerAccounts.ProfitCollected));
         Assert.Equal("Tea", Assert.Single(screen.AbcAnalysis.TopProducts).Name);
         Assert.Equal(6m, Assert.Single(screen.CashierAnalytics.CashierRows).TotalRevenue);
         Assert.Equal(3m, Assert.Single(screen.SoldProducts.Rows).Profit);
