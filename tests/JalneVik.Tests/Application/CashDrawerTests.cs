@@ -11,15 +11,11 @@ public class CashDrawerTests
     [Fact]
     public async Task A_drawer_shift_is_opened_and_closed_with_its_variance()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        using var scope = sp.CreateScope();
-        var drawer = scope.ServiceProvider.GetRequiredService<ICashDrawerService>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
 
-        var session = await drawer.StartSessionAsync(100m, admin.Id);
+        var session = await sp.OpenShiftAsync(100m, admin.Id);
         await Assert.ThrowsAsync<InvalidOperationException>(() => drawer.StartSessionAsync(50m, admin.Id));
         await drawer.EndSessionAsync(session.Id, 90m);
 

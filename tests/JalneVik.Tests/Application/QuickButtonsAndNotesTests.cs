@@ -12,10 +12,10 @@ public class QuickButtonsAndNotesTests
     [Fact]
     public async Task A_quick_button_and_an_item_note_are_saved_and_listed()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var buttons = scope.ServiceProvider.GetRequiredService<IQuickButtonService>();
-        var notes = scope.ServiceProvider.GetRequiredService<IItemNoteService>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var buttons = sp.GetRequiredService<IQuickButtonService>();
+        var notes = sp.GetRequiredService<IItemNoteService>();
 
         await buttons.CreateAsync(new QuickButton { Name = "Tea", Label = "Tea", RetailPrice = 1.5m });
         var second = await buttons.CreateAsync(new QuickButton { Name = "Coffee", Label = "Coffee" });

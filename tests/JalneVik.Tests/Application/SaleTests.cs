@@ -23,15 +23,12 @@ public class SaleTests
     [Fact]
     public async Task A_cash_sale_saves_the_invoice_and_lowers_stock_and_a_return_puts_it_back_once()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        var factory = scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
-        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
-        var invoices = Invoices(scope.ServiceProvider);
+        await sp.SeedAsync(product);
+        var invoices = Invoices(sp);
 
         var sale = await invoices.CreateInvoiceAsync(new Invoice
         {

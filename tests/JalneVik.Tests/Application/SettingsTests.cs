@@ -13,9 +13,7 @@ public class SettingsTests
     public async Task A_setting_is_saved_and_read_back_typed()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await sp.SignInAdminAsync();
 
         using (var scope = sp.CreateScope())
             await scope.ServiceProvider.GetRequiredService<ISettingsService>().SetSettingAsync("Tax_Rate", 15m);
@@ -30,9 +28,8 @@ public class SettingsTests
     public async Task A_cashier_is_refused_a_tax_setting()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier", false,
             new Dictionary<string, bool> { [PermissionKeys.SettingsManage] = true });
         await auth.LoginAsync(cashier.Id, "5678");

@@ -4,8 +4,6 @@ using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.CashDrawer;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
-using JalneVik.Tests.Reports;
-using JalneVik.Desktop.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -18,10 +16,7 @@ public class CashDrawerScreenTests
     public async Task A_shift_opened_on_the_screen_takes_cash_in_and_its_closed_summary_and_movement_details_show()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, admin) = await root.LoggedInAsync();
         await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
         var screen = sp.GetRequiredService<CashDrawerViewModel>();
 
@@ -65,10 +60,7 @@ public class CashDrawerScreenTests
     public async Task With_the_drawer_switched_off_opening_a_shift_is_refused_with_the_services_message()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, _) = await root.LoggedInAsync();
         await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", false);
         var screen = sp.GetRequiredService<CashDrawerViewModel>();
 
@@ -83,12 +75,8 @@ public class CashDrawerScreenTests
     [InlineData(false)]
     public async Task The_drawer_switched_on_or_off_in_its_settings_lets_a_shift_open_or_refuses_it(bool on)
     {
-        var collection = await ApplicationContainer.CreateServicesAsync();
-        await using var root = collection.BuildServiceProvider();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
         await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.DefaultOpeningBalance", 150m);
         var screen = sp.GetRequiredService<CashDrawerViewModel>();
 
@@ -124,13 +112,9 @@ public class CashDrawerScreenTests
     public async Task A_closed_shift_takes_no_more_entries_and_cannot_be_closed_twice()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var (sp, admin) = await root.LoggedInAsync();
+        var session = await sp.OpenShiftAsync(50m, admin.Id);
         var drawer = sp.GetRequiredService<ICashDrawerService>();
-        var session = await drawer.StartSessionAsync(50m, admin.Id);
         await drawer.EndSessionAsync(session.Id, 50m);
 
         await Assert.ThrowsAsync<InvalidOperationException>(() =>

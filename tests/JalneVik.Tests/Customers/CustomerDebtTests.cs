@@ -3,10 +3,8 @@ using JalneVik.Application.Services;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.Customers;
-using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
 using JalneVik.Tests.Infrastructure;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -15,15 +13,6 @@ namespace JalneVik.Tests.Customers;
 [Collection(DataFolderCollection.Name)]
 public class CustomerDebtTests
 {
-    private static async Task<(IServiceProvider Sp, User Admin)> LoggedInAsync(ServiceProvider root)
-    {
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        return (sp, admin);
-    }
-
     private static async Task<Invoice> SellOnAccountAsync(IServiceProvider sp, int userId, int customerId, decimal total, DateTime date)
     {
         var invoices = sp.GetRequiredService<IInvoiceService>();
@@ -38,7 +27,7 @@ public class CustomerDebtTests
     public async Task A_payment_on_account_settles_the_oldest_invoice_first()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await LoggedInAsync(root);
+        var (sp, admin) = await root.LoggedInAsync();
         var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amina", Phone = "0770 123 4567" });
         var older = await SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-2));
         var newer = await SellOnAccountAsync(sp, admin.Id, customer.Id, 50m, DateTime.Now.AddDays(-1));
@@ -58,7 +47,7 @@ public class CustomerDebtTests
     public async Task A_payment_to_a_chosen_invoice_settles_that_one_and_more_than_the_debt_is_refused()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await LoggedInAsync(root);
+        var (sp, admin) = await root.LoggedInAsync();
         var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Bilal" });
         var older = await SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-2));
         var newer = await SellOnAccountAsync(sp, admin.Id, customer.Id, 50m, DateTime.Now.AddDays(-1));
@@ -77,7 +66,7 @@ public class CustomerDebtTests
     public async Task A_manual_debt_raises_the_balance_and_its_void_takes_it_back()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await LoggedInAsync(root);
+        var (sp, admin) = await root.LoggedInAsync();
         var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Chiara" });
         var debts = sp.GetRequiredService<IDebtService>();
 
@@ -95,7 +84,7 @@ public class CustomerDebtTests
     public async Task A_debt_given_at_creation_stays_on_the_account_after_a_payment()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await LoggedInAsync(root);
+        var (sp, admin) = await root.LoggedInAsync();
         var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Elif", TotalDebt = 25m });
         var debts = sp.GetRequiredService<IDebtService>();
 
@@ -108,7 +97,7 @@ public class CustomerDebtTests
     public async Task The_statement_lists_the_account_oldest_first_without_voided_lines_and_sums_to_the_balance()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await LoggedInAsync(root);
+        var (sp, admin) = await root.LoggedInAsync();
         var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Emre" });
         var sale = await SellOnAccountAsync(sp, admin.Id, customer.Id, 80m, DateTime.Now.AddDays(-1));
         var debts = sp.GetRequiredService<IDebtService>();
@@ -127,12 +116,11 @@ public class CustomerDebtTests
     public async Task Credit_is_paid_out_from_the_customers_screen_and_the_open_shift_and_no_more_than_the_credit()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await LoggedInAsync(root);
+        var (sp, admin) = await root.LoggedInAsync();
         // Credit: an on-account sale paid in full, then returned.
         var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Dario" });
         var product = new Product { Name = "Tea", RetailPrice = 10m, Quantity = 10 };
-        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-        { db.Products.Add(product); await db.SaveChangesAsync(); }
+        await sp.SeedAsync(product);
         var invoices = sp.GetRequiredService<IInvoiceService>();
         var sale = await invoices.CreateInvoiceAsync(new Invoice
         {
@@ -145,9 +133,8 @@ public class CustomerDebtTests
         await invoices.ReturnItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, 3, true, "unwanted", null);
         await debts.RecalculateDebtAsync(customer.Id);
         Assert.Equal(-30m, await debts.GetCurrentBalanceAsync(customer.Id));
-        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var shift = await sp.OpenShiftAsync(100m, admin.Id);
         var drawer = sp.GetRequiredService<ICashDrawerService>();
-        var shift = await drawer.StartSessionAsync(100m, admin.Id);
 
         await Assert.ThrowsAsync<BusinessRuleException>(() => debts.PayOutCreditAsync(customer.Id, 30.01m, shift.Id));
         // The customers screen pays out the whole credit from the open shift.

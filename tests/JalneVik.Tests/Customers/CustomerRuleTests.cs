@@ -17,11 +17,9 @@ public class CustomerRuleTests
     public async Task A_debt_given_at_creation_becomes_an_opening_line_and_only_an_admin_may_give_one()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
+        var (sp, _) = await root.LoggedInAsync();
         var auth = sp.GetRequiredService<IAuthService>();
         var customers = sp.GetRequiredService<ICustomerService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier", false,
             new Dictionary<string, bool> { [PermissionKeys.CustomerAdd] = true });
 
@@ -40,10 +38,7 @@ public class CustomerRuleTests
     public async Task Search_finds_a_customer_by_part_of_the_phone_and_the_debt_filter_keeps_those_who_owe()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, admin) = await root.LoggedInAsync();
         var customers = sp.GetRequiredService<ICustomerService>();
         var owes = await customers.CreateAsync(new Customer { Name = "Hana", Phone = "0612345678" });
         await customers.CreateAsync(new Customer { Name = "Ivo", Phone = "0798765432" });
@@ -59,10 +54,7 @@ public class CustomerRuleTests
     public async Task A_customer_who_owes_is_not_deleted_and_a_voided_payment_puts_the_debt_back()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, admin) = await root.LoggedInAsync();
         var customers = sp.GetRequiredService<ICustomerService>();
         var debts = sp.GetRequiredService<IDebtService>();
         var customer = await customers.CreateAsync(new Customer { Name = "Goran" });

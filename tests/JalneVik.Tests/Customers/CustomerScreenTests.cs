@@ -16,10 +16,7 @@ public class CustomerScreenTests
     public async Task A_customer_added_from_the_list_pays_against_two_on_account_invoices_and_the_debt_falls()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, admin) = await root.LoggedInAsync();
         var list = sp.GetRequiredService<CustomersViewModel>();
         await list.InitializeAsync();
 

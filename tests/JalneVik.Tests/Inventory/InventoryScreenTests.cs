@@ -17,14 +17,11 @@ public class InventoryScreenTests
     [Fact]
     public async Task An_adjustment_of_five_shows_in_the_stock_and_a_part_piece_is_refused()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await scope.ServiceProvider.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
 
-        var screen = scope.ServiceProvider.GetRequiredService<InventoryViewModel>();
+        var screen = sp.GetRequiredService<InventoryViewModel>();
         for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
         await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
         var adjustment = screen.CurrentAdjustmentViewModel!;

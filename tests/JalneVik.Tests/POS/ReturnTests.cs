@@ -18,17 +18,11 @@ public class ReturnTests
     public async Task A_return_and_an_exchange_move_stock_and_drawer_and_the_return_is_undone_once()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        var drawer = sp.GetRequiredService<ICashDrawerService>();
-        var shift = await drawer.StartSessionAsync(100m, admin.Id);
-        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var (sp, admin) = await root.LoggedInAsync();
+        var shift = await sp.OpenShiftAsync(100m, admin.Id);
         var shirt = new Product { Name = "Shirt", RetailPrice = 10m, PurchasePrice = 4m, Quantity = 10 };
         var large = new ProductVariant { Product = shirt, Quantity = 5, RetailPrice = 12m, Barcode = "L" };
-        await using (var db = await factory.CreateDbContextAsync()) { db.ProductVariants.Add(large); await db.SaveChangesAsync(); }
+        await sp.SeedAsync(large);
         var invoices = sp.GetRequiredService<IInvoiceService>();
         var sale = await invoices.ProcessInvoiceAsync(new Invoice
         {
@@ -48,23 +42,20 @@ public class ReturnTests
         await Assert.ThrowsAsync<InvalidOperationException>(() => invoices.UndoReturnAsync(returns.Returns[0].Id, shift.Id));
 
         Assert.Equal(1m, (await invoices.GetReturnableInfoAsync(line))!.ReturnableQuantity);
-        await using (var db = await factory.CreateDbContextAsync())
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
             Assert.Equal(8m, (await db.Products.FindAsync(shirt.Id))!.Quantity);
             Assert.Equal(4m, (await db.ProductVariants.FindAsync(large.Id))!.Quantity);
         }
         // 100 + 20 sold - 10 and 10 refunded + 12 for the large shirt + 10 given back on the undo.
-        Assert.Equal(122m, (await drawer.GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+        Assert.Equal(122m, (await sp.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
     }
 
     [Fact]
     public async Task A_return_on_an_on_account_sale_lowers_the_customers_debt_and_its_undo_raises_it_again()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, admin) = await root.LoggedInAsync();
         var customers = sp.GetRequiredService<ICustomerService>();
         var customer = await customers.CreateAsync(new Customer { Name = "Amal" });
         var invoices = sp.GetRequiredService<IInvoiceService>();

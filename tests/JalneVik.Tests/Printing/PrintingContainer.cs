@@ -27,9 +27,7 @@ internal sealed class PrintingContainer : IAsyncDisposable
     {
         var container = new PrintingContainer(await ApplicationContainer.CreateAsync());
         var sp = container._scope.ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await sp.SignInAdminAsync();
         foreach (var (key, value) in settings)
             await sp.GetRequiredService<ISettingsService>().SetSettingAsync(key, value);
         return container;

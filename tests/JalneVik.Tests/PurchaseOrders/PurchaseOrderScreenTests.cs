@@ -20,23 +20,18 @@ namespace JalneVik.Tests.PurchaseOrders;
 [Collection(DataFolderCollection.Name)]
 public class PurchaseOrderScreenTests
 {
-    private static async Task<(ServiceProvider Services, IServiceProvider Scope, User Admin)> OpenAsync()
+    private static async Task<IServiceProvider> OpenAsync(ServiceProvider root)
     {
-        var sp = await ApplicationContainer.CreateAsync();
-        var scope = sp.CreateScope().ServiceProvider;
-        var auth = scope.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await scope.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        await scope.GetRequiredService<ICashDrawerService>().StartSessionAsync(500m, admin.Id);
-        return (sp, scope, admin);
+        var (scope, admin) = await root.LoggedInAsync();
+        await scope.OpenShiftAsync(500m, admin.Id);
+        return scope;
     }
 
     [Fact]
     public async Task A_supplier_added_from_the_form_gets_a_manual_debt_and_pays_part_of_it()
     {
-        var (sp, scope, _) = await OpenAsync();
-        await using var _ = sp;
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var scope = await OpenAsync(sp);
         var vm = scope.GetRequiredService<SuppliersViewModel>();
         await vm.InitializeAsync();
 
@@ -69,11 +64,11 @@ public class PurchaseOrderScreenTests
     [Fact]
     public async Task An_order_made_on_the_screen_is_received_with_a_transport_expense_and_a_part_payment()
     {
-        var (sp, scope, _) = await OpenAsync();
-        await using var _ = sp;
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var scope = await OpenAsync(sp);
         var factory = scope.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         var product = new Product { Name = "Flour", Quantity = 5 };
-        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        await scope.SeedAsync(product);
         var supplier = await scope.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = "Mill", Phone = "0555 123 456" });
         var vm = scope.GetRequiredService<PurchaseOrdersViewModel>();
         await vm.InitializeAsync();

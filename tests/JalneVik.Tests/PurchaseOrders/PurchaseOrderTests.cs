@@ -30,18 +30,13 @@ public class PurchaseOrderTests
     private static async Task<Shop> OpenShopAsync(decimal openingDebt = 0m)
     {
         var sp = await ApplicationContainer.CreateAsync();
-        var scope = sp.CreateScope().ServiceProvider;
-        var auth = scope.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await scope.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        var factory = scope.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var (scope, admin) = await sp.LoggedInAsync();
         var product = new Product { Name = "Flour", Quantity = 5 };
-        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        await scope.SeedAsync(product);
         var supplier = await scope.GetRequiredService<ISupplierService>()
             .CreateAsync(new Supplier { Name = "Mill", Phone = "0555 123 456", TotalDebt = openingDebt });
-        var session = await scope.GetRequiredService<ICashDrawerService>().StartSessionAsync(500m, admin.Id);
-        return new Shop(sp, scope, admin, product, supplier, session, factory);
+        var session = await scope.OpenShiftAsync(500m, admin.Id);
+        return new Shop(sp, scope, admin, product, supplier, session, scope.GetRequiredService<IDbContextFactory<JalneVikDbContext>>());
     }
 
     /// <summary>10 of the product at 8 each, saved as pending.</summary>

@@ -17,13 +17,10 @@ public class AuditLogTests
     [Fact]
     public async Task The_audit_log_screen_lists_a_login()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
 
-        var screen = scope.ServiceProvider.GetRequiredService<AuditLogViewModel>();
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
         while (screen.IsLoading) await Task.Delay(20);
         await screen.LoadLogsAsync(reset: true);
 
@@ -33,14 +30,10 @@ public class AuditLogTests
     [Fact]
     public async Task An_entry_of_the_audit_log_opens_its_details_in_the_shell_and_closes_them()
     {
-        var services = await ApplicationContainer.CreateServicesAsync();
-        await using var sp = services.BuildServiceProvider();
-        using var scope = sp.CreateScope();
-        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        var shell = scope.ServiceProvider.GetRequiredService<MainWindowViewModel>();
-        var screen = scope.ServiceProvider.GetRequiredService<AuditLogViewModel>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var shell = sp.GetRequiredService<MainWindowViewModel>();
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
         while (screen.IsLoading) await Task.Delay(20);
         await screen.LoadLogsAsync(reset: true);
         var login = screen.AuditLogs.First(l => l.ActionType == AuditActionType.Login);

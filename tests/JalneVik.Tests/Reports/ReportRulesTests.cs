@@ -18,15 +18,10 @@ public class ReportRulesTests
     [Fact]
     public async Task A_credit_sales_profit_moves_to_the_day_of_its_payment_when_counted_when_collected()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var s = scope.ServiceProvider;
-        var auth = s.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
         var day1 = DateTime.Today.AddDays(-4);
         var day3 = day1.AddDays(2);
-        var factory = s.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         var customer = new Customer { Name = "Amina", TotalDebt = 100m };
         var invoice = new Invoice
         {
@@ -34,14 +29,14 @@ public class ReportRulesTests
             Total = 100m, SubTotal = 100m, Date = day1.AddHours(10).ToUniversalTime(),
             Items = { new InvoiceItem { ProductName = "Radio", Quantity = 1, UnitPrice = 100m, CostPrice = 60m, Total = 100m, ConversionFactor = 1m } },
         };
-        await using (var db = await factory.CreateDbContextAsync()) { db.Invoices.Add(invoice); await db.SaveChangesAsync(); }
-        await s.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 100m, "paid", admin.Id, invoiceIds: new[] { invoice.Id });
-        await using (var db = await factory.CreateDbContextAsync())
+        await sp.SeedAsync(invoice);
+        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 100m, "paid", admin.Id, invoiceIds: new[] { invoice.Id });
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
             await db.DebtPayments.ExecuteUpdateAsync(p => p.SetProperty(x => x.PaymentDate, day3.AddHours(10).ToUniversalTime()));
-        var reports = s.GetRequiredService<IReportingService>();
+        var reports = sp.GetRequiredService<IReportingService>();
 
         var atSale = (await reports.GetAnalyticsDataAsync(day1, day3)).SalesTrend;
-        await s.GetRequiredService<ISettingsService>().SetSettingAsync(CreditProfit.ModeKey, CreditProfit.WhenCollected);
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync(CreditProfit.ModeKey, CreditProfit.WhenCollected);
         var whenCollected = (await reports.GetAnalyticsDataAsync(day1, day3)).SalesTrend;
 
         Assert.Equal(40m, atSale.Single(p => p.Date == day1).Profit);
@@ -53,26 +48,21 @@ public class ReportRulesTests
     [Fact]
     public async Task A_product_sold_after_80_percent_of_the_profit_is_class_B()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var admin = await scope.ServiceProvider.GetRequiredService<IAuthService>().CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var big = new Product { Name = "Radio", RetailPrice = 100m, PurchasePrice = 20m };
+        var small = new Product { Name = "Cable", RetailPrice = 30m, PurchasePrice = 10m };
+        await sp.SeedAsync(new Invoice
         {
-            var big = new Product { Name = "Radio", RetailPrice = 100m, PurchasePrice = 20m };
-            var small = new Product { Name = "Cable", RetailPrice = 30m, PurchasePrice = 10m };
-            db.Invoices.Add(new Invoice
+            InvoiceNumber = "INV-ABC", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 130m, SubTotal = 130m, Date = DateTime.UtcNow,
+            Items =
             {
-                InvoiceNumber = "INV-ABC", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 130m, SubTotal = 130m, Date = DateTime.UtcNow,
-                Items =
-                {
-                    new InvoiceItem { Product = big, ProductName = "Radio", Quantity = 1, UnitPrice = 100m, CostPrice = 20m, Total = 100m, ConversionFactor = 1m },
-                    new InvoiceItem { Product = small, ProductName = "Cable", Quantity = 1, UnitPrice = 30m, CostPrice = 10m, Total = 30m, ConversionFactor = 1m },
-                },
-            });
-            await db.SaveChangesAsync();
-        }
+                new InvoiceItem { Product = big, ProductName = "Radio", Quantity = 1, UnitPrice = 100m, CostPrice = 20m, Total = 100m, ConversionFactor = 1m },
+                new InvoiceItem { Product = small, ProductName = "Cable", Quantity = 1, UnitPrice = 30m, CostPrice = 10m, Total = 30m, ConversionFactor = 1m },
+            },
+        });
 
-        var abc = (await scope.ServiceProvider.GetRequiredService<IReportingService>().GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).AbcProducts;
+        var abc = (await sp.GetRequiredService<IReportingService>().GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).AbcProducts;
 
         Assert.Equal(new[] { ("Radio", "A"), ("Cable", "B") }, abc.Select(p => (p.Name, p.Class)));
     }

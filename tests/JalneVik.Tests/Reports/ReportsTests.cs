@@ -25,10 +25,10 @@ public class ReportsTests
     [Fact]
     public async Task A_sale_shows_on_the_dashboard_and_in_the_sales_report()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
-        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        await SellTeaAsync(sp);
+        var reports = sp.GetRequiredService<IReportingService>();
 
         var dashboard = await reports.GetDashboardStatsAsync();
         Assert.Equal(6m, dashboard.TodayRevenue);
@@ -45,13 +45,13 @@ public class ReportsTests
     [Fact]
     public async Task Sold_products_export_to_an_a4_pdf_that_names_the_sale()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
-        var sold = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        await SellTeaAsync(sp);
+        var sold = await sp.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today);
         var path = Path.Combine(Path.GetTempPath(), $"jalnevik-sold-{Guid.NewGuid():N}.pdf");
 
-        await scope.ServiceProvider.GetRequiredService<IA4DocumentService>().ExportSoldProductsReportToPdfAsync(DateTime.Today, DateTime.Today, sold, path);
+        await sp.GetRequiredService<IA4DocumentService>().ExportSoldProductsReportToPdfAsync(DateTime.Today, DateTime.Today, sold, path);
 
         using (var pdf = PdfDocument.Open(path))
         {
@@ -65,11 +65,11 @@ public class ReportsTests
     [Fact]
     public async Task The_sales_report_screen_lists_the_sale_and_refuses_a_range_that_ends_before_it_starts()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var sale = await SellTeaAsync(sp);
 
-        var screen = scope.ServiceProvider.GetRequiredService<ReportsViewModel>();
+        var screen = sp.GetRequiredService<ReportsViewModel>();
         await screen.LoadNextPageCommand.ExecutionTask!;
         Assert.Equal(sale.InvoiceNumber, Assert.Single(screen.Sales).InvoiceNumber);
         Assert.Equal(6m, screen.TotalRevenue);
@@ -83,10 +83,10 @@ public class ReportsTests
     [Fact]
     public async Task The_analytics_tabs_show_the_sale_by_category_in_customer_accounts_abc_cashiers_and_sold_products()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var sale = await SellTeaAsync(sp);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
             var category = new Category { Name = "Drinks" };
             db.Categories.Add(category);
@@ -94,7 +94,7 @@ public class ReportsTests
             await db.Products.Where(p => p.Id == sale.Items.First().ProductId).ExecuteUpdateAsync(p => p.SetProperty(x => x.CategoryId, category.Id));
         }
 
-        var screen = scope.ServiceProvider.GetRequiredService<AnalyticsViewModel>();
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
         await screen.LoadCommand.ExecuteAsync(null);
 
         var row = Assert.Single(screen.CategoryPerformance.Categories);
@@ -108,11 +108,11 @@ public class ReportsTests
     [Fact]
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        await SellTeaAsync(sp);
 
-        var screen = scope.ServiceProvider.GetRequiredService<DashboardViewModel>();
+        var screen = sp.GetRequiredService<DashboardViewModel>();
         for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
 
         Assert.Equal("1", screen.TodayInvoiceCount);
@@ -123,23 +123,15 @@ public class ReportsTests
     [Fact]
     public async Task An_unpaid_credit_invoice_of_45_days_ages_into_the_31_to_60_band()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        await sp.SeedAsync(new Invoice
         {
-            var customer = new Customer { Name = "Amina", TotalDebt = 100m };
-            db.Customers.Add(customer);
-            db.Invoices.Add(new Invoice
-            {
-                InvoiceNumber = "INV-OLD", CustomerId = customer.Id, Customer = customer, UserId = admin.Id, PaymentType = PaymentType.Debt,
-                Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-45),
-            });
-            await db.SaveChangesAsync();
-        }
+            InvoiceNumber = "INV-OLD", Customer = new Customer { Name = "Amina", TotalDebt = 100m }, UserId = admin.Id, PaymentType = PaymentType.Debt,
+            Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-45),
+        });
 
-        var report = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today.AddDays(-60), DateTime.Today);
+        var report = await sp.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today.AddDays(-60), DateTime.Today);
 
         Assert.Equal(100m, Assert.Single(report.Ageing, a => a.Amount > 0).Amount);
         Assert.Equal(1, Assert.Single(report.Ageing, a => a.Amount > 0).Bucket);
@@ -149,14 +141,14 @@ public class ReportsTests
     [Fact]
     public async Task A_return_shows_in_the_dashboards_hourly_returns()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
-        var invoices = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var sp = root.CreateScope().ServiceProvider;
+        var sale = await SellTeaAsync(sp);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
         var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
         Assert.True((await invoices.ReturnItemAsync(line, 1, true, "damaged", null)).Success);
 
-        var dashboard = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+        var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
 
         Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
     }
@@ -240,12 +232,9 @@ public class ReportsTests
     /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
     internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
     {
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var admin = await sp.SignInAdminAsync();
         var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
-        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        await sp.SeedAsync(product);
         var invoices = sp.GetRequiredService<IInvoiceService>();
         return await invoices.CreateInvoiceAsync(new Invoice
         {

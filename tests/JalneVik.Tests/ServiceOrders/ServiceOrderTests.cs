@@ -20,14 +20,8 @@ public class ServiceOrderTests
     private static async Task<Setup> SetUpAsync()
     {
         var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-        {
-            db.Add(new Product { Name = "Screen", RetailPrice = 80m, PurchasePrice = 50m, Quantity = 5m });
-            await db.SaveChangesAsync();
-        }
+        var admin = await sp.SignInAdminAsync();
+        await sp.SeedAsync(new Product { Name = "Screen", RetailPrice = 80m, PurchasePrice = 50m, Quantity = 5m });
         var catalog = sp.GetRequiredService<IServicesCatalogService>();
         var worker = await catalog.SaveWorkerAsync(new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m });
         var service = await catalog.SaveServiceAsync(new ServiceItem { Name = "Screen repair", Price = 200m, Resources = { new ServiceResource { ProductId = 1 } } });
@@ -49,8 +43,7 @@ public class ServiceOrderTests
     {
         var s = await SetUpAsync();
         await using var _ = s.Services;
-        await s.Services.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        await s.Services.GetRequiredService<ICashDrawerService>().StartSessionAsync(100m, s.Admin.Id);
+        await s.Services.OpenShiftAsync(100m, s.Admin.Id);
 
         var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
         Assert.Equal(s.Open.Id, order.StatusId);
@@ -93,11 +86,7 @@ public class ServiceOrderTests
     {
         var s = await SetUpAsync();
         await using var _ = s.Services;
-        await using (var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-        {
-            db.Add(new Customer { Name = "Omar" });
-            await db.SaveChangesAsync();
-        }
+        await s.Services.SeedAsync(new Customer { Name = "Omar" });
         var draft = NewOrder(s);
         draft.CustomerId = 1;
         var order = await s.Orders.SaveOrderAsync(draft, s.Admin.Id, "Admin");

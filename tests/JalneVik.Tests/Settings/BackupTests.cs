@@ -17,9 +17,7 @@ public class BackupTests
         await using var sp = await ApplicationContainer.CreateAsync();
         var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await sp.SignInAdminAsync();
         using var scope = sp.CreateScope();
         var settings = scope.ServiceProvider.GetRequiredService<ISettingsService>();
         var backup = scope.ServiceProvider.GetRequiredService<IBackupService>();
@@ -59,9 +57,8 @@ public class BackupTests
     {
         await using var sp = await ApplicationContainer.CreateAsync();
         var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var file = Path.Combine(folder, "notes.txt");
         await File.WriteAllTextAsync(file, "not a backup");
         var screen = sp.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();

@@ -11,21 +11,13 @@ namespace JalneVik.Tests.Settings;
 [Collection(DataFolderCollection.Name)]
 public class ExcelTests
 {
-    private static async Task<ServiceProvider> ShopAsync()
-    {
-        var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        return sp;
-    }
-
     [Fact]
     public async Task Products_exported_to_xlsx_are_imported_into_a_fresh_database()
     {
         var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
-        await using (var shop = await ShopAsync())
+        await using (var shop = await ApplicationContainer.CreateAsync())
         {
+            await shop.SignInAdminAsync();
             await shop.GetRequiredService<IProductService>().CreateAsync(new Product
             {
                 Name = "Tea", RetailPrice = 5m, PurchasePrice = 3m, Quantity = 10,
@@ -37,7 +29,8 @@ public class ExcelTests
             Assert.Null(export.ErrorMessage);
         }
 
-        await using var fresh = await ShopAsync();
+        await using var fresh = await ApplicationContainer.CreateAsync();
+        await fresh.SignInAdminAsync();
         var import = fresh.GetRequiredService<ExcelImportViewModel>();
         import.FilePath = file;
         await import.ImportCommand.ExecuteAsync(null);

@@ -16,9 +16,8 @@ public class SettingsScreenTests
     public async Task An_admin_creates_a_cashier_without_the_discount_permission_on_the_users_screen()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var users = sp.GetRequiredService<UsersViewModel>();
         await users.LoadAsync();
 
@@ -39,9 +38,7 @@ public class SettingsScreenTests
     public async Task A_business_profile_saved_on_the_settings_screen_is_read_back_by_a_new_screen()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await sp.SignInAdminAsync();
 
         var screen = sp.GetRequiredService<GeneralSettingsViewModel>();
         await screen.LoadAsync();
@@ -61,9 +58,8 @@ public class SettingsScreenTests
     public async Task A_theme_preference_is_kept_for_the_user_and_a_bad_own_password_change_is_refused()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var screen = sp.CreateScope().ServiceProvider.GetRequiredService<UsersViewModel>();
 
         screen.SelectedThemeMode = "dark";

@@ -13,9 +13,8 @@ public class UserAccountTests
     public async Task A_user_changes_the_password_and_once_deactivated_cannot_log_in()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier");
 
         await auth.LoginAsync(cashier.Id, "5678");
@@ -33,9 +32,8 @@ public class UserAccountTests
     public async Task The_last_active_admin_is_neither_deactivated_nor_demoted()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
 
         await Assert.ThrowsAsync<InvalidOperationException>(() => auth.SetUserActiveStatusAsync(admin.Id, false));
         await Assert.ThrowsAsync<InvalidOperationException>(() => auth.UpdateUserAdminStatusAsync(admin.Id, false));
@@ -46,9 +44,8 @@ public class UserAccountTests
     public async Task A_cashier_cannot_reset_another_users_password()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier");
         await auth.LoginAsync(cashier.Id, "5678");
 
