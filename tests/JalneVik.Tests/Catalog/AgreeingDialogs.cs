@@ -4,8 +4,9 @@ using JalneVik.Desktop.ViewModels.Shared;
 
 namespace JalneVik.Tests.Catalog;
 
-/// <summary>Takes the dialogs' place in the catalog tests: confirms every question, picks no file.</summary>
-internal sealed class AgreeingDialogs : IDialogService
+/// <summary>Takes the dialogs' place in the tests: confirms every question, picks no file to open, and saves
+/// to savePath when one is given.</summary>
+internal sealed class AgreeingDialogs(string? savePath = null) : IDialogService
 {
     public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
     public Task<int> ShowChoiceAsync(string title, string message, string[] options) => Task.FromResult(0);
@@ -16,7 +17,7 @@ internal sealed class AgreeingDialogs : IDialogService
     public Task ShowErrorAsync(string title, string message) => Task.CompletedTask;
     public Task ShowWarningAsync(string title, string message) => Task.CompletedTask;
     public Task<string?> OpenFilePickerAsync(string title, string[]? filters = null) => Task.FromResult<string?>(null);
-    public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult<string?>(null);
+    public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult(savePath);
     public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
     public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
     public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) { }

@@ -2,7 +2,6 @@ using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Desktop;
 using JalneVik.Desktop.Converters;
 using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
@@ -12,9 +11,7 @@ using JalneVik.Desktop.ViewModels.ItemNotes;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.QuickButtons;
-using JalneVik.Infrastructure;
-using JalneVik.Infrastructure.Data;
-using Microsoft.EntityFrameworkCore;
+using JalneVik.Tests.Application;
 using Microsoft.Extensions.DependencyInjection;
 using System.Globalization;
 using Xunit;
@@ -33,16 +30,10 @@ public class CatalogScreenTests
     /// the program's DialogService, which waits for one; that container is not App.Services).</summary>
     private static async Task<IServiceProvider> StartAsync(bool withDialogs = false)
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-catalog-").FullName);
-        var collection = new ServiceCollection();
-        App.ConfigureServices(collection);
-        collection.AddSingleton<IDialogService, AgreeingDialogs>();
-        var services = withDialogs ? collection.BuildServiceProvider() : App.BuildServices();
-        var factory = services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
-        await using (var context = await factory.CreateDbContextAsync())
-            await DatabaseUpgrade.MigrateAsync(context);
-        var auth = services.GetRequiredService<IAuthService>();
-        auth.SetCurrentUser(await auth.CreateUserAsync("admin-pass", "Admin", isAdmin: true));
+        var services = withDialogs
+            ? await ApplicationContainer.CreateAsync(s => s.AddSingleton<IDialogService, AgreeingDialogs>())
+            : await ApplicationContainer.BuildAppAsync();
+        await services.SignInAdminAsync();
         return services;
     }
 

@@ -3,9 +3,7 @@ using JalneVik.Core.Constants;
 using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels;
-using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Infrastructure;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -32,15 +30,11 @@ public class LoginTests
     [Fact]
     public async Task The_admin_of_a_business_set_up_behind_activation_logs_in_and_a_wrong_password_is_refused()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-login-").FullName);
         // The test begins behind the activation step, as the first run leaves a PC: the type chosen,
         // the database made, the first admin created.
+        await FreshDatabase.CreateAsync();
         DatabaseWorkspace.SetActiveForNextStart(BusinessType.Supermarket);
         var services = App.BuildServices();
-        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-        {
-            await DatabaseUpgrade.MigrateAsync(context);
-        }
         await services.GetRequiredService<IAuthService>().CreateUserAsync("Secret#123", "Admin", isAdmin: true);
 
         var login = services.GetRequiredService<LoginViewModel>();

@@ -1,12 +1,10 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
-using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.POS;
 using JalneVik.Desktop.ViewModels.Shared;
-using JalneVik.Infrastructure.Data;
-using Microsoft.EntityFrameworkCore;
+using JalneVik.Tests.Application;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using JalneVik.Tests.Infrastructure;
@@ -24,24 +22,14 @@ public class PosSaleTests
 
     internal static async Task<Shop> OpenShopAsync()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-pos-").FullName);
-        var collection = new ServiceCollection();
-        App.ConfigureServices(collection);
-        var services = collection.BuildServiceProvider();
-
-        await using (var db = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-            await DatabaseUpgrade.MigrateAsync(db);
-
-        var auth = services.GetRequiredService<IAuthService>();
-        var cashier = await auth.CreateUserAsync("1234", "Cashier", isAdmin: true);
-        auth.SetCurrentUser(cashier);
+        var services = await ApplicationContainer.CreateAsync();
+        var cashier = await services.SignInAdminAsync();
 
         var products = services.GetRequiredService<IProductService>();
         await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
         await products.CreateAsync(new Product { Name = "Sugar", RetailPrice = 3m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1002", IsDefault = true } } });
 
-        await services.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        var shift = await services.GetRequiredService<ICashDrawerService>().StartSessionAsync(100m, cashier.Id);
+        var shift = await services.OpenShiftAsync(100m, cashier.Id);
 
         var pos = services.GetRequiredService<PosViewModel>();
         await pos.LoadScreenDataAsync();

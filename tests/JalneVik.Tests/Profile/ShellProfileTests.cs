@@ -4,9 +4,7 @@ using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
-using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Infrastructure;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -26,12 +24,10 @@ public class ShellProfileTests
     [InlineData(BusinessType.Services, "ServiceOrders,Services,AssetTypes,OrderStatuses,Workers,WorkerEarnings,ServiceReport")]
     public async Task The_shell_lists_the_screens_of_the_data_folders_business_type(BusinessType type, string screens)
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-profile-").FullName);
         // As the first run leaves the data folder: the type's database, the type stored before the admin exists.
+        await FreshDatabase.CreateAsync();
         DatabaseWorkspace.SetActiveForNextStart(type);
         var firstRun = App.BuildServices();
-        await using (var context = await firstRun.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-            await DatabaseUpgrade.MigrateAsync(context);
         await firstRun.GetRequiredService<IBusinessProfileService>().SetAsync(type);
         await firstRun.GetRequiredService<IAuthService>().CreateUserAsync("Secret#123", "Admin", isAdmin: true);
 

@@ -8,11 +8,11 @@ using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
+using JalneVik.Tests.Catalog;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using System.Reflection;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -26,8 +26,7 @@ public class ReportsTests
     public async Task A_sale_shows_on_the_dashboard_and_in_the_sales_report()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        await SellTeaAsync(sp);
+        var (sp, _) = await SellTeaAsync(root);
         var reports = sp.GetRequiredService<IReportingService>();
 
         var dashboard = await reports.GetDashboardStatsAsync();
@@ -46,8 +45,7 @@ public class ReportsTests
     public async Task Sold_products_export_to_an_a4_pdf_that_names_the_sale()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        await SellTeaAsync(sp);
+        var (sp, _) = await SellTeaAsync(root);
         var sold = await sp.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today);
         var path = Path.Combine(Path.GetTempPath(), $"jalnevik-sold-{Guid.NewGuid():N}.pdf");
 
@@ -66,8 +64,7 @@ public class ReportsTests
     public async Task The_sales_report_screen_lists_the_sale_and_refuses_a_range_that_ends_before_it_starts()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var sale = await SellTeaAsync(sp);
+        var (sp, sale) = await SellTeaAsync(root);
 
         var screen = sp.GetRequiredService<ReportsViewModel>();
         await screen.LoadNextPageCommand.ExecutionTask!;
@@ -84,8 +81,7 @@ public class ReportsTests
     public async Task The_analytics_tabs_show_the_sale_by_category_in_customer_accounts_abc_cashiers_and_sold_products()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var sale = await SellTeaAsync(sp);
+        var (sp, sale) = await SellTeaAsync(root);
         await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
             var category = new Category { Name = "Drinks" };
@@ -109,8 +105,7 @@ public class ReportsTests
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        await SellTeaAsync(sp);
+        var (sp, _) = await SellTeaAsync(root);
 
         var screen = sp.GetRequiredService<DashboardViewModel>();
         for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
@@ -142,8 +137,7 @@ public class ReportsTests
     public async Task A_return_shows_in_the_dashboards_hourly_returns()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var sale = await SellTeaAsync(sp);
+        var (sp, sale) = await SellTeaAsync(root);
         var invoices = sp.GetRequiredService<IInvoiceService>();
         var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
         Assert.True((await invoices.ReturnItemAsync(line, 1, true, "damaged", null)).Success);
@@ -156,24 +150,17 @@ public class ReportsTests
     [Fact]
     public async Task The_zakat_screen_reads_stock_at_retail_price_receivables_and_pending_purchases_and_exports_the_result()
     {
-        var services = await ApplicationContainer.CreateServicesAsync();
         var path = Path.Combine(Path.GetTempPath(), $"jalnevik-zakat-{Guid.NewGuid():N}.pdf");
-        services.AddSingleton(SavePickerAnswer.Create(path));
-        services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
-        await using var sp = services.BuildServiceProvider();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync(services =>
         {
-            var supplier = new Supplier { Name = "Mill" };
-            db.Customers.Add(new Customer { Name = "Amina", TotalDebt = 150m });
-            db.Suppliers.Add(supplier);
-            await db.SaveChangesAsync();
-            db.PurchaseOrders.Add(new PurchaseOrder { SupplierId = supplier.Id, UserId = db.Users.First().Id, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
-            await db.SaveChangesAsync();
-        }
+            services.AddSingleton<IDialogService>(new AgreeingDialogs(path));
+            services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        });
+        var (sp, sale) = await SellTeaAsync(root);
+        await sp.SeedAsync(new Customer { Name = "Amina", TotalDebt = 150m },
+            new PurchaseOrder { Supplier = new Supplier { Name = "Mill" }, UserId = sale.UserId, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
 
-        var screen = scope.ServiceProvider.GetRequiredService<ZakatViewModel>();
+        var screen = sp.GetRequiredService<ZakatViewModel>();
         await screen.LoadDataCommand.ExecutionTask!;
         Assert.Equal((14m, 150m, 40m), (screen.CalculatedInventoryValue, screen.TotalGoodDebt, screen.CalculatedPayables));
         screen.NisabAmount = 100m;
@@ -190,37 +177,19 @@ public class ReportsTests
         File.Delete(path);
     }
 
-    /// <summary>Answers the save-file picker with a path, as a person would; every other dialog call does nothing.</summary>
-    public class SavePickerAnswer : DispatchProxy
-    {
-        private string? _path;
-
-        public static IDialogService Create(string path)
-        {
-            var dialogs = DispatchProxy.Create<IDialogService, SavePickerAnswer>();
-            ((SavePickerAnswer)(object)dialogs)._path = path;
-            return dialogs;
-        }
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args) =>
-            method!.Name == nameof(IDialogService.SaveFilePickerAsync) ? Task.FromResult(_path)
-            : method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
-    }
-
     [Fact]
     public async Task The_sales_query_finds_a_sale_by_part_of_its_customers_name_and_filters_by_payment()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
             var customer = new Customer { Name = "Amina" };
             db.Customers.Add(customer);
             await db.SaveChangesAsync();
             await db.Invoices.Where(i => i.Id == sale.Id).ExecuteUpdateAsync(i => i.SetProperty(x => x.CustomerId, customer.Id));
         }
-        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+        var reports = sp.GetRequiredService<IReportingService>();
         var today = new SalesListQuery { StartDate = DateTime.Today, EndDate = DateTime.Today };
 
         today.Search = "mIn";
@@ -229,18 +198,18 @@ public class ReportsTests
         Assert.Empty((await reports.QuerySalesAsync(today)).Items);
     }
 
-    /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
-    internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
+    /// <summary>In a scope of the container, logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
+    internal static async Task<(IServiceProvider Sp, Invoice Sale)> SellTeaAsync(ServiceProvider root)
     {
-        var admin = await sp.SignInAdminAsync();
+        var (sp, admin) = await root.LoggedInAsync();
         var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
         await sp.SeedAsync(product);
         var invoices = sp.GetRequiredService<IInvoiceService>();
-        return await invoices.CreateInvoiceAsync(new Invoice
+        return (sp, await invoices.CreateInvoiceAsync(new Invoice
         {
             InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
             AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
             Items = { new InvoiceItem { ProductId = product.Id, ProductName = "Tea", Quantity = 3, UnitPrice = 2m, CostPrice = 1m, Total = 6m, ConversionFactor = 1m } }
-        });
+        }));
     }
 }

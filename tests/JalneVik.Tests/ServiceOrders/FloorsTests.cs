@@ -1,11 +1,7 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
-using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.Tables;
-using JalneVik.Infrastructure;
-using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Application;
-using Microsoft.EntityFrameworkCore;
 using JalneVik.Tests.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -18,10 +14,7 @@ public class FloorsTests
     [Fact]
     public async Task A_floor_laid_out_with_three_tables_keeps_a_dragged_table_where_it_was_put()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-tables-").FullName);
-        var services = App.BuildServices();
-        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-            await DatabaseUpgrade.MigrateAsync(context);
+        var services = await ApplicationContainer.BuildAppAsync();
         var floors = services.GetRequiredService<IFloorService>();
         await floors.SaveFloorAsync(new Floor { Name = "Hall" });
 

@@ -1,10 +1,7 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
-using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.ServiceCatalog;
-using JalneVik.Infrastructure;
-using JalneVik.Infrastructure.Data;
-using Microsoft.EntityFrameworkCore;
+using JalneVik.Tests.Application;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -16,16 +13,9 @@ public class ServiceCatalogScreenTests
 {
     private static async Task<IServiceProvider> StartAsync()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-services-").FullName);
-        var services = App.BuildServices();
-        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-        {
-            await DatabaseUpgrade.MigrateAsync(context);
-            context.Add(new Product { Name = "Screen", RetailPrice = 80m, Quantity = 5m });
-            await context.SaveChangesAsync();
-        }
-        var auth = services.GetRequiredService<IAuthService>();
-        auth.SetCurrentUser(await auth.CreateUserAsync("admin-pass", "Admin", isAdmin: true));
+        var services = await ApplicationContainer.BuildAppAsync();
+        await services.SeedAsync(new Product { Name = "Screen", RetailPrice = 80m, Quantity = 5m });
+        await services.SignInAdminAsync();
         return services;
     }
 

@@ -1,11 +1,8 @@
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
-using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.ServiceOrders;
-using JalneVik.Infrastructure;
-using JalneVik.Infrastructure.Data;
-using Microsoft.EntityFrameworkCore;
+using JalneVik.Tests.Application;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -18,15 +15,9 @@ public class ServiceOrderScreenTests
     [Fact]
     public async Task An_order_taken_on_the_screen_with_a_deposit_is_finished_and_shows_in_the_worker_earnings()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-orders-").FullName);
-        var services = App.BuildServices();
-        await using (var context = await services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-            await DatabaseUpgrade.MigrateAsync(context);
-        var auth = services.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("admin-pass", "Admin", isAdmin: true);
-        auth.SetCurrentUser(admin);
-        await services.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
-        await services.GetRequiredService<ICashDrawerService>().StartSessionAsync(0m, admin.Id);
+        var services = await ApplicationContainer.BuildAppAsync();
+        var admin = await services.SignInAdminAsync();
+        await services.OpenShiftAsync(0m, admin.Id);
         var catalog = services.GetRequiredService<IServicesCatalogService>();
         var worker = await catalog.SaveWorkerAsync(new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m });
         await catalog.SaveServiceAsync(new ServiceItem { Name = "Screen repair", Price = 200m });
