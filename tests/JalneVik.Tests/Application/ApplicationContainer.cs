@@ -1,10 +1,6 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
-using JalneVik.Tests.Infrastructure;
 
 namespace JalneVik.Tests.Application;
 

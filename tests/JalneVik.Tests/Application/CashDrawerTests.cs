@@ -1,7 +1,3 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Application;
 

@@ -1,11 +1,5 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Tests.Infrastructure;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Application;
 

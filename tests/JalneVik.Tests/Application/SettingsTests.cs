@@ -1,8 +1,4 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Application;
 

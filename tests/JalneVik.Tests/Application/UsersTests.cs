@@ -1,9 +1,4 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
-using JalneVik.Core.Enums;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Application;
 
@@ -53,10 +48,8 @@ public class UsersTests
     public async Task A_login_is_read_back_from_the_audit_log()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
-        var auth = sp.GetRequiredService<IAuthService>();
+        var admin = await sp.SignInAdminAsync();
         var audit = sp.GetRequiredService<IAuditService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
 
         var entry = Assert.Single(await audit.GetAuditLogsAsync(type: AuditActionType.Login));
         var log = await audit.GetAuditLogByIdAsync(entry.Id);

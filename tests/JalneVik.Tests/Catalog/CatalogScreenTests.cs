@@ -1,7 +1,4 @@
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Converters;
 using JalneVik.Desktop.Models;
 using JalneVik.Desktop.Services;
@@ -11,10 +8,7 @@ using JalneVik.Desktop.ViewModels.ItemNotes;
 using JalneVik.Desktop.ViewModels.Categories;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.QuickButtons;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
 using System.Globalization;
-using Xunit;
 
 namespace JalneVik.Tests.Catalog;
 
@@ -22,7 +16,7 @@ namespace JalneVik.Tests.Catalog;
 /// The catalog screens through their view models as the program's container builds them, on a
 /// database of their own.
 /// </summary>
-[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+[Collection(DataFolderCollection.Name)]
 public class CatalogScreenTests
 {
     /// <summary>A fresh data folder and database, the container as at start, an admin signed in.

@@ -1,8 +1,5 @@
 using System.Reflection;
 using CommunityToolkit.Mvvm.Messaging;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Messages;
@@ -10,9 +7,6 @@ using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.Services.Http;
 using JalneVik.Server;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Clients;
 
@@ -21,48 +15,44 @@ namespace JalneVik.Tests.Clients;
 /// error reading, the hub's notifications and discovery.
 /// </summary>
 [Collection(DataFolderCollection.Name)]
-public class ClientsTests : IClassFixture<HostFixture>
+public class ClientsTests(HostFixture host) : IClassFixture<HostFixture>
 {
-    private readonly HostFixture _host;
-
-    public ClientsTests(HostFixture host) => _host = host;
-
     [Fact]
     public async Task The_connection_test_passes_with_the_key_and_reports_a_wrong_one()
     {
         Assert.Equal(HostConnectionTestResult.WrongKey,
-            await NetworkConfigService.TestHostConnectionAsync(_host.HostAddress, "BADBAD00"));
+            await NetworkConfigService.TestHostConnectionAsync(host.HostAddress, "BADBAD00"));
         Assert.Equal(HostConnectionTestResult.Success,
-            await NetworkConfigService.TestHostConnectionAsync(_host.HostAddress, HostFixture.ApiKey));
+            await NetworkConfigService.TestHostConnectionAsync(host.HostAddress, HostFixture.ApiKey));
     }
 
     [Fact]
     public async Task A_terminal_with_a_wrong_key_is_refused()
     {
-        var categories = _host.Terminal("BADBAD00").GetRequiredService<ICategoryService>();
+        var categories = host.Terminal("BADBAD00").GetRequiredService<ICategoryService>();
 
         var refused = await Assert.ThrowsAsync<ServerBusinessException>(() => categories.CreateAsync(new() { Name = "Tea" }));
         Assert.Contains("401", refused.Message);
         // The right key clears the address's count of wrong ones.
         Assert.Equal(HostConnectionTestResult.Success,
-            await NetworkConfigService.TestHostConnectionAsync(_host.HostAddress, HostFixture.ApiKey));
+            await NetworkConfigService.TestHostConnectionAsync(host.HostAddress, HostFixture.ApiKey));
     }
 
     [Fact]
     public async Task Without_a_session_the_host_refuses_with_its_error_text()
     {
-        var categories = _host.Terminal().GetRequiredService<ICategoryService>();
+        var categories = host.Terminal().GetRequiredService<ICategoryService>();
 
         var refused = await Assert.ThrowsAsync<ServerBusinessException>(() => categories.CreateAsync(new() { Name = "Tea" }));
 
-        Assert.Equal(_host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Network_SignInAgain"),
+        Assert.Equal(host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Network_SignInAgain"),
             refused.Message);
     }
 
     [Fact]
     public async Task Signing_in_gives_the_terminal_a_session_the_host_accepts()
     {
-        var terminal = await _host.SignedInTerminalAsync();
+        var terminal = await host.SignedInTerminalAsync();
 
         Assert.False(string.IsNullOrEmpty(terminal.GetRequiredService<IUserSession>().SessionToken));
         Assert.Contains(await terminal.GetRequiredService<IAuthService>().GetAllUsersAsync(), u => u.IsAdmin);
@@ -71,22 +61,22 @@ public class ClientsTests : IClassFixture<HostFixture>
     [Fact]
     public async Task A_user_without_the_permission_is_refused_through_the_client()
     {
-        var admin = await _host.SignedInTerminalAsync();
+        var admin = await host.SignedInTerminalAsync();
         var clerk = await admin.GetRequiredService<IAuthService>().CreateUserAsync("Clerk-1234", "Clerk " + Guid.NewGuid().ToString("N")[..6]);
-        var till = _host.Terminal();
+        var till = host.Terminal();
         Assert.NotNull(await till.GetRequiredService<IAuthService>().LoginAsync(clerk.Id, "Clerk-1234"));
 
         var refused = await Assert.ThrowsAsync<ServerBusinessException>(
             () => till.GetRequiredService<ICategoryService>().CreateAsync(new() { Name = "Tea" }));
 
-        Assert.Equal(_host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Permission_Denied"),
+        Assert.Equal(host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Permission_Denied"),
             refused.Message);
     }
 
     [Fact]
     public async Task Categories_and_brands_are_created_and_read_on_the_host()
     {
-        var terminal = await _host.SignedInTerminalAsync();
+        var terminal = await host.SignedInTerminalAsync();
         var categories = terminal.GetRequiredService<ICategoryService>();
         var catalog = terminal.GetRequiredService<IClothingCatalogService>();
 
@@ -100,7 +90,7 @@ public class ClientsTests : IClassFixture<HostFixture>
     [Fact]
     public async Task Floors_tables_stations_and_item_notes_are_kept_on_the_host()
     {
-        var terminal = await _host.SignedInTerminalAsync();
+        var terminal = await host.SignedInTerminalAsync();
         var floors = terminal.GetRequiredService<IFloorService>();
 
         var floor = await floors.SaveFloorAsync(new Floor { Name = "Terrace" });
@@ -116,7 +106,7 @@ public class ClientsTests : IClassFixture<HostFixture>
     [Fact]
     public async Task Preferences_audit_entries_and_diagnostics_reach_the_host()
     {
-        var terminal = await _host.SignedInTerminalAsync();
+        var terminal = await host.SignedInTerminalAsync();
         var preferences = terminal.GetRequiredService<IUserPreferencesService>();
         var audit = terminal.GetRequiredService<IAuditService>();
 
@@ -131,12 +121,12 @@ public class ClientsTests : IClassFixture<HostFixture>
     [Fact]
     public async Task A_terminal_starts_without_a_database_and_its_user_logs_in_against_the_host()
     {
-        await _host.SignedInTerminalAsync();
+        await host.SignedInTerminalAsync();
         // The terminal's own data folder (the host's database stays where the host opened it).
         var hostFolder = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("jv-terminal-").FullName);
         var config = new NetworkConfigService();
-        config.Save(new NetworkConfig { Role = MachineRole.Client, HostAddress = _host.HostAddress, ApiKey = HostFixture.ApiKey });
+        config.Save(new NetworkConfig { Role = MachineRole.Client, HostAddress = host.HostAddress, ApiKey = HostFixture.ApiKey });
         try
         {
             var shell = App.BuildServices().GetRequiredService<MainWindowViewModel>();
@@ -167,8 +157,8 @@ public class ClientsTests : IClassFixture<HostFixture>
         var received = new TaskCompletionSource<UserPreferenceChangedMessage>();
         var recipient = new object();
         WeakReferenceMessenger.Default.Register<UserPreferenceChangedMessage>(recipient, (_, m) => { if (m.Key == "Theme") received.TrySetResult(m); });
-        await NetworkHubClientService.StartAsync("127.0.0.1", _host.Port, HostFixture.ApiKey);
-        var terminal = await _host.SignedInTerminalAsync();
+        await NetworkHubClientService.StartAsync("127.0.0.1", host.Port, HostFixture.ApiKey);
+        var terminal = await host.SignedInTerminalAsync();
 
         await terminal.GetRequiredService<IUserPreferencesService>().SetPreferenceAsync("Theme", "Dark");
 
@@ -181,7 +171,7 @@ public class ClientsTests : IClassFixture<HostFixture>
     public async Task Discovery_finds_the_host_on_the_address_of_its_setting()
     {
         Environment.SetEnvironmentVariable(NetworkDiscoveryService.AddressesSetting, "127.0.0.1");
-        NetworkDiscoveryResponder.Start(_host.Port, "127.0.0.1");
+        NetworkDiscoveryResponder.Start(host.Port, "127.0.0.1");
 
         var hosts = await NetworkDiscoveryService.DiscoverHostsAsync(TimeSpan.FromSeconds(2));
 

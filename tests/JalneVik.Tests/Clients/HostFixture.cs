@@ -1,14 +1,8 @@
-using System.Net;
-using System.Net.Sockets;
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Interfaces;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.Services.Http;
-using JalneVik.Tests.Application;
 using JalneVik.Server;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
+using JalneVik.Tests.Server;
 
 namespace JalneVik.Tests.Clients;
 
@@ -33,11 +27,7 @@ public sealed class HostFixture : IAsyncLifetime
         services.AddSingleton<INetworkChangeNotifier, NetworkChangeNotifier>();
         HostServices = services.BuildServiceProvider();
 
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        await JalneVikServerHost.StartAsync(HostServices, Port, ApiKey, "127.0.0.1");
+        Port = await HostOnLoopback.StartAsync(HostServices, ApiKey);
     }
 
     public Task DisposeAsync() => JalneVikServerHost.StopAsync();

@@ -1,24 +1,14 @@
 using System.Net.Http.Json;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Clients;
 
 /// <summary>
 /// One call per route group through the *ServiceHttp client the Client role registers, for the
-/// groups whose services the host's container registers.
+/// groups whose services the host's container registers, and a return and its undo.
 /// </summary>
 [Collection(DataFolderCollection.Name)]
-public class RouteGroupTests : IClassFixture<HostFixture>
+public class RouteGroupTests(HostFixture host) : IClassFixture<HostFixture>
 {
-    private readonly HostFixture _host;
-
-    public RouteGroupTests(HostFixture host) => _host = host;
-
     public static TheoryData<string> Groups => new()
     {
         "charge-types", "suppliers", "inventory", "cash-drawer", "expenses", "invoices", "loyalty",
@@ -30,7 +20,7 @@ public class RouteGroupTests : IClassFixture<HostFixture>
     [MemberData(nameof(Groups))]
     public async Task The_client_reaches_its_route_group(string group)
     {
-        var t = await _host.SignedInTerminalAsync();
+        var t = await host.SignedInTerminalAsync();
         var userId = t.GetRequiredService<IUserSession>().CurrentUser!.Id;
         var name = "G" + Guid.NewGuid().ToString("N")[..8];
         switch (group)
@@ -137,5 +127,30 @@ public class RouteGroupTests : IClassFixture<HostFixture>
                 Assert.NotNull(await t.GetRequiredService<IProductVariantService>().GetLastReceivedOrderLinesAsync());
                 break;
         }
+    }
+
+    [Fact]
+    public async Task A_return_and_its_undo_go_through_the_host()
+    {
+        var t = await host.SignedInTerminalAsync();
+        var products = t.GetRequiredService<IProductService>();
+        var invoices = t.GetRequiredService<IInvoiceService>();
+        var name = "R" + Guid.NewGuid().ToString("N")[..8];
+        var tea = await products.CreateAsync(new Product { Name = name, RetailPrice = 2m, Quantity = 10 });
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = t.GetRequiredService<IUserSession>().CurrentUser!.Id,
+            PaymentType = PaymentType.Cash, AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
+            Items = { new InvoiceItem { ProductId = tea.Id, ProductName = name, Quantity = 3, UnitPrice = 2m, Total = 6m } }
+        });
+        var itemId = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
+
+        Assert.True((await invoices.ReturnItemAsync(itemId, 1, restock: true, "Too sweet", null)).Success);
+        Assert.Equal(8, (await products.GetByIdAsync(tea.Id))!.Quantity);
+
+        var ret = Assert.Single((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns);
+        Assert.Equal(1, (await invoices.UndoReturnAsync(ret.Id, null)).Quantity);
+        Assert.Equal(7, (await products.GetByIdAsync(tea.Id))!.Quantity);
+        Assert.True(Assert.Single((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns).IsVoided);
     }
 }

@@ -1,12 +1,7 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.PriceChecker;
 using JalneVik.Desktop.ViewModels.Shared;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Clients;
 
@@ -15,16 +10,12 @@ namespace JalneVik.Tests.Clients;
 /// against a running host.
 /// </summary>
 [Collection(DataFolderCollection.Name)]
-public class TerminalRoleTests : IClassFixture<HostFixture>
+public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 {
-    private readonly HostFixture _host;
-
-    public TerminalRoleTests(HostFixture host) => _host = host;
-
     private async Task<T> InRoleAsync<T>(MachineRole role, Func<IServiceProvider, Task<T>> run)
     {
         var config = new NetworkConfigService();
-        config.Save(new NetworkConfig { Role = role, HostAddress = _host.HostAddress, ApiKey = HostFixture.ApiKey });
+        config.Save(new NetworkConfig { Role = role, HostAddress = host.HostAddress, ApiKey = HostFixture.ApiKey });
         try { return await run(App.BuildServices()); }
         finally { config.Save(new NetworkConfig()); }
     }
@@ -32,7 +23,7 @@ public class TerminalRoleTests : IClassFixture<HostFixture>
     [Fact]
     public async Task The_price_checker_shows_the_retail_price_and_the_wholesale_one_for_the_marker_without_a_sign_in()
     {
-        await _host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product
+        await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product
         {
             Name = "Coffee", RetailPrice = 5m, WholesalePrice = 4m, Barcodes = { new ProductBarcode { Barcode = "7001", IsDefault = true } }
         });
@@ -61,21 +52,21 @@ public class TerminalRoleTests : IClassFixture<HostFixture>
         var saved = await InRoleAsync(MachineRole.PriceChecker, async services =>
         {
             var confirm = services.GetRequiredService<PriceCheckerRoleConfirmViewModel>();
-            confirm.HostAddress = " " + _host.HostAddress + " ";
+            confirm.HostAddress = " " + host.HostAddress + " ";
             confirm.ApiKey = HostFixture.ApiKey.ToLowerInvariant();
             confirm.ContinueCommand.Execute(null);
             await confirm.Result.WaitAsync(TimeSpan.FromSeconds(5));
             return services.GetRequiredService<INetworkConfigService>().Load();
         });
 
-        Assert.Equal((MachineRole.PriceChecker, _host.HostAddress, HostFixture.ApiKey), (saved.Role, saved.HostAddress, saved.ApiKey));
+        Assert.Equal((MachineRole.PriceChecker, host.HostAddress, HostFixture.ApiKey), (saved.Role, saved.HostAddress, saved.ApiKey));
     }
 
     [Fact]
     public async Task A_client_saves_and_reads_a_setting_through_the_host()
     {
-        await _host.SignedInTerminalAsync();
-        var admin = (await _host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+        await host.SignedInTerminalAsync();
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
 
         var read = await InRoleAsync(MachineRole.Client, async services =>
         {
@@ -86,6 +77,6 @@ public class TerminalRoleTests : IClassFixture<HostFixture>
         });
 
         Assert.Equal("Thank you", read);
-        Assert.Equal("Thank you", await _host.HostServices.GetRequiredService<ISettingsService>().GetSettingAsync("Receipt_Footer"));
+        Assert.Equal("Thank you", await host.HostServices.GetRequiredService<ISettingsService>().GetSettingAsync("Receipt_Footer"));
     }
 }

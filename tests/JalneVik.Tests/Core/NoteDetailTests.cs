@@ -1,5 +1,3 @@
-using JalneVik.Core.Entities;
-using Xunit;
 
 namespace JalneVik.Tests.Core;
 

@@ -1,6 +1,3 @@
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
-using Xunit;
 
 namespace JalneVik.Tests.Core;
 

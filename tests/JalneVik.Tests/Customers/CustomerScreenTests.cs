@@ -1,11 +1,4 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.Customers;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Customers;
 

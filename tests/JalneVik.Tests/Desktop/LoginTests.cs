@@ -1,11 +1,6 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Desktop;
 

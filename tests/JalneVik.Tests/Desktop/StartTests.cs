@@ -1,8 +1,5 @@
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Desktop;
 

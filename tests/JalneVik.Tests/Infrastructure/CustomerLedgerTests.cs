@@ -1,8 +1,5 @@
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Ledger;
 using Microsoft.EntityFrameworkCore;
-using Xunit;
 
 namespace JalneVik.Tests.Infrastructure;
 

@@ -1,7 +1,6 @@
 using JalneVik.Core.Constants;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
-using Xunit;
 
 namespace JalneVik.Tests.Infrastructure;
 

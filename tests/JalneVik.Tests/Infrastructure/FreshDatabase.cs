@@ -2,8 +2,6 @@ using JalneVik.Core.Constants;
 using JalneVik.Infrastructure;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Infrastructure;
 

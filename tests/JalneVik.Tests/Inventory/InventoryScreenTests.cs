@@ -1,12 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.Inventory;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Inventory;
 

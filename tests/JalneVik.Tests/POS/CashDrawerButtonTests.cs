@@ -1,10 +1,6 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop.Services;
-using JalneVik.Tests.Infrastructure;
 using JalneVik.Tests.Printing;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.POS;
 

@@ -1,13 +1,7 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.POS;
 using JalneVik.Desktop.ViewModels.Shared;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
-using JalneVik.Tests.Infrastructure;
 
 namespace JalneVik.Tests.POS;
 

@@ -1,11 +1,6 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.POS;
 using JalneVik.Desktop.ViewModels.Settings;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
-using JalneVik.Tests.Infrastructure;
 
 namespace JalneVik.Tests.POS;
 

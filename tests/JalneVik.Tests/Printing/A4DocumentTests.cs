@@ -2,15 +2,13 @@ using System.Net;
 using System.Net.Sockets;
 using JalneVik.Application.DTOs;
 using JalneVik.Core.Constants;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop.Services;
 using UglyToad.PdfPig;
-using Xunit;
 
 namespace JalneVik.Tests.Printing;
 
 /// <summary>The A4 documents through A4DocumentService, exported as PDF files and read back.</summary>
-[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+[Collection(DataFolderCollection.Name)]
 public class A4DocumentTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("jalnevik-a4-").FullName;

@@ -1,7 +1,4 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Desktop.Services;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace JalneVik.Tests.Printing;
 

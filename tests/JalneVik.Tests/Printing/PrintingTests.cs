@@ -1,13 +1,9 @@
 using System.Net;
 using System.Net.Sockets;
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Interfaces;
 using JalneVik.Application.Stations;
 using JalneVik.Core.Constants;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
-using Xunit;
 using ZXing;
 using ZXing.Common;
 
@@ -17,7 +13,7 @@ namespace JalneVik.Tests.Printing;
 /// The thermal jobs through HardwarePrintingService, with a TcpListener on 127.0.0.1 standing in
 /// for the network printer whose address the settings give.
 /// </summary>
-[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+[Collection(DataFolderCollection.Name)]
 public class PrintingTests
 {
     [Fact]

@@ -1,12 +1,7 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Profile;
 

@@ -1,12 +1,6 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Promotions;
-using JalneVik.Tests.Infrastructure;
 using JalneVik.Tests.POS;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Promotions;
 

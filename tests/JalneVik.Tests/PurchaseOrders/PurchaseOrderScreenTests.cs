@@ -1,15 +1,8 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.PurchaseOrders;
 using JalneVik.Desktop.ViewModels.Suppliers;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.PurchaseOrders;
 

@@ -1,12 +1,6 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Audit;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Reports;
 

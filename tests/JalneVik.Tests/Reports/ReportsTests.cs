@@ -1,20 +1,13 @@
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Tests.Application;
 using JalneVik.Tests.Catalog;
-using JalneVik.Tests.Infrastructure;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using UglyToad.PdfPig;
-using Xunit;
 
 namespace JalneVik.Tests.Reports;
 

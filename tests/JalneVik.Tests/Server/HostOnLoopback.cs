@@ -6,9 +6,6 @@ using JalneVik.Core.Interfaces;
 using JalneVik.Desktop.Services;
 using JalneVik.Infrastructure;
 using JalneVik.Server;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Server;
 
@@ -32,11 +29,7 @@ public sealed class HostOnLoopback : IAsyncLifetime
         Services = (await ApplicationContainer.CreateServicesAsync())
             .BuildServiceProvider(new ServiceProviderOptions { ValidateScopes = true });
 
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        await JalneVikServerHost.StartAsync(Services, Port, Key, "127.0.0.1");
+        Port = await StartAsync(Services, Key);
 
         using var http = Client();
         var created = await http.PostAsJsonAsync("/api/auth/create-user",
@@ -47,6 +40,17 @@ public sealed class HostOnLoopback : IAsyncLifetime
     }
 
     public async Task DisposeAsync() => await JalneVikServerHost.StopAsync();
+
+    /// <summary>Starts the host over the services on a free port of 127.0.0.1 and gives the port.</summary>
+    internal static async Task<int> StartAsync(IServiceProvider services, string key)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        await JalneVikServerHost.StartAsync(services, port, key, "127.0.0.1");
+        return port;
+    }
 
     /// <summary>A client that sends the network key, and the session token when one is given.</summary>
     public HttpClient Client(string? token = null, string? key = Key)

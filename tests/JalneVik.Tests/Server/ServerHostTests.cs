@@ -5,8 +5,6 @@ using System.Text;
 using System.Text.Json;
 using JalneVik.Server;
 using Microsoft.AspNetCore.SignalR.Client;
-using JalneVik.Tests.Infrastructure;
-using Xunit;
 
 namespace JalneVik.Tests.Server;
 

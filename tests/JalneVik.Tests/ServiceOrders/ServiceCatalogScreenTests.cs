@@ -1,14 +1,9 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop.ViewModels.ServiceCatalog;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.ServiceOrders;
 
 /// <summary>The service catalog screens through their view models as the program's container builds them.</summary>
-[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+[Collection(DataFolderCollection.Name)]
 public class ServiceCatalogScreenTests
 {
     private static async Task<IServiceProvider> StartAsync()
@@ -46,7 +41,7 @@ public class ServiceCatalogScreenTests
 
         var saved = services.GetRequiredService<IServicesCatalogService>();
         var worker = Assert.Single(await saved.GetWorkersAsync());
-        Assert.Equal((JalneVik.Core.Enums.CommissionType.Percentage, 10m), (worker.CommissionType, worker.CommissionValue));
+        Assert.Equal((CommissionType.Percentage, 10m), (worker.CommissionType, worker.CommissionValue));
         var service = Assert.Single(await saved.GetServicesAsync());
         Assert.Equal((200m, 1), (service.Price, Assert.Single(service.Resources).ProductId));
         Assert.Contains(await saved.GetOrderStatusesAsync(), s => s.Name == "Parts fitted" && s.DeductsStock);

@@ -1,15 +1,9 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.ServiceOrders;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.ServiceOrders;
 
 /// <summary>The service orders and worker earnings screens through their view models as the container builds them.</summary>
-[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+[Collection(DataFolderCollection.Name)]
 public class ServiceOrderScreenTests
 {
     [Fact]

@@ -1,10 +1,4 @@
 using System.IO.Compression;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Enums;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Settings;
 

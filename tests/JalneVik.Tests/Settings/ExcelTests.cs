@@ -1,10 +1,4 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
 using JalneVik.Desktop.ViewModels.Settings;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Settings;
 

@@ -1,11 +1,6 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop.ViewModels.Settings;
 using JalneVik.Desktop.ViewModels.Users;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Settings;
 

@@ -1,8 +1,3 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Settings;
 

@@ -1,10 +1,6 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.Stations;
-using JalneVik.Tests.Infrastructure;
 using JalneVik.Tests.POS;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Stations;
 

@@ -1,7 +1,4 @@
 using JalneVik.Application.Services;
-using JalneVik.Core.Entities;
-using JalneVik.Tests.Infrastructure;
-using Xunit;
 
 namespace JalneVik.Tests.WorkerEarnings;
 
