@@ -1,8 +1,7 @@
-using System.Net;
-using System.Net.Sockets;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.POS;
+using JalneVik.Tests.Printing;
 
 namespace JalneVik.Tests.POS;
 
@@ -26,26 +25,14 @@ public class StationTicketTests
             // built first on this data folder, so no container of an earlier test is left there.
             App.BuildServices();
             await shop.Pos.LoadScreenDataAsync();
-            var kitchen = new TcpListener(IPAddress.Loopback, 0);
-            kitchen.Start();
-            var job = Task.Run(async () =>
-            {
-                using var client = await kitchen.AcceptTcpClientAsync();
-                using var bytes = new MemoryStream();
-                await client.GetStream().CopyToAsync(bytes);
-                return bytes.Length;
-            });
-            await shop.Services.GetRequiredService<IStationService>().CreateAsync(new Station
-            {
-                Name = "Grill", IncludeAllItems = true, PrinterIp = $"127.0.0.1:{((IPEndPoint)kitchen.LocalEndpoint).Port}"
-            });
+            using var kitchen = new PrintingTests.FakePrinter();
+            await shop.Services.GetRequiredService<IStationService>().CreateAsync(new Station { Name = "Grill", IncludeAllItems = true, PrinterIp = kitchen.Address });
 
             await PosSaleTests.ScanAsync(shop.Pos, "1001");
             shop.Pos.InvoiceItems.Single().Notes = "no sugar";
             await shop.Pos.PrintToStationsCommand.ExecuteAsync(null);
 
-            Assert.True(await job.WaitAsync(TimeSpan.FromSeconds(20)) > 0);
-            kitchen.Stop();
+            Assert.NotEmpty(await kitchen.JobAsync());
             Assert.Equal(1, shop.Pos.ReservedOrderNumber);
             await shop.Pos.PayCashCommand.ExecuteAsync(null);
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());

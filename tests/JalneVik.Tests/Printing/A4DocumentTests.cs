@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using JalneVik.Application.DTOs;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop.Services;
@@ -62,19 +60,15 @@ public class A4DocumentTests : IDisposable
     [Fact]
     public async Task Printing_to_an_a4_printer_with_nothing_listening_throws_the_print_error()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
         var invoice = new Invoice { InvoiceNumber = "INV-43" };
 
-        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.A4PrinterName] = $"127.0.0.1:{port}" });
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.A4PrinterName] = PrintingTests.FakePrinter.NothingListening() });
         var error = await Assert.ThrowsAsync<InvalidOperationException>(() => printing.A4.PrintA4InvoiceAsync(invoice));
 
         Assert.Equal("Printing.PrintFailedFormat", error.Message);
     }
 
-    private static string PdfText(string path)
+    internal static string PdfText(string path)
     {
         using var pdf = PdfDocument.Open(path);
         return string.Join("\n", pdf.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));

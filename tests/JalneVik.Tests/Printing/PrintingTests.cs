@@ -80,13 +80,8 @@ public class PrintingTests
     [Fact]
     public async Task Station_test_with_nothing_listening_reports_failure()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-
         await using var printing = await PrintingContainer.CreateAsync(new());
-        Assert.False(await printing.Hardware.PrintStationTestAsync($"127.0.0.1:{port}", 80, "Kitchen", null));
+        Assert.False(await printing.Hardware.PrintStationTestAsync(FakePrinter.NothingListening(), 80, "Kitchen", null));
     }
 
     [Fact]
@@ -192,5 +187,13 @@ public class PrintingTests
         }
 
         public void Dispose() => _listener.Stop();
+
+        /// <summary>An address on 127.0.0.1 that nothing listens on.</summary>
+        public static string NothingListening()
+        {
+            using var gone = new TcpListener(IPAddress.Loopback, 0);
+            gone.Start();
+            return $"127.0.0.1:{((IPEndPoint)gone.LocalEndpoint).Port}";
+        }
     }
 }

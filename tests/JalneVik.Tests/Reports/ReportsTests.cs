@@ -7,7 +7,7 @@ using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Catalog;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using UglyToad.PdfPig;
+using JalneVik.Tests.Printing;
 
 namespace JalneVik.Tests.Reports;
 
@@ -44,12 +44,9 @@ public class ReportsTests
 
         await sp.GetRequiredService<IA4DocumentService>().ExportSoldProductsReportToPdfAsync(DateTime.Today, DateTime.Today, sold, path);
 
-        using (var pdf = PdfDocument.Open(path))
-        {
-            var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-            Assert.Contains("Tea", text);
-            Assert.Contains("6.00", text);
-        }
+        var text = A4DocumentTests.PdfText(path);
+        Assert.Contains("Tea", text);
+        Assert.Contains("6.00", text);
         File.Delete(path);
     }
 
@@ -161,12 +158,9 @@ public class ReportsTests
         Assert.Equal((124m, 3.1m, false), (screen.ZakatBase, screen.ZakatDue, screen.IsBelowNisab));
 
         await screen.PrintReportCommand.ExecuteAsync(null);
-        using (var pdf = PdfDocument.Open(path))
-        {
-            var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-            Assert.Contains("124.00", text);
-            Assert.Contains("3.10", text);
-        }
+        var text = A4DocumentTests.PdfText(path);
+        Assert.Contains("124.00", text);
+        Assert.Contains("3.10", text);
         File.Delete(path);
     }
 
