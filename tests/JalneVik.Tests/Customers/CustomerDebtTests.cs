@@ -6,7 +6,7 @@ namespace JalneVik.Tests.Customers;
 [Collection(DataFolderCollection.Name)]
 public class CustomerDebtTests
 {
-    private static async Task<Invoice> SellOnAccountAsync(IServiceProvider sp, int userId, int customerId, decimal total, DateTime date)
+    internal static async Task<Invoice> SellOnAccountAsync(IServiceProvider sp, int userId, int customerId, decimal total, DateTime date)
     {
         var invoices = sp.GetRequiredService<IInvoiceService>();
         return await invoices.CreateInvoiceAsync(new Invoice

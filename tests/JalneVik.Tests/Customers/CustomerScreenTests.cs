@@ -21,13 +21,8 @@ public class CustomerScreenTests
         await list.ReloadCommand.ExecuteAsync(null);
         var customer = Assert.Single(list.Customers);
 
-        var invoices = sp.GetRequiredService<IInvoiceService>();
-        foreach (var (total, daysAgo) in new[] { (100m, 2), (50m, 1) })
-            await invoices.CreateInvoiceAsync(new Invoice
-            {
-                InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, CustomerId = customer.Id,
-                PaymentType = PaymentType.OnAccount, AffectsCashDrawer = false, SubTotal = total, Total = total, Date = DateTime.Now.AddDays(-daysAgo)
-            });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-2));
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 50m, DateTime.Now.AddDays(-1));
         await list.ReloadCommand.ExecuteAsync(null);
         await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
         var details = list.DetailsViewModel!;

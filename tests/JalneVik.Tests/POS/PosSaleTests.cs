@@ -1,7 +1,5 @@
-using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.POS;
-using JalneVik.Desktop.ViewModels.Shared;
 
 namespace JalneVik.Tests.POS;
 

@@ -1,6 +1,5 @@
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
-using JalneVik.Desktop.ViewModels.POS;
 using JalneVik.Tests.Printing;
 
 namespace JalneVik.Tests.POS;

@@ -1,6 +1,5 @@
 using JalneVik.Application.DTOs;
 using JalneVik.Core.Constants;
-using JalneVik.Desktop.Services;
 using UglyToad.PdfPig;
 
 namespace JalneVik.Tests.Printing;

@@ -75,12 +75,7 @@ public class PrintingTests
         await using var printing = await PrintingContainer.CreateAsync(new());
         Assert.True(await printing.Hardware.PrintStationTestAsync(printer.Address, 80, "Kitchen", null));
         Assert.NotNull(FindRaster(await printer.JobAsync()).Bits);
-    }
-
-    [Fact]
-    public async Task Station_test_with_nothing_listening_reports_failure()
-    {
-        await using var printing = await PrintingContainer.CreateAsync(new());
+        // With nothing listening it reports failure.
         Assert.False(await printing.Hardware.PrintStationTestAsync(FakePrinter.NothingListening(), 80, "Kitchen", null));
     }
 

@@ -1,4 +1,3 @@
-using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Audit;
 

@@ -6,23 +6,22 @@ namespace JalneVik.Tests.ServiceOrders;
 [Collection(DataFolderCollection.Name)]
 public class ServiceCatalogScreenTests
 {
-    private static async Task<IServiceProvider> StartAsync()
+    [Fact]
+    public async Task A_worker_with_a_commission_a_service_with_a_part_and_a_stock_status_are_defined()
     {
         var services = await ApplicationContainer.BuildAppAsync();
         await services.SeedAsync(new Product { Name = "Screen", RetailPrice = 80m, Quantity = 5m });
         await services.SignInAdminAsync();
-        return services;
-    }
-
-    [Fact]
-    public async Task A_worker_with_a_commission_a_service_with_a_part_and_a_stock_status_are_defined()
-    {
-        var services = await StartAsync();
 
         var workers = services.GetRequiredService<WorkersViewModel>();
         workers.AddCommand.Execute(null);
         workers.Form!.Name = "Sami";
         workers.Form.Commission.TypeIndex = 1;
+        // A percent above 100 is refused by the form, which stays open.
+        workers.Form.Commission.ValueText = "150";
+        await workers.SaveFormCommand.ExecuteAsync(null);
+        Assert.True(workers.IsDialogOpen);
+        Assert.Empty(await services.GetRequiredService<IServicesCatalogService>().GetWorkersAsync());
         workers.Form.Commission.ValueText = "10";
         await workers.SaveFormCommand.ExecuteAsync(null);
 
@@ -45,21 +44,5 @@ public class ServiceCatalogScreenTests
         var service = Assert.Single(await saved.GetServicesAsync());
         Assert.Equal((200m, 1), (service.Price, Assert.Single(service.Resources).ProductId));
         Assert.Contains(await saved.GetOrderStatusesAsync(), s => s.Name == "Parts fitted" && s.DeductsStock);
-    }
-
-    [Fact]
-    public async Task A_percent_commission_above_100_is_refused_by_the_form()
-    {
-        var services = await StartAsync();
-        var workers = services.GetRequiredService<WorkersViewModel>();
-        workers.AddCommand.Execute(null);
-        workers.Form!.Name = "Sami";
-        workers.Form.Commission.TypeIndex = 1;
-        workers.Form.Commission.ValueText = "150";
-
-        await workers.SaveFormCommand.ExecuteAsync(null);
-
-        Assert.True(workers.IsDialogOpen);
-        Assert.Empty(await services.GetRequiredService<IServicesCatalogService>().GetWorkersAsync());
     }
 }
