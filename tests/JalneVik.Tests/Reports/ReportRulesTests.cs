@@ -41,10 +41,8 @@ public class ReportRulesTests
     [Fact]
     public async Task A_return_takes_its_profit_effect_on_its_day_and_its_whole_amount_before_the_return_rules_update_date()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var s = scope.ServiceProvider;
-        var sale = await ReportsTests.SellTeaAsync(s);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (s, sale) = await ReportsTests.SellTeaAsync(root);
         var yesterday = DateTime.Today.AddDays(-1);
         await using (var db = await s.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
             await db.Invoices.ExecuteUpdateAsync(i => i.SetProperty(x => x.Date, yesterday.AddHours(10).ToUniversalTime()));
