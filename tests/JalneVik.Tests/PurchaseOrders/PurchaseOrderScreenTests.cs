@@ -1,8 +1,6 @@
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.PurchaseOrders;
 using JalneVik.Desktop.ViewModels.Suppliers;
-using JalneVik.Infrastructure.Data;
-using Microsoft.EntityFrameworkCore;
 
 namespace JalneVik.Tests.PurchaseOrders;
 
@@ -13,18 +11,12 @@ namespace JalneVik.Tests.PurchaseOrders;
 [Collection(DataFolderCollection.Name)]
 public class PurchaseOrderScreenTests
 {
-    private static async Task<IServiceProvider> OpenAsync(ServiceProvider root)
-    {
-        var (scope, admin) = await root.LoggedInAsync();
-        await scope.OpenShiftAsync(500m, admin.Id);
-        return scope;
-    }
-
     [Fact]
     public async Task A_supplier_added_from_the_form_gets_a_manual_debt_and_pays_part_of_it()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        var scope = await OpenAsync(sp);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (scope, admin) = await root.LoggedInAsync();
+        await scope.OpenShiftAsync(500m, admin.Id);
         var vm = scope.GetRequiredService<SuppliersViewModel>();
         await vm.InitializeAsync();
 
@@ -57,19 +49,14 @@ public class PurchaseOrderScreenTests
     [Fact]
     public async Task An_order_made_on_the_screen_is_received_with_a_transport_expense_and_a_part_payment()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        var scope = await OpenAsync(sp);
-        var factory = scope.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
-        var product = new Product { Name = "Flour", Quantity = 5 };
-        await scope.SeedAsync(product);
-        var supplier = await scope.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = "Mill", Phone = "0555 123 456" });
-        var vm = scope.GetRequiredService<PurchaseOrdersViewModel>();
+        await using var shop = await PurchaseOrderTests.OpenShopAsync();
+        var vm = shop.Get<PurchaseOrdersViewModel>();
         await vm.InitializeAsync();
 
         await vm.NewOrderCommand.ExecuteAsync(null);
         var create = vm.CreateOrderViewModel;
-        create.SelectedSupplier = create.Suppliers.Single(s => s.Id == supplier.Id);
-        create.PickSearchResultCommand.Execute(new ProductListItemViewModel(product));
+        create.SelectedSupplier = create.Suppliers.Single(s => s.Id == shop.Supplier.Id);
+        create.PickSearchResultCommand.Execute(new ProductListItemViewModel(shop.Product));
         create.Items[0].Quantity = 10;
         create.Items[0].UnitCost = 8;
         await create.SaveOrderCommand.ExecuteAsync(null);
@@ -90,8 +77,7 @@ public class PurchaseOrderScreenTests
         Assert.Null(vm.ErrorMessage);
         Assert.False(vm.IsReceiveDialogOpen);
         Assert.Equal(PurchaseOrderStatus.Received, Assert.Single(vm.Orders).Status);
-        await using var check = await factory.CreateDbContextAsync();
-        Assert.Equal(15m, (await check.Products.FindAsync(product.Id))!.Quantity);
-        Assert.Equal(50m, await scope.GetRequiredService<ISupplierDebtService>().GetCurrentBalanceAsync(supplier.Id));
+        Assert.Equal(15m, await shop.StockAsync());
+        Assert.Equal(50m, await shop.DebtAsync());
     }
 }

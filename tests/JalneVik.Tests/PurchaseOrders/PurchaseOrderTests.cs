@@ -10,7 +10,7 @@ namespace JalneVik.Tests.PurchaseOrders;
 [Collection(DataFolderCollection.Name)]
 public class PurchaseOrderTests
 {
-    private sealed record Shop(ServiceProvider Services, IServiceProvider Scope, User Admin, Product Product,
+    internal sealed record Shop(ServiceProvider Services, IServiceProvider Scope, User Admin, Product Product,
         Supplier Supplier, CashDrawerSession Session, IDbContextFactory<JalneVikDbContext> Factory) : IAsyncDisposable
     {
         public T Get<T>() where T : notnull => Scope.GetRequiredService<T>();
@@ -20,7 +20,7 @@ public class PurchaseOrderTests
         public ValueTask DisposeAsync() => Services.DisposeAsync();
     }
 
-    private static async Task<Shop> OpenShopAsync(decimal openingDebt = 0m)
+    internal static async Task<Shop> OpenShopAsync(decimal openingDebt = 0m)
     {
         var sp = await ApplicationContainer.CreateAsync();
         var (scope, admin) = await sp.LoggedInAsync();
