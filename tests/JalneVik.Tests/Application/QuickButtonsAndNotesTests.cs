@@ -1,4 +1,3 @@
-
 namespace JalneVik.Tests.Application;
 
 [Collection(DataFolderCollection.Name)]

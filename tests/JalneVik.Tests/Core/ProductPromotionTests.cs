@@ -1,4 +1,3 @@
-
 namespace JalneVik.Tests.Core;
 
 public class ProductPromotionTests

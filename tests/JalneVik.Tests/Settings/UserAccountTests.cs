@@ -1,4 +1,3 @@
-
 namespace JalneVik.Tests.Settings;
 
 [Collection(DataFolderCollection.Name)]
