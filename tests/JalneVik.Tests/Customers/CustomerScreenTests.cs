@@ -1,11 +1,4 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.ViewModels.Customers;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Customers;
 
@@ -16,10 +9,7 @@ public class CustomerScreenTests
     public async Task A_customer_added_from_the_list_pays_against_two_on_account_invoices_and_the_debt_falls()
     {
         await using var root = await ApplicationContainer.CreateAsync();
-        var sp = root.CreateScope().ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        var (sp, admin) = await root.LoggedInAsync();
         var list = sp.GetRequiredService<CustomersViewModel>();
         await list.InitializeAsync();
 
@@ -31,13 +21,8 @@ public class CustomerScreenTests
         await list.ReloadCommand.ExecuteAsync(null);
         var customer = Assert.Single(list.Customers);
 
-        var invoices = sp.GetRequiredService<IInvoiceService>();
-        foreach (var (total, daysAgo) in new[] { (100m, 2), (50m, 1) })
-            await invoices.CreateInvoiceAsync(new Invoice
-            {
-                InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, CustomerId = customer.Id,
-                PaymentType = PaymentType.OnAccount, AffectsCashDrawer = false, SubTotal = total, Total = total, Date = DateTime.Now.AddDays(-daysAgo)
-            });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-2));
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 50m, DateTime.Now.AddDays(-1));
         await list.ReloadCommand.ExecuteAsync(null);
         await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
         var details = list.DetailsViewModel!;

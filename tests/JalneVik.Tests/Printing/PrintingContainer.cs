@@ -1,7 +1,4 @@
-using JalneVik.Application.Interfaces;
 using JalneVik.Desktop.Services;
-using JalneVik.Tests.Application;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace JalneVik.Tests.Printing;
 
@@ -27,9 +24,7 @@ internal sealed class PrintingContainer : IAsyncDisposable
     {
         var container = new PrintingContainer(await ApplicationContainer.CreateAsync());
         var sp = container._scope.ServiceProvider;
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await sp.SignInAdminAsync();
         foreach (var (key, value) in settings)
             await sp.GetRequiredService<ISettingsService>().SetSettingAsync(key, value);
         return container;

@@ -1,13 +1,9 @@
 using System.Net;
 using System.Net.Sockets;
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Interfaces;
 using JalneVik.Application.Stations;
 using JalneVik.Core.Constants;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
-using Xunit;
 using ZXing;
 using ZXing.Common;
 
@@ -17,7 +13,7 @@ namespace JalneVik.Tests.Printing;
 /// The thermal jobs through HardwarePrintingService, with a TcpListener on 127.0.0.1 standing in
 /// for the network printer whose address the settings give.
 /// </summary>
-[Collection(JalneVik.Tests.Infrastructure.DataFolderCollection.Name)]
+[Collection(DataFolderCollection.Name)]
 public class PrintingTests
 {
     [Fact]
@@ -79,18 +75,8 @@ public class PrintingTests
         await using var printing = await PrintingContainer.CreateAsync(new());
         Assert.True(await printing.Hardware.PrintStationTestAsync(printer.Address, 80, "Kitchen", null));
         Assert.NotNull(FindRaster(await printer.JobAsync()).Bits);
-    }
-
-    [Fact]
-    public async Task Station_test_with_nothing_listening_reports_failure()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-
-        await using var printing = await PrintingContainer.CreateAsync(new());
-        Assert.False(await printing.Hardware.PrintStationTestAsync($"127.0.0.1:{port}", 80, "Kitchen", null));
+        // With nothing listening it reports failure.
+        Assert.False(await printing.Hardware.PrintStationTestAsync(FakePrinter.NothingListening(), 80, "Kitchen", null));
     }
 
     [Fact]
@@ -196,5 +182,13 @@ public class PrintingTests
         }
 
         public void Dispose() => _listener.Stop();
+
+        /// <summary>An address on 127.0.0.1 that nothing listens on.</summary>
+        public static string NothingListening()
+        {
+            using var gone = new TcpListener(IPAddress.Loopback, 0);
+            gone.Start();
+            return $"127.0.0.1:{((IPEndPoint)gone.LocalEndpoint).Port}";
+        }
     }
 }

@@ -1,20 +1,13 @@
 using JalneVik.Application.DTOs;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Entities;
-using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Analytics;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
+using JalneVik.Tests.Catalog;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using System.Reflection;
-using UglyToad.PdfPig;
-using Xunit;
+using JalneVik.Tests.Printing;
 
 namespace JalneVik.Tests.Reports;
 
@@ -25,10 +18,9 @@ public class ReportsTests
     [Fact]
     public async Task A_sale_shows_on_the_dashboard_and_in_the_sales_report()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
-        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await SellTeaAsync(root);
+        var reports = sp.GetRequiredService<IReportingService>();
 
         var dashboard = await reports.GetDashboardStatsAsync();
         Assert.Equal(6m, dashboard.TodayRevenue);
@@ -45,31 +37,26 @@ public class ReportsTests
     [Fact]
     public async Task Sold_products_export_to_an_a4_pdf_that_names_the_sale()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
-        var sold = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await SellTeaAsync(root);
+        var sold = await sp.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today);
         var path = Path.Combine(Path.GetTempPath(), $"jalnevik-sold-{Guid.NewGuid():N}.pdf");
 
-        await scope.ServiceProvider.GetRequiredService<IA4DocumentService>().ExportSoldProductsReportToPdfAsync(DateTime.Today, DateTime.Today, sold, path);
+        await sp.GetRequiredService<IA4DocumentService>().ExportSoldProductsReportToPdfAsync(DateTime.Today, DateTime.Today, sold, path);
 
-        using (var pdf = PdfDocument.Open(path))
-        {
-            var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-            Assert.Contains("Tea", text);
-            Assert.Contains("6.00", text);
-        }
+        var text = A4DocumentTests.PdfText(path);
+        Assert.Contains("Tea", text);
+        Assert.Contains("6.00", text);
         File.Delete(path);
     }
 
     [Fact]
     public async Task The_sales_report_screen_lists_the_sale_and_refuses_a_range_that_ends_before_it_starts()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
 
-        var screen = scope.ServiceProvider.GetRequiredService<ReportsViewModel>();
+        var screen = sp.GetRequiredService<ReportsViewModel>();
         await screen.LoadNextPageCommand.ExecutionTask!;
         Assert.Equal(sale.InvoiceNumber, Assert.Single(screen.Sales).InvoiceNumber);
         Assert.Equal(6m, screen.TotalRevenue);
@@ -83,10 +70,9 @@ public class ReportsTests
     [Fact]
     public async Task The_analytics_tabs_show_the_sale_by_category_in_customer_accounts_abc_cashiers_and_sold_products()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
             var category = new Category { Name = "Drinks" };
             db.Categories.Add(category);
@@ -94,7 +80,7 @@ public class ReportsTests
             await db.Products.Where(p => p.Id == sale.Items.First().ProductId).ExecuteUpdateAsync(p => p.SetProperty(x => x.CategoryId, category.Id));
         }
 
-        var screen = scope.ServiceProvider.GetRequiredService<AnalyticsViewModel>();
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
         await screen.LoadCommand.ExecuteAsync(null);
 
         var row = Assert.Single(screen.CategoryPerformance.Categories);
@@ -108,11 +94,10 @@ public class ReportsTests
     [Fact]
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await SellTeaAsync(root);
 
-        var screen = scope.ServiceProvider.GetRequiredService<DashboardViewModel>();
+        var screen = sp.GetRequiredService<DashboardViewModel>();
         for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
 
         Assert.Equal("1", screen.TodayInvoiceCount);
@@ -124,23 +109,15 @@ public class ReportsTests
     [Fact]
     public async Task An_unpaid_credit_invoice_of_45_days_ages_into_the_31_to_60_band()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var auth = scope.ServiceProvider.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        await sp.SeedAsync(new Invoice
         {
-            var customer = new Customer { Name = "Amina", TotalDebt = 100m };
-            db.Customers.Add(customer);
-            db.Invoices.Add(new Invoice
-            {
-                InvoiceNumber = "INV-OLD", CustomerId = customer.Id, Customer = customer, UserId = admin.Id, PaymentType = PaymentType.Debt,
-                Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-45),
-            });
-            await db.SaveChangesAsync();
-        }
+            InvoiceNumber = "INV-OLD", Customer = new Customer { Name = "Amina", TotalDebt = 100m }, UserId = admin.Id, PaymentType = PaymentType.Debt,
+            Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-45),
+        });
 
-        var report = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today.AddDays(-60), DateTime.Today);
+        var report = await sp.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today.AddDays(-60), DateTime.Today);
 
         Assert.Equal(100m, Assert.Single(report.Ageing, a => a.Amount > 0).Amount);
         Assert.Equal(1, Assert.Single(report.Ageing, a => a.Amount > 0).Bucket);
@@ -150,14 +127,13 @@ public class ReportsTests
     [Fact]
     public async Task A_return_shows_in_the_dashboards_hourly_returns()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
-        var invoices = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
         var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
         Assert.True((await invoices.ReturnItemAsync(line, 1, true, "damaged", null)).Success);
 
-        var dashboard = await scope.ServiceProvider.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+        var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
 
         Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
     }
@@ -165,24 +141,17 @@ public class ReportsTests
     [Fact]
     public async Task The_zakat_screen_reads_stock_at_retail_price_receivables_and_pending_purchases_and_exports_the_result()
     {
-        var services = await ApplicationContainer.CreateServicesAsync();
         var path = Path.Combine(Path.GetTempPath(), $"jalnevik-zakat-{Guid.NewGuid():N}.pdf");
-        services.AddSingleton(SavePickerAnswer.Create(path));
-        services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
-        await using var sp = services.BuildServiceProvider();
-        using var scope = sp.CreateScope();
-        await SellTeaAsync(scope.ServiceProvider);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync(services =>
         {
-            var supplier = new Supplier { Name = "Mill" };
-            db.Customers.Add(new Customer { Name = "Amina", TotalDebt = 150m });
-            db.Suppliers.Add(supplier);
-            await db.SaveChangesAsync();
-            db.PurchaseOrders.Add(new PurchaseOrder { SupplierId = supplier.Id, UserId = db.Users.First().Id, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
-            await db.SaveChangesAsync();
-        }
+            services.AddSingleton<IDialogService>(new AgreeingDialogs(path));
+            services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        });
+        var (sp, sale) = await SellTeaAsync(root);
+        await sp.SeedAsync(new Customer { Name = "Amina", TotalDebt = 150m },
+            new PurchaseOrder { Supplier = new Supplier { Name = "Mill" }, UserId = sale.UserId, OrderNumber = "PO-1", Total = 40m, Status = PurchaseOrderStatus.Pending });
 
-        var screen = scope.ServiceProvider.GetRequiredService<ZakatViewModel>();
+        var screen = sp.GetRequiredService<ZakatViewModel>();
         await screen.LoadDataCommand.ExecutionTask!;
         Assert.Equal((14m, 150m, 40m), (screen.CalculatedInventoryValue, screen.TotalGoodDebt, screen.CalculatedPayables));
         screen.NisabAmount = 100m;
@@ -190,46 +159,25 @@ public class ReportsTests
         Assert.Equal((124m, 3.1m, false), (screen.ZakatBase, screen.ZakatDue, screen.IsBelowNisab));
 
         await screen.PrintReportCommand.ExecuteAsync(null);
-        using (var pdf = PdfDocument.Open(path))
-        {
-            var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-            Assert.Contains("124.00", text);
-            Assert.Contains("3.10", text);
-        }
+        var text = A4DocumentTests.PdfText(path);
+        Assert.Contains("124.00", text);
+        Assert.Contains("3.10", text);
         File.Delete(path);
-    }
-
-    /// <summary>Answers the save-file picker with a path, as a person would; every other dialog call does nothing.</summary>
-    public class SavePickerAnswer : DispatchProxy
-    {
-        private string? _path;
-
-        public static IDialogService Create(string path)
-        {
-            var dialogs = DispatchProxy.Create<IDialogService, SavePickerAnswer>();
-            ((SavePickerAnswer)(object)dialogs)._path = path;
-            return dialogs;
-        }
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args) =>
-            method!.Name == nameof(IDialogService.SaveFilePickerAsync) ? Task.FromResult(_path)
-            : method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
     }
 
     [Fact]
     public async Task The_sales_query_finds_a_sale_by_part_of_its_customers_name_and_filters_by_payment()
     {
-        await using var sp = await ApplicationContainer.CreateAsync();
-        using var scope = sp.CreateScope();
-        var sale = await SellTeaAsync(scope.ServiceProvider);
-        await using (var db = await scope.ServiceProvider.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
             var customer = new Customer { Name = "Amina" };
             db.Customers.Add(customer);
             await db.SaveChangesAsync();
             await db.Invoices.Where(i => i.Id == sale.Id).ExecuteUpdateAsync(i => i.SetProperty(x => x.CustomerId, customer.Id));
         }
-        var reports = scope.ServiceProvider.GetRequiredService<IReportingService>();
+        var reports = sp.GetRequiredService<IReportingService>();
         var today = new SalesListQuery { StartDate = DateTime.Today, EndDate = DateTime.Today };
 
         today.Search = "mIn";
@@ -238,21 +186,18 @@ public class ReportsTests
         Assert.Empty((await reports.QuerySalesAsync(today)).Items);
     }
 
-    /// <summary>Logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
-    internal static async Task<Invoice> SellTeaAsync(IServiceProvider sp)
+    /// <summary>In a scope of the container, logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
+    internal static async Task<(IServiceProvider Sp, Invoice Sale)> SellTeaAsync(ServiceProvider root)
     {
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
-        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        var (sp, admin) = await root.LoggedInAsync();
         var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
-        await using (var db = await factory.CreateDbContextAsync()) { db.Products.Add(product); await db.SaveChangesAsync(); }
+        await sp.SeedAsync(product);
         var invoices = sp.GetRequiredService<IInvoiceService>();
-        return await invoices.CreateInvoiceAsync(new Invoice
+        return (sp, await invoices.CreateInvoiceAsync(new Invoice
         {
             InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
             AffectsCashDrawer = false, SubTotal = 6m, Total = 6m,
             Items = { new InvoiceItem { ProductId = product.Id, ProductName = "Tea", Quantity = 3, UnitPrice = 2m, CostPrice = 1m, Total = 6m, ConversionFactor = 1m } }
-        });
+        }));
     }
 }

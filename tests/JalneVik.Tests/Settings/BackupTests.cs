@@ -1,10 +1,4 @@
 using System.IO.Compression;
-using JalneVik.Application.Interfaces;
-using JalneVik.Core.Enums;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
 
 namespace JalneVik.Tests.Settings;
 
@@ -17,9 +11,7 @@ public class BackupTests
         await using var sp = await ApplicationContainer.CreateAsync();
         var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-        var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
+        await sp.SignInAdminAsync();
         using var scope = sp.CreateScope();
         var settings = scope.ServiceProvider.GetRequiredService<ISettingsService>();
         var backup = scope.ServiceProvider.GetRequiredService<IBackupService>();
@@ -59,9 +51,8 @@ public class BackupTests
     {
         await using var sp = await ApplicationContainer.CreateAsync();
         var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var file = Path.Combine(folder, "notes.txt");
         await File.WriteAllTextAsync(file, "not a backup");
         var screen = sp.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();

@@ -1,9 +1,3 @@
-using JalneVik.Application.Interfaces;
-using JalneVik.Tests.Application;
-using JalneVik.Tests.Infrastructure;
-using Microsoft.Extensions.DependencyInjection;
-using Xunit;
-
 namespace JalneVik.Tests.Settings;
 
 [Collection(DataFolderCollection.Name)]
@@ -13,9 +7,8 @@ public class UserAccountTests
     public async Task A_user_changes_the_password_and_once_deactivated_cannot_log_in()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier");
 
         await auth.LoginAsync(cashier.Id, "5678");
@@ -33,9 +26,8 @@ public class UserAccountTests
     public async Task The_last_active_admin_is_neither_deactivated_nor_demoted()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
 
         await Assert.ThrowsAsync<InvalidOperationException>(() => auth.SetUserActiveStatusAsync(admin.Id, false));
         await Assert.ThrowsAsync<InvalidOperationException>(() => auth.UpdateUserAdminStatusAsync(admin.Id, false));
@@ -46,9 +38,8 @@ public class UserAccountTests
     public async Task A_cashier_cannot_reset_another_users_password()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
+        var admin = await sp.SignInAdminAsync();
         var auth = sp.GetRequiredService<IAuthService>();
-        var admin = await auth.CreateUserAsync("1234", "Admin", "Manager", isAdmin: true);
-        await auth.LoginAsync(admin.Id, "1234");
         var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier");
         await auth.LoginAsync(cashier.Id, "5678");
 
