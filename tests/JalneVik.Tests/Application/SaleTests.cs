@@ -1,4 +1,3 @@
-using JalneVik.Application.Services;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
 
@@ -7,13 +6,6 @@ namespace JalneVik.Tests.Application;
 [Collection(DataFolderCollection.Name)]
 public class SaleTests
 {
-    // No ICashDrawerService implementation is in the build yet, so the service is made without one
-    // and the sale does not touch the drawer (AffectsCashDrawer = false).
-    private static IInvoiceService Invoices(IServiceProvider sp) => new InvoiceService(
-        sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>(), sp.GetRequiredService<ISettingsService>(),
-        sp.GetRequiredService<IAuditService>(), sp.GetRequiredService<IAuthService>(), null!,
-        sp.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>());
-
     [Fact]
     public async Task A_cash_sale_saves_the_invoice_and_lowers_stock_and_a_return_puts_it_back_once()
     {
@@ -22,7 +14,7 @@ public class SaleTests
         var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
         var product = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 10 };
         await sp.SeedAsync(product);
-        var invoices = Invoices(sp);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
 
         var sale = await invoices.CreateInvoiceAsync(new Invoice
         {
