@@ -227,7 +227,7 @@ public partial class CustomerDetailsViewModel(
 
         // Only the local balance is reset here; the history is not reloaded.
         Customer.TotalDebt = 0;
-        OnPropertyChanged(nameof(Customer));
+        var customer = Customer; Customer = null!; Customer = customer;
     }
 
     [RelayCommand]
@@ -318,8 +318,8 @@ public partial class CustomerDetailsViewModel(
         CanPayDebt = totalDebtAmount > 0;
         CanAddDebt = true;
         HasCredit = totalCreditAmount > 0;
-        // The entity does not notify, so the card reads its balance again.
-        OnPropertyChanged(nameof(Customer));
+        // The entity does not notify and a binding skips the same instance, so the card takes it anew.
+        var customer = Customer; Customer = null!; Customer = customer;
     }
 
     [RelayCommand]

@@ -130,6 +130,7 @@ public partial class SuppliersViewModel : ViewModelBase
             EditingSupplier = null;
             await ReloadAsync();
             SelectedSupplier = Suppliers.FirstOrDefault(s => s.Id == saved.Id);
+            await LoadAccountAsync();
         }
         catch (Exception ex)
         {
