@@ -231,6 +231,8 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             var host = NetworkConfigService.HostBaseAddress(network.HostAddress);
             await NetworkHubClientService.StartAsync(host.Host, host.Port, network.ApiKey);
+            // The screens follow the host's business type, as a Host's or Standalone's follow their own.
+            if (_services.GetService<IBusinessProfileService>() is { } hostProfile) await hostProfile.LoadAsync();
         }
 
         CurrentUserName = user.FullName;

@@ -1,5 +1,6 @@
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.PriceChecker;
 using JalneVik.Desktop.ViewModels.Shared;
 
@@ -78,5 +79,30 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.Equal("Thank you", read);
         Assert.Equal("Thank you", await host.HostServices.GetRequiredService<ISettingsService>().GetSettingAsync("Receipt_Footer"));
+    }
+
+    [Fact]
+    public async Task A_client_shell_lists_the_screens_of_the_hosts_business_type()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Restaurant);
+        try
+        {
+            var screens = await InRoleAsync(MachineRole.Client, async services =>
+            {
+                var shell = services.GetRequiredService<MainWindowViewModel>();
+                await shell.StartAsync();
+                var login = Assert.IsType<LoginViewModel>(shell.CurrentView);
+                login.Password = HostFixture.AdminPassword;
+                await login.LoginCommand.ExecuteAsync(null);
+                for (var i = 0; i < 100 && shell.NavigationItems.Count == 0; i++) await Task.Delay(50);
+                return shell.NavigationItems.Select(i => i.Key).ToList();
+            });
+
+            Assert.Contains("Tables", screens);
+            Assert.DoesNotContain("Brands", screens);
+            Assert.DoesNotContain("ServiceOrders", screens);
+        }
+        finally { await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Supermarket); }
     }
 }

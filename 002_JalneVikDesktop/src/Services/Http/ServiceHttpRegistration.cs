@@ -46,6 +46,8 @@ public static class ServiceHttpRegistration
         services.AddSingleton<IServiceOrderService, ServiceOrderServiceHttp>();
         services.AddSingleton<IServiceReportService, ServiceReportServiceHttp>();
         services.AddSingleton<ISettingsService, SettingsServiceHttp>();
+        // The business type is the host's setting, read through SettingsServiceHttp.
+        services.AddSingleton<IBusinessProfileService, BusinessProfileService>();
         services.AddSingleton<IServicesCatalogService, ServicesCatalogServiceHttp>();
         services.AddSingleton<IStationService, StationServiceHttp>();
         services.AddSingleton<ISupplierDebtService, SupplierDebtServiceHttp>();
