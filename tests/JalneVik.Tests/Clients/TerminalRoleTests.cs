@@ -1,6 +1,7 @@
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
+using JalneVik.Desktop.ViewModels.POS;
 using JalneVik.Desktop.ViewModels.PriceChecker;
 using JalneVik.Desktop.ViewModels.Shared;
 
@@ -18,7 +19,8 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
         var config = new NetworkConfigService();
         config.Save(new NetworkConfig { Role = role, HostAddress = host.HostAddress, ApiKey = HostFixture.ApiKey });
         try { return await run(App.BuildServices()); }
-        finally { config.Save(new NetworkConfig()); }
+        // App.Services goes back to a standalone container, so the screens of later tests don't call the host.
+        finally { config.Save(new NetworkConfig()); App.BuildServices(); }
     }
 
     [Fact]
@@ -104,5 +106,23 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
             Assert.DoesNotContain("ServiceOrders", screens);
         }
         finally { await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Supermarket); }
+    }
+
+    [Fact]
+    public async Task A_client_sale_screen_offers_the_hosts_charges()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IChargeTypeService>().CreateAsync(new ChargeType { Name = "Delivery", Value = 50m });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var charges = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var pos = services.GetRequiredService<PosViewModel>();
+            await pos.LoadScreenDataAsync();
+            return pos.ChargeChoices.Count;
+        });
+
+        Assert.Equal(1, charges);
     }
 }
