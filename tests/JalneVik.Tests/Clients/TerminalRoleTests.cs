@@ -1,3 +1,4 @@
+using System.Reflection;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
@@ -105,7 +106,15 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
             Assert.DoesNotContain("Brands", screens);
             Assert.DoesNotContain("ServiceOrders", screens);
         }
-        finally { await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Supermarket); }
+        finally
+        {
+            await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Supermarket);
+            // The shell's sign-in joined this host's hub; the hub client lives for the process, so it
+            // is closed for the next test's host.
+            var hub = typeof(NetworkHubClientService).GetField("_connection", BindingFlags.NonPublic | BindingFlags.Static)!;
+            if (hub.GetValue(null) is IAsyncDisposable connection) await connection.DisposeAsync();
+            hub.SetValue(null, null);
+        }
     }
 
     [Fact]
