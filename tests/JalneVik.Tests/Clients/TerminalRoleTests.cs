@@ -1,5 +1,8 @@
+using System.Reflection;
 using JalneVik.Desktop;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels;
+using JalneVik.Desktop.ViewModels.POS;
 using JalneVik.Desktop.ViewModels.PriceChecker;
 using JalneVik.Desktop.ViewModels.Shared;
 
@@ -17,7 +20,8 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
         var config = new NetworkConfigService();
         config.Save(new NetworkConfig { Role = role, HostAddress = host.HostAddress, ApiKey = HostFixture.ApiKey });
         try { return await run(App.BuildServices()); }
-        finally { config.Save(new NetworkConfig()); }
+        // App.Services goes back to a standalone container, so the screens of later tests don't call the host.
+        finally { config.Save(new NetworkConfig()); App.BuildServices(); }
     }
 
     [Fact]
@@ -78,5 +82,56 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.Equal("Thank you", read);
         Assert.Equal("Thank you", await host.HostServices.GetRequiredService<ISettingsService>().GetSettingAsync("Receipt_Footer"));
+    }
+
+    [Fact]
+    public async Task A_client_shell_lists_the_screens_of_the_hosts_business_type()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Restaurant);
+        try
+        {
+            var screens = await InRoleAsync(MachineRole.Client, async services =>
+            {
+                var shell = services.GetRequiredService<MainWindowViewModel>();
+                await shell.StartAsync();
+                var login = Assert.IsType<LoginViewModel>(shell.CurrentView);
+                login.Password = HostFixture.AdminPassword;
+                await login.LoginCommand.ExecuteAsync(null);
+                for (var i = 0; i < 100 && shell.NavigationItems.Count == 0; i++) await Task.Delay(50);
+                return shell.NavigationItems.Select(i => i.Key).ToList();
+            });
+
+            Assert.Contains("Tables", screens);
+            Assert.DoesNotContain("Brands", screens);
+            Assert.DoesNotContain("ServiceOrders", screens);
+        }
+        finally
+        {
+            await host.HostServices.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Supermarket);
+            // The shell's sign-in joined this host's hub; the hub client lives for the process, so it
+            // is closed for the next test's host.
+            var hub = typeof(NetworkHubClientService).GetField("_connection", BindingFlags.NonPublic | BindingFlags.Static)!;
+            if (hub.GetValue(null) is IAsyncDisposable connection) await connection.DisposeAsync();
+            hub.SetValue(null, null);
+        }
+    }
+
+    [Fact]
+    public async Task A_client_sale_screen_offers_the_hosts_charges()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IChargeTypeService>().CreateAsync(new ChargeType { Name = "Delivery", Value = 50m });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var charges = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var pos = services.GetRequiredService<PosViewModel>();
+            await pos.LoadScreenDataAsync();
+            return pos.ChargeChoices.Count;
+        });
+
+        Assert.Equal(1, charges);
     }
 }
