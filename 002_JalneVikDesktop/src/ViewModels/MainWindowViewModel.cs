@@ -223,7 +223,11 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // The language stored in the database (a terminal reads the host's through SettingsServiceHttp).
         if (_services.GetService<ISettingsService>() is { } settings)
+        {
             _loc.SetLanguage(await StartupLanguage.ForDatabaseAsync(settings, _loc.CurrentLanguage));
+            // The weight unit the settings screen saved, as the screens show it (App.WeightUnitDisplay).
+            App.WeightUnitDisplay = await JalneVik.Application.Helpers.WeightUnit.IsKilogramsAsync(settings) ? "kg" : "gram";
+        }
 
         // A terminal hears the host's changes (settings, preferences, promotions) from here on.
         var network = _services.GetRequiredService<INetworkConfigService>().Load();

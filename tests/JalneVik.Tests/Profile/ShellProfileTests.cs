@@ -25,6 +25,7 @@ public class ShellProfileTests
         var firstRun = App.BuildServices();
         await firstRun.GetRequiredService<IBusinessProfileService>().SetAsync(type);
         await firstRun.GetRequiredService<IAuthService>().CreateUserAsync("Secret#123", "Admin", isAdmin: true);
+        await firstRun.SeedAsync(new Setting { Key = JalneVik.Application.Helpers.WeightUnit.SettingKey, Value = "Grams" });
 
         var shell = App.BuildServices().GetRequiredService<MainWindowViewModel>();
         try
@@ -38,9 +39,11 @@ public class ShellProfileTests
             Assert.Equal(screens.Split(',', StringSplitOptions.RemoveEmptyEntries),
                 shell.NavigationItems.Select(i => i.Key).Where(TypeScreens.Contains));
             Assert.Equal(type == BusinessType.Restaurant, BusinessFeatures.Instance.UsesOrderDetails);
+            Assert.Equal("gram", App.WeightUnitDisplay);
         }
         finally
         {
+            App.WeightUnitDisplay = "kg";
             await App.Services.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Supermarket);
         }
     }
