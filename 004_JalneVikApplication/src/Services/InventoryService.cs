@@ -88,9 +88,9 @@ public class InventoryService : IInventoryService
 
     /// <summary>
     /// The quantity is in the chosen target's own unit: a variant count, an opened item's remaining
-    /// weight, sales units, or base units. Set replaces the balance, In and Return add, and Out and
-    /// Adjustment subtract. Any other type changes nothing but still records a movement. Nothing
-    /// here stops a balance from going below zero.
+    /// weight, sales units, or base units. Set replaces the balance, In and Return add, and Out,
+    /// WriteOff and Adjustment subtract. Any other type changes nothing but still records a movement.
+    /// Nothing here stops a balance from going below zero.
     /// </summary>
     public async Task AdjustStockAsync(int productId, double quantity, MovementType type, string? reason, int? productUnitId = null, int? openedItemId = null, int? productVariantId = null)
     {
@@ -150,6 +150,7 @@ public class InventoryService : IInventoryService
                         variant.Quantity += quantityDecimal;
                         break;
                     case MovementType.Out:
+                    case MovementType.WriteOff:
                     case MovementType.Adjustment:
                         variant.Quantity -= quantityDecimal;
                         break;
@@ -255,6 +256,7 @@ public class InventoryService : IInventoryService
                             item.RemainingWeight += quantityChange;
                             break;
                         case MovementType.Out:
+                        case MovementType.WriteOff:
                         case MovementType.Adjustment:
                             item.RemainingWeight -= quantityChange;
                             break;
@@ -293,6 +295,7 @@ public class InventoryService : IInventoryService
                             product.Quantity += baseUnitChange;
                             break;
                         case MovementType.Out:
+                        case MovementType.WriteOff:
                         case MovementType.Adjustment:
                             product.Quantity -= baseUnitChange;
                             break;
@@ -321,6 +324,7 @@ public class InventoryService : IInventoryService
                             product.Quantity += quantityChange;
                             break;
                         case MovementType.Out:
+                        case MovementType.WriteOff:
                         case MovementType.Adjustment:
                             product.Quantity -= quantityChange;
                             break;

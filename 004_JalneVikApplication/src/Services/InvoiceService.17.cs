@@ -409,6 +409,14 @@ public partial class InvoiceService : IInvoiceService
                     continue;
                 }
 
+                // A variant line leaves the variant's stock; the product keeps the sum of its variants.
+                if (item.ProductVariantId is > 0 && await Validation.StockHelper.FindVariantAsync(context, product, item.ProductVariantId.Value) is { } variant)
+                {
+                    Validation.StockHelper.RecordStockMovement(context, product, variant, -item.Quantity, MovementType.Sale,
+                        string.Format(_localizer.Get("Invoice_Legacy_195", "en"), item.Quantity, product.BaseUnitName), "POS-SALE", userId);
+                    continue;
+                }
+
                 decimal oldBalance = product.Quantity;
                 decimal quantityInBaseUnits = item.Quantity * item.ConversionFactor;
 

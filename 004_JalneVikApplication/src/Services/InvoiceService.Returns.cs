@@ -97,6 +97,8 @@ public partial class InvoiceService
             var oldBalance = product.Quantity;
             var quantityInBaseUnits = absQty * orig.ConversionFactor;
             product.Quantity += quantityInBaseUnits;
+            if (orig.ProductVariantId.HasValue && await v.ProductVariants.FindAsync(orig.ProductVariantId.Value) is { } variant)
+                variant.Quantity += quantityInBaseUnits;
             v.StockMovements.Add(new StockMovement
             {
                 ProductId = product.Id,
@@ -241,6 +243,8 @@ public partial class InvoiceService
             var oldBalance = product.Quantity;
             var quantityInBaseUnits = ret.Quantity * item.ConversionFactor;
             product.Quantity -= quantityInBaseUnits;
+            if (item.ProductVariantId.HasValue && await v.ProductVariants.FindAsync(item.ProductVariantId.Value) is { } variant)
+                variant.Quantity -= quantityInBaseUnits;
             v.StockMovements.Add(new StockMovement
             {
                 ProductId = product.Id,

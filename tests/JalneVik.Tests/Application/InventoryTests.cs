@@ -7,7 +7,7 @@ namespace JalneVik.Tests.Application;
 public class InventoryTests
 {
     [Fact]
-    public async Task A_stock_count_in_a_unit_sets_the_quantity_and_a_removal_lowers_it()
+    public async Task A_stock_count_in_a_unit_sets_the_quantity_and_a_removal_or_a_write_off_lowers_it()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, _) = await root.LoggedInAsync();
@@ -19,10 +19,11 @@ public class InventoryTests
         var inventory = sp.GetRequiredService<IInventoryService>();
         await inventory.AdjustStockAsync(product.Id, 3, MovementType.Set, "count", box.Id);
         await inventory.AdjustStockAsync(product.Id, 1, MovementType.Out, "broken", box.Id);
+        await inventory.AdjustStockAsync(product.Id, 1, MovementType.Damage, "wet", box.Id);
 
-        Assert.Equal(24m, (await inventory.GetProductInventoryAsync(product.Id))!.Quantity);
+        Assert.Equal(12m, (await inventory.GetProductInventoryAsync(product.Id))!.Quantity);
         await using var check = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
         var moves = await check.StockMovements.Where(m => m.ProductId == product.Id).OrderBy(m => m.Id).ToListAsync();
-        Assert.Equal(new[] { MovementType.Set, MovementType.Out }, moves.Select(m => m.Type));
+        Assert.Equal(new[] { MovementType.Set, MovementType.Out, MovementType.Damage }, moves.Select(m => m.Type));
     }
 }

@@ -193,6 +193,35 @@ public class CatalogScreenTests
         Assert.Equal(2, (await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id)).Count);
     }
 
+    /// <summary>A variant row of a new clothing product offers the sizes of the category typed in.</summary>
+    [Fact]
+    public async Task A_new_clothing_product_offers_the_sizes_of_the_category_chosen()
+    {
+        var services = await StartAsync();
+        var profile = services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var catalog = services.GetRequiredService<IClothingCatalogService>();
+            var group = await catalog.SaveSizeGroupAsync(new SizeGroup { Name = "Shirts", Sizes = { new ProductSize { Name = "M" } } });
+            var tops = await services.GetRequiredService<ICategoryService>().CreateAsync(new Category { Name = "Tops" });
+            await catalog.SetCategorySizeGroupsAsync(tops.Id, new[] { group.Id });
+            var form = services.GetRequiredService<AddEditProductViewModel>();
+            await LoadedAsync(form);
+            form.AddVariantCommand.Execute(null);
+
+            form.CategoryText = "Tops";
+
+            for (var i = 0; i < 100 && form.Variants[0].SizePicks.Count == 0; i++) await Task.Delay(50);
+            Assert.Equal("M", Assert.Single(Assert.Single(form.Variants).SizePicks).Options.Single().Name);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     [Fact]
     public async Task An_item_note_limited_to_one_section_is_saved_from_the_screen()
     {

@@ -8,7 +8,7 @@ namespace JalneVik.Tests.Inventory;
 public class InventoryScreenTests
 {
     [Fact]
-    public async Task An_adjustment_of_five_shows_in_the_stock_and_a_part_piece_is_refused()
+    public async Task An_adjustment_of_five_shows_in_the_stock_a_part_piece_is_refused_and_a_count_sets_it()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, _) = await root.LoggedInAsync();
@@ -30,5 +30,12 @@ public class InventoryScreenTests
         await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
         Assert.False(screen.IsAdjustmentDialogOpen);
         Assert.Equal(5m, Assert.Single(screen.Products).Product.Quantity);
+
+        // An adjustment is a count: the stock becomes what was counted.
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        screen.CurrentAdjustmentViewModel!.SelectedMovementType = MovementType.Adjustment;
+        screen.CurrentAdjustmentViewModel.Quantity = 2;
+        await ((IAsyncRelayCommand)screen.CurrentAdjustmentViewModel.SaveCommand).ExecuteAsync(null);
+        Assert.Equal(2m, Assert.Single(screen.Products).Product.Quantity);
     }
 }

@@ -1,3 +1,5 @@
+using JalneVik.Desktop;
+using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.POS;
 
@@ -58,6 +60,33 @@ public class PosSaleTests
         Assert.Equal(9m, (await products.GetByBarcodeAsync("1002"))!.Quantity);
         var summary = await shop.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shop.Shift.Id);
         Assert.Equal(113m, summary!.ExpectedBalance);
+    }
+
+    /// <summary>In a clothing shop a variant's own barcode puts that variant on the invoice.</summary>
+    [Fact]
+    public async Task A_variant_scanned_by_its_barcode_is_sold_as_that_variant()
+    {
+        var shop = await OpenShopAsync();
+        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Quantity = 5, Barcode = "7001" };
+            await shop.Services.SeedAsync(large);
+            // The sale screen reads variants through App.Services, built here on this data folder.
+            App.BuildServices();
+
+            await ScanAsync(shop.Pos, "7001");
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+            Assert.Equal(large.Id, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).ProductVariantId);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
     }
 
     [Fact]

@@ -66,4 +66,30 @@ public class ReturnTests
         await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
         Assert.Equal(30m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
     }
+
+    [Fact]
+    public async Task A_sold_variant_leaves_its_own_stock_comes_back_on_a_return_and_leaves_again_on_the_undo()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var shirt = new Product { Name = "Shirt", RetailPrice = 10m, Quantity = 5, HasVariants = true };
+        var small = new ProductVariant { Product = shirt, Quantity = 5, Barcode = "S" };
+        await sp.SeedAsync(small);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            SubTotal = 20m, Total = 20m,
+            Items = { new InvoiceItem { ProductId = shirt.Id, ProductVariantId = small.Id, ProductName = "Shirt", Quantity = 2, UnitPrice = 10m, Total = 20m } }
+        });
+        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        async Task<decimal> StockAsync() { await using var db = await factory.CreateDbContextAsync(); return (await db.ProductVariants.FindAsync(small.Id))!.Quantity; }
+        Assert.Equal(3m, await StockAsync());
+
+        await invoices.ReturnItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, 1, true, "too small", null);
+        Assert.Equal(4m, await StockAsync());
+
+        await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
+        Assert.Equal(3m, await StockAsync());
+    }
 }

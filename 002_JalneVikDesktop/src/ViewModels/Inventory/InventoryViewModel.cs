@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Inventory;
 using JalneVik.Desktop.ViewModels.Products;
@@ -107,7 +108,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
             {
                 var (isValid, error) = adjustment.Validate();
                 if (!isValid) { _dialogService?.ShowToast(error, error, NotificationType.Warning); return; }
-                await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value, adjustment.SelectedMovementType, adjustment.Reason,
+                await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value, adjustment.SelectedMovementType == MovementType.Adjustment ? MovementType.Set : adjustment.SelectedMovementType, adjustment.Reason,
                     adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && adjustment.SelectedUnit?.Id > 0 ? adjustment.SelectedUnit.Id : null,
                     adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id : null);
                 IsAdjustmentDialogOpen = false;

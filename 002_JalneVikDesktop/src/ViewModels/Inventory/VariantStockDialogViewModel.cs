@@ -488,7 +488,7 @@ public partial class VariantStockDialogViewModel : ViewModelBase
             await _inventoryService.AdjustStockAsync(
                 _product.Id,
                 (double)value,
-                SelectedMovement.Value,
+                SelectedMovement.Value == MovementType.Adjustment ? MovementType.Set : SelectedMovement.Value,
                 $"{reason} - {_adjustingRow.DisplayName}",
                 productVariantId: _adjustingRow.Id);
             // Close the panel and reload before notifying the caller, so this list already shows

@@ -95,6 +95,12 @@ namespace JalneVik.Desktop.ViewModels.POS
                         return;
                     }
 
+                    // A variant's own barcode puts that variant on the invoice.
+                    if (await TryAddVariantByBarcodeAsync(normalizedBarcodeInput, saleMode))
+                    {
+                        return;
+                    }
+
                     var product = await _productService.GetByBarcodeAsync(normalizedBarcodeInput);
                     if (product == null)
                     {

@@ -214,6 +214,23 @@ public partial class AddEditProductViewModel
     /// <summary>The variants of a product are read with the rest of the form data.</summary>
     private void LoadVariantsForProduct(Product? product) => _variantsProduct = product;
 
+    /// <summary>A category chosen on a variant product offers its size groups to the variant rows.</summary>
+    partial void OnCategoryTextChanged(string value)
+    {
+        var category = _categories.FirstOrDefault(c => string.Equals(c.PathDisplay, value?.Trim(), StringComparison.OrdinalIgnoreCase));
+        var clothing = App.Services?.GetService<IClothingCatalogService>();
+        if (!UsesVariants || category == null || clothing == null) return;
+        _ = Task.Run(async () =>
+        {
+            try
+            {
+                var groups = await clothing.GetSizeGroupsForCategoryAsync(category.Id);
+                await OnUiAsync(() => { _sizeGroups = groups; RebuildAllSizePicks(); });
+            }
+            catch (Exception ex) { Serilog.Log.Error(ex, "Loading the category's size groups failed"); }
+        });
+    }
+
     private void ApplyLoadedVariants(List<ProductVariant> variants)
     {
         Variants.Clear();
