@@ -265,9 +265,9 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_category_is_added_under_another()
+    public async Task A_category_is_added_under_another_and_both_are_deleted_child_first()
     {
-        var services = await StartAsync();
+        var services = await StartAsync(withDialogs: true);
         var screen = services.GetRequiredService<CategoriesViewModel>();
         await screen.AddCommand.ExecuteAsync(null);
         screen.FormName = "Drinks";
@@ -279,6 +279,11 @@ public class CatalogScreenTests
 
         var drinks = screen.Categories.Single(c => c.Name == "Drinks");
         Assert.Equal(drinks.Id, screen.Categories.Single(c => c.Name == "Juice").ParentCategoryId);
+
+        // A deleted category leaves the list and no longer holds its parent back.
+        await screen.DeleteCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Juice"));
+        await screen.DeleteCommand.ExecuteAsync(drinks);
+        Assert.Empty(screen.Categories);
     }
 
     [Fact]

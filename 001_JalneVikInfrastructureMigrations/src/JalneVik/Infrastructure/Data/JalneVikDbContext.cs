@@ -151,6 +151,8 @@ public partial class JalneVikDbContext : DbContext
 
         // A category takes each size group at most once; the pair is the key.
         modelBuilder.Entity<CategorySizeGroup>().HasKey(l => new { l.CategoryId, l.SizeGroupId });
+        // A deleted category is kept with its flag set and is read only through IgnoreQueryFilters.
+        modelBuilder.Entity<Category>().HasQueryFilter(c => !c.IsDeleted);
 
         ConfigureServiceParts(modelBuilder);
         ConfigureVariantsAndHistory(modelBuilder);
