@@ -193,6 +193,35 @@ public class CatalogScreenTests
         Assert.Equal(2, (await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id)).Count);
     }
 
+    /// <summary>A variant row of a new clothing product offers the sizes of the category typed in.</summary>
+    [Fact]
+    public async Task A_new_clothing_product_offers_the_sizes_of_the_category_chosen()
+    {
+        var services = await StartAsync();
+        var profile = services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var catalog = services.GetRequiredService<IClothingCatalogService>();
+            var group = await catalog.SaveSizeGroupAsync(new SizeGroup { Name = "Shirts", Sizes = { new ProductSize { Name = "M" } } });
+            var tops = await services.GetRequiredService<ICategoryService>().CreateAsync(new Category { Name = "Tops" });
+            await catalog.SetCategorySizeGroupsAsync(tops.Id, new[] { group.Id });
+            var form = services.GetRequiredService<AddEditProductViewModel>();
+            await LoadedAsync(form);
+            form.AddVariantCommand.Execute(null);
+
+            form.CategoryText = "Tops";
+
+            for (var i = 0; i < 100 && form.Variants[0].SizePicks.Count == 0; i++) await Task.Delay(50);
+            Assert.Equal("M", Assert.Single(Assert.Single(form.Variants).SizePicks).Options.Single().Name);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     [Fact]
     public async Task An_item_note_limited_to_one_section_is_saved_from_the_screen()
     {
@@ -236,9 +265,9 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_category_is_added_under_another()
+    public async Task A_category_is_added_under_another_and_both_are_deleted_child_first()
     {
-        var services = await StartAsync();
+        var services = await StartAsync(withDialogs: true);
         var screen = services.GetRequiredService<CategoriesViewModel>();
         await screen.AddCommand.ExecuteAsync(null);
         screen.FormName = "Drinks";
@@ -250,6 +279,11 @@ public class CatalogScreenTests
 
         var drinks = screen.Categories.Single(c => c.Name == "Drinks");
         Assert.Equal(drinks.Id, screen.Categories.Single(c => c.Name == "Juice").ParentCategoryId);
+
+        // A deleted category leaves the list and no longer holds its parent back.
+        await screen.DeleteCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Juice"));
+        await screen.DeleteCommand.ExecuteAsync(drinks);
+        Assert.Empty(screen.Categories);
     }
 
     [Fact]
