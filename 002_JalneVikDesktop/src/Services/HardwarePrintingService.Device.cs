@@ -344,8 +344,17 @@ public partial class HardwarePrintingService
                     }
 
                     column.Item().PaddingVertical(3).LineHorizontal(0.5f);
-                    column.Item().Row(row => ComposePaidRow(row, receipt, language, currency, smallFont));
-                    column.Item().Row(row => ComposeBalanceRow(row, receipt, language, currency, largeFont));
+                    if (receipt.IsDelivered)
+                    {
+                        column.Item().Row(row => ComposePaidRow(row, receipt, language, currency, smallFont));
+                        column.Item().Row(row => ComposeBalanceRow(row, receipt, language, currency, largeFont));
+                    }
+                    else
+                    {
+                        // Before delivery the order's own payments and rest (the invoice figures come with delivery).
+                        AddAmountRow(column, _localizer.Get("Total Pagado:", language), receipt.Paid, smallFont, false);
+                        AddAmountRow(column, _localizer.Get("Saldo:", language), receipt.Remaining, largeFont, true);
+                    }
                     if (!string.IsNullOrWhiteSpace(receipt.Notes))
                         column.Item().PaddingTop(3).Text(receipt.Notes).FontSize(smallFont).Italic();
                     column.Item().PaddingBottom(3);

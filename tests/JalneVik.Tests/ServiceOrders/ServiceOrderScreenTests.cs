@@ -37,5 +37,6 @@ public class ServiceOrderScreenTests
         await earnings.LoadAsync();
         Assert.Equal("Sami", Assert.Single(earnings.Items).Name);
         Assert.Equal(20m, earnings.Items[0].Balance);
+        Assert.Contains("20.00", earnings.TotalsText);
     }
 }

@@ -36,7 +36,7 @@ public class ServiceOrderTests
     {
         var s = await SetUpAsync();
         await using var _ = s.Services;
-        await s.Services.OpenShiftAsync(100m, s.Admin.Id);
+        var shift = await s.Services.OpenShiftAsync(100m, s.Admin.Id);
 
         var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
         Assert.Equal(s.Open.Id, order.StatusId);
@@ -52,6 +52,8 @@ public class ServiceOrderTests
         Assert.NotNull(order.InvoiceId);
         var receipt = await s.Orders.GetReceiptAsync(order.Id);
         Assert.Equal(200m, receipt.PaidTotal);
+        // The deposit (50) and the rest paid at the finish (150) are both in the drawer.
+        Assert.Equal(300m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
         var line = Assert.Single(await s.Services.GetRequiredService<IWorkerEarningsService>().GetLinesAsync(s.Worker.Id, DateTime.Today, DateTime.Today));
         Assert.Equal(20m, line.Commission);
     }

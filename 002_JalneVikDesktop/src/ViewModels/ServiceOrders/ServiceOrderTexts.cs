@@ -83,7 +83,7 @@ public static class Resources
         public static string W_Earnings_Err_InvalidAmount => Localizer.Get("W_Earnings_Err_InvalidAmount");
         public static string W_Earnings_Toast_Done => Localizer.Get("W_Earnings_Toast_Done");
         public static string W_Global_Balance => Localizer.Get("W_Global_Balance");
-        public static string W_Global_Totals => Localizer.Get("W_Global_Totals");
+        public static string W_Global_Totals => "{0}-{1}";
     }
 }
 

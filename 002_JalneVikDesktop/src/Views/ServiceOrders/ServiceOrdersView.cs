@@ -63,6 +63,7 @@ namespace JalneVik.Desktop.Views.ServiceOrders
             if (_viewModel is not null)
             {
                 _viewModel.PropertyChanged += OnViewModelPropertyChanged;
+                _ = _viewModel.LoadAsync();
             }
         }
     }

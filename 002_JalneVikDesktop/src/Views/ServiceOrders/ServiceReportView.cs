@@ -5,11 +5,12 @@ namespace JalneVik.Desktop.Views.ServiceOrders
     public partial class ServiceReportView : UserControl
     {
         /// <summary>
-        /// Code-behind only loads the XAML; this view adds no logic here.
+        /// Code-behind loads the XAML and, once the view model is set, the report.
         /// </summary>
         public ServiceReportView()
         {
             InitializeComponent();
+            DataContextChanged += (_, _) => _ = (DataContext as ViewModels.ServiceOrders.ServiceReportViewModel)?.LoadAsync();
         }
     }
 }
