@@ -62,9 +62,9 @@ public class PosSaleTests
         Assert.Equal(113m, summary!.ExpectedBalance);
     }
 
-    /// <summary>In a clothing shop a variant's own barcode puts that variant on the invoice.</summary>
+    /// <summary>In a clothing shop a variant's own barcode, or the variant picked after a search by name, puts that variant on the invoice.</summary>
     [Fact]
-    public async Task A_variant_scanned_by_its_barcode_is_sold_as_that_variant()
+    public async Task A_variant_scanned_by_its_barcode_or_picked_after_a_name_search_is_sold_as_that_variant()
     {
         var shop = await OpenShopAsync();
         var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
@@ -78,10 +78,17 @@ public class PosSaleTests
             App.BuildServices();
 
             await ScanAsync(shop.Pos, "7001");
+            shop.Pos.BarcodeInput = "Shirt";
+            for (var i = 0; i < 50 && !shop.Pos.ShowSearchResults; i++) await Task.Delay(50);
+            shop.Pos.SelectedSearchResult = shop.Pos.SearchResults.Single();
+            for (var i = 0; i < 50 && !shop.Pos.IsVariantPickerOpen; i++) await Task.Delay(50);
+            await shop.Pos.AddVariantCardCommand.ExecuteAsync(Assert.Single(shop.Pos.VariantCards));
             await shop.Pos.PayCashCommand.ExecuteAsync(null);
 
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
-            Assert.Equal(large.Id, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).ProductVariantId);
+            var items = (await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items;
+            Assert.All(items, i => Assert.Equal(large.Id, i.ProductVariantId));
+            Assert.Equal(2m, items.Sum(i => i.Quantity));
         }
         finally
         {

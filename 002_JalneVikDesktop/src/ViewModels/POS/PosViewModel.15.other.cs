@@ -18,34 +18,6 @@ namespace JalneVik.Desktop.ViewModels.POS;
 
 public partial class PosViewModel : ViewModelBase
 {
-    /// <summary>Opens the variant picker for a product.</summary>
-    private async Task PickVariantAsync(Product product, PriceType priceType)
-    {
-        var service = VariantService;
-        if (service == null) return;
-        try
-        {
-            var variants = await service.GetByProductAsync(product.Id, false);
-            // Product and price type are stored only after the variants load, so a failed fetch
-            // leaves the previous pick state untouched.
-            _variantPickProduct = product;
-            _variantPickPriceType = priceType;
-
-            VariantCards.Clear();
-            foreach (var v in variants)
-                VariantCards.Add(new VariantPickCard(v, product));
-            // The picker still opens with zero variants; this flag records that case.
-            VariantPickerHasCards = VariantCards.Count > 0;
-
-            VariantPickerTitle = product.Name;
-            IsVariantPickerOpen = true;
-        }
-        catch (Exception ex)
-        {
-            _dialogService.ShowToast(L(eaa.fkk.Bfj()), _errorHandler.GetFriendlyMessage(ex), NotificationType.Error);
-        }
-    }
-
     private async Task RePrintReceipt()
     {
         if (!BusinessFeatures.Instance.UsesOrderDetails) return;

@@ -1,4 +1,5 @@
 using System;
+using CommunityToolkit.Mvvm.Input;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -159,5 +160,31 @@ public partial class PosViewModel : ViewModelBase
             // Stations recorded before the exception keep their new records.
             return false;
         }
+    }
+
+    /// <summary>
+    /// Add the variant chosen in the matrix picker.
+    /// </summary>
+    [RelayCommand]
+    private async Task AddVariantCardAsync(VariantPickCard? card)
+    {
+        if (card is null || _variantPickerProduct is not { } product)
+        {
+            return;
+        }
+
+        var priceType = _variantPickPriceType;
+        // Pending state is cleared before awaiting, so a second tap on a card returns early at the
+        // guard above.
+        IsVariantPickerOpen = false;
+        _variantPickerProduct = null;
+        VariantCards.Clear();
+
+        StageVariant(product, card.Variant, priceType);
+        BarcodeInput = string.Empty;
+        SelectedSearchResult = null;
+        StatusMessage = string.Format(L(I18n.VariantAddedFormat), product.Name + " · " + card.Variant.DisplayName,
+            L(priceType == PriceType.Wholesale ? I18n.PriceWholesale : I18n.PriceRetail));
+        await AddItemAsync();
     }
 }

@@ -79,30 +79,6 @@ public partial class PosViewModel : ViewModelBase
         await AddToInvoiceAsync();
     }
 
-    /// <summary>
-    /// Add the variant chosen in the matrix picker.
-    /// </summary>
-    private async Task AddVariantCardAsync(VariantPickCard? card)
-    {
-        if (card is null || _pendingVariantProduct is not { } product)
-        {
-            return;
-        }
-
-        var priceType = _pendingVariantPriceType;
-        // Pending state is cleared before awaiting, so a second tap on a card returns early at the
-        // guard above.
-        IsVariantPickerOpen = false;
-        _pendingVariantProduct = null;
-        VariantCards.Clear();
-
-        StageProduct(product, card.Variant, priceType);
-        BarcodeInput = string.Empty;
-        SelectedSearchResult = null;
-        StatusMessage = string.Format(L(PosStrings.Added), product.Name + " " + card.Variant.DisplayName + LoadingContext.AwaitingScan);
-        await AddToInvoiceAsync();
-    }
-
     private async Task ShowHelpAsync() => await _dialogService.ShowHelpAsync(L(PosStrings.HelpGuideTitle), L(PosStrings.HelpGuideMessage) + HelpCommands.Separator + L(HelpCommands.HelpGuideSuffix));
 
     private async Task ShowStationHelpAsync() => await _dialogService.ShowHelpAsync(L(PosStrings.HelpStationsTitle), L(PosStrings.HelpStationsMessage) + HelpCommands.Separator + L(HelpCommands.HelpStationsSuffix));
