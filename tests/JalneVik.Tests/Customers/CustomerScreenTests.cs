@@ -26,7 +26,7 @@ public class CustomerScreenTests
         await list.ReloadCommand.ExecuteAsync(null);
         await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
         var details = list.DetailsViewModel!;
-        Assert.Equal(150m, details.Customer.TotalDebt);
+        Assert.Equal((150m, 150m), (details.Customer.TotalDebt, details.ExpectedProfit)); // lines without cost: all of it profit, all still owed
         Assert.Equal("0 / 0", details.LoyaltyStatus); // no loyalty programme set up
 
         await details.OpenPaymentDialogCommand.ExecuteAsync(null);

@@ -20,6 +20,7 @@ public partial class CustomersViewModel : ViewModelBase
     private readonly ICashDrawerService _cashDrawerService;
     private readonly IAuthService _authService;
     private readonly ILoyaltyService? _loyaltyService;
+    private readonly IReportingService? _reportingService;
     private int _page;
     private int _totalCount;
 
@@ -39,7 +40,7 @@ public partial class CustomersViewModel : ViewModelBase
     private CustomerQuickAddViewModel? _customerForm;
 
     public CustomersViewModel(ICustomerService customerService, IDebtService debtService, IInvoiceService invoiceService,
-        ICashDrawerService cashDrawerService, IAuthService authService, ILoyaltyService? loyaltyService = null)
+        ICashDrawerService cashDrawerService, IAuthService authService, ILoyaltyService? loyaltyService = null, IReportingService? reportingService = null)
     {
         _customerService = customerService;
         _debtService = debtService;
@@ -47,6 +48,7 @@ public partial class CustomersViewModel : ViewModelBase
         _cashDrawerService = cashDrawerService;
         _authService = authService;
         _loyaltyService = loyaltyService;
+        _reportingService = reportingService;
     }
 
     public Task InitializeAsync() => ReloadAsync();
@@ -112,6 +114,9 @@ public partial class CustomersViewModel : ViewModelBase
             var (current, required) = await _loyaltyService.GetLoyaltyStatusAsync(customer.Id);
             DetailsViewModel.LoyaltyStatus = $"{current} / {required}";
         }
+        // The profit still owed on the customer's credit invoices, for those who may see profits.
+        if (DetailsViewModel.CanSeeProfit && _reportingService != null)
+            DetailsViewModel.ExpectedProfit = await _reportingService.GetCustomerExpectedProfitAsync(customer.Id);
         await DetailsViewModel.LoadDebtHistoryAsync();
         IsDetailsOpen = true;
     }
