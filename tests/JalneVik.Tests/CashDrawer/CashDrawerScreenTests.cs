@@ -81,6 +81,8 @@ public class CashDrawerScreenTests
         await settings.SaveCommand.ExecuteAsync(null);
         Assert.Null(screen.DrawerSettings);
 
+        await screen.LoadAsync();
+        Assert.Equal(150m, screen.OpeningBalance); // the shift starts from the saved default
         await screen.OpenShiftCommand.ExecuteAsync(null);
         Assert.Equal(on, screen.HasOpenSession);
     }

@@ -98,6 +98,9 @@ public partial class CashDrawerViewModel : ViewModelBase
         CurrentSession = await _cashDrawerService.GetCurrentSessionAsync(UserId);
         CurrentSummary = CurrentSession == null ? null : await _cashDrawerService.GetSessionSummaryAsync(CurrentSession.Id);
         ActualBalance = CurrentSummary?.ExpectedBalance ?? 0m;
+        // A closed drawer offers the default opening balance its settings saved.
+        if (CurrentSession == null && _services.GetService<ISettingsService>() is { } settings)
+            OpeningBalance = await settings.GetSettingAsync<decimal?>(SettingsKeys.CashDrawerDefaultOpeningBalance, null) ?? 0m;
 
         Transactions.Clear();
         if (CurrentSession != null)
