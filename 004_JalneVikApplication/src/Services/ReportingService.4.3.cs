@@ -14,6 +14,7 @@ public partial class ReportingService : IReportingService
 {
     public async Task<List<PricePointDto>> GetProductPriceHistoryAsync(int productId, int? unitId, DateTime start, DateTime end)
     {
+        (start, end) = Helpers.ReportDays.Range(start, end);
         using var context = await contextFactory.CreateDbContextAsync();
         // 1. Sell Prices from Invoices
         var sellQuery = context.InvoiceItems

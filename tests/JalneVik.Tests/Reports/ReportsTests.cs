@@ -72,8 +72,10 @@ public class ReportsTests
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, sale) = await SellTeaAsync(root);
+        Product tea;
         await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
         {
+            tea = await db.Products.FirstAsync(p => p.Id == sale.Items.First().ProductId);
             var category = new Category { Name = "Drinks" };
             db.Categories.Add(category);
             await db.SaveChangesAsync();
@@ -89,6 +91,8 @@ public class ReportsTests
         Assert.Equal("Tea", Assert.Single(screen.AbcAnalysis.TopProducts).Name);
         Assert.Equal(6m, Assert.Single(screen.CashierAnalytics.CashierRows).TotalRevenue);
         Assert.Equal(3m, Assert.Single(screen.SoldProducts.Rows).Profit);
+        await screen.PriceFluctuation.SelectProduct(tea);
+        Assert.True(screen.PriceFluctuation.HasTrendData);
     }
 
     [Fact]
