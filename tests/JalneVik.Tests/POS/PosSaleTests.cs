@@ -104,6 +104,19 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_card_sale_is_saved_as_card_and_the_next_cash_sale_as_cash()
+    {
+        var shop = await OpenShopAsync();
+        await ScanAsync(shop.Pos, "1001");
+        await shop.Pos.PayCardCommand.ExecuteAsync(null);
+        await ScanAsync(shop.Pos, "1002");
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoices = (await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync()).OrderBy(i => i.Id).ToList();
+        Assert.Equal(new[] { PaymentMethod.Card, PaymentMethod.Cash }, invoices.Select(i => i.PaymentMethod));
+    }
+
+    [Fact]
     public async Task A_parked_sale_is_listed_and_resumed()
     {
         var shop = await OpenShopAsync();

@@ -45,12 +45,14 @@ namespace JalneVik.Desktop.ViewModels.POS
             // A card sale is paid at once: a cash-type sale with the card as its method.
             SelectedPaymentMethod = PaymentMethod.Card;
             await ProcessCheckoutAsync(PaymentType.Cash);
+            SelectedPaymentMethod = PaymentMethod.Cash;
         }
 
         private async Task PayCardAndPrintAsync()
         {
             SelectedPaymentMethod = PaymentMethod.Card;
             await ProcessCheckoutAsync(PaymentType.Cash);
+            SelectedPaymentMethod = PaymentMethod.Cash;
         }
 
         #endregion
