@@ -18,7 +18,8 @@ public static partial class Strings
     public static string Adjust_Reason_Placeholder => Get(nameof(Adjust_Reason_Placeholder));
     public static string Unit_Pcs => Get(nameof(Unit_Pcs));
     public static string Common_None => Get(nameof(Common_None));
-    public static string Label_KG => Get(nameof(Label_KG));
+    // Compared with App.WeightUnitDisplay, which holds "kg" in kilogram display.
+    public static string Label_KG => "kg";
     public static string Warn_NonPositivePrice => Get(nameof(Warn_NonPositivePrice));
     public static string Prompt_Confirm => Get(nameof(Prompt_Confirm));
     public static string Confirm_DeleteProduct => Get(nameof(Confirm_DeleteProduct));

@@ -72,6 +72,26 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
+    /// <summary>In kilogram display (the default) the form's per-kilogram price is stored per gram.</summary>
+    [Fact]
+    public async Task A_product_sold_by_weight_stores_its_kilogram_price_per_gram()
+    {
+        var services = await StartAsync();
+        var form = services.GetRequiredService<AddEditProductViewModel>();
+        await LoadedAsync(form);
+        form.Name = "Cheese";
+        form.Barcode = "3001";
+        form.PurchasePrice = 500m;
+        form.RetailPrice = 800m;
+        form.Quantity = 5m;
+        form.IsSoldByWeight = true;
+        form.PricePerGram = 800m;
+        await form.SaveCommand.ExecuteAsync(null);
+
+        var stored = await services.GetRequiredService<IProductService>().GetByBarcodeAsync("3001");
+        Assert.Equal(0.8m, stored!.PricePerGram);
+    }
+
     [Fact]
     public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
     {
