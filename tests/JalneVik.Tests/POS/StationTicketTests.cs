@@ -12,7 +12,7 @@ namespace JalneVik.Tests.POS;
 public class StationTicketTests
 {
     [Fact]
-    public async Task A_kitchen_ticket_reserves_the_order_number_that_the_paid_invoice_keeps()
+    public async Task A_kitchen_ticket_reserves_the_order_number_that_a_parked_and_the_paid_invoice_keep()
     {
         var shop = await PosSaleTests.OpenShopAsync();
         var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
@@ -33,6 +33,11 @@ public class StationTicketTests
 
             Assert.NotEmpty(await kitchen.JobAsync());
             Assert.Equal(1, shop.Pos.ReservedOrderNumber);
+            // Parked and taken up again, the order keeps its number and what the kitchen already has.
+            await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+            await shop.Pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Invoice);
+            Assert.Equal(1, shop.Pos.ReservedOrderNumber);
+            Assert.Equal(1, shop.Pos.InvoiceItems.Single().SentQuantity);
             await shop.Pos.PayCashCommand.ExecuteAsync(null);
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal(1, invoice.OrderNumber);

@@ -8,7 +8,7 @@ namespace JalneVik.Tests.POS;
 public class TablePickerTests
 {
     [Fact]
-    public async Task Picking_a_table_in_the_picker_puts_the_paid_order_on_that_table()
+    public async Task Picking_a_table_in_the_picker_puts_the_order_on_that_table_and_a_parked_order_keeps_it()
     {
         var shop = await PosSaleTests.OpenShopAsync();
         var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
@@ -31,6 +31,16 @@ public class TablePickerTests
             Assert.False(pos.IsTablePickerOpen);
             Assert.Equal(table.Id, pos.SelectedTableId);
             await PosSaleTests.ScanAsync(pos, "1001");
+            await pos.SuspendInvoiceCommand.ExecuteAsync(null);
+            Assert.Null(pos.SelectedTableId);
+
+            // The parked order holds its table: the picker shows it taken, and picking it brings the order back.
+            await pos.BrowseTablesCommand.ExecuteAsync(null);
+            var held = pos.PickerTables.Single(t => t.Name == "2");
+            Assert.True(held.IsOccupied);
+            await pos.SelectTableCommand.ExecuteAsync(held);
+            Assert.Equal(table.Id, pos.SelectedTableId);
+            Assert.Single(pos.InvoiceItems);
             await pos.PayCashCommand.ExecuteAsync(null);
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal("2", invoice.TableName);

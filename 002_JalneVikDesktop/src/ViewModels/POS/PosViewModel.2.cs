@@ -366,11 +366,11 @@ public partial class PosViewModel : ViewModelBase
                     int productId = line.GetProperty("ProductId").GetInt32();
                     string name = line.GetProperty("Name").GetString() ?? string.Empty;
                     decimal quantity = line.GetProperty("Quantity").GetDecimal();
-                    string? notes = line.TryGetProperty("Notes", out JsonElement notesValue)
+                    string? notes = line.TryGetProperty("Note", out JsonElement notesValue)
                         && notesValue.ValueKind == JsonValueKind.String ? notesValue.GetString() : null;
-                    string? signature = line.TryGetProperty("Signature", out JsonElement signatureValue)
+                    string? signature = line.TryGetProperty("OrderType", out JsonElement signatureValue)
                         && signatureValue.ValueKind == JsonValueKind.String ? signatureValue.GetString() : null;
-                    int? parentId = line.TryGetProperty("ParentLineId", out JsonElement parentValue)
+                    int? parentId = line.TryGetProperty("CategoryId", out JsonElement parentValue)
                         && parentValue.ValueKind == JsonValueKind.Number ? parentValue.GetInt32() : null;
                     lines.Add(new TicketLine(productId, name, quantity, notes, signature, parentId));
                 }
