@@ -17,14 +17,20 @@ public partial class InvoiceService
         var start = DateTime.UtcNow.Date;
         var end = start.AddDays(1);
         // Counts every invoice in the day, voided and soft-deleted ones included, so a
-        // deletion never frees a number: 7 invoices today give 8. Nothing is stored by this call.
+        // deletion never frees a number: 7 invoices today give 8.
         return await v.Invoices.CountAsync(i => i.Date >= start && i.Date < end) + 1;
     }
 
     public async Task<int> ReserveOrderNumberAsync()
     {
         await using var v = await _contextFactory.CreateDbContextAsync();
-        return await GetNextOrderNumberAsync(v);
+        // A number reserved today for an order not yet paid is not given again; the reservation is stored.
+        var start = DateTime.UtcNow.Date;
+        var reserved = await v.OrderNumberReservations.Where(r => r.ReservedAt >= start).MaxAsync(r => (int?)r.Number) ?? 0;
+        var number = Math.Max(await GetNextOrderNumberAsync(v), reserved + 1);
+        v.OrderNumberReservations.Add(new OrderNumberReservation { Number = number, ReservedAt = DateTime.UtcNow });
+        await v.SaveChangesAsync();
+        return number;
     }
 
     // Unit price after the invoice-level discount (extra charges excluded),

@@ -33,5 +33,9 @@ public class SaleTests
         Assert.False((await invoices.ReturnItemAsync(line, 2, true, "again", null)).Success);
         await using (var db = await factory.CreateDbContextAsync())
             Assert.Equal(9, (await db.Products.FindAsync(product.Id))!.Quantity);
+
+        // Two orders waiting at their tables get their own numbers.
+        var first = await invoices.ReserveOrderNumberAsync();
+        Assert.Equal(first + 1, await invoices.ReserveOrderNumberAsync());
     }
 }
