@@ -30,13 +30,19 @@ public partial class ReportingService : IReportingService
             .Select(r => new ReportRow(r.ReturnDate, r.UserId.ToString(), r.Amount, cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount))
             .ToListAsync();
 
+        rows.AddRange(await GetDrawerExpenseRowsAsync(context, from, to));
+        return rows;
+    }
+
+    /// <summary>Expenses paid from the drawer that belong to no invoice or return, each at minus its amount.</summary>
+    private static async Task<List<ReportRow>> GetDrawerExpenseRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
+    {
         var expenses = await context.CashDrawerTransactions.AsNoTracking()
             .Where(t => t.Type == CashDrawerTransactionType.Expense && t.Date >= from && t.Date <= to
                         && t.InvoiceId == null && t.InvoiceReturnId == null)
             .Select(t => new { t.Date, t.UserId, t.Amount })
             .ToListAsync();
-        rows.AddRange(expenses.Select(t => new ReportRow(t.Date, t.UserId ?? string.Empty, Math.Abs(t.Amount), -Math.Abs(t.Amount))));
-        return rows;
+        return expenses.Select(t => new ReportRow(t.Date, t.UserId ?? string.Empty, Math.Abs(t.Amount), -Math.Abs(t.Amount))).ToList();
     }
 
     // The rows the credit-profit pieces (.3, .4) read, written from their uses.
@@ -198,8 +204,7 @@ public partial class ReportingService : IReportingService
             .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
             .Select(r => new { r.ReturnDate, r.Amount, ProfitEffect = cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount, r.UserId })
             .ToListAsync();
-        // The sold-item rows are these returns and the drawer expenses (each at minus its amount).
-        var expenses = returns.Sum(r => r.ProfitEffect) - (await GetSoldItemRowsAsync(context, from, to)).Sum(r => r.ProfitEffect);
+        var expenses = (await GetDrawerExpenseRowsAsync(context, from, to)).Sum(r => r.Amount);
         var sold = await GetSoldProductsAsync(start, end);
         var data = new AnalyticsDataDto
         {
