@@ -20,4 +20,11 @@ public static class PrinterConfigurationHelper
         // An address of only whitespace counts as not saved.
         return !string.IsNullOrWhiteSpace(ip);
     }
+
+    /// <summary>The printers installed on this PC; no printer system gives an empty list.</summary>
+    public static List<string> InstalledPrinterNames()
+    {
+        try { return System.Drawing.Printing.PrinterSettings.InstalledPrinters.Cast<string>().ToList(); }
+        catch (Exception) { return new List<string>(); }
+    }
 }

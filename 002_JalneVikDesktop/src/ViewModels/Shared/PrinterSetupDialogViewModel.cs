@@ -25,9 +25,7 @@ public partial class PrinterSetupDialogViewModel : ViewModelBase
     private void LoadPrinters()
     {
         Printers.Clear();
-        // No printer system on this PC gives an empty list.
-        try { foreach (string name in System.Drawing.Printing.PrinterSettings.InstalledPrinters) Printers.Add(name); }
-        catch (Exception) { }
+        foreach (var name in PrinterConfigurationHelper.InstalledPrinterNames()) Printers.Add(name);
     }
 
     [RelayCommand]
