@@ -38,6 +38,7 @@ public class CatalogScreenTests
         Assert.True(form.IsCategoryDataLoaded);
     }
 
+    /// <summary>The form stores the barcode as typed, so it is found by the whole 13-digit code.</summary>
     [Fact]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
     {
@@ -45,7 +46,7 @@ public class CatalogScreenTests
         var form = services.GetRequiredService<AddEditProductViewModel>();
         await LoadedAsync(form);
         form.Name = "Mineral water";
-        form.Barcode = "600123456789";
+        form.Barcode = "6001234500017";
         form.PurchasePrice = 1m;
         form.RetailPrice = 2m;
         form.Quantity = 48m;
@@ -67,7 +68,7 @@ public class CatalogScreenTests
         editor.RetailPrice = 2.5m;
         await editor.SaveCommand.ExecuteAsync(null);
 
-        var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("600123456789");
+        var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500017");
         Assert.Equal(2.5m, stored!.RetailPrice);
         Assert.Equal(2, stored.Units.Count);
     }

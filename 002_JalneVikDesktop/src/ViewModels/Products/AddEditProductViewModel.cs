@@ -448,14 +448,14 @@ namespace JalneVik.Desktop.ViewModels.Products
                     wholesalePricePerGram = WholesalePricePerGram / 1000;
                 }
 
-                // Entries are trimmed and cut to their first 12 characters, so "1234567890128" is
-                // stored as "123456789012". Entries that are empty after trimming are dropped.
+                // Entries are trimmed and stored as typed, so the lookups, which compare the whole
+                // code, find them. Entries that are empty after trimming are dropped.
                 var additionalBarcodeStrings = AdditionalBarcodes
                     .Select(b => new
                     {
                         Vm = b,
                         Raw = b.Value.Trim(),
-                        Ean = b.Value.Trim().Length > 12 ? b.Value.Trim()[..12] : b.Value.Trim(),
+                        Ean = b.Value.Trim(),
                     })
                     .Where(x => x.Ean.Length > 0)
                     .ToList();
@@ -473,7 +473,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                 {
                     // Persist the primary barcode to the catalogue before creating the product
                     var primaryBarcodeStr = Barcode?.Trim() ?? string.Empty;
-                    var primaryEan = primaryBarcodeStr.Length > 12 ? primaryBarcodeStr[..12] : primaryBarcodeStr;
+                    var primaryEan = primaryBarcodeStr;
 
                     Product newProduct = new Product
                     {
@@ -540,7 +540,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                     {
                         // Product had no primary link in the old schema — synthesize one and persist it to the catalogue
                         var primaryBarcodeStr = Barcode!.Trim();
-                        var primaryEan = primaryBarcodeStr.Length > 12 ? primaryBarcodeStr[..12] : primaryBarcodeStr;
+                        var primaryEan = primaryBarcodeStr;
                         if (primaryEan.Length > 0)
                         {
                             updatedBarcodes.Add(new ProductBarcode { Barcode = primaryEan, IsDefault = true });
