@@ -63,6 +63,42 @@ public partial class MainWindowViewModel : ViewModelBase
         ("Settings", "Settings", MaterialIconKind.Cog, "Settings.GeneralSettingsViewModel", null),
     ];
 
+    /// <summary>
+    /// The permissions, any one of which opens a screen's data (its view key, or what the host's
+    /// RoutePermissions asks for the routes the screen reads). A screen not listed is open to
+    /// every signed-in user.
+    /// </summary>
+    private static readonly Dictionary<string, string[]> ScreenPermissions = new()
+    {
+        ["Dashboard"] = [PermissionKeys.DashboardView],
+        ["POS"] = [PermissionKeys.PosAccess],
+        ["ServiceOrders"] = [PermissionKeys.ServiceOrderView, PermissionKeys.ServiceOrderManage],
+        ["Products"] = [PermissionKeys.ProductView],
+        ["Categories"] = [PermissionKeys.CategoryView],
+        ["Brands"] = [PermissionKeys.ClothingCatalogView, PermissionKeys.ClothingCatalogManage],
+        ["Colors"] = [PermissionKeys.ClothingCatalogView, PermissionKeys.ClothingCatalogManage],
+        ["Sizes"] = [PermissionKeys.ClothingCatalogView, PermissionKeys.ClothingCatalogManage],
+        ["Services"] = [PermissionKeys.ServicesCatalogView, PermissionKeys.ServicesCatalogManage],
+        ["AssetTypes"] = [PermissionKeys.ServicesCatalogView, PermissionKeys.ServicesCatalogManage],
+        ["OrderStatuses"] = [PermissionKeys.ServicesCatalogView, PermissionKeys.ServicesCatalogManage],
+        ["Workers"] = [PermissionKeys.ServicesCatalogView, PermissionKeys.ServicesCatalogManage],
+        ["WorkerEarnings"] = [PermissionKeys.ServicesCatalogView, PermissionKeys.ServicesCatalogManage],
+        ["ServiceReport"] = [PermissionKeys.ServicesCatalogView, PermissionKeys.ServicesCatalogManage],
+        ["Inventory"] = [PermissionKeys.StockView],
+        ["LabelPrinting"] = [PermissionKeys.ProductPrintLabel],
+        ["PurchaseOrders"] = [PermissionKeys.PurchaseOrderView, PermissionKeys.PurchaseOrderCreate, PermissionKeys.PurchaseOrderEdit],
+        ["Suppliers"] = [PermissionKeys.SupplierView],
+        ["Customers"] = [PermissionKeys.CustomerView],
+        ["CashDrawer"] = [PermissionKeys.CashDrawerAccess, PermissionKeys.CashDrawerViewHistory, PermissionKeys.CashDrawerManageSettings],
+        ["Expenses"] = [PermissionKeys.ExpensesView, PermissionKeys.ExpensesManage],
+        ["Reports"] = [PermissionKeys.ReportsSales, PermissionKeys.ReportsProfits, PermissionKeys.ReportsInventory, PermissionKeys.ReportsZakat],
+        ["Analytics"] = [PermissionKeys.ReportsProfits],
+        ["Zakat"] = [PermissionKeys.ReportsZakat],
+        ["Users"] = [PermissionKeys.UsersView],
+        ["AuditLog"] = [PermissionKeys.AuditLogView, PermissionKeys.SettingsManage],
+        ["Settings"] = [PermissionKeys.SettingsManage],
+    };
+
     private readonly IServiceProvider _services;
     private readonly ILocalizationService _loc;
 
@@ -97,16 +133,19 @@ public partial class MainWindowViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Fills the navigation with the screens of the current business type.
+    /// Fills the navigation with the screens of the current business type that the signed-in user
+    /// may open (the admin holds every permission).
     /// </summary>
     public void BuildNavigation()
     {
         var profile = _services.GetService<IBusinessProfileService>();
         var registered = _services.GetRequiredService<IServiceProviderIsService>();
+        var auth = _services.GetRequiredService<IAuthService>();
         NavigationItems.Clear();
         foreach (var screen in Screens)
         {
             if (profile != null && screen.ShownWhen != null && !screen.ShownWhen(profile)) continue;
+            if (ScreenPermissions.TryGetValue(screen.Key, out var keys) && !keys.Any(key => auth.HasPermission(auth.CurrentUser, key))) continue;
             var type = Type.GetType(ScreenNamespace + screen.ViewModel);
             var available = type != null && registered.IsService(type);
             NavigationItems.Add(new NavigationItem(screen.Key, _loc.Get(screen.Title), screen.Icon, ScreenNamespace + screen.ViewModel, available));

@@ -46,4 +46,34 @@ public class LoginTests
         await login.LoginCommand.ExecuteAsync(null);
         Assert.Equal("Admin", loggedIn);
     }
+
+    [Fact]
+    public async Task The_menu_lists_only_the_screens_the_signed_in_users_permissions_open()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        DatabaseWorkspace.SetActiveForNextStart(BusinessType.Supermarket);
+        await services.SignInAdminAsync();
+        await services.GetRequiredService<IAuthService>().CreateUserAsync("Secret#123", "Cashier1",
+            permissions: PermissionKeys.Groups.First().Value.ToDictionary(key => key, _ => true));
+        var shell = services.GetRequiredService<MainWindowViewModel>();
+        await shell.StartAsync();
+
+        async Task<List<string>> MenuOf(string name, string password)
+        {
+            var login = Assert.IsType<LoginViewModel>(shell.CurrentView);
+            login.SelectedUser = login.Users.Single(u => u.FullName == name);
+            login.Password = password;
+            await login.LoginCommand.ExecuteAsync(null);
+            for (var i = 0; i < 100 && shell.NavigationItems.Count == 0; i++) await Task.Delay(50);
+            var keys = shell.NavigationItems.Select(i => i.Key).ToList();
+            await shell.LogoutCommand.ExecuteAsync(null);
+            return keys;
+        }
+
+        // The POS group opens the sale; the screens whose data no key guards stay listed.
+        Assert.Equal(["POS", "QuickButtons", "ItemNotes", "Charges"], await MenuOf("Cashier1", "Secret#123"));
+        Assert.Equal(["Dashboard", "POS", "Products", "Categories", "Inventory", "LabelPrinting", "PurchaseOrders", "Suppliers", "Customers",
+            "CashDrawer", "Expenses", "Reports", "Analytics", "Zakat", "QuickButtons", "ItemNotes", "Charges", "Users", "AuditLog", "Settings"],
+            await MenuOf("Admin", ApplicationContainer.AdminPassword));
+    }
 }
