@@ -29,7 +29,8 @@ public partial class ServiceOrderService : IServiceOrderService
                         consumedByProduct.GetValueOrDefault(mat.ProductId) + mat.Quantity;
             }
 
-            var serviceLines = lines.Where(l => l.ServiceItemId != null).ToList();
+            // Set materials replace the service's catalogue parts, as the order editor counts them.
+            var serviceLines = lines.Where(l => l.ServiceItemId != null && !l.MaterialsSet).ToList();
             var productIds = serviceLines.Select(l => l.ServiceItemId!.Value).Distinct().ToList();
 
             var resources = productIds.Count == 0
@@ -47,7 +48,7 @@ public partial class ServiceOrderService : IServiceOrderService
                         + line.Quantity * resource.Quantity;
             }
 
-            // Lines with a service are counted only through their resources.
+            // Lines with a service are counted only through their materials or resources.
             foreach (var line in lines.Where(l => l.ServiceItemId == null && l.ProductId != null))
                 consumedByProduct[line.ProductId!.Value] =
                     consumedByProduct.GetValueOrDefault(line.ProductId.Value) + line.Quantity;

@@ -303,7 +303,7 @@ public partial class ServiceOrderService : IServiceOrderService
     }
 
     /// <summary>The invoice of a finished order: one item per line and material.</summary>
-    private static Task<Invoice> BuildInvoiceAsync(JalneVikDbContext context, ServiceOrder order, int userId, decimal prepaid, decimal paidNow, decimal debt, decimal discount)
+    private static async Task<Invoice> BuildInvoiceAsync(JalneVikDbContext context, ServiceOrder order, int userId, decimal prepaid, decimal paidNow, decimal debt, decimal discount)
     {
         var invoice = new Invoice
         {
@@ -339,7 +339,7 @@ public partial class ServiceOrderService : IServiceOrderService
                 invoice.Items.Add(new InvoiceItem
                 {
                     ProductId = mat.ProductId,
-                    ProductName = mat.ProductName ?? $"#{mat.ProductId}",
+                    ProductName = mat.ProductName ?? (await context.Products.FindAsync(mat.ProductId))?.Name ?? $"#{mat.ProductId}",
                     Quantity = mat.Quantity,
                     UnitPrice = mat.UnitPrice,
                     OriginalPrice = mat.UnitPrice,
@@ -347,7 +347,7 @@ public partial class ServiceOrderService : IServiceOrderService
                     Total = Math.Round(mat.Quantity * mat.UnitPrice, 2)
                 });
         }
-        return Task.FromResult(invoice);
+        return invoice;
     }
 
     /// <summary>Date as yyyy-MM-dd, numbers invariant, choices as the option's own spelling.</summary>

@@ -45,7 +45,7 @@ public class ServiceOrderTests
         order = await s.Orders.ChangeStatusAsync(order.Id, s.InWork.Id, null, s.Admin.Id, "Admin");
         Assert.Equal(s.InWork.Id, order.StatusId);
         await using (var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
-            Assert.Equal(3m, (await db.Products.SingleAsync()).Quantity); // the line's material and the service's own resource
+            Assert.Equal(4m, (await db.Products.SingleAsync()).Quantity); // the line's material, set in place of the service's own resource
         order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 150m }, s.Admin.Id, "Admin");
 
         Assert.NotNull(order.ClosedAt);
@@ -56,6 +56,21 @@ public class ServiceOrderTests
         Assert.Equal(300m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
         var line = Assert.Single(await s.Services.GetRequiredService<IWorkerEarningsService>().GetLinesAsync(s.Worker.Id, DateTime.Today, DateTime.Today));
         Assert.Equal(20m, line.Commission);
+    }
+
+    [Fact]
+    public async Task A_finished_order_takes_its_service_part_from_stock_once_and_names_it_on_the_invoice()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        await s.Services.OpenShiftAsync(0m, s.Admin.Id);
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 200m }, s.Admin.Id, "Admin");
+
+        await using var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Equal(4m, (await db.Products.SingleAsync()).Quantity);
+        Assert.Contains("Screen", await db.InvoiceItems.Where(i => i.InvoiceId == order.InvoiceId).Select(i => i.ProductName).ToListAsync());
     }
 
     [Fact]
