@@ -19,6 +19,7 @@ internal sealed class PrintingContainer : IAsyncDisposable
 
     public IHardwarePrintingService Hardware => _scope.ServiceProvider.GetRequiredService<IHardwarePrintingService>();
     public IA4DocumentService A4 => _scope.ServiceProvider.GetRequiredService<IA4DocumentService>();
+    public IServiceProvider Services => _scope.ServiceProvider;
 
     public static async Task<PrintingContainer> CreateAsync(Dictionary<string, string> settings)
     {

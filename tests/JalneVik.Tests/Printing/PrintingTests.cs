@@ -4,6 +4,7 @@ using JalneVik.Application.DTOs;
 using JalneVik.Application.Stations;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop.Services;
+using JalneVik.Desktop.ViewModels.Shared;
 using ZXing;
 using ZXing.Common;
 
@@ -36,6 +37,22 @@ public class PrintingTests
         Assert.True(raster.Height > 0);
         Assert.Contains(raster.Bits, b => b != 0);
         Assert.Equal(new byte[] { 0x1D, 0x56, 0x42, 0x00 }, job[^4..]);
+    }
+
+    [Fact]
+    public async Task Receipt_printer_saved_in_printer_setup_gets_the_receipt()
+    {
+        using var printer = new FakePrinter();
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        var setup = ActivatorUtilities.CreateInstance<PrinterSetupDialogViewModel>(printing.Services);
+        await setup.LoadCommand.ExecutionTask!;
+
+        setup.ReceiptPrinterName = printer.Address;
+        await setup.SaveCommand.ExecuteAsync(null);
+        await printing.Hardware.PrintReceiptAsync(new Invoice { InvoiceNumber = "INV-2", Total = 5m, Items = { new InvoiceItem { ProductName = "Tea", Quantity = 1, UnitPrice = 5m, Total = 5m } } });
+
+        Assert.True(setup.Result.IsCompleted);
+        Assert.Equal(new byte[] { 0x1B, 0x40 }, (await printer.JobAsync())[..2]);
     }
 
     [Fact]

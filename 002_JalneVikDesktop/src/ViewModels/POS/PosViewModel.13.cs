@@ -25,9 +25,10 @@ public partial class PosViewModel : ViewModelBase
             // A saved name counts only if it is still among the installed printers, so a removed
             // printer shows as not configured.
             IsA4PrinterConfigured = !string.IsNullOrEmpty(a4PrinterName) && installedPrinters.Contains(a4PrinterName);
-            // A network receipt printer counts as configured even when no installed printer
-            // matches its name.
+            // A network receipt printer (or one saved as host or host:port) counts as configured
+            // even when no installed printer matches its name.
             IsReceiptPrinterConfigured = isNetworkReceiptConfigured
+                || HardwarePrintingService.IsNetworkAddress(receiptPrinterName)
                 || !string.IsNullOrEmpty(receiptPrinterName) && installedPrinters.Contains(receiptPrinterName);
             WeightUnitLabel = ResolveWeightUnit();
 

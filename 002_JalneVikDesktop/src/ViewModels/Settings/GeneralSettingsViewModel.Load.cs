@@ -6,13 +6,14 @@ using JalneVik.Application.Interfaces;
 using JalneVik.Application.Services;
 using JalneVik.Core.Constants;
 using JalneVik.Core.Resources;
+using JalneVik.Desktop.Services;
 
 namespace JalneVik.Desktop.ViewModels.Settings;
 
 /// <summary>
 /// Loads and saves the company fields of the general settings screen through ISettingsService,
 /// and runs its backup, restore, logo, weight unit and data-wipe actions; opens the Excel export and
-/// import panels.
+/// import panels and the printer-setup dialog.
 /// </summary>
 public partial class GeneralSettingsViewModel
 {
@@ -129,6 +130,9 @@ public partial class GeneralSettingsViewModel
         StatusMessage = "Excel export";
         return Task.CompletedTask;
     });
+
+    [RelayCommand]
+    private Task OpenPrinterSetupAsync() => _services.GetRequiredService<IDialogService>().ShowPrinterSetupDialogAsync();
 
     [RelayCommand]
     private void OpenScaleSettings() => ExcelPanel = _services.GetRequiredService<ScaleSettingsViewModel>();
