@@ -10,7 +10,7 @@ namespace JalneVik.Desktop.ViewModels.Shared;
 
 /// <summary>
 /// The printer-setup dialog that DialogService.ShowPrinterSetupDialogAsync shows: the receipt,
-/// label and A4 printers, each an installed printer (the list loads when the view asks) or a
+/// label, A4 and cash-drawer printers, each an installed printer (the list loads when the view asks) or a
 /// network printer typed as host or host:port, saved under the keys the printing services read;
 /// a test print of each, and a result that completes when the dialog is closed.
 /// </summary>
@@ -29,6 +29,7 @@ public partial class PrinterSetupDialogViewModel : ViewModelBase
     [ObservableProperty] private string _receiptPrinterName = string.Empty;
     [ObservableProperty] private string _labelPrinterName = string.Empty;
     [ObservableProperty] private string _a4PrinterName = string.Empty;
+    [ObservableProperty] private string _cashDrawerPrinterName = string.Empty;
     [ObservableProperty] private string? _errorMessage;
 
     public PrinterSetupDialogViewModel(IHardwarePrintingService hardware, ISettingsService settings, ILocalizationService loc, IA4DocumentService a4Service, IErrorTranslationService translator)
@@ -47,6 +48,7 @@ public partial class PrinterSetupDialogViewModel : ViewModelBase
         ReceiptPrinterName = await _settings.GetSettingAsync(SettingsKeys.InvoicePrinterName) ?? string.Empty;
         LabelPrinterName = await _settings.GetSettingAsync(SettingsKeys.LabelPrinterName) ?? string.Empty;
         A4PrinterName = await _settings.GetSettingAsync(SettingsKeys.A4PrinterName) ?? string.Empty;
+        CashDrawerPrinterName = await _settings.GetSettingAsync(SettingsKeys.CashDrawerPrinterName) ?? string.Empty;
     }
 
     [RelayCommand]
@@ -56,7 +58,7 @@ public partial class PrinterSetupDialogViewModel : ViewModelBase
         foreach (var name in PrinterConfigurationHelper.InstalledPrinterNames()) Printers.Add(name);
     }
 
-    /// <summary>Saves the three printers (an empty one means none) and closes the dialog.</summary>
+    /// <summary>Saves the four printers (an empty one means none) and closes the dialog.</summary>
     [RelayCommand]
     private async Task SaveAsync()
     {
@@ -66,6 +68,7 @@ public partial class PrinterSetupDialogViewModel : ViewModelBase
             await _settings.SetSettingAsync(SettingsKeys.InvoicePrinterName, ReceiptPrinterName.Trim());
             await _settings.SetSettingAsync(SettingsKeys.LabelPrinterName, LabelPrinterName.Trim());
             await _settings.SetSettingAsync(SettingsKeys.A4PrinterName, A4PrinterName.Trim());
+            await _settings.SetSettingAsync(SettingsKeys.CashDrawerPrinterName, CashDrawerPrinterName.Trim());
             _result.TrySetResult();
         }
         catch (Exception ex) { ErrorMessage = _translator.GetFriendlyMessage(ex); }
