@@ -46,8 +46,8 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
             return shown;
         });
 
-        Assert.StartsWith(5m.ToString("F2"), prices[0]);
-        Assert.StartsWith(4m.ToString("F2"), prices[1]);
+        // A piece product's price carries no per-kilogram unit.
+        Assert.Equal([5m.ToString("F2"), 4m.ToString("F2")], prices);
     }
 
     [Fact]

@@ -258,8 +258,8 @@ public partial class PriceCheckerViewModel : ObservableObject
                 // A promotion is shown only when the current price is strictly below the original
                 // price.
                 HasPromotion      = currentPrice < originalPrice;
-                PriceText         = $"{currentPrice:F2}\u00a0{unit}";
-                OriginalPriceText = HasPromotion ? $"{originalPrice:F2}\u00a0{unit}" : null;
+                PriceText         = $"{currentPrice:F2}";
+                OriginalPriceText = HasPromotion ? $"{originalPrice:F2}" : null;
             }
         }
         catch (Exception ex)
