@@ -65,13 +65,14 @@ public partial class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// The permissions, any one of which opens a screen's data (its view key, or what the host's
-    /// RoutePermissions asks for the routes the screen reads). A screen not listed is open to
-    /// every signed-in user.
+    /// RoutePermissions asks for the routes the screen reads, or writes where the screen only edits
+    /// a list other screens read). A screen not listed is open to every signed-in user.
     /// </summary>
     private static readonly Dictionary<string, string[]> ScreenPermissions = new()
     {
         ["Dashboard"] = [PermissionKeys.DashboardView],
         ["POS"] = [PermissionKeys.PosAccess],
+        ["Tables"] = [PermissionKeys.SettingsManage],
         ["ServiceOrders"] = [PermissionKeys.ServiceOrderView, PermissionKeys.ServiceOrderManage],
         ["Products"] = [PermissionKeys.ProductView],
         ["Categories"] = [PermissionKeys.CategoryView],
@@ -94,6 +95,10 @@ public partial class MainWindowViewModel : ViewModelBase
         ["Reports"] = [PermissionKeys.ReportsSales, PermissionKeys.ReportsProfits, PermissionKeys.ReportsInventory, PermissionKeys.ReportsZakat],
         ["Analytics"] = [PermissionKeys.ReportsProfits],
         ["Zakat"] = [PermissionKeys.ReportsZakat],
+        ["QuickButtons"] = [PermissionKeys.ProductEdit, PermissionKeys.SettingsManage],
+        ["ItemNotes"] = [PermissionKeys.SettingsManage],
+        ["Charges"] = [PermissionKeys.SettingsManage],
+        ["Stations"] = [PermissionKeys.SettingsManage],
         ["Users"] = [PermissionKeys.UsersView],
         ["AuditLog"] = [PermissionKeys.AuditLogView, PermissionKeys.SettingsManage],
         ["Settings"] = [PermissionKeys.SettingsManage],

@@ -70,8 +70,8 @@ public class LoginTests
             return keys;
         }
 
-        // The POS group opens the sale; the screens whose data no key guards stay listed.
-        Assert.Equal(["POS", "QuickButtons", "ItemNotes", "Charges"], await MenuOf("Cashier1", "Secret#123"));
+        // The POS group opens the sale only: quick buttons, item notes and charges are edited under the host's write keys.
+        Assert.Equal(["POS"], await MenuOf("Cashier1", "Secret#123"));
         Assert.Equal(["Dashboard", "POS", "Products", "Categories", "Inventory", "LabelPrinting", "PurchaseOrders", "Suppliers", "Customers",
             "CashDrawer", "Expenses", "Reports", "Analytics", "Zakat", "QuickButtons", "ItemNotes", "Charges", "Users", "AuditLog", "Settings"],
             await MenuOf("Admin", ApplicationContainer.AdminPassword));
