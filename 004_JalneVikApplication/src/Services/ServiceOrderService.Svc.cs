@@ -270,9 +270,10 @@ public partial class ServiceOrderService : IServiceOrderService
     private Task EnsureCanGrantCreditAsync(int? userId)
         => PermissionGuard.EnsureUserHasPermissionAsync(_contextFactory, _auth, userId, PermissionKeys.PosCheckoutDebt);
 
-    /// <summary>Money taken now needs an open drawer shift.</summary>
+    /// <summary>Money taken now needs an open drawer shift while the drawer is on, as a sale does.</summary>
     private async Task EnsureCashDrawerOpenAsync(int? userId)
     {
+        if (!await _settingsService.GetSettingAsync("CashDrawer.IsEnabled", true)) return;
         using var db = await _contextFactory.CreateDbContextAsync();
         if (await GetOpenCashDrawerSessionAsync(db, userId ?? _auth.CurrentUser?.Id) == null)
             throw UserErrors.WithText(new InvalidOperationException("Open a cash drawer shift first."), ServiceOrderKeys.DrawerClosed);

@@ -74,6 +74,19 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task With_the_drawer_off_a_finish_paid_in_cash_books_the_invoice_without_a_shift()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 200m }, s.Admin.Id, "Admin");
+
+        Assert.NotNull(order.InvoiceId);
+        Assert.Equal(200m, (await s.Orders.GetReceiptAsync(order.Id)).PaidTotal);
+    }
+
+    [Fact]
     public async Task With_a_shared_drawer_a_deposit_taken_by_another_user_goes_into_the_open_shift()
     {
         var s = await SetUpAsync();
