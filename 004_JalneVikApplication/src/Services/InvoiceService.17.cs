@@ -101,6 +101,8 @@ public partial class InvoiceService : IInvoiceService
                             }
                         }
                     }
+                    // An item note's cost (extra cheese) is part of what the line costs.
+                    item.CostPrice += item.NotesCost;
                 }
                 
                 // 2. Clear tracking of items references
