@@ -140,6 +140,26 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_parked_sale_keeps_its_charge_when_resumed()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<IChargeTypeService>().CreateAsync(new ChargeType { Name = "Service", Mode = ChargeAmountMode.Percentage, Value = 10m });
+        // The sale screen reads the charge types through App.Services, built here on this data folder.
+        App.BuildServices();
+        await shop.Pos.LoadScreenDataAsync();
+        await ScanAsync(shop.Pos, "1001");
+        shop.Pos.SelectedChargeChoice = Assert.Single(shop.Pos.ChargeChoices);
+        shop.Pos.AddSelectedChargeCommand.Execute(null);
+        Assert.Equal(5.5m, shop.Pos.Total);
+
+        await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+        await shop.Pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Invoice);
+
+        Assert.Equal("Service", Assert.Single(shop.Pos.AppliedCharges).Type.Name);
+        Assert.Equal(5.5m, shop.Pos.Total);
+    }
+
+    [Fact]
     public async Task An_empty_cart_is_refused()
     {
         var shop = await OpenShopAsync();
