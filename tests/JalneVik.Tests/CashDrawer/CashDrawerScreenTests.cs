@@ -50,6 +50,22 @@ public class CashDrawerScreenTests
     }
 
     [Fact]
+    public async Task The_summary_shown_on_closing_a_shift_is_that_shifts_count_and_variance()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+        await sp.OpenShiftAsync(100m, admin.Id);
+        await screen.LoadAsync();
+
+        screen.ActualBalance = 90m;
+        await screen.CloseShiftCommand.ExecuteAsync(null);
+
+        Assert.True(screen.IsSessionDetailsOpen, screen.ErrorMessage);
+        Assert.Equal((90m, -10m), (screen.SelectedSession?.ActualBalance, screen.SelectedSession?.Variance));
+    }
+
+    [Fact]
     public async Task With_the_drawer_switched_off_opening_a_shift_is_refused_with_the_services_message()
     {
         await using var root = await ApplicationContainer.CreateAsync();

@@ -145,6 +145,7 @@ public partial class CashDrawerViewModel : ViewModelBase
         if (CurrentSession == null) return;
         var sessionId = CurrentSession.Id;
         await _cashDrawerService.EndSessionAsync(sessionId, ActualBalance, Notes);
+        SelectedSession = (await _cashDrawerService.GetSessionHistoryAsync()).FirstOrDefault(s => s.Id == sessionId);
         SelectedSessionDetails = await _cashDrawerService.GetSessionDetailsAsync(sessionId);
         IsSessionDetailsOpen = SelectedSessionDetails != null;
     });
