@@ -170,6 +170,24 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task The_zakat_screen_counts_the_cash_held_in_the_open_shift()
+    {
+        await using var root = await ApplicationContainer.CreateAsync(services =>
+        {
+            services.AddSingleton<IDialogService>(new AgreeingDialogs(Path.GetTempFileName()));
+            services.TryAddSingleton<IErrorTranslationService, ErrorTranslationService>();
+        });
+        var (sp, admin) = await root.LoggedInAsync();
+        var shift = await sp.OpenShiftAsync(100m, admin.Id);
+        await sp.GetRequiredService<ICashDrawerService>().RecordTransactionAsync(shift.Id, 25m, CashDrawerTransactionType.ManualIn, "Float");
+
+        var screen = sp.GetRequiredService<ZakatViewModel>();
+        await screen.LoadDataCommand.ExecutionTask!;
+
+        Assert.Equal(125m, screen.CashInDrawers);
+    }
+
+    [Fact]
     public async Task The_sales_query_finds_a_sale_by_part_of_its_customers_name_and_filters_by_payment()
     {
         await using var root = await ApplicationContainer.CreateAsync();

@@ -126,7 +126,7 @@ public partial class ZakatViewModel : ViewModelBase
             if (user != null)
             {
                 CashDrawerSession session = await _cashDrawerService.GetCurrentSessionAsync(user.Id);
-                CashInDrawers = session?.ExpectedBalance ?? 0m;
+                CashInDrawers = session == null ? 0m : (await _cashDrawerService.GetSessionSummaryAsync(session.Id))?.ExpectedBalance ?? 0m;
             }
             
             // 3. Debts
