@@ -308,6 +308,23 @@ public class CatalogScreenTests
     }
 
     [Fact]
+    public async Task A_category_is_not_offered_to_move_under_its_own_subcategory()
+    {
+        var services = await StartAsync();
+        var screen = services.GetRequiredService<CategoriesViewModel>();
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Men";
+        await screen.SaveCommand.ExecuteAsync(null);
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Shirts";
+        screen.SelectedParent = screen.ParentOptions.Single(c => c.Name == "Men");
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        await screen.EditCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Men"));
+        Assert.Empty(screen.ParentOptions);
+    }
+
+    [Fact]
     public async Task A_brand_and_a_colour_are_added()
     {
         var services = await StartAsync();

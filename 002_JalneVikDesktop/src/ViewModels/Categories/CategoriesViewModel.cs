@@ -69,7 +69,7 @@ public partial class CategoriesViewModel : ViewModelBase
         FormName = category?.Name ?? string.Empty;
         // A category cannot be moved under itself or under one of its own subcategories.
         ParentOptions.Clear();
-        foreach (var option in Categories.Where(c => category == null || (c.Id != category.Id && !c.PathDisplay.StartsWith(category.PathDisplay + " > ", StringComparison.Ordinal))))
+        foreach (var option in Categories.Where(c => category == null || (c.Id != category.Id && !c.PathDisplay.StartsWith(category.PathDisplay + " / ", StringComparison.Ordinal))))
             ParentOptions.Add(option);
         SelectedParent = category?.ParentCategoryId is { } parentId ? ParentOptions.FirstOrDefault(c => c.Id == parentId) : null;
 
