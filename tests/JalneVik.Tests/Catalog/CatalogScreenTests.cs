@@ -342,6 +342,18 @@ public class CatalogScreenTests
     }
 
     [Fact]
+    public async Task A_disabled_brand_is_listed_under_show_disabled_only()
+    {
+        var services = await StartAsync();
+        await services.GetRequiredService<IClothingCatalogService>().SaveBrandAsync(new Brand { Name = "Oldwind", IsActive = false });
+        var brands = services.GetRequiredService<BrandsViewModel>();
+        await brands.LoadAsync();
+        brands.ShowDisabledOnly = true;
+
+        Assert.Single(brands.Items, b => b.Name == "Oldwind");
+    }
+
+    [Fact]
     public async Task A_size_group_is_added_with_its_sizes()
     {
         var services = await StartAsync();

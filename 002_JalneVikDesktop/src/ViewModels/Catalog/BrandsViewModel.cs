@@ -46,7 +46,7 @@ public partial class BrandsViewModel : CatalogListViewModel<BrandRowViewModel>
         if (_catalogService == null) return;
         try
         {
-            var rows = await _catalogService.GetBrandsAsync(includeInactive: false);
+            var rows = await _catalogService.GetBrandsAsync(includeInactive: true);
             SetAll(rows.Select(ev => new BrandRowViewModel(this, ev)));
         }
         catch (Exception ex)
