@@ -38,4 +38,23 @@ public class InventoryScreenTests
         await ((IAsyncRelayCommand)screen.CurrentAdjustmentViewModel.SaveCommand).ExecuteAsync(null);
         Assert.Equal(2m, Assert.Single(screen.Products).Product.Quantity);
     }
+
+    [Fact]
+    public async Task A_refused_adjustment_of_a_variant_product_leaves_the_dialog_open_instead_of_throwing()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.SeedAsync(new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, Quantity = 3, HasVariants = true }, Quantity = 3, Barcode = "S" });
+
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        var adjustment = screen.CurrentAdjustmentViewModel!;
+        adjustment.SelectedMovementType = MovementType.StockIn;
+        adjustment.Quantity = 1;
+
+        // The service asks for a variant; the refusal is shown and the dialog stays.
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+        Assert.True(screen.IsAdjustmentDialogOpen);
+    }
 }

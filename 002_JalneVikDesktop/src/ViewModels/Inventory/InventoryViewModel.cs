@@ -108,9 +108,18 @@ namespace JalneVik.Desktop.ViewModels.Inventory
             {
                 var (isValid, error) = adjustment.Validate();
                 if (!isValid) { _dialogService?.ShowToast(error, error, NotificationType.Warning); return; }
-                await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value, adjustment.SelectedMovementType == MovementType.Adjustment ? MovementType.Set : adjustment.SelectedMovementType, adjustment.Reason,
-                    adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && adjustment.SelectedUnit?.Id > 0 ? adjustment.SelectedUnit.Id : null,
-                    adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id : null);
+                try
+                {
+                    await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value, adjustment.SelectedMovementType == MovementType.Adjustment ? MovementType.Set : adjustment.SelectedMovementType, adjustment.Reason,
+                        adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && adjustment.SelectedUnit?.Id > 0 ? adjustment.SelectedUnit.Id : null,
+                        adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id : null);
+                }
+                catch (Exception ex)
+                {
+                    // A refused adjustment (a product with variants needs its variant) keeps the dialog open.
+                    _dialogService?.ShowToast(product.Name, ex.Message, NotificationType.Error);
+                    return;
+                }
                 IsAdjustmentDialogOpen = false;
                 await LoadInventoryDataAsync();
             });
