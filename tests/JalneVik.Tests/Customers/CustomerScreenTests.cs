@@ -43,4 +43,23 @@ public class CustomerScreenTests
         var left = Assert.Single(details.PaymentViewModel!.OpenInvoices);
         Assert.Equal(30m, left.Remaining);
     }
+
+    [Fact]
+    public async Task Voiding_a_payment_on_the_customer_card_puts_the_debt_back_on_the_card()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Nadia" });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
+        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 40m, "", admin.Id);
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var details = list.DetailsViewModel!;
+        Assert.Equal(60m, details.Customer.TotalDebt);
+
+        await details.VoidPaymentCommand.ExecuteAsync(details.DebtHistory.Single(h => h.Amount == -40m));
+
+        Assert.Equal(100m, details.Customer.TotalDebt);
+    }
 }

@@ -342,6 +342,7 @@ public partial class CustomerDetailsViewModel(
             ErrorMessage = ex.Message;
         }
 
+        Customer.TotalDebt = await _paymentService.GetCurrentBalanceAsync(Customer.Id);
         _ = LoadDebtHistoryAsync();
         _ = _onRefreshCustomersList?.Invoke();
     }
@@ -362,6 +363,7 @@ public partial class CustomerDetailsViewModel(
             ErrorMessage = ex.Message;
         }
 
+        Customer.TotalDebt = await _paymentService.GetCurrentBalanceAsync(Customer.Id);
         _ = LoadDebtHistoryAsync();
         _ = _onRefreshCustomersList?.Invoke();
     }
