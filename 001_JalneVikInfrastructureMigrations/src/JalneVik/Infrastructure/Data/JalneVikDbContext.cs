@@ -153,6 +153,9 @@ public partial class JalneVikDbContext : DbContext
         modelBuilder.Entity<CategorySizeGroup>().HasKey(l => new { l.CategoryId, l.SizeGroupId });
         // A deleted category is kept with its flag set and is read only through IgnoreQueryFilters.
         modelBuilder.Entity<Category>().HasQueryFilter(c => !c.IsDeleted);
+        // So are deleted expenses and expense categories (ExpenseService only sets the flag).
+        modelBuilder.Entity<AdditionalExpense>().HasQueryFilter(e => !e.IsDeleted);
+        modelBuilder.Entity<ExpenseCategory>().HasQueryFilter(c => !c.IsDeleted);
 
         ConfigureServiceParts(modelBuilder);
         ConfigureVariantsAndHistory(modelBuilder);

@@ -1,0 +1,25 @@
+using JalneVik.Application.DTOs;
+
+namespace JalneVik.Tests.Application;
+
+[Collection(DataFolderCollection.Name)]
+public class ExpenseTests
+{
+    [Fact]
+    public async Task A_deleted_expense_leaves_the_list_and_the_total_and_frees_its_category()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var expenses = sp.GetRequiredService<IExpenseService>();
+        await expenses.AddExpenseAsync(1200m, DateTime.Today, "Rent", "December", admin.Id);
+        var bill = await expenses.AddExpenseAsync(300m, DateTime.Today, "Electricity", "Bill", admin.Id);
+
+        Assert.True(await expenses.DeleteExpenseAsync(bill!.Id));
+
+        var page = await expenses.QueryExpensesAsync(new ExpenseListQuery());
+        Assert.NotEqual(bill.Id, Assert.Single(page.Items).Id);
+        Assert.Equal(1200m, page.TotalAmount);
+        Assert.True(await expenses.DeleteCategoryAsync(bill.CategoryId!.Value));
+        Assert.Equal("Rent", Assert.Single(await expenses.GetCategoriesAsync()).Name);
+    }
+}
