@@ -62,4 +62,25 @@ public class CustomerScreenTests
 
         Assert.Equal(100m, details.Customer.TotalDebt);
     }
+
+    [Fact]
+    public async Task A_payment_on_the_customer_card_leaves_the_profit_still_owed_on_the_card()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Samir" });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var details = list.DetailsViewModel!;
+        Assert.Equal(100m, details.ExpectedProfit); // a line without cost: all of it profit
+
+        await details.OpenPaymentDialogCommand.ExecuteAsync(null);
+        details.PaymentViewModel!.AmountText = "40";
+        details.PaymentViewModel.ConfirmCommand.Execute(null);
+        for (var i = 0; i < 100 && details.ExpectedProfit != 60m; i++) await Task.Delay(50);
+
+        Assert.Equal((60m, 60m), (details.Customer.TotalDebt, details.ExpectedProfit));
+    }
 }

@@ -106,7 +106,13 @@ public partial class CustomersViewModel : ViewModelBase
             Serilog.Log.Logger,
             _authService.CurrentUser?.IsAdmin == true,
             _invoiceService,
-            ReloadAsync,
+            async () =>
+            {
+                await ReloadAsync();
+                // The card's expected profit follows the payments, debts and voids made on it.
+                if (DetailsViewModel is { CanSeeProfit: true } details && _reportingService != null)
+                    details.ExpectedProfit = await _reportingService.GetCustomerExpectedProfitAsync(details.Customer.Id);
+            },
             _customerService,
             session?.Id);
         if (_loyaltyService != null)
