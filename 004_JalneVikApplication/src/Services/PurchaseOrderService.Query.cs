@@ -22,7 +22,7 @@ namespace JalneVik.Application.Services
 
             // Normalize runs before any value of q is read. Global query filters are bypassed, so
             // rows they would hide are listed too.
-            var query = context.PurchaseOrders.AsNoTracking().Include(o => o.Supplier).Include(o => o.Items).Include(o => o.Expenses).IgnoreQueryFilters();
+            var query = context.PurchaseOrders.AsNoTracking().Include(o => o.Supplier).Include(o => o.Items).ThenInclude(i => i.Product).Include(o => o.Expenses).IgnoreQueryFilters();
 
             if (q.SupplierId.HasValue)
                 query = query.Where(o => o.SupplierId == q.SupplierId.Value);

@@ -80,4 +80,21 @@ public class PurchaseOrderScreenTests
         Assert.Equal(15m, await shop.StockAsync());
         Assert.Equal(50m, await shop.DebtAsync());
     }
+
+    [Fact]
+    public async Task The_order_opened_to_receive_names_the_product_of_each_line()
+    {
+        await using var shop = await PurchaseOrderTests.OpenShopAsync();
+        var vm = shop.Get<PurchaseOrdersViewModel>();
+        await vm.InitializeAsync();
+        await vm.NewOrderCommand.ExecuteAsync(null);
+        var create = vm.CreateOrderViewModel;
+        create.SelectedSupplier = create.Suppliers.Single(s => s.Id == shop.Supplier.Id);
+        create.PickSearchResultCommand.Execute(new ProductListItemViewModel(shop.Product));
+        await create.SaveOrderCommand.ExecuteAsync(null);
+
+        await vm.OpenReceiveCommand.ExecuteAsync(Assert.Single(vm.Orders));
+
+        Assert.Equal(shop.Product.Name, Assert.Single(vm.SelectedOrder!.Items).Product?.Name);
+    }
 }
