@@ -111,6 +111,20 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_percentage_discount_is_saved_as_the_money_it_takes_off()
+    {
+        var shop = await OpenShopAsync();
+        await ScanAsync(shop.Pos, "1001");
+        shop.Pos.InvoiceItems.Single().Quantity = 4;
+        shop.Pos.DiscountPercentageText = "10";
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+        Assert.Equal(18m, invoice.Total);
+        Assert.Equal(2m, invoice.DiscountAmount);
+    }
+
+    [Fact]
     public async Task A_card_sale_is_saved_as_card_and_the_next_cash_sale_as_cash()
     {
         var shop = await OpenShopAsync();

@@ -155,7 +155,8 @@ namespace JalneVik.Desktop.ViewModels.POS
                     UserId = _authService.CurrentUser?.Id ?? throw new UnauthorizedAccessException(L(LocalizationKeys.Pos.AuthenticatedUserRequired)),
                     CustomerId = SelectedCustomer?.Id,
                     SubTotal = SubTotal,
-                    DiscountAmount = effectiveDiscountAmount,
+                    // The money taken off by the manual discount, a percentage's too (the receipt, reports and drawer read it).
+                    DiscountAmount = Math.Max(0, DiscountValue - calculatedLoyaltyDiscount),
                     DiscountPercentage = effectiveDiscountPercentage,
                     DiscountType = discountType,
                     LoyaltyDiscount = calculatedLoyaltyDiscount,
