@@ -168,7 +168,8 @@ public partial class ServiceOrderService : IServiceOrderService
         if (Math.Abs(order.Adjustment) > MaxOrderTotal)
             throw UserErrors.WithText(new ArgumentException("Adjustment too large."), ServiceOrderKeys.LineOutOfRange, string.Empty);
 
-        var productIds = newLines.SelectMany(l => l.Materials).Select(m => m.ProductId).Distinct().ToList();
+        var productIds = newLines.SelectMany(l => l.Materials).Select(m => m.ProductId)
+            .Concat(newLines.Where(l => l.ProductId != null).Select(l => l.ProductId!.Value)).Distinct().ToList();
         var costs = await db.Products.AsNoTracking().Where(p => productIds.Contains(p.Id)).ToDictionaryAsync(p => p.Id, p => p.PurchasePrice);
         foreach (var line in newLines)
         {
@@ -180,7 +181,7 @@ public partial class ServiceOrderService : IServiceOrderService
                 Name = line.Name.Trim(),
                 Quantity = Math.Round(line.Quantity, 3),
                 UnitPrice = Math.Round(line.UnitPrice, 2),
-                UnitCost = line.UnitCost,
+                UnitCost = line.UnitCost != 0 || line.ProductId is not int partId ? line.UnitCost : costs.GetValueOrDefault(partId),
                 MaterialsSet = line.MaterialsSet,
             };
             copy.LineTotal = Math.Round(copy.Quantity * copy.UnitPrice, 2);

@@ -74,6 +74,19 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task A_part_line_is_invoiced_at_its_products_purchase_price()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var order = await s.Orders.SaveOrderAsync(new ServiceOrder { Lines = { new ServiceOrderLine { ProductId = 1, Name = "Screen", Quantity = 1, UnitPrice = 80m } } }, s.Admin.Id, "Admin");
+
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 80m }, s.Admin.Id, "Admin");
+
+        await using var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Equal(50m, (await db.InvoiceItems.SingleAsync(i => i.InvoiceId == order.InvoiceId)).CostPrice);
+    }
+
+    [Fact]
     public async Task With_the_drawer_off_a_finish_paid_in_cash_books_the_invoice_without_a_shift()
     {
         var s = await SetUpAsync();
