@@ -85,6 +85,22 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task An_unset_drawer_switch_reads_off_on_a_client_as_on_the_host()
+    {
+        await host.SignedInTerminalAsync();
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var read = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            return await services.GetRequiredService<ISettingsService>().GetSettingAsync("CashDrawer.IsEnabled", true);
+        });
+
+        Assert.Equal(await host.HostServices.GetRequiredService<ISettingsService>().GetSettingAsync("CashDrawer.IsEnabled", true), read);
+        Assert.False(read);
+    }
+
+    [Fact]
     public async Task A_client_shell_lists_the_screens_of_the_hosts_business_type()
     {
         await host.SignedInTerminalAsync();

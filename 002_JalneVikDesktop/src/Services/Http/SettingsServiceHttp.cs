@@ -73,10 +73,11 @@ public class SettingsServiceHttp : ISettingsService
     public async Task<T> GetSettingAsync<T>(string key, T defaultValue = default!)
     {
         var value = await GetSettingAsync(key);
-        if (string.IsNullOrEmpty(value)) return defaultValue;
+        // CashDrawer.IsEnabled defaults to false, not the given fallback, as on the host.
+        if (string.IsNullOrEmpty(value)) return key == "CashDrawer.IsEnabled" ? (T)(object)false : defaultValue;
         // The host answers with the stored text, converted here as the local settings service does.
         try { return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)); }
-        catch { return defaultValue; }
+        catch { return key == "CashDrawer.IsEnabled" ? (T)(object)false : defaultValue; }
     }
 
     /// <inheritdoc />
