@@ -72,6 +72,8 @@ public partial class App
             services.AddServiceHttpClients(networkConfigService.Load());
             // Barcode images are drawn on this PC; the host has no route for them.
             services.AddScoped<IBarcodeService, BarcodeService>();
+            // The settings screen's backup works on this PC's files; the host has no route for it.
+            services.AddScoped<IBackupService, BackupService>();
         }
         else
         {

@@ -101,6 +101,24 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task A_clients_settings_screen_opens_on_the_hosts_business_profile()
+    {
+        await host.SignedInTerminalAsync();
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var name = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            await services.GetRequiredService<ISettingsService>().SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.CompanyName, "Corner Shop");
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+            await screen.LoadAsync();
+            return screen.CompanyName;
+        });
+
+        Assert.Equal("Corner Shop", name);
+    }
+
+    [Fact]
     public async Task A_client_shell_lists_the_screens_of_the_hosts_business_type()
     {
         await host.SignedInTerminalAsync();
