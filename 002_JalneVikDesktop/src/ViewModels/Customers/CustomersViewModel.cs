@@ -121,8 +121,10 @@ public partial class CustomersViewModel : ViewModelBase
             DetailsViewModel.LoyaltyStatus = $"{current} / {required}";
         }
         // The profit still owed on the customer's credit invoices, for those who may see profits.
+        // A terminal's reporting client can't reach it (its route is a hidden string): the card opens without it.
         if (DetailsViewModel.CanSeeProfit && _reportingService != null)
-            DetailsViewModel.ExpectedProfit = await _reportingService.GetCustomerExpectedProfitAsync(customer.Id);
+            try { DetailsViewModel.ExpectedProfit = await _reportingService.GetCustomerExpectedProfitAsync(customer.Id); }
+            catch (Exception ex) { Serilog.Log.Warning(ex, "Customer expected profit could not be read"); }
         await DetailsViewModel.LoadDebtHistoryAsync();
         IsDetailsOpen = true;
     }
