@@ -63,6 +63,10 @@ public partial class CategoriesViewModel : ViewModelBase
     [RelayCommand]
     private Task EditAsync(Category? category) => category == null ? Task.CompletedTask : OpenFormAsync(category);
 
+    /// <summary>Moves the category in the form back to the top level.</summary>
+    [RelayCommand]
+    private void ClearParent() => SelectedParent = null;
+
     private async Task OpenFormAsync(Category? category)
     {
         _editing = category;
