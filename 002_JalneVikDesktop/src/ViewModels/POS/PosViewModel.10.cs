@@ -233,6 +233,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         /// <summary>
         /// Asks for confirmation, then resumes a suspended invoice.
         /// </summary>
+        [RelayCommand]
         private async Task ResumeSuspendedInvoiceAsync(SuspendedInvoice invoice)
         {
             var confirm = await _dialogService.ShowConfirmationAsync(
