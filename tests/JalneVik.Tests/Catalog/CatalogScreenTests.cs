@@ -94,9 +94,25 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
+    public async Task A_user_who_may_only_view_products_can_neither_edit_nor_delete_one_from_the_list()
     {
         var services = await StartAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+        var auth = services.GetRequiredService<IAuthService>();
+        var viewer = await auth.CreateUserAsync("Secret#123", "Viewer", permissions: new Dictionary<string, bool> { [JalneVik.Core.Constants.PermissionKeys.ProductView] = true });
+        await auth.LoginAsync(viewer.Id, "Secret#123");
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        var row = Assert.Single(list.Products);
+        Assert.False(list.EditCommand.CanExecute(row));
+        Assert.False(list.ArchiveCommand.CanExecute(row));
+    }
+
+    [Fact]
+    public async Task A_product_with_stock_history_is_archived_and_restored_an_unused_one_removed()
+    {
+        var services = await StartAsync(withDialogs: true);
         var products = services.GetRequiredService<IProductService>();
         var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
         await products.AdjustStockAsync(tea.Id, 10m, "count", services.GetRequiredService<IAuthService>().CurrentUser!.Id);

@@ -124,7 +124,15 @@ public partial class ProductListViewModel : ViewModelBase
     [RelayCommand]
     private void Add() => OpenEditor(null);
 
-    [RelayCommand]
+    /// <summary>The user holds one of the keys the host asks for the same write (RoutePermissions).</summary>
+    private bool Allowed(params string[] keys)
+        => _services.GetService<IAuthService>() is not { } auth || keys.Any(key => auth.HasPermission(auth.CurrentUser, key));
+
+    private bool CanEdit(ProductListItemViewModel? item) => Allowed(JalneVik.Core.Constants.PermissionKeys.ProductEdit, JalneVik.Core.Constants.PermissionKeys.ProductAdd);
+
+    private bool CanDelete(ProductListItemViewModel? item) => Allowed(JalneVik.Core.Constants.PermissionKeys.ProductDelete);
+
+    [RelayCommand(CanExecute = nameof(CanEdit))]
     private async Task EditAsync(ProductListItemViewModel? item)
     {
         if (item == null) return;
@@ -134,15 +142,16 @@ public partial class ProductListViewModel : ViewModelBase
     }
 
     /// <summary>Archives a product that sales refer to; one that nothing refers to is removed.</summary>
-    [RelayCommand]
+    [RelayCommand(CanExecute = nameof(CanDelete))]
     private async Task ArchiveAsync(ProductListItemViewModel? item)
     {
         if (item == null) return;
+        if (_services.GetService<JalneVik.Desktop.Services.IDialogService>() is { } dialogs && !await dialogs.ShowConfirmationAsync("Delete product", $"Delete {item.Product.Name}?")) return;
         await _productService.DeleteAsync(item.Product.Id);
         await LoadAsync();
     }
 
-    [RelayCommand]
+    [RelayCommand(CanExecute = nameof(CanDelete))]
     private async Task RestoreAsync(ProductListItemViewModel? item)
     {
         if (item == null) return;
