@@ -84,17 +84,17 @@ public partial class ReportingService : IReportingService
         // Returns and qualifying cash movements are concatenated and grouped again by hour, so a
         // return of 20 and a refund of 5, both in hour 14, become one entry of 25.
         var returnsByHour = todayReturns
-            .GroupBy(x => x.ReturnDate.Hour)
+            .GroupBy(x => ReportDays.LocalHour(x.ReturnDate))
             .Select(x => new { Hour = x.Key, Amount = x.Sum(r => r.Amount) })
             .Concat(transactions
-                .GroupBy(x => x.Date.Hour)
+                .GroupBy(x => ReportDays.LocalHour(x.Date))
                 .Select(x => new { Hour = x.Key, Amount = x.Sum(t => t.Amount) }))
             .GroupBy(x => x.Hour)
             .Select(x => new { Hour = x.Key, Amount = x.Sum(r => r.Amount) })
             .ToList();
 
         var hourlySales = todayInvoices
-            .GroupBy(x => x.Date.Hour)
+            .GroupBy(x => ReportDays.LocalHour(x.Date))
             .Select(x => new PeakHourDto
             {
                 Hour = x.Key,

@@ -143,6 +143,28 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task The_dashboards_hourly_sales_fall_in_the_local_hour_of_the_sale()
+    {
+        var tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Etc/GMT-3");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            await using var root = await ApplicationContainer.CreateAsync();
+            var (sp, _) = await SellTeaAsync(root);
+
+            var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+
+            Assert.Equal(DateTime.Now.Hour, Assert.Single(dashboard.TodayHourlySales).Hour);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
     public async Task The_zakat_screen_reads_stock_at_retail_price_receivables_and_pending_purchases_and_exports_the_result()
     {
         var path = Path.Combine(Path.GetTempPath(), $"jalnevik-zakat-{Guid.NewGuid():N}.pdf");
