@@ -40,7 +40,7 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
 
         var todayRevenue = todayInvoices.Sum(x => x.Total);
-        var todayCogs = todayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity));
+        var todayCogs = todayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity) + x.ExtraChargeAmount - x.ExtraChargeProfit);
         // This is only gross profit at this point; the row-based adjustments below are added to
         // it.
         var todayProfit = todayRevenue - todayCogs;
@@ -55,7 +55,7 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
 
         var yesterdayRevenue = yesterdayInvoices.Sum(x => x.Total);
-        var yesterdayCogs = yesterdayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity));
+        var yesterdayCogs = yesterdayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity) + x.ExtraChargeAmount - x.ExtraChargeProfit);
         var yesterdayProfit = yesterdayRevenue - yesterdayCogs;
 
         // One fetch covers both days; the end is one tick before tomorrow's start, and the rows

@@ -196,7 +196,7 @@ public partial class ReportingService : IReportingService
                 i.Id, i.Date, i.Total, i.PaymentType, i.CustomerId, i.UserId,
                 CustomerName = i.Customer != null ? i.Customer.Name : null,
                 UserName = i.User.FullName,
-                Cost = i.Items.Sum(li => li.CostPrice * li.Quantity),
+                Cost = i.Items.Sum(li => li.CostPrice * li.Quantity) + i.ExtraChargeAmount - i.ExtraChargeProfit,
             })
             .ToListAsync();
         var cutoff = await GetLatestInvoiceDateAsync(context);

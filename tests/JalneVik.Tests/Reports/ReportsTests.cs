@@ -143,6 +143,24 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task A_charge_counts_only_its_kept_part_as_profit_on_the_dashboard_and_in_analytics()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = sale.UserId, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 2m, Total = 7m, ExtraChargeAmount = 5m, ExtraChargeProfit = 1m,
+            Items = { new InvoiceItem { ProductId = sale.Items.Single().ProductId, ProductName = "Tea", Quantity = 1, UnitPrice = 2m, CostPrice = 1m, Total = 2m, ConversionFactor = 1m } }
+        });
+        var reports = sp.GetRequiredService<IReportingService>();
+
+        Assert.Equal(5m, (await reports.GetDashboardStatsAsync()).TodayProfit);
+        Assert.Equal(5m, (await reports.GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).TotalProfit);
+    }
+
+    [Fact]
     public async Task The_dashboards_hourly_sales_fall_in_the_local_hour_of_the_sale()
     {
         var tz = Environment.GetEnvironmentVariable("TZ");
