@@ -40,7 +40,7 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
 
         var todayRevenue = todayInvoices.Sum(x => x.Total);
-        var todayCogs = todayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity));
+        var todayCogs = todayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity) + x.ExtraChargeAmount - x.ExtraChargeProfit);
         // This is only gross profit at this point; the row-based adjustments below are added to
         // it.
         var todayProfit = todayRevenue - todayCogs;
@@ -55,7 +55,7 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
 
         var yesterdayRevenue = yesterdayInvoices.Sum(x => x.Total);
-        var yesterdayCogs = yesterdayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity));
+        var yesterdayCogs = yesterdayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity) + x.ExtraChargeAmount - x.ExtraChargeProfit);
         var yesterdayProfit = yesterdayRevenue - yesterdayCogs;
 
         // One fetch covers both days; the end is one tick before tomorrow's start, and the rows
@@ -84,17 +84,17 @@ public partial class ReportingService : IReportingService
         // Returns and qualifying cash movements are concatenated and grouped again by hour, so a
         // return of 20 and a refund of 5, both in hour 14, become one entry of 25.
         var returnsByHour = todayReturns
-            .GroupBy(x => x.ReturnDate.Hour)
+            .GroupBy(x => ReportDays.LocalHour(x.ReturnDate))
             .Select(x => new { Hour = x.Key, Amount = x.Sum(r => r.Amount) })
             .Concat(transactions
-                .GroupBy(x => x.Date.Hour)
+                .GroupBy(x => ReportDays.LocalHour(x.Date))
                 .Select(x => new { Hour = x.Key, Amount = x.Sum(t => t.Amount) }))
             .GroupBy(x => x.Hour)
             .Select(x => new { Hour = x.Key, Amount = x.Sum(r => r.Amount) })
             .ToList();
 
         var hourlySales = todayInvoices
-            .GroupBy(x => x.Date.Hour)
+            .GroupBy(x => ReportDays.LocalHour(x.Date))
             .Select(x => new PeakHourDto
             {
                 Hour = x.Key,
