@@ -74,10 +74,11 @@ public class SettingsServiceHttp : ISettingsService
     {
         var value = await GetSettingAsync(key);
         // CashDrawer.IsEnabled defaults to false, not the given fallback, as on the host.
-        if (string.IsNullOrEmpty(value)) return key == "CashDrawer.IsEnabled" ? (T)(object)false : defaultValue;
+        if (key == "CashDrawer.IsEnabled") defaultValue = (T)(object)false;
+        if (string.IsNullOrEmpty(value)) return defaultValue;
         // The host answers with the stored text, converted here as the local settings service does.
         try { return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)); }
-        catch { return key == "CashDrawer.IsEnabled" ? (T)(object)false : defaultValue; }
+        catch { return defaultValue; }
     }
 
     /// <inheritdoc />
