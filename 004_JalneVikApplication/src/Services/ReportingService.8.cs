@@ -40,10 +40,9 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
 
         var todayRevenue = todayInvoices.Sum(x => x.Total);
-        var todayCogs = todayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity) + x.ExtraChargeAmount - x.ExtraChargeProfit);
-        // This is only gross profit at this point; the row-based adjustments below are added to
-        // it.
-        var todayProfit = todayRevenue - todayCogs;
+        // This is only gross profit at this point (Invoice.Profit: a charge counts only its kept
+        // part); the row-based adjustments below are added to it.
+        var todayProfit = todayInvoices.Sum(x => x.Profit);
 
         var todayInvoiceCount = todayInvoices.Count;
 
@@ -55,8 +54,7 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
 
         var yesterdayRevenue = yesterdayInvoices.Sum(x => x.Total);
-        var yesterdayCogs = yesterdayInvoices.Sum(x => x.Items.Sum(i => i.CostPrice * i.Quantity) + x.ExtraChargeAmount - x.ExtraChargeProfit);
-        var yesterdayProfit = yesterdayRevenue - yesterdayCogs;
+        var yesterdayProfit = yesterdayInvoices.Sum(x => x.Profit);
 
         // One fetch covers both days; the end is one tick before tomorrow's start, and the rows
         // are split at today's start below.
