@@ -39,4 +39,27 @@ public class ServiceOrderScreenTests
         Assert.Equal(20m, earnings.Items[0].Balance);
         Assert.Contains("20.00", earnings.TotalsText);
     }
+
+    [Fact]
+    public async Task A_worker_is_paid_his_balance_from_the_worker_earnings_screen()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        await services.SignInAdminAsync();
+        var worker = new Worker { Name = "Omar" };
+        await services.SeedAsync(worker);
+        await services.SeedAsync(new ServiceOrder
+        {
+            OrderNumber = 1, ClosedAt = DateTime.UtcNow, Status = new ServiceOrderStatus { Name = "Done" },
+            Lines = { new ServiceOrderLine { Name = "Fix", LineTotal = 100m, CommissionAmount = 12m, CommissionWorkerId = worker.Id } }
+        });
+
+        var earnings = services.GetRequiredService<WorkerEarningsViewModel>();
+        await earnings.LoadAsync();
+        earnings.OpenPayCommand.Execute(Assert.Single(earnings.Items));
+        Assert.Equal("12", earnings.PayAmountText);
+        await earnings.ConfirmPayCommand.ExecuteAsync(null);
+
+        Assert.StartsWith("0.00", Assert.Single(earnings.Items).BalanceDisplay);
+        Assert.Equal(12m, Assert.Single(await services.GetRequiredService<IWorkerEarningsService>().GetPayoutsAsync(worker.Id, DateTime.Today, DateTime.Today)).Amount);
+    }
 }
