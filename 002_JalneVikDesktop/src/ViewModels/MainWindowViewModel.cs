@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Net;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Material.Icons;
@@ -201,7 +202,13 @@ public partial class MainWindowViewModel : ViewModelBase
         var network = _services.GetRequiredService<INetworkConfigService>().Load();
         if (network.Role is MachineRole.Client or MachineRole.PriceChecker)
         {
-            await ShowLoginAsync();
+            // A host that can't be reached or refuses the key (401, or 429 once the key failed too
+            // often) is set right in the connection dialog; without its host the start can't go on.
+            try { await ShowLoginAsync(); }
+            catch (HttpRequestException ex) when (ex.StatusCode is null or HttpStatusCode.Unauthorized or HttpStatusCode.TooManyRequests)
+            {
+                CurrentView = ActivatorUtilities.CreateInstance<Shared.ConnectionLostDialogViewModel>(_services, /* exitAppOnClose */ true);
+            }
             return;
         }
 

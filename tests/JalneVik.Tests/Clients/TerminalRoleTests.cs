@@ -15,10 +15,10 @@ namespace JalneVik.Tests.Clients;
 [Collection(DataFolderCollection.Name)]
 public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 {
-    private async Task<T> InRoleAsync<T>(MachineRole role, Func<IServiceProvider, Task<T>> run)
+    private async Task<T> InRoleAsync<T>(MachineRole role, Func<IServiceProvider, Task<T>> run, string? hostAddress = null)
     {
         var config = new NetworkConfigService();
-        config.Save(new NetworkConfig { Role = role, HostAddress = host.HostAddress, ApiKey = HostFixture.ApiKey });
+        config.Save(new NetworkConfig { Role = role, HostAddress = hostAddress ?? host.HostAddress, ApiKey = HostFixture.ApiKey });
         try { return await run(App.BuildServices()); }
         // App.Services goes back to a standalone container, so the screens of later tests don't call the host.
         finally { config.Save(new NetworkConfig()); App.BuildServices(); }
@@ -64,6 +64,21 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
         });
 
         Assert.Equal((MachineRole.PriceChecker, host.HostAddress, HostFixture.ApiKey), (saved.Role, saved.HostAddress, saved.ApiKey));
+    }
+
+    [Fact]
+    public async Task A_client_whose_host_cannot_be_reached_starts_on_the_connection_dialog()
+    {
+        Environment.SetEnvironmentVariable(NetworkDiscoveryService.AddressesSetting, "127.0.0.1");
+
+        var view = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            var shell = services.GetRequiredService<MainWindowViewModel>();
+            await shell.StartAsync();
+            return shell.CurrentView;
+        }, "127.0.0.1:1");
+
+        Assert.IsType<ConnectionLostDialogViewModel>(view);
     }
 
     [Fact]
