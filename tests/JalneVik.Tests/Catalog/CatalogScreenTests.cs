@@ -73,6 +73,28 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
+    /// <summary>The form looks a typed barcode up a moment after it changes.</summary>
+    [Fact]
+    public async Task A_barcode_another_product_has_blocks_saving_and_a_free_one_allows_it()
+    {
+        var services = await StartAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea 500g", RetailPrice = 5m, Barcodes = { new ProductBarcode { Barcode = "6001234500017", IsDefault = true } } });
+        var form = services.GetRequiredService<AddEditProductViewModel>();
+        await LoadedAsync(form);
+        form.Name = "Rice 1kg";
+        form.PurchasePrice = 1m;
+        form.RetailPrice = 2m;
+        form.Quantity = 10m;
+        async Task Checked(bool error) { for (var i = 0; i < 100 && form.HasBarcodeError != error; i++) await Task.Delay(50); }
+
+        form.Barcode = "6001234500017";
+        await Checked(true);
+        Assert.False(form.SaveCommand.CanExecute(null));
+        form.Barcode = "600123450002";
+        await Checked(false);
+        Assert.True(form.SaveCommand.CanExecute(null));
+    }
+
     /// <summary>In kilogram display (the default) the form's per-kilogram price is stored per gram.</summary>
     [Fact]
     public async Task A_product_sold_by_weight_stores_its_kilogram_price_per_gram()

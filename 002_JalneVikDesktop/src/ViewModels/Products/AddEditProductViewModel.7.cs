@@ -14,47 +14,6 @@ namespace JalneVik.Desktop.ViewModels.Products;
 
 public partial class AddEditProductViewModel : ViewModelBase
 {
-    private async Task ValidateBarcodeDuplicateAsync(string barcode, CancellationToken token)
-    {
-        try
-        {
-            // The pause lets a later keystroke cancel this check before any lookup runs.
-            await Task.Delay(300, token);
-            if (token.IsCancellationRequested) return;
-
-            // Check products
-            var existingProduct = await _productService.GetByBarcodeAsync(barcode.Trim());
-
-            // If duplicate product found and it's not the current product being edited
-            if (existingProduct != null && (_editingProduct == null || existingProduct.Id != _editingProduct.Id))
-            {
-                Dispatcher.UIThread.Post(() =>
-                {
-                    // A newer keystroke may cancel this check after the post is queued, so the
-                    // token is checked again on the UI thread to keep a stale result from
-                    // overwriting the newer one.
-                    if (token.IsCancellationRequested) return;
-                    BarcodeValidationError = string.Format(
-                        T("Products.BarcodeExistsProduct"), existingProduct.Name);
-                    HasBarcodeError = true;
-                });
-            }
-            else
-            {
-                Dispatcher.UIThread.Post(() =>
-                {
-                    if (token.IsCancellationRequested) return;
-                    BarcodeValidationError = null;
-                    HasBarcodeError = false;
-                });
-            }
-        }
-        catch (Exception ex)
-        {
-            Log.Error(ex, "Error validating barcode");
-        }
-    }
-
     private void ApplyVariants(List<ProductVariant> variants)
     {
         Variants.Clear();

@@ -35,6 +35,9 @@ public partial class AddEditProductViewModel
     /// <summary>The product being edited; null while adding.</summary>
     private Product? _product;
 
+    /// <summary>The running check of the typed barcode against the other products.</summary>
+    private CancellationTokenSource? _barcodeCheck;
+
     // The values as loaded.
     private string _originalName = string.Empty;
     private string? _originalBarcode;
@@ -229,6 +232,55 @@ public partial class AddEditProductViewModel
             }
             catch (Exception ex) { Serilog.Log.Error(ex, "Loading the category's size groups failed"); }
         });
+    }
+
+    /// <summary>A newer barcode cancels the check of the one before.</summary>
+    partial void OnBarcodeChanged(string value)
+    {
+        _barcodeCheck?.Cancel();
+        _barcodeCheck = new CancellationTokenSource();
+        _ = ValidateBarcodeDuplicateAsync(value, _barcodeCheck.Token);
+    }
+
+    private async Task ValidateBarcodeDuplicateAsync(string barcode, CancellationToken token)
+    {
+        try
+        {
+            // The pause lets a later keystroke cancel this check before any lookup runs.
+            await Task.Delay(300, token);
+            if (token.IsCancellationRequested) return;
+
+            // Check products
+            var existingProduct = await _productService.GetByBarcodeAsync(barcode.Trim());
+
+            // If duplicate product found and it's not the current product being edited
+            if (existingProduct != null && (_product == null || existingProduct.Id != _product.Id))
+            {
+                await OnUiAsync(() =>
+                {
+                    // A newer keystroke may cancel this check while it waits for the UI thread, so the
+                    // token is checked again on the UI thread to keep a stale result from
+                    // overwriting the newer one.
+                    if (token.IsCancellationRequested) return;
+                    BarcodeValidationError = string.Format(
+                        Localize("Products.BarcodeExistsProduct"), existingProduct.Name);
+                    HasBarcodeError = true;
+                });
+            }
+            else
+            {
+                await OnUiAsync(() =>
+                {
+                    if (token.IsCancellationRequested) return;
+                    BarcodeValidationError = null;
+                    HasBarcodeError = false;
+                });
+            }
+        }
+        catch (Exception ex)
+        {
+            Serilog.Log.Error(ex, "Error validating barcode");
+        }
     }
 
     private void ApplyLoadedVariants(List<ProductVariant> variants)
