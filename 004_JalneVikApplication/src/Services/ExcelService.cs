@@ -95,14 +95,15 @@ public class ExcelService : IExcelService
     }
 
     /// <summary>
-    /// A blank cell returns the default. Any other text not in this Arabic, English or French list
-    /// gives false, so an unrecognised word counts as "no", not as the default.
+    /// A blank cell returns the default. Any other text not in this Arabic, English or French list,
+    /// nor the localizer's yes word the restaurant export writes, gives false, so an unrecognised
+    /// word counts as "no", not as the default.
     /// </summary>
-    private static bool ParseBool(string? value, bool defaultValue)
+    private bool ParseBool(string? value, bool defaultValue)
     {
         if (string.IsNullOrWhiteSpace(value)) return defaultValue;
         var normalized = value.Trim().ToLowerInvariant();
-        return normalized is "1" or "y" or "o" or "ن" or "yes" or "oui" or "نعم" or "true";
+        return normalized is "1" or "y" or "o" or "ن" or "yes" or "oui" or "نعم" or "true" || normalized == _localizer.Get(LocalizationKeys.Status.Yes).ToLowerInvariant();
     }
 
     /// <summary>

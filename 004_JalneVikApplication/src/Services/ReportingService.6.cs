@@ -1,9 +1,9 @@
 /*
  * Builds the customer accounts report in one pass over a fresh database context. Issued,
- * non-deleted invoices in the period give sales and profit, and their owed amounts turn profit
- * made into profit collected. Positive debt payments in the period give collections. Outstanding
- * debt is spread over four age bands no matter which period it falls in. Stored customer balances
- * give the totals, the credit held and the top debtors.
+ * non-deleted invoices in the period give sales and profit, and their owed profit shares turn
+ * profit made into profit collected. Positive debt payments in the period give collections.
+ * Outstanding debt is spread over four age bands no matter which period it falls in. Stored
+ * customer balances give the totals, the credit held and the top debtors.
  */
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.DTOs;
@@ -41,12 +41,12 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
             }
             report.Sales += i.Total;
             report.ProfitMade += i.Profit;
-            owedTotal += i.Owed;
+            owedTotal += i.Total > 0 && i.Owed > 0 ? i.Profit * i.Owed / i.Total : 0;
         }
 
         report.ProfitMade = Math.Round(report.ProfitMade, 2, MidpointRounding.AwayFromZero);
-        // Owed is rounded on its own before it is subtracted. For example, a profit of 30.00 and
-        // an owed amount of 12.345 give 30.00 − 12.35 = 17.65.
+        // Owed profit is rounded on its own before it is subtracted. For example, a profit of 30.00
+        // and an owed profit of 12.345 give 30.00 − 12.35 = 17.65.
         report.ProfitCollected = report.ProfitMade - Math.Round(owedTotal, 2, MidpointRounding.AwayFromZero);
 
         // المقبوضات من سندات التحصيل

@@ -39,6 +39,26 @@ public class ReportRulesTests
     }
 
     [Fact]
+    public async Task Customer_accounts_count_the_paid_share_of_an_on_account_sales_profit_as_collected()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amina" });
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Debt,
+            CustomerId = customer.Id, AffectsCashDrawer = false, SubTotal = 100m, Total = 100m,
+            Items = { new InvoiceItem { ProductName = "Radio", Quantity = 1, UnitPrice = 100m, CostPrice = 70m, Total = 100m } }
+        });
+        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 40m, "part", admin.Id);
+
+        var report = await sp.GetRequiredService<IReportingService>().GetCustomerAccountsAsync(DateTime.Today, DateTime.Today);
+
+        Assert.Equal((30m, 12m, 18m), (report.ProfitMade, report.ProfitCollected, report.ProfitOwed));
+    }
+
+    [Fact]
     public async Task A_return_takes_its_profit_effect_on_its_day_and_its_whole_amount_before_the_return_rules_update_date()
     {
         await using var root = await ApplicationContainer.CreateAsync();

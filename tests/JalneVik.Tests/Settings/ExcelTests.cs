@@ -1,3 +1,4 @@
+using JalneVik.Application.Common;
 using JalneVik.Desktop.ViewModels.Settings;
 
 namespace JalneVik.Tests.Settings;
@@ -33,5 +34,22 @@ public class ExcelTests
         var tea = Assert.Single(await fresh.GetRequiredService<IProductService>().GetAllAsync());
         Assert.Equal(("Tea", 5m, 3m, 10m), (tea.Name, tea.RetailPrice, tea.PurchasePrice, tea.Quantity));
         Assert.Equal("Tea", (await fresh.GetRequiredService<IProductService>().GetByBarcodeAsync("1001"))?.Name);
+    }
+
+    [Fact]
+    public async Task A_restaurant_export_imported_back_keeps_track_stock_on()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
+        await using var shop = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await shop.LoggedInAsync();
+        await sp.GetRequiredService<IBusinessProfileService>().SetAsync(BusinessType.Restaurant);
+        var products = sp.GetRequiredService<IProductService>();
+        await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, TrackStock = true, Quantity = 10 });
+        var excel = sp.GetRequiredService<IExcelService>();
+        await excel.ExportProductsAsync(file, await products.GetAllAsync(), new ExcelOptions());
+
+        await excel.ImportProductsAsync(file, new ExcelOptions());
+
+        Assert.True(Assert.Single(await products.GetAllAsync()).TrackStock);
     }
 }
