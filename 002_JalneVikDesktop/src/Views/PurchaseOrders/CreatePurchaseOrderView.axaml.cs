@@ -15,6 +15,7 @@ using Avalonia.Controls;
 using Avalonia.Data.Converters;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using JalneVik.Desktop.Services;
@@ -36,7 +37,13 @@ public partial class CreatePurchaseOrderView : UserControl
         var supplierSearchBox = this.FindControl<AutoCompleteBox>("SupplierSearchBox");
         if (supplierSearchBox != null)
         {
-            supplierSearchBox.GotFocus += (s, e) => supplierSearchBox.IsDropDownOpen = true;
+            // Focus coming from inside the box (a pressed suggestion hands it back to the text box)
+            // does not reopen the dropdown, which would refill the list under the press.
+            supplierSearchBox.GotFocus += (s, e) =>
+            {
+                if (e.OldFocusedElement is not ILogical old || !supplierSearchBox.IsLogicalAncestorOf(old))
+                    supplierSearchBox.IsDropDownOpen = true;
+            };
             // Tunnel routing opens the dropdown on a press even when the box already has focus,
             // where GotFocus would not fire again.
             supplierSearchBox.AddHandler(InputElement.PointerPressedEvent,
