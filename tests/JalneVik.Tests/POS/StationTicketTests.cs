@@ -47,4 +47,33 @@ public class StationTicketTests
             await profile.SetAsync(BusinessType.Supermarket);
         }
     }
+
+    [Fact]
+    public async Task A_take_away_order_goes_to_the_kitchen_with_no_table_picked()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Restaurant);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var floors = shop.Services.GetRequiredService<IFloorService>();
+            await floors.AddTablesAsync((await floors.SaveFloorAsync(new Floor { Name = "Hall" })).Id, 1, 2);
+            App.BuildServices();
+            await shop.Pos.LoadScreenDataAsync();
+            using var kitchen = new PrintingTests.FakePrinter();
+            await shop.Services.GetRequiredService<IStationService>().CreateAsync(new Station { Name = "Grill", IncludeAllItems = true, PrinterIp = kitchen.Address });
+
+            shop.Pos.ChangeDefaultOrderTypeCommand.Execute(JalneVik.Core.Constants.OrderTypes.Takeaway);
+            await PosSaleTests.ScanAsync(shop.Pos, "1001");
+            await shop.Pos.PrintToStationsCommand.ExecuteAsync(null);
+
+            Assert.NotEmpty(await kitchen.JobAsync());
+            Assert.Equal(1, shop.Pos.ReservedOrderNumber);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
 }

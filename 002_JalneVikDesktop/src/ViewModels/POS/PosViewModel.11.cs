@@ -21,12 +21,12 @@ namespace JalneVik.Desktop.ViewModels.POS
     public partial class PosViewModel : ViewModelBase
     {
         /// <summary>
-        /// Returns false and resets the table choice only when order details are on, no table is
-        /// chosen, tables exist and the cart holds a non-other item.
+        /// Returns false and resets the table choice only when order details are on, a table
+        /// applies, no table is chosen, tables exist and the cart holds a non-other item.
         /// </summary>
         private async Task<bool> ValidateCheckoutAgainstTableAsync()
         {
-            if (!UsesOrderDetails)
+            if (!UsesOrderDetails || !TableApplies)
                 return true;
 
             if (SelectedTableId.HasValue)

@@ -121,13 +121,14 @@ public partial class PosViewModel : ViewModelBase
     private string _noteViewText = string.Empty;
 
     /// <summary>
-    /// Each assignment raises all three IsDefault flags, so the order-type selectors change
-    /// together.
+    /// Each assignment raises all three IsDefault flags and ShowTableButton, so the order-type
+    /// selectors and the table row change together.
     /// </summary>
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(IsDefaultDineIn))]
     [NotifyPropertyChangedFor(nameof(IsDefaultTakeaway))]
     [NotifyPropertyChangedFor(nameof(IsDefaultDelivery))]
+    [NotifyPropertyChangedFor(nameof(ShowTableButton))]
     private string _defaultOrderType = OrderTypes.DineIn;
 
     [ObservableProperty]
