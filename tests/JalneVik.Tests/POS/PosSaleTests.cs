@@ -174,6 +174,21 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_resumed_parked_sale_is_saved_with_the_base_unit_of_its_lines()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Water", RetailPrice = 1m, Quantity = 10, BaseUnitName = "Bottle", Barcodes = { new ProductBarcode { Barcode = "1003", IsDefault = true } } });
+        await ScanAsync(shop.Pos, "1003");
+        await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+        await shop.Pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Invoice);
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoices = shop.Services.GetRequiredService<IInvoiceService>();
+        var invoice = Assert.Single(await invoices.GetTodayInvoicesAsync());
+        Assert.Equal("Bottle", Assert.Single((await invoices.GetByIdAsync(invoice.Id))!.Items).BaseUnitName);
+    }
+
+    [Fact]
     public async Task An_empty_cart_is_refused()
     {
         var shop = await OpenShopAsync();

@@ -56,6 +56,7 @@ public partial class InvoiceItemViewModel : ObservableObject
     /// <summary>The product's base unit name; the weight unit for lines sold by weight.</summary>
     public string UnitTypeName => UnitType == UnitType.Kilogram ? App.WeightUnitDisplay : _baseUnitName;
     private string _baseUnitName = "Piece";
+    public string BaseUnitName { init => _baseUnitName = value; }
 
     public decimal RetailPrice { get; set; }
     public decimal WholesalePrice { get; set; }
