@@ -189,6 +189,20 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task The_not_found_message_goes_when_the_next_search_finds_products()
+    {
+        var shop = await OpenShopAsync();
+        await ScanAsync(shop.Pos, "9999");
+        Assert.NotEmpty(shop.Pos.StatusMessage);
+
+        shop.Pos.BarcodeInput = "Sugar";
+        for (var i = 0; i < 50 && !shop.Pos.ShowSearchResults; i++) await Task.Delay(50);
+
+        Assert.Single(shop.Pos.SearchResults);
+        Assert.Empty(shop.Pos.StatusMessage);
+    }
+
+    [Fact]
     public async Task An_empty_cart_is_refused()
     {
         var shop = await OpenShopAsync();
