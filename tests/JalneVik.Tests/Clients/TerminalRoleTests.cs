@@ -183,4 +183,13 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.Equal(1, charges);
     }
+
+    [Fact]
+    public async Task A_clients_analytics_screen_is_made_with_its_date_range_check()
+    {
+        var screen = await InRoleAsync(MachineRole.Client,
+            services => Task.FromResult(services.GetService<JalneVik.Desktop.ViewModels.Analytics.AnalyticsViewModel>()));
+
+        Assert.NotNull(screen);
+    }
 }
