@@ -265,10 +265,10 @@ namespace JalneVik.Application.Services
             // Audit: new additional expense; attributed to the given user when one is provided.
             var details = System.Text.Json.JsonSerializer.Serialize(new { Amount = amount, Category = category.Name, Date = date.ToString("yyyy-MM-dd"), Notes = notes });
             const AuditActionType expenseAuditType = AuditActionType.ExpenseAdded;
-            // If a user id is given, the entry is attributed to that user explicitly. Otherwise
-            // LogAsync is used.
+            // If a user id is given, the entry is attributed to that user, under the user's name.
+            // Otherwise LogAsync is used.
             if (userId.HasValue)
-                await _auditService.LogExplicitAsync(userId.Value, null,
+                await _auditService.LogExplicitAsync(userId.Value, (await context.Users.FindAsync(userId.Value))?.FullName ?? "System",
                     expenseAuditType, "Masraf", expense.Id.ToString(),
                     $"Tutar: {amount}, Kategori: {category.Name}",
                     null, details);

@@ -22,4 +22,16 @@ public class ExpenseTests
         Assert.True(await expenses.DeleteCategoryAsync(bill.CategoryId!.Value));
         Assert.Equal("Rent", Assert.Single(await expenses.GetCategoriesAsync()).Name);
     }
+
+    [Fact]
+    public async Task An_expense_added_for_a_user_leaves_an_audit_entry_in_that_users_name()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+
+        await sp.GetRequiredService<IExpenseService>().AddExpenseAsync(300m, DateTime.Today, "Electricity", "Bill", admin.Id);
+
+        var entry = Assert.Single(await sp.GetRequiredService<IAuditService>().GetAuditLogsAsync(type: AuditActionType.ExpenseAdded));
+        Assert.Equal("Admin", entry.UserFullName);
+    }
 }
