@@ -1,8 +1,10 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
+using Avalonia.Styling;
 using Avalonia.Threading;
 using Microsoft.Extensions.DependencyInjection;
+using JalneVik.Application.Services;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.PriceChecker;
 using JalneVik.Desktop.ViewModels.Shared;
@@ -24,6 +26,21 @@ public partial class App : Avalonia.Application
     public override void Initialize()
     {
         AvaloniaXamlLoader.Load(this);
+    }
+
+    /// <summary>
+    /// The theme a user saved (ThemeModes): Light, Dark, or System (also when none is saved)
+    /// following the platform's.
+    /// </summary>
+    public static void ApplyThemeMode(string? mode)
+    {
+        if (Current is { } app)
+            app.RequestedThemeVariant = mode switch
+            {
+                ThemeModes.Light => ThemeVariant.Light,
+                ThemeModes.Dark => ThemeVariant.Dark,
+                _ => ThemeVariant.Default
+            };
     }
 
     public override void OnFrameworkInitializationCompleted()

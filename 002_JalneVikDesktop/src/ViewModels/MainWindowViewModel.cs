@@ -6,6 +6,7 @@ using Material.Icons;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using JalneVik.Application.Interfaces;
+using JalneVik.Application.Services;
 using JalneVik.Core.Constants;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
@@ -288,6 +289,9 @@ public partial class MainWindowViewModel : ViewModelBase
             // The screens follow the host's business type, as a Host's or Standalone's follow their own.
             if (_services.GetService<IBusinessProfileService>() is { } hostProfile) await hostProfile.LoadAsync();
         }
+
+        // The signed-in user's saved theme, through the switch My account's Save uses.
+        App.ApplyThemeMode(await _services.GetRequiredService<IUserPreferencesService>().GetPreferenceAsync(PreferenceKeys.ThemeMode));
 
         CurrentUserName = user.FullName;
         IsLoggedIn = true;

@@ -1,3 +1,6 @@
+using Avalonia;
+using Avalonia.Styling;
+using JalneVik.Application.Services;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels;
@@ -75,5 +78,33 @@ public class LoginTests
         Assert.Equal(["Dashboard", "POS", "Products", "Categories", "Inventory", "LabelPrinting", "PurchaseOrders", "Suppliers", "Customers",
             "CashDrawer", "Expenses", "Reports", "Analytics", "Zakat", "QuickButtons", "ItemNotes", "Charges", "Users", "AuditLog", "Settings"],
             await MenuOf("Admin", ApplicationContainer.AdminPassword));
+    }
+
+    [Fact]
+    public async Task A_user_who_saved_the_dark_theme_logs_in_to_it()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        DatabaseWorkspace.SetActiveForNextStart(BusinessType.Supermarket);
+        var admin = await services.SignInAdminAsync();
+        await services.GetRequiredService<IUserPreferencesService>().SetPreferenceForUserAsync(admin.Id, PreferenceKeys.ThemeMode, ThemeModes.Dark);
+        var shell = services.GetRequiredService<MainWindowViewModel>();
+        await shell.StartAsync();
+
+        // The program's App as Application.Current, for this test only (the start's AppBuilder binds it
+        // through AvaloniaLocator.CurrentMutable, which Avalonia's reference assembly hides).
+        dynamic locator = typeof(AvaloniaLocator).GetProperty("CurrentMutable")!.GetValue(null)!;
+        locator.BindToSelf<Avalonia.Application>(new App());
+        try
+        {
+            var login = Assert.IsType<LoginViewModel>(shell.CurrentView);
+            login.Password = ApplicationContainer.AdminPassword;
+            await login.LoginCommand.ExecuteAsync(null);
+            for (var i = 0; i < 100 && !shell.IsLoggedIn; i++) await Task.Delay(50);
+            Assert.Equal(ThemeVariant.Dark, Avalonia.Application.Current!.RequestedThemeVariant);
+        }
+        finally
+        {
+            locator.BindToSelf<Avalonia.Application>(null);
+        }
     }
 }

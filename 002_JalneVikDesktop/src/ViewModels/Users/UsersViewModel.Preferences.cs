@@ -1,4 +1,3 @@
-using Avalonia.Styling;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalneVik.Application.Services;
@@ -35,13 +34,7 @@ public partial class UsersViewModel
     {
         var user = _auth.CurrentUser ?? throw new UnauthorizedAccessException(AuthStrings.UserNotInSession);
         await _preferences.SetPreferenceForUserAsync(user.Id, PreferenceKeys.ThemeMode, SelectedThemeMode);
-        if (Avalonia.Application.Current is { } app)
-            app.RequestedThemeVariant = SelectedThemeMode switch
-            {
-                ThemeModes.Light => ThemeVariant.Light,
-                ThemeModes.Dark => ThemeVariant.Dark,
-                _ => ThemeVariant.Default
-            };
+        App.ApplyThemeMode(SelectedThemeMode);
     });
 
     [RelayCommand]
