@@ -31,4 +31,25 @@ public class ScaleBarcodeTests
         Assert.Equal(1.25m, line.Quantity);
         ScaleBarcodeSettings.Instance.Apply(null);
     }
+
+    [Fact]
+    public async Task A_scale_label_that_carries_the_price_sells_the_weight_that_price_buys()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(
+            new Product { Name = "Cheese", RetailPrice = 4m, Quantity = 10, IsSoldByWeight = true, ScaleCode = "42" });
+        ScaleBarcodeSettings.Instance.Apply("""{"Enabled":true,"Template":"20{PLU:5}{PRICE:5}0"}""");
+        try
+        {
+            await PosSaleTests.ScanAsync(shop.Pos, "2000042005000");
+
+            var line = Assert.Single(shop.Pos.InvoiceItems);
+            Assert.Equal(1.25m, line.Quantity);
+            Assert.Equal(5m, line.Total);
+        }
+        finally
+        {
+            ScaleBarcodeSettings.Instance.Apply(null);
+        }
+    }
 }

@@ -119,6 +119,19 @@ public partial class PosViewModel : ViewModelBase
             RecomputeStagedPriceFromQuantity();
     }
 
+    partial void OnStagedTotalInputTextChanged(string value)
+    {
+        // A total given for a weighed item (a scale label's price) gives its quantity: a total of
+        // 15 at 6 per unit gives 2.5, kept to three decimals.
+        if (_suppressWeightUpdate || !IsWeightUnitSelected || StagedSaleUnitPrice <= 0m
+            || !decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out var typedTotal))
+            return;
+        _suppressWeightUpdate = true;
+        StagedQuantityText = (typedTotal / StagedSaleUnitPrice).ToString("0.###", CultureInfo.InvariantCulture);
+        RecomputeStagedPriceFromQuantity();
+        _suppressWeightUpdate = false;
+    }
+
     partial void OnStagedPriceTypeChanged(PriceType value)
     {
         // The price type is clamped before the recompute, so the price is always derived from the
