@@ -30,6 +30,32 @@ public class PosSaleTests
         return new Shop(services, pos, cashier, shift);
     }
 
+    /// <summary>
+    /// Runs a test on the shop as a restaurant (the profile stored as the first run does), with a floor
+    /// "Hall" of the given tables, the sale screen loaded afresh; the shop is a supermarket again after.
+    /// </summary>
+    internal static async Task InRestaurantAsync(int tables, Func<Shop, Task> test)
+    {
+        var shop = await OpenShopAsync();
+        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Restaurant);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var floors = shop.Services.GetRequiredService<IFloorService>();
+            if (tables > 0) await floors.AddTablesAsync((await floors.SaveFloorAsync(new Floor { Name = "Hall" })).Id, 1, tables);
+            // The sale screen takes the station service from App.Services (static) when it loads:
+            // built first on this data folder, so no container of an earlier test is left there.
+            App.BuildServices();
+            await shop.Pos.LoadScreenDataAsync();
+            await test(shop);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     internal static async Task ScanAsync(PosViewModel pos, string barcode)
     {
         pos.BarcodeInput = barcode;

@@ -1,5 +1,3 @@
-using JalneVik.Desktop;
-using JalneVik.Desktop.Services;
 using JalneVik.Tests.Printing;
 
 namespace JalneVik.Tests.POS;
@@ -12,18 +10,9 @@ namespace JalneVik.Tests.POS;
 public class StationTicketTests
 {
     [Fact]
-    public async Task A_kitchen_ticket_reserves_the_order_number_that_a_parked_and_the_paid_invoice_keep()
-    {
-        var shop = await PosSaleTests.OpenShopAsync();
-        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Restaurant);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+    public Task A_kitchen_ticket_reserves_the_order_number_that_a_parked_and_the_paid_invoice_keep() =>
+        PosSaleTests.InRestaurantAsync(0, async shop =>
         {
-            // The sale screen takes the station service from App.Services (static) when it loads:
-            // built first on this data folder, so no container of an earlier test is left there.
-            App.BuildServices();
-            await shop.Pos.LoadScreenDataAsync();
             using var kitchen = new PrintingTests.FakePrinter();
             await shop.Services.GetRequiredService<IStationService>().CreateAsync(new Station { Name = "Grill", IncludeAllItems = true, PrinterIp = kitchen.Address });
 
@@ -41,26 +30,12 @@ public class StationTicketTests
             await shop.Pos.PayCashCommand.ExecuteAsync(null);
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal(1, invoice.OrderNumber);
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
-    }
+        });
 
     [Fact]
-    public async Task A_take_away_order_goes_to_the_kitchen_with_no_table_picked()
-    {
-        var shop = await PosSaleTests.OpenShopAsync();
-        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Restaurant);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+    public Task A_take_away_order_goes_to_the_kitchen_with_no_table_picked() =>
+        PosSaleTests.InRestaurantAsync(2, async shop =>
         {
-            var floors = shop.Services.GetRequiredService<IFloorService>();
-            await floors.AddTablesAsync((await floors.SaveFloorAsync(new Floor { Name = "Hall" })).Id, 1, 2);
-            App.BuildServices();
-            await shop.Pos.LoadScreenDataAsync();
             using var kitchen = new PrintingTests.FakePrinter();
             await shop.Services.GetRequiredService<IStationService>().CreateAsync(new Station { Name = "Grill", IncludeAllItems = true, PrinterIp = kitchen.Address });
 
@@ -70,10 +45,5 @@ public class StationTicketTests
 
             Assert.NotEmpty(await kitchen.JobAsync());
             Assert.Equal(1, shop.Pos.ReservedOrderNumber);
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
-    }
+        });
 }

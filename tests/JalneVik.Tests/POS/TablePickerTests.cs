@@ -1,6 +1,3 @@
-using JalneVik.Desktop;
-using JalneVik.Desktop.Services;
-
 namespace JalneVik.Tests.POS;
 
 /// <summary>In a restaurant the sale screen's table picker lists the floor's tables; picking one puts the order on it.</summary>
@@ -8,20 +5,10 @@ namespace JalneVik.Tests.POS;
 public class TablePickerTests
 {
     [Fact]
-    public async Task Picking_a_table_in_the_picker_puts_the_order_on_that_table_and_a_parked_order_keeps_it()
-    {
-        var shop = await PosSaleTests.OpenShopAsync();
-        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Restaurant);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+    public Task Picking_a_table_in_the_picker_puts_the_order_on_that_table_and_a_parked_order_keeps_it() =>
+        PosSaleTests.InRestaurantAsync(3, async shop =>
         {
-            var floors = shop.Services.GetRequiredService<IFloorService>();
-            var hall = await floors.SaveFloorAsync(new Floor { Name = "Hall" });
-            await floors.AddTablesAsync(hall.Id, 1, 3);
-            App.BuildServices();
             var pos = shop.Pos;
-            await pos.LoadScreenDataAsync();
 
             await pos.BrowseTablesCommand.ExecuteAsync(null);
             Assert.True(pos.IsTablePickerOpen);
@@ -44,10 +31,5 @@ public class TablePickerTests
             await pos.PayCashCommand.ExecuteAsync(null);
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal("2", invoice.TableName);
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
-    }
+        });
 }
