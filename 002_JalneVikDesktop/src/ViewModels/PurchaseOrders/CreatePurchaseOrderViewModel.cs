@@ -18,6 +18,7 @@ public partial class CreatePurchaseOrderViewModel : ViewModelBase
     private readonly ISupplierService _supplierService;
     private readonly IProductService _productService;
     private readonly IAuthService _authService;
+    private readonly IProductVariantService _variantService;
 
     /// <summary>Raised after a line is added, so the view can focus it.</summary>
     public event Action<PurchaseOrderItemViewModel>? ItemAddedToOrder;
@@ -52,12 +53,13 @@ public partial class CreatePurchaseOrderViewModel : ViewModelBase
     private string? _errorMessage;
 
     public CreatePurchaseOrderViewModel(IPurchaseOrderService purchaseOrderService, ISupplierService supplierService,
-        IProductService productService, IAuthService authService)
+        IProductService productService, IAuthService authService, IProductVariantService variantService)
     {
         _purchaseOrderService = purchaseOrderService;
         _supplierService = supplierService;
         _productService = productService;
         _authService = authService;
+        _variantService = variantService;
     }
 
     public async Task InitializeAsync()
@@ -83,6 +85,7 @@ public partial class CreatePurchaseOrderViewModel : ViewModelBase
         var item = new PurchaseOrderItemViewModel(result.Product) { UnitCost = result.Product.PurchasePrice };
         item.PropertyChanged += (_, _) => Recalculate();
         Items.Add(item);
+        _ = item.BeginVariantLoadAsync(null);
         ProductSearchText = string.Empty;
         Recalculate();
         SaveOrderCommand.NotifyCanExecuteChanged();
@@ -110,6 +113,7 @@ public partial class CreatePurchaseOrderViewModel : ViewModelBase
         ErrorMessage = null;
         try
         {
+            foreach (var item in Items) await item.ResolveVariantAsync(_variantService);
             var order = new PurchaseOrder
             {
                 SupplierId = SelectedSupplier!.Id,
