@@ -403,6 +403,14 @@ namespace JalneVik.Application.Services
                     {
                          product.PurchasePrice = item.UnitCost / item.ConversionFactor;
                     }
+
+                    // A variant line goes into the variant's stock; the product keeps the sum of its variants.
+                    if (item.ProductVariantId is > 0 && await Validation.StockHelper.FindVariantAsync(context, product, item.ProductVariantId.Value) is { } variant)
+                    {
+                        Validation.StockHelper.RecordStockMovement(context, product, variant, baseQtyToAdd, MovementType.In,
+                            string.Format(_localizer.Get("PurchaseOrder_Legacy_217", "en"), item.Quantity, item.BaseUnitName ?? product.BaseUnitName), $"PO-{order.OrderNumber}", (int)order.UserId);
+                        continue;
+                    }
                     product.Quantity += baseQtyToAdd;
 
                     var movement = new StockMovement

@@ -99,6 +99,28 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task A_received_variant_line_raises_that_variants_stock()
+    {
+        await using var shop = await OpenShopAsync();
+        var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, Quantity = 5 }, Quantity = 5 };
+        await shop.Scope.SeedAsync(small);
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await orders.CreateAsync(new PurchaseOrder
+        {
+            SupplierId = shop.Supplier.Id,
+            UserId = shop.Admin.Id,
+            Items = { new PurchaseOrderItem { ProductId = small.ProductId, ProductVariantId = small.Id, Quantity = 10, UnitCost = 6, Total = 60 } },
+            Total = 60
+        });
+
+        await orders.ReceiveOrderAsync(order.Id);
+
+        await using var db = await shop.Factory.CreateDbContextAsync();
+        Assert.Equal(15m, (await db.ProductVariants.FindAsync(small.Id))!.Quantity);
+        Assert.Equal(15m, (await db.Products.FindAsync(small.ProductId))!.Quantity);
+    }
+
+    [Fact]
     public async Task Voiding_a_pending_order_leaves_the_suppliers_debt()
     {
         await using var shop = await OpenShopAsync(openingDebt: 100m);
