@@ -1,4 +1,3 @@
-using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.Products;
 using JalneVik.Desktop.ViewModels.PurchaseOrders;
 using JalneVik.Desktop.ViewModels.Suppliers;
@@ -88,16 +87,12 @@ public class PurchaseOrderScreenTests
         await using var shop = await PurchaseOrderTests.OpenShopAsync();
         var red = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true }, Color = new ProductColor { Name = "Red" } };
         await shop.Scope.SeedAsync(red);
-        // The order line reads variants and colours through App.Services, built here on this data folder.
-        App.BuildServices();
         var create = shop.Get<CreatePurchaseOrderViewModel>();
         await create.InitializeAsync();
         create.SelectedSupplier = create.Suppliers.Single();
         create.PickSearchResultCommand.Execute(new ProductListItemViewModel(red.Product));
-        var line = create.Items.Single();
-        for (var i = 0; i < 100 && line.ColorOptions.Count == 0; i++) { Avalonia.Threading.Dispatcher.UIThread.RunJobs(); Thread.Sleep(50); }
 
-        line.SelectedColor = line.ColorOptions.Single(c => c.Id == red.ColorId);
+        create.Items.Single().SelectedColor = red.Color;
         await create.SaveOrderCommand.ExecuteAsync(null);
 
         await using var db = await shop.Factory.CreateDbContextAsync();
