@@ -82,6 +82,24 @@ public class PurchaseOrderScreenTests
     }
 
     [Fact]
+    public async Task A_variant_picked_on_an_order_line_is_saved_with_the_line()
+    {
+        await using var shop = await PurchaseOrderTests.OpenShopAsync();
+        var red = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true }, Color = new ProductColor { Name = "Red" } };
+        await shop.Scope.SeedAsync(red);
+        var create = shop.Get<CreatePurchaseOrderViewModel>();
+        await create.InitializeAsync();
+        create.SelectedSupplier = create.Suppliers.Single();
+        create.PickSearchResultCommand.Execute(new ProductListItemViewModel(red.Product));
+
+        create.Items.Single().SelectedColor = red.Color;
+        await create.SaveOrderCommand.ExecuteAsync(null);
+
+        await using var db = await shop.Factory.CreateDbContextAsync();
+        Assert.Equal(red.Id, db.PurchaseOrderItems.Single().ProductVariantId);
+    }
+
+    [Fact]
     public async Task The_order_opened_to_receive_names_the_product_of_each_line()
     {
         await using var shop = await PurchaseOrderTests.OpenShopAsync();
