@@ -645,6 +645,13 @@ namespace JalneVik.Application.Services
                             var qtyToRemove = item.Quantity * item.ConversionFactor;
                             var oldStock = product.Quantity;
                             
+                            // A variant line leaves the variant's stock; the product keeps the sum of its variants.
+                            if (item.ProductVariantId is > 0 && await Validation.StockHelper.FindVariantAsync(context, product, item.ProductVariantId.Value) is { } variant)
+                            {
+                                Validation.StockHelper.RecordStockMovement(context, product, variant, -qtyToRemove, MovementType.Adjustment,
+                                    $"Void PO #{order.OrderNumber}: {reason}", order.OrderNumber, userId);
+                                continue;
+                            }
                             product.Quantity -= qtyToRemove;
                             
                             // Update Unit InStock

@@ -99,7 +99,7 @@ public class PurchaseOrderTests
     }
 
     [Fact]
-    public async Task A_received_variant_line_raises_that_variants_stock()
+    public async Task A_received_variant_line_raises_that_variants_stock_and_a_void_takes_it_back()
     {
         await using var shop = await OpenShopAsync();
         var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, Quantity = 5 }, Quantity = 5 };
@@ -118,6 +118,12 @@ public class PurchaseOrderTests
         await using var db = await shop.Factory.CreateDbContextAsync();
         Assert.Equal(15m, (await db.ProductVariants.FindAsync(small.Id))!.Quantity);
         Assert.Equal(15m, (await db.Products.FindAsync(small.ProductId))!.Quantity);
+
+        // Voided, the received order takes its quantity back from that variant.
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
+        db.ChangeTracker.Clear();
+        Assert.Equal(5m, (await db.ProductVariants.FindAsync(small.Id))!.Quantity);
+        Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.Quantity);
     }
 
     [Fact]
