@@ -104,6 +104,20 @@ public class CashDrawerScreenTests
     }
 
     [Fact]
+    public async Task An_opening_balance_typed_before_saving_the_drawer_settings_is_kept()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+        await screen.LoadAsync();
+
+        screen.OpeningBalance = 200m;
+        await screen.LoadAsync(); // as the settings' save does
+
+        Assert.Equal(200m, screen.OpeningBalance);
+    }
+
+    [Fact]
     public async Task A_user_without_the_drawer_settings_permission_does_not_open_them()
     {
         await using var root = await ApplicationContainer.CreateAsync();

@@ -98,8 +98,9 @@ public partial class CashDrawerViewModel : ViewModelBase
         CurrentSession = await _cashDrawerService.GetCurrentSessionAsync(UserId);
         CurrentSummary = CurrentSession == null ? null : await _cashDrawerService.GetSessionSummaryAsync(CurrentSession.Id);
         ActualBalance = CurrentSummary?.ExpectedBalance ?? 0m;
-        // A closed drawer offers the default opening balance its settings saved.
-        if (CurrentSession == null && _services.GetService<ISettingsService>() is { } settings)
+        // A closed drawer offers the default opening balance its settings saved; a balance typed
+        // in the box stays when the screen reads the shift again (as after saving the settings).
+        if (CurrentSession == null && OpeningBalance == 0m && _services.GetService<ISettingsService>() is { } settings)
             OpeningBalance = await settings.GetSettingAsync<decimal?>(SettingsKeys.CashDrawerDefaultOpeningBalance, null) ?? 0m;
 
         Transactions.Clear();
