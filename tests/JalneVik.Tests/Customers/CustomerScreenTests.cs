@@ -83,4 +83,22 @@ public class CustomerScreenTests
 
         Assert.Equal((60m, 60m), (details.Customer.TotalDebt, details.ExpectedProfit));
     }
+
+    [Fact]
+    public async Task The_note_of_a_payment_on_the_customer_card_shows_what_the_cashier_wrote()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Rania" });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
+        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 40m, "paid by her brother", admin.Id);
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var details = list.DetailsViewModel!;
+
+        details.OpenNoteCommand.Execute(details.DebtHistory.Single(h => h.Amount == -40m));
+
+        Assert.Equal("paid by her brother", details.SelectedNote);
+    }
 }

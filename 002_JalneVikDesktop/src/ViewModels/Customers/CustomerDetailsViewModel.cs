@@ -111,7 +111,7 @@ public partial class CustomerDetailsViewModel(
         // Voided entries have no note to show.
         if (item is null || item.IsVoided)
             return;
-        SelectedNote = item.Reference;
+        SelectedNote = item.Notes;
         IsNoteOpen = true;
     }
 
