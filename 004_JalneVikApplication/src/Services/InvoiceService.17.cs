@@ -160,6 +160,9 @@ public partial class InvoiceService : IInvoiceService
             // 5. Save & Link
             context.Invoices.Add(invoice);
             await context.SaveChangesAsync();
+            // An on-account sale goes through the customer's ledger: free credit pays it.
+            if (invoice.PaymentType == PaymentType.Debt && invoice.CustomerId.HasValue)
+                await global::JalneVik.Infrastructure.Ledger.CustomerLedger.SettleAsync(context, invoice.CustomerId.Value);
             
             var cdtTracked = context.ChangeTracker.Entries<CashDrawerTransaction>()
                 .FirstOrDefault(e => e.Entity.Type == CashDrawerTransactionType.Sale && !e.Entity.InvoiceId.HasValue);

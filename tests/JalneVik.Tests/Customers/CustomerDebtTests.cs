@@ -106,6 +106,24 @@ public class CustomerDebtTests
     }
 
     [Fact]
+    public async Task An_on_account_sale_to_a_customer_in_credit_is_settled_from_that_credit()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Elif" });
+        var debts = sp.GetRequiredService<IDebtService>();
+        // Credit: a manual debt paid, then voided.
+        await debts.AddManualDebtAsync(customer.Id, 50m, "tab", admin.Id);
+        await debts.RecordPaymentAsync(customer.Id, 50m, "", admin.Id);
+        await debts.VoidManualDebtAsync(Assert.Single(await debts.GetManualDebtsAsync(customer.Id)).Id, "mistake", admin.Id);
+
+        var sale = await SellOnAccountAsync(sp, admin.Id, customer.Id, 20m, DateTime.Now);
+
+        Assert.Equal(-30m, await debts.GetCurrentBalanceAsync(customer.Id));
+        Assert.True((await debts.GetDebtHistoryAsync(customer.Id)).Single(h => h.InvoiceId == sale.Id).IsPaid);
+    }
+
+    [Fact]
     public async Task Credit_is_paid_out_from_the_customers_screen_and_the_open_shift_and_no_more_than_the_credit()
     {
         await using var root = await ApplicationContainer.CreateAsync();
