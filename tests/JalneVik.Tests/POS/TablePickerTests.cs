@@ -32,4 +32,20 @@ public class TablePickerTests
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal("2", invoice.TableName);
         });
+
+    [Fact]
+    public Task The_table_row_shows_once_the_tables_have_loaded() =>
+        PosSaleTests.InRestaurantAsync(0, async shop =>
+        {
+            var pos = shop.Pos;
+            var floors = shop.Services.GetRequiredService<IFloorService>();
+            await floors.AddTablesAsync((await floors.SaveFloorAsync(new Floor { Name = "Hall" })).Id, 1, 2);
+
+            // The row's binding hears of the tables when they arrive after the screen showed (a terminal's load).
+            var raised = new List<string?>();
+            pos.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+            await pos.LoadScreenDataAsync();
+            Assert.True(pos.ShowTableButton);
+            Assert.Contains(nameof(pos.ShowTableButton), raised);
+        });
 }

@@ -45,6 +45,7 @@ public partial class PosViewModel : ViewModelBase
 
     /// <summary>Whether there are any active tables loaded for the current mode.</summary>
     [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(ShowTableButton))]
     private bool _hasTables;
 
     /// <summary>Whether the custom table picker modal is visible.</summary>
