@@ -180,6 +180,21 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_parked_sale_taken_by_another_till_leaves_the_list_when_resumed()
+    {
+        var shop = await OpenShopAsync();
+        await ScanAsync(shop.Pos, "1002");
+        await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+        var parked = Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Invoice;
+        // Another till (the host, a terminal) resumes and pays it first.
+        await shop.Services.GetRequiredService<IInvoiceService>().DeleteSuspendedInvoiceAsync(parked.Id);
+
+        await shop.Pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(parked);
+        Assert.Empty(shop.Pos.InvoiceItems);
+        Assert.Empty(shop.Pos.SuspendedInvoiceSummaries);
+    }
+
+    [Fact]
     public async Task A_parked_sale_keeps_its_charge_when_resumed()
     {
         var shop = await OpenShopAsync();

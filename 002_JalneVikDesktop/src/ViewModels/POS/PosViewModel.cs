@@ -313,11 +313,11 @@ namespace JalneVik.Desktop.ViewModels.POS
             // Re-fetch from DB to guard against concurrent pickup by another station
             // (event-driven summary list could be a few ms stale).
             var fresh = await _invoiceService.GetSuspendedInvoiceByIdAsync(invoice.Id);
-            // A null result means the record no longer exists. The list is refreshed so the stale
+            // A null result means the record no longer exists. The list is reloaded so the stale
             // row disappears.
             if (fresh == null)
             {
-                RefreshSuspendedInvoiceSummaries();
+                await LoadSuspendedInvoicesAsync();
                 StickyNoteText = L("Pos.Suspended.LoadFailed");
                 return;
             }
