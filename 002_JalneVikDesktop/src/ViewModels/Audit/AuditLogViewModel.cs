@@ -10,6 +10,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using JalneVik.Application.DTOs;
+using JalneVik.Application.Helpers;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
 using JalneVik.Core.Enums;
@@ -292,16 +293,17 @@ namespace JalneVik.Desktop.ViewModels.Audit
                 IsLoading = true;
 
                 // Prepare parameters
-                DateTime? startDate = StartDate?.DateTime;
+                // The entries are stamped in UTC (AuditService), so the picked local days go
+                // through ReportDays as the reports' periods do.
+                DateTime? startDate = StartDate.HasValue ? ReportDays.StartUtc(StartDate.Value.DateTime) : null;
                 // EndDate - tarih seçildiğinde o günün sonunu dahil et
                 DateTime? endDate = null;
                 if (EndDate.HasValue)
                 {
                     var endDateTime = EndDate.Value.DateTime;
-                    // The picked end day is made inclusive by moving to the last tick before the
-                    // next midnight, so a day at 00:00 becomes 23:59:59.9999999 of that same day.
-                    // DateTime drops the offset, so the bound is in the picker's clock time.
-                    endDate = endDateTime.AddDays(1).AddTicks(-1);
+                    // The picked end day is made inclusive up to the last tick before the next
+                    // local midnight.
+                    endDate = ReportDays.Range(endDateTime, endDateTime).To;
                 }
                 // Filter values are read into locals on the UI thread before Task.Run, so the
                 // background call never reads bindable properties.
