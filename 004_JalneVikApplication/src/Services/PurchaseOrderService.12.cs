@@ -739,6 +739,9 @@ namespace JalneVik.Application.Services
                 order.Notes += $"\n[Cancelled by User {userId} on {DateTime.UtcNow:yyyy-MM-dd HH:mm}: {reason}]";
                 
                 await context.SaveChangesAsync();
+                // The ledger settles the supplier again: what other payments had settled on this order is credit again.
+                await JalneVik.Infrastructure.Ledger.SupplierLedger.SettleAsync(context, order.SupplierId);
+                await context.SaveChangesAsync();
                 await transaction.CommitAsync();
 
                 var details = System.Text.Json.JsonSerializer.Serialize(new 

@@ -99,6 +99,21 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task Voiding_a_received_order_paid_by_a_later_payment_leaves_that_payment_as_credit()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        await orders.ReceiveOrderAsync(order.Id);
+        await shop.Get<ISupplierDebtService>().RecordPaymentAsync(shop.Supplier.Id, 80m, "", shop.Admin.Id);
+
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong goods");
+
+        // The 80 paid now settles nothing: the supplier owes it back.
+        Assert.Equal(-80m, await shop.DebtAsync());
+    }
+
+    [Fact]
     public async Task A_received_variant_line_raises_that_variants_stock_and_a_void_takes_it_back()
     {
         await using var shop = await OpenShopAsync();
