@@ -562,6 +562,9 @@ namespace JalneVik.Application.Services
                 order.ReceivedDate = DateTime.UtcNow;
 
                 await context.SaveChangesAsync();
+                // The ledger settles the supplier: free credit goes to the new order.
+                await JalneVik.Infrastructure.Ledger.SupplierLedger.SettleAsync(context, order.SupplierId);
+                await context.SaveChangesAsync();
                 Console.WriteLine($"[PERF] PO Receive - DB Save: {sw.ElapsedMilliseconds}ms");
                 sw.Restart();
                 await transaction.CommitAsync();

@@ -114,6 +114,20 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task An_order_received_on_credit_takes_the_suppliers_free_credit()
+    {
+        await using var shop = await OpenShopAsync();
+        await shop.Get<ISupplierDebtService>().RecordPaymentAsync(shop.Supplier.Id, 20m, "advance", shop.Admin.Id);
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+
+        await orders.ReceiveOrderAsync(order.Id);
+
+        Assert.Equal(60m, await shop.DebtAsync());
+        Assert.Equal(20m, (await orders.GetByIdAsync(order.Id))!.PaidAmount);
+    }
+
+    [Fact]
     public async Task A_received_variant_line_raises_that_variants_stock_and_a_void_takes_it_back()
     {
         await using var shop = await OpenShopAsync();
