@@ -562,6 +562,9 @@ namespace JalneVik.Application.Services
                 order.ReceivedDate = DateTime.UtcNow;
 
                 await context.SaveChangesAsync();
+                // The ledger settles the supplier: free credit goes to the new order.
+                await JalneVik.Infrastructure.Ledger.SupplierLedger.SettleAsync(context, order.SupplierId);
+                await context.SaveChangesAsync();
                 Console.WriteLine($"[PERF] PO Receive - DB Save: {sw.ElapsedMilliseconds}ms");
                 sw.Restart();
                 await transaction.CommitAsync();
@@ -738,6 +741,9 @@ namespace JalneVik.Application.Services
                 order.Status = PurchaseOrderStatus.Cancelled;
                 order.Notes += $"\n[Cancelled by User {userId} on {DateTime.UtcNow:yyyy-MM-dd HH:mm}: {reason}]";
                 
+                await context.SaveChangesAsync();
+                // The ledger settles the supplier again: what other payments had settled on this order is credit again.
+                await JalneVik.Infrastructure.Ledger.SupplierLedger.SettleAsync(context, order.SupplierId);
                 await context.SaveChangesAsync();
                 await transaction.CommitAsync();
 
