@@ -225,11 +225,12 @@ public partial class WorkerEarningsService : IWorkerEarningsService
             $"Pago a repartidor registrado por ${amount:N2} para {worker.Name}.");
     }
 
-    // Lines of closed service orders that carry a worker's commission.
+    // Lines of closed, invoiced service orders that carry a worker's commission: an order closed
+    // without a sale (cancelled) earns none, as the service report counts it.
     private static IQueryable<OrderEarningRow> QueryOrderRows(JalneVikDbContext context) =>
         context.ServiceOrderLines.AsNoTracking()
             .Where(l => l.CommissionWorkerId != null)
-            .Join(context.ServiceOrders.Where(o => o.ClosedAt != null), l => l.ServiceOrderId, o => o.Id, (l, o) => new OrderEarningRow
+            .Join(context.ServiceOrders.Where(o => o.ClosedAt != null && o.InvoiceId != null), l => l.ServiceOrderId, o => o.Id, (l, o) => new OrderEarningRow
             {
                 WorkerId = l.CommissionWorkerId!.Value,
                 OrderId = o.Id,

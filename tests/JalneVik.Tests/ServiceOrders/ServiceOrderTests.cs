@@ -148,6 +148,17 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task An_order_closed_without_a_sale_earns_its_worker_no_commission()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+        await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, CreateInvoice = false }, s.Admin.Id, "Admin");
+
+        Assert.Empty(await s.Services.GetRequiredService<IWorkerEarningsService>().GetLinesAsync(s.Worker.Id, DateTime.Today, DateTime.Today));
+    }
+
+    [Fact]
     public async Task An_order_with_no_lines_is_refused()
     {
         var s = await SetUpAsync();

@@ -13,11 +13,12 @@ public class WorkerEarningsTests
         {
             var worker = new Worker { Name = "Ali" };
             var status = new ServiceOrderStatus { Name = "Done" };
-            context.AddRange(worker, status);
+            var invoice = new Invoice { InvoiceNumber = "SO-1", User = new User { FullName = "Admin" } };
+            context.AddRange(worker, status, invoice);
             await context.SaveChangesAsync();
             ServiceOrder Order(long number, DateTime? closedAt, decimal commission) => new()
             {
-                OrderNumber = number, StatusId = status.Id, ClosedAt = closedAt,
+                OrderNumber = number, StatusId = status.Id, ClosedAt = closedAt, InvoiceId = closedAt == null ? null : invoice.Id,
                 Lines = { new ServiceOrderLine { Name = "Fix", LineTotal = 500m, CommissionAmount = commission, CommissionWorkerId = worker.Id } }
             };
             context.AddRange(Order(1, DateTime.UtcNow, 150m), Order(2, null, 70m),
