@@ -44,12 +44,13 @@ public class ServiceOrderScreenTests
     public async Task A_worker_is_paid_his_balance_from_the_worker_earnings_screen()
     {
         var services = await ApplicationContainer.BuildAppAsync();
-        await services.SignInAdminAsync();
+        var admin = await services.SignInAdminAsync();
         var worker = new Worker { Name = "Omar" };
-        await services.SeedAsync(worker);
+        var invoice = new Invoice { InvoiceNumber = "SO-1", UserId = admin.Id };
+        await services.SeedAsync(worker, invoice);
         await services.SeedAsync(new ServiceOrder
         {
-            OrderNumber = 1, ClosedAt = DateTime.UtcNow, Status = new ServiceOrderStatus { Name = "Done" },
+            OrderNumber = 1, ClosedAt = DateTime.UtcNow, InvoiceId = invoice.Id, Status = new ServiceOrderStatus { Name = "Done" },
             Lines = { new ServiceOrderLine { Name = "Fix", LineTotal = 100m, CommissionAmount = 12m, CommissionWorkerId = worker.Id } }
         });
 
