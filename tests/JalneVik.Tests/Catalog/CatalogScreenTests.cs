@@ -281,6 +281,37 @@ public class CatalogScreenTests
         }
     }
 
+    /// <summary>Removing a saved variant without stock is a change of the form, so it can be saved.</summary>
+    [Fact]
+    public async Task A_saved_variant_without_stock_is_removed_from_the_product_form()
+    {
+        var services = await StartAsync();
+        var profile = services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var shirt = new Product { Name = "Shirt", RetailPrice = 10m, Quantity = 3, HasVariants = true, Category = new Category { Name = "Tops" } };
+            await services.SeedAsync(new ProductVariant { Product = shirt, Quantity = 3, Barcode = "S1", Color = new ProductColor { Name = "White" } },
+                new ProductVariant { Product = shirt, Barcode = "S2", Color = new ProductColor { Name = "Black" } });
+            var list = services.GetRequiredService<ProductListViewModel>();
+            await list.ActivateCommand.ExecutionTask!;
+            await list.EditCommand.ExecuteAsync(Assert.Single(list.Products));
+            var editor = list.Editor!;
+            await LoadedAsync(editor);
+            for (var i = 0; i < 100 && editor.Variants.Count < 2; i++) await Task.Delay(50);
+
+            editor.Variants[1].RemoveCommand.Execute(null);
+            Assert.True(editor.SaveCommand.CanExecute(null));
+            await editor.SaveCommand.ExecuteAsync(null);
+            Assert.Single(await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id, true));
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     [Fact]
     public async Task An_item_note_limited_to_one_section_is_saved_from_the_screen()
     {

@@ -404,6 +404,8 @@ namespace JalneVik.Desktop.ViewModels.Products
 
             if (UsesVariants && Variants.Any(r => r.IsNew && r.IsAnySelected)) return true;
 
+            if (HasVariantChanges()) return true;
+
             return false;
         }
 
