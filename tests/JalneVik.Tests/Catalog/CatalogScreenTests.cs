@@ -300,6 +300,7 @@ public class CatalogScreenTests
             var editor = list.Editor!;
             await LoadedAsync(editor);
             for (var i = 0; i < 100 && editor.Variants.Count < 2; i++) await Task.Delay(50);
+            Assert.False(editor.SaveCommand.CanExecute(null));
 
             editor.Variants[1].RemoveCommand.Execute(null);
             Assert.True(editor.SaveCommand.CanExecute(null));
