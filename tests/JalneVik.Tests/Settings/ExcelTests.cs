@@ -52,4 +52,30 @@ public class ExcelTests
 
         Assert.True(Assert.Single(await products.GetAllAsync()).TrackStock);
     }
+
+    [Fact]
+    public async Task All_barcodes_exported_in_one_cell_are_imported_as_separate_barcodes()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
+        await using (var shop = await ApplicationContainer.CreateAsync())
+        {
+            await shop.SignInAdminAsync();
+            await shop.GetRequiredService<IProductService>().CreateAsync(new Product
+            {
+                Name = "Tea", RetailPrice = 5m,
+                Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true }, new ProductBarcode { Barcode = "1002" } }
+            });
+            var export = shop.GetRequiredService<ExcelExportViewModel>();
+            (export.FilePath, export.SupportMultipleBarcodes) = (file, true);
+            await export.ExportCommand.ExecuteAsync(null);
+        }
+
+        await using var fresh = await ApplicationContainer.CreateAsync();
+        await fresh.SignInAdminAsync();
+        var import = fresh.GetRequiredService<ExcelImportViewModel>();
+        (import.FilePath, import.SupportMultipleBarcodes) = (file, true);
+        await import.ImportCommand.ExecuteAsync(null);
+
+        Assert.Equal("Tea", (await fresh.GetRequiredService<IProductService>().GetByBarcodeAsync("1002"))?.Name);
+    }
 }

@@ -41,7 +41,8 @@ public partial class ExcelImportViewModel
             var created = await _excel.ImportProductsAsync(FilePath, new ExcelOptions
             {
                 DefaultWeightUnit = DefaultWeightUnit,
-                IncludePackaging = IncludePackaging
+                IncludePackaging = IncludePackaging,
+                SupportMultipleBarcodes = SupportMultipleBarcodes
             });
             StatusMessage = $"{created} products imported from {FilePath}";
         }

@@ -23,6 +23,8 @@ namespace JalneVik.Desktop.ViewModels.Settings
         private bool _supportHybridWeights = false;
         [ObservableProperty]
         private bool _includePackaging = true;
+        [ObservableProperty]
+        private bool _supportMultipleBarcodes;
         public IAsyncRelayCommand ImportCommand { get; }
     }
 }
