@@ -49,6 +49,8 @@ public class CatalogScreenTests
         form.Barcode = "6001234500017";
         form.PurchasePrice = 1m;
         form.RetailPrice = 2m;
+        // The stock must be entered (zero allowed) before the product can be saved.
+        Assert.False(form.SaveCommand.CanExecute(null));
         form.Quantity = 48m;
         form.AddUnitCommand.Execute(null);
         form.Units[0].UnitName = "Pack";

@@ -357,7 +357,7 @@ namespace JalneVik.Desktop.ViewModels.Products
             if (HasErrors || HasBarcodeError || 
                 string.IsNullOrWhiteSpace(Name) || 
                 (IsPurchasePriceMandatory && PurchasePrice == null) || 
-                RetailPrice == null)
+                RetailPrice == null || Quantity == null)
             {
                 return false;
             }
