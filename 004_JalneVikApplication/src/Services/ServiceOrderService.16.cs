@@ -75,10 +75,9 @@ namespace JalneVik.Application.Services
                 dto.Total = invoice.SubTotal;
                 dto.Discount = invoice.DiscountAmount;
                 dto.FinalTotal = invoice.Total;
-                // A paid invoice counts as fully paid. Otherwise non-voided debt payments are
-                // summed and capped at the invoice total. The nullable cast makes an empty payment
-                // set sum to 0.
-                dto.PaidTotal = invoice.IsPaid ? invoice.Total : Math.Min(invoice.Total, (await db.DebtPayments.AsNoTracking().Where(p => p.InvoiceId == invoice.Id && !p.IsVoided).SumAsync(p => (decimal?)p.Amount)).GetValueOrDefault());
+                // A paid invoice counts as fully paid. Otherwise the invoice's paid amount (all
+                // payments the customer ledger allotted to it) is capped at the invoice total.
+                dto.PaidTotal = invoice.IsPaid ? invoice.Total : Math.Min(invoice.Total, invoice.PaidAmount);
                 // Unpaid is never negative.
                 dto.Unpaid = Math.Max(0, Math.Round(invoice.Total - dto.PaidTotal, 2));
             }

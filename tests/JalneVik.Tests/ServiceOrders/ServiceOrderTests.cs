@@ -137,6 +137,23 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task The_receipt_of_an_order_left_on_account_counts_a_payment_made_later_from_the_customer_screen()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        await s.Services.SeedAsync(new Customer { Name = "Omar" });
+        var draft = NewOrder(s);
+        draft.CustomerId = 1;
+        var order = await s.Orders.SaveOrderAsync(draft, s.Admin.Id, "Admin");
+        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
+
+        await s.Services.GetRequiredService<IDebtService>().RecordPaymentAsync(1, 50m, "part", s.Admin.Id);
+
+        var receipt = await s.Orders.GetReceiptAsync(order.Id);
+        Assert.Equal((50m, 150m), (receipt.PaidTotal, receipt.Unpaid));
+    }
+
+    [Fact]
     public async Task An_order_closed_without_invoice_cannot_be_reworked()
     {
         var s = await SetUpAsync();
