@@ -41,30 +41,19 @@ public class AuditLogTests
     }
 
     [Fact]
-    public async Task The_today_filter_of_the_audit_log_takes_the_local_day_of_the_stored_utc_moments()
+    public Task The_today_filter_of_the_audit_log_takes_the_local_day_of_the_stored_utc_moments() => ReportsTests.EastOfUtcAsync(async () =>
     {
-        var tz = Environment.GetEnvironmentVariable("TZ");
-        Environment.SetEnvironmentVariable("TZ", "Etc/GMT-3");
-        TimeZoneInfo.ClearCachedData();
-        try
-        {
-            await using var root = await ApplicationContainer.CreateAsync();
-            var (sp, _) = await root.LoggedInAsync();
-            // A minute after local midnight is 21:01 UTC of the day before.
-            var justAfterMidnight = new DateTime(DateTime.Today.Ticks, DateTimeKind.Local).ToUniversalTime().AddMinutes(1);
-            await sp.SeedAsync(new AuditLog { UserName = "Admin", ActionType = AuditActionType.Update, EntityName = "Product", Timestamp = justAfterMidnight });
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        // A minute after local midnight is 21:01 UTC of the day before.
+        var justAfterMidnight = new DateTime(DateTime.Today.Ticks, DateTimeKind.Local).ToUniversalTime().AddMinutes(1);
+        await sp.SeedAsync(new AuditLog { UserName = "Admin", ActionType = AuditActionType.Update, EntityName = "Product", Timestamp = justAfterMidnight });
 
-            var screen = sp.GetRequiredService<AuditLogViewModel>();
-            screen.SetDateFilterCommand.Execute("Audit.Filter.Today");
-            while (screen.IsLoading) await Task.Delay(20);
-            await screen.LoadLogsAsync(reset: true);
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
+        screen.SetDateFilterCommand.Execute("Audit.Filter.Today");
+        while (screen.IsLoading) await Task.Delay(20);
+        await screen.LoadLogsAsync(reset: true);
 
-            Assert.Contains(screen.AuditLogs, l => l.Timestamp == justAfterMidnight);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("TZ", tz);
-            TimeZoneInfo.ClearCachedData();
-        }
-    }
+        Assert.Contains(screen.AuditLogs, l => l.Timestamp == justAfterMidnight);
+    });
 }

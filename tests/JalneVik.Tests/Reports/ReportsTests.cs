@@ -160,20 +160,15 @@ public class ReportsTests
         Assert.Equal(5m, (await reports.GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).TotalProfit);
     }
 
-    [Fact]
-    public async Task The_dashboards_hourly_sales_fall_in_the_local_hour_of_the_sale()
+    /// <summary>Runs a test with the process in a time zone three hours east of UTC, then restores the zone.</summary>
+    internal static async Task EastOfUtcAsync(Func<Task> test)
     {
         var tz = Environment.GetEnvironmentVariable("TZ");
         Environment.SetEnvironmentVariable("TZ", "Etc/GMT-3");
         TimeZoneInfo.ClearCachedData();
         try
         {
-            await using var root = await ApplicationContainer.CreateAsync();
-            var (sp, _) = await SellTeaAsync(root);
-
-            var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
-
-            Assert.Equal(DateTime.Now.Hour, Assert.Single(dashboard.TodayHourlySales).Hour);
+            await test();
         }
         finally
         {
@@ -181,6 +176,17 @@ public class ReportsTests
             TimeZoneInfo.ClearCachedData();
         }
     }
+
+    [Fact]
+    public Task The_dashboards_hourly_sales_fall_in_the_local_hour_of_the_sale() => EastOfUtcAsync(async () =>
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await SellTeaAsync(root);
+
+        var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+
+        Assert.Equal(DateTime.Now.Hour, Assert.Single(dashboard.TodayHourlySales).Hour);
+    });
 
     [Fact]
     public async Task The_zakat_screen_reads_stock_at_retail_price_receivables_and_pending_purchases_and_exports_the_result()

@@ -31,6 +31,16 @@ public class ServiceOrderTests
             Materials = { new ServiceOrderMaterial { ProductId = 1, Quantity = 1, UnitPrice = 0m } } } }
     };
 
+    /// <summary>An order for the customer Omar (id 1), finished with nothing paid: an invoice left on account.</summary>
+    private static async Task<ServiceOrder> FinishedOnAccountAsync(Setup s)
+    {
+        await s.Services.SeedAsync(new Customer { Name = "Omar" });
+        var draft = NewOrder(s);
+        draft.CustomerId = 1;
+        var order = await s.Orders.SaveOrderAsync(draft, s.Admin.Id, "Admin");
+        return await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
+    }
+
     [Fact]
     public async Task An_order_with_a_deposit_is_moved_through_statuses_finished_and_pays_its_worker()
     {
@@ -122,11 +132,7 @@ public class ServiceOrderTests
     {
         var s = await SetUpAsync();
         await using var _ = s.Services;
-        await s.Services.SeedAsync(new Customer { Name = "Omar" });
-        var draft = NewOrder(s);
-        draft.CustomerId = 1;
-        var order = await s.Orders.SaveOrderAsync(draft, s.Admin.Id, "Admin");
-        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
+        var order = await FinishedOnAccountAsync(s);
 
         var rework = await s.Orders.CreateReworkAsync(order.Id, null, s.Admin.Id, "Admin");
 
@@ -141,11 +147,7 @@ public class ServiceOrderTests
     {
         var s = await SetUpAsync();
         await using var _ = s.Services;
-        await s.Services.SeedAsync(new Customer { Name = "Omar" });
-        var draft = NewOrder(s);
-        draft.CustomerId = 1;
-        var order = await s.Orders.SaveOrderAsync(draft, s.Admin.Id, "Admin");
-        order = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
+        var order = await FinishedOnAccountAsync(s);
 
         await s.Services.GetRequiredService<IDebtService>().RecordPaymentAsync(1, 50m, "part", s.Admin.Id);
 
