@@ -44,18 +44,24 @@ public class CustomerScreenTests
         Assert.Equal(30m, left.Remaining);
     }
 
+    /// <summary>The card of a customer who bought 100 on account yesterday and has since paid 40 with the given note.</summary>
+    private static async Task<CustomerDetailsViewModel> CardAfterAPaymentAsync(IServiceProvider sp, User admin, string note)
+    {
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Nadia" });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
+        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 40m, note, admin.Id);
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        return list.DetailsViewModel!;
+    }
+
     [Fact]
     public async Task Voiding_a_payment_on_the_customer_card_puts_the_debt_back_on_the_card()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, admin) = await root.LoggedInAsync();
-        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Nadia" });
-        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
-        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 40m, "", admin.Id);
-        var list = sp.GetRequiredService<CustomersViewModel>();
-        await list.InitializeAsync();
-        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
-        var details = list.DetailsViewModel!;
+        var details = await CardAfterAPaymentAsync(sp, admin, "");
         Assert.Equal(60m, details.Customer.TotalDebt);
 
         await details.VoidPaymentCommand.ExecuteAsync(details.DebtHistory.Single(h => h.Amount == -40m));
@@ -89,13 +95,7 @@ public class CustomerScreenTests
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, admin) = await root.LoggedInAsync();
-        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Rania" });
-        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
-        await sp.GetRequiredService<IDebtService>().RecordPaymentAsync(customer.Id, 40m, "paid by her brother", admin.Id);
-        var list = sp.GetRequiredService<CustomersViewModel>();
-        await list.InitializeAsync();
-        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
-        var details = list.DetailsViewModel!;
+        var details = await CardAfterAPaymentAsync(sp, admin, "paid by her brother");
 
         details.OpenNoteCommand.Execute(details.DebtHistory.Single(h => h.Amount == -40m));
 
