@@ -243,6 +243,31 @@ public class PosSaleTests
         Assert.Empty(shop.Pos.StatusMessage);
     }
 
+    /// <summary>A category tile filters the grid to its products' buttons and adds no line; a second tap shows every button.</summary>
+    [Fact]
+    public async Task A_category_tile_shows_its_products_and_a_second_tap_every_button()
+    {
+        var shop = await OpenShopAsync();
+        var drinks = await shop.Services.GetRequiredService<ICategoryService>().CreateAsync(new Category { Name = "Drinks" });
+        var juice = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Juice", RetailPrice = 4m, Quantity = 10, CategoryId = drinks.Id });
+        var buttons = shop.Services.GetRequiredService<IQuickButtonService>();
+        await buttons.CreateAsync(new QuickButton { Name = "Juice", Label = "Juice", ProductId = juice.Id });
+        await buttons.CreateAsync(new QuickButton { Name = "Bread", Label = "Bread", RetailPrice = 2m });
+        await buttons.CreateCategoryButtonAsync(drinks.Id, "Drinks", null);
+        await shop.Pos.LoadScreenDataAsync();
+        var tiles = () => shop.Pos.QuickButtons.OfType<PosButtonItem>().Select(b => b.ButtonVm).ToList();
+
+        await shop.Pos.TapButtonCommand.ExecuteAsync(tiles().Single(b => b.Name == "Drinks"));
+        Assert.Empty(shop.Pos.InvoiceItems);
+        Assert.Equal(new[] { "Drinks", "Juice" }, tiles().Select(b => b.Name));
+        await shop.Pos.TapButtonCommand.ExecuteAsync(tiles().Single(b => b.Name == "Juice"));
+        await shop.Pos.TapButtonCommand.ExecuteAsync(tiles().Single(b => b.Name == "Drinks"));
+        Assert.Equal(new[] { "Drinks", "Juice", "Bread" }, tiles().Select(b => b.Name));
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        Assert.Equal(4m, Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync()).Total);
+    }
+
     [Fact]
     public async Task An_empty_cart_is_refused()
     {

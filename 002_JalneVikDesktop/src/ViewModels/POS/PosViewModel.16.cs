@@ -127,6 +127,13 @@ namespace JalneVik.Desktop.ViewModels.POS
         private async Task TapButton(QuickButtonViewModel button)
         {
             if (button?.QuickButton == null) return;
+
+            // A category tile chooses its category (a second tap clears it); it is no product.
+            if (button.QuickButton.IsCategoryButton)
+            {
+                SelectCategoryHeader(new PosSectionHeaderItem { CategoryButton = button.QuickButton });
+                return;
+            }
             
             // A tap that switches into barcode quantity mode is consumed here and adds nothing.
             if (TryEnterBarcodeQuantityMode(button))
