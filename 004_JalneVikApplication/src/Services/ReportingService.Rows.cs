@@ -291,7 +291,7 @@ public partial class ReportingService : IReportingService
             .Select(s => new
             {
                 s.Name, s.TotalDebt,
-                Orders = s.PurchaseOrders.Where(o => o.OrderDate >= from && o.OrderDate <= to).Select(o => new { TotalAmount = o.Total, o.PaidAmount, o.Status }).ToList(),
+                Orders = s.PurchaseOrders.Where(o => o.OrderDate >= from && o.OrderDate <= to && o.Status != PurchaseOrderStatus.Cancelled && o.Status != PurchaseOrderStatus.Deleted).Select(o => new { TotalAmount = o.Total, o.PaidAmount, o.Status }).ToList(),
             }).ToListAsync();
         data.SupplierAnalytics = suppliers
             .Select(s => new SupplierAnalyticsDto

@@ -99,6 +99,20 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task Supplier_analytics_leave_out_a_voided_order()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        await orders.ReceiveOrderAsync(order.Id);
+
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
+
+        var mill = (await shop.Get<IReportingService>().GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).SupplierAnalytics.Single();
+        Assert.Equal((0m, 0), (mill.TotalPurchases, mill.OrderCount));
+    }
+
+    [Fact]
     public async Task Voiding_a_received_order_paid_by_a_later_payment_leaves_that_payment_as_credit()
     {
         await using var shop = await OpenShopAsync();
