@@ -14,9 +14,9 @@ public class PosSaleTests
 {
     internal sealed record Shop(IServiceProvider Services, PosViewModel Pos, User Cashier, CashDrawerSession Shift);
 
-    internal static async Task<Shop> OpenShopAsync()
+    internal static async Task<Shop> OpenShopAsync(Action<IServiceCollection>? replace = null)
     {
-        var services = await ApplicationContainer.CreateAsync();
+        var services = await ApplicationContainer.CreateAsync(replace);
         var cashier = await services.SignInAdminAsync();
 
         var products = services.GetRequiredService<IProductService>();
@@ -241,6 +241,18 @@ public class PosSaleTests
 
         Assert.Single(shop.Pos.SearchResults);
         Assert.Empty(shop.Pos.StatusMessage);
+    }
+
+    /// <summary>Yes to the manual-entry question after an unknown code adds the product of that name; an unknown name adds nothing.</summary>
+    [Fact]
+    public async Task Yes_after_an_unknown_code_adds_the_product_of_that_name()
+    {
+        var shop = await OpenShopAsync(s => s.AddSingleton<IDialogService, Catalog.AgreeingDialogs>());
+        await ScanAsync(shop.Pos, "tea");
+        await ScanAsync(shop.Pos, "xyz");
+
+        Assert.Equal(5m, Assert.Single(shop.Pos.InvoiceItems).Total);
+        Assert.NotEmpty(shop.Pos.StatusMessage);
     }
 
     [Fact]

@@ -322,7 +322,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
                 var results = products.Select(p => new ProductListItemViewModel(p));
                 SearchErrorMessage = null;
-                StatusMessage = string.Empty;
+                if (products.Any()) StatusMessage = string.Empty;
                 SearchResults = new ObservableCollection<ProductListItemViewModel>(results);
                 ShowSearchResults = SearchResults.Any();
                 SearchResultsQuery = input;
