@@ -92,6 +92,7 @@ public partial class MainWindowViewModel : ViewModelBase
         ["PurchaseOrders"] = [PermissionKeys.PurchaseOrderView, PermissionKeys.PurchaseOrderCreate, PermissionKeys.PurchaseOrderEdit],
         ["Suppliers"] = [PermissionKeys.SupplierView],
         ["Customers"] = [PermissionKeys.CustomerView],
+        ["CashDrawer"] = [PermissionKeys.CashDrawerAccess, PermissionKeys.CashDrawerViewHistory, PermissionKeys.CashDrawerManageSettings],
         ["Expenses"] = [PermissionKeys.ExpensesView, PermissionKeys.ExpensesManage],
         ["Reports"] = [PermissionKeys.ReportsSales, PermissionKeys.ReportsProfits, PermissionKeys.ReportsInventory, PermissionKeys.ReportsZakat],
         ["Analytics"] = [PermissionKeys.ReportsProfits],

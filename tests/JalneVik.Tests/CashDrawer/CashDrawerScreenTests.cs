@@ -1,3 +1,4 @@
+using JalneVik.Core.Constants;
 using JalneVik.Desktop.ViewModels.CashDrawer;
 
 namespace JalneVik.Tests.CashDrawer;
@@ -131,6 +132,24 @@ public class CashDrawerScreenTests
 
         Assert.False(screen.CanManageSettings);
         Assert.Null(screen.DrawerSettings);
+    }
+
+    [Fact]
+    public async Task The_admin_lists_every_users_closed_shifts_and_a_cashier_only_their_own()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var cashier = await auth.CreateUserAsync("1234", "Cashier2", permissions: new() { [PermissionKeys.CashDrawerAccess] = true });
+        var drawer = sp.GetRequiredService<ICashDrawerService>();
+        foreach (var user in new[] { admin, cashier }) await drawer.EndSessionAsync((await sp.OpenShiftAsync(50m, user.Id)).Id, 50m);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        await screen.LoadAsync();
+        Assert.Equal(["Admin", "Cashier2"], screen.Sessions.Select(s => s.User.FullName).Order());
+        await auth.LoginAsync(cashier.Id, "1234");
+        await screen.LoadAsync();
+        Assert.Equal("Cashier2", Assert.Single(screen.Sessions).User.FullName);
     }
 
     [Fact]

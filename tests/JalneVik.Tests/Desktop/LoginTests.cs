@@ -73,8 +73,8 @@ public class LoginTests
             return keys;
         }
 
-        // The POS group opens the sale and the cash drawer (open to every signed-in user, as on the host): quick buttons, item notes and charges are edited under the host's write keys.
-        Assert.Equal(["POS", "CashDrawer"], await MenuOf("Cashier1", "Secret#123"));
+        // The POS group opens the sale only: quick buttons, item notes and charges are edited under the host's write keys.
+        Assert.Equal(["POS"], await MenuOf("Cashier1", "Secret#123"));
         Assert.Equal(["Dashboard", "POS", "Products", "Categories", "Inventory", "LabelPrinting", "PurchaseOrders", "Suppliers", "Customers",
             "CashDrawer", "Expenses", "Reports", "Analytics", "Zakat", "QuickButtons", "ItemNotes", "Charges", "Users", "AuditLog", "Settings"],
             await MenuOf("Admin", ApplicationContainer.AdminPassword));

@@ -110,8 +110,11 @@ public partial class CashDrawerViewModel : ViewModelBase
             foreach (var t in details?.Transactions ?? []) Transactions.Add(t);
         }
 
+        // As the host's history route: a holder of CashDrawer.ViewHistory (and the admin) reads every
+        // user's closed shifts, anyone else their own.
+        var historyOf = _authService.HasPermission(_authService.CurrentUser, PermissionKeys.CashDrawerViewHistory) ? (int?)null : UserId;
         Sessions.Clear();
-        foreach (var s in await _cashDrawerService.GetSessionHistoryAsync(UserId)) Sessions.Add(s);
+        foreach (var s in await _cashDrawerService.GetSessionHistoryAsync(historyOf)) Sessions.Add(s);
     }
 
     private async Task RunAsync(Func<Task> action)
