@@ -315,6 +315,41 @@ public class CatalogScreenTests
         }
     }
 
+    /// <summary>A duplicate variant row stops the save before the product is written; without it the product is saved once.</summary>
+    [Fact]
+    public async Task A_new_clothing_product_with_a_duplicate_variant_is_saved_only_once_the_duplicate_is_removed()
+    {
+        var services = await StartAsync();
+        var profile = services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            await services.GetRequiredService<IClothingCatalogService>().SaveColorAsync(new ProductColor { Name = "Red" });
+            var form = services.GetRequiredService<AddEditProductViewModel>();
+            await LoadedAsync(form);
+            form.Name = "Shirt";
+            form.PurchasePrice = 5m;
+            form.RetailPrice = 10m;
+            form.AddVariantCommand.Execute(null);
+            form.AddVariantCommand.Execute(null);
+            foreach (var row in form.Variants) row.SelectedColor = form.ColorOptions.Single();
+            var products = services.GetRequiredService<IProductService>();
+
+            await form.SaveCommand.ExecuteAsync(null);
+            Assert.Empty(await products.GetAllAsync());
+
+            form.Variants[1].RemoveCommand.Execute(null);
+            await form.SaveCommand.ExecuteAsync(null);
+            var shirt = Assert.Single(await products.GetAllAsync());
+            Assert.Single(await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id, true));
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     [Fact]
     public async Task An_item_note_limited_to_one_section_is_saved_from_the_screen()
     {

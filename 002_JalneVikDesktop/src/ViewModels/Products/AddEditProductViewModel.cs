@@ -418,6 +418,14 @@ namespace JalneVik.Desktop.ViewModels.Products
                 // warnings below are left as they are.
                 if (!App.IsRestserverConnected) return;
 
+                // A variant problem is shown before anything is written, so no product is saved without its variants.
+                var variantProblem = ValidateVariants();
+                if (variantProblem != null)
+                {
+                    _dialogService.ShowToast(Localize("Warning"), variantProblem, NotificationType.Warning);
+                    return;
+                }
+
                 var price = PurchasePrice ?? 0;
 
                 // The warning is shown only when the resource resolves to real text. If the lookup
