@@ -38,6 +38,23 @@ public class CatalogScreenTests
         Assert.True(form.IsCategoryDataLoaded);
     }
 
+    /// <summary>Runs the body in a Clothing business (the form's variants follow it), then sets the profile back.</summary>
+    private static async Task InClothingAsync(Func<IServiceProvider, Task> body)
+    {
+        var services = await StartAsync();
+        var profile = services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            await body(services);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     /// <summary>The form stores the barcode as typed, so it is found by the whole 13-digit code.</summary>
     [Fact]
     public async Task A_product_with_two_units_and_a_barcode_is_added_and_its_price_edited()
@@ -258,11 +275,7 @@ public class CatalogScreenTests
     [Fact]
     public async Task A_new_clothing_product_offers_the_sizes_of_the_category_chosen()
     {
-        var services = await StartAsync();
-        var profile = services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Clothing);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+        await InClothingAsync(async services =>
         {
             var catalog = services.GetRequiredService<IClothingCatalogService>();
             var group = await catalog.SaveSizeGroupAsync(new SizeGroup { Name = "Shirts", Sizes = { new ProductSize { Name = "M" } } });
@@ -276,22 +289,14 @@ public class CatalogScreenTests
 
             for (var i = 0; i < 100 && form.Variants[0].SizePicks.Count == 0; i++) await Task.Delay(50);
             Assert.Equal("M", Assert.Single(Assert.Single(form.Variants).SizePicks).Options.Single().Name);
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
+        });
     }
 
     /// <summary>Removing a saved variant without stock is a change of the form, so it can be saved.</summary>
     [Fact]
     public async Task A_saved_variant_without_stock_is_removed_from_the_product_form()
     {
-        var services = await StartAsync();
-        var profile = services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Clothing);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+        await InClothingAsync(async services =>
         {
             var shirt = new Product { Name = "Shirt", RetailPrice = 10m, Quantity = 3, HasVariants = true, Category = new Category { Name = "Tops" } };
             await services.SeedAsync(new ProductVariant { Product = shirt, Quantity = 3, Barcode = "S1", Color = new ProductColor { Name = "White" } },
@@ -308,22 +313,14 @@ public class CatalogScreenTests
             Assert.True(editor.SaveCommand.CanExecute(null));
             await editor.SaveCommand.ExecuteAsync(null);
             Assert.Single(await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id, true));
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
+        });
     }
 
     /// <summary>A duplicate variant row stops the save before the product is written; without it the product is saved once.</summary>
     [Fact]
     public async Task A_new_clothing_product_with_a_duplicate_variant_is_saved_only_once_the_duplicate_is_removed()
     {
-        var services = await StartAsync();
-        var profile = services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Clothing);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+        await InClothingAsync(async services =>
         {
             await services.GetRequiredService<IClothingCatalogService>().SaveColorAsync(new ProductColor { Name = "Red" });
             var form = services.GetRequiredService<AddEditProductViewModel>();
@@ -343,11 +340,7 @@ public class CatalogScreenTests
             await form.SaveCommand.ExecuteAsync(null);
             var shirt = Assert.Single(await products.GetAllAsync());
             Assert.Single(await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id, true));
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
+        });
     }
 
     [Fact]
