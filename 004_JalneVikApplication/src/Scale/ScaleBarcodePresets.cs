@@ -20,7 +20,7 @@ public static class ScaleBarcodePresets
 
         new("price-ean13-exact", "settings.scale.presets.price_ean13_exact", static () =>
         {
-            var config = Built("price-ean13-exact", @"20{PLU:5}{PRICE:5}0\d");
+            var config = Built("price-ean13-exact", "20{PLU:5}{PRICE:5}0{CHECK}");
             // The only preset that overrides PriceMode; the others keep its default.
             config.PriceMode = ScalePriceMode.UseCodePrice;
             return config;
@@ -30,7 +30,7 @@ public static class ScaleBarcodePresets
 
         new("price-scale", "settings.scale.presets.price_scale", static () => Built("price-scale", "20{PLU:5}{PRICE:5}0{CHECK}")),
 
-        new("price-scale-body", "settings.scale.presets.price_scale_body", static () => Built("price-scale-body", @"20{PLU:5}{PRICE:5}0(?<check>\d)")),
+        new("price-scale-body", "settings.scale.presets.price_scale_body", static () => Built("price-scale-body", "20{PLU:5}{PRICE:5}0{CHECK}")),
     ];
 
     /// <summary>

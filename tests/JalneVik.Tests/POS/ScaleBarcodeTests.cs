@@ -32,6 +32,32 @@ public class ScaleBarcodeTests
         ScaleBarcodeSettings.Instance.Apply(null);
     }
 
+    [Theory]
+    [InlineData("price-ean13-exact")]
+    [InlineData("price-scale-body")]
+    public async Task A_price_label_in_a_price_preset_chosen_on_the_settings_screen_sells_on_the_sale_screen(string preset)
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(
+            new Product { Name = "Cheese", RetailPrice = 4m, Quantity = 10, IsSoldByWeight = true, ScaleCode = "42" });
+        var settings = shop.Services.GetRequiredService<ScaleSettingsViewModel>();
+        for (var i = 0; i < 50 && settings.HasChanges; i++) await Task.Delay(50);
+        settings.SelectedPreset = settings.PresetOptions.First(o => o.Key == preset);
+        settings.IsEnabled = true;
+        for (var i = 0; i < 100 && (settings.HasChanges || settings.IsSaving); i++) await Task.Delay(50);
+        try
+        {
+            await shop.Pos.LoadScreenDataAsync();
+            await PosSaleTests.ScanAsync(shop.Pos, "20000420050001");
+
+            Assert.Equal(5m, Assert.Single(shop.Pos.InvoiceItems).Total);
+        }
+        finally
+        {
+            ScaleBarcodeSettings.Instance.Apply(null);
+        }
+    }
+
     [Fact]
     public async Task A_scale_label_that_carries_the_price_sells_the_weight_that_price_buys()
     {
