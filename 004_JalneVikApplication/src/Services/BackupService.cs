@@ -124,7 +124,7 @@ public class BackupService : IBackupService
             var restoredDir = Path.Combine(localAppData, "Restored");
             var signaturesPath = Path.Combine(localAppData, "Signatures");
 
-            var appData = Path.Combine(AppFolders.ApplicationData, AppFolders.AppFolderName);
+            var appData = Path.Combine(AppFolders.LocalApplicationData, AppFolders.Branding, AppFolders.Logos);
             var logosPath = Path.Combine(appData, "logo.png");
 
             if (File.Exists(originalDbPath))
@@ -342,7 +342,7 @@ public class BackupService : IBackupService
         var localAppData = Path.Combine(AppFolders.LocalApplicationData, AppFolders.AppFolderName);
         var currentDbPath = DatabaseWorkspace.DatabasePath;
         
-        var appData = Path.Combine(AppFolders.ApplicationData, AppFolders.AppFolderName);
+        var appData = Path.Combine(AppFolders.LocalApplicationData, AppFolders.Branding, AppFolders.Logos);
         var logosTarget = Path.Combine(appData, "logo.png");
 
         try

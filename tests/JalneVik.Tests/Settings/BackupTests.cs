@@ -1,3 +1,4 @@
+using JalneVik.Core.Constants;
 using System.IO.Compression;
 
 namespace JalneVik.Tests.Settings;
@@ -24,6 +25,30 @@ public class BackupTests
 
         using var next = sp.CreateScope();
         Assert.Equal("Before", await next.ServiceProvider.GetRequiredService<ISettingsService>().GetSettingAsync("CompanyName"));
+    }
+
+    [Fact]
+    public async Task A_logo_saved_on_the_settings_screen_comes_back_with_its_backup()
+    {
+        await using var sp = await ApplicationContainer.CreateAsync();
+        var folder = Environment.GetEnvironmentVariable("XDG_DATA_HOME")!;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        await sp.SignInAdminAsync();
+        var screen = sp.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+        screen.LogoFile = Path.Combine(folder, "logo-a.png");
+        await File.WriteAllBytesAsync(screen.LogoFile, [1, 2, 3]);
+        await screen.SaveLogoCommand.ExecuteAsync(null);
+        screen.BackupFile = Path.Combine(folder, "shop.slbak");
+        await screen.BackupCommand.ExecuteAsync(null);
+
+        screen.LogoFile = Path.Combine(folder, "logo-b.png");
+        await File.WriteAllBytesAsync(screen.LogoFile, [9]);
+        await screen.SaveLogoCommand.ExecuteAsync(null);
+        await screen.RestoreCommand.ExecuteAsync(null);
+
+        Assert.Null(screen.ErrorMessage);
+        var logo = await sp.GetRequiredService<ISettingsService>().GetSettingAsync(SettingsKeys.LogoPath);
+        Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(logo!));
     }
 
     [Fact]
