@@ -42,7 +42,7 @@ public static class A4DocumentSettingsExtensions
                 Name = await settings.GetSettingAsync(SettingsKeys.CompanyName),
                 Phone = await settings.GetSettingAsync(SettingsKeys.CompanyPhone),
                 Address = await settings.GetSettingAsync(SettingsKeys.CompanyAddress),
-                TaxNumber = await settings.GetSettingAsync(SettingsKeys.CompanyTaxNumber),
+                TaxNumber = await settings.GetSettingAsync(SettingsKeys.CompanyNif),
                 Logo = !string.IsNullOrWhiteSpace(logo) && File.Exists(logo) ? logo : null
             },
             Language = await settings.GetSettingAsync(SettingsKeys.Language) ?? "en",

@@ -8,7 +8,6 @@ public static partial class SettingsKeys
     public const string CompanyName = "CompanyName";
     public const string CompanyAddress = "CompanyAddress";
     public const string CompanyPhone = "CompanyPhone";
-    public const string CompanyTaxNumber = "CompanyTaxNumber";
     /// <summary>Where SettingsService.SaveLogoAsync stores the logo's path.</summary>
     public const string LogoPath = "StoreLogoPath";
     public const string CurrencySymbol = "CurrencySymbol";

@@ -20,11 +20,12 @@ public class A4DocumentTests : IDisposable
             Items = { new InvoiceItem { ProductName = "Green tea", Quantity = 3, UnitPrice = 12.5m, Total = 37.5m } }
         };
 
-        await using var printing = await PrintingContainer.CreateAsync(new());
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.CompanyNif] = "NIF-77" });
         await printing.A4.ExportA4InvoiceToPdfAsync(invoice, path);
 
         var text = PdfText(path);
         Assert.Contains("INV-42", text);
+        Assert.Contains("NIF-77", text);
         Assert.Contains("Green tea", text);
         Assert.Contains("37.50", text);
     }
