@@ -92,6 +92,18 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
+    /// <summary>With kilograms (the unit read at sign-in), the product list shows a weighed product's stock in kilograms.</summary>
+    [Fact]
+    public async Task The_product_list_shows_a_weighed_products_stock_in_the_signed_in_weight_unit()
+    {
+        var services = await StartAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Cheese", RetailPrice = 4m, Quantity = 2.5m, IsSoldByWeight = true });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        Assert.Equal("2.5 Common.UnitKilogramAbbr", Assert.Single(list.Products).TotalStockSummary);
+    }
+
     /// <summary>The form looks a typed barcode up a moment after it changes.</summary>
     [Fact]
     public async Task A_barcode_another_product_has_blocks_saving_and_a_free_one_allows_it()

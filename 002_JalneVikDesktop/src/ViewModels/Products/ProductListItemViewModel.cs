@@ -73,10 +73,10 @@ public partial class ProductListItemViewModel : ObservableObject
     /// </summary>
     public string LooseWeightValueDisplay =>
         IsPureWeightProduct ? Product!.Quantity.ToString("N1") :
-        (App.WeightUnitDisplay == "KG" ? (TotalLooseWeight / 1000m).ToString("N1") : TotalLooseWeight.ToString("N0"));
+        (App.WeightUnitDisplay == Strings.Label_KG ? (TotalLooseWeight / 1000m).ToString("N1") : TotalLooseWeight.ToString("N0"));
 
     public string LooseWeightUnitDisplay =>
-        App.WeightUnitDisplay == "KG" ? L("Common.UnitKilogramAbbr") : L("Common.UnitGramAbbr");
+        App.WeightUnitDisplay == Strings.Label_KG ? L("Common.UnitKilogramAbbr") : L("Common.UnitGramAbbr");
 
     public string SearchQuantityDisplay
     {
@@ -88,7 +88,7 @@ public partial class ProductListItemViewModel : ObservableObject
             
             if (IsPureWeightProduct)
             {
-                string unitAbbr = App.WeightUnitDisplay == "KG" ? L("Common.UnitKilogramAbbr") : L("Common.UnitGramAbbr");
+                string unitAbbr = App.WeightUnitDisplay == Strings.Label_KG ? L("Common.UnitKilogramAbbr") : L("Common.UnitGramAbbr");
                 return $"{Product.Quantity.ToString("N1")} {unitAbbr}";
             }
 
@@ -117,7 +117,7 @@ public partial class ProductListItemViewModel : ObservableObject
 
             if (Product.IsSoldByWeight)
             {
-                unitDisplay = App.WeightUnitDisplay == "KG" ? L("Common.UnitKilogramAbbr") : L("Common.UnitGramAbbr");
+                unitDisplay = App.WeightUnitDisplay == Strings.Label_KG ? L("Common.UnitKilogramAbbr") : L("Common.UnitGramAbbr");
             }
             else
             {
@@ -136,7 +136,7 @@ public partial class ProductListItemViewModel : ObservableObject
             // text.
             if (!IsAuditDetailVisible || TotalLooseWeight <= 0) return L("Audit.StockSummaryNone");
 
-            if (App.WeightUnitDisplay == "KG")
+            if (App.WeightUnitDisplay == Strings.Label_KG)
             {
                 decimal wKg = TotalLooseWeight / 1000m;
                 return $"{wKg.ToString("N1")} {L("Common.UnitKilogramAbbr")}";
