@@ -46,4 +46,16 @@ public class StationTicketTests
             Assert.NotEmpty(await kitchen.JobAsync());
             Assert.Equal(1, shop.Pos.ReservedOrderNumber);
         });
+
+    [Fact]
+    public Task The_same_product_taken_away_after_a_dine_in_one_is_a_line_of_its_own() =>
+        PosSaleTests.InRestaurantAsync(0, async shop =>
+        {
+            await PosSaleTests.ScanAsync(shop.Pos, "1001");
+            shop.Pos.ChangeDefaultOrderTypeCommand.Execute(JalneVik.Core.Constants.OrderTypes.Takeaway);
+            await PosSaleTests.ScanAsync(shop.Pos, "1001");
+
+            Assert.Equal(new[] { JalneVik.Core.Constants.OrderTypes.DineIn, JalneVik.Core.Constants.OrderTypes.Takeaway },
+                shop.Pos.InvoiceItems.Select(item => item.OrderType));
+        });
 }

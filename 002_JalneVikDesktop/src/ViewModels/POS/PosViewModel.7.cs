@@ -98,7 +98,9 @@ public partial class PosViewModel
             && item.PriceType == StagedPriceType
             && item.IsPriceOverridden == _stagedUnitPriceOverride.HasValue
             && (!_stagedUnitPriceOverride.HasValue || item.UnitPrice == _stagedUnitPriceOverride.Value)
-            && string.IsNullOrWhiteSpace(item.Notes);
+            && string.IsNullOrWhiteSpace(item.Notes)
+            // The new line takes the order's type, so a line of another type (dine in, take away) stays apart.
+            && item.OrderType == DefaultOrderType;
     }
 
     /// <summary>
