@@ -312,7 +312,7 @@ public partial class ServiceOrderService : IServiceOrderService
             InvoiceNumber = $"SO-{order.OrderNumber}",
             CustomerId = order.CustomerId,
             UserId = userId,
-            Date = DateTime.Now,
+            Date = DateTime.UtcNow,
             SubTotal = order.Total,
             DiscountAmount = discount,
             Total = order.Total - discount,

@@ -110,6 +110,19 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public Task East_of_UTC_a_finish_paid_in_cash_counts_in_the_open_shifts_cash_sales() => JalneVik.Tests.Reports.ReportsTests.EastOfUtcAsync(async () =>
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var shift = await s.Services.OpenShiftAsync(0m, s.Admin.Id);
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+
+        await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id, PaidNow = 200m }, s.Admin.Id, "Admin");
+
+        Assert.Equal(200m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.CashSales);
+    });
+
+    [Fact]
     public async Task With_a_shared_drawer_a_deposit_taken_by_another_user_goes_into_the_open_shift()
     {
         var s = await SetUpAsync();
