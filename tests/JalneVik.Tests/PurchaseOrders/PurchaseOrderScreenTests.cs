@@ -47,6 +47,32 @@ public class PurchaseOrderScreenTests
     }
 
     [Fact]
+    public async Task A_search_on_the_suppliers_screen_keeps_the_chosen_suppliers_balance_and_ledger()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (scope, _) = await root.LoggedInAsync();
+        var suppliers = scope.GetRequiredService<ISupplierService>();
+        var mill = await suppliers.CreateAsync(new Supplier { Name = "Mill", Phone = "0555 123 456", TotalDebt = 300m });
+        await suppliers.CreateAsync(new Supplier { Name = "Dairy", Phone = "0555 654 321" });
+        var vm = scope.GetRequiredService<SuppliersViewModel>();
+        await vm.InitializeAsync();
+        // The screen's list box, bound to SelectedSupplier, lets go of its choice when the list is emptied.
+        vm.Suppliers.CollectionChanged += (_, e) =>
+        {
+            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset) vm.SelectedSupplier = null;
+        };
+        vm.SelectedSupplier = vm.Suppliers.Single(s => s.Id == mill.Id);
+        for (var i = 0; i < 100 && vm.Ledger.Count == 0; i++) await Task.Delay(50);
+
+        vm.SearchText = "Mil";
+        for (var i = 0; i < 100 && vm.Suppliers.Count != 1; i++) await Task.Delay(50);
+        for (var i = 0; i < 20 && vm.Ledger.Count == 0; i++) await Task.Delay(50);
+
+        Assert.Equal("Mill", vm.SelectedSupplier!.Name);
+        Assert.Equal((300m, 1), (vm.Balance, vm.Ledger.Count));
+    }
+
+    [Fact]
     public async Task An_order_made_on_the_screen_is_received_with_a_transport_expense_and_a_part_payment()
     {
         await using var shop = await PurchaseOrderTests.OpenShopAsync();

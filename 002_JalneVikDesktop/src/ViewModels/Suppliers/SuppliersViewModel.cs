@@ -71,7 +71,14 @@ public partial class SuppliersViewModel : ViewModelBase
 
     public Task InitializeAsync() => ReloadAsync();
 
-    partial void OnSearchTextChanged(string? value) => _ = ReloadAsync();
+    partial void OnSearchTextChanged(string? value) => _ = SearchAsync();
+
+    /// <summary>The list for the search, and the chosen supplier's account again (the list's reload empties it).</summary>
+    private async Task SearchAsync()
+    {
+        await ReloadAsync();
+        await LoadAccountAsync();
+    }
 
     partial void OnSelectedSupplierChanged(Supplier? value)
     {
@@ -146,6 +153,7 @@ public partial class SuppliersViewModel : ViewModelBase
         await _supplierService.DeleteAsync(supplier.Id);
         if (SelectedSupplier?.Id == supplier.Id) SelectedSupplier = null;
         await ReloadAsync();
+        await LoadAccountAsync();
     }
 
     /// <summary>Opens the payment dialog with the supplier's open orders to choose from.</summary>
