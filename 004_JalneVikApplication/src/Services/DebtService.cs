@@ -265,7 +265,7 @@ namespace JalneVik.Application.Services
             IsPaid = a.Amount <= 0 || a.PaidAmount >= a.Amount || a.Kind == InvoiceHistoryNumber.PayoutKind,
             IsVoided = a.IsVoided,
             PaidAmount = a.Amount > 0 ? a.PaidAmount : 0,
-            RemainingAmount = a.Amount > 0 && a.Kind != InvoiceHistoryNumber.PayoutKind ? Math.Max(0m, a.Amount - a.PaidAmount) : 0,
+            RemainingAmount = a.Amount > 0 && !a.IsVoided && a.Kind != InvoiceHistoryNumber.PayoutKind ? Math.Max(0m, a.Amount - a.PaidAmount) : 0,
             SettlementStatus = a.Amount > 0 && !a.IsVoided && a.Kind != InvoiceHistoryNumber.PayoutKind ? LedgerText.Status(a.Amount, a.PaidAmount) : null
         };
 

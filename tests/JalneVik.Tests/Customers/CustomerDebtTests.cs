@@ -74,6 +74,24 @@ public class CustomerDebtTests
     }
 
     [Fact]
+    public async Task A_voided_manual_debt_shows_nothing_left_to_pay_on_the_customer_card()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Chiara" });
+        await sp.GetRequiredService<IDebtService>().AddManualDebtAsync(customer.Id, 40m, "old tab", admin.Id);
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var card = list.DetailsViewModel!;
+
+        await card.VoidManualDebtCommand.ExecuteAsync(card.DebtHistory.Single());
+        for (var i = 0; i < 100 && !card.DebtHistory.Single().IsVoided; i++) await Task.Delay(50);
+
+        Assert.Equal((0m, 0m), (card.Customer.TotalDebt, card.DebtHistory.Single().RemainingAmount));
+    }
+
+    [Fact]
     public async Task A_debt_given_at_creation_stays_on_the_account_after_a_payment()
     {
         await using var root = await ApplicationContainer.CreateAsync();
