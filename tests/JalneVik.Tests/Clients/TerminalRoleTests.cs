@@ -178,10 +178,11 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
             Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
             var pos = services.GetRequiredService<PosViewModel>();
             await pos.LoadScreenDataAsync();
-            return pos.ChargeChoices.Count;
+            return (pos.ChargeChoices.Count, pos.StatusMessage);
         });
 
-        Assert.Equal(1, charges);
+        // The quick buttons' hidden route is answered 404, which is no lost connection.
+        Assert.Equal((1, ""), charges);
     }
 
     [Fact]
