@@ -122,6 +122,37 @@ public class PosSaleTests
         }
     }
 
+    /// <summary>In a clothing shop the quick button of a product sold in variants opens the variant picker, and the picked variant is sold.</summary>
+    [Fact]
+    public async Task A_quick_button_of_a_variant_product_opens_the_variant_picker()
+    {
+        var shop = await OpenShopAsync();
+        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
+        await profile.SetAsync(BusinessType.Clothing);
+        BusinessFeatures.Instance.Attach(profile);
+        try
+        {
+            var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Quantity = 5, Barcode = "7001" };
+            await shop.Services.SeedAsync(large);
+            await shop.Services.GetRequiredService<IQuickButtonService>().CreateAsync(new QuickButton { Name = "Shirt", Label = "Shirt", ProductId = large.ProductId });
+            App.BuildServices();
+            await shop.Pos.LoadScreenDataAsync();
+
+            await shop.Pos.TapButtonCommand.ExecuteAsync(shop.Pos.QuickButtons.OfType<PosButtonItem>().Single(b => b.ButtonVm.Name == "Shirt").ButtonVm);
+            Assert.True(shop.Pos.IsVariantPickerOpen);
+            Assert.Empty(shop.Pos.InvoiceItems);
+            await shop.Pos.AddVariantCardCommand.ExecuteAsync(Assert.Single(shop.Pos.VariantCards));
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+            Assert.Equal(large.Id, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).ProductVariantId);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
     [Fact]
     public async Task A_sale_on_account_raises_the_customers_debt()
     {

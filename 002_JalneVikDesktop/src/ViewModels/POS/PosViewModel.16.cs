@@ -148,6 +148,13 @@ namespace JalneVik.Desktop.ViewModels.POS
                     return;
             }
 
+            // A product sold in variants is added through the variant picker, as from the search.
+            if (button.QuickButton.Product is { } product && RequiresVariantPick(product))
+            {
+                await PickVariantAsync(product, SaleMode);
+                return;
+            }
+
             StageProduct(button.QuickButton, button.Thumbnail);
             StatusMessage = string.Format(L("StatusSelectedFormat"), button.QuickButton.Name);
             await AddItemAsync();
