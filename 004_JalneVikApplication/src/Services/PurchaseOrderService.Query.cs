@@ -33,7 +33,8 @@ namespace JalneVik.Application.Services
             var trimmed = q.SearchText?.Trim();
             if (!string.IsNullOrWhiteSpace(trimmed))
             {
-                query = query.Where(o => o.OrderNumber.Contains(trimmed) || (o.Supplier != null && o.Supplier.Name.Contains(trimmed)));
+                // LIKE, as the supplier search: SQLite's Contains (instr) would tell "mill" from "Mill".
+                query = query.Where(o => EF.Functions.Like(o.OrderNumber, $"%{trimmed}%") || (o.Supplier != null && EF.Functions.Like(o.Supplier.Name, $"%{trimmed}%")));
             }
 
             if (q.From.HasValue)

@@ -108,6 +108,19 @@ public class PurchaseOrderScreenTests
     }
 
     [Fact]
+    public async Task The_order_list_finds_an_order_by_its_supplier_typed_in_lower_case()
+    {
+        await using var shop = await PurchaseOrderTests.OpenShopAsync();
+        await shop.Get<IPurchaseOrderService>().CreateAsync(new PurchaseOrder { SupplierId = shop.Supplier.Id, UserId = shop.Admin.Id });
+        var vm = shop.Get<PurchaseOrdersViewModel>();
+
+        vm.SearchText = "mill";
+        await vm.ReloadCommand.ExecuteAsync(null);
+
+        Assert.Equal("Mill", Assert.Single(vm.Orders).Supplier?.Name);
+    }
+
+    [Fact]
     public async Task A_variant_picked_on_an_order_line_is_saved_with_the_line()
     {
         await using var shop = await PurchaseOrderTests.OpenShopAsync();
