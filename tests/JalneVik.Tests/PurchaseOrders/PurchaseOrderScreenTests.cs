@@ -121,6 +121,24 @@ public class PurchaseOrderScreenTests
     }
 
     [Fact]
+    public async Task An_expense_added_to_pay_later_reads_pay_later_and_goes_onto_the_suppliers_debt()
+    {
+        await using var shop = await PurchaseOrderTests.OpenShopAsync();
+        var order = await shop.Get<IPurchaseOrderService>().CreateAsync(new PurchaseOrder { SupplierId = shop.Supplier.Id, UserId = shop.Admin.Id });
+        var vm = shop.Get<PurchaseOrdersViewModel>();
+        await vm.OpenReceiveCommand.ExecuteAsync(order);
+        var expenses = vm.ExpenseDialog!;
+        expenses.SelectedExpenseType = expenses.ExpenseTypes[1];
+        expenses.NewAmount = 15m;
+        expenses.SelectedPaymentMethod = expenses.AvailablePaymentMethods[2];
+        expenses.AddExpenseCommand.Execute(null);
+        await vm.ReceiveDialog!.ConfirmCommand.ExecuteAsync(null);
+
+        Assert.Equal("Po_Payment_Pay_Later", Assert.Single(expenses.Rows).PaymentLabel);
+        Assert.Equal(15m, await shop.DebtAsync());
+    }
+
+    [Fact]
     public async Task A_variant_picked_on_an_order_line_is_saved_with_the_line()
     {
         await using var shop = await PurchaseOrderTests.OpenShopAsync();

@@ -34,9 +34,10 @@ namespace JalneVik.Desktop.ViewModels.PurchaseOrders
         /// </summary>
         public string AmountDisplay => string.Format(L("Po_Amount_Format"), Expense.Amount.ToString("N3"));
         /// <summary>
-        /// The label follows the two flags: cash with drawer, cash without drawer, or not cash.
+        /// The label follows the two flags: cash with drawer, cash without drawer (paid through the
+        /// system or bank, the System method), or not cash (owed, the Failed / Pay Later method).
         /// </summary>
-        public string PaymentLabel => Expense.IsCashPayment ? (Expense.AffectsCashDrawer ? L("Po_Payment_Physical_Cash") : L("Po_Payment_Pay_Later")) : L("Po_Payment_System_Bank");
+        public string PaymentLabel => Expense.IsCashPayment ? (Expense.AffectsCashDrawer ? L("Po_Payment_Physical_Cash") : L("Po_Payment_System_Bank")) : L("Po_Payment_Pay_Later");
 
         public bool IsCash => Expense.IsCashPayment;
         public string BadgeBackground => IsCash ? "#DCFCE7" : "#E0F2FE";
