@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Entities;
+using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
 using System;
 using System.Collections.Generic;
@@ -34,10 +35,11 @@ public partial class ReportingService : IReportingService
             })
             .ToListAsync();
 
-        // 2. Buy Prices from Purchase Orders
+        // 2. Buy Prices from Purchase Orders (a voided or deleted order bought nothing)
         var buyQuery = context.PurchaseOrderItems
             .AsNoTracking()
-            .Where(poi => poi.ProductId == productId && poi.PurchaseOrder!.OrderDate >= start && poi.PurchaseOrder!.OrderDate <= end);
+            .Where(poi => poi.ProductId == productId && poi.PurchaseOrder!.OrderDate >= start && poi.PurchaseOrder!.OrderDate <= end
+                          && poi.PurchaseOrder.Status != PurchaseOrderStatus.Cancelled && poi.PurchaseOrder.Status != PurchaseOrderStatus.Deleted);
             
         if (unitId.HasValue && unitId.Value > 0)
             buyQuery = buyQuery.Where(poi => poi.ProductUnitId == unitId.Value);

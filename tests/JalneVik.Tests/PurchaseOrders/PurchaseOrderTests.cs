@@ -113,6 +113,19 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task Price_fluctuation_leaves_out_a_voided_orders_cost()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        await orders.ReceiveOrderAsync(order.Id);
+
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
+
+        Assert.Empty(await shop.Get<IReportingService>().GetProductPriceHistoryAsync(shop.Product.Id, null, DateTime.Today, DateTime.Today));
+    }
+
+    [Fact]
     public async Task Voiding_a_received_order_paid_by_a_later_payment_leaves_that_payment_as_credit()
     {
         await using var shop = await OpenShopAsync();
