@@ -158,6 +158,7 @@ public partial class ReportingService : IReportingService
                 BrandName = context.Brands.Where(b => i.Product != null && b.Id == i.Product.BrandId).Select(b => b.Name).FirstOrDefault() ?? string.Empty,
                 CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : string.Empty,
                 SizeName = i.VariantSizeName ?? string.Empty, ColorName = i.VariantColorName ?? string.Empty,
+                ColorHex = i.ProductVariant != null && i.ProductVariant.Color != null ? i.ProductVariant.Color.HexValue : null,
                 i.Quantity, i.ConversionFactor, i.Total, i.CostPrice,
             })
             .ToListAsync();
@@ -168,6 +169,7 @@ public partial class ReportingService : IReportingService
             {
                 ProductId = g.Key.ProductId, ProductName = g.Key.ProductName, BrandName = g.Key.BrandName,
                 CategoryName = g.Key.CategoryName, SizeName = g.Key.SizeName, ColorName = g.Key.ColorName,
+                ColorHex = g.Select(l => l.ColorHex).FirstOrDefault(h => !string.IsNullOrEmpty(h)),
                 Quantity = g.Sum(l => l.Quantity * (l.ConversionFactor > 0 ? l.ConversionFactor : 1m)),
                 Revenue = g.Sum(l => l.Total),
                 Cost = g.Sum(l => l.CostPrice * l.Quantity),

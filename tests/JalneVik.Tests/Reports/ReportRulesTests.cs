@@ -100,4 +100,21 @@ public class ReportRulesTests
 
         Assert.Equal(new[] { ("Radio", "A"), ("Cable", "B") }, abc.Select(p => (p.Name, p.Class)));
     }
+
+    [Fact]
+    public async Task Variant_sales_carry_the_colours_hex_for_the_swatch()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var red = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true }, Barcode = "R1", Color = new ProductColor { Name = "Red", HexValue = "#FF0000" } };
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "INV-VAR", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 12m, SubTotal = 12m, Date = DateTime.UtcNow,
+            Items = { new InvoiceItem { Product = red.Product, ProductVariant = red, ProductName = "T-shirt", VariantColorName = "Red", Quantity = 1, UnitPrice = 12m, CostPrice = 5m, Total = 12m, ConversionFactor = 1m } },
+        });
+
+        var line = Assert.Single(await sp.GetRequiredService<IReportingService>().GetVariantSalesAsync(DateTime.Today, DateTime.Today));
+
+        Assert.Equal(("Red", "#FF0000"), (line.ColorName, line.ColorHex));
+    }
 }
