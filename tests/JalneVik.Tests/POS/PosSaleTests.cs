@@ -311,6 +311,24 @@ public class PosSaleTests
         Assert.NotEmpty(shop.Pos.StatusMessage);
     }
 
+    /// <summary>In kilograms, 1.5 sold of an opened 25 kg sack takes 1500 g out of it, as a void puts 1500 g back.</summary>
+    [Fact]
+    public async Task Loose_weight_sold_from_a_sack_leaves_the_opened_sack_in_grams()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<ISettingsService>().SetSettingAsync("Weight_Unit_Display", "Weight_Unit_Kg");
+        var rice = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Rice", RetailPrice = 2m, Quantity = 4,
+            IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
+
+        await ScanAsync(shop.Pos, "2001");
+        shop.Pos.InvoiceItems.Single().Quantity = 1.5m;
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        await using var db = await shop.Services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Equal(23500m, db.OpenedProductItems.Single(o => o.ProductId == rice.Id).RemainingWeight);
+        Assert.Equal(3m, db.Products.Single(p => p.Id == rice.Id).Quantity);
+    }
+
     [Fact]
     public async Task An_empty_cart_is_refused()
     {
