@@ -108,6 +108,20 @@ public class PurchaseOrderScreenTests
     }
 
     [Fact]
+    public async Task A_user_who_may_only_create_orders_can_neither_receive_nor_void_one_from_the_list()
+    {
+        await using var shop = await PurchaseOrderTests.OpenShopAsync();
+        var order = await shop.Get<IPurchaseOrderService>().CreateAsync(new PurchaseOrder { SupplierId = shop.Supplier.Id, UserId = shop.Admin.Id });
+        var auth = shop.Get<IAuthService>();
+        var buyer = await auth.CreateUserAsync("Secret#123", "Buyer", permissions: new Dictionary<string, bool> { [JalneVik.Core.Constants.PermissionKeys.PurchaseOrderView] = true, [JalneVik.Core.Constants.PermissionKeys.PurchaseOrderCreate] = true });
+        await auth.LoginAsync(buyer.Id, "Secret#123");
+        var vm = shop.Get<PurchaseOrdersViewModel>();
+
+        Assert.False(vm.OpenReceiveCommand.CanExecute(order));
+        Assert.False(vm.VoidOrderCommand.CanExecute(order));
+    }
+
+    [Fact]
     public async Task The_order_list_finds_an_order_by_its_supplier_typed_in_lower_case()
     {
         await using var shop = await PurchaseOrderTests.OpenShopAsync();

@@ -107,7 +107,12 @@ public partial class PurchaseOrdersViewModel : ViewModelBase
     [RelayCommand]
     private void CloseCreate() => IsCreateOpen = false;
 
-    [RelayCommand]
+    /// <summary>The user holds the key the host asks for the same write (RoutePermissions).</summary>
+    private bool CanReceive(PurchaseOrder? order) => _authService.HasPermission(_authService.CurrentUser, JalneVik.Core.Constants.PermissionKeys.PurchaseOrderEdit);
+
+    private bool CanVoid(PurchaseOrder? order) => _authService.HasPermission(_authService.CurrentUser, JalneVik.Core.Constants.PermissionKeys.PurchaseOrderVoid);
+
+    [RelayCommand(CanExecute = nameof(CanReceive))]
     private async Task OpenReceiveAsync(PurchaseOrder? order)
     {
         if (order == null || order.Status != PurchaseOrderStatus.Pending) return;
@@ -144,7 +149,7 @@ public partial class PurchaseOrdersViewModel : ViewModelBase
         }
     }
 
-    [RelayCommand]
+    [RelayCommand(CanExecute = nameof(CanVoid))]
     private async Task VoidOrderAsync(PurchaseOrder? order)
     {
         if (order == null) return;
