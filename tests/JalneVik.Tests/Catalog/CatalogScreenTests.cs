@@ -147,7 +147,7 @@ public class CatalogScreenTests
     }
 
     [Fact]
-    public async Task A_user_who_may_only_view_products_can_neither_edit_nor_delete_one_from_the_list()
+    public async Task A_user_who_may_only_view_products_can_neither_add_edit_nor_delete_one_from_the_list()
     {
         var services = await StartAsync();
         await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
@@ -160,6 +160,7 @@ public class CatalogScreenTests
         var row = Assert.Single(list.Products);
         Assert.False(list.EditCommand.CanExecute(row));
         Assert.False(list.ArchiveCommand.CanExecute(row));
+        Assert.False(list.AddCommand.CanExecute(null));
     }
 
     [Fact]

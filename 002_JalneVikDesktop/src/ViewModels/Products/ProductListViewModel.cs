@@ -121,12 +121,14 @@ public partial class ProductListViewModel : ViewModelBase
         }
     }
 
-    [RelayCommand]
+    [RelayCommand(CanExecute = nameof(CanAdd))]
     private void Add() => OpenEditor(null);
 
     /// <summary>The user holds one of the keys the host asks for the same write (RoutePermissions).</summary>
     private bool Allowed(params string[] keys)
         => _services.GetService<IAuthService>() is not { } auth || keys.Any(key => auth.HasPermission(auth.CurrentUser, key));
+
+    private bool CanAdd() => Allowed(JalneVik.Core.Constants.PermissionKeys.ProductAdd);
 
     private bool CanEdit(ProductListItemViewModel? item) => Allowed(JalneVik.Core.Constants.PermissionKeys.ProductEdit, JalneVik.Core.Constants.PermissionKeys.ProductAdd);
 
