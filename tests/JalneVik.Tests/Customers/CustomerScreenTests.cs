@@ -44,6 +44,18 @@ public class CustomerScreenTests
         Assert.Equal(30m, left.Remaining);
     }
 
+    [Fact]
+    public async Task A_user_who_may_only_view_customers_cannot_open_the_new_customer_form()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var viewer = await auth.CreateUserAsync("Secret#123", "Viewer", permissions: new Dictionary<string, bool> { [JalneVik.Core.Constants.PermissionKeys.CustomerView] = true });
+        await auth.LoginAsync(viewer.Id, "Secret#123");
+
+        Assert.False(sp.GetRequiredService<CustomersViewModel>().OpenQuickAddCommand.CanExecute(null));
+    }
+
     /// <summary>The card of a customer who bought 100 on account yesterday and has since paid 40 with the given note.</summary>
     private static async Task<CustomerDetailsViewModel> CardAfterAPaymentAsync(IServiceProvider sp, User admin, string note)
     {

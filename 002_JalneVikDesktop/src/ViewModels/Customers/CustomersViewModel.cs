@@ -76,8 +76,11 @@ public partial class CustomersViewModel : ViewModelBase
         LoadNextPageCommand.NotifyCanExecuteChanged();
     }
 
+    /// <summary>The user holds the key the host asks for the same write (RoutePermissions).</summary>
+    private bool CanAdd() => _authService.HasPermission(_authService.CurrentUser, Core.Constants.PermissionKeys.CustomerAdd);
+
     /// <summary>Opens the quick-add form; a saved customer is shown in the list.</summary>
-    [RelayCommand]
+    [RelayCommand(CanExecute = nameof(CanAdd))]
     private void OpenQuickAdd()
     {
         var user = _authService.CurrentUser;
