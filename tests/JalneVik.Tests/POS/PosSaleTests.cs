@@ -88,9 +88,8 @@ public class PosSaleTests
         Assert.Equal(113m, summary!.ExpectedBalance);
     }
 
-    /// <summary>In a clothing shop a variant's own barcode, or the variant picked after a search by name, puts that variant on the invoice.</summary>
-    [Fact]
-    public async Task A_variant_scanned_by_its_barcode_or_picked_after_a_name_search_is_sold_as_that_variant()
+    /// <summary>Runs the body in a clothing shop that sells a Shirt variant (barcode 7001, 5 in stock), then sets the profile back.</summary>
+    private static async Task InClothingShopAsync(Func<Shop, ProductVariant, Task> body)
     {
         var shop = await OpenShopAsync();
         var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
@@ -100,6 +99,20 @@ public class PosSaleTests
         {
             var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Quantity = 5, Barcode = "7001" };
             await shop.Services.SeedAsync(large);
+            await body(shop, large);
+        }
+        finally
+        {
+            await profile.SetAsync(BusinessType.Supermarket);
+        }
+    }
+
+    /// <summary>In a clothing shop a variant's own barcode, or the variant picked after a search by name, puts that variant on the invoice.</summary>
+    [Fact]
+    public async Task A_variant_scanned_by_its_barcode_or_picked_after_a_name_search_is_sold_as_that_variant()
+    {
+        await InClothingShopAsync(async (shop, large) =>
+        {
             // The sale screen reads variants through App.Services, built here on this data folder.
             App.BuildServices();
 
@@ -115,25 +128,15 @@ public class PosSaleTests
             var items = (await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items;
             Assert.All(items, i => Assert.Equal(large.Id, i.ProductVariantId));
             Assert.Equal(2m, items.Sum(i => i.Quantity));
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
+        });
     }
 
     /// <summary>In a clothing shop the quick button of a product sold in variants opens the variant picker, and the picked variant is sold.</summary>
     [Fact]
     public async Task A_quick_button_of_a_variant_product_opens_the_variant_picker()
     {
-        var shop = await OpenShopAsync();
-        var profile = shop.Services.GetRequiredService<IBusinessProfileService>();
-        await profile.SetAsync(BusinessType.Clothing);
-        BusinessFeatures.Instance.Attach(profile);
-        try
+        await InClothingShopAsync(async (shop, large) =>
         {
-            var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Quantity = 5, Barcode = "7001" };
-            await shop.Services.SeedAsync(large);
             await shop.Services.GetRequiredService<IQuickButtonService>().CreateAsync(new QuickButton { Name = "Shirt", Label = "Shirt", ProductId = large.ProductId });
             App.BuildServices();
             await shop.Pos.LoadScreenDataAsync();
@@ -146,11 +149,7 @@ public class PosSaleTests
 
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal(large.Id, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).ProductVariantId);
-        }
-        finally
-        {
-            await profile.SetAsync(BusinessType.Supermarket);
-        }
+        });
     }
 
     [Fact]
