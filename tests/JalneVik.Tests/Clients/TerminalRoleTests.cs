@@ -193,4 +193,24 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.NotNull(screen);
     }
+
+    [Fact]
+    public async Task A_product_typed_into_a_clients_purchase_order_search_is_listed_once()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour", RetailPrice = 2m });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var form = services.GetRequiredService<JalneVik.Desktop.ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
+            // Typed key by key, as a person or a scanner types, each key's search still on its way.
+            foreach (var typed in new[] { "F", "Fl", "Flo" }) form.ProductSearchText = typed;
+            await Task.Delay(1000);
+            return form.SearchResults.Select(r => r.Product.Name).ToList();
+        });
+
+        Assert.Equal(["Flour"], listed);
+    }
 }

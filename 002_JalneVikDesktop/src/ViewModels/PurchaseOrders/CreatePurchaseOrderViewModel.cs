@@ -74,7 +74,10 @@ public partial class CreatePurchaseOrderViewModel : ViewModelBase
     {
         SearchResults.Clear();
         if (string.IsNullOrWhiteSpace(term)) return;
-        foreach (var p in await _productService.SearchAsync(term.Trim(), take: 20))
+        var found = await _productService.SearchAsync(term.Trim(), take: 20);
+        // A later keystroke's search fills the list; this one's answer came too late.
+        if (term != ProductSearchText) return;
+        foreach (var p in found)
             SearchResults.Add(new ProductListItemViewModel(p));
     }
 
