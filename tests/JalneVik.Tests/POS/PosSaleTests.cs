@@ -152,6 +152,23 @@ public class PosSaleTests
         });
     }
 
+    /// <summary>In a clothing shop a promotion on one variant sells that variant at the promotional price.</summary>
+    [Fact]
+    public async Task A_variants_promotion_gives_its_line_the_promotional_price()
+    {
+        await InClothingShopAsync(async (shop, large) =>
+        {
+            await shop.Services.GetRequiredService<IProductService>().AddPromotionAsync(new Promotion { ProductId = large.ProductId, ProductVariantId = large.Id, DiscountValue = 20m, StartDate = DateTime.UtcNow.AddMinutes(-1), IsActive = true });
+            App.BuildServices();
+
+            await ScanAsync(shop.Pos, "7001");
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+            Assert.Equal(8m, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).UnitPrice);
+        });
+    }
+
     [Fact]
     public async Task A_sale_on_account_raises_the_customers_debt()
     {

@@ -155,9 +155,9 @@ public partial class InvoiceItemViewModel : ObservableObject
     private static (decimal Retail, decimal Wholesale, decimal Original) PricesOf(Product product, ProductUnit? unit, ProductVariant? variant)
     {
         if (variant != null)
-            // A variant without its own price sells at the product's.
-            return (variant.RetailPrice ?? product.EffectiveRetailPrice, variant.WholesalePrice ?? product.EffectiveWholesalePrice,
-                variant.RetailPrice ?? product.RetailPrice);
+            // A variant without its own price sells at the product's; its own promotion comes first, then the product's.
+            return (VariantPricing.EffectiveRetail(product, variant), VariantPricing.EffectiveWholesale(product, variant),
+                VariantPricing.ListRetail(product, variant));
         if (unit != null)
         {
             // A packing without its own price sells at the base price times its factor.
