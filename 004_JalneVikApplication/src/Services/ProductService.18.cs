@@ -476,6 +476,8 @@ namespace JalneVik.Application.Services
             return await context.Products
                 .Include(p => p.Promotions)
                 .Include(p => p.Barcodes)
+                .Include(p => p.Variants).ThenInclude(v => v.Size)
+                .Include(p => p.Variants).ThenInclude(v => v.Color)
                 .AsNoTracking()
                 .Where(p => p.IsActive && p.Promotions.Any(pr => pr.IsActive && pr.StartDate <= now && (pr.EndDate == null || pr.EndDate >= now)))
                 .ToListAsync();

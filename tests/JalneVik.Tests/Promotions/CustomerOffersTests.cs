@@ -27,4 +27,23 @@ public class CustomerOffersTests
         Assert.Equal(15m, offers.CurrentOffer.CurrentPrice);
         offers.Cleanup();
     }
+
+    [Fact]
+    public async Task An_offer_on_one_variant_shows_that_variants_name_and_prices()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        var products = shop.Services.GetRequiredService<IProductService>();
+        var size = new ProductSize { Name = "L" };
+        var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Size = size, RetailPrice = 18m, Quantity = 5 };
+        await shop.Services.SeedAsync(new SizeGroup { Name = "Letters", Sizes = { size } }, large);
+        await products.AddPromotionAsync(new Promotion { ProductId = large.ProductId, ProductVariantId = large.Id, DiscountValue = 20m, StartDate = DateTime.UtcNow.AddDays(-1) });
+
+        var offers = new CustomerOffersViewModel(products, shop.Services.GetRequiredService<IErrorTranslationService>());
+        await offers.LoadOffersAsync();
+
+        Assert.Equal("Shirt (L)", offers.CurrentOffer.ProductName);
+        Assert.Equal(18m, offers.CurrentOffer.OriginalPrice);
+        Assert.Equal(14m, offers.CurrentOffer.CurrentPrice);
+        offers.Cleanup();
+    }
 }
