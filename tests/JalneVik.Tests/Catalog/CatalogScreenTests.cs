@@ -265,6 +265,25 @@ public class CatalogScreenTests
     }
 
     [Fact]
+    public async Task The_discount_dialog_shows_the_price_of_the_variant_picked()
+    {
+        var services = await StartAsync();
+        await services.SeedAsync(new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, RetailPrice = 18m });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+        await list.OpenDiscountCommand.ExecuteAsync(Assert.Single(list.Products));
+        var discount = list.Discount!;
+        for (var i = 0; i < 100 && !discount.HasScopes; i++) await Task.Delay(50);
+
+        var raised = new List<string?>();
+        discount.Retail.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+        discount.SelectedScope = discount.Scopes[1];
+
+        Assert.Contains(nameof(discount.Retail.OriginalPrice), raised);
+        Assert.Equal(18m, discount.Retail.OriginalPrice);
+    }
+
+    [Fact]
     public async Task A_clothing_product_with_two_variants_is_found_by_size()
     {
         var services = (await StartAsync()).CreateScope().ServiceProvider;

@@ -104,6 +104,7 @@ namespace JalneVik.Desktop.ViewModels.Promotions
             // A new scope changes the base price, so any open edit is dropped and the price and
             // title are re-raised.
             IsEditing = false;
+            OnPropertyChanged(nameof(OriginalPrice));
             OnPropertyChanged(nameof(NewPrice));
             OnPropertyChanged(nameof(Title));
         }
