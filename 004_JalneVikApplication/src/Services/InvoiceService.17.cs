@@ -429,7 +429,7 @@ public partial class InvoiceService : IInvoiceService
                 // deduct from an open bag instead of master stock.
                 if (product.IsBreakableBulk && item.UnitType == UnitType.Weight)
                 {
-                    // The weight sold in grams (1.5 shown in kilograms is 1500 g), the unit the bags hold, as a void gives it back.
+                    // The weight sold in grams (1.5 shown in kilograms is 1500 g), the unit the bags hold.
                     decimal qtyToConsume = Helpers.WeightUnit.Grams(item.Quantity, await Helpers.WeightUnit.IsKilogramsAsync(_settingsService));
 
                     // Try to find and consume from an open, partial item
