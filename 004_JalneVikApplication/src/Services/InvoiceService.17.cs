@@ -553,7 +553,7 @@ public partial class InvoiceService : IInvoiceService
 
                 if (product.IsBreakableBulk && item.UnitType == UnitType.Weight)
                 {
-                    decimal weightSold = quantityInBaseUnits * 1000m;
+                    decimal weightSold = Helpers.WeightUnit.Grams(quantityInBaseUnits, await Helpers.WeightUnit.IsKilogramsAsync(_settingsService));
                     var lastOpen = product.OpenedItems
                         .Where(o => o.RemainingWeight < o.InitialWeight)
                         .OrderByDescending(o => o.OpenedAt)
@@ -714,7 +714,7 @@ public partial class InvoiceService : IInvoiceService
 
                 if (product.IsBreakableBulk && item.UnitType == UnitType.Weight)
                 {
-                    decimal weightSold = quantityInBaseUnits * 1000m;
+                    decimal weightSold = Helpers.WeightUnit.Grams(quantityInBaseUnits, await Helpers.WeightUnit.IsKilogramsAsync(_settingsService));
                     var lastOpen = product.OpenedItems
                         .Where(o => o.RemainingWeight < o.InitialWeight)
                         .OrderByDescending(o => o.OpenedAt)

@@ -345,6 +345,24 @@ public class PosSaleTests
         Assert.Equal(3m, db.Products.Single(p => p.Id == rice.Id).Quantity);
     }
 
+    /// <summary>With weights in grams (no unit saved), a void gives the opened sack back the grams the sale took.</summary>
+    [Fact]
+    public async Task A_voided_loose_weight_sale_gives_the_sack_back_the_grams_it_took()
+    {
+        var shop = await OpenShopAsync();
+        var rice = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Rice", RetailPrice = 0.002m, Quantity = 4,
+            IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
+        await ScanAsync(shop.Pos, "2001");
+        shop.Pos.InvoiceItems.Single().Quantity = 500m;
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+        var invoices = shop.Services.GetRequiredService<IInvoiceService>();
+
+        await invoices.VoidInvoiceAsync(Assert.Single(await invoices.GetTodayInvoicesAsync()).Id, shop.Cashier.Id, "wrong item", shop.Shift.Id);
+
+        await using var db = await shop.Services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Equal(25000m, db.OpenedProductItems.Single(o => o.ProductId == rice.Id).RemainingWeight);
+    }
+
     [Fact]
     public async Task An_empty_cart_is_refused()
     {
