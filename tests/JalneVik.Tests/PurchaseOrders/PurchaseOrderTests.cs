@@ -98,8 +98,9 @@ public class PurchaseOrderTests
         Assert.Equal(0m, await shop.DebtAsync());
     }
 
+    /// <summary>The supplier analytics and the price history leave out a received order once it is voided.</summary>
     [Fact]
-    public async Task Supplier_analytics_leave_out_a_voided_order()
+    public async Task Supplier_analytics_and_price_fluctuation_leave_out_a_voided_order()
     {
         await using var shop = await OpenShopAsync();
         var orders = shop.Get<IPurchaseOrderService>();
@@ -108,21 +109,10 @@ public class PurchaseOrderTests
 
         await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
 
-        var mill = (await shop.Get<IReportingService>().GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).SupplierAnalytics.Single();
+        var reports = shop.Get<IReportingService>();
+        var mill = (await reports.GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).SupplierAnalytics.Single();
         Assert.Equal((0m, 0), (mill.TotalPurchases, mill.OrderCount));
-    }
-
-    [Fact]
-    public async Task Price_fluctuation_leaves_out_a_voided_orders_cost()
-    {
-        await using var shop = await OpenShopAsync();
-        var orders = shop.Get<IPurchaseOrderService>();
-        var order = await CreateOrderAsync(shop);
-        await orders.ReceiveOrderAsync(order.Id);
-
-        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
-
-        Assert.Empty(await shop.Get<IReportingService>().GetProductPriceHistoryAsync(shop.Product.Id, null, DateTime.Today, DateTime.Today));
+        Assert.Empty(await reports.GetProductPriceHistoryAsync(shop.Product.Id, null, DateTime.Today, DateTime.Today));
     }
 
     [Fact]
