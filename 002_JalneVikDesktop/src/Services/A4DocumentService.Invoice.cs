@@ -46,7 +46,7 @@ namespace JalneVik.Desktop.Services
                             {
                                 col.Item().Text(title).FontSize(16).Bold().FontColor(Colors.Blue.Darken2);
                                 col.Item().Text($"{_localizationService.Get("Invoice/Number", settings.Language)}: {invoice.InvoiceNumber}");
-                                col.Item().Text($"{_localizationService.Get("Common/Date", settings.Language)}: {invoice.Date:yyyy-MM-dd HH:mm}");
+                                col.Item().Text($"{_localizationService.Get("Common/Date", settings.Language)}: {PrintedDate.Local(invoice.Date):yyyy-MM-dd HH:mm}");
                             });
                             row.RelativeItem().AlignRight().Column(col =>
                             {

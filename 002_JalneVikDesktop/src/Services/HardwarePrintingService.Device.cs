@@ -88,7 +88,7 @@ public partial class HardwarePrintingService
         if (!string.IsNullOrWhiteSpace(header.StoreName))
             column.Item().AlignCenter().PaddingBottom(2).Text(header.StoreName).FontSize(wide ? 14 : 12).Bold();
         column.Item().AlignCenter().Text(_localizer.Get("Print.InvoiceNoPrefix", language) + invoice.InvoiceNumber).FontSize(mediumFont);
-        column.Item().AlignCenter().Text(invoice.Date.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture)).FontSize(smallFont);
+        column.Item().AlignCenter().Text(PrintedDate.Local(invoice.Date).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture)).FontSize(smallFont);
         if (!string.IsNullOrWhiteSpace(invoice.User?.FullName))
             column.Item().AlignCenter().Text(_localizer.Get("Print.UserPrefix", language) + invoice.User.FullName).FontSize(smallFont);
         if (!string.IsNullOrWhiteSpace(invoice.Customer?.Name))

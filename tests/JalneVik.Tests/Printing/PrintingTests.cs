@@ -5,6 +5,7 @@ using JalneVik.Application.Stations;
 using JalneVik.Core.Constants;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Shared;
+using JalneVik.Tests.Reports;
 using ZXing;
 using ZXing.Common;
 
@@ -54,6 +55,23 @@ public class PrintingTests
         Assert.True(setup.Result.IsCompleted);
         Assert.Equal(new byte[] { 0x1B, 0x40 }, (await printer.JobAsync())[..2]);
     }
+
+    [Fact]
+    public Task Receipt_prints_the_stored_utc_sale_time_in_local_time() => ReportsTests.EastOfUtcAsync(async () =>
+    {
+        await using var printing = await PrintingContainer.CreateAsync(new());
+        var rasters = new List<Raster>();
+        // 18:10 UTC is 21:10 three hours east of UTC: both receipts must carry the same date line.
+        foreach (var date in new[] { new DateTime(2026, 3, 5, 18, 10, 0, DateTimeKind.Utc), new DateTime(2026, 3, 5, 21, 10, 0, DateTimeKind.Local) })
+        {
+            using var printer = new FakePrinter();
+            await printing.Services.GetRequiredService<ISettingsService>().SetSettingAsync(SettingsKeys.InvoicePrinterName, printer.Address);
+            await printing.Hardware.PrintReceiptAsync(new Invoice { InvoiceNumber = "INV-3", Date = date, Total = 5m, Items = { new InvoiceItem { ProductName = "Tea", Quantity = 1, UnitPrice = 5m, Total = 5m } } });
+            rasters.Add(FindRaster(await printer.JobAsync()));
+        }
+
+        Assert.Equal(rasters[1].Bits, rasters[0].Bits);
+    });
 
     [Fact]
     public async Task Cash_drawer_kick_goes_to_its_network_address()
