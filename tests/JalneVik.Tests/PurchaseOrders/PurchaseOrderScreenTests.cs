@@ -108,15 +108,19 @@ public class PurchaseOrderScreenTests
     }
 
     [Fact]
-    public async Task A_user_who_may_only_create_orders_can_neither_receive_nor_void_one_from_the_list()
+    public async Task A_user_who_may_only_create_orders_can_neither_receive_nor_void_one_from_the_list_and_one_who_may_only_view_cannot_start_one()
     {
         await using var shop = await PurchaseOrderTests.OpenShopAsync();
         var order = await shop.Get<IPurchaseOrderService>().CreateAsync(new PurchaseOrder { SupplierId = shop.Supplier.Id, UserId = shop.Admin.Id });
         var auth = shop.Get<IAuthService>();
+        var viewer = await auth.CreateUserAsync("Secret#123", "Viewer", permissions: new Dictionary<string, bool> { [JalneVik.Core.Constants.PermissionKeys.PurchaseOrderView] = true });
         var buyer = await auth.CreateUserAsync("Secret#123", "Buyer", permissions: new Dictionary<string, bool> { [JalneVik.Core.Constants.PermissionKeys.PurchaseOrderView] = true, [JalneVik.Core.Constants.PermissionKeys.PurchaseOrderCreate] = true });
+        await auth.LoginAsync(viewer.Id, "Secret#123");
+        Assert.False(shop.Get<PurchaseOrdersViewModel>().NewOrderCommand.CanExecute(null));
         await auth.LoginAsync(buyer.Id, "Secret#123");
         var vm = shop.Get<PurchaseOrdersViewModel>();
 
+        Assert.True(vm.NewOrderCommand.CanExecute(null));
         Assert.False(vm.OpenReceiveCommand.CanExecute(order));
         Assert.False(vm.VoidOrderCommand.CanExecute(order));
     }

@@ -97,7 +97,9 @@ public partial class PurchaseOrdersViewModel : ViewModelBase
         LoadNextPageCommand.NotifyCanExecuteChanged();
     }
 
-    [RelayCommand]
+    private bool CanCreate() => _authService.HasPermission(_authService.CurrentUser, JalneVik.Core.Constants.PermissionKeys.PurchaseOrderCreate);
+
+    [RelayCommand(CanExecute = nameof(CanCreate))]
     private async Task NewOrderAsync()
     {
         await CreateOrderViewModel.InitializeAsync();
