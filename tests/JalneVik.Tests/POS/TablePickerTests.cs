@@ -48,4 +48,27 @@ public class TablePickerTests
             Assert.True(pos.ShowTableButton);
             Assert.Contains(nameof(pos.ShowTableButton), raised);
         });
+
+    [Fact]
+    public Task The_table_row_shows_when_a_take_away_line_turns_dine_in_and_when_such_a_parked_cart_is_resumed() =>
+        PosSaleTests.InRestaurantAsync(1, async shop =>
+        {
+            var pos = shop.Pos;
+            // What the row's binding reads each time it hears ShowTableButton changed.
+            var shown = new List<bool>();
+            pos.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(pos.ShowTableButton)) shown.Add(pos.ShowTableButton); };
+
+            pos.ChangeDefaultOrderTypeCommand.Execute(JalneVik.Core.Constants.OrderTypes.Takeaway);
+            await PosSaleTests.ScanAsync(pos, "1001");
+            pos.CycleItemOrderTypeCommand.Execute(pos.InvoiceItems.Single());
+            pos.CycleItemOrderTypeCommand.Execute(pos.InvoiceItems.Single());
+            Assert.True(shown.Last());
+
+            await pos.BrowseTablesCommand.ExecuteAsync(null);
+            await pos.SelectTableCommand.ExecuteAsync(pos.PickerTables.Single());
+            await pos.SuspendInvoiceCommand.ExecuteAsync(null);
+            await pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(Assert.Single(pos.SuspendedInvoiceSummaries).Invoice);
+            Assert.True(shown.Last());
+            Assert.Equal("1", pos.SelectedTableDisplayName);
+        });
 }

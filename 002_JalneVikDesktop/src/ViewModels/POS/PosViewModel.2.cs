@@ -394,7 +394,7 @@ public partial class PosViewModel : ViewModelBase
     {
         if (!TableApplies && SelectedTableId.HasValue)
             ClearSelectedTable();
-        OnPropertyChanged("TableStateProperty");
+        OnPropertyChanged(nameof(ShowTableButton));
     }
 
     public string TableButtonText =>
