@@ -104,6 +104,24 @@ public class CatalogScreenTests
         Assert.Equal("2.5 Common.UnitKilogramAbbr", Assert.Single(list.Products).TotalStockSummary);
     }
 
+    /// <summary>Break bulk on a 25 kg sack opens one: one fewer sealed, an opened sack of 25000 g, shown in the list's stock.</summary>
+    [Fact]
+    public async Task Break_bulk_from_the_product_list_opens_one_sealed_sack()
+    {
+        var services = await StartAsync();
+        var flour = await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour sack 25kg", RetailPrice = 75m, Quantity = 2,
+            IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        await list.BreakBulkCommand.ExecuteAsync(Assert.Single(list.Products));
+
+        await using var db = await services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Equal(1m, db.Products.Single(p => p.Id == flour.Id).Quantity);
+        Assert.Equal(25000m, db.OpenedProductItems.Single(o => o.ProductId == flour.Id).RemainingWeight);
+        Assert.EndsWith(" + 25.0 Common.UnitKilogramAbbr", Assert.Single(list.Products).SearchQuantityDisplay);
+    }
+
     /// <summary>The form looks a typed barcode up a moment after it changes.</summary>
     [Fact]
     public async Task A_barcode_another_product_has_blocks_saving_and_a_free_one_allows_it()

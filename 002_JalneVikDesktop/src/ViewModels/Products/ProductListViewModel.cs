@@ -134,6 +134,8 @@ public partial class ProductListViewModel : ViewModelBase
 
     private bool CanDelete(ProductListItemViewModel? item) => Allowed(JalneVik.Core.Constants.PermissionKeys.ProductDelete);
 
+    private bool CanBreakBulk(ProductListItemViewModel? item) => Allowed(JalneVik.Core.Constants.PermissionKeys.ProductBreakBulk);
+
     [RelayCommand(CanExecute = nameof(CanEdit))]
     private async Task EditAsync(ProductListItemViewModel? item)
     {
@@ -158,6 +160,15 @@ public partial class ProductListViewModel : ViewModelBase
     {
         if (item == null) return;
         await _productService.RestoreAsync(item.Product.Id);
+        await LoadAsync();
+    }
+
+    /// <summary>Opens one sealed sack of a breakable product for the signed-in user.</summary>
+    [RelayCommand(CanExecute = nameof(CanBreakBulk))]
+    private async Task BreakBulkAsync(ProductListItemViewModel? item)
+    {
+        if (item == null) return;
+        await _productService.BreakBulkAsync(item.Product.Id, _services.GetService<IAuthService>()?.CurrentUser?.Id ?? 0);
         await LoadAsync();
     }
 
