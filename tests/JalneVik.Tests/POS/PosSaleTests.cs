@@ -337,12 +337,39 @@ public class PosSaleTests
             IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
 
         await ScanAsync(shop.Pos, "2001");
+        await shop.Pos.AddItemCommand.ExecuteAsync(null);
         shop.Pos.InvoiceItems.Single().Quantity = 1.5m;
         await shop.Pos.PayCashCommand.ExecuteAsync(null);
 
         await using var db = await shop.Services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
         Assert.Equal(23500m, db.OpenedProductItems.Single(o => o.ProductId == rice.Id).RemainingWeight);
         Assert.Equal(3m, db.Products.Single(p => p.Id == rice.Id).Quantity);
+    }
+
+    /// <summary>In kilograms, a sack staged at the till sells whole at its price from the sealed count, or loose at the price per kilogram from an opened sack.</summary>
+    [Fact]
+    public async Task A_sack_sells_whole_at_its_price_and_loose_weight_at_the_price_per_kilogram()
+    {
+        var shop = await OpenShopAsync();
+        var general = shop.Services.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+        await general.LoadAsync();
+        general.IsWeightInKilograms = true;
+        await general.SaveCommand.ExecuteAsync(null);
+        var flour = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour", RetailPrice = 75m, PricePerGram = 0.0035m, Quantity = 4,
+            IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
+
+        await ScanAsync(shop.Pos, "2001");
+        shop.Pos.IsStagedByBox = true;
+        await shop.Pos.AddItemCommand.ExecuteAsync(null);
+        await ScanAsync(shop.Pos, "2001");
+        shop.Pos.StagedQuantityText = "1.5";
+        await shop.Pos.AddItemCommand.ExecuteAsync(null);
+        Assert.Equal(new[] { 75m, 5.25m }, shop.Pos.InvoiceItems.Select(i => i.Total));
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        await using var db = await shop.Services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Equal(23500m, db.OpenedProductItems.Single(o => o.ProductId == flour.Id).RemainingWeight);
+        Assert.Equal(2m, db.Products.Single(p => p.Id == flour.Id).Quantity);
     }
 
     /// <summary>With weights in grams (no unit saved), a void gives the opened sack back the grams the sale took.</summary>
@@ -353,6 +380,7 @@ public class PosSaleTests
         var rice = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Rice", RetailPrice = 0.002m, Quantity = 4,
             IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
         await ScanAsync(shop.Pos, "2001");
+        await shop.Pos.AddItemCommand.ExecuteAsync(null);
         shop.Pos.InvoiceItems.Single().Quantity = 500m;
         await shop.Pos.PayCashCommand.ExecuteAsync(null);
         var invoices = shop.Services.GetRequiredService<IInvoiceService>();

@@ -143,7 +143,7 @@ public partial class InvoiceItemViewModel : ObservableObject
     /// </summary>
     public void TakePricesOf(Product product, ProductUnit? unit, ProductVariant? variant)
     {
-        var (retail, wholesale, original) = PricesOf(product, unit, variant);
+        var (retail, wholesale, original) = PricesOf(product, unit, variant, UnitType);
         RetailPrice = retail;
         WholesalePrice = wholesale;
         OriginalPrice = PriceType == PriceType.Wholesale && wholesale > 0 ? wholesale : original;
@@ -152,7 +152,7 @@ public partial class InvoiceItemViewModel : ObservableObject
         RecalculateTotal();
     }
 
-    private static (decimal Retail, decimal Wholesale, decimal Original) PricesOf(Product product, ProductUnit? unit, ProductVariant? variant)
+    private static (decimal Retail, decimal Wholesale, decimal Original) PricesOf(Product product, ProductUnit? unit, ProductVariant? variant, UnitType unitType)
     {
         if (variant != null)
             // A variant without its own price sells at the product's; its own promotion comes first, then the product's.
@@ -164,6 +164,12 @@ public partial class InvoiceItemViewModel : ObservableObject
             var retail = unit.RetailPrice ?? product.EffectiveRetailPrice * unit.ConversionFactor;
             var wholesale = unit.WholesalePrice ?? product.EffectiveWholesalePrice * unit.ConversionFactor;
             return (retail, wholesale, unit.RetailPrice ?? product.RetailPrice * unit.ConversionFactor);
+        }
+        if (product.IsBreakableBulk && unitType == UnitType.Weight)
+        {
+            // Loose weight of a sack sells at the price per gram, per kilogram when kilograms are shown.
+            var grams = App.WeightUnitDisplay == "kg" ? 1000m : 1m;
+            return (product.EffectivePricePerGram * grams, product.EffectiveWholesalePricePerGram * grams, (product.PricePerGram ?? 0m) * grams);
         }
         return (product.EffectiveRetailPrice, product.EffectiveWholesalePrice, product.RetailPrice);
     }

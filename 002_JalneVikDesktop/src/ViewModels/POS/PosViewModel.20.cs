@@ -64,9 +64,12 @@ namespace JalneVik.Desktop.ViewModels.POS
 
             StageProduct(scaleProduct, null, null, PriceType.Retail);
 
-            // Breakable bulk is counted in pieces, even when the barcode carries a weight.
+            // Breakable bulk on a scale label is loose weight, never a whole sack.
             if (scaleProduct.IsBreakableBulk)
-                StagedUnitType = UnitType.Piece;
+            {
+                StagedUnitType = UnitType.Weight;
+                CanSellByBox = false;
+            }
 
             decimal? pieceQuantity = null;
             if (parsed.WeightKg is decimal weight)

@@ -62,6 +62,7 @@ namespace JalneVik.Desktop.ViewModels.POS
         [NotifyPropertyChangedFor(nameof(StagedEntryModeLabel))]
         [NotifyPropertyChangedFor(nameof(StagedQuantityLabel))]
         [NotifyPropertyChangedFor(nameof(IsStagedByWeight))]
+        [NotifyPropertyChangedFor(nameof(IsStagedByBox))]
         [NotifyCanExecuteChangedFor(nameof(ToggleStagedEntryModeCommand))]
         private UnitType _stagedUnitType;
 

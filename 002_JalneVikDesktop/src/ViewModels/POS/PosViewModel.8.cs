@@ -34,6 +34,12 @@ public partial class PosViewModel : ViewModelBase
             return;
         }
         if (!HasStagedItem) return;
+        // A breakable product stops once in the staging panel, where a whole sack or loose weight is chosen.
+        if (CanSellByBox && !ShowStagingModal)
+        {
+            OpenStagingModal();
+            return;
+        }
 
         // The text is parsed with the invariant culture and any number style. Null text,
         // unparsable text, zero and negatives are all rejected.
