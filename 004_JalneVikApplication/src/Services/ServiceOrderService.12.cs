@@ -209,19 +209,20 @@ public partial class ServiceOrderService : IServiceOrderService
                     }
                 }
             }
-            else if (paidNow > 0 && drawerSession != null)
+            else if (drawerSession != null)
             {
-                context.CashDrawerTransactions.Add(new CashDrawerTransaction
-                {
-                    CashDrawerSessionId = drawerSession.Id,
-                    Amount = paidNow,
-                    Type = CashDrawerTransactionType.Sale,
-                    Reason = $"Factura {invoice.InvoiceNumber} — orden #{order.OrderNumber}",
-                    Date = DateTime.UtcNow,
-                    UserId = userId.ToString(),
-                    UserName = userName ?? "Unknown",
-                    InvoiceId = invoice.Id
-                });
+                if (paidNow > 0)
+                    context.CashDrawerTransactions.Add(new CashDrawerTransaction
+                    {
+                        CashDrawerSessionId = drawerSession.Id,
+                        Amount = paidNow,
+                        Type = CashDrawerTransactionType.Sale,
+                        Reason = $"Factura {invoice.InvoiceNumber} — orden #{order.OrderNumber}",
+                        Date = DateTime.UtcNow,
+                        UserId = userId.ToString(),
+                        UserName = userName ?? "Unknown",
+                        InvoiceId = invoice.Id
+                    });
 
                 // This adjustment exists only in the no-debt branch. With debt, the prepayment is
                 // recorded as a DebtPayment that does not affect the drawer, so nothing is counted

@@ -69,6 +69,20 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task A_deposit_that_pays_the_whole_order_is_counted_once_in_the_drawer()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        var shift = await s.Services.OpenShiftAsync(100m, s.Admin.Id);
+        var order = await s.Orders.SaveOrderAsync(NewOrder(s), s.Admin.Id, "Admin");
+        await s.Orders.AddDepositAsync(order.Id, 200m, null, s.Admin.Id, "Admin");
+
+        await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
+
+        Assert.Equal(300m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+    }
+
+    [Fact]
     public async Task A_finished_order_takes_its_service_part_from_stock_once_and_names_it_on_the_invoice()
     {
         var s = await SetUpAsync();
