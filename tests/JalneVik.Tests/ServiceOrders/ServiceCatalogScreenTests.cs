@@ -45,4 +45,23 @@ public class ServiceCatalogScreenTests
         Assert.Equal((200m, 1), (service.Price, Assert.Single(service.Resources).ProductId));
         Assert.Contains(await saved.GetOrderStatusesAsync(), s => s.Name == "Parts fitted" && s.DeductsStock);
     }
+
+    [Fact]
+    public async Task A_service_option_keeps_the_price_typed_with_a_decimal_point()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        await services.SignInAdminAsync();
+
+        var catalog = services.GetRequiredService<ServicesViewModel>();
+        catalog.AddCommand.Execute(null);
+        catalog.Form!.Name = "Diagnostics";
+        catalog.Form.PriceText = "50";
+        catalog.Form.AddOptionCommand.Execute(null);
+        catalog.Form.Options[0].Name = "Express";
+        catalog.Form.Options[0].PriceText = "12.50";
+        await catalog.SaveFormCommand.ExecuteAsync(null);
+
+        var service = Assert.Single(await services.GetRequiredService<IServicesCatalogService>().GetServicesAsync());
+        Assert.Equal(12.5m, Assert.Single(service.Options).Price);
+    }
 }

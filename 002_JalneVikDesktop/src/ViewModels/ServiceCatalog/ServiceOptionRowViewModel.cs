@@ -45,11 +45,9 @@ public partial class ServiceOptionRowViewModel : ObservableObject
 
     public int Id => _id;
     /// <summary>
-    /// The invariant-formatted dot is swapped for a comma and parsed with the current culture. For
-    /// example, "12.50" becomes "12,50", which is 12.50 where comma is the decimal separator.
-    /// Unparsable text gives 0.
+    /// Read as the service's own price is ("12,5" or "12.5"). Unparsable text gives 0.
     /// </summary>
-    public decimal Price => decimal.TryParse(PriceText.Trim().Replace('.', ','), out var value) ? value : 0;
+    public decimal Price => PriceText.ParseDecimal() ?? 0;
     public ObservableCollection<ServiceResourceRowViewModel> Parts { get; } = new();
     public ObservableCollection<ResourceProductOption> PartResults { get; } = new();
 
