@@ -172,11 +172,15 @@ public partial class InvoiceService
         variant.Quantity -= quantity;
         variant.Product.Quantity -= quantity;
         // The replacement is paid into the drawer as the refund was paid out of it, so the drawer
-        // holds the difference.
+        // holds the difference; the invoice takes it back off its returned amount, so an
+        // on-account invoice owes it.
         var inv = await v.Invoices.FindAsync(returnResult.InvoiceId);
-        if (ret.ExchangeAmount > 0 && cashDrawerSessionId.HasValue && inv!.PaymentType == PaymentType.Cash)
+        inv!.ReturnedAmount -= ret.ExchangeAmount;
+        KeepPaidAmount(inv);
+        if (ret.ExchangeAmount > 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash)
             v.CashDrawerTransactions.Add(DrawerEntry(cashDrawerSessionId.Value, ret.ExchangeAmount, ret.Reason, inv.Id, ret));
         await v.SaveChangesAsync();
+        await SettleOnAccountAsync(v, inv);
 
         return new ExchangeItemResult
         {
@@ -268,7 +272,7 @@ public partial class InvoiceService
         ret.IsVoided = true;
         ret.VoidedAt = DateTime.UtcNow;
         ret.VoidedByUserId = currentUser.Id;
-        inv.ReturnedAmount -= ret.Amount;
+        inv.ReturnedAmount -= ret.Amount - ret.ExchangeAmount;
         KeepPaidAmount(inv);
 
         // For an exchange the sign flips: with ExchangeAmount 120 and Amount 100 the result is

@@ -68,6 +68,33 @@ public class ReturnTests
     }
 
     [Fact]
+    public async Task An_exchange_on_an_on_account_sale_charges_the_replacement_to_the_customer_and_its_undo_takes_it_off()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customers = sp.GetRequiredService<ICustomerService>();
+        var customer = await customers.CreateAsync(new Customer { Name = "Amal" });
+        var shirt = new Product { Name = "Shirt", RetailPrice = 25m, Quantity = 10, HasVariants = true };
+        var large = new ProductVariant { Product = shirt, Quantity = 5, Barcode = "L" };
+        var medium = new ProductVariant { Product = shirt, Quantity = 5, RetailPrice = 20m, Barcode = "M" };
+        await sp.SeedAsync(large, medium);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Debt,
+            CustomerId = customer.Id, AffectsCashDrawer = false, SubTotal = 50m, Total = 50m,
+            Items = { new InvoiceItem { ProductId = shirt.Id, ProductVariantId = large.Id, ProductName = "Shirt", Quantity = 2, UnitPrice = 25m, Total = 50m } }
+        });
+
+        await invoices.ExchangeItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, medium.Id, 1, null);
+        // 50 less the large shirt's 25 plus the medium's 20.
+        Assert.Equal(45m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
+
+        await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
+        Assert.Equal(50m, (await customers.GetByIdAsync(customer.Id))!.TotalDebt);
+    }
+
+    [Fact]
     public async Task A_sold_variant_leaves_its_own_stock_comes_back_on_a_return_and_leaves_again_on_the_undo()
     {
         await using var root = await ApplicationContainer.CreateAsync();
