@@ -39,7 +39,7 @@ public partial class ReportingService : IReportingService
         // Aggregate return dates and amounts with profit effects
         var returns = await db.InvoiceReturns
             .AsNoTracking()
-            .Where(r => invoiceIds.Contains(r.InvoiceId))
+            .Where(r => invoiceIds.Contains(r.InvoiceId) && !r.IsVoided)
             .Select(r => new { r.InvoiceId, r.ReturnDate, r.Amount, r.ProfitEffect })
             .ToListAsync();
 

@@ -59,7 +59,7 @@ namespace JalneVik.Application.Services
 
             var returnRows = await calculator.Db.InvoiceReturns
                 .AsNoTracking()
-                .Where(r => calculator.InvoiceIds.Contains(r.InvoiceId))
+                .Where(r => calculator.InvoiceIds.Contains(r.InvoiceId) && !r.IsVoided)
                 .Select(r => new InvoiceReturnRow(r.InvoiceId, r.ReturnDate, r.Amount, r.ProfitEffect))
                 .ToListAsync();
             // An invoice with no returns gets an empty group from the lookup, not a missing key.

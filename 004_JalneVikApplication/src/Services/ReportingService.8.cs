@@ -69,7 +69,7 @@ public partial class ReportingService : IReportingService
         var todayReturns = await context.InvoiceReturns.AsNoTracking()
             .Where(x => x.ReturnDate >= dateUtcStart && x.ReturnDate < tomorrowUtcStart
                         && x.Invoice.Status != InvoiceStatus.Suspended
-                        && !x.Invoice.IsDeleted)
+                        && !x.Invoice.IsDeleted && !x.IsVoided)
             .ToListAsync();
 
         // Refunds are always counted, but expenses tied to an invoice or a return are excluded.

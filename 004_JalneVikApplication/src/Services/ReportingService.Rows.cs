@@ -26,7 +26,7 @@ public partial class ReportingService : IReportingService
     {
         var cutoff = await GetLatestInvoiceDateAsync(context);
         var rows = await context.InvoiceReturns.AsNoTracking()
-            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
+            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided)
             .Select(r => new ReportRow(r.ReturnDate, r.UserId.ToString(), r.Amount, cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount))
             .ToListAsync();
 
@@ -203,7 +203,7 @@ public partial class ReportingService : IReportingService
             .ToListAsync();
         var cutoff = await GetLatestInvoiceDateAsync(context);
         var returns = await context.InvoiceReturns.AsNoTracking()
-            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted)
+            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided)
             .Select(r => new { r.ReturnDate, r.Amount, ProfitEffect = cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount, r.UserId })
             .ToListAsync();
         var expenses = (await GetDrawerExpenseRowsAsync(context, from, to)).Sum(r => r.Amount);

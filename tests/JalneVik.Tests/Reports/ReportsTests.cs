@@ -143,6 +143,22 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task An_undone_return_no_longer_counts_on_the_dashboard_or_in_analytics()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        Assert.True((await invoices.ReturnItemAsync(sale.Items.Single().Id, 1, true, "damaged", null)).Success);
+        await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
+        var reports = sp.GetRequiredService<IReportingService>();
+
+        var dashboard = await reports.GetDashboardStatsAsync();
+        Assert.Equal(3m, dashboard.TodayProfit);
+        Assert.Equal(0m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
+        Assert.Equal(3m, (await reports.GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).TotalProfit);
+    }
+
+    [Fact]
     public async Task A_charge_counts_only_its_kept_part_as_profit_on_the_dashboard_and_in_analytics()
     {
         await using var root = await ApplicationContainer.CreateAsync();
