@@ -95,6 +95,11 @@ public partial class InvoiceService : IInvoiceService
                             {
                                 item.CostPrice = product.PurchasePrice / 1000m;
                             }
+                            // A variant line costs what its variant costs (its own purchase price, else the product's).
+                            else if (item.ProductVariantId is > 0 && await context.ProductVariants.FindAsync(item.ProductVariantId.Value) is { } variant)
+                            {
+                                item.CostPrice = VariantPricing.Cost(product, variant);
+                            }
                             else
                             {
                                 item.CostPrice = product.PurchasePrice * item.ConversionFactor;

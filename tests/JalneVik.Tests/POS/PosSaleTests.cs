@@ -88,7 +88,7 @@ public class PosSaleTests
         Assert.Equal(113m, summary!.ExpectedBalance);
     }
 
-    /// <summary>Runs the body in a clothing shop that sells a Shirt variant (barcode 7001, 5 in stock), then sets the profile back.</summary>
+    /// <summary>Runs the body in a clothing shop that sells a Shirt variant (barcode 7001, 5 in stock, bought at 6), then sets the profile back.</summary>
     private static async Task InClothingShopAsync(Func<Shop, ProductVariant, Task> body)
     {
         var shop = await OpenShopAsync();
@@ -97,7 +97,7 @@ public class PosSaleTests
         BusinessFeatures.Instance.Attach(profile);
         try
         {
-            var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Quantity = 5, Barcode = "7001" };
+            var large = new ProductVariant { Product = new Product { Name = "Shirt", RetailPrice = 10m, HasVariants = true }, Quantity = 5, PurchasePrice = 6m, Barcode = "7001" };
             await shop.Services.SeedAsync(large);
             await body(shop, large);
         }
@@ -166,6 +166,22 @@ public class PosSaleTests
 
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal(8m, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).UnitPrice);
+        });
+    }
+
+    /// <summary>In a clothing shop a variant with its own purchase price is sold at that cost, not the product's.</summary>
+    [Fact]
+    public async Task A_variant_is_sold_at_its_own_purchase_price()
+    {
+        await InClothingShopAsync(async (shop, large) =>
+        {
+            App.BuildServices();
+
+            await ScanAsync(shop.Pos, "7001");
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+            Assert.Equal(6m, Assert.Single((await shop.Services.GetRequiredService<IInvoiceService>().GetByIdAsync(invoice.Id))!.Items).CostPrice);
         });
     }
 
