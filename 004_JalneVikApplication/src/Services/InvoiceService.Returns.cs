@@ -312,8 +312,7 @@ public partial class InvoiceService
         var items = inv.Items.ToDictionary(i => i.Id);
         var canUndo = !inv.IsDeleted && inv.Status != InvoiceStatus.Cancelled;
 
-        var profit = inv.Items.Sum(i => i.Total - i.CostPrice * i.Quantity * i.ConversionFactor) + inv.ExtraChargeProfit
-            + returns.Where(r => !r.IsVoided).Sum(r => r.ProfitEffect);
+        var profit = inv.Profit + returns.Where(r => !r.IsVoided).Sum(r => r.ProfitEffect);
         var user = _authService.CurrentUser;
         return new InvoiceReturnsInfo(
             inv.Total,

@@ -95,6 +95,26 @@ public class ReturnTests
     }
 
     [Fact]
+    public async Task The_return_summary_counts_the_invoices_profit_for_a_box_sold_with_a_discount()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var socks = new Product { Name = "Socks", RetailPrice = 2m, PurchasePrice = 1m, Quantity = 60 };
+        var box = new ProductUnit { Product = socks, UnitName = "Box", ConversionFactor = 6m };
+        await sp.SeedAsync(box);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 10m, DiscountAmount = 1m, Total = 9m,
+            Items = { new InvoiceItem { ProductId = socks.Id, ProductUnitId = box.Id, ConversionFactor = 6m, ProductName = "Socks", Quantity = 1, UnitPrice = 10m, Total = 10m } }
+        });
+
+        // 9 paid less the box's 6 pieces at 1.
+        Assert.Equal(3m, (await invoices.GetInvoiceReturnsAsync(sale.Id)).ProfitAfterReturns);
+    }
+
+    [Fact]
     public async Task A_sold_variant_leaves_its_own_stock_comes_back_on_a_return_and_leaves_again_on_the_undo()
     {
         await using var root = await ApplicationContainer.CreateAsync();
