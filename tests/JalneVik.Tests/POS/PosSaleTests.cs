@@ -184,6 +184,21 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_loyalty_amount_given_when_the_customer_is_chosen_first_comes_off_the_sale()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<ILoyaltyService>().SaveSettingsAsync(new LoyaltySettings { IsEnabled = true, DiscountAmount = 2m });
+        var customer = await shop.Services.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amal" });
+
+        await shop.Pos.SelectCustomerFromSearchCommand.ExecuteAsync(customer);
+        await ScanAsync(shop.Pos, "1001");
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+        Assert.Equal(3m, invoice.Total);
+    }
+
+    [Fact]
     public async Task A_percentage_discount_is_saved_as_the_money_it_takes_off()
     {
         var shop = await OpenShopAsync();

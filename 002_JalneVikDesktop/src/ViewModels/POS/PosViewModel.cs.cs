@@ -239,9 +239,10 @@ public partial class PosViewModel : ViewModelBase
         if (decimal.TryParse(sanitized, NumberStyles.Any, CultureInfo.InvariantCulture, out var amount))
         {
             // The cap is the subtotal rounded to cents, away from zero. For example, 12.345 caps
-            // at 12.35.
+            // at 12.35. A loyalty amount is kept whole: the customer may be chosen before the
+            // cart fills, and the totals take no more than the subtotal off.
             var maxAmount = Math.Round(SubTotal, 2, MidpointRounding.AwayFromZero);
-            if (amount > maxAmount)
+            if (amount > maxAmount && !_isApplyingLoyaltyDiscount)
             {
                 sanitized = maxAmount.ToString(CultureInfo.InvariantCulture);
                 changed = true;
