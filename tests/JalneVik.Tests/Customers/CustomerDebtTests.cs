@@ -169,11 +169,15 @@ public class CustomerDebtTests
         // The customers screen pays out the whole credit from the open shift.
         var list = sp.GetRequiredService<CustomersViewModel>();
         await list.InitializeAsync();
-        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var row = list.Customers.Single();
+        await list.OpenDetailsCommand.ExecuteAsync(row);
         await list.DetailsViewModel!.PayOutCreditCommand.ExecuteAsync(null);
 
         Assert.Null(list.DetailsViewModel.ErrorMessage);
         Assert.Equal(0m, await debts.GetCurrentBalanceAsync(customer.Id));
+        // The list behind the card is read anew, as after a payment: its row shows the new balance.
+        for (var i = 0; i < 100 && !list.Customers.Any(c => c != row); i++) await Task.Delay(50);
+        Assert.Equal(0m, list.Customers.Single(c => c != row).TotalDebt);
         await drawer.EndSessionAsync(shift.Id, 70m);
         var closed = Assert.Single(await drawer.GetSessionHistoryAsync(admin.Id));
         Assert.Equal(70m, closed.ExpectedBalance);

@@ -228,6 +228,7 @@ public partial class CustomerDetailsViewModel(
         // Only the local balance is reset here; the history is not reloaded.
         Customer.TotalDebt = 0;
         var customer = Customer; Customer = null!; Customer = customer;
+        _ = _onRefreshCustomersList?.Invoke();
     }
 
     [RelayCommand]
