@@ -39,6 +39,27 @@ public class InventoryScreenTests
         Assert.Equal(2m, Assert.Single(screen.Products).Product.Quantity);
     }
 
+    /// <summary>In kilogram display (App.WeightUnitDisplay "kg"), an opened sack is counted in kilograms and kept in grams.</summary>
+    [Fact]
+    public async Task A_count_of_an_opened_sack_in_kilograms_sets_its_weight_in_grams()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.SeedAsync(new OpenedProductItem { InitialWeight = 25000m, RemainingWeight = 25000m,
+            Product = new Product { Name = "Flour sack", RetailPrice = 80m, Quantity = 1, IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m } });
+
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        var adjustment = screen.CurrentAdjustmentViewModel!;
+        adjustment.SelectedTarget = StockAdjustmentViewModel.AdjustmentTarget.OpenedStock;
+        adjustment.SelectedMovementType = MovementType.Adjustment;
+        adjustment.Quantity = 19.5;
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+
+        Assert.Equal(19500m, Assert.Single(Assert.Single(screen.Products).Product.OpenedItems).RemainingWeight);
+    }
+
     [Fact]
     public async Task A_refused_adjustment_of_a_variant_product_leaves_the_dialog_open_instead_of_throwing()
     {

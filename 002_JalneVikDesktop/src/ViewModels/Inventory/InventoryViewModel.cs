@@ -110,7 +110,9 @@ namespace JalneVik.Desktop.ViewModels.Inventory
                 if (!isValid) { _dialogService?.ShowToast(error, error, NotificationType.Warning); return; }
                 try
                 {
-                    await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value, adjustment.SelectedMovementType == MovementType.Adjustment ? MovementType.Set : adjustment.SelectedMovementType, adjustment.Reason,
+                    // An opened sack's weight is typed in the shown unit and kept in grams.
+                    var grams = adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock && App.WeightUnitDisplay == Strings.Label_KG ? 1000 : 1;
+                    await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value * grams, adjustment.SelectedMovementType == MovementType.Adjustment ? MovementType.Set : adjustment.SelectedMovementType, adjustment.Reason,
                         adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && adjustment.SelectedUnit?.Id > 0 ? adjustment.SelectedUnit.Id : null,
                         adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id : null);
                 }

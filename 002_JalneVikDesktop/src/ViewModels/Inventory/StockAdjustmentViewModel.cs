@@ -53,7 +53,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
             // Opened stock and pure weight products are entered in the display weight unit, never
             // in a package unit.
             if (SelectedTarget == AdjustmentTarget.OpenedStock || (Product.IsSoldByWeight && !Product.IsBreakableBulk))
-                return App.WeightUnitDisplay == "KILO" ? A(eaa.fkk.amL()) : A(eaa.fkk.amM());
+                return App.WeightUnitDisplay == Strings.Label_KG ? A(eaa.fkk.amL()) : A(eaa.fkk.amM());
 
             return SelectedUnit?.DisplayName ?? eaa.fkk.TH();
         }
@@ -91,30 +91,30 @@ public partial class StockAdjustmentViewModel : ViewModelBase
     /// Remaining weight is divided by 1000 in KILO mode, e.g. 2500 becomes 2.5.
     /// </summary>
     public double OpenedBookBalance => Product.OpenedItems?.Any() == true
-        ? (double)Product.OpenedItems.Where(i => i.RemainingWeight > 0).Sum(i => i.RemainingWeight) / (App.WeightUnitDisplay == "KILO" ? 1000d : 1d)
+        ? (double)Product.OpenedItems.Where(i => i.RemainingWeight > 0).Sum(i => i.RemainingWeight) / (App.WeightUnitDisplay == Strings.Label_KG ? 1000d : 1d)
         : 0;
 
     public string OpenedBookBalanceDisplay => Product.OpenedItems?.Any() == true
-        ? App.WeightUnitDisplay == "KILO"
+        ? App.WeightUnitDisplay == Strings.Label_KG
             ? ((double)Product.OpenedItems.Where(i => i.RemainingWeight > 0).Sum(i => i.RemainingWeight) / 1000d).ToString(eaa.fkk.atW())
             : ((double)Product.OpenedItems.Where(i => i.RemainingWeight > 0).Sum(i => i.RemainingWeight)).ToString(eaa.fkk.aml())
-        : App.WeightUnitDisplay == "KILO" ? eaa.fkk.dsl() : eaa.fkk.nh();
+        : App.WeightUnitDisplay == Strings.Label_KG ? eaa.fkk.dsl() : eaa.fkk.nh();
 
-    public string OpenedBookBalanceUnitName => A(App.WeightUnitDisplay == "KILO" ? eaa.fkk.amL() : eaa.fkk.amM());
+    public string OpenedBookBalanceUnitName => A(App.WeightUnitDisplay == Strings.Label_KG ? eaa.fkk.amL() : eaa.fkk.amM());
     public double TotalSealedPieces => (double)Product.Quantity;
     /// <summary>
     /// Weight products in KILO mode use a different format from counted products.
     /// </summary>
-    public string TotalSealedPiecesDisplay => Product.IsSoldByWeight && App.WeightUnitDisplay == "KILO"
+    public string TotalSealedPiecesDisplay => Product.IsSoldByWeight && App.WeightUnitDisplay == Strings.Label_KG
         ? Product.Quantity.ToString(eaa.fkk.atW())
         : Product.Quantity.ToString(eaa.fkk.aml());
 
-    public string MinStockLevelDisplay => Product.IsSoldByWeight && App.WeightUnitDisplay == "KILO"
+    public string MinStockLevelDisplay => Product.IsSoldByWeight && App.WeightUnitDisplay == Strings.Label_KG
         ? Product.MinStockLevel.ToString(eaa.fkk.atW())
         : Product.MinStockLevel.ToString(eaa.fkk.aml());
 
     public string TotalSealedPiecesUnitName => Product.IsSoldByWeight
-            ? A(App.WeightUnitDisplay == "KILO" ? eaa.fkk.amL() : eaa.fkk.amM())
+            ? A(App.WeightUnitDisplay == Strings.Label_KG ? eaa.fkk.amL() : eaa.fkk.amM())
             : SmartUnitConverter.LocalizeUnitName(Product.BaseUnitName, App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService, null);
     public bool IsHybrid => Product.IsBreakableBulk;
 
@@ -138,7 +138,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
 
             if (SelectedTarget == AdjustmentTarget.OpenedStock || (Product.IsSoldByWeight && !Product.IsBreakableBulk))
             {
-                var unit = App.WeightUnitDisplay == "KILO" ? A(eaa.fkk.amL()) : A(eaa.fkk.amM());
+                var unit = App.WeightUnitDisplay == Strings.Label_KG ? A(eaa.fkk.amL()) : A(eaa.fkk.amM());
 
                 var contextLabel = SelectedMovementType switch
                 {
@@ -184,7 +184,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
         else if (SelectedTarget == AdjustmentTarget.OpenedStock)
         {
             double qty = Quantity.Value;
-            if (App.WeightUnitDisplay == "KILO")
+            if (App.WeightUnitDisplay == Strings.Label_KG)
             {
                 // In KILO mode the entry must come to whole grams. For example, 1.234 kg passes,
                 // but 1.2345 kg gives 1234.5 g and is rejected.
@@ -252,7 +252,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
         /// Three decimals of kilograms keeps gram precision. Remaining weight is divided by 1000
         /// only in KILO mode.
         /// </summary>
-        public string DisplayText => App.WeightUnitDisplay == "KILO"
+        public string DisplayText => App.WeightUnitDisplay == Strings.Label_KG
             ? $"{Entity.RemainingWeight / 1000m:N3} {A(eaa.fkk.amL())}"
             : $"{Entity.RemainingWeight:N2} {A(eaa.fkk.amM())}";
         public DateTime OpenedAt => Entity.OpenedAt;
