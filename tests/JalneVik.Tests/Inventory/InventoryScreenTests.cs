@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.Inventory;
 
 namespace JalneVik.Tests.Inventory;
@@ -58,6 +59,25 @@ public class InventoryScreenTests
         await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
 
         Assert.Equal(19500m, Assert.Single(Assert.Single(screen.Products).Product.OpenedItems).RemainingWeight);
+    }
+
+    /// <summary>In gram display (App.WeightUnitDisplay "gram", as a sign-in with grams saved leaves it), a weighed product's packaging names grams.</summary>
+    [Fact]
+    public async Task The_packaging_of_a_weighed_product_names_grams_in_gram_display()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Cheese", RetailPrice = 4m, Quantity = 1500m, IsSoldByWeight = true });
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+
+        App.WeightUnitDisplay = "gram";
+        try
+        {
+            await screen.ShowPackagingCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+            Assert.EndsWith(" unit_g_special", screen.CurrentPackagingViewModel!.TotalDisplay);
+        }
+        finally { App.WeightUnitDisplay = "kg"; }
     }
 
     [Fact]

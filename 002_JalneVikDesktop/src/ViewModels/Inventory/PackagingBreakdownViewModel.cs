@@ -33,7 +33,7 @@ public class PackagingBreakdownViewModel : ViewModelBase
 
         var loc = App.Services?.GetService(typeof(ILocalizationService)) as ILocalizationService;
         var baseUnit = product.IsSoldByWeight && !product.IsBreakableBulk
-            ? (App.WeightUnitDisplay == "gr" ? Loc("unit_g_special") : Loc("kg_special"))
+            ? (App.WeightUnitDisplay == "gram" ? Loc("unit_g_special") : Loc("kg_special"))
             : SmartUnitConverter.LocalizeUnitName(product.BaseUnitName, loc);
 
         TotalDisplay = $"{product.Quantity:N3} {baseUnit}";
