@@ -451,8 +451,13 @@ public class CatalogScreenTests
         var drinks = screen.Categories.Single(c => c.Name == "Drinks");
         Assert.Equal(drinks.Id, screen.Categories.Single(c => c.Name == "Juice").ParentCategoryId);
 
+        // A parent is refused while it holds a child; the refusal shows until a delete goes through.
+        await screen.DeleteCommand.ExecuteAsync(drinks);
+        Assert.NotNull(screen.LastError);
+
         // A deleted category leaves the list and no longer holds its parent back.
         await screen.DeleteCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Juice"));
+        Assert.Null(screen.LastError);
         await screen.DeleteCommand.ExecuteAsync(drinks);
         Assert.Empty(screen.Categories);
     }

@@ -113,6 +113,7 @@ public partial class CategoriesViewModel : ViewModelBase
             if (UsesVariants && _clothing != null)
                 await _clothing.SetCategorySizeGroupsAsync(saved.Id, SizeGroups.Where(g => g.IsSelected).Select(g => g.Id));
             CloseForm();
+            LastError = null;
             await LoadAsync();
         }
         catch (Exception ex)
@@ -136,6 +137,7 @@ public partial class CategoriesViewModel : ViewModelBase
         try
         {
             await _categoryService.DeleteAsync(category.Id);
+            LastError = null;
             await LoadAsync();
         }
         catch (Exception ex)
