@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using JalneVik.Desktop;
 using JalneVik.Desktop.ViewModels.Inventory;
 
 namespace JalneVik.Tests.Inventory;
@@ -37,6 +38,46 @@ public class InventoryScreenTests
         screen.CurrentAdjustmentViewModel.Quantity = 2;
         await ((IAsyncRelayCommand)screen.CurrentAdjustmentViewModel.SaveCommand).ExecuteAsync(null);
         Assert.Equal(2m, Assert.Single(screen.Products).Product.Quantity);
+    }
+
+    /// <summary>In kilogram display (App.WeightUnitDisplay "kg"), an opened sack is counted in kilograms and kept in grams.</summary>
+    [Fact]
+    public async Task A_count_of_an_opened_sack_in_kilograms_sets_its_weight_in_grams()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.SeedAsync(new OpenedProductItem { InitialWeight = 25000m, RemainingWeight = 25000m,
+            Product = new Product { Name = "Flour sack", RetailPrice = 80m, Quantity = 1, IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m } });
+
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        var adjustment = screen.CurrentAdjustmentViewModel!;
+        adjustment.SelectedTarget = StockAdjustmentViewModel.AdjustmentTarget.OpenedStock;
+        adjustment.SelectedMovementType = MovementType.Adjustment;
+        adjustment.Quantity = 19.5;
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+
+        Assert.Equal(19500m, Assert.Single(Assert.Single(screen.Products).Product.OpenedItems).RemainingWeight);
+    }
+
+    /// <summary>In gram display (App.WeightUnitDisplay "gram", as a sign-in with grams saved leaves it), a weighed product's packaging names grams.</summary>
+    [Fact]
+    public async Task The_packaging_of_a_weighed_product_names_grams_in_gram_display()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Cheese", RetailPrice = 4m, Quantity = 1500m, IsSoldByWeight = true });
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+
+        App.WeightUnitDisplay = "gram";
+        try
+        {
+            await screen.ShowPackagingCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+            Assert.EndsWith(" unit_g_special", screen.CurrentPackagingViewModel!.TotalDisplay);
+        }
+        finally { App.WeightUnitDisplay = "kg"; }
     }
 
     [Fact]
