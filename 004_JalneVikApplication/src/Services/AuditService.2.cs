@@ -59,7 +59,7 @@ public class AuditService : IAuditService
              var term = search.ToLower();
              query = query.Where(l => l.UserName.ToLower().Contains(term) || 
                                       (l.Details != null && l.Details.ToLower().Contains(term)) || 
-                                      (l.EntityId != null && l.EntityId.Contains(term)) ||
+                                      (l.EntityId != null && l.EntityId.ToLower().Contains(term)) ||
                                       (l.Notes != null && l.Notes.ToLower().Contains(term)));
          }
 

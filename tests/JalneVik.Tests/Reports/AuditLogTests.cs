@@ -41,6 +41,23 @@ public class AuditLogTests
     }
 
     [Fact]
+    public async Task The_audit_log_search_finds_a_setting_by_its_key_as_written()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var settings = sp.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+        settings.CompanyName = "Shop A";
+        await settings.SaveCommand.ExecuteAsync(null);
+
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
+        screen.SearchTerm = "CompanyName";
+        while (screen.IsLoading) await Task.Delay(20);
+        await screen.LoadLogsAsync(reset: true);
+
+        Assert.Contains(screen.AuditLogs, l => l.EntityId == "CompanyName");
+    }
+
+    [Fact]
     public Task The_today_filter_of_the_audit_log_takes_the_local_day_of_the_stored_utc_moments() => ReportsTests.EastOfUtcAsync(async () =>
     {
         await using var root = await ApplicationContainer.CreateAsync();
