@@ -58,6 +58,24 @@ public class AuditLogTests
     }
 
     [Fact]
+    public async Task Clearing_the_filters_of_the_audit_log_lists_every_entry_again()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
+        screen.SetDateFilterCommand.Execute("Audit.Filter.Today");
+        screen.SearchTerm = "nobody";
+        while (screen.IsLoading) await Task.Delay(20);
+        await screen.LoadLogsAsync(reset: true);
+        Assert.Empty(screen.AuditLogs);
+
+        await screen.ClearFiltersCommand.ExecuteAsync(null);
+        for (var i = 0; i < 100 && (screen.IsLoading || !screen.AuditLogs.Any(l => l.ActionType == AuditActionType.Login)); i++) await Task.Delay(20);
+
+        Assert.Contains(screen.AuditLogs, l => l.ActionType == AuditActionType.Login);
+    }
+
+    [Fact]
     public Task The_today_filter_of_the_audit_log_takes_the_local_day_of_the_stored_utc_moments() => ReportsTests.EastOfUtcAsync(async () =>
     {
         await using var root = await ApplicationContainer.CreateAsync();

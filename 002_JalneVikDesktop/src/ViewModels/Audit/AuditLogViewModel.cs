@@ -177,6 +177,7 @@ namespace JalneVik.Desktop.ViewModels.Audit
         private readonly IA4DocumentService _a4Service;
         private readonly DispatcherTimer _autoRefreshTimer;
         private bool _isInitializingDates;
+        private bool _reloadPending;
 
         public AuditLogViewModel(IAuditService auditService, IViewNavigationService navigationService, IInvoiceService invoiceService, IDialogService dialogService, IA4DocumentService a4Service, ILocalizationService localizationService)
         {
@@ -280,13 +281,13 @@ namespace JalneVik.Desktop.ViewModels.Audit
         public async Task LoadLogsAsync(bool reset = false)
         {
             // The page is reset before the busy check. A reset arriving while a load is running
-            // still sets CurrentPage to 1, even though this call then returns without loading.
+            // sets CurrentPage to 1 and is loaded once that load has ended.
             if (reset)
                 CurrentPage = 1;
 
             // IsLoading is also set by OpenInvoiceDetailsAsync, so any load requested while an
             // invoice is being fetched returns here.
-            if (IsLoading) return;
+            if (IsLoading) { _reloadPending |= reset; return; }
 
             try
             {
@@ -342,6 +343,7 @@ namespace JalneVik.Desktop.ViewModels.Audit
                 OnPropertyChanged(nameof(ShowEmptyState));
                 OnPropertyChanged(nameof(ShowLoadingState));
             }
+            if (_reloadPending) { _reloadPending = false; await LoadLogsAsync(reset: true); }
         }
 
         [RelayCommand]
