@@ -76,6 +76,26 @@ public class AuditLogTests
     }
 
     [Fact]
+    public async Task The_auto_refresh_of_the_audit_log_reloads_the_second_page_without_adding_it_again()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.SeedAsync(Enumerable.Range(1, 60).Select(i => (object)new AuditLog { UserName = "Admin", ActionType = AuditActionType.Update, EntityName = "Product", EntityId = i.ToString(), Timestamp = DateTime.UtcNow }).ToArray());
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
+        while (screen.IsLoading) await Task.Delay(20);
+        await screen.LoadLogsAsync(reset: true);
+        await screen.LoadNextPageAsync();
+        var shown = screen.AuditLogs.Count;
+
+        // What the screen's 60-second timer runs.
+        await screen.LoadLogsAsync(reset: false);
+
+        Assert.True(shown > screen.PageSize);
+        Assert.Equal(shown, screen.AuditLogs.Select(l => l.Id).Distinct().Count());
+        Assert.Equal(shown, screen.AuditLogs.Count);
+    }
+
+    [Fact]
     public Task The_today_filter_of_the_audit_log_takes_the_local_day_of_the_stored_utc_moments() => ReportsTests.EastOfUtcAsync(async () =>
     {
         await using var root = await ApplicationContainer.CreateAsync();

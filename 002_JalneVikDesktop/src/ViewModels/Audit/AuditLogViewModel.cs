@@ -320,6 +320,8 @@ namespace JalneVik.Desktop.ViewModels.Audit
                 // Populate collection on UI thread
                 if (reset || CurrentPage == 1)
                     AuditLogs.Clear();
+                // A page already shown (the auto refresh reloads the current page) is replaced, not added again.
+                while (AuditLogs.Count > (CurrentPage - 1) * PageSize) AuditLogs.RemoveAt(AuditLogs.Count - 1);
 
                 foreach (var item in items) AuditLogs.Add(item);
 
