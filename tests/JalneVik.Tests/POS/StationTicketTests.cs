@@ -33,6 +33,25 @@ public class StationTicketTests
         });
 
     [Fact]
+    public Task A_parked_and_resumed_order_keeps_its_lines_note_details_on_the_paid_invoice() =>
+        PosSaleTests.InRestaurantAsync(0, async shop =>
+        {
+            await shop.Services.GetRequiredService<IItemNoteService>().CreateAsync(new ItemNote { Text = "Extra cheese", Price = 1.5m, IncludeAllItems = true });
+            await PosSaleTests.ScanAsync(shop.Pos, "1001");
+            await shop.Pos.EditItemNoteCommand.ExecuteAsync(shop.Pos.InvoiceItems.Single());
+            shop.Pos.NoteChoices.Single().IsSelected = true;
+            shop.Pos.FreeNoteText = "well done";
+            shop.Pos.ConfirmNotesCommand.Execute(null);
+
+            await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+            await shop.Pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Invoice);
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            var item = Assert.Single(Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync()).Items);
+            Assert.Equal(new[] { "Extra cheese", "well done" }, NoteDetail.FromJson(item.NoteDetailsJson).Select(d => d.Text));
+        });
+
+    [Fact]
     public Task A_take_away_order_goes_to_the_kitchen_with_no_table_picked() =>
         PosSaleTests.InRestaurantAsync(2, async shop =>
         {
