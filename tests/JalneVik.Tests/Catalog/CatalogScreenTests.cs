@@ -208,6 +208,26 @@ public class CatalogScreenTests
         Assert.False(await products.BarcodeExistsAsync("1002"));
     }
 
+    /// <summary>Ticking "Sold out today" alone can be saved, and the product then reads as sold out today.</summary>
+    [Fact]
+    public async Task A_product_ticked_sold_out_today_in_the_form_is_sold_out_today()
+    {
+        var services = await StartAsync();
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Quantity = 10m });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+        await list.EditCommand.ExecuteAsync(Assert.Single(list.Products));
+        var editor = list.Editor!;
+        await LoadedAsync(editor);
+
+        editor.IsSoldOutToday = true;
+        Assert.True(editor.SaveCommand.CanExecute(null));
+        await editor.SaveCommand.ExecuteAsync(null);
+
+        Assert.True((await products.GetByIdAsync(tea.Id))!.IsSoldOutToday);
+    }
+
     [Fact]
     public async Task A_quick_button_is_added_for_a_ticked_product()
     {

@@ -100,7 +100,7 @@ public partial class AddEditProductViewModel
     private decimal? _wholesalePricePerGram;
 
     [ObservableProperty] private bool _isStockTracked = true;
-    [ObservableProperty] private bool _isSoldOutToday;
+    [ObservableProperty] [NotifyCanExecuteChangedFor(nameof(SaveCommand))] private bool _isSoldOutToday;
     [ObservableProperty] [NotifyCanExecuteChangedFor(nameof(SaveCommand))] private string _brandText = string.Empty;
     [ObservableProperty] private bool? _isBrandReady;
     [ObservableProperty] private bool _hasVariants;

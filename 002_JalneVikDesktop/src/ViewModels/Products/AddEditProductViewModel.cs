@@ -381,6 +381,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                              MinStockLevel != _originalMinStockLevel ||
                              IsRetailActive != (_product?.IsRetailActive ?? true) ||
                              IsWholesaleActive != (_product?.IsWholesaleActive ?? true) ||
+                             IsSoldOutToday != (_product?.IsSoldOutToday ?? false) ||
                              IsSoldByWeight != _originalIsSoldByWeight ||
                              IsBreakableBulk != _originalIsBreakableBulk ||
                              WeightInGrams != _originalWeightInGrams ||
@@ -500,6 +501,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                         IsRetailActive = IsRetailActive,
                         IsWholesaleActive = IsWholesaleActive,
                         IsUnavailable = IsSoldOutToday,
+                        UnavailableSince = IsSoldOutToday ? DateTime.UtcNow : null,
                         TrackStock = IsStockTracked,
                         IsSoldByWeight = IsSoldByWeight,
                         IsBreakableBulk = IsBreakableBulk,
@@ -572,6 +574,7 @@ namespace JalneVik.Desktop.ViewModels.Products
                     _product.IsRetailActive = IsRetailActive;
                     _product.IsWholesaleActive = IsWholesaleActive;
                     _product.IsUnavailable = IsSoldOutToday;
+                    _product.UnavailableSince = IsSoldOutToday ? DateTime.UtcNow : null;
                     _product.TrackStock = IsStockTracked;
                     _product.IsSoldByWeight = IsSoldByWeight;
                     _product.IsBreakableBulk = IsBreakableBulk;
