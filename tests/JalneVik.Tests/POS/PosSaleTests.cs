@@ -315,6 +315,26 @@ public class PosSaleTests
         Assert.Equal(4m, Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync()).Total);
     }
 
+    /// <summary>In a restaurant the tile of a product sold out today is refused at the tap, so the next tile still adds its product.</summary>
+    [Fact]
+    public Task A_sold_out_tile_is_refused_and_the_next_tile_adds_its_product() =>
+        InRestaurantAsync(0, async shop =>
+        {
+            var products = shop.Services.GetRequiredService<IProductService>();
+            var buttons = shop.Services.GetRequiredService<IQuickButtonService>();
+            foreach (var product in await products.GetAllAsync())
+                await buttons.CreateAsync(new QuickButton { Name = product.Name, Label = product.Name, ProductId = product.Id });
+            await products.SetSoldOutTodayAsync((await products.GetByBarcodeAsync("1001"))!.Id, true);
+            await shop.Pos.LoadScreenDataAsync();
+            var tile = (string name) => shop.Pos.QuickButtons.OfType<PosButtonItem>().Single(b => b.ButtonVm.Name == name).ButtonVm;
+
+            await shop.Pos.TapButtonCommand.ExecuteAsync(tile("Tea"));
+            Assert.False(shop.Pos.HasStagedItem);
+            await shop.Pos.TapButtonCommand.ExecuteAsync(tile("Sugar"));
+
+            Assert.Equal("Sugar", Assert.Single(shop.Pos.InvoiceItems).ProductName);
+        });
+
     /// <summary>Yes to the manual-entry question after an unknown code adds the product of that name; an unknown name adds nothing.</summary>
     [Fact]
     public async Task Yes_after_an_unknown_code_adds_the_product_of_that_name()

@@ -127,6 +127,8 @@ namespace JalneVik.Desktop.ViewModels.POS
         private async Task TapButton(QuickButtonViewModel button)
         {
             if (button?.QuickButton == null) return;
+            // A tap refused at the tile (a sold-out product, a tile menu just shown) stages nothing.
+            if (IsTileTapBlocked(button)) return;
 
             // A category tile chooses its category (a second tap clears it); it is no product.
             if (button.QuickButton.IsCategoryButton)
