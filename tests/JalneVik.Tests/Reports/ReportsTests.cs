@@ -68,6 +68,20 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task The_sales_report_screen_lists_a_voided_sale_as_cancelled_outside_the_revenue()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        await sp.GetRequiredService<IInvoiceService>().VoidInvoiceAsync(sale.Id, sale.UserId, "wrong item");
+
+        var screen = sp.GetRequiredService<ReportsViewModel>();
+        await screen.LoadNextPageCommand.ExecutionTask!;
+
+        Assert.Equal(InvoiceStatus.Cancelled, Assert.Single(screen.Sales).Status);
+        Assert.Equal(0m, screen.TotalRevenue);
+    }
+
+    [Fact]
     public async Task The_analytics_tabs_show_the_sale_by_category_in_customer_accounts_abc_cashiers_and_sold_products()
     {
         await using var root = await ApplicationContainer.CreateAsync();
