@@ -5,5 +5,5 @@ namespace JalneVik.Application.DTOs;
 /// </summary>
 public static class SalesListValues
 {
-    public const string All = "All";
+    public const string All = "all";
 }

@@ -79,7 +79,7 @@ public partial class ReportingService : IReportingService
 
         // The status filter is skipped in the deleted-only view, and an unrecognised status such
         // as "open" falls through to Active.
-        if (!query.OnlyDeleted && query.Status != SalesListValues.All)
+        if (!query.OnlyDeleted && query.Status != "all")
         {
             InvoiceStatus status = query.Status switch
             {
