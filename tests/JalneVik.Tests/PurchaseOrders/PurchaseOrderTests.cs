@@ -131,6 +131,22 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task Voiding_an_order_gives_back_to_the_drawer_a_payment_whose_notes_name_it()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        await orders.ReceiveOrderAsync(order.Id);
+        await shop.Get<ISupplierDebtService>().RecordPaymentAsync(shop.Supplier.Id, 80m, $"for {order.OrderNumber}", shop.Admin.Id);
+
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong goods");
+
+        // The payment goes with the order, so its 80 comes back to the drawer.
+        Assert.Equal(0m, await shop.DebtAsync());
+        Assert.Equal(500m, await shop.DrawerAsync());
+    }
+
+    [Fact]
     public async Task An_order_received_on_credit_takes_the_suppliers_free_credit()
     {
         await using var shop = await OpenShopAsync();
