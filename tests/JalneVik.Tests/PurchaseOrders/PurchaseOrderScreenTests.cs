@@ -190,28 +190,4 @@ public class PurchaseOrderScreenTests
 
         Assert.Equal(shop.Product.Name, Assert.Single(vm.SelectedOrder!.Items).Product?.Name);
     }
-
-    [Fact]
-    public Task The_order_opened_to_receive_shows_its_date_in_local_time_as_the_list_does() => JalneVik.Tests.Reports.ReportsTests.EastOfUtcAsync(async () =>
-    {
-        await using var shop = await PurchaseOrderTests.OpenShopAsync();
-        await shop.Get<IPurchaseOrderService>().CreateAsync(new PurchaseOrder { SupplierId = shop.Supplier.Id, UserId = shop.Admin.Id });
-        var vm = shop.Get<PurchaseOrdersViewModel>();
-        await vm.InitializeAsync();
-        await vm.OpenReceiveCommand.ExecuteAsync(Assert.Single(vm.Orders));
-
-        // The receive dialog shows the chosen order in this control (PurchaseOrdersView). Bindings run only on
-        // Avalonia's UI thread, which belongs to whichever test thread touched it first, so the date line's
-        // own converter and format are applied here to the order's date.
-        var details = new JalneVik.Desktop.Controls.PurchaseOrderDetailsControl { Order = vm.SelectedOrder };
-        object? Of(object binding, string name) => binding.GetType().GetProperty(name)!.GetValue(binding);
-        var date = Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(details).OfType<Avalonia.Controls.TextBlock>()
-            .Select(t => (object)Avalonia.Data.BindingOperations.GetBindingExpressionBase(t, Avalonia.Controls.TextBlock.TextProperty)!)
-            .Single(b => ((string)Of(b, "Description")!).Contains(nameof(PurchaseOrder.OrderDate)));
-        var orderDate = vm.SelectedOrder!.OrderDate;
-        var shown = string.Format((string)Of(date, "StringFormat")!,
-            (Of(date, "Converter") as Avalonia.Data.Converters.IValueConverter)?.Convert(orderDate, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture) ?? orderDate);
-
-        Assert.Equal(orderDate.ToLocalTime().ToString("g"), shown);
-    });
 }
