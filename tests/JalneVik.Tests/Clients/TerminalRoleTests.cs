@@ -186,6 +186,25 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task A_clients_users_screen_keeps_the_signed_in_users_theme_on_the_host()
+    {
+        await host.SignedInTerminalAsync();
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var error = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Users.UsersViewModel>();
+            screen.SelectedThemeMode = "dark";
+            await screen.SavePreferencesCommand.ExecuteAsync(null);
+            return screen.ErrorMessage;
+        });
+
+        Assert.Null(error);
+        Assert.Contains("\"ThemeMode\":\"dark\"", (await host.HostServices.GetRequiredService<IAuthService>().GetUserByIdAsync(admin.Id))!.Preferences);
+    }
+
+    [Fact]
     public async Task A_clients_analytics_screen_is_made_with_its_date_range_check()
     {
         var screen = await InRoleAsync(MachineRole.Client,

@@ -32,8 +32,7 @@ public partial class UsersViewModel
     [RelayCommand]
     private Task SavePreferencesAsync() => RunAsync(async () =>
     {
-        var user = _auth.CurrentUser ?? throw new UnauthorizedAccessException(AuthStrings.UserNotInSession);
-        await _preferences.SetPreferenceForUserAsync(user.Id, PreferenceKeys.ThemeMode, SelectedThemeMode);
+        await _preferences.SetPreferenceAsync(PreferenceKeys.ThemeMode, SelectedThemeMode);
         App.ApplyThemeMode(SelectedThemeMode);
     });
 
