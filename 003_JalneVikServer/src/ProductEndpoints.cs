@@ -28,7 +28,7 @@ namespace JalneVik.Server
                 var signedIn = auth.CurrentUser != null;
                 if (!signedIn && http.Request.Headers.ContainsKey("X-Session-Token"))
                     return Results.Json(
-                        new { message = appServices.GetRequiredService<IStringLocalizer>().Get("Network_SignInAgain") },
+                        new { error = appServices.GetRequiredService<IStringLocalizer>().Get("Network_SignInAgain") },
                         statusCode: StatusCodes.Status403Forbidden);
                 var item = await appServices.GetRequiredService<IProductService>().GetByBarcodeAsync(barcode);
                 if (item is null) return Results.NotFound();

@@ -50,6 +50,20 @@ public class ClientsTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task A_till_whose_session_the_host_no_longer_knows_is_told_to_sign_in_again_on_a_scan()
+    {
+        var till = host.Terminal();
+        // As after the host restarted: the till still sends the token of its earlier sign-in.
+        till.GetRequiredService<IUserSession>().SessionToken = "stale-token";
+
+        var refused = await Assert.ThrowsAsync<ServerBusinessException>(
+            () => till.GetRequiredService<IProductService>().GetByBarcodeAsync("6130000000001"));
+
+        Assert.Equal(host.HostServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Network_SignInAgain"),
+            refused.Message);
+    }
+
+    [Fact]
     public async Task Signing_in_gives_the_terminal_a_session_the_host_accepts()
     {
         var terminal = await host.SignedInTerminalAsync();
