@@ -232,4 +232,24 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.Equal(["Flour"], listed);
     }
+
+    [Fact]
+    public async Task A_name_typed_into_a_clients_customer_search_lists_the_customer_once()
+    {
+        var terminal = await host.SignedInTerminalAsync();
+        await terminal.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Yasmine" });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Customers.CustomersViewModel>();
+            // Typed key by key, each key's search still on its way.
+            foreach (var typed in new[] { "Y", "Ya", "Yas" }) screen.SearchText = typed;
+            await Task.Delay(1000);
+            return screen.Customers.Select(c => c.Name).ToList();
+        });
+
+        Assert.Equal(["Yasmine"], listed);
+    }
 }

@@ -69,7 +69,10 @@ public partial class CustomersViewModel : ViewModelBase
     [RelayCommand(CanExecute = nameof(CanLoadNextPage))]
     private async Task LoadNextPageAsync()
     {
-        var (items, total) = await _customerService.GetPagedCustomersAsync(SearchText, null, null, null, _page + 1, PageSize);
+        var search = SearchText;
+        var (items, total) = await _customerService.GetPagedCustomersAsync(search, null, null, null, _page + 1, PageSize);
+        // A later keystroke's search fills the list; this one's answer came too late.
+        if (search != SearchText) return;
         _page++;
         _totalCount = total;
         foreach (var c in items) Customers.Add(c);
