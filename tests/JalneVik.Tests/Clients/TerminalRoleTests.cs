@@ -252,4 +252,24 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.Equal(["Yasmine"], listed);
     }
+
+    [Fact]
+    public async Task A_name_typed_into_a_clients_supplier_search_lists_the_supplier_once()
+    {
+        var terminal = await host.SignedInTerminalAsync();
+        await terminal.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = "Zephyr Foods", Phone = "0661000000" });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Suppliers.SuppliersViewModel>();
+            // Typed key by key, each key's search still on its way.
+            foreach (var typed in new[] { "Z", "Ze", "Zep" }) screen.SearchText = typed;
+            await Task.Delay(1000);
+            return screen.Suppliers.Select(s => s.Name).ToList();
+        });
+
+        Assert.Equal(["Zephyr Foods"], listed);
+    }
 }

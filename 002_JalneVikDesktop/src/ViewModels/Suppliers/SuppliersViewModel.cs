@@ -90,7 +90,11 @@ public partial class SuppliersViewModel : ViewModelBase
     {
         var selectedId = SelectedSupplier?.Id;
         Suppliers.Clear();
-        foreach (var s in await _supplierService.SearchAsync(SearchText?.Trim() ?? string.Empty)) Suppliers.Add(s);
+        var search = SearchText;
+        var found = await _supplierService.SearchAsync(search?.Trim() ?? string.Empty);
+        // A later keystroke's search fills the list; this one's answer came too late.
+        if (search != SearchText) return;
+        foreach (var s in found) Suppliers.Add(s);
         // The same supplier is chosen again in the new list; its account is reloaded by the caller.
         _reselecting = true;
         SelectedSupplier = Suppliers.FirstOrDefault(s => s.Id == selectedId);
