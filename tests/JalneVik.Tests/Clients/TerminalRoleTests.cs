@@ -272,4 +272,24 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
 
         Assert.Equal(["Zephyr Foods"], listed);
     }
+
+    [Fact]
+    public async Task A_name_typed_into_a_clients_product_list_search_lists_the_product_once()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Quince jam", RetailPrice = 3m });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Products.ProductListViewModel>();
+            // Typed key by key, each key's search still on its way.
+            foreach (var typed in new[] { "Q", "Qu", "Qui" }) screen.SearchText = typed;
+            await Task.Delay(1000);
+            return screen.Products.Select(p => p.Product.Name).ToList();
+        });
+
+        Assert.Equal(["Quince jam"], listed);
+    }
 }

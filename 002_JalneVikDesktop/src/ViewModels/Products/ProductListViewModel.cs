@@ -23,6 +23,8 @@ public partial class ProductListViewModel : ViewModelBase
     private readonly ICategoryService _categoryService;
     private readonly IServiceProvider _services;
     private int _page;
+    /// <summary>Counts the reloads of the list, so a page asked for before the latest one is not added.</summary>
+    private int _loads;
 
     public ObservableCollection<ProductListItemViewModel> Products { get; } = new();
     public ObservableCollection<Category> Categories { get; } = new();
@@ -80,6 +82,7 @@ public partial class ProductListViewModel : ViewModelBase
     [RelayCommand]
     private async Task LoadAsync()
     {
+        _loads++;
         _page = 0;
         Products.Clear();
         HasMore = true;
@@ -94,6 +97,7 @@ public partial class ProductListViewModel : ViewModelBase
         IsLoading = true;
         try
         {
+            var load = _loads;
             var page = await _productService.QueryProductsAsync(new ProductListQuery
             {
                 Search = string.IsNullOrWhiteSpace(SearchText) ? null : SearchText.Trim(),
@@ -104,6 +108,8 @@ public partial class ProductListViewModel : ViewModelBase
                 Page = _page + 1,
                 PageSize = PageSize
             });
+            // A later search or filter reloaded the list; this page's answer came too late.
+            if (load != _loads) return;
             _page++;
             foreach (var product in page.Items)
                 Products.Add(new ProductListItemViewModel(product) { SequenceNumber = Products.Count + 1 });
