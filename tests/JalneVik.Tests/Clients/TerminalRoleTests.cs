@@ -186,6 +186,25 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task A_clients_users_screen_keeps_the_signed_in_users_theme_on_the_host()
+    {
+        await host.SignedInTerminalAsync();
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var error = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Users.UsersViewModel>();
+            screen.SelectedThemeMode = "dark";
+            await screen.SavePreferencesCommand.ExecuteAsync(null);
+            return screen.ErrorMessage;
+        });
+
+        Assert.Null(error);
+        Assert.Contains("\"ThemeMode\":\"dark\"", (await host.HostServices.GetRequiredService<IAuthService>().GetUserByIdAsync(admin.Id))!.Preferences);
+    }
+
+    [Fact]
     public async Task A_clients_analytics_screen_is_made_with_its_date_range_check()
     {
         var screen = await InRoleAsync(MachineRole.Client,
@@ -212,5 +231,65 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
         });
 
         Assert.Equal(["Flour"], listed);
+    }
+
+    [Fact]
+    public async Task A_name_typed_into_a_clients_customer_search_lists_the_customer_once()
+    {
+        var terminal = await host.SignedInTerminalAsync();
+        await terminal.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Yasmine" });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Customers.CustomersViewModel>();
+            // Typed key by key, each key's search still on its way.
+            foreach (var typed in new[] { "Y", "Ya", "Yas" }) screen.SearchText = typed;
+            await Task.Delay(1000);
+            return screen.Customers.Select(c => c.Name).ToList();
+        });
+
+        Assert.Equal(["Yasmine"], listed);
+    }
+
+    [Fact]
+    public async Task A_name_typed_into_a_clients_supplier_search_lists_the_supplier_once()
+    {
+        var terminal = await host.SignedInTerminalAsync();
+        await terminal.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = "Zephyr Foods", Phone = "0661000000" });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Suppliers.SuppliersViewModel>();
+            // Typed key by key, each key's search still on its way.
+            foreach (var typed in new[] { "Z", "Ze", "Zep" }) screen.SearchText = typed;
+            await Task.Delay(1000);
+            return screen.Suppliers.Select(s => s.Name).ToList();
+        });
+
+        Assert.Equal(["Zephyr Foods"], listed);
+    }
+
+    [Fact]
+    public async Task A_name_typed_into_a_clients_product_list_search_lists_the_product_once()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Quince jam", RetailPrice = 3m });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+
+        var listed = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Products.ProductListViewModel>();
+            // Typed key by key, each key's search still on its way.
+            foreach (var typed in new[] { "Q", "Qu", "Qui" }) screen.SearchText = typed;
+            await Task.Delay(1000);
+            return screen.Products.Select(p => p.Product.Name).ToList();
+        });
+
+        Assert.Equal(["Quince jam"], listed);
     }
 }
