@@ -429,9 +429,10 @@ namespace JalneVik.Application.Services
         {
             using var context = await _contextFactory.CreateDbContextAsync();
 
-            // Deactivate existing active promotions for the same product and target
+            // Deactivate existing active promotions for the same product, variant and target
             var existingPromotions = await context.Promotions
                 .Where(p => p.ProductId == promotion.ProductId && 
+                       p.ProductVariantId == promotion.ProductVariantId &&
                        p.IsActive && 
                        (p.AppliesTo == promotion.AppliesTo || p.AppliesTo == PromotionTarget.Both || promotion.AppliesTo == PromotionTarget.Both))
                 .ToListAsync();
