@@ -1,6 +1,7 @@
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels.Promotions;
 using JalneVik.Tests.Catalog;
+using JalneVik.Tests.Reports;
 
 namespace JalneVik.Tests.Promotions;
 
@@ -33,4 +34,26 @@ public class DiscountDialogTests
         Assert.Equal(96m, VariantPricing.EffectiveRetail(shirt, red));
         Assert.Equal(90m, VariantPricing.EffectiveRetail(shirt, blue));
     }
+    /// <summary>West of UTC, editing a timed discount keeps its start and end: the dialog reads the stored UTC dates as UTC.</summary>
+    [Fact]
+    public Task Editing_a_timed_discount_west_of_utc_keeps_its_start_and_end() => ReportsTests.InTimeZoneAsync("Etc/GMT+5", async () =>
+    {
+        var services = await ApplicationContainer.CreateAsync(s => s.AddSingleton<IDialogService, AgreeingDialogs>());
+        await services.SignInAdminAsync();
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 100m, Quantity = 5 });
+        // Runs to the end of a local day, 05:00 UTC the next morning less a tick, as the dialog saves it.
+        var end = DateTime.UtcNow.Date.AddDays(8).AddHours(5).AddTicks(-1);
+        await products.AddPromotionAsync(new Promotion { ProductId = tea.Id, DiscountValue = 10m, StartDate = DateTime.UtcNow.AddHours(-1), EndDate = end, IsActive = true });
+
+        var dialog = ActivatorUtilities.CreateInstance<DiscountViewModel>(services, (await products.GetByIdAsync(tea.Id))!);
+        for (var i = 0; i < 100 && !dialog.Retail.HasActivePromotion; i++) await Task.Delay(50);
+        dialog.Retail.StartEditCommand.Execute(null);
+        dialog.Retail.DiscountValue = 20m;
+        await dialog.Retail.SaveCommand.ExecuteAsync(null);
+
+        var active = Assert.Single(await products.GetActivePromotionsForProductAsync(tea.Id));
+        Assert.Equal(20m, active.DiscountValue);
+        Assert.Equal(end, active.EndDate);
+    });
 }

@@ -191,10 +191,13 @@ public class ReportsTests
     }
 
     /// <summary>Runs a test with the process in a time zone three hours east of UTC, then restores the zone.</summary>
-    internal static async Task EastOfUtcAsync(Func<Task> test)
+    internal static Task EastOfUtcAsync(Func<Task> test) => InTimeZoneAsync("Etc/GMT-3", test);
+
+    /// <summary>Runs a test with the process in the given time zone, then restores the zone.</summary>
+    internal static async Task InTimeZoneAsync(string zone, Func<Task> test)
     {
         var tz = Environment.GetEnvironmentVariable("TZ");
-        Environment.SetEnvironmentVariable("TZ", "Etc/GMT-3");
+        Environment.SetEnvironmentVariable("TZ", zone);
         TimeZoneInfo.ClearCachedData();
         try
         {

@@ -171,12 +171,12 @@ namespace JalneVik.Desktop.ViewModels.Promotions
                 DiscountType = promotion.DiscountType;
                 DiscountValue = promotion.DiscountValue;
                 
-                // The offset comes from the DateTime's Kind: Utc gives a zero offset, while Local
-                // or Unspecified gives the machine's local offset.
-                StartDate = new DateTimeOffset(promotion.StartDate);
+                // The dates are stored in UTC (Save sends UtcDateTime), so they are read as UTC
+                // and shown in local time.
+                StartDate = new DateTimeOffset(DateTime.SpecifyKind(promotion.StartDate, DateTimeKind.Utc)).ToLocalTime();
                 
                 if (promotion.EndDate.HasValue) {
-                    EndDate = new DateTimeOffset(promotion.EndDate.Value);
+                    EndDate = new DateTimeOffset(DateTime.SpecifyKind(promotion.EndDate.Value, DateTimeKind.Utc)).ToLocalTime();
                     IsPermanent = false;
                 } else {
                     IsPermanent = true;
