@@ -213,24 +213,28 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
         Assert.NotNull(screen);
     }
 
+    /// <summary>Signs the admin in on a client and types the texts key by key into a screen's search, each key's search still on its way.</summary>
+    private async Task<List<string>> TypedKeyByKeyAsync<TScreen>(string[] typed, Action<TScreen, string> type, Func<TScreen, IEnumerable<string>> listed) where TScreen : notnull
+    {
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+        return await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<TScreen>();
+            foreach (var text in typed) type(screen, text);
+            await Task.Delay(1000);
+            return listed(screen).ToList();
+        });
+    }
+
     [Fact]
     public async Task A_product_typed_into_a_clients_purchase_order_search_is_listed_once()
     {
         await host.SignedInTerminalAsync();
         await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour", RetailPrice = 2m });
-        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
 
-        var listed = await InRoleAsync(MachineRole.Client, async services =>
-        {
-            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
-            var form = services.GetRequiredService<JalneVik.Desktop.ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>();
-            // Typed key by key, as a person or a scanner types, each key's search still on its way.
-            foreach (var typed in new[] { "F", "Fl", "Flo" }) form.ProductSearchText = typed;
-            await Task.Delay(1000);
-            return form.SearchResults.Select(r => r.Product.Name).ToList();
-        });
-
-        Assert.Equal(["Flour"], listed);
+        Assert.Equal(["Flour"], await TypedKeyByKeyAsync<JalneVik.Desktop.ViewModels.PurchaseOrders.CreatePurchaseOrderViewModel>(
+            ["F", "Fl", "Flo"], (form, text) => form.ProductSearchText = text, form => form.SearchResults.Select(r => r.Product.Name)));
     }
 
     [Fact]
@@ -238,19 +242,9 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     {
         var terminal = await host.SignedInTerminalAsync();
         await terminal.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Yasmine" });
-        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
 
-        var listed = await InRoleAsync(MachineRole.Client, async services =>
-        {
-            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
-            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Customers.CustomersViewModel>();
-            // Typed key by key, each key's search still on its way.
-            foreach (var typed in new[] { "Y", "Ya", "Yas" }) screen.SearchText = typed;
-            await Task.Delay(1000);
-            return screen.Customers.Select(c => c.Name).ToList();
-        });
-
-        Assert.Equal(["Yasmine"], listed);
+        Assert.Equal(["Yasmine"], await TypedKeyByKeyAsync<JalneVik.Desktop.ViewModels.Customers.CustomersViewModel>(
+            ["Y", "Ya", "Yas"], (screen, text) => screen.SearchText = text, screen => screen.Customers.Select(c => c.Name)));
     }
 
     [Fact]
@@ -258,19 +252,9 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     {
         var terminal = await host.SignedInTerminalAsync();
         await terminal.GetRequiredService<ISupplierService>().CreateAsync(new Supplier { Name = "Zephyr Foods", Phone = "0661000000" });
-        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
 
-        var listed = await InRoleAsync(MachineRole.Client, async services =>
-        {
-            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
-            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Suppliers.SuppliersViewModel>();
-            // Typed key by key, each key's search still on its way.
-            foreach (var typed in new[] { "Z", "Ze", "Zep" }) screen.SearchText = typed;
-            await Task.Delay(1000);
-            return screen.Suppliers.Select(s => s.Name).ToList();
-        });
-
-        Assert.Equal(["Zephyr Foods"], listed);
+        Assert.Equal(["Zephyr Foods"], await TypedKeyByKeyAsync<JalneVik.Desktop.ViewModels.Suppliers.SuppliersViewModel>(
+            ["Z", "Ze", "Zep"], (screen, text) => screen.SearchText = text, screen => screen.Suppliers.Select(s => s.Name)));
     }
 
     [Fact]
@@ -278,18 +262,8 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     {
         await host.SignedInTerminalAsync();
         await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Quince jam", RetailPrice = 3m });
-        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
 
-        var listed = await InRoleAsync(MachineRole.Client, async services =>
-        {
-            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
-            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Products.ProductListViewModel>();
-            // Typed key by key, each key's search still on its way.
-            foreach (var typed in new[] { "Q", "Qu", "Qui" }) screen.SearchText = typed;
-            await Task.Delay(1000);
-            return screen.Products.Select(p => p.Product.Name).ToList();
-        });
-
-        Assert.Equal(["Quince jam"], listed);
+        Assert.Equal(["Quince jam"], await TypedKeyByKeyAsync<JalneVik.Desktop.ViewModels.Products.ProductListViewModel>(
+            ["Q", "Qu", "Qui"], (screen, text) => screen.SearchText = text, screen => screen.Products.Select(p => p.Product.Name)));
     }
 }
