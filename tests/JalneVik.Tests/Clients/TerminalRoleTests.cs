@@ -51,6 +51,30 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task An_unknown_code_after_a_promoted_product_shows_no_struck_price()
+    {
+        await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product
+        {
+            Name = "Soap", RetailPrice = 10m, Barcodes = { new ProductBarcode { Barcode = "7101", IsDefault = true } },
+            Promotions = { new Promotion { IsActive = true, AppliesTo = PromotionTarget.Both, DiscountValue = 20m, StartDate = DateTime.UtcNow.AddDays(-1) } }
+        });
+
+        var struck = await InRoleAsync(MachineRole.PriceChecker, async services =>
+        {
+            var checker = services.GetRequiredService<PriceCheckerViewModel>();
+            checker.ScanInput = "7101";
+            await checker.SubmitScanCommand.ExecuteAsync(null);
+            Assert.True(checker.HasPromotion);
+            checker.ScanInput = "7199";
+            await checker.SubmitScanCommand.ExecuteAsync(null);
+            Assert.True(checker.IsNotFound);
+            return checker.HasPromotion;
+        });
+
+        Assert.False(struck);
+    }
+
+    [Fact]
     public async Task The_role_confirmation_keeps_the_role_and_saves_the_host_trimmed_and_the_key_upper_cased()
     {
         var saved = await InRoleAsync(MachineRole.PriceChecker, async services =>

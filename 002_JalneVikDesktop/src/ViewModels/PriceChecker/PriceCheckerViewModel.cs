@@ -198,12 +198,13 @@ public partial class PriceCheckerViewModel : ObservableObject
 
             if (searched == null)
             {
-                // Clears the previous product so a failed scan never shows a stale name or
-                // picture.
+                // Clears the previous product so a failed scan never shows a stale name,
+                // picture or struck-through price.
                 HasResult = false;
                 IsNotFound = true;
                 ProductName = string.Empty;
                 ProductImage = null;
+                HasPromotion = false;
                 StatusMessage = L("pricechecker.notfound");
                 return;
             }
