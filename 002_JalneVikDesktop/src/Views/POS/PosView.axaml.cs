@@ -30,4 +30,19 @@ public partial class PosView : UserControl
             && price != item.UnitPrice)
             vm.ApplyLineEdit(item, null, price);
     }
+
+    /// <summary>While a tile's menu is open, and shortly after it closes, a tap on a tile adds nothing (IsTileTapBlocked).</summary>
+    private void OnTileMenuOpened(object? sender, RoutedEventArgs e)
+    {
+        if (DataContext is PosViewModel vm)
+            vm.IsTileMenuOpen = true;
+    }
+
+    private void OnTileMenuClosed(object? sender, RoutedEventArgs e)
+    {
+        if (DataContext is not PosViewModel vm)
+            return;
+        vm.IsTileMenuOpen = false;
+        vm.LastTileMenuAt = DateTime.UtcNow;
+    }
 }
