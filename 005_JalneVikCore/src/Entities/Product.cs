@@ -141,13 +141,13 @@ public class Product
     /// Per-gram price with retail promotion discount applied.
     /// </summary>
     [NotMapped]
-    public decimal EffectivePricePerGram => ActiveRetailPromotion == null ? (PricePerGram ?? 0m) : CalculateNewPrice(PricePerGram ?? 0m, ActiveRetailPromotion);
+    public decimal EffectivePricePerGram => ActiveRetailPromotion == null ? (PricePerGram ?? 0m) : CalculateNewPrice(PricePerGram ?? 0m, ActiveRetailPromotion, roundToWhole: false);
 
     /// <summary>
     /// Per-gram wholesale price with wholesale promotion discount applied.
     /// </summary>
     [NotMapped]
-    public decimal EffectiveWholesalePricePerGram => ActiveWholesalePromotion == null ? (WholesalePricePerGram ?? 0m) : CalculateNewPrice(WholesalePricePerGram ?? 0m, ActiveWholesalePromotion);
+    public decimal EffectiveWholesalePricePerGram => ActiveWholesalePromotion == null ? (WholesalePricePerGram ?? 0m) : CalculateNewPrice(WholesalePricePerGram ?? 0m, ActiveWholesalePromotion, roundToWhole: false);
 
     /// <summary>
     /// Only a Wholesale promotion prices off WholesalePrice, with null as 0. RegularRetail and Both
@@ -169,7 +169,7 @@ public class Product
         return CalculateNewPrice(GetPromotionBasePrice(promotion), promotion);
     }
 
-    private decimal CalculateNewPrice(decimal originalPrice, Promotion promotion)
+    private decimal CalculateNewPrice(decimal originalPrice, Promotion promotion, bool roundToWhole = true)
     {
         // Only the fixed-amount branch is floored at 0.
         decimal newPrice = promotion.DiscountType == Enums.PromotionType.Percentage
@@ -177,8 +177,8 @@ public class Product
             : Math.Max(0m, originalPrice - promotion.DiscountValue);
 
         // Rounds to a whole unit with banker's rounding: 1250 less 15% is 1062.5, which becomes
-        // 1062.
-        return Math.Round(newPrice, 0);
+        // 1062. A price per gram is a fraction of a unit and is kept as it is.
+        return roundToWhole ? Math.Round(newPrice, 0) : newPrice;
     }
 
     // ─── Navigation Properties ───
