@@ -242,6 +242,17 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_card_sale_leaves_the_shifts_expected_cash_as_it_was()
+    {
+        var shop = await OpenShopAsync();
+        await ScanAsync(shop.Pos, "1001");
+        await shop.Pos.PayCardCommand.ExecuteAsync(null);
+
+        var summary = await shop.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shop.Shift.Id);
+        Assert.Equal((0m, 100m), (summary.CashSales, summary.ExpectedBalance));
+    }
+
+    [Fact]
     public async Task A_parked_sale_is_listed_and_resumed()
     {
         var shop = await OpenShopAsync();

@@ -163,7 +163,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                     Total = Total,
                     PaymentType = effectivePaymentType,
                     PaymentMethod = SelectedPaymentMethod,
-                    AffectsCashDrawer = printStatus,
+                    AffectsCashDrawer = printStatus && SelectedPaymentMethod == PaymentMethod.Cash,
                     OrderType = GetSelectedOrderType(),
                     TableName = GetSelectedTableName(),
                     ExtraChargeAmount = ChargeAmount,
