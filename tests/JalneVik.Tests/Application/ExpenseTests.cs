@@ -1,4 +1,5 @@
 using JalneVik.Application.DTOs;
+using JalneVik.Desktop.ViewModels.Expenses;
 
 namespace JalneVik.Tests.Application;
 
@@ -33,5 +34,22 @@ public class ExpenseTests
 
         var entry = Assert.Single(await sp.GetRequiredService<IAuditService>().GetAuditLogsAsync(type: AuditActionType.ExpenseAdded));
         Assert.Equal("Admin", entry.UserFullName);
+    }
+
+    [Fact]
+    public async Task A_category_added_again_on_the_screen_is_listed_once()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var screen = sp.GetRequiredService<AdditionalExpensesViewModel>();
+        await screen.InitializeAsync();
+
+        foreach (var name in new[] { "Rent", "rent" })
+        {
+            screen.NewCategoryName = name;
+            await screen.AddCategoryCommand.ExecuteAsync(null);
+        }
+
+        Assert.Equal("Rent", Assert.Single(screen.Categories).Name);
     }
 }

@@ -89,7 +89,8 @@ public partial class AdditionalExpensesViewModel : ViewModelBase
         await RunAsync(async () =>
         {
             var category = await _expenseService.AddCategoryAsync(NewCategoryName.Trim());
-            if (category != null) { Categories.Add(category); SelectedCategory = category; }
+            // A name already there (any letter case) comes back as the stored category: it is selected, not listed again.
+            if (category != null) { if (Categories.All(c => c.Id != category.Id)) Categories.Add(category); SelectedCategory = Categories.First(c => c.Id == category.Id); }
             NewCategoryName = string.Empty;
         });
     }
