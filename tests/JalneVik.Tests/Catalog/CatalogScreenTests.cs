@@ -500,6 +500,31 @@ public class CatalogScreenTests
     }
 
     [Fact]
+    public async Task A_refused_rename_leaves_the_category_as_stored_when_it_is_edited_again()
+    {
+        var services = await StartAsync(withDialogs: true);
+        var screen = services.GetRequiredService<CategoriesViewModel>();
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Men";
+        await screen.SaveCommand.ExecuteAsync(null);
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Shirts";
+        screen.SelectedParent = screen.ParentOptions.Single(c => c.Name == "Men");
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        // Moved to the top level under the name "Men" has: refused, and the form is closed.
+        await screen.EditCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Shirts"));
+        screen.FormName = "men";
+        screen.ClearParentCommand.Execute(null);
+        await screen.SaveCommand.ExecuteAsync(null);
+        Assert.NotNull(screen.LastError);
+        screen.CloseFormCommand.Execute(null);
+
+        await screen.EditCommand.ExecuteAsync(screen.Categories.Single(c => c.PathDisplay == "Men / Shirts"));
+        Assert.Equal(("Shirts", "Men"), (screen.FormName, screen.SelectedParent?.Name));
+    }
+
+    [Fact]
     public async Task A_brand_and_a_colour_are_added()
     {
         var services = await StartAsync();

@@ -106,9 +106,8 @@ public partial class CategoriesViewModel : ViewModelBase
             }
             else
             {
-                _editing.Name = FormName.Trim();
-                _editing.ParentCategoryId = SelectedParent?.Id;
-                saved = await _categoryService.UpdateAsync(_editing) ?? _editing;
+                // A copy goes to the service, so a refused save leaves the listed category as stored.
+                saved = await _categoryService.UpdateAsync(new Category { Id = _editing.Id, Name = FormName.Trim(), ParentCategoryId = SelectedParent?.Id, ImagePath = _editing.ImagePath }) ?? _editing;
             }
             if (UsesVariants && _clothing != null)
                 await _clothing.SetCategorySizeGroupsAsync(saved.Id, SizeGroups.Where(g => g.IsSelected).Select(g => g.Id));
