@@ -366,6 +366,23 @@ public class PosSaleTests
             Assert.Equal("Sugar", Assert.Single(shop.Pos.InvoiceItems).ProductName);
         });
 
+    /// <summary>In a restaurant a product sold out today picked from the search results is refused there, so the next scan adds its product.</summary>
+    [Fact]
+    public Task A_sold_out_search_pick_is_refused_and_the_next_scan_adds_its_product() =>
+        InRestaurantAsync(0, async shop =>
+        {
+            var products = shop.Services.GetRequiredService<IProductService>();
+            await products.SetSoldOutTodayAsync((await products.GetByBarcodeAsync("1001"))!.Id, true);
+            shop.Pos.BarcodeInput = "Tea";
+            for (var i = 0; i < 50 && !shop.Pos.ShowSearchResults; i++) await Task.Delay(50);
+
+            shop.Pos.SelectedSearchResult = shop.Pos.SearchResults.Single();
+            Assert.False(shop.Pos.HasStagedItem);
+            await ScanAsync(shop.Pos, "1002");
+
+            Assert.Equal("Sugar", Assert.Single(shop.Pos.InvoiceItems).ProductName);
+        });
+
     /// <summary>Yes to the manual-entry question after an unknown code adds the product of that name; an unknown name adds nothing.</summary>
     [Fact]
     public async Task Yes_after_an_unknown_code_adds_the_product_of_that_name()
@@ -421,6 +438,34 @@ public class PosSaleTests
         await using var db = await shop.Services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
         Assert.Equal(23500m, db.OpenedProductItems.Single(o => o.ProductId == flour.Id).RemainingWeight);
         Assert.Equal(2m, db.Products.Single(p => p.Id == flour.Id).Quantity);
+    }
+
+    /// <summary>In kilograms, loose weight of a sack is checked against the sealed sacks and the opened one: with oversell refused,
+    /// 2 kg is added from 1 sealed 25 kg sack and 23.5 kg opened, 60 kg is not.</summary>
+    [Fact]
+    public async Task Loose_weight_of_a_sack_is_checked_against_the_sealed_and_opened_weight()
+    {
+        var shop = await OpenShopAsync();
+        var general = shop.Services.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+        await general.LoadAsync();
+        general.IsWeightInKilograms = true;
+        await general.SaveCommand.ExecuteAsync(null);
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour", RetailPrice = 75m, PricePerGram = 0.0035m, Quantity = 2,
+            IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
+        await ScanAsync(shop.Pos, "2001");
+        shop.Pos.StagedQuantityText = "1.5";
+        await shop.Pos.AddItemCommand.ExecuteAsync(null);
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+        await shop.Services.GetRequiredService<ISettingsService>().SetSettingAsync("AllowOversellWithWarning", true);
+
+        foreach (var kilograms in new[] { "2", "60" })
+        {
+            await ScanAsync(shop.Pos, "2001");
+            shop.Pos.StagedQuantityText = kilograms;
+            await shop.Pos.AddItemCommand.ExecuteAsync(null);
+        }
+
+        Assert.Equal(2m, Assert.Single(shop.Pos.InvoiceItems).Quantity);
     }
 
     /// <summary>With weights in grams (no unit saved), a void gives the opened sack back the grams the sale took.</summary>
