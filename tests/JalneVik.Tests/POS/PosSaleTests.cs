@@ -71,7 +71,7 @@ public class PosSaleTests
         await ScanAsync(pos, "1001");
         pos.InvoiceItems.Single().Quantity = 2;
         pos.BarcodeInput = "Sugar";
-        for (var i = 0; i < 50 && !pos.ShowSearchResults; i++) await Task.Delay(50);
+        for (var i = 0; i < 50 && pos.SearchResultsQuery != "Sugar"; i++) await Task.Delay(50);
         pos.SelectedSearchResult = pos.SearchResults.Single();
         for (var i = 0; i < 50 && pos.InvoiceItems.Count < 2; i++) await Task.Delay(50);
 
@@ -118,7 +118,7 @@ public class PosSaleTests
 
             await ScanAsync(shop.Pos, "7001");
             shop.Pos.BarcodeInput = "Shirt";
-            for (var i = 0; i < 50 && !shop.Pos.ShowSearchResults; i++) await Task.Delay(50);
+            for (var i = 0; i < 50 && shop.Pos.SearchResultsQuery != "Shirt"; i++) await Task.Delay(50);
             shop.Pos.SelectedSearchResult = shop.Pos.SearchResults.Single();
             for (var i = 0; i < 50 && !shop.Pos.IsVariantPickerOpen; i++) await Task.Delay(50);
             await shop.Pos.AddVariantCardCommand.ExecuteAsync(Assert.Single(shop.Pos.VariantCards));
@@ -326,7 +326,7 @@ public class PosSaleTests
         Assert.NotEmpty(shop.Pos.StatusMessage);
 
         shop.Pos.BarcodeInput = "Sugar";
-        for (var i = 0; i < 50 && !shop.Pos.ShowSearchResults; i++) await Task.Delay(50);
+        for (var i = 0; i < 50 && shop.Pos.SearchResultsQuery != "Sugar"; i++) await Task.Delay(50);
 
         Assert.Single(shop.Pos.SearchResults);
         Assert.Empty(shop.Pos.StatusMessage);
@@ -385,7 +385,7 @@ public class PosSaleTests
             var products = shop.Services.GetRequiredService<IProductService>();
             await products.SetSoldOutTodayAsync((await products.GetByBarcodeAsync("1001"))!.Id, true);
             shop.Pos.BarcodeInput = "Tea";
-            for (var i = 0; i < 50 && !shop.Pos.ShowSearchResults; i++) await Task.Delay(50);
+            for (var i = 0; i < 50 && shop.Pos.SearchResultsQuery != "Tea"; i++) await Task.Delay(50);
 
             shop.Pos.SelectedSearchResult = shop.Pos.SearchResults.Single();
             Assert.False(shop.Pos.HasStagedItem);
