@@ -243,6 +243,25 @@ public class CatalogScreenTests
         Assert.Equal(tea.Id, Assert.Single(screen.Buttons).ProductId);
     }
 
+    /// <summary>A product that already has a button starts ticked; the Add button counts only the new ones.</summary>
+    [Fact]
+    public async Task The_add_count_leaves_out_ticked_products_that_already_have_a_button()
+    {
+        var services = await StartAsync();
+        var products = services.GetRequiredService<IProductService>();
+        var tea = await products.CreateAsync(new Product { Name = "Tea", RetailPrice = 5m });
+        await products.CreateAsync(new Product { Name = "Coffee", RetailPrice = 6m });
+        await services.GetRequiredService<IQuickButtonService>().CreateAsync(new QuickButton { Name = "Tea", Label = "Tea", ProductId = tea.Id });
+        var screen = services.GetRequiredService<QuickButtonListViewModel>();
+        for (var i = 0; i < 100 && screen.Buttons.Count == 0; i++) await Task.Delay(50);
+        screen.IsBulkMode = true;
+        for (var i = 0; i < 100 && screen.Products.Count < 2; i++) await Task.Delay(50);
+
+        screen.Products.Single(p => p.Name == "Coffee").IsSelected = true;
+
+        Assert.Equal(1, screen.SelectedCount);
+    }
+
     [Fact]
     public async Task The_label_screen_lists_an_added_product_and_prints_its_label()
     {

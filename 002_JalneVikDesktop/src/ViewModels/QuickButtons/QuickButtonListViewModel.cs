@@ -132,7 +132,7 @@ public partial class QuickButtonListViewModel : ViewModelBase
     }
 
     private void OnProductSelectionChanged(QuickButtonProductSelectionItem item, bool selected) =>
-        SelectedCount = Products.Count(p => p.IsSelected);
+        SelectedCount = Products.Count(p => p.IsSelected && Buttons.All(b => b.ProductId != p.Id));
 
     /// <summary>Enter in the search box: the first product found is ticked.</summary>
     public Task SelectFirstSearchResultAsync()
