@@ -293,6 +293,24 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_parked_sales_loyalty_discount_is_paid_as_loyalty_when_resumed()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<ILoyaltyService>().SaveSettingsAsync(new LoyaltySettings { IsEnabled = true, DiscountAmount = 2m });
+        var customer = await shop.Services.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amal" });
+        await shop.Pos.SelectCustomerFromSearchCommand.ExecuteAsync(customer);
+        await ScanAsync(shop.Pos, "1001");
+
+        await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+        await shop.Pos.RestoreSuspendedInvoiceCommand.ExecuteAsync(Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Invoice);
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+        Assert.Equal(2m, invoice.LoyaltyDiscount);
+        Assert.Equal(0m, invoice.DiscountAmount);
+    }
+
+    [Fact]
     public async Task A_resumed_parked_sale_is_saved_with_the_base_unit_of_its_lines()
     {
         var shop = await OpenShopAsync();
