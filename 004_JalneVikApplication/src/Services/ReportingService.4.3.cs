@@ -20,7 +20,8 @@ public partial class ReportingService : IReportingService
         // 1. Sell Prices from Invoices
         var sellQuery = context.InvoiceItems
             .AsNoTracking()
-            .Where(ii => ii.ProductId == productId && ii.Invoice!.Date >= start && ii.Invoice!.Date <= end);
+            .Where(ii => ii.ProductId == productId && ii.Invoice!.Date >= start && ii.Invoice!.Date <= end
+                         && ii.Invoice.Status == InvoiceStatus.Completed && !ii.Invoice.IsDeleted);
             
         if (unitId.HasValue && unitId.Value > 0)
             sellQuery = sellQuery.Where(ii => ii.ProductUnitId == unitId.Value);

@@ -110,6 +110,27 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task The_price_fluctuation_leaves_out_a_voided_sales_price()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var wrong = await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = sale.UserId, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 5m, Total = 5m,
+            Items = { new InvoiceItem { ProductId = sale.Items.Single().ProductId, ProductName = "Tea", Quantity = 1, UnitPrice = 5m, CostPrice = 1m, Total = 5m, ConversionFactor = 1m } }
+        });
+        await invoices.VoidInvoiceAsync(wrong.Id, sale.UserId, "wrong price");
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        await screen.PriceFluctuation.SelectProduct((await sp.GetRequiredService<IProductService>().GetByIdAsync(sale.Items.Single().ProductId!.Value))!);
+
+        Assert.StartsWith("2.00", screen.PriceFluctuation.HighestPrice);
+    }
+
+    [Fact]
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
         await using var root = await ApplicationContainer.CreateAsync();
