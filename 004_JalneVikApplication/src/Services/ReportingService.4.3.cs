@@ -54,6 +54,9 @@ public partial class ReportingService : IReportingService
             })
             .ToListAsync();
             
-        return sells.Concat(buys).OrderBy(x => x.Date).ToList();
+        var points = sells.Concat(buys).OrderBy(x => x.Date).ToList();
+        // The chart labels and groups its points by day: each stored UTC moment goes to its local day.
+        points.ForEach(p => p.Date = Helpers.ReportDays.LocalDay(p.Date));
+        return points;
     }
 }

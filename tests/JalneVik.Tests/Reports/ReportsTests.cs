@@ -131,6 +131,27 @@ public class ReportsTests
     }
 
     [Fact]
+    public Task The_price_fluctuation_labels_a_sale_by_its_local_day() => EastOfUtcAsync(async () =>
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var tea = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m };
+        // A minute after local midnight, the day before in UTC.
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "INV-EARLY", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 2m, SubTotal = 2m,
+            Date = DateTime.Today.AddMinutes(1).ToUniversalTime(),
+            Items = { new InvoiceItem { Product = tea, ProductName = "Tea", Quantity = 1, UnitPrice = 2m, CostPrice = 1m, Total = 2m, ConversionFactor = 1m } },
+        });
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        await screen.PriceFluctuation.SelectProduct(tea);
+
+        Assert.Equal(DateTime.Today.ToString("dd MMM"), Assert.Single(screen.PriceFluctuation.XAxesPriceHistory.Single().Labels!));
+    });
+
+    [Fact]
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
         await using var root = await ApplicationContainer.CreateAsync();
