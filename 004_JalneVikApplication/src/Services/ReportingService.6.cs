@@ -129,11 +129,17 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> conte
             .Where(c => c.TotalDebt < 0)
             .Sum(c => c.TotalDebt);
 
+        // Each debtor's open documents and the oldest of them, as BuildTopDebtor reads them.
+        var aging = new ReportContext
+        {
+            AsOfDate = now,
+            OldestOpenByCustomer = customerDebts.GroupBy(d => d.CustomerId).ToDictionary(g => g.Key, g => (g.Count(), g.Min(d => d.Date))),
+        };
         report.TopDebtors = debtors
             .OrderByDescending(c => c.TotalDebt)
             .ThenBy(c => c.Name)
             .Take(20)
-            .Select(c => new TopDebtorDto { CustomerId = c.Id, Name = c.Name, Phone = c.Phone, Balance = c.TotalDebt })
+            .Select(c => aging.BuildTopDebtor(new DebtorRow(c.Id, c.Name, c.Phone, c.TotalDebt)))
             .ToList();
 
         return report;

@@ -185,6 +185,25 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task The_customer_accounts_tab_shows_a_debtors_oldest_open_invoice_and_flags_it_late()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "INV-OLD", Customer = new Customer { Name = "Amina", TotalDebt = 100m }, UserId = admin.Id, PaymentType = PaymentType.Debt,
+            Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-70),
+        });
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        var debtor = Assert.Single(screen.CustomerAccounts.Debtors);
+        Assert.StartsWith("70", debtor.OldestText);
+        Assert.True(debtor.IsLate);
+    }
+
+    [Fact]
     public async Task A_return_shows_in_the_dashboards_hourly_returns()
     {
         await using var root = await ApplicationContainer.CreateAsync();
