@@ -152,6 +152,21 @@ public class ReportsTests
     });
 
     [Fact]
+    public async Task The_suppliers_tab_keeps_its_search_when_the_range_is_shown_again()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.SeedAsync(new Supplier { Name = "Mill" }, new Supplier { Name = "Dairy farm" });
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+        screen.SupplierAnalytics.SupplierSearchText = "mill";
+
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        Assert.Equal("Mill", Assert.Single(screen.SupplierAnalytics.SupplierRows).Name);
+    }
+
+    [Fact]
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
         await using var root = await ApplicationContainer.CreateAsync();

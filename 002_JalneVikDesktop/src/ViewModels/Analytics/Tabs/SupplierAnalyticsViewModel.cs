@@ -70,7 +70,7 @@ public partial class SupplierAnalyticsViewModel : ViewModelBase
                 .ToList();
 
             _allRows = suppliers; // keep full set for search filtering
-            SupplierRows = new ObservableCollection<SupplierRow>(suppliers);
+            OnSupplierSearchTextChanged(SupplierSearchText); // the rows the search box still asks for
             HasTableData = suppliers.Any();
             Log.Information("SupplierAnalyticsViewModel supplier rows loaded: {Count}", suppliers.Count);
 
