@@ -20,7 +20,8 @@ public partial class ReportingService : IReportingService
         // 1. Sell Prices from Invoices
         var sellQuery = context.InvoiceItems
             .AsNoTracking()
-            .Where(ii => ii.ProductId == productId && ii.Invoice!.Date >= start && ii.Invoice!.Date <= end);
+            .Where(ii => ii.ProductId == productId && ii.Invoice!.Date >= start && ii.Invoice!.Date <= end
+                         && ii.Invoice.Status == InvoiceStatus.Completed && !ii.Invoice.IsDeleted);
             
         if (unitId.HasValue && unitId.Value > 0)
             sellQuery = sellQuery.Where(ii => ii.ProductUnitId == unitId.Value);
@@ -53,6 +54,9 @@ public partial class ReportingService : IReportingService
             })
             .ToListAsync();
             
-        return sells.Concat(buys).OrderBy(x => x.Date).ToList();
+        var points = sells.Concat(buys).OrderBy(x => x.Date).ToList();
+        // The chart labels and groups its points by day: each stored UTC moment goes to its local day.
+        points.ForEach(p => p.Date = Helpers.ReportDays.LocalDay(p.Date));
+        return points;
     }
 }

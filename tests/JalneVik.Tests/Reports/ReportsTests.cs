@@ -110,6 +110,63 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task The_price_fluctuation_leaves_out_a_voided_sales_price()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var wrong = await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = sale.UserId, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 5m, Total = 5m,
+            Items = { new InvoiceItem { ProductId = sale.Items.Single().ProductId, ProductName = "Tea", Quantity = 1, UnitPrice = 5m, CostPrice = 1m, Total = 5m, ConversionFactor = 1m } }
+        });
+        await invoices.VoidInvoiceAsync(wrong.Id, sale.UserId, "wrong price");
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        await screen.PriceFluctuation.SelectProduct((await sp.GetRequiredService<IProductService>().GetByIdAsync(sale.Items.Single().ProductId!.Value))!);
+
+        Assert.StartsWith("2.00", screen.PriceFluctuation.HighestPrice);
+    }
+
+    [Fact]
+    public Task The_price_fluctuation_labels_a_sale_by_its_local_day() => EastOfUtcAsync(async () =>
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var tea = new Product { Name = "Tea", RetailPrice = 2m, PurchasePrice = 1m };
+        // A minute after local midnight, the day before in UTC.
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "INV-EARLY", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 2m, SubTotal = 2m,
+            Date = DateTime.Today.AddMinutes(1).ToUniversalTime(),
+            Items = { new InvoiceItem { Product = tea, ProductName = "Tea", Quantity = 1, UnitPrice = 2m, CostPrice = 1m, Total = 2m, ConversionFactor = 1m } },
+        });
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        await screen.PriceFluctuation.SelectProduct(tea);
+
+        Assert.Equal(DateTime.Today.ToString("dd MMM"), Assert.Single(screen.PriceFluctuation.XAxesPriceHistory.Single().Labels!));
+    });
+
+    [Fact]
+    public async Task The_suppliers_tab_keeps_its_search_when_the_range_is_shown_again()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.SeedAsync(new Supplier { Name = "Mill" }, new Supplier { Name = "Dairy farm" });
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+        await screen.LoadCommand.ExecuteAsync(null);
+        screen.SupplierAnalytics.SupplierSearchText = "mill";
+
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        Assert.Equal("Mill", Assert.Single(screen.SupplierAnalytics.SupplierRows).Name);
+    }
+
+    [Fact]
     public async Task The_dashboard_screen_shows_the_days_sale_and_its_top_product()
     {
         await using var root = await ApplicationContainer.CreateAsync();
@@ -140,6 +197,25 @@ public class ReportsTests
         Assert.Equal(100m, Assert.Single(report.Ageing, a => a.Amount > 0).Amount);
         Assert.Equal(1, Assert.Single(report.Ageing, a => a.Amount > 0).Bucket);
         Assert.Equal("Amina", Assert.Single(report.TopDebtors).Name);
+    }
+
+    [Fact]
+    public async Task The_customer_accounts_tab_shows_a_debtors_oldest_open_invoice_and_flags_it_late()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "INV-OLD", Customer = new Customer { Name = "Amina", TotalDebt = 100m }, UserId = admin.Id, PaymentType = PaymentType.Debt,
+            Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-70),
+        });
+        var screen = sp.GetRequiredService<AnalyticsViewModel>();
+
+        await screen.LoadCommand.ExecuteAsync(null);
+
+        var debtor = Assert.Single(screen.CustomerAccounts.Debtors);
+        Assert.StartsWith("70", debtor.OldestText);
+        Assert.True(debtor.IsLate);
     }
 
     [Fact]
