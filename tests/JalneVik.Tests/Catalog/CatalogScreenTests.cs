@@ -92,6 +92,25 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
+    /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>
+    [Fact]
+    public async Task A_barcode_row_added_and_left_blank_stores_no_barcode()
+    {
+        var services = await StartAsync();
+        var form = services.GetRequiredService<AddEditProductViewModel>();
+        await LoadedAsync(form);
+        form.Name = "Yoghurt";
+        form.Barcode = "6001234500031";
+        form.PurchasePrice = 1m;
+        form.RetailPrice = 2m;
+        form.Quantity = 10m;
+        form.AddBarcodeCommand.Execute(null);
+        await form.SaveCommand.ExecuteAsync(null);
+
+        var stored = await services.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500031");
+        Assert.Equal(new[] { "6001234500031" }, stored!.Barcodes.Select(b => b.Barcode));
+    }
+
     /// <summary>With kilograms (the unit read at sign-in), the product list shows a weighed product's stock in kilograms.</summary>
     [Fact]
     public async Task The_product_list_shows_a_weighed_products_stock_in_the_signed_in_weight_unit()

@@ -263,7 +263,7 @@ namespace JalneVik.Desktop.ViewModels.Products
         [RelayCommand]
         private void AddBarcode()
         {
-            AdditionalBarcodes.Add(new BarcodeItemViewModel(Strings.Common_None));
+            AdditionalBarcodes.Add(new BarcodeItemViewModel(string.Empty));
             SaveCommand.NotifyCanExecuteChanged();
         }
 
