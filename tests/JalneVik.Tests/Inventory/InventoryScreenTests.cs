@@ -61,6 +61,28 @@ public class InventoryScreenTests
         Assert.Equal(19500m, Assert.Single(Assert.Single(screen.Products).Product.OpenedItems).RemainingWeight);
     }
 
+    /// <summary>With no sack opened yet, weight put into opened stock opens a sack with it and leaves the sealed sacks as they were.</summary>
+    [Fact]
+    public async Task Weight_put_into_opened_stock_with_no_sack_open_opens_one_and_leaves_the_sealed_sacks()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour sack", RetailPrice = 80m, Quantity = 2, IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m });
+
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        var adjustment = screen.CurrentAdjustmentViewModel!;
+        adjustment.SelectedTarget = StockAdjustmentViewModel.AdjustmentTarget.OpenedStock;
+        adjustment.SelectedMovementType = MovementType.StockIn;
+        adjustment.Quantity = 5;
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+
+        var product = Assert.Single(screen.Products).Product;
+        Assert.Equal(2m, product.Quantity);
+        Assert.Equal(5000m, Assert.Single(product.OpenedItems).RemainingWeight);
+    }
+
     /// <summary>In gram display (App.WeightUnitDisplay "gram", as a sign-in with grams saved leaves it), a weighed product's packaging names grams.</summary>
     [Fact]
     public async Task The_packaging_of_a_weighed_product_names_grams_in_gram_display()

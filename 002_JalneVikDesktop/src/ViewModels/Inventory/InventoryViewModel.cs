@@ -110,11 +110,11 @@ namespace JalneVik.Desktop.ViewModels.Inventory
                 if (!isValid) { _dialogService?.ShowToast(error, error, NotificationType.Warning); return; }
                 try
                 {
-                    // An opened sack's weight is typed in the shown unit and kept in grams.
+                    // An opened sack's weight is typed in the shown unit and kept in grams; with no sack open, -1 has the service open one.
                     var grams = adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock && App.WeightUnitDisplay == Strings.Label_KG ? 1000 : 1;
                     await _inventoryService.AdjustStockAsync(product.Id, adjustment.Quantity!.Value * grams, adjustment.SelectedMovementType == MovementType.Adjustment ? MovementType.Set : adjustment.SelectedMovementType, adjustment.Reason,
                         adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.ClosedStock && adjustment.SelectedUnit?.Id > 0 ? adjustment.SelectedUnit.Id : null,
-                        adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id : null);
+                        adjustment.SelectedTarget == StockAdjustmentViewModel.AdjustmentTarget.OpenedStock ? adjustment.SelectedOpenedItem?.Id ?? -1 : null);
                 }
                 catch (Exception ex)
                 {
