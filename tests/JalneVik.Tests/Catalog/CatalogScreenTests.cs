@@ -278,6 +278,30 @@ public class CatalogScreenTests
         Assert.NotEmpty(await printer.JobAsync());
     }
 
+    /// <summary>A variant's label from the variant list carries the variant's own price, the price it sells at.</summary>
+    [Fact]
+    public async Task A_variant_label_carries_the_variants_own_price()
+    {
+        var services = await StartAsync();
+        var shirt = new Product { Name = "Shirt", RetailPrice = 25m, HasVariants = true };
+        await services.SeedAsync(new ProductVariant { Product = shirt, RetailPrice = 30m, Quantity = 1, Barcode = "5000001" });
+        var settings = services.GetRequiredService<ISettingsService>();
+        using var expected = new JalneVik.Tests.Printing.PrintingTests.FakePrinter();
+        await settings.SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.LabelPrinterName, expected.Address);
+        await services.GetRequiredService<IHardwarePrintingService>().PrintProductLabelAsync(new Product { Name = "Shirt", RetailPrice = 30m }, "5000001");
+
+        // The variant rows as the label screen opens them on a product row's click.
+        var variants = new VariantPrintViewModel(services.GetRequiredService<IHardwarePrintingService>(), services.GetRequiredService<IDialogService>(), services.GetService<ILocalizationService>());
+        var lines = await services.GetRequiredService<IProductVariantService>().GetLabelLinesAsync(shirt.Id);
+        variants.Open(shirt.Name, lines.Select(l => new VariantPrintRow(shirt, l)), ProductListPriceOptions.Suffix);
+        Assert.Single(variants.Rows).Quantity = 1;
+        using var printer = new JalneVik.Tests.Printing.PrintingTests.FakePrinter();
+        await settings.SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.LabelPrinterName, printer.Address);
+        await variants.PrintCommand.ExecuteAsync(null);
+
+        Assert.Equal(await expected.JobAsync(), await printer.JobAsync());
+    }
+
     [Fact]
     public async Task A_percentage_charge_type_is_saved_and_read_back()
     {

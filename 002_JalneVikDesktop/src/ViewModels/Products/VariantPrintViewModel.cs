@@ -45,6 +45,6 @@ public partial class VariantPrintViewModel : ObservableObject
     private async Task Print()
     {
         foreach (var row in Rows.Where(r => r.Quantity > 0 && r.Product is not null).ToList())
-            await _printingService.PrintProductLabelAsync(row.Product!, row.Barcode, row.Quantity, null, PriceType);
+            await _printingService.PrintProductLabelAsync(row.Product!, row.Barcode, row.Quantity, row.Line.RetailPrice, PriceType);
     }
 }
