@@ -92,6 +92,25 @@ public class CatalogScreenTests
         Assert.Equal(2, stored.Units.Count);
     }
 
+    /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>
+    [Fact]
+    public async Task A_barcode_row_added_and_left_blank_stores_no_barcode()
+    {
+        var services = await StartAsync();
+        var form = services.GetRequiredService<AddEditProductViewModel>();
+        await LoadedAsync(form);
+        form.Name = "Yoghurt";
+        form.Barcode = "6001234500031";
+        form.PurchasePrice = 1m;
+        form.RetailPrice = 2m;
+        form.Quantity = 10m;
+        form.AddBarcodeCommand.Execute(null);
+        await form.SaveCommand.ExecuteAsync(null);
+
+        var stored = await services.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500031");
+        Assert.Equal(new[] { "6001234500031" }, stored!.Barcodes.Select(b => b.Barcode));
+    }
+
     /// <summary>With kilograms (the unit read at sign-in), the product list shows a weighed product's stock in kilograms.</summary>
     [Fact]
     public async Task The_product_list_shows_a_weighed_products_stock_in_the_signed_in_weight_unit()
@@ -276,6 +295,30 @@ public class CatalogScreenTests
         await services.GetRequiredService<ISettingsService>().SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.LabelPrinterName, printer.Address);
         await screen.Products[0].PrintCommand.ExecuteAsync(null);
         Assert.NotEmpty(await printer.JobAsync());
+    }
+
+    /// <summary>A variant's label from the variant list carries the variant's own price, the price it sells at.</summary>
+    [Fact]
+    public async Task A_variant_label_carries_the_variants_own_price()
+    {
+        var services = await StartAsync();
+        var shirt = new Product { Name = "Shirt", RetailPrice = 25m, HasVariants = true };
+        await services.SeedAsync(new ProductVariant { Product = shirt, RetailPrice = 30m, Quantity = 1, Barcode = "5000001" });
+        var settings = services.GetRequiredService<ISettingsService>();
+        using var expected = new JalneVik.Tests.Printing.PrintingTests.FakePrinter();
+        await settings.SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.LabelPrinterName, expected.Address);
+        await services.GetRequiredService<IHardwarePrintingService>().PrintProductLabelAsync(new Product { Name = "Shirt", RetailPrice = 30m }, "5000001");
+
+        // The variant rows as the label screen opens them on a product row's click.
+        var variants = new VariantPrintViewModel(services.GetRequiredService<IHardwarePrintingService>(), services.GetRequiredService<IDialogService>(), services.GetService<ILocalizationService>());
+        var lines = await services.GetRequiredService<IProductVariantService>().GetLabelLinesAsync(shirt.Id);
+        variants.Open(shirt.Name, lines.Select(l => new VariantPrintRow(shirt, l)), ProductListPriceOptions.Suffix);
+        Assert.Single(variants.Rows).Quantity = 1;
+        using var printer = new JalneVik.Tests.Printing.PrintingTests.FakePrinter();
+        await settings.SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.LabelPrinterName, printer.Address);
+        await variants.PrintCommand.ExecuteAsync(null);
+
+        Assert.Equal(await expected.JobAsync(), await printer.JobAsync());
     }
 
     [Fact]
