@@ -544,10 +544,10 @@ public class CatalogScreenTests
         Assert.Empty(screen.Categories);
     }
 
-    [Fact]
-    public async Task A_category_is_not_offered_to_move_under_its_own_subcategory()
+    /// <summary>The categories screen with "Men" and "Shirts" under it.</summary>
+    private static async Task<CategoriesViewModel> MenAndShirtsAsync(bool withDialogs = false)
     {
-        var services = await StartAsync();
+        var services = await StartAsync(withDialogs: withDialogs);
         var screen = services.GetRequiredService<CategoriesViewModel>();
         await screen.AddCommand.ExecuteAsync(null);
         screen.FormName = "Men";
@@ -556,6 +556,13 @@ public class CatalogScreenTests
         screen.FormName = "Shirts";
         screen.SelectedParent = screen.ParentOptions.Single(c => c.Name == "Men");
         await screen.SaveCommand.ExecuteAsync(null);
+        return screen;
+    }
+
+    [Fact]
+    public async Task A_category_is_not_offered_to_move_under_its_own_subcategory()
+    {
+        var screen = await MenAndShirtsAsync();
 
         await screen.EditCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Men"));
         Assert.Empty(screen.ParentOptions);
@@ -564,15 +571,7 @@ public class CatalogScreenTests
     [Fact]
     public async Task A_refused_rename_leaves_the_category_as_stored_when_it_is_edited_again()
     {
-        var services = await StartAsync(withDialogs: true);
-        var screen = services.GetRequiredService<CategoriesViewModel>();
-        await screen.AddCommand.ExecuteAsync(null);
-        screen.FormName = "Men";
-        await screen.SaveCommand.ExecuteAsync(null);
-        await screen.AddCommand.ExecuteAsync(null);
-        screen.FormName = "Shirts";
-        screen.SelectedParent = screen.ParentOptions.Single(c => c.Name == "Men");
-        await screen.SaveCommand.ExecuteAsync(null);
+        var screen = await MenAndShirtsAsync(withDialogs: true);
 
         // Moved to the top level under the name "Men" has: refused, and the form is closed.
         await screen.EditCommand.ExecuteAsync(screen.Categories.Single(c => c.Name == "Shirts"));

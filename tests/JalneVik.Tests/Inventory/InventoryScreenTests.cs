@@ -40,6 +40,20 @@ public class InventoryScreenTests
         Assert.Equal(2m, Assert.Single(screen.Products).Product.Quantity);
     }
 
+    /// <summary>The inventory screen after its only product's opened stock is adjusted by the given movement.</summary>
+    private static async Task<InventoryViewModel> AdjustOpenedStockAsync(IServiceProvider sp, MovementType movement, double quantity)
+    {
+        var screen = sp.GetRequiredService<InventoryViewModel>();
+        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
+        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
+        var adjustment = screen.CurrentAdjustmentViewModel!;
+        adjustment.SelectedTarget = StockAdjustmentViewModel.AdjustmentTarget.OpenedStock;
+        adjustment.SelectedMovementType = movement;
+        adjustment.Quantity = quantity;
+        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+        return screen;
+    }
+
     /// <summary>In kilogram display (App.WeightUnitDisplay "kg"), an opened sack is counted in kilograms and kept in grams.</summary>
     [Fact]
     public async Task A_count_of_an_opened_sack_in_kilograms_sets_its_weight_in_grams()
@@ -49,14 +63,7 @@ public class InventoryScreenTests
         await sp.SeedAsync(new OpenedProductItem { InitialWeight = 25000m, RemainingWeight = 25000m,
             Product = new Product { Name = "Flour sack", RetailPrice = 80m, Quantity = 1, IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m } });
 
-        var screen = sp.GetRequiredService<InventoryViewModel>();
-        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
-        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
-        var adjustment = screen.CurrentAdjustmentViewModel!;
-        adjustment.SelectedTarget = StockAdjustmentViewModel.AdjustmentTarget.OpenedStock;
-        adjustment.SelectedMovementType = MovementType.Adjustment;
-        adjustment.Quantity = 19.5;
-        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+        var screen = await AdjustOpenedStockAsync(sp, MovementType.Adjustment, 19.5);
 
         Assert.Equal(19500m, Assert.Single(Assert.Single(screen.Products).Product.OpenedItems).RemainingWeight);
     }
@@ -69,14 +76,7 @@ public class InventoryScreenTests
         var (sp, _) = await root.LoggedInAsync();
         await sp.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour sack", RetailPrice = 80m, Quantity = 2, IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m });
 
-        var screen = sp.GetRequiredService<InventoryViewModel>();
-        for (var i = 0; i < 100 && screen.IsLoading; i++) await Task.Delay(50);
-        await screen.AdjustStockCommand.ExecuteAsync(Assert.Single(screen.Products).Product);
-        var adjustment = screen.CurrentAdjustmentViewModel!;
-        adjustment.SelectedTarget = StockAdjustmentViewModel.AdjustmentTarget.OpenedStock;
-        adjustment.SelectedMovementType = MovementType.StockIn;
-        adjustment.Quantity = 5;
-        await ((IAsyncRelayCommand)adjustment.SaveCommand).ExecuteAsync(null);
+        var screen = await AdjustOpenedStockAsync(sp, MovementType.StockIn, 5);
 
         var product = Assert.Single(screen.Products).Product;
         Assert.Equal(2m, product.Quantity);

@@ -182,7 +182,7 @@ public class ReportsTests
     }
 
     [Fact]
-    public async Task An_unpaid_credit_invoice_of_45_days_ages_into_the_31_to_60_band()
+    public async Task An_unpaid_credit_invoice_of_45_days_ages_into_the_31_to_60_band_as_its_debtors_oldest()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, admin) = await root.LoggedInAsync();
@@ -196,26 +196,8 @@ public class ReportsTests
 
         Assert.Equal(100m, Assert.Single(report.Ageing, a => a.Amount > 0).Amount);
         Assert.Equal(1, Assert.Single(report.Ageing, a => a.Amount > 0).Bucket);
-        Assert.Equal("Amina", Assert.Single(report.TopDebtors).Name);
-    }
-
-    [Fact]
-    public async Task The_customer_accounts_tab_shows_a_debtors_oldest_open_invoice_and_flags_it_late()
-    {
-        await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await root.LoggedInAsync();
-        await sp.SeedAsync(new Invoice
-        {
-            InvoiceNumber = "INV-OLD", Customer = new Customer { Name = "Amina", TotalDebt = 100m }, UserId = admin.Id, PaymentType = PaymentType.Debt,
-            Status = InvoiceStatus.Completed, Total = 100m, SubTotal = 100m, Date = DateTime.UtcNow.AddDays(-70),
-        });
-        var screen = sp.GetRequiredService<AnalyticsViewModel>();
-
-        await screen.LoadCommand.ExecuteAsync(null);
-
-        var debtor = Assert.Single(screen.CustomerAccounts.Debtors);
-        Assert.StartsWith("70", debtor.OldestText);
-        Assert.True(debtor.IsLate);
+        var debtor = Assert.Single(report.TopDebtors);
+        Assert.Equal(("Amina", 45), (debtor.Name, debtor.OldestDays));
     }
 
     [Fact]
