@@ -495,6 +495,10 @@ public class PosSaleTests
         }
 
         Assert.Equal(2m, Assert.Single(shop.Pos.InvoiceItems).Quantity);
+        // With negative stock refused, the checkout checks the same weight.
+        await shop.Services.GetRequiredService<ISettingsService>().SetSettingAsync("AllowNegativeStock", false);
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+        Assert.Empty(shop.Pos.InvoiceItems);
     }
 
     /// <summary>With weights in grams (no unit saved), a void gives the opened sack back the grams the sale took.</summary>
