@@ -115,10 +115,24 @@ public partial class ReportingService : IReportingService
         var lines = await SoldLines(context, start, end)
             .Select(i => new
             {
-                ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, i.Quantity, i.Total, i.CostPrice,
+                ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, i.Quantity, i.Total, Cost = i.CostPrice * i.Quantity,
                 CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : null,
             })
             .ToListAsync();
+        // The period's returns that are not voided net into their line's product: quantity and
+        // amount come off, and the cost so that the profit moves by the return's profit effect as
+        // GetAnalyticsDataAsync's TotalProfit counts it.
+        var (from, to) = Helpers.ReportDays.Range(start, end);
+        var cutoff = await GetLatestInvoiceDateAsync(context);
+        lines.AddRange(await context.InvoiceReturns.AsNoTracking()
+            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided)
+            .Join(FilterValidInvoiceItems(context.InvoiceItems), r => r.InvoiceItemId, i => i.Id, (r, i) => new
+            {
+                ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, Quantity = -r.Quantity, Total = -r.Amount,
+                Cost = cutoff == null || r.ReturnDate >= cutoff.Value ? -r.Amount - r.ProfitEffect : 0m,
+                CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : null,
+            })
+            .ToListAsync());
 
         var result = new List<SoldProductDto>();
         foreach (var g in lines.GroupBy(l => l.ProductId))
@@ -132,7 +146,7 @@ public partial class ReportingService : IReportingService
                 BaseUnitName = first.BaseUnitName ?? first.UnitName ?? string.Empty,
                 Quantity = g.Sum(l => l.Quantity * (l.ConversionFactor > 0 ? l.ConversionFactor : 1m)),
                 Revenue = g.Sum(l => l.Total),
-                Cost = g.Sum(l => l.CostPrice * l.Quantity),
+                Cost = g.Sum(l => l.Cost),
             };
             foreach (var l in g)
             {
@@ -144,7 +158,7 @@ public partial class ReportingService : IReportingService
             }
             result.Add(product);
         }
-        return result.OrderByDescending(p => p.Revenue).ToList();
+        return result.Where(DelegateCache.Instance.HasSales).OrderByDescending(p => p.Revenue).ToList();
     }
 
     public async Task<List<VariantSalesLineDto>> GetVariantSalesAsync(DateTime start, DateTime end)

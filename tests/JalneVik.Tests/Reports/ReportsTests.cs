@@ -231,6 +231,20 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task A_return_nets_into_its_products_sold_row_and_its_category()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        Assert.True((await sp.GetRequiredService<IInvoiceService>().ReturnItemAsync(sale.Items.Single().Id, 1, true, "back", null)).Success);
+
+        var data = await sp.GetRequiredService<IReportingService>().GetAnalyticsDataAsync(DateTime.Today, DateTime.Today);
+
+        var tea = Assert.Single(await sp.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today));
+        Assert.Equal((2m, 4m, data.TotalProfit), (tea.Quantity, tea.Revenue, tea.Profit));
+        Assert.Equal(4m, Assert.Single(data.CategoryPerformance).TotalRevenue);
+    }
+
+    [Fact]
     public async Task A_charge_counts_only_its_kept_part_as_profit_on_the_dashboard_and_in_analytics()
     {
         await using var root = await ApplicationContainer.CreateAsync();
