@@ -141,6 +141,7 @@ public partial class AddEditProductViewModel : ViewModelBase
 
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(SaveCommand))]
+    [NotifyPropertyChangedFor(nameof(ShowVariantWholesale))]
     private bool _isWholesaleActive;
     #endregion
  
