@@ -110,7 +110,8 @@ public partial class PosViewModel : ViewModelBase
                 {
                     _dialogService.ShowPersistentToast(
                         L(LADT_ABM),
-                        string.Format(L(LADT_ABJ), additional, soUnitLabel, soBase, soUnitLabel),
+                        string.Format(L(LADT_ABJ), additional.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture), soUnitLabel,
+                            soBase.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture), soUnitLabel),
                         NotificationType.Warning);
 
                     // If this setting is off, the persistent warning stays and the item is still
