@@ -304,17 +304,23 @@ public partial class ServiceOrderService : IServiceOrderService
         return 1m - onLabour / labour;
     }
 
-    /// <summary>The invoice of a finished order: one item per line and material.</summary>
+    /// <summary>
+    /// The invoice of a finished order: one item per line and material. A negative Adjustment adds
+    /// to both SubTotal and DiscountAmount (lines 120 + 80 agreed at 180: SubTotal 200, discount
+    /// 20, Total 180); a positive one is its own one-piece item with no cost.
+    /// </summary>
     private static async Task<Invoice> BuildInvoiceAsync(JalneVikDbContext context, ServiceOrder order, int userId, decimal prepaid, decimal paidNow, decimal debt, decimal discount)
     {
+        var agreedOff = Math.Max(-order.Adjustment, 0m);
         var invoice = new Invoice
         {
             InvoiceNumber = $"SO-{order.OrderNumber}",
             CustomerId = order.CustomerId,
             UserId = userId,
             Date = DateTime.UtcNow,
-            SubTotal = order.Total,
-            DiscountAmount = discount,
+            SubTotal = order.Total + agreedOff,
+            DiscountAmount = discount + agreedOff,
+            DiscountType = discount + agreedOff > 0m ? DiscountType.FixedAmount : DiscountType.None,
             Total = order.Total - discount,
             PaidAmount = prepaid + paidNow,
             IsPaid = debt <= 0m,
@@ -324,6 +330,17 @@ public partial class ServiceOrderService : IServiceOrderService
             ServiceOrderId = order.Id,
             OrderType = nameof(ServiceOrder)
         };
+        if (order.Adjustment > 0m)
+            invoice.Items.Add(new InvoiceItem
+            {
+                ProductName = "Price adjustment",
+                Quantity = 1,
+                UnitPrice = order.Adjustment,
+                OriginalPrice = order.Adjustment,
+                CostPrice = 0m,
+                Total = order.Adjustment,
+                BaseUnitName = string.Empty
+            });
         foreach (var line in order.Lines)
         {
             invoice.Items.Add(new InvoiceItem

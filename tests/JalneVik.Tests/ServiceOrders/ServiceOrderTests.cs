@@ -111,6 +111,27 @@ public class ServiceOrderTests
     }
 
     [Fact]
+    public async Task An_agreed_total_below_the_lines_is_invoiced_as_a_discount_and_one_above_as_its_own_item()
+    {
+        var s = await SetUpAsync();
+        await using var _ = s.Services;
+        await s.Services.OpenShiftAsync(0m, s.Admin.Id);
+        var below = NewOrder(s); below.Adjustment = -20m;
+        var above = NewOrder(s); above.Adjustment = 30m;
+        below = await s.Orders.SaveOrderAsync(below, s.Admin.Id, "Admin");
+        above = await s.Orders.SaveOrderAsync(above, s.Admin.Id, "Admin");
+
+        below = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = below.Id, StatusId = s.Done.Id, PaidNow = 180m }, s.Admin.Id, "Admin");
+        above = await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = above.Id, StatusId = s.Done.Id, PaidNow = 230m }, s.Admin.Id, "Admin");
+
+        await using var db = await s.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+        var cut = await db.Invoices.SingleAsync(i => i.Id == below.InvoiceId);
+        Assert.Equal((200m, 20m, 180m), (cut.SubTotal, cut.DiscountAmount, cut.Total));
+        var raised = await db.Invoices.Include(i => i.Items).SingleAsync(i => i.Id == above.InvoiceId);
+        Assert.Equal((230m, 230m), (raised.Total, raised.Items.Sum(i => i.Total)));
+    }
+
+    [Fact]
     public async Task With_the_drawer_off_a_finish_paid_in_cash_books_the_invoice_without_a_shift()
     {
         var s = await SetUpAsync();
