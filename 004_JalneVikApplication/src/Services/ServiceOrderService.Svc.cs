@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using JalneVik.Application.Helpers;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Core.Constants;
@@ -333,7 +334,7 @@ public partial class ServiceOrderService : IServiceOrderService
         if (order.Adjustment > 0m)
             invoice.Items.Add(new InvoiceItem
             {
-                ProductName = "Price adjustment",
+                ProductName = ReturnRules.PriceAdjustmentName,
                 Quantity = 1,
                 UnitPrice = order.Adjustment,
                 OriginalPrice = order.Adjustment,
