@@ -90,6 +90,8 @@ public class CatalogScreenTests
         var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500017");
         Assert.Equal(2.5m, stored!.RetailPrice);
         Assert.Equal(2, stored.Units.Count);
+        // A new product starts sold at retail.
+        Assert.True(stored.IsRetailActive);
     }
 
     /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>

@@ -89,6 +89,14 @@ namespace JalneVik.Desktop.ViewModels.Products
                 NotifyAppliedPricingPolicyChanged();
             };
 
+            // A new product starts as Product does: sold at retail, and wholesale where the business
+            // sells wholesale (the rule LoadProduct applies to a stored one).
+            if (_product == null)
+            {
+                IsRetailActive = true;
+                IsWholesaleActive = UsesWholesalePrices;
+            }
+
             // New variant products start with zero quantity and zero minimum stock.
             if (UsesVariants && _product == null)
             {
