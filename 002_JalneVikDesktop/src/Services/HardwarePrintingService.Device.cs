@@ -104,13 +104,19 @@ public partial class HardwarePrintingService
                     row.RelativeItem().Text($"{item.Quantity:0.##} x {item.ProductName}").FontSize(mediumFont);
                     row.AutoItem().Text(FormatMoney(item.Total)).FontSize(mediumFont);
                 });
+                if (!string.IsNullOrWhiteSpace(item.Notes))
+                    column.Item().Text("[" + item.Notes).FontSize(smallFont).Italic();
                 continue;
             }
 
             column.Item().PaddingTop(2).Text(item.ProductName).FontSize(mediumFont).Bold();
+            if (!string.IsNullOrWhiteSpace(item.Notes))
+                column.Item().Text("[" + item.Notes).FontSize(smallFont).Italic();
+            // A line's Total holds its notes' price per piece (NotesExtra) beside the UnitPrice.
+            var unitPriceText = item.NotesExtra != 0 ? $"({FormatMoney(item.UnitPrice)} + {FormatMoney(item.NotesExtra)})" : FormatMoney(item.UnitPrice);
             column.Item().Row(row =>
             {
-                row.RelativeItem().Text($"{item.Quantity:0.##} x {FormatMoney(item.UnitPrice)}").FontSize(smallFont);
+                row.RelativeItem().Text($"{item.Quantity:0.##} x {unitPriceText}").FontSize(smallFont);
                 row.AutoItem().Text(FormatMoney(item.Total)).FontSize(mediumFont);
             });
         }
