@@ -3,6 +3,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.Globalization;
 using System.Net;
+using JalneVik.Application.Helpers;
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
 using JalneVik.Application.Stations;
@@ -352,6 +353,16 @@ public partial class HardwarePrintingService
                     column.Item().PaddingVertical(3).LineHorizontal(0.5f);
                     if (receipt.IsDelivered)
                     {
+                        // The invoice's figures: an agreed total above the lines as its own row, the subtotal and
+                        // the discount (an agreed total below the lines included) when there is one, then the total.
+                        if (receipt.Adjustment > 0m)
+                            AddAmountRow(column, ServiceSystemText.Translate(ReturnRules.PriceAdjustmentName, _localizer, language), receipt.Adjustment, smallFont, false);
+                        if (receipt.Discount > 0m)
+                        {
+                            AddAmountRow(column, _localizer.Get("Print.SubTotalLabel", language), receipt.Total, smallFont, false);
+                            AddAmountRow(column, _localizer.Get("Print.AutoDiscountLabel", language), -receipt.Discount, smallFont, false);
+                        }
+                        AddAmountRow(column, _localizer.Get("Print.TotalLabel", language), receipt.FinalTotal, largeFont, true);
                         column.Item().Row(row => ComposePaidRow(row, receipt, language, currency, smallFont));
                         column.Item().Row(row => ComposeBalanceRow(row, receipt, language, currency, largeFont));
                     }
