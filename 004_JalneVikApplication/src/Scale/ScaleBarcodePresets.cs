@@ -26,8 +26,6 @@ public static class ScaleBarcodePresets
             return config;
         }),
 
-        new(CustomId, "settings.scale.presets.custom", static () => Built(CustomId, "20{PLU:6}")),
-
         new("price-scale", "settings.scale.presets.price_scale", static () => Built("price-scale", "20{PLU:5}{PRICE:5}0{CHECK}")),
 
         new("price-scale-body", "settings.scale.presets.price_scale_body", static () => Built("price-scale-body", "20{PLU:5}{PRICE:5}0{CHECK}")),

@@ -59,6 +59,19 @@ public class ScaleBarcodeTests
     }
 
     [Fact]
+    public async Task Choosing_Custom_keeps_the_format_on_the_settings_screen()
+    {
+        var shop = await PosSaleTests.OpenShopAsync();
+        var settings = shop.Services.GetRequiredService<ScaleSettingsViewModel>();
+        for (var i = 0; i < 50 && settings.HasChanges; i++) await Task.Delay(50);
+        settings.SelectedPreset = settings.PresetOptions.First(o => o.Key == "price-scale");
+        settings.SelectedPreset = settings.PresetOptions.First(o => o.Key == "custom");
+
+        Assert.Equal("20{PLU:5}{PRICE:5}0{CHECK}", settings.Template);
+        Assert.Single(settings.PresetOptions, o => o.Key == "custom");
+    }
+
+    [Fact]
     public async Task A_scale_label_that_carries_the_price_sells_the_weight_that_price_buys()
     {
         var shop = await PosSaleTests.OpenShopAsync();
