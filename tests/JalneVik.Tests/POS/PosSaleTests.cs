@@ -269,6 +269,18 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_parked_sale_with_a_discount_is_listed_at_the_amount_due()
+    {
+        var shop = await OpenShopAsync();
+        await ScanAsync(shop.Pos, "1001");
+        shop.Pos.InvoiceItems.Single().Quantity = 4;
+        shop.Pos.DiscountPercentageText = "10";
+
+        await shop.Pos.SuspendInvoiceCommand.ExecuteAsync(null);
+        Assert.Equal(18m, Assert.Single(shop.Pos.SuspendedInvoiceSummaries).Total);
+    }
+
+    [Fact]
     public async Task A_parked_sale_taken_by_another_till_leaves_the_list_when_resumed()
     {
         var shop = await OpenShopAsync();

@@ -287,7 +287,10 @@ namespace JalneVik.Desktop.ViewModels.POS
                         TableName = tableName,
                         SuspendedAtLocal = suspended.SuspendedAt.ToLocalTime(),
                         ItemCount = items.Count,
-                        Total = items.Sum(i => i.GetProperty("TotalWithVat").GetDecimal()),
+                        // The amount due as parked; a sale parked without it shows its lines' sum.
+                        Total = invoiceData.TryGetProperty("Total", out var totalEl)
+                            ? totalEl.GetDecimal()
+                            : items.Sum(i => i.GetProperty("TotalWithVat").GetDecimal()),
                         CustomerName = string.IsNullOrWhiteSpace(customerName)
                             ? L("Pos.WalkInCustomer")
                             : customerName,
