@@ -34,6 +34,24 @@ public class TablePickerTests
         });
 
     [Fact]
+    public Task Picking_a_held_table_over_an_open_cart_keeps_the_cart_unless_the_cashier_agrees() =>
+        PosSaleTests.InRestaurantAsync(2, async shop =>
+        {
+            var pos = shop.Pos;
+            await pos.BrowseTablesCommand.ExecuteAsync(null);
+            await pos.SelectTableCommand.ExecuteAsync(pos.PickerTables.Single(t => t.Name == "2"));
+            await PosSaleTests.ScanAsync(pos, "1001");
+            await pos.SuspendInvoiceCommand.ExecuteAsync(null);
+            await PosSaleTests.ScanAsync(pos, "1002");
+
+            // No window here, so the question is answered no (DialogService without a shell).
+            await pos.BrowseTablesCommand.ExecuteAsync(null);
+            await pos.SelectTableCommand.ExecuteAsync(pos.PickerTables.Single(t => t.Name == "2"));
+            Assert.Equal("Sugar", Assert.Single(pos.InvoiceItems).ProductName);
+            Assert.Single(pos.SuspendedInvoiceSummaries);
+        });
+
+    [Fact]
     public Task The_table_row_shows_once_the_tables_have_loaded() =>
         PosSaleTests.InRestaurantAsync(0, async shop =>
         {

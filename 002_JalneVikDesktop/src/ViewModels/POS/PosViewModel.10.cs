@@ -61,7 +61,7 @@ namespace JalneVik.Desktop.ViewModels.POS
 
         /// <summary>
         /// Applies a table chosen in the picker: the current table closes the picker,
-        /// an occupied table with a held invoice resumes it, any other table is selected.
+        /// an occupied table with a held invoice resumes it (asking first over an open cart), any other table is selected.
         /// </summary>
         [RelayCommand]
         private async Task SelectTableAsync(PickerTable table)
@@ -82,7 +82,9 @@ namespace JalneVik.Desktop.ViewModels.POS
             if (table.IsOccupied && table.Held != null)
             {
                 IsTablePickerOpen = false;
-                await RestoreSuspendedInvoiceAsync(table.Held.Invoice);
+                // An open cart is replaced only once the cashier agrees, as the parked list's Resume asks.
+                if (InvoiceItems.Any()) await ResumeSuspendedInvoiceAsync(table.Held.Invoice);
+                else await RestoreSuspendedInvoiceAsync(table.Held.Invoice);
                 return;
             }
 
