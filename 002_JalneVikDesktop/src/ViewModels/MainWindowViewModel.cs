@@ -108,6 +108,8 @@ public partial class MainWindowViewModel : ViewModelBase
 
     private readonly IServiceProvider _services;
     private readonly ILocalizationService _loc;
+    /// <summary>The Sale screen of the signed-in session: its open cart waits while another screen is shown.</summary>
+    private POS.PosViewModel? _sale;
 
     [ObservableProperty]
     private ViewModelBase? _currentView;
@@ -181,7 +183,10 @@ public partial class MainWindowViewModel : ViewModelBase
         var type = Type.GetType(item.ViewModelType)!;
         try
         {
-            CurrentView = (ViewModelBase)_services.GetRequiredService(type);
+            // Shown again, the Sale screen reads its data afresh over its cart (its rounding re-rounds the lines).
+            if (_sale != null && type == typeof(POS.PosViewModel)) { CurrentView = _sale; _ = _sale.LoadScreenDataAsync(); }
+            else CurrentView = (ViewModelBase)_services.GetRequiredService(type);
+            _sale ??= CurrentView as POS.PosViewModel;
         }
         catch (InvalidOperationException ex)
         {
@@ -310,6 +315,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         await _services.GetRequiredService<IAuthService>().Logout();
         IsLoggedIn = false;
+        _sale = null;
         CurrentUserName = string.Empty;
         SelectedNavigationItem = null;
         NavigationItems.Clear();

@@ -269,6 +269,27 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task The_open_cart_waits_while_another_screen_is_shown()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        JalneVik.Core.Constants.DatabaseWorkspace.SetActiveForNextStart(BusinessType.Supermarket);
+        await services.SignInAdminAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Tea", RetailPrice = 5m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "1001", IsDefault = true } } });
+        var shell = services.GetRequiredService<MainWindowViewModel>();
+        await shell.StartAsync();
+        var login = Assert.IsType<LoginViewModel>(shell.CurrentView);
+        login.Password = ApplicationContainer.AdminPassword;
+        await login.LoginCommand.ExecuteAsync(null);
+        for (var i = 0; i < 100 && !shell.IsLoggedIn; i++) await Task.Delay(50);
+
+        shell.NavigateTo("POS");
+        await ScanAsync(Assert.IsType<PosViewModel>(shell.CurrentView), "1001");
+        shell.NavigateTo("Products");
+        shell.NavigateTo("POS");
+        Assert.Equal("Tea", Assert.Single(Assert.IsType<PosViewModel>(shell.CurrentView).InvoiceItems).ProductName);
+    }
+
+    [Fact]
     public async Task A_parked_sale_with_a_discount_is_listed_at_the_amount_due()
     {
         var shop = await OpenShopAsync();
