@@ -5,6 +5,7 @@ using JalneVik.Core.Enums;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Infrastructure.Ledger;
 using JalneVik.Application.DTOs;
+using JalneVik.Application.Helpers;
 
 namespace JalneVik.Application.Services;
 
@@ -14,18 +15,17 @@ public partial class InvoiceService
 {
     private async Task<int> GetNextOrderNumberAsync(JalneVikDbContext v)
     {
-        var start = DateTime.UtcNow.Date;
-        var end = start.AddDays(1);
-        // Counts every invoice in the day, voided and soft-deleted ones included, so a
+        var (start, end) = ReportDays.Range(DateTime.Today, DateTime.Today);
+        // Counts every invoice in the local day, voided and soft-deleted ones included, so a
         // deletion never frees a number: 7 invoices today give 8.
-        return await v.Invoices.CountAsync(i => i.Date >= start && i.Date < end) + 1;
+        return await v.Invoices.CountAsync(i => i.Date >= start && i.Date <= end) + 1;
     }
 
     public async Task<int> ReserveOrderNumberAsync()
     {
         await using var v = await _contextFactory.CreateDbContextAsync();
         // A number reserved today for an order not yet paid is not given again; the reservation is stored.
-        var start = DateTime.UtcNow.Date;
+        var start = ReportDays.StartUtc(DateTime.Today);
         var reserved = await v.OrderNumberReservations.Where(r => r.ReservedAt >= start).MaxAsync(r => (int?)r.Number) ?? 0;
         var number = Math.Max(await GetNextOrderNumberAsync(v), reserved + 1);
         v.OrderNumberReservations.Add(new OrderNumberReservation { Number = number, ReservedAt = DateTime.UtcNow });
