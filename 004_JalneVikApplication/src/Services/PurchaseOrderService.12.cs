@@ -398,18 +398,20 @@ namespace JalneVik.Application.Services
                     // Convert to base units
                     var baseQtyToAdd = item.Quantity * item.ConversionFactor;
 
-                    // UnitCost may be a packet cost; PurchasePrice on Product is the base unit cost.
-                    if (item.UnitCost > 0 && item.ConversionFactor > 0)
-                    {
-                         product.PurchasePrice = item.UnitCost / item.ConversionFactor;
-                    }
-
                     // A variant line goes into the variant's stock; the product keeps the sum of its variants.
                     if (item.ProductVariantId is > 0 && await Validation.StockHelper.FindVariantAsync(context, product, item.ProductVariantId.Value) is { } variant)
                     {
                         Validation.StockHelper.RecordStockMovement(context, product, variant, baseQtyToAdd, MovementType.In,
                             string.Format(_localizer.Get("PurchaseOrder_Legacy_217", "en"), item.Quantity, item.BaseUnitName ?? product.BaseUnitName), $"PO-{order.OrderNumber}", (int)order.UserId);
+                        // Its cost is the variant's purchase price (what its sales cost); the product's stays.
+                        if (item.UnitCost > 0) variant.PurchasePrice = item.UnitCost;
                         continue;
+                    }
+
+                    // UnitCost may be a packet cost; PurchasePrice on Product is the base unit cost.
+                    if (item.UnitCost > 0 && item.ConversionFactor > 0)
+                    {
+                         product.PurchasePrice = item.UnitCost / item.ConversionFactor;
                     }
                     product.Quantity += baseQtyToAdd;
 

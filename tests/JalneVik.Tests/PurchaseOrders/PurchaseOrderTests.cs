@@ -189,6 +189,29 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task A_received_variant_line_sets_that_variants_purchase_price()
+    {
+        await using var shop = await OpenShopAsync();
+        var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, PurchasePrice = 5 }, PurchasePrice = 5 };
+        await shop.Scope.SeedAsync(small);
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await orders.CreateAsync(new PurchaseOrder
+        {
+            SupplierId = shop.Supplier.Id,
+            UserId = shop.Admin.Id,
+            Items = { new PurchaseOrderItem { ProductId = small.ProductId, ProductVariantId = small.Id, Quantity = 10, UnitCost = 7, Total = 70 } },
+            Total = 70
+        });
+
+        await orders.ReceiveOrderAsync(order.Id);
+
+        // The new cost is that variant's (what its sales cost); the product's own price stays.
+        await using var db = await shop.Factory.CreateDbContextAsync();
+        Assert.Equal(7m, (await db.ProductVariants.FindAsync(small.Id))!.PurchasePrice);
+        Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.PurchasePrice);
+    }
+
+    [Fact]
     public async Task Voiding_a_pending_order_leaves_the_suppliers_debt()
     {
         await using var shop = await OpenShopAsync(openingDebt: 100m);
