@@ -573,8 +573,8 @@ namespace JalneVik.Application.Services
                 Console.WriteLine($"[PERF] PO Receive - Transaction Committed: {sw.ElapsedMilliseconds}ms");
                 sw.Restart();
 
-                // 3. Record the supplier payment in the cash drawer
-                if (createdPayment != null && cashDrawerSessionId.HasValue && affectsCashDrawer)
+                // 3. Record the supplier payment in the cash drawer (a cash one only, as RecordPaymentAsync does)
+                if (createdPayment != null && cashDrawerSessionId.HasValue && affectsCashDrawer && paymentMethod == PaymentMethod.Cash)
                 {
                     await _cashDrawerService.RecordTransactionAsync(
                         cashDrawerSessionId.Value, 

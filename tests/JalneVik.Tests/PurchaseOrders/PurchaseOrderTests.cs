@@ -65,6 +65,20 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task A_card_payment_on_receipt_leaves_the_drawer()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+
+        await orders.ReceiveOrderAsync(order.Id, paidAmount: 30m, cashDrawerSessionId: shop.Session.Id,
+            paymentMethod: PaymentMethod.Card, affectsCashDrawer: true);
+
+        Assert.Equal(50m, await shop.DebtAsync());
+        Assert.Equal(500m, await shop.DrawerAsync());
+    }
+
+    [Fact]
     public async Task A_supplier_payment_lowers_a_manual_debt_and_takes_cash_from_the_drawer()
     {
         await using var shop = await OpenShopAsync();
