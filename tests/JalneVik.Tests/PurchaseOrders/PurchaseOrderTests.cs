@@ -65,6 +65,20 @@ public class PurchaseOrderTests
     }
 
     [Fact]
+    public async Task A_card_payment_on_receipt_leaves_the_drawer()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+
+        await orders.ReceiveOrderAsync(order.Id, paidAmount: 30m, cashDrawerSessionId: shop.Session.Id,
+            paymentMethod: PaymentMethod.Card, affectsCashDrawer: true);
+
+        Assert.Equal(50m, await shop.DebtAsync());
+        Assert.Equal(500m, await shop.DrawerAsync());
+    }
+
+    [Fact]
     public async Task A_supplier_payment_lowers_a_manual_debt_and_takes_cash_from_the_drawer()
     {
         await using var shop = await OpenShopAsync();
@@ -186,6 +200,29 @@ public class PurchaseOrderTests
         db.ChangeTracker.Clear();
         Assert.Equal(5m, (await db.ProductVariants.FindAsync(small.Id))!.Quantity);
         Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.Quantity);
+    }
+
+    [Fact]
+    public async Task A_received_variant_line_sets_that_variants_purchase_price()
+    {
+        await using var shop = await OpenShopAsync();
+        var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, PurchasePrice = 5 }, PurchasePrice = 5 };
+        await shop.Scope.SeedAsync(small);
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await orders.CreateAsync(new PurchaseOrder
+        {
+            SupplierId = shop.Supplier.Id,
+            UserId = shop.Admin.Id,
+            Items = { new PurchaseOrderItem { ProductId = small.ProductId, ProductVariantId = small.Id, Quantity = 10, UnitCost = 7, Total = 70 } },
+            Total = 70
+        });
+
+        await orders.ReceiveOrderAsync(order.Id);
+
+        // The new cost is that variant's (what its sales cost); the product's own price stays.
+        await using var db = await shop.Factory.CreateDbContextAsync();
+        Assert.Equal(7m, (await db.ProductVariants.FindAsync(small.Id))!.PurchasePrice);
+        Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.PurchasePrice);
     }
 
     [Fact]
