@@ -67,6 +67,23 @@ public class CashDrawerScreenTests
     }
 
     [Fact]
+    public async Task A_note_written_on_opening_a_shift_is_kept_once_and_not_carried_to_the_next_shift()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", true);
+        var screen = sp.GetRequiredService<CashDrawerViewModel>();
+
+        screen.Notes = "Morning float";
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+        await screen.CloseShiftCommand.ExecuteAsync(null);
+        await screen.OpenShiftCommand.ExecuteAsync(null);
+        await screen.CloseShiftCommand.ExecuteAsync(null);
+
+        Assert.Equal(["Morning float", null], screen.Sessions.OrderBy(s => s.Id).Select(s => s.Notes));
+    }
+
+    [Fact]
     public async Task With_the_drawer_switched_off_opening_a_shift_is_refused_with_the_services_message()
     {
         await using var root = await ApplicationContainer.CreateAsync();

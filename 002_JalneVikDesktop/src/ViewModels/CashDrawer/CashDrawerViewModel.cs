@@ -131,8 +131,13 @@ public partial class CashDrawerViewModel : ViewModelBase
         }
     }
 
+    // The notes box serves opening and closing alike: once a shift has taken its note, the box is emptied.
     [RelayCommand]
-    private Task OpenShiftAsync() => RunAsync(() => _cashDrawerService.StartSessionAsync(OpeningBalance, UserId, Notes));
+    private Task OpenShiftAsync() => RunAsync(async () =>
+    {
+        await _cashDrawerService.StartSessionAsync(OpeningBalance, UserId, Notes);
+        Notes = null;
+    });
 
     [RelayCommand]
     private Task AddTransactionAsync() => RunAsync(async () =>
@@ -149,6 +154,7 @@ public partial class CashDrawerViewModel : ViewModelBase
         if (CurrentSession == null) return;
         var sessionId = CurrentSession.Id;
         await _cashDrawerService.EndSessionAsync(sessionId, ActualBalance, Notes);
+        Notes = null;
         SelectedSession = (await _cashDrawerService.GetSessionHistoryAsync()).FirstOrDefault(s => s.Id == sessionId);
         SelectedSessionDetails = await _cashDrawerService.GetSessionDetailsAsync(sessionId);
         IsSessionDetailsOpen = SelectedSessionDetails != null;
