@@ -194,7 +194,7 @@ public class LoyaltyService : ILoyaltyService
 
         // With no redemption yet, DateTime.MinValue lets every invoice date pass. The comparison
         // below is strict, so an invoice dated exactly at RedeemedAt is not counted. Example: with
-        // minimum 50, completed non-return invoices of 60, 40 and 70 after the cutoff give 2.
+        // minimum 50, completed invoices not on account of 60, 40 and 70 after the cutoff give 2.
         var cutoff = lastRedemption?.RedeemedAt ?? DateTime.MinValue;
 
         // Count invoices that qualify under current settings
@@ -205,7 +205,7 @@ public class LoyaltyService : ILoyaltyService
                 i.Total >= settings.MinimumInvoiceAmount &&
                 i.Date > cutoff &&
                 i.Status == InvoiceStatus.Completed &&
-                i.PaymentType != PaymentType.Return)
+                i.PaymentType != PaymentType.Debt)
             .CountAsync();
     }
 

@@ -9,6 +9,5 @@ public enum PaymentType
     Cash = 0, // نقداً (صافي الدفع)
     Debt = 1, // دين (آجل على العميل أو المورد)
     Credit = Debt,
-    OnAccount = Debt,
-    Return = 2 // مرتجع (LoyaltyService does not count returns)
+    OnAccount = Debt
 }

@@ -44,6 +44,26 @@ public class CustomerRuleTests
     }
 
     [Fact]
+    public async Task A_sale_on_account_earns_no_loyalty_purchase_and_a_paid_sale_does()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var loyalty = sp.GetRequiredService<ILoyaltyService>();
+        await loyalty.SaveSettingsAsync(new LoyaltySettings { IsEnabled = true, RequiredInvoiceCount = 2, DiscountAmount = 2m });
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Jana" });
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 40m, DateTime.Now);
+        await invoices.CreateInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, CustomerId = customer.Id,
+            PaymentType = PaymentType.Cash, SubTotal = 40m, Total = 40m
+        });
+
+        Assert.Equal((1, 2), await loyalty.GetLoyaltyStatusAsync(customer.Id));
+    }
+
+    [Fact]
     public async Task A_customer_who_owes_is_not_deleted_and_a_voided_payment_puts_the_debt_back()
     {
         await using var root = await ApplicationContainer.CreateAsync();
