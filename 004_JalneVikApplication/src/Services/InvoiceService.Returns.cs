@@ -119,7 +119,8 @@ public partial class InvoiceService
             });
         }
 
-        if (refundAmount > 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash)
+        // Only a sale that put its money in the drawer (not a card sale) pays its refund out of it.
+        if (refundAmount > 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash && inv.AffectsCashDrawer)
         {
             v.CashDrawerTransactions.Add(new CashDrawerTransaction
             {
@@ -177,7 +178,7 @@ public partial class InvoiceService
         var inv = await v.Invoices.FindAsync(returnResult.InvoiceId);
         inv!.ReturnedAmount -= ret.ExchangeAmount;
         KeepPaidAmount(inv);
-        if (ret.ExchangeAmount > 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash)
+        if (ret.ExchangeAmount > 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash && inv.AffectsCashDrawer)
             v.CashDrawerTransactions.Add(DrawerEntry(cashDrawerSessionId.Value, ret.ExchangeAmount, ret.Reason, inv.Id, ret));
         await v.SaveChangesAsync();
         await SettleOnAccountAsync(v, inv);
@@ -278,7 +279,7 @@ public partial class InvoiceService
         // For an exchange the sign flips: with ExchangeAmount 120 and Amount 100 the result is
         // -(120 - 100) = -20 (paid back out), while a plain return of 100 gives 100 (paid back in).
         var moneyRefunded = isExchange ? -(ret.ExchangeAmount - ret.Amount) : ret.Amount;
-        if (moneyRefunded != 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash)
+        if (moneyRefunded != 0 && cashDrawerSessionId.HasValue && inv.PaymentType == PaymentType.Cash && inv.AffectsCashDrawer)
             v.CashDrawerTransactions.Add(DrawerEntry(cashDrawerSessionId.Value, moneyRefunded,
                 $"Undo return #{ret.Id} {reference} {item.ProductName} x{ret.Quantity:G}", inv.Id, ret));
 

@@ -45,6 +45,26 @@ public class ReturnTests
     }
 
     [Fact]
+    public async Task A_return_of_a_card_sale_pays_nothing_out_of_the_drawer()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var shift = await sp.OpenShiftAsync(100m, admin.Id);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            PaymentMethod = PaymentMethod.Card, AffectsCashDrawer = false, SubTotal = 20m, Total = 20m,
+            Items = { new InvoiceItem { ProductName = "Service", Quantity = 2, UnitPrice = 10m, Total = 20m } }
+        }, shift.Id);
+
+        await invoices.ReturnItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, 1, false, "not needed", shift.Id);
+
+        // The card's 20 never came into the drawer, so its refund of 10 goes back on the card.
+        Assert.Equal(100m, (await sp.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+    }
+
+    [Fact]
     public async Task A_return_on_an_on_account_sale_lowers_the_customers_debt_and_its_undo_raises_it_again()
     {
         await using var root = await ApplicationContainer.CreateAsync();
