@@ -102,7 +102,8 @@ public partial class InvoiceService
         {
             var oldBalance = product.Quantity;
             var quantityInBaseUnits = absQty * orig.ConversionFactor;
-            product.Quantity += quantityInBaseUnits;
+            if (!await MoveLooseWeightAsync(v, product, orig, quantityInBaseUnits))
+                product.Quantity += quantityInBaseUnits;
             if (orig.ProductVariantId.HasValue && await v.ProductVariants.FindAsync(orig.ProductVariantId.Value) is { } variant)
                 variant.Quantity += quantityInBaseUnits;
             v.StockMovements.Add(new StockMovement
@@ -144,6 +145,21 @@ public partial class InvoiceService
             InvoiceId = inv.Id,
             StockRestocked = restock && product != null,
         };
+    }
+
+    // Loose weight of a sack (a weighed line of a breakable product) is not counted in sealed sacks:
+    // it goes back into the sack opened last, in grams, as a void puts it back (undone, it comes out
+    // of the newest opened sack). False for any other line.
+    private async Task<bool> MoveLooseWeightAsync(JalneVikDbContext v, Product product, InvoiceItem item, decimal quantity)
+    {
+        if (!product.IsBreakableBulk || item.UnitType != UnitType.Weight) return false;
+        var grams = Helpers.WeightUnit.Grams(quantity, await Helpers.WeightUnit.IsKilogramsAsync(_settingsService));
+        var lastOpen = await v.OpenedProductItems
+            .Where(o => o.ProductId == product.Id && (grams < 0 ? o.RemainingWeight > 0 : o.RemainingWeight < o.InitialWeight))
+            .OrderByDescending(o => o.OpenedAt).FirstOrDefaultAsync();
+        if (lastOpen != null) lastOpen.RemainingWeight += grams;
+        else v.OpenedProductItems.Add(new OpenedProductItem { ProductId = product.Id, InitialWeight = grams, RemainingWeight = grams });
+        return true;
     }
 
     // A paid invoice has paid what is left of it after its returns (Total 100 with 25 returned: 75).
@@ -253,7 +269,8 @@ public partial class InvoiceService
         {
             var oldBalance = product.Quantity;
             var quantityInBaseUnits = ret.Quantity * item.ConversionFactor;
-            product.Quantity -= quantityInBaseUnits;
+            if (!await MoveLooseWeightAsync(v, product, item, -quantityInBaseUnits))
+                product.Quantity -= quantityInBaseUnits;
             if (item.ProductVariantId.HasValue && await v.ProductVariants.FindAsync(item.ProductVariantId.Value) is { } variant)
                 variant.Quantity -= quantityInBaseUnits;
             v.StockMovements.Add(new StockMovement

@@ -65,6 +65,34 @@ public class ReturnTests
     }
 
     [Fact]
+    public async Task Loose_weight_returned_goes_back_into_the_opened_sack_and_its_undo_takes_it_out_again()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var rice = new Product { Name = "Rice", RetailPrice = 2m, Quantity = 4, IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m };
+        await sp.SeedAsync(rice);
+        var invoices = sp.GetRequiredService<IInvoiceService>();
+        var sale = await invoices.ProcessInvoiceAsync(new Invoice
+        {
+            InvoiceNumber = await invoices.GenerateInvoiceNumberAsync(), UserId = admin.Id, PaymentType = PaymentType.Cash,
+            AffectsCashDrawer = false, SubTotal = 3m, Total = 3m,
+            Items = { new InvoiceItem { ProductId = rice.Id, ProductName = "Rice", UnitType = UnitType.Weight, Quantity = 1500m, UnitPrice = 0.002m, Total = 3m } }
+        });
+        var factory = sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>();
+        async Task<(decimal Sacks, decimal Opened)> StockAsync()
+        {
+            await using var db = await factory.CreateDbContextAsync();
+            return ((await db.Products.FindAsync(rice.Id))!.Quantity, db.OpenedProductItems.Single(o => o.ProductId == rice.Id).RemainingWeight);
+        }
+
+        await invoices.ReturnItemAsync((await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id, 1000m, true, "too much", null);
+        Assert.Equal((3m, 24500m), await StockAsync());
+
+        await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
+        Assert.Equal((3m, 23500m), await StockAsync());
+    }
+
+    [Fact]
     public async Task A_return_on_an_on_account_sale_lowers_the_customers_debt_and_its_undo_raises_it_again()
     {
         await using var root = await ApplicationContainer.CreateAsync();
