@@ -64,4 +64,27 @@ public class ServiceCatalogScreenTests
         var service = Assert.Single(await services.GetRequiredService<IServicesCatalogService>().GetServicesAsync());
         Assert.Equal(12.5m, Assert.Single(service.Options).Price);
     }
+
+    [Fact]
+    public async Task A_service_added_without_a_commission_leaves_the_workers_rate_on_its_orders()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        var admin = await services.SignInAdminAsync();
+        var worker = await services.GetRequiredService<IServicesCatalogService>().SaveWorkerAsync(
+            new Worker { Name = "Sami", CommissionType = CommissionType.Percentage, CommissionValue = 10m });
+
+        var catalog = services.GetRequiredService<ServicesViewModel>();
+        catalog.AddCommand.Execute(null);
+        catalog.Form!.Name = "Screen repair";
+        catalog.Form.PriceText = "200";
+        await catalog.SaveFormCommand.ExecuteAsync(null);
+
+        var service = Assert.Single(await services.GetRequiredService<IServicesCatalogService>().GetServicesAsync());
+        var order = await services.GetRequiredService<IServiceOrderService>().SaveOrderAsync(new ServiceOrder
+        {
+            WorkerId = worker!.Id,
+            Lines = { new ServiceOrderLine { ServiceItemId = service.Id, Name = service.Name, Quantity = 1, UnitPrice = 200m } }
+        }, admin.Id, "Admin");
+        Assert.Equal(20m, Assert.Single(order.Lines).CommissionAmount);
+    }
 }

@@ -107,7 +107,7 @@ public partial class ServiceRowViewModel : ObservableObject, ICatalogRow
         string categoryName = "")
     {
         commission = new CommissionEditor(
-            source?.CommissionType ?? CommissionType.Percentage,
+            source?.CommissionType ?? CommissionType.None,
             source?.CommissionValue ?? 0m);
         this.categoryName = categoryName;
 
