@@ -293,9 +293,11 @@ namespace JalneVik.Desktop.ViewModels.Products
                 ConversionFactor = null,
                 PurchasePrice = null,
                 RetailPrice = null,
-                WholesalePrice = null
+                WholesalePrice = null,
+                // New units copy the current retail and wholesale flags.
+                IsRetailActive = IsRetailActive,
+                IsWholesaleActive = IsWholesaleActive
             };
-            // New units copy the current retail and wholesale flags.
             newUnitVm.IsGlobalRetailActive = IsRetailActive;
             newUnitVm.IsGlobalWholesaleActive = IsWholesaleActive;
             RecalculateAllPricesInTerms(newUnitVm);
