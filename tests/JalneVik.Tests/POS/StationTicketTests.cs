@@ -52,6 +52,21 @@ public class StationTicketTests
         });
 
     [Fact]
+    public Task A_priced_note_keeps_its_cost_in_the_paid_lines_note_details() =>
+        PosSaleTests.InRestaurantAsync(0, async shop =>
+        {
+            await shop.Services.GetRequiredService<IItemNoteService>().CreateAsync(new ItemNote { Text = "Extra cheese", Price = 2m, Cost = 0.5m, IncludeAllItems = true });
+            await PosSaleTests.ScanAsync(shop.Pos, "1001");
+            await shop.Pos.EditItemNoteCommand.ExecuteAsync(shop.Pos.InvoiceItems.Single());
+            shop.Pos.NoteChoices.Single().IsSelected = true;
+            shop.Pos.ConfirmNotesCommand.Execute(null);
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            var item = Assert.Single(Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync()).Items);
+            Assert.Equal(item.NotesCost, Assert.Single(NoteDetail.FromJson(item.NoteDetailsJson)).Cost);
+        });
+
+    [Fact]
     public Task A_take_away_order_goes_to_the_kitchen_with_no_table_picked() =>
         PosSaleTests.InRestaurantAsync(2, async shop =>
         {

@@ -81,7 +81,7 @@ public partial class PosViewModel : ViewModelBase
         item.Notes = parts.Count == 0 ? null : string.Join(", ", parts);
         item.NotesExtra = selected.Sum(choice => choice.Price);
         item.NotesCost = selected.Sum(choice => choice.Cost);
-        item.NoteDetails = selected.Select(choice => new NoteDetail { Text = choice.Text, Price = choice.Price }).ToList();
+        item.NoteDetails = selected.Select(choice => new NoteDetail { Text = choice.Text, Price = choice.Price, Cost = choice.Cost }).ToList();
         if (freeNote.Length > 0)
             item.NoteDetails.Add(new NoteDetail { Text = freeNote });
 
