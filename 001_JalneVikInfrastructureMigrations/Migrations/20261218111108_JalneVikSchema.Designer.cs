@@ -583,10 +583,10 @@ namespace JalneVik.Infrastructure.Migrations
                     b.Property<bool>("IsDeleted")
                         .HasColumnType("INTEGER");
 
-                    b.Property<double>("MapHeight")
+                    b.Property<double?>("MapHeight")
                         .HasColumnType("REAL");
 
-                    b.Property<double>("MapWidth")
+                    b.Property<double?>("MapWidth")
                         .HasColumnType("REAL");
 
                     b.Property<string>("Name")

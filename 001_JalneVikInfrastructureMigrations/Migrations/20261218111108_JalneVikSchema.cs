@@ -167,8 +167,8 @@ namespace JalneVik.Infrastructure.Migrations
                         .Annotation("Sqlite:Autoincrement", true),
                     Name = table.Column<string>(type: "TEXT", nullable: false),
                     DisplayOrder = table.Column<int>(type: "INTEGER", nullable: false),
-                    MapWidth = table.Column<double>(type: "REAL", nullable: false),
-                    MapHeight = table.Column<double>(type: "REAL", nullable: false),
+                    MapWidth = table.Column<double>(type: "REAL", nullable: true),
+                    MapHeight = table.Column<double>(type: "REAL", nullable: true),
                     CreatedAt = table.Column<DateTime>(type: "TEXT", nullable: false),
                     IsDeleted = table.Column<bool>(type: "INTEGER", nullable: false)
                 },

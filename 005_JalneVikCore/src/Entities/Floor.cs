@@ -11,8 +11,8 @@ public class Floor
     public int Id { get; set; }
     public string Name { get; set; } = string.Empty;
     public int DisplayOrder { get; set; }
-    public double MapWidth { get; set; }
-    public double MapHeight { get; set; }
+    public double? MapWidth { get; set; }
+    public double? MapHeight { get; set; }
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
     public bool IsDeleted { get; set; }
 

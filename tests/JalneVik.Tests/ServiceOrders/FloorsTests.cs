@@ -28,6 +28,21 @@ public class FloorsTests
     }
 
     [Fact]
+    public async Task A_new_floor_first_shown_keeps_the_size_of_its_map()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        var floors = services.GetRequiredService<IFloorService>();
+        await floors.SaveFloorAsync(new Floor { Name = "Hall" });
+
+        var screen = services.GetRequiredService<TablesViewModel>();
+        await screen.LoadAsync();
+        screen.SetViewport(900, 600);
+
+        for (var i = 0; i < 50 && (await floors.GetAllAsync()).Single().MapWidth is not 900d; i++) await Task.Delay(20);
+        Assert.Equal((900d, 600d), (await floors.GetAllAsync()).Select(f => (f.MapWidth, f.MapHeight)).Single());
+    }
+
+    [Fact]
     public async Task A_table_number_used_on_another_floor_is_skipped_when_adding_a_range()
     {
         await using var sp = await ApplicationContainer.CreateAsync();
