@@ -74,13 +74,18 @@ public partial class InvoiceService
     public async Task<ReturnItemResult> ReturnItemAsync(
         int invoiceItemId, decimal quantity, bool restock, string reason, int? cashDrawerSessionId)
     {
+        var currentUser = _authService.CurrentUser
+            ?? throw new UnauthorizedAccessException("User not logged in");
+        if (!_authService.HasPermission(currentUser, PermissionKeys.PosReturn))
+            throw new UnauthorizedAccessException("Permission denied: " + PermissionKeys.PosReturn);
+
         await using var v = await _contextFactory.CreateDbContextAsync();
         var (orig, inv, maxReturnable) = await LoadReturnSourceAsync(v, invoiceItemId);
         var absQty = Math.Abs(quantity);
         if (absQty > maxReturnable)
             return new ReturnItemResult { Success = false, ErrorMessage = $"{absQty}/{maxReturnable}" };
 
-        var userId = _authService.CurrentUser?.Id ?? inv.UserId;
+        var userId = currentUser.Id;
         var refundAmount = Math.Round(DiscountedUnitPrice(inv, orig) * absQty, 2);
         var ret = new InvoiceReturn
         {
@@ -138,6 +143,9 @@ public partial class InvoiceService
 
         await v.SaveChangesAsync();
         await SettleOnAccountAsync(v, inv);
+        await _auditService.LogExplicitAsync(currentUser.Id, currentUser.FullName, AuditActionType.ItemReturned,
+            entityName: "Invoice", entityId: inv.Id.ToString(),
+            details: $"Returned from invoice {inv.InvoiceNumber} {orig.ProductName} x{absQty:G}: {refundAmount:F2}");
         return new ReturnItemResult
         {
             Success = true,

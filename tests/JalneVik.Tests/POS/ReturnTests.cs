@@ -1,3 +1,4 @@
+using JalneVik.Core.Constants;
 using JalneVik.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
 
@@ -186,5 +187,32 @@ public class ReturnTests
 
         await invoices.UndoReturnAsync((await invoices.GetInvoiceReturnsAsync(sale.Id)).Returns.Single().Id, null);
         Assert.Equal(3m, await StockAsync());
+    }
+
+    [Fact]
+    public async Task A_return_is_written_to_the_audit_log()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await JalneVik.Tests.Reports.ReportsTests.SellTeaAsync(root);
+
+        Assert.True((await sp.GetRequiredService<IInvoiceService>().ReturnItemAsync(sale.Items.Single().Id, 1, true, "back", null)).Success);
+
+        var entry = Assert.Single(await sp.GetRequiredService<IAuditService>().GetAuditLogsAsync(type: AuditActionType.ItemReturned));
+        Assert.Equal(sale.Id.ToString(), entry.EntityId);
+    }
+
+    [Fact]
+    public async Task A_user_without_the_return_permission_cannot_return_an_item()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await JalneVik.Tests.Reports.ReportsTests.SellTeaAsync(root);
+        var auth = sp.GetRequiredService<IAuthService>();
+        var cashier = await auth.CreateUserAsync("5678", "Cashier", "Cashier", false,
+            new Dictionary<string, bool> { [PermissionKeys.PosAccess] = true });
+        await auth.Logout();
+        await auth.LoginAsync(cashier.Id, "5678");
+
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() =>
+            sp.GetRequiredService<IInvoiceService>().ReturnItemAsync(sale.Items.Single().Id, 1, true, "back", null));
     }
 }
