@@ -534,6 +534,24 @@ public class PosSaleTests
         Assert.Empty(shop.Pos.InvoiceItems);
     }
 
+    /// <summary>With negative stock refused, a product's lines are checked together: a pack of 6 and 5 pieces are 11 of 10.</summary>
+    [Fact]
+    public async Task A_products_lines_are_checked_together_against_its_stock()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Water", RetailPrice = 1m, Quantity = 10,
+            Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } },
+            Units = { new ProductUnit { UnitName = "Pack", ConversionFactor = 6, RetailPrice = 5m, IsRetailActive = true, Barcode = "2006" } } });
+        await shop.Services.GetRequiredService<ISettingsService>().SetSettingAsync("AllowNegativeStock", false);
+        await ScanAsync(shop.Pos, "2006");
+        await ScanAsync(shop.Pos, "2001");
+        shop.Pos.InvoiceItems.Single(i => i.ProductUnitId == null).Quantity = 5;
+
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        Assert.Equal(2, shop.Pos.InvoiceItems.Count);
+    }
+
     /// <summary>With weights in grams (no unit saved), a void gives the opened sack back the grams the sale took.</summary>
     [Fact]
     public async Task A_voided_loose_weight_sale_gives_the_sack_back_the_grams_it_took()
