@@ -152,6 +152,23 @@ public class PosSaleTests
         });
     }
 
+    /// <summary>The retail or wholesale price chosen on such a button's menu also goes through the variant picker.</summary>
+    [Fact]
+    public async Task A_price_chosen_on_a_variant_products_quick_button_sells_the_picked_variant()
+    {
+        await InClothingShopAsync(async (shop, large) =>
+        {
+            await shop.Services.GetRequiredService<IQuickButtonService>().CreateAsync(new QuickButton { Name = "Shirt", Label = "Shirt", ProductId = large.ProductId });
+            App.BuildServices();
+            await shop.Pos.LoadScreenDataAsync();
+
+            await shop.Pos.TapLongPressRetailCommand.ExecuteAsync(shop.Pos.QuickButtons.OfType<PosButtonItem>().Single(b => b.ButtonVm.Name == "Shirt").ButtonVm);
+            Assert.True(shop.Pos.IsVariantPickerOpen);
+            await shop.Pos.AddVariantCardCommand.ExecuteAsync(Assert.Single(shop.Pos.VariantCards));
+            Assert.Equal(large.Id, Assert.Single(shop.Pos.InvoiceItems).ProductVariantId);
+        });
+    }
+
     /// <summary>In a clothing shop a promotion on one variant sells that variant at the promotional price.</summary>
     [Fact]
     public async Task A_variants_promotion_gives_its_line_the_promotional_price()

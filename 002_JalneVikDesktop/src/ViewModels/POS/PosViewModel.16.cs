@@ -177,6 +177,13 @@ namespace JalneVik.Desktop.ViewModels.POS
                     return;
             }
 
+            // A product sold in variants is added through the variant picker, at this price.
+            if (button.QuickButton.Product is { } product && RequiresVariantPick(product))
+            {
+                await PickVariantAsync(product, PriceType.Retail);
+                return;
+            }
+
             StageProduct(button.QuickButton, button.Thumbnail);
             // Set after staging so the price applies to the newly staged product. The preview is
             // refreshed before the add reads it.
@@ -220,6 +227,13 @@ namespace JalneVik.Desktop.ViewModels.POS
                 await AddItemAsync();
                 if (HasStagedItem)
                     return;
+            }
+
+            // A product sold in variants is added through the variant picker, at this price.
+            if (button.QuickButton.Product is { } product && RequiresVariantPick(product))
+            {
+                await PickVariantAsync(product, PriceType.Wholesale);
+                return;
             }
 
             StageProduct(button.QuickButton, button.Thumbnail);
