@@ -90,31 +90,9 @@ public class CatalogScreenTests
         var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500017");
         Assert.Equal(2.5m, stored!.RetailPrice);
         Assert.Equal(2, stored.Units.Count);
-        // A new product starts sold at retail.
+        // A new product starts sold at retail, and a unit added in the form is sold as the product is.
         Assert.True(stored.IsRetailActive);
-    }
-
-    /// <summary>A unit added in the form is sold as the product is (the sale screen offers wholesale by the unit's switch).</summary>
-    [Fact]
-    public async Task A_unit_added_to_a_product_sold_retail_and_wholesale_is_sold_both_ways()
-    {
-        var services = await StartAsync();
-        var form = services.GetRequiredService<AddEditProductViewModel>();
-        await LoadedAsync(form);
-        form.Name = "Milk";
-        form.Barcode = "6001234500048";
-        form.PurchasePrice = 4m;
-        form.RetailPrice = 6m;
-        form.WholesalePrice = 5.5m;
-        form.Quantity = 24m;
-        form.AddUnitCommand.Execute(null);
-        form.Units[0].UnitName = "Box";
-        form.Units[0].ConversionFactor = 12m;
-        form.Units[0].WholesalePrice = 65m;
-        await form.SaveCommand.ExecuteAsync(null);
-
-        var box = Assert.Single((await services.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500048"))!.Units);
-        Assert.Equal((true, true), (box.IsRetailActive, box.IsWholesaleActive));
+        Assert.All(stored.Units, u => Assert.Equal((true, true), (u.IsRetailActive, u.IsWholesaleActive)));
     }
 
     /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>

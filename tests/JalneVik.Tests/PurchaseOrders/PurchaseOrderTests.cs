@@ -178,7 +178,7 @@ public class PurchaseOrderTests
     public async Task A_received_variant_line_raises_that_variants_stock_and_a_void_takes_it_back()
     {
         await using var shop = await OpenShopAsync();
-        var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, Quantity = 5 }, Quantity = 5 };
+        var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, Quantity = 5, PurchasePrice = 5 }, Quantity = 5, PurchasePrice = 5 };
         await shop.Scope.SeedAsync(small);
         var orders = shop.Get<IPurchaseOrderService>();
         var order = await orders.CreateAsync(new PurchaseOrder
@@ -194,35 +194,15 @@ public class PurchaseOrderTests
         await using var db = await shop.Factory.CreateDbContextAsync();
         Assert.Equal(15m, (await db.ProductVariants.FindAsync(small.Id))!.Quantity);
         Assert.Equal(15m, (await db.Products.FindAsync(small.ProductId))!.Quantity);
+        // The new cost is that variant's (what its sales cost); the product's own price stays.
+        Assert.Equal(6m, (await db.ProductVariants.FindAsync(small.Id))!.PurchasePrice);
+        Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.PurchasePrice);
 
         // Voided, the received order takes its quantity back from that variant.
         await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
         db.ChangeTracker.Clear();
         Assert.Equal(5m, (await db.ProductVariants.FindAsync(small.Id))!.Quantity);
         Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.Quantity);
-    }
-
-    [Fact]
-    public async Task A_received_variant_line_sets_that_variants_purchase_price()
-    {
-        await using var shop = await OpenShopAsync();
-        var small = new ProductVariant { Product = new Product { Name = "T-shirt", HasVariants = true, PurchasePrice = 5 }, PurchasePrice = 5 };
-        await shop.Scope.SeedAsync(small);
-        var orders = shop.Get<IPurchaseOrderService>();
-        var order = await orders.CreateAsync(new PurchaseOrder
-        {
-            SupplierId = shop.Supplier.Id,
-            UserId = shop.Admin.Id,
-            Items = { new PurchaseOrderItem { ProductId = small.ProductId, ProductVariantId = small.Id, Quantity = 10, UnitCost = 7, Total = 70 } },
-            Total = 70
-        });
-
-        await orders.ReceiveOrderAsync(order.Id);
-
-        // The new cost is that variant's (what its sales cost); the product's own price stays.
-        await using var db = await shop.Factory.CreateDbContextAsync();
-        Assert.Equal(7m, (await db.ProductVariants.FindAsync(small.Id))!.PurchasePrice);
-        Assert.Equal(5m, (await db.Products.FindAsync(small.ProductId))!.PurchasePrice);
     }
 
     [Fact]
