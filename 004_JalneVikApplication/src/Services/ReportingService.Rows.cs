@@ -25,8 +25,7 @@ public partial class ReportingService : IReportingService
     private static async Task<List<ReportRow>> GetSoldItemRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
     {
         var cutoff = await GetLatestInvoiceDateAsync(context);
-        var rows = await context.InvoiceReturns.AsNoTracking()
-            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided)
+        var rows = await PeriodReturns(context, from, to)
             .Select(r => new ReportRow(r.ReturnDate, r.UserId.ToString(), r.Amount, cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount))
             .ToListAsync();
 
@@ -109,6 +108,11 @@ public partial class ReportingService : IReportingService
                         && i.Invoice.Status == InvoiceStatus.Completed && !i.Invoice.IsDeleted);
     }
 
+    /// <summary>The returns of a period that count in its figures: not voided, of an invoice not deleted.</summary>
+    private static IQueryable<InvoiceReturn> PeriodReturns(JalneVikDbContext context, DateTime from, DateTime to) =>
+        context.InvoiceReturns.AsNoTracking()
+            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided);
+
     public async Task<List<SoldProductDto>> GetSoldProductsAsync(DateTime start, DateTime end)
     {
         using var context = await contextFactory.CreateDbContextAsync();
@@ -124,8 +128,7 @@ public partial class ReportingService : IReportingService
         // GetAnalyticsDataAsync's TotalProfit counts it.
         var (from, to) = Helpers.ReportDays.Range(start, end);
         var cutoff = await GetLatestInvoiceDateAsync(context);
-        lines.AddRange(await context.InvoiceReturns.AsNoTracking()
-            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided)
+        lines.AddRange(await PeriodReturns(context, from, to)
             .Join(FilterValidInvoiceItems(context.InvoiceItems), r => r.InvoiceItemId, i => i.Id, (r, i) => new
             {
                 ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, Quantity = -r.Quantity, Total = -r.Amount,
@@ -216,8 +219,7 @@ public partial class ReportingService : IReportingService
             })
             .ToListAsync();
         var cutoff = await GetLatestInvoiceDateAsync(context);
-        var returns = await context.InvoiceReturns.AsNoTracking()
-            .Where(r => r.ReturnDate >= from && r.ReturnDate <= to && !r.Invoice.IsDeleted && !r.IsVoided)
+        var returns = await PeriodReturns(context, from, to)
             .Select(r => new { r.ReturnDate, r.Amount, ProfitEffect = cutoff == null || r.ReturnDate >= cutoff.Value ? r.ProfitEffect : -r.Amount, r.UserId })
             .ToListAsync();
         var expenses = (await GetDrawerExpenseRowsAsync(context, from, to)).Sum(r => r.Amount);
