@@ -368,7 +368,11 @@ public partial class HardwarePrintingService
                     }
                     else
                     {
-                        // Before delivery the order's own payments and rest (the invoice figures come with delivery).
+                        // Before delivery any agreed-total adjustment (negative included) and the order's total, then its
+                        // own payments and rest (the invoice figures come with delivery).
+                        if (receipt.Adjustment != 0m)
+                            AddAmountRow(column, ServiceSystemText.Translate(ReturnRules.PriceAdjustmentName, _localizer, language), receipt.Adjustment, smallFont, false);
+                        AddAmountRow(column, _localizer.Get("Print.TotalLabel", language), receipt.Total, largeFont, true);
                         AddAmountRow(column, _localizer.Get("Total Pagado:", language), receipt.Paid, smallFont, false);
                         AddAmountRow(column, _localizer.Get("Saldo:", language), receipt.Remaining, largeFont, true);
                     }
