@@ -354,6 +354,23 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task Clearing_the_cart_takes_its_charges_off()
+    {
+        var shop = await OpenShopAsync(s => s.AddSingleton<IDialogService, Catalog.AgreeingDialogs>());
+        await shop.Services.GetRequiredService<IChargeTypeService>().CreateAsync(new ChargeType { Name = "Delivery", Mode = ChargeAmountMode.Fixed, Value = 5m });
+        App.BuildServices();
+        await shop.Pos.LoadScreenDataAsync();
+        await ScanAsync(shop.Pos, "1001");
+        shop.Pos.SelectedChargeChoice = Assert.Single(shop.Pos.ChargeChoices);
+        shop.Pos.AddSelectedChargeCommand.Execute(null);
+
+        await shop.Pos.ClearCartCommand.ExecuteAsync(null);
+
+        Assert.Empty(shop.Pos.AppliedCharges);
+        Assert.Equal(0m, shop.Pos.Total);
+    }
+
+    [Fact]
     public async Task A_parked_sales_loyalty_discount_is_paid_as_loyalty_when_resumed()
     {
         var shop = await OpenShopAsync();

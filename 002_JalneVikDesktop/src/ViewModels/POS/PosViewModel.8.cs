@@ -258,6 +258,7 @@ public partial class PosViewModel : ViewModelBase
                 Log.Information(_1ADN);
 
                 InvoiceItems.Clear();
+                AppliedCharges.Clear();
                 _stagedInvoiceItem = null;
                 UpdateInventoryDisplayAndState();
                 RefreshSelectedItemState();
