@@ -31,6 +31,17 @@ public partial class PosView : UserControl
             vm.ApplyLineEdit(item, null, price);
     }
 
+    /// <summary>A quantity typed in a cart line goes through the line edit, which keeps it above zero.</summary>
+    private void OnLineQuantityLostFocus(object? sender, RoutedEventArgs e)
+    {
+        if (sender is not TextBox { DataContext: InvoiceItemViewModel item } box || DataContext is not PosViewModel vm)
+            return;
+        if (decimal.TryParse((box.Text ?? string.Empty).Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var quantity)
+            && quantity != item.Quantity)
+            vm.ApplyLineEdit(item, quantity, null);
+        box.SetCurrentValue(TextBox.TextProperty, item.QuantityText);
+    }
+
     /// <summary>While a tile's menu is open, and shortly after it closes, a tap on a tile adds nothing (IsTileTapBlocked).</summary>
     private void OnTileMenuOpened(object? sender, RoutedEventArgs e)
     {
