@@ -90,10 +90,11 @@ public partial class InvoiceService : IInvoiceService
                         }
                         else
                         {
-                            var scaleUnit = await _settingsService.GetSettingAsync("App.WeightUnitDisplay", "kg");
-                            if (item.UnitType == UnitType.Weight && product.IsBreakableBulk && scaleUnit == "kg")
+                            if (item.UnitType == UnitType.Weight && product.IsBreakableBulk)
                             {
-                                item.CostPrice = product.PurchasePrice / 1000m;
+                                // A weight unit of loose weight costs its share of the sack (kilograms or grams as Weight_Unit_Display shows them).
+                                item.CostPrice = product.PurchasePrice * Helpers.WeightUnit.Grams(1m, await Helpers.WeightUnit.IsKilogramsAsync(_settingsService))
+                                    / (product.WeightInGrams is > 0 ? product.WeightInGrams.Value : 1000m);
                             }
                             // A variant line costs what its variant costs (its own purchase price, else the product's).
                             else if (item.ProductVariantId is > 0 && await context.ProductVariants.FindAsync(item.ProductVariantId.Value) is { } variant)

@@ -510,7 +510,8 @@ public class PosSaleTests
         Assert.Equal(3m, db.Products.Single(p => p.Id == rice.Id).Quantity);
     }
 
-    /// <summary>In kilograms, a sack staged at the till sells whole at its price from the sealed count, or loose at the price per kilogram from an opened sack.</summary>
+    /// <summary>In kilograms, a sack staged at the till sells whole at its price from the sealed count, or loose at the price per kilogram from an opened sack,
+    /// a kilogram costing its share of the sack (50 for 25 kg: 2).</summary>
     [Fact]
     public async Task A_sack_sells_whole_at_its_price_and_loose_weight_at_the_price_per_kilogram()
     {
@@ -519,7 +520,7 @@ public class PosSaleTests
         await general.LoadAsync();
         general.IsWeightInKilograms = true;
         await general.SaveCommand.ExecuteAsync(null);
-        var flour = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour", RetailPrice = 75m, PricePerGram = 0.0035m, Quantity = 4,
+        var flour = await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Flour", RetailPrice = 75m, PurchasePrice = 50m, PricePerGram = 0.0035m, Quantity = 4,
             IsSoldByWeight = true, IsBreakableBulk = true, WeightInGrams = 25000m, Barcodes = { new ProductBarcode { Barcode = "2001", IsDefault = true } } });
 
         await ScanAsync(shop.Pos, "2001");
@@ -534,6 +535,7 @@ public class PosSaleTests
         await using var db = await shop.Services.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
         Assert.Equal(23500m, db.OpenedProductItems.Single(o => o.ProductId == flour.Id).RemainingWeight);
         Assert.Equal(2m, db.Products.Single(p => p.Id == flour.Id).Quantity);
+        Assert.Equal(new[] { 50m, 2m }, db.InvoiceItems.OrderBy(i => i.Id).Select(i => i.CostPrice).ToArray());
     }
 
     /// <summary>In kilograms, loose weight of a sack is checked against the sealed sacks and the opened one: with oversell refused,
