@@ -21,12 +21,13 @@ public partial class PosView : UserControl
         AttachedToVisualTree += (_, _) => SearchBox.Focus();
     }
 
-    /// <summary>A price typed in a cart line is applied as that line's price.</summary>
+    /// <summary>A price typed in a cart line is applied as that line's price; the box left as shown changes nothing
+    /// (a price per gram, 0.0014, shows as 0.00).</summary>
     private void OnLinePriceLostFocus(object? sender, RoutedEventArgs e)
     {
         if (sender is not TextBox { DataContext: InvoiceItemViewModel item } box || DataContext is not PosViewModel vm)
             return;
-        if (decimal.TryParse((box.Text ?? string.Empty).Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var price)
+        if (box.Text != item.UnitPriceText && decimal.TryParse((box.Text ?? string.Empty).Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var price)
             && price != item.UnitPrice)
             vm.ApplyLineEdit(item, null, price);
     }
