@@ -82,6 +82,29 @@ public class CustomerScreenTests
     }
 
     [Fact]
+    public async Task A_payment_taken_with_no_shift_open_stays_out_of_the_drawer_and_its_void_takes_nothing_from_a_later_shift()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Nadia" });
+        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
+        var details = list.DetailsViewModel!;
+
+        await details.OpenPaymentDialogCommand.ExecuteAsync(null);
+        details.PaymentViewModel!.AmountText = "40";
+        details.PaymentViewModel.ConfirmCommand.Execute(null);
+        for (var i = 0; i < 100 && details.IsPaymentDialogOpen; i++) await Task.Delay(50);
+        var shift = await sp.OpenShiftAsync(100m, admin.Id);
+        await details.VoidPaymentCommand.ExecuteAsync(details.DebtHistory.Single(h => h.Amount == -40m));
+
+        Assert.Equal(100m, details.Customer.TotalDebt);
+        Assert.Equal(100m, (await sp.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id)).ExpectedBalance);
+    }
+
+    [Fact]
     public async Task A_payment_on_the_customer_card_leaves_the_profit_still_owed_on_the_card()
     {
         await using var root = await ApplicationContainer.CreateAsync();

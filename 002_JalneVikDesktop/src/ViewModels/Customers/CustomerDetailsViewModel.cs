@@ -190,7 +190,9 @@ public partial class CustomerDetailsViewModel(
         {
             IsPaymentDialogOpen = false;
             PaymentViewModel = null;
-        });
+        },
+        // Cash goes into the drawer only while a shift is open (as the suppliers' payment dialog).
+        cashDrawerSessionId.HasValue);
         PaymentViewModel.SetOpenInvoices(openInvoices.Where(i => !i.IsPaid).OrderBy(i => i.Date).Select(i => new OpenInvoiceChoice
         {
             InvoiceId = i.Id,
