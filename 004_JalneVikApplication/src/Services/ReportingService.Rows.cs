@@ -33,12 +33,16 @@ public partial class ReportingService : IReportingService
         return rows;
     }
 
-    /// <summary>Expenses paid from the drawer that belong to no invoice or return, each at minus its amount.</summary>
+    /// <summary>
+    /// Expenses paid from the drawer that belong to no invoice or return, each at minus its amount;
+    /// a voided purchase order's expenses went back to the drawer with the void.
+    /// </summary>
     private static async Task<List<ReportRow>> GetDrawerExpenseRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
     {
         var expenses = await context.CashDrawerTransactions.AsNoTracking()
             .Where(t => t.Type == CashDrawerTransactionType.Expense && t.Date >= from && t.Date <= to
-                        && t.InvoiceId == null && t.InvoiceReturnId == null)
+                        && t.InvoiceId == null && t.InvoiceReturnId == null
+                        && (t.PurchaseOrder == null || t.PurchaseOrder.Status != PurchaseOrderStatus.Cancelled))
             .Select(t => new { t.Date, t.UserId, t.Amount })
             .ToListAsync();
         return expenses.Select(t => new ReportRow(t.Date, t.UserId ?? string.Empty, Math.Abs(t.Amount), -Math.Abs(t.Amount))).ToList();

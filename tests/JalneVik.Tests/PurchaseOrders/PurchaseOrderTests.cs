@@ -112,20 +112,24 @@ public class PurchaseOrderTests
         Assert.Equal(0m, await shop.DebtAsync());
     }
 
-    /// <summary>The supplier analytics and the price history leave out a received order once it is voided.</summary>
+    /// <summary>The supplier analytics, the price history and the drawer expenses leave out a received order once it is voided.</summary>
     [Fact]
-    public async Task Supplier_analytics_and_price_fluctuation_leave_out_a_voided_order()
+    public async Task Supplier_analytics_price_fluctuation_and_expenses_leave_out_a_voided_order()
     {
         await using var shop = await OpenShopAsync();
         var orders = shop.Get<IPurchaseOrderService>();
         var order = await CreateOrderAsync(shop);
-        await orders.ReceiveOrderAsync(order.Id);
+        await orders.ReceiveOrderAsync(order.Id, cashDrawerSessionId: shop.Session.Id,
+            expenses: new List<PurchaseOrderExpense> { new() { Description = "Transport", Amount = 20m, IsCashPayment = true, AffectsCashDrawer = true } });
 
         await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
 
         var reports = shop.Get<IReportingService>();
-        var mill = (await reports.GetAnalyticsDataAsync(DateTime.Today, DateTime.Today)).SupplierAnalytics.Single();
+        var analytics = await reports.GetAnalyticsDataAsync(DateTime.Today, DateTime.Today);
+        var mill = analytics.SupplierAnalytics.Single();
         Assert.Equal((0m, 0), (mill.TotalPurchases, mill.OrderCount));
+        // The void gave the transport back to the drawer: it is no expense of the day.
+        Assert.Equal((0m, 0m), (analytics.TotalAdditionalExpenses, (await reports.GetDashboardStatsAsync()).TodayProfit));
         Assert.Empty(await reports.GetProductPriceHistoryAsync(shop.Product.Id, null, DateTime.Today, DateTime.Today));
     }
 
