@@ -74,6 +74,8 @@ public partial class App
             services.AddScoped<IBarcodeService, BarcodeService>();
             // The settings screen's backup works on this PC's files; the host has no route for it.
             services.AddScoped<IBackupService, BackupService>();
+            // The settings screen's Excel export and import write and read this PC's file through the host's product routes.
+            services.AddScoped<IExcelService, ExcelService>();
             // The report screens check their date range on this PC, as AddApplication registers it.
             services.AddValidatorsFromAssembly(typeof(AuthService).Assembly, ServiceLifetime.Singleton);
         }

@@ -158,6 +158,30 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task A_clients_settings_screen_exports_the_hosts_products_to_excel()
+    {
+        await host.SignedInTerminalAsync();
+        await host.HostServices.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Rice", RetailPrice = 3m });
+        var admin = (await host.HostServices.GetRequiredService<IAuthService>().GetActiveUsersAsync()).First(u => u.IsAdmin);
+        var file = Path.Combine(Path.GetTempPath(), $"jv-export-{Guid.NewGuid():N}.xlsx");
+
+        var error = await InRoleAsync(MachineRole.Client, async services =>
+        {
+            Assert.NotNull(await services.GetRequiredService<IAuthService>().LoginAsync(admin.Id, HostFixture.AdminPassword));
+            var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
+            await screen.OpenExcelExportCommand.ExecuteAsync(null);
+            var export = Assert.IsType<JalneVik.Desktop.ViewModels.Settings.ExcelExportViewModel>(screen.ExcelPanel);
+            export.FilePath = file;
+            await export.ExportCommand.ExecuteAsync(null);
+            return export.ErrorMessage;
+        });
+
+        Assert.Null(error);
+        Assert.True(File.Exists(file));
+        File.Delete(file);
+    }
+
+    [Fact]
     public async Task A_client_shell_lists_the_screens_of_the_hosts_business_type()
     {
         await host.SignedInTerminalAsync();
