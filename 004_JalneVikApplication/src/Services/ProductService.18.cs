@@ -281,6 +281,8 @@ namespace JalneVik.Application.Services
                         WholesalePrice = unit.WholesalePrice,
                         PurchasePrice = unit.PurchasePrice,
                         IsBaseUnit = unit.IsBaseUnit,
+                        IsRetailActive = unit.IsRetailActive,
+                        IsWholesaleActive = unit.IsWholesaleActive,
                         Barcode = unit.Barcode,
                         ProductId = existingProduct.Id
                     };

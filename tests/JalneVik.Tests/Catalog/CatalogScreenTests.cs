@@ -85,14 +85,19 @@ public class CatalogScreenTests
         var editor = list.Editor!;
         await LoadedAsync(editor);
         editor.RetailPrice = 2.5m;
+        // A unit added while editing keeps the sale switches the form shows for it.
+        editor.AddUnitCommand.Execute(null);
+        editor.Units[2].UnitName = "Box";
+        editor.Units[2].ConversionFactor = 12m;
+        editor.Units[2].IsWholesaleActive = false;
         await editor.SaveCommand.ExecuteAsync(null);
 
         var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500017");
         Assert.Equal(2.5m, stored!.RetailPrice);
-        Assert.Equal(2, stored.Units.Count);
+        Assert.Equal(3, stored.Units.Count);
         // A new product starts sold at retail, and a unit added in the form is sold as the product is.
         Assert.True(stored.IsRetailActive);
-        Assert.All(stored.Units, u => Assert.Equal((true, true), (u.IsRetailActive, u.IsWholesaleActive)));
+        Assert.All(stored.Units, u => Assert.Equal((true, u.UnitName != "Box"), (u.IsRetailActive, u.IsWholesaleActive)));
     }
 
     /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>
