@@ -151,10 +151,13 @@ public class TerminalRoleTests(HostFixture host) : IClassFixture<HostFixture>
             await services.GetRequiredService<ISettingsService>().SetSettingAsync(JalneVik.Core.Constants.SettingsKeys.CompanyName, "Corner Shop");
             var screen = services.GetRequiredService<JalneVik.Desktop.ViewModels.Settings.GeneralSettingsViewModel>();
             await screen.LoadAsync();
-            return screen.CompanyName;
+            // The price checker's header shows the same business name.
+            var checker = services.GetRequiredService<PriceCheckerViewModel>();
+            for (var i = 0; i < 100 && checker.StoreName != screen.CompanyName; i++) await Task.Delay(50);
+            return (screen.CompanyName, checker.StoreName);
         });
 
-        Assert.Equal("Corner Shop", name);
+        Assert.Equal(("Corner Shop", "Corner Shop"), name);
     }
 
     [Fact]

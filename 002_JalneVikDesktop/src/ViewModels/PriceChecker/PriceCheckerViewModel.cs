@@ -134,7 +134,7 @@ public partial class PriceCheckerViewModel : ObservableObject
     {
         try
         {
-            var name = await _settingsService.GetSettingAsync("StoreName");
+            var name = await _settingsService.GetSettingAsync(JalneVik.Core.Constants.SettingsKeys.CompanyName);
             StoreName = string.IsNullOrWhiteSpace(name) ? L("pricechecker.store.default") : name;
 
             var logoPath = await _settingsService.GetSettingAsync("StoreLogoPath");
