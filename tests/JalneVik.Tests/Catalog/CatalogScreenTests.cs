@@ -100,6 +100,27 @@ public class CatalogScreenTests
         Assert.All(stored.Units, u => Assert.Equal((true, u.UnitName != "Box"), (u.IsRetailActive, u.IsWholesaleActive)));
     }
 
+    /// <summary>A unit removed in the form stays stored (marked deleted) and is not listed when the product is edited again.</summary>
+    [Fact]
+    public async Task A_unit_removed_in_the_form_is_not_listed_when_the_product_is_edited_again()
+    {
+        var services = await StartAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Bread", RetailPrice = 1m,
+            Units = { new ProductUnit { UnitName = "Pack", ConversionFactor = 6m }, new ProductUnit { UnitName = "Tray", ConversionFactor = 24m } } });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+        var row = Assert.Single(list.Products);
+
+        await list.EditCommand.ExecuteAsync(row);
+        await LoadedAsync(list.Editor!);
+        list.Editor!.RemoveUnitCommand.Execute(list.Editor.Units.Single(u => u.UnitName == "Tray"));
+        await list.Editor.SaveCommand.ExecuteAsync(null);
+
+        await list.EditCommand.ExecuteAsync(row);
+        await LoadedAsync(list.Editor!);
+        Assert.Equal(["Pack"], list.Editor!.Units.Select(u => u.UnitName));
+    }
+
     /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>
     [Fact]
     public async Task A_barcode_row_added_and_left_blank_stores_no_barcode()

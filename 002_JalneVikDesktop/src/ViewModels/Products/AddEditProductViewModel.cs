@@ -150,7 +150,8 @@ namespace JalneVik.Desktop.ViewModels.Products
             // Sub-units
             Units.Clear();
             AdditionalBarcodes.Clear();
-            foreach (var u in p.Units)
+            // A unit removed earlier stays stored (marked deleted) for the history; the form leaves it out.
+            foreach (var u in p.Units.Where(u => !u.IsDeleted))
             {
                 // Prices in terms of the base unit are filled in before the handler is attached,
                 // so this setup does not reach OnUnitPropertyChanged.
@@ -162,7 +163,7 @@ namespace JalneVik.Desktop.ViewModels.Products
             // This snapshot must match the format CanSave builds from the unit view models. If the
             // view-model ToString text differs from the model's, the form always reads as changed.
             // Unit order is part of the comparison.
-            _originalUnits = string.Join("|", p.Units.Select(u => u.ToString()));
+            _originalUnits = string.Join("|", p.Units.Where(u => !u.IsDeleted).Select(u => u.ToString()));
 
             var additionals = p.Barcodes.Where(b => !b.IsDefault).Select(b => new BarcodeItemViewModel(b.Barcode)).ToList();
             // The codes are sorted so that reordering additional barcodes does not count as a
