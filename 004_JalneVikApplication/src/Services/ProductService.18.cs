@@ -79,10 +79,10 @@ namespace JalneVik.Application.Services
                     .FirstOrDefaultAsync(p => p.Id == barcodeEntry.ProductId);
             }
 
-            // Also check ProductUnits
+            // Also check ProductUnits (a unit removed in the product form stays stored, marked deleted)
             var unit = await context.ProductUnits.AsNoTracking()
                 .Include(u => u.Product)
-                .FirstOrDefaultAsync(u => u.Barcode == barcode);
+                .FirstOrDefaultAsync(u => u.Barcode == barcode && !u.IsDeleted);
 
             if (unit != null)
             {

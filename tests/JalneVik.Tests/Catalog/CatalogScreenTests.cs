@@ -100,13 +100,13 @@ public class CatalogScreenTests
         Assert.All(stored.Units, u => Assert.Equal((true, u.UnitName != "Box"), (u.IsRetailActive, u.IsWholesaleActive)));
     }
 
-    /// <summary>A unit removed in the form stays stored (marked deleted) and is not listed when the product is edited again.</summary>
+    /// <summary>A unit removed in the form stays stored (marked deleted); it is not listed when the product is edited again, nor found by its barcode.</summary>
     [Fact]
-    public async Task A_unit_removed_in_the_form_is_not_listed_when_the_product_is_edited_again()
+    public async Task A_unit_removed_in_the_form_is_not_listed_again_nor_found_by_its_barcode()
     {
         var services = await StartAsync();
         await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Bread", RetailPrice = 1m,
-            Units = { new ProductUnit { UnitName = "Pack", ConversionFactor = 6m }, new ProductUnit { UnitName = "Tray", ConversionFactor = 24m } } });
+            Units = { new ProductUnit { UnitName = "Pack", ConversionFactor = 6m }, new ProductUnit { UnitName = "Tray", ConversionFactor = 24m, Barcode = "2024" } } });
         var list = services.GetRequiredService<ProductListViewModel>();
         await list.ActivateCommand.ExecutionTask!;
         var row = Assert.Single(list.Products);
@@ -119,6 +119,7 @@ public class CatalogScreenTests
         await list.EditCommand.ExecuteAsync(row);
         await LoadedAsync(list.Editor!);
         Assert.Equal(["Pack"], list.Editor!.Units.Select(u => u.UnitName));
+        Assert.Null(await services.GetRequiredService<IProductService>().GetByBarcodeAsync("2024"));
     }
 
     /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>
