@@ -85,14 +85,41 @@ public class CatalogScreenTests
         var editor = list.Editor!;
         await LoadedAsync(editor);
         editor.RetailPrice = 2.5m;
+        // A unit added while editing keeps the sale switches the form shows for it.
+        editor.AddUnitCommand.Execute(null);
+        editor.Units[2].UnitName = "Box";
+        editor.Units[2].ConversionFactor = 12m;
+        editor.Units[2].IsWholesaleActive = false;
         await editor.SaveCommand.ExecuteAsync(null);
 
         var stored = await services.CreateScope().ServiceProvider.GetRequiredService<IProductService>().GetByBarcodeAsync("6001234500017");
         Assert.Equal(2.5m, stored!.RetailPrice);
-        Assert.Equal(2, stored.Units.Count);
+        Assert.Equal(3, stored.Units.Count);
         // A new product starts sold at retail, and a unit added in the form is sold as the product is.
         Assert.True(stored.IsRetailActive);
-        Assert.All(stored.Units, u => Assert.Equal((true, true), (u.IsRetailActive, u.IsWholesaleActive)));
+        Assert.All(stored.Units, u => Assert.Equal((true, u.UnitName != "Box"), (u.IsRetailActive, u.IsWholesaleActive)));
+    }
+
+    /// <summary>A unit removed in the form stays stored (marked deleted); it is not listed when the product is edited again, nor found by its barcode.</summary>
+    [Fact]
+    public async Task A_unit_removed_in_the_form_is_not_listed_again_nor_found_by_its_barcode()
+    {
+        var services = await StartAsync();
+        await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Bread", RetailPrice = 1m,
+            Units = { new ProductUnit { UnitName = "Pack", ConversionFactor = 6m }, new ProductUnit { UnitName = "Tray", ConversionFactor = 24m, Barcode = "2024" } } });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+        var row = Assert.Single(list.Products);
+
+        await list.EditCommand.ExecuteAsync(row);
+        await LoadedAsync(list.Editor!);
+        list.Editor!.RemoveUnitCommand.Execute(list.Editor.Units.Single(u => u.UnitName == "Tray"));
+        await list.Editor.SaveCommand.ExecuteAsync(null);
+
+        await list.EditCommand.ExecuteAsync(row);
+        await LoadedAsync(list.Editor!);
+        Assert.Equal(["Pack"], list.Editor!.Units.Select(u => u.UnitName));
+        Assert.Null(await services.GetRequiredService<IProductService>().GetByBarcodeAsync("2024"));
     }
 
     /// <summary>A barcode row added with Add barcode starts empty, so one left blank stores no barcode.</summary>
