@@ -54,9 +54,9 @@ public partial class ServiceOrderService : IServiceOrderService
         {
             var search = filter.Search.Trim();
             query = query.Where(o => o.OrderNumber.ToString().Contains(search)
-                || (o.Customer != null && (o.Customer.Name.Contains(search) || (o.Customer.Phone != null && o.Customer.Phone.Contains(search))))
-                || (o.AssetTypeName != null && o.AssetTypeName.Contains(search))
-                || o.AssetValues.Any(v => v.Value != null && v.Value.Contains(search)));
+                || (o.Customer != null && (EF.Functions.Like(o.Customer.Name, $"%{search}%") || (o.Customer.Phone != null && o.Customer.Phone.Contains(search))))
+                || (o.AssetTypeName != null && EF.Functions.Like(o.AssetTypeName, $"%{search}%"))
+                || o.AssetValues.Any(v => v.Value != null && EF.Functions.Like(v.Value, $"%{search}%")));
         }
 
         var rows = await query.OrderByDescending(o => o.Id).Take(filter.Take)

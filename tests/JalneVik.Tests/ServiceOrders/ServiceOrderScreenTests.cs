@@ -41,6 +41,25 @@ public class ServiceOrderScreenTests
     }
 
     [Fact]
+    public async Task The_order_list_finds_a_customer_typed_in_another_letter_case()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        var admin = await services.SignInAdminAsync();
+        await services.SeedAsync(new Customer { Name = "Ali" });
+        var screen = services.GetRequiredService<ServiceOrdersViewModel>();
+        await screen.LoadAsync();
+        await services.GetRequiredService<IServiceOrderService>().SaveOrderAsync(new ServiceOrder
+        {
+            CustomerId = 1, Lines = { new ServiceOrderLine { Name = "Fix", Quantity = 1, UnitPrice = 10m } }
+        }, admin.Id, "Admin");
+
+        screen.SearchQuery = "ali";
+        await screen.RefreshCommand.ExecuteAsync(null);
+
+        Assert.Equal("Ali", Assert.Single(screen.Items).Customer);
+    }
+
+    [Fact]
     public async Task A_worker_is_paid_his_balance_from_the_worker_earnings_screen()
     {
         var services = await ApplicationContainer.BuildAppAsync();
