@@ -334,9 +334,9 @@ public class PosSaleTests
     }
 
     [Fact]
-    public async Task A_parked_sale_keeps_its_charge_when_resumed()
+    public async Task A_parked_sale_keeps_its_charge_when_resumed_and_clearing_the_cart_takes_it_off()
     {
-        var shop = await OpenShopAsync();
+        var shop = await OpenShopAsync(s => s.AddSingleton<IDialogService, Catalog.AgreeingDialogs>());
         await shop.Services.GetRequiredService<IChargeTypeService>().CreateAsync(new ChargeType { Name = "Service", Mode = ChargeAmountMode.Percentage, Value = 10m });
         // The sale screen reads the charge types through App.Services, built here on this data folder.
         App.BuildServices();
@@ -351,21 +351,8 @@ public class PosSaleTests
 
         Assert.Equal("Service", Assert.Single(shop.Pos.AppliedCharges).Type.Name);
         Assert.Equal(5.5m, shop.Pos.Total);
-    }
-
-    [Fact]
-    public async Task Clearing_the_cart_takes_its_charges_off()
-    {
-        var shop = await OpenShopAsync(s => s.AddSingleton<IDialogService, Catalog.AgreeingDialogs>());
-        await shop.Services.GetRequiredService<IChargeTypeService>().CreateAsync(new ChargeType { Name = "Delivery", Mode = ChargeAmountMode.Fixed, Value = 5m });
-        App.BuildServices();
-        await shop.Pos.LoadScreenDataAsync();
-        await ScanAsync(shop.Pos, "1001");
-        shop.Pos.SelectedChargeChoice = Assert.Single(shop.Pos.ChargeChoices);
-        shop.Pos.AddSelectedChargeCommand.Execute(null);
 
         await shop.Pos.ClearCartCommand.ExecuteAsync(null);
-
         Assert.Empty(shop.Pos.AppliedCharges);
         Assert.Equal(0m, shop.Pos.Total);
     }
