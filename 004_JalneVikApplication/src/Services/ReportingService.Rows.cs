@@ -116,10 +116,11 @@ public partial class ReportingService : IReportingService
     public async Task<List<SoldProductDto>> GetSoldProductsAsync(DateTime start, DateTime end)
     {
         using var context = await contextFactory.CreateDbContextAsync();
+        // A row is the product's, named as the product: a variant line's name also names its variant.
         var lines = await SoldLines(context, start, end)
             .Select(i => new
             {
-                ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, i.Quantity, i.Total, Cost = i.CostPrice * i.Quantity,
+                ProductId = i.ProductId ?? 0, ProductName = i.Product != null ? i.Product.Name : i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, i.Quantity, i.Total, Cost = i.CostPrice * i.Quantity,
                 CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : null,
             })
             .ToListAsync();
@@ -131,7 +132,7 @@ public partial class ReportingService : IReportingService
         lines.AddRange(await PeriodReturns(context, from, to)
             .Join(FilterValidInvoiceItems(context.InvoiceItems), r => r.InvoiceItemId, i => i.Id, (r, i) => new
             {
-                ProductId = i.ProductId ?? 0, i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, Quantity = -r.Quantity, Total = -r.Amount,
+                ProductId = i.ProductId ?? 0, ProductName = i.Product != null ? i.Product.Name : i.ProductName, i.UnitName, i.BaseUnitName, i.ConversionFactor, Quantity = -r.Quantity, Total = -r.Amount,
                 Cost = cutoff == null || r.ReturnDate >= cutoff.Value ? -r.Amount - r.ProfitEffect : 0m,
                 CategoryName = i.Product != null && i.Product.Category != null ? i.Product.Category.Name : null,
             })

@@ -117,4 +117,26 @@ public class ReportRulesTests
 
         Assert.Equal(("Red", "#FF0000"), (line.ColorName, line.ColorHex));
     }
+
+    [Fact]
+    public async Task Sold_products_name_a_product_sold_in_two_variants_as_the_product()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var polo = new Product { Name = "Polo", HasVariants = true };
+        var (s, m) = (new ProductVariant { Product = polo, Barcode = "S1" }, new ProductVariant { Product = polo, Barcode = "M1" });
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "INV-VAR", UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed, Total = 42m, SubTotal = 42m, Date = DateTime.UtcNow,
+            Items =
+            {
+                new InvoiceItem { Product = polo, ProductVariant = m, ProductName = "Polo (M / Red)", Quantity = 1, UnitPrice = 22m, Total = 22m, ConversionFactor = 1m },
+                new InvoiceItem { Product = polo, ProductVariant = s, ProductName = "Polo (S / Red)", Quantity = 1, UnitPrice = 20m, Total = 20m, ConversionFactor = 1m },
+            },
+        });
+
+        var row = Assert.Single(await sp.GetRequiredService<IReportingService>().GetSoldProductsAsync(DateTime.Today, DateTime.Today));
+
+        Assert.Equal(("Polo", 2m), (row.Name, row.Quantity));
+    }
 }
