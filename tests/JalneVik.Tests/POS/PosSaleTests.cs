@@ -588,6 +588,24 @@ public class PosSaleTests
         Assert.Equal(2, shop.Pos.InvoiceItems.Count);
     }
 
+    /// <summary>With negative stock refused, a variant's line is checked against that variant's stock, not its product's.</summary>
+    [Fact]
+    public async Task A_variant_out_of_stock_is_refused_at_checkout_though_its_product_has_stock()
+    {
+        await InClothingShopAsync(async (shop, large) =>
+        {
+            await shop.Services.SeedAsync(new Product { Name = "Polo", RetailPrice = 20m, HasVariants = true, Quantity = 3,
+                Variants = { new ProductVariant { Quantity = 3, Barcode = "7101" }, new ProductVariant { Quantity = 0, Barcode = "7102" } } });
+            await shop.Services.GetRequiredService<ISettingsService>().SetSettingAsync("AllowNegativeStock", false);
+            App.BuildServices();
+
+            await ScanAsync(shop.Pos, "7102");
+            await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+            Assert.Single(shop.Pos.InvoiceItems);
+        });
+    }
+
     /// <summary>With weights in grams (no unit saved), a void gives the opened sack back the grams the sale took.</summary>
     [Fact]
     public async Task A_voided_loose_weight_sale_gives_the_sack_back_the_grams_it_took()
