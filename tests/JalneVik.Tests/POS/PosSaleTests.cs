@@ -232,6 +232,22 @@ public class PosSaleTests
     }
 
     [Fact]
+    public async Task A_loyalty_amount_above_the_sale_is_saved_as_what_came_off()
+    {
+        var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<ILoyaltyService>().SaveSettingsAsync(new LoyaltySettings { IsEnabled = true, DiscountAmount = 8m });
+        var customer = await shop.Services.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amal" });
+
+        await shop.Pos.SelectCustomerFromSearchCommand.ExecuteAsync(customer);
+        await ScanAsync(shop.Pos, "1001");
+        await shop.Pos.PayCashCommand.ExecuteAsync(null);
+
+        var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
+        Assert.Equal(5m, invoice.LoyaltyDiscount);
+        Assert.Equal(5m, Assert.Single(await shop.Services.GetRequiredService<ILoyaltyService>().GetRedemptionHistoryAsync(customer.Id)).DiscountApplied);
+    }
+
+    [Fact]
     public async Task A_percentage_discount_is_saved_as_the_money_it_takes_off()
     {
         var shop = await OpenShopAsync();

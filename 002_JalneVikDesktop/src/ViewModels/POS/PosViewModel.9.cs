@@ -117,8 +117,8 @@ namespace JalneVik.Desktop.ViewModels.POS
                 invoiceDecimalTextParser.TryNormalize(DiscountAmountText, out parsedDiscountAmount);
                 invoiceDecimalTextParser.TryNormalize(DiscountPercentageText, out parsedDiscountPercentage);
 
-                // Calculate persisted effective totals, including any saved loyalty component.
-                decimal calculatedLoyaltyDiscount = Math.Round(_savedLoyaltyDiscountAmount + (SubTotal * (_savedLoyaltyDiscountPercentage / 100m)), 2, MidpointRounding.AwayFromZero);
+                // Calculate persisted effective totals, including any saved loyalty component (no more than the totals took off).
+                decimal calculatedLoyaltyDiscount = Math.Min(DiscountValue, Math.Round(_savedLoyaltyDiscountAmount + (SubTotal * (_savedLoyaltyDiscountPercentage / 100m)), 2, MidpointRounding.AwayFromZero));
                 // The discount fields include any saved loyalty discount, so only the excess
                 // counts as manual, floored at zero. For example, 15 entered with 10 saved loyalty
                 // gives a manual amount of 5.
