@@ -41,11 +41,11 @@ namespace JalneVik.Desktop.ViewModels.POS
                 var rawDiscountTotal = DiscountValue;
                 // Loyalty part is the fixed loyalty total plus a percentage of the subtotal,
                 // rounded to cents with midpoints away from zero. Example: 1.00 + 200 × 2.5% =
-                // 6.00, and 0.125 becomes 0.13.
-                var autoLoyaltyDiscount = Math.Round(
+                // 6.00, and 0.125 becomes 0.13; no more than the totals took off, as the saved sale.
+                var autoLoyaltyDiscount = Math.Min(rawDiscountTotal, Math.Round(
                     _savedLoyaltyDiscountAmount + (SubTotal * (_savedLoyaltyDiscountPercentage / 100m)),
                     2,
-                    MidpointRounding.AwayFromZero);
+                    MidpointRounding.AwayFromZero));
                 // The manual discount is whatever DiscountValue holds beyond the loyalty part, for
                 // example 10 − 6 = 4. It is clamped at zero so the invoice never carries a
                 // negative manual discount.
