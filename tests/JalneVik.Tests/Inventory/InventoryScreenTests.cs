@@ -66,6 +66,8 @@ public class InventoryScreenTests
         var screen = await AdjustOpenedStockAsync(sp, MovementType.Adjustment, 19.5);
 
         Assert.Equal(19500m, Assert.Single(Assert.Single(screen.Products).Product.OpenedItems).RemainingWeight);
+        // The screen's loose weight is shown in kilograms too (was 19500).
+        Assert.Equal(19.5m, screen.TotalWeightRemnants);
     }
 
     /// <summary>With no sack opened yet, weight put into opened stock opens a sack with it and leaves the sealed sacks as they were.</summary>

@@ -231,7 +231,7 @@ namespace JalneVik.Desktop.ViewModels.Inventory
             })
         .Count();
 
-            TotalWeightRemnants = Products.Sum(p => p.TotalLooseWeight);
+            TotalWeightRemnants = Products.Sum(p => p.LooseWeightShown);
         }
 
         private async Task OnShowVariantsAsync(Product? product)

@@ -50,6 +50,8 @@ public partial class ProductListItemViewModel : ObservableObject
             catch { return 0; }
         }
     }
+    /// <summary>The opened sacks' grams in the shown weight unit (kilograms when kilograms are shown).</summary>
+    public decimal LooseWeightShown => App.WeightUnitDisplay == Strings.Label_KG ? TotalLooseWeight / 1000m : TotalLooseWeight;
     public bool HasLooseWeight => TotalLooseWeight > 0;
     public bool HasHybridStock => HasLooseWeight;
     public bool IsPureWeightProduct => Product != null && Product.IsSoldByWeight && !Product.IsBreakableBulk;
