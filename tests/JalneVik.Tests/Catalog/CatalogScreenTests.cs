@@ -153,6 +153,26 @@ public class CatalogScreenTests
         Assert.Equal("2.5 Common.UnitKilogramAbbr", Assert.Single(list.Products).TotalStockSummary);
     }
 
+    /// <summary>The Low stock and Out of stock filters list only products whose stock is counted, as the dashboard counts them.</summary>
+    [Fact]
+    public async Task The_low_stock_and_out_of_stock_filters_leave_out_a_product_whose_stock_is_not_tracked()
+    {
+        var services = await StartAsync();
+        var products = services.GetRequiredService<IProductService>();
+        await products.CreateAsync(new Product { Name = "Milk", RetailPrice = 1.5m, Quantity = 0m, MinStockLevel = 10m });
+        await products.CreateAsync(new Product { Name = "Carrier bag", RetailPrice = 0.1m, TrackStock = false });
+        var list = services.GetRequiredService<ProductListViewModel>();
+        await list.ActivateCommand.ExecutionTask!;
+
+        list.LowStockOnly = true;
+        await list.LoadCommand.ExecuteAsync(null);
+        Assert.Equal("Milk", Assert.Single(list.Products).Product.Name);
+        list.LowStockOnly = false;
+        list.OutOfStockOnly = true;
+        await list.LoadCommand.ExecuteAsync(null);
+        Assert.Equal("Milk", Assert.Single(list.Products).Product.Name);
+    }
+
     /// <summary>Break bulk on a 25 kg sack opens one: one fewer sealed, an opened sack of 25000 g, shown in the list's stock.</summary>
     [Fact]
     public async Task Break_bulk_from_the_product_list_opens_one_sealed_sack()

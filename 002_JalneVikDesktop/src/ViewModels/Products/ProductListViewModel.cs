@@ -102,6 +102,8 @@ public partial class ProductListViewModel : ViewModelBase
             {
                 Search = string.IsNullOrWhiteSpace(SearchText) ? null : SearchText.Trim(),
                 Status = ShowArchived ? "Archived" : "Active",
+                // Low and out of stock only count products whose stock is tracked, as the dashboard counts them.
+                TrackedStockOnly = LowStockOnly || OutOfStockOnly,
                 LowStockOnly = LowStockOnly,
                 OutOfStockOnly = OutOfStockOnly,
                 CategoryId = SelectedCategory?.Id,
