@@ -1,3 +1,5 @@
+using JalneVik.Desktop.ViewModels.POS;
+
 namespace JalneVik.Tests.POS;
 
 /// <summary>In a restaurant the sale screen's table picker lists the floor's tables; picking one puts the order on it.</summary>
@@ -31,6 +33,23 @@ public class TablePickerTests
             await pos.PayCashCommand.ExecuteAsync(null);
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal("2", invoice.TableName);
+        });
+
+    [Fact]
+    public Task A_table_parked_on_another_till_shows_taken_in_this_tills_picker() =>
+        PosSaleTests.InRestaurantAsync(2, async shop =>
+        {
+            // Two tills on the same data; the second one's sale screen is already loaded.
+            var other = shop.Services.GetRequiredService<PosViewModel>();
+            await other.LoadScreenDataAsync();
+            var pos = shop.Pos;
+            await pos.BrowseTablesCommand.ExecuteAsync(null);
+            await pos.SelectTableCommand.ExecuteAsync(pos.PickerTables.Single(t => t.Name == "2"));
+            await PosSaleTests.ScanAsync(pos, "1001");
+            await pos.SuspendInvoiceCommand.ExecuteAsync(null);
+
+            await other.BrowseTablesCommand.ExecuteAsync(null);
+            Assert.True(other.PickerTables.Single(t => t.Name == "2").IsOccupied);
         });
 
     [Fact]

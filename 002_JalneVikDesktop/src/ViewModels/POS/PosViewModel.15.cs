@@ -31,6 +31,8 @@ public partial class PosViewModel : ViewModelBase
             if (_floorService == null) return;
 
             var floors = await _floorService.GetAllAsync();
+            // The held orders are read anew, so a table parked or paid on another till shows as it is.
+            await LoadSuspendedInvoicesAsync();
             // Each table id maps to its first suspended summary only, so a table with several
             // unpaid orders shows just one.
             var unpaidOrderCountByTableId = SuspendedInvoiceSummaries
