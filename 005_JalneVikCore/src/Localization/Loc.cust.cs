@@ -32,7 +32,8 @@ public static partial class Loc
     public const string Customer = "Customer {0}";
     public const string Customernotfound = "Customernotfound";
     public const string Customerpaymentsareadminonlyrefundorchangetheprice = "Customerpaymentsareadminonlyrefundorchangetheprice";
-    public const string Customerswithadebtaremustbecreated = "Customerswithadebtaremustbecreated";
+    /// <summary>The permission CustomerService.CreateAsync asks for a customer created with a debt: the one the new-customer form offers the debt box for.</summary>
+    public const string Customerswithadebtaremustbecreated = Constants.PermissionKeys.CustomerAddDebt;
     public const string Deletecustomer = "Deletecustomer";
     public const string Editcustomer = "Editcustomer {0}";
     public const string Erroruserisnotauthenticated = "Erroruserisnotauthenticated";

@@ -1,3 +1,4 @@
+using JalneVik.Core.Constants;
 using JalneVik.Desktop.ViewModels.Customers;
 
 namespace JalneVik.Tests.Customers;
@@ -54,6 +55,27 @@ public class CustomerScreenTests
         await auth.LoginAsync(viewer.Id, "Secret#123");
 
         Assert.False(sp.GetRequiredService<CustomersViewModel>().OpenQuickAddCommand.CanExecute(null));
+    }
+
+    [Fact]
+    public async Task A_user_who_may_add_debts_saves_a_new_customer_with_the_opening_debt_the_form_offers()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var clerk = await auth.CreateUserAsync("Secret#123", "Clerk", permissions: new[] { PermissionKeys.CustomerView, PermissionKeys.CustomerAdd, PermissionKeys.CustomerAddDebt }.ToDictionary(k => k, _ => true));
+        await auth.LoginAsync(clerk.Id, "Secret#123");
+        var list = sp.GetRequiredService<CustomersViewModel>();
+        await list.InitializeAsync();
+
+        list.OpenQuickAddCommand.Execute(null);
+        Assert.True(list.CustomerForm!.ShowInitialDebt);
+        list.CustomerForm.FormName = "Hana";
+        list.CustomerForm.FormInitialDebt = 25m;
+        await list.CustomerForm.SaveCustomerCommand.ExecuteAsync(null);
+
+        await list.ReloadCommand.ExecuteAsync(null);
+        Assert.Equal(25m, Assert.Single(list.Customers).TotalDebt); // was refused: the service asked a text key as the permission
     }
 
     /// <summary>The card of a customer who bought 100 on account yesterday and has since paid 40 with the given note.</summary>
