@@ -7,7 +7,7 @@ namespace JalneVik.Tests.Customers;
 public class CustomerRuleTests
 {
     [Fact]
-    public async Task A_debt_given_at_creation_becomes_an_opening_line_and_only_an_admin_may_give_one()
+    public async Task A_debt_given_at_creation_becomes_an_opening_line_and_a_user_without_the_debt_permission_may_not_give_one()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, _) = await root.LoggedInAsync();
