@@ -1,4 +1,3 @@
-using System.Globalization;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
@@ -13,6 +12,8 @@ namespace JalneVik.Desktop.Views.POS;
 /// </summary>
 public partial class PosView : UserControl
 {
+    private readonly InvoiceDecimalTextParser decimalText = new();
+
     public PosView()
     {
         InitializeComponent();
@@ -27,7 +28,7 @@ public partial class PosView : UserControl
     {
         if (sender is not TextBox { DataContext: InvoiceItemViewModel item } box || DataContext is not PosViewModel vm)
             return;
-        if (box.Text != item.UnitPriceText && decimal.TryParse((box.Text ?? string.Empty).Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var price)
+        if (box.Text != item.UnitPriceText && decimalText.TryNormalize(box.Text, out var price)
             && price != item.UnitPrice)
             vm.ApplyLineEdit(item, null, price);
     }
@@ -37,7 +38,7 @@ public partial class PosView : UserControl
     {
         if (sender is not TextBox { DataContext: InvoiceItemViewModel item } box || DataContext is not PosViewModel vm)
             return;
-        if (decimal.TryParse((box.Text ?? string.Empty).Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var quantity)
+        if (decimalText.TryNormalize(box.Text, out var quantity)
             && quantity != item.Quantity)
             vm.ApplyLineEdit(item, quantity, null);
         box.SetCurrentValue(TextBox.TextProperty, item.QuantityText);
