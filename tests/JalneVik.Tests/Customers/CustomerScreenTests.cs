@@ -104,30 +104,7 @@ public class CustomerScreenTests
     }
 
     [Fact]
-    public async Task A_payment_taken_with_no_shift_open_stays_out_of_the_drawer_and_its_void_takes_nothing_from_a_later_shift()
-    {
-        await using var root = await ApplicationContainer.CreateAsync();
-        var (sp, admin) = await root.LoggedInAsync();
-        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Nadia" });
-        await CustomerDebtTests.SellOnAccountAsync(sp, admin.Id, customer.Id, 100m, DateTime.Now.AddDays(-1));
-        var list = sp.GetRequiredService<CustomersViewModel>();
-        await list.InitializeAsync();
-        await list.OpenDetailsCommand.ExecuteAsync(list.Customers.Single());
-        var details = list.DetailsViewModel!;
-
-        await details.OpenPaymentDialogCommand.ExecuteAsync(null);
-        details.PaymentViewModel!.AmountText = "40";
-        details.PaymentViewModel.ConfirmCommand.Execute(null);
-        for (var i = 0; i < 100 && details.IsPaymentDialogOpen; i++) await Task.Delay(50);
-        var shift = await sp.OpenShiftAsync(100m, admin.Id);
-        await details.VoidPaymentCommand.ExecuteAsync(details.DebtHistory.Single(h => h.Amount == -40m));
-
-        Assert.Equal(100m, details.Customer.TotalDebt);
-        Assert.Equal(100m, (await sp.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id)).ExpectedBalance);
-    }
-
-    [Fact]
-    public async Task A_payment_on_the_customer_card_leaves_the_profit_still_owed_on_the_card()
+    public async Task A_payment_on_the_customer_card_leaves_the_profit_still_owed_and_with_no_shift_open_stays_out_of_the_drawer()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, admin) = await root.LoggedInAsync();
@@ -145,6 +122,12 @@ public class CustomerScreenTests
         for (var i = 0; i < 100 && details.ExpectedProfit != 60m; i++) await Task.Delay(50);
 
         Assert.Equal((60m, 60m), (details.Customer.TotalDebt, details.ExpectedProfit));
+
+        // Taken with no shift open, its void takes nothing from a later shift.
+        var shift = await sp.OpenShiftAsync(100m, admin.Id);
+        await details.VoidPaymentCommand.ExecuteAsync(details.DebtHistory.Single(h => h.Amount == -40m));
+        Assert.Equal(100m, details.Customer.TotalDebt);
+        Assert.Equal(100m, (await sp.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id)).ExpectedBalance);
     }
 
     [Fact]

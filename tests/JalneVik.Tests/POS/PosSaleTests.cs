@@ -217,22 +217,7 @@ public class PosSaleTests
     }
 
     [Fact]
-    public async Task A_loyalty_amount_given_when_the_customer_is_chosen_first_comes_off_the_sale()
-    {
-        var shop = await OpenShopAsync();
-        await shop.Services.GetRequiredService<ILoyaltyService>().SaveSettingsAsync(new LoyaltySettings { IsEnabled = true, DiscountAmount = 2m });
-        var customer = await shop.Services.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Amal" });
-
-        await shop.Pos.SelectCustomerFromSearchCommand.ExecuteAsync(customer);
-        await ScanAsync(shop.Pos, "1001");
-        await shop.Pos.PayCashCommand.ExecuteAsync(null);
-
-        var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
-        Assert.Equal(3m, invoice.Total);
-    }
-
-    [Fact]
-    public async Task A_loyalty_amount_above_the_sale_is_saved_as_what_came_off()
+    public async Task A_loyalty_amount_given_when_the_customer_is_chosen_first_comes_off_the_sale_and_above_it_is_saved_as_what_came_off()
     {
         var shop = await OpenShopAsync();
         await shop.Services.GetRequiredService<ILoyaltyService>().SaveSettingsAsync(new LoyaltySettings { IsEnabled = true, DiscountAmount = 8m });
@@ -243,7 +228,7 @@ public class PosSaleTests
         await shop.Pos.PayCashCommand.ExecuteAsync(null);
 
         var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
-        Assert.Equal(5m, invoice.LoyaltyDiscount);
+        Assert.Equal((0m, 5m), (invoice.Total, invoice.LoyaltyDiscount));
         Assert.Equal(5m, Assert.Single(await shop.Services.GetRequiredService<ILoyaltyService>().GetRedemptionHistoryAsync(customer.Id)).DiscountApplied);
     }
 
