@@ -83,7 +83,7 @@ namespace JalneVik.Infrastructure.Migrations
 
             modelBuilder.Entity("JalneVik.Core.Models.Accounting.FinancialTransaction", b =>
                 {
-                    b.HasOne("JalneVik.Core.Accounting.FinancialFile", "FinancialFile")
+                    b.HasOne("JalneVik.Core.Models.Accounting.FinancialFile", "FinancialFile")
                         .WithMany()
                         .HasForeignKey("FinancialFileId")
                         .OnDelete(DeleteBehavior.SetNull);
@@ -121,7 +121,7 @@ namespace JalneVik.Infrastructure.Migrations
                         .HasForeignKey("BuildingMonthlyFileId")
                         .OnDelete(DeleteBehavior.Restrict);
 
-                    b.HasOne("JalneVik.Core.Accounting.FinancialFile", "FinancialFile")
+                    b.HasOne("JalneVik.Core.Models.Accounting.FinancialFile", "FinancialFile")
                         .WithMany()
                         .HasForeignKey("FinancialFileId")
                         .OnDelete(DeleteBehavior.SetNull);
@@ -135,7 +135,7 @@ namespace JalneVik.Infrastructure.Migrations
             modelBuilder.Entity("JalneVik.Core.Models.Accounting.InvoiceItem", b =>
                 {
                     b.Property<int>("ReportSource")
-                        .HasColumnType("TEXT");
+                        .HasColumnType("INTEGER");
                 });
 
             modelBuilder.Entity("JalneVik.Core.Models.Accounting.MonthlyTenantInformation", b =>
@@ -167,7 +167,7 @@ namespace JalneVik.Infrastructure.Migrations
                         .OnDelete(DeleteBehavior.Restrict)
                         .IsRequired();
 
-                    b.HasOne("JalneVik.Core.Accounting.FinancialFile", "Tenant")
+                    b.HasOne("JalneVik.Core.Models.Accounting.FinancialFile", "Tenant")
                         .WithMany()
                         .HasForeignKey("TenantId")
                         .OnDelete(DeleteBehavior.Restrict)
