@@ -137,7 +137,7 @@ namespace JalneVik.Infrastructure.Migrations
         {
             e.Property<int>(IdentityUserAssignmentMetadata.Id).ValueGeneratedOnAdd().HasColumnType(IdentityUserAssignmentMetadata.IdType);
             e.Property<int>(IdentityUserAssignmentMetadata.UserId).HasColumnType(IdentityUserAssignmentMetadata.UserIdType);
-            e.Property<bool>(IdentityUserAssignmentMetadata.CompanyId).HasColumnType(IdentityUserAssignmentMetadata.CompanyIdType);
+            e.Property<int>(IdentityUserAssignmentMetadata.CompanyId).HasColumnType(IdentityUserAssignmentMetadata.CompanyIdType);
             e.Property<int>(IdentityUserAssignmentMetadata.ProfessionId).HasColumnType(IdentityUserAssignmentMetadata.ProfessionIdType);
 
             e.HasKey(IdentityUserAssignmentMetadata.Id);
