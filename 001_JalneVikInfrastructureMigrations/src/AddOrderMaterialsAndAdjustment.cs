@@ -62,6 +62,8 @@ public partial class AddOrderMaterialsAndAdjustment : Migration
                 // null value is not checked against the parent table.
                 table.ForeignKey(JalneVikEF.TableNames.TechnicianForeignKey,
                     x => x.TechnicianId, JalneVikEF.TableNames.ExpenseAttributors, JalneVikEF.Columns.Id, onDelete: ReferentialAction.Restrict);
+                table.ForeignKey($"FK_{JalneVikEF.TableNames.OrderAdjustments}_{JalneVikEF.TableNames.ServiceOrders}_{JalneVikEF.Columns.ServiceOrderId}",
+                    x => x.ServiceOrderId, JalneVikEF.TableNames.ServiceOrders, JalneVikEF.Columns.Id, onDelete: ReferentialAction.Cascade);
             });
 
         // SQLite does not index foreign key columns on its own. Without these indexes, cascade
