@@ -8,8 +8,6 @@ using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Infrastructure.Migrations
 {
-    [DbContext(typeof(JalneVikDbContext))]
-    [Migration("20261020110628_AddProductVariants")]
     /// <inheritdoc />
     public partial class AddProductVariants : Migration
     {
