@@ -36,7 +36,7 @@ public partial class AddServiceDelivery : Migration
                 DataAbertura = tabela.Column<DateTime>(name: Colunas.DataAbertura, type: TiposSqlite.DataHora),
                 DataFechamento = tabela.Column<DateTime>(name: Colunas.DataFechamento, type: TiposSqlite.DataHora),
                 Ativo = tabela.Column<bool>(name: Colunas.Ativo, type: TiposSqlite.Inteiro),
-                Observacao = tabela.Column<string>(name: Colunas.Observacao, type: TiposSqlite.Texto),
+                Observacao = tabela.Column<string>(name: Colunas.Observacao, type: TiposSqlite.Texto, nullable: true),
                 SituacaoId = tabela.Column<int>(name: Colunas.SituacaoId, type: TiposSqlite.Inteiro, nullable: true),
             }, constraints: tabela =>
             {
