@@ -47,7 +47,7 @@ namespace JalneVik.Infrastructure.Migrations
                 column: "SizeGroupId");
 
             migrationBuilder.Sql(
-                "INSERT OR IGNORE INTO [Z.1.0.3] (CategoryId, SizeEntryId) SELECT SizeCategoryId, Id FROM [Z.2.1.2] WHERE SizeCategoryId IS NOT NULL;");
+                "INSERT OR IGNORE INTO [Z.1.0.3] (CategoryId, SizeGroupId) SELECT Id, SizeGroupId FROM [Z.2.1.2] WHERE SizeGroupId IS NOT NULL;");
 
             // The foreign key and index on SizeGroupId are dropped before the column they
             // reference.
@@ -88,7 +88,7 @@ namespace JalneVik.Infrastructure.Migrations
                 onDelete: ReferentialAction.SetNull);
 
             migrationBuilder.Sql(
-                "UPDATE [Z.2.1.2] SET SizeCategoryId = (SELECT CategoryId FROM [Z.1.0.3] WHERE [Z.1.0.3].SizeEntryId = [Z.2.1.2].Id LIMIT 1);");
+                "UPDATE [Z.2.1.2] SET SizeGroupId = (SELECT SizeGroupId FROM [Z.1.0.3] WHERE [Z.1.0.3].CategoryId = [Z.2.1.2].Id LIMIT 1);");
 
             // The link table is dropped last, so every earlier step in Down runs while it still
             // exists.
