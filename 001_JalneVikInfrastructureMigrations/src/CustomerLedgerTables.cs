@@ -118,19 +118,19 @@ namespace JalneVik.Infrastructure.Migrations
 
             migrationBuilder.CreateIndex(
                 name: JalneVikDbContext.CustomerLedgerEntryIdxReferenceModuleReferenceIdVersionVersioned,
-                table: JalneVikDbContext.CustomerLedgerEntryReversalTable,
+                table: JalneVikDbContext.CustomerLedgerEntryTable,
                 column: JalneVikDbContext.ReferenceModuleColumn,
                 unique: false);
 
             migrationBuilder.CreateIndex(
                 name: JalneVikDbContext.CustomerLedgerEntryIdxReferenceModuleReferenceIdVersionVersioned2,
-                table: JalneVikDbContext.CustomerLedgerEntryReversalTable,
+                table: JalneVikDbContext.CustomerLedgerEntryTable,
                 column: JalneVikDbContext.ReferenceIdColumn,
                 unique: false);
 
             migrationBuilder.CreateIndex(
                 name: JalneVikDbContext.CustomerLedgerEntryIdxReferenceModuleReferenceIdVersionVersioned3,
-                table: JalneVikDbContext.CustomerLedgerEntryReversalTable,
+                table: JalneVikDbContext.CustomerLedgerEntryTable,
                 column: JalneVikDbContext.VersionColumn,
                 unique: false);
 
