@@ -93,7 +93,7 @@ public static class OrphanRepair
                         $"({string.Join(", ", names)}) VALUES ({string.Join(", ", values)})";
                     var p = cmd.CreateParameter();
                     p.ParameterName = "@d";
-                    p.Value = !string.IsNullOrWhiteSpace(desc) ? desc : $"[Okänd produkt {legacyId}";
+                    p.Value = !string.IsNullOrWhiteSpace(desc) ? desc : $"[Okänd produkt {legacyId}]";
                     cmd.Parameters.Add(p);
                     await cmd.ExecuteNonQueryAsync();
                 }
