@@ -48,14 +48,18 @@ namespace JalneVik.Infrastructure.Migrations
                 name: "IX_USUARIO_EMAIL",
                 table: "USUARIO");
 
-            // The column is NOT NULL, so every row already in the table receives the empty-string
-            // default rather than its former value.
+            // The column is NOT NULL, so every row already in the table first receives the
+            // empty-string default rather than its former value, and then a copy of its email.
             migrationBuilder.AddColumn<string>(
                 name: "USU_USERNAME",
                 table: "USUARIO",
                 type: "TEXT",
                 nullable: false,
                 defaultValue: "");
+
+            // USU_EMAIL was unique until the index above was dropped, so each row gets a distinct
+            // value and the unique index below can be created.
+            migrationBuilder.Sql("UPDATE USUARIO SET USU_USERNAME = USU_EMAIL;");
 
             // This comes after AddColumn because an index cannot name a column that does not exist
             // yet.
