@@ -1169,7 +1169,7 @@ namespace JalneVik.Infrastructure.Migrations
                         b.HasOne("JalneVik.Core.Entities.ModeloRecebimento", "ModeloRecebimento")
                             .WithMany("Pedidos")
                             .HasForeignKey("ModeloRecebimentoId")
-                            .OnDelete(DeleteBehavior.SetNull)
+                            .OnDelete(DeleteBehavior.Restrict)
                             .IsRequired();
 
                         b.Navigation("Empresa");
