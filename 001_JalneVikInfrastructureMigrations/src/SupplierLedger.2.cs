@@ -151,9 +151,9 @@ namespace JalneVik.Infrastructure.Migrations
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
                     table.ForeignKey(
-                        name: "FK_CaratSupplierLedgerEntries_CaratSupplierDebtAdjustments_CreditAdjustmentId",
+                        name: "FK_CaratSupplierLedgerEntries_CaratSupplierCreditAdjustments_CreditAdjustmentId",
                         column: x => x.CreditAdjustmentId,
-                        principalTable: "CaratSupplierDebtAdjustments",
+                        principalTable: "CaratSupplierCreditAdjustments",
                         principalColumn: "Id",
                         onDelete: ReferentialAction.NoAction);
                     table.ForeignKey(
