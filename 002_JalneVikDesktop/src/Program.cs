@@ -32,7 +32,7 @@ builder.Services.AddCors(options =>
 {
     options.AddPolicy("AllowDesktopClients", policy =>
     {
-        policy.SetIsOriginAllowed(origin => true) // ✅ accepts ANY origin including file://
+        policy.SetIsOriginAllowed(origin => Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.IsLoopback) // ✅ accepts loopback origins only
               .AllowAnyHeader()
               .AllowAnyMethod()
               .AllowCredentials();
