@@ -395,7 +395,14 @@ namespace JalneVik.Desktop.Services
                             }
                         });
 
-                        page.Footer().AlignCenter().Text($"{_localizationService.Get("report_footer", languageCode)} {_localizationService.Get("report_page_of", languageCode)} ").FontSize(8).FontColor(Colors.Grey.Medium);
+                        page.Footer().AlignCenter().Text(text =>
+                        {
+                            text.DefaultTextStyle(x => x.FontSize(8).FontColor(Colors.Grey.Medium));
+                            text.Span(_localizationService.Get("report_footer", languageCode));
+                            text.CurrentPageNumber();
+                            text.Span(_localizationService.Get("report_page_of", languageCode));
+                            text.TotalPages();
+                        });
                     });
                 })
                 .GeneratePdf(outputPath);
@@ -548,7 +555,7 @@ namespace JalneVik.Desktop.Services
                                         if (sellerRefs.Any()) {
                                             cust.Item().PaddingTop(4).LineHorizontal(0.5f).LineColor(Colors.Grey.Lighten3);
                                             if (isHalf) {
-                                                cust.Item().Text(string.Join(_localizationService.Get("report_col_description", languageCode), sellerRefs)).FontSize(8).FontColor(Colors.Black);
+                                                cust.Item().Text(string.Join(" | ", sellerRefs)).FontSize(8).FontColor(Colors.Black);
                                             } else {
                                                 foreach (var ref_ in sellerRefs) cust.Item().Text(ref_).FontSize(9).FontColor(Colors.Black);
                                             }
@@ -577,7 +584,7 @@ namespace JalneVik.Desktop.Services
                                             if (refs.Any()) {
                                                 cust.Item().PaddingTop(4).LineHorizontal(0.5f).LineColor(Colors.Grey.Lighten3);
                                                 if (isHalf) {
-                                                    cust.Item().Text(string.Join(_localizationService.Get("report_col_description", languageCode), refs)).FontSize(8).FontColor(Colors.Black);
+                                                    cust.Item().Text(string.Join(" | ", refs)).FontSize(8).FontColor(Colors.Black);
                                                 } else {
                                                     foreach (var ref_ in refs) cust.Item().Text(ref_).FontSize(9).FontColor(Colors.Black);
                                                 }
