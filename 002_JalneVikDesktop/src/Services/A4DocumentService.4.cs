@@ -50,7 +50,7 @@ public partial class A4DocumentService : IA4DocumentService
                     row.RelativeItem().Column(col =>
                     {
                         col.Item().Text(docTitle).ExtraBold().FontSize(24);
-                        col.Item().Text(_localization.Get("doc.print_date", lang)).Bold().FontSize(16);
+                        col.Item().Text(_localization.Get("doc.print_date", lang) + " " + DateTime.Now.ToString(AppStrings.AppFormats.DateOnly, System.Globalization.CultureInfo.InvariantCulture)).Bold().FontSize(16);
                     });
                 });
 
@@ -202,7 +202,7 @@ public partial class A4DocumentService : IA4DocumentService
                     row.RelativeItem().Column(col =>
                     {
                         col.Item().Text(docTitle).ExtraBold().FontSize(24);
-                        col.Item().Text(_localization.Get("doc.print_date", lang)).Bold().FontSize(16);
+                        col.Item().Text(_localization.Get("doc.print_date", lang) + " " + DateTime.Now.ToString(AppStrings.AppFormats.DateOnly, System.Globalization.CultureInfo.InvariantCulture)).Bold().FontSize(16);
                     });
                 });
 
