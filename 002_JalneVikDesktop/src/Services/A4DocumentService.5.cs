@@ -106,8 +106,8 @@ public partial class A4DocumentService : IA4DocumentService
                         table.Header(header =>
                         {
                             header.Cell().Element(HeaderStyle).Text(_loc.Get("PdfDate", language));
-                            header.Cell().Element(HeaderStyle).Text(_loc.Get("PdfAmount", language));
-                            header.Cell().Element(HeaderStyle).AlignCenter().Text(_loc.Get("Type", language));
+                            header.Cell().Element(HeaderStyle).Text(_loc.Get("Type", language));
+                            header.Cell().Element(HeaderStyle).AlignCenter().Text(_loc.Get("PdfAmount", language));
                             header.Cell().Element(HeaderStyle).Text(_loc.Get("PdfBalanceHeader", language));
 
                             // HeaderStyle is static, so it captures nothing from the surrounding
@@ -227,9 +227,9 @@ public partial class A4DocumentService : IA4DocumentService
                         table.Header(header =>
                         {
                             header.Cell().Element(HeaderStyle).Text(_loc.Get("PdfDate", language));
-                            header.Cell().Element(HeaderStyle).Text(_loc.Get("PdfAmount", language));
                             header.Cell().Element(HeaderStyle).Text(_loc.Get("Type", language));
-                            header.Cell().Element(HeaderStyle).AlignCenter().Text(_loc.Get("PdfBalanceHeader", language));
+                            header.Cell().Element(HeaderStyle).Text("");
+                            header.Cell().Element(HeaderStyle).AlignCenter().Text(_loc.Get("PdfAmount", language));
 
                             static IContainer HeaderStyle(IContainer container) => container.Background(Colors.Grey.Lighten2).Padding(5).BorderBottom(1).BorderColor(Colors.Black);
                         });
