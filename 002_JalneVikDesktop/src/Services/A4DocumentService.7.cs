@@ -242,7 +242,7 @@ private string Get(string key, string language) => Localization.Get(key, languag
                             row.RelativeItem().Column(c =>
                             {
                                 c.Item().Text(Get("Status", language)).SemiBold().FontSize(10).FontColor(Colors.Grey.Medium);
-                                c.Item().Text(session.IsOpen ? Get("Open", language) : "CLOSED").Bold();
+                                c.Item().Text(session.IsOpen ? Get("Open", language) : Get("Closed", language)).Bold();
                             });
                             row.RelativeItem().Column(c =>
                             {
