@@ -110,7 +110,7 @@ public partial class A4DocumentService : IA4DocumentService
                             if (isArabic)
                             {
                                 row.RelativeItem().Text(_localizationService.Get("grand_total_label", language)).Bold().FontSize(13).FontColor(Colors.Black);
-                                ApplyDirection(row.ConstantItem(6, Unit.Centimetre), language, true).Text(_localizationService.Get("grand_total_invoice", language)).FontSize(12).Bold().FontColor(Colors.Grey.Darken1);
+                                ApplyDirection(row.ConstantItem(6, Unit.Centimetre), language, true).Text($"{netTotal:0.00} " + _localizationService.Get("currency_iqd", language)).FontSize(12).Bold().FontColor(Colors.Grey.Darken1);
                             }
                             else
                             {
