@@ -29,7 +29,7 @@ namespace JalneVik.Desktop.Services
 
             // Local helper that captures the currency position and symbol, so every amount on the
             // statement shares one format.
-            string FormatMoney(decimal amount) => position ? $"{amount:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {amount:N2}";
+            string FormatMoney(decimal amount) => position ? $"{settings.CurrencySymbol} {amount:N2}" : $"{amount:N2} {settings.CurrencySymbol}";
 
             return Document.Create(container =>
             {
@@ -201,7 +201,7 @@ namespace JalneVik.Desktop.Services
             bool isRtl = settings.Language.Equals("Ar", StringComparison.OrdinalIgnoreCase);
             bool position = settings.CurrencyPosition == "Before";
 
-            string FormatMoney(decimal amount) => position ? $"{amount:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {amount:N2}";
+            string FormatMoney(decimal amount) => position ? $"{settings.CurrencySymbol} {amount:N2}" : $"{amount:N2} {settings.CurrencySymbol}";
 
             return Document.Create(container =>
             {
