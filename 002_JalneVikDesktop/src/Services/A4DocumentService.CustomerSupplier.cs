@@ -111,7 +111,7 @@ namespace JalneVik.Desktop.Services
                                 // N2 uses the current culture's grouping and decimal separators
                                 // with two decimals, so 1234.5 becomes "1,234.50" under an English
                                 // culture.
-                                string balanceStr = position ? $"{c.CurrentBalance:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {c.CurrentBalance:N2}";
+                                string balanceStr = position ? $"{settings.CurrencySymbol} {c.CurrentBalance:N2}" : $"{c.CurrentBalance:N2} {settings.CurrencySymbol}";
                                 table.Cell().AlignRight().Element(c => c.PaddingVertical(8)).Text(balanceStr).Bold();
                             }
                         });
@@ -214,7 +214,7 @@ namespace JalneVik.Desktop.Services
                                 table.Cell().Element(c => c.PaddingVertical(8)).Text(s.ContactPerson ?? "-");
                                 table.Cell().Element(c => c.PaddingVertical(8)).Text(s.PhoneNumber ?? "-");
                                 
-                                string debtStr = position ? $"{s.CurrentDebt:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {s.CurrentDebt:N2}";
+                                string debtStr = position ? $"{settings.CurrencySymbol} {s.CurrentDebt:N2}" : $"{s.CurrentDebt:N2} {settings.CurrencySymbol}";
                                 table.Cell().AlignRight().Element(c => c.PaddingVertical(8)).Text(debtStr).Bold();
                             }
                         });

@@ -255,7 +255,7 @@ namespace JalneVik.Desktop.Services
             bool isRtl = settings.Language.Equals("Ar", StringComparison.OrdinalIgnoreCase);
             bool position = settings.CurrencyPosition == "Before";
 
-            string FormatMoney(decimal amount) => position ? $"{amount:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {amount:N2}";
+            string FormatMoney(decimal amount) => position ? $"{settings.CurrencySymbol} {amount:N2}" : $"{amount:N2} {settings.CurrencySymbol}";
             // A transaction counts as an expense when Type is exactly "Expense" or its amount is
             // negative. "Expense" amounts are added as stored, and other negatives by absolute
             // value: an Expense of 50, a Sale of -20 and a Sale of 30 give 70.
@@ -354,7 +354,7 @@ namespace JalneVik.Desktop.Services
             bool isRtl = settings.Language.Equals("Ar", StringComparison.OrdinalIgnoreCase);
             bool position = settings.CurrencyPosition == "Before";
 
-            string FormatMoney(decimal amount) => position ? $"{amount:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {amount:N2}";
+            string FormatMoney(decimal amount) => position ? $"{settings.CurrencySymbol} {amount:N2}" : $"{amount:N2} {settings.CurrencySymbol}";
 
             return Document.Create(container =>
             {

@@ -23,7 +23,7 @@ namespace JalneVik.Desktop.Services
             bool isRtl = settings.Language.Equals("Ar", StringComparison.OrdinalIgnoreCase);
             bool position = settings.CurrencyPosition == "Before";
 
-            string FormatMoney(decimal amount) => position ? $"{amount:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {amount:N2}";
+            string FormatMoney(decimal amount) => position ? $"{settings.CurrencySymbol} {amount:N2}" : $"{amount:N2} {settings.CurrencySymbol}";
             string title = _localizationService.Get(isProforma ? "Invoice/ProformaTitle" : "Invoice/Title", settings.Language);
 
             return Document.Create(container =>
