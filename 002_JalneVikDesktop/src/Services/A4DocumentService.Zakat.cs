@@ -137,7 +137,7 @@ namespace JalneVik.Desktop.Services
             bool isRtl = settings.Language.Equals("Ar", StringComparison.OrdinalIgnoreCase);
             bool position = settings.CurrencyPosition == "Before";
 
-            string FormatMoney(decimal amount) => position ? $"{amount:N2} {settings.CurrencySymbol}" : $"{settings.CurrencySymbol} {amount:N2}";
+            string FormatMoney(decimal amount) => position ? $"{settings.CurrencySymbol} {amount:N2}" : $"{amount:N2} {settings.CurrencySymbol}";
 
             // Fixed hex colours for section accents, heading text and the liabilities title.
             var primaryBlue = QuestPDF.Infrastructure.Color.FromHex("#1D4ED8");
@@ -311,8 +311,6 @@ namespace JalneVik.Desktop.Services
             bool isBelowNisab,
             string filePath)
         {
-            if (_printingService == null) return;
-
             var doc = await CreateZakatSummaryDocument(
                 inventoryValue, cashDrawers, cashInBank, receivables, payables,
                 otherLiabilities, zakatBase, zakatDue, nisab, isBelowNisab);
