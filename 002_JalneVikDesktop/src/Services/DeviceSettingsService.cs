@@ -32,8 +32,16 @@ public class DeviceSettingsService : IDeviceSettingsService
 
     public async Task<string?> GetSettingAsync(string key)
     {
-        var values = await ReadAllAsync();
-        return values.TryGetValue(key, out var value) ? value : null;
+        await _lock.WaitAsync();
+        try
+        {
+            var values = await ReadAllAsync();
+            return values.TryGetValue(key, out var value) ? value : null;
+        }
+        finally
+        {
+            _lock.Release();
+        }
     }
 
     public async Task SetSettingAsync(string key, string value)
@@ -42,8 +50,21 @@ public class DeviceSettingsService : IDeviceSettingsService
         try
         {
             // Reading inside the lock makes each set a read-modify-write of the whole file, so
-            // concurrent sets of different keys don't drop each other.
-            var values = await ReadAllAsync();
+            // concurrent sets of different keys don't drop each other. A failed read (a locked
+            // file) aborts the set so the other stored keys are kept; a file that is not valid
+            // JSON holds nothing readable, so the set starts afresh and saving keeps working.
+            Dictionary<string, string> values;
+            try
+            {
+                values = File.Exists(_filePath)
+                    ? JsonSerializer.Deserialize<Dictionary<string, string>>(await File.ReadAllTextAsync(_filePath))
+                      ?? new Dictionary<string, string>()
+                    : new Dictionary<string, string>();
+            }
+            catch (JsonException)
+            {
+                values = new Dictionary<string, string>();
+            }
             values[key] = value;
 
             var json = JsonSerializer.Serialize(values);

@@ -342,11 +342,12 @@ public class SettingsService : ISettingsService
                 try
                 {
                     // If the existing file cannot be read as a string map, it is replaced by a map
-                    // holding only this entry. Any earlier entries are dropped.
+                    // holding only this entry. Any earlier entries are dropped. A failed read (a
+                    // locked file) skips the save instead, so the entries are kept.
                     var existing = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(settingsFile));
                     if (existing != null) mobileSettings = existing;
                 }
-                catch { }
+                catch (System.Text.Json.JsonException) { }
             }
             mobileSettings[key] = value;
             var jsonStr = System.Text.Json.JsonSerializer.Serialize(mobileSettings);
