@@ -380,12 +380,12 @@ public class DialogService : IDialogService
                 Task.Delay(50).ContinueWith(_ => 
                 {
                     Avalonia.Threading.Dispatcher.UIThread.Post(() => 
-                        _persistentNotificationManager?.Show(new Avalonia.Controls.Notifications.Notification(title, message, avaloniaType, TimeSpan.FromSeconds(5))));
+                        _persistentNotificationManager?.Show(new Avalonia.Controls.Notifications.Notification(title, message, avaloniaType, TimeSpan.Zero)));
                 });
             }
             else
             {
-                _persistentNotificationManager?.Show(new Avalonia.Controls.Notifications.Notification(title, message, avaloniaType, TimeSpan.FromSeconds(5)));
+                _persistentNotificationManager?.Show(new Avalonia.Controls.Notifications.Notification(title, message, avaloniaType, TimeSpan.Zero));
             }
         }, DispatcherPriority.Background);
     }
