@@ -20,6 +20,7 @@ public class ErrorTranslationService : IErrorTranslationService
     /// Static, so the one-dialog-at-a-time guard holds across every instance of this service.
     /// </summary>
     private static bool _isShowingConnectionError;
+    private static readonly object _connectionErrorLock = new();
 
     public ErrorTranslationService(
         ILocalizationService localizationService,
@@ -85,9 +86,12 @@ public class ErrorTranslationService : IErrorTranslationService
 
     private void ShowConnectionLostBehaviorAsync()
     {
-        if (_isShowingConnectionError) return;
+        lock (_connectionErrorLock)
+        {
+            if (_isShowingConnectionError) return;
 
-        _isShowingConnectionError = true;
+            _isShowingConnectionError = true;
+        }
         // Posted to the UI thread so callers on any thread can trigger it.
         Dispatcher.UIThread.Post(async () =>
         {
