@@ -251,8 +251,7 @@ namespace JalneVik.Desktop.Services
                 }).ToList();
 
                 // Send raster buffer directly to the physical printer driver interface
-                await ExecuteRawPrintImagesAsync(images, $"JalneVik Price Tag ({product.Name}) {DateTime.Now:yyyy-MM-dd HH:mm}");
-                await ExecuteRawPrintImagesAsync(images, printer, copies, true, false, null, 0d);
+                await ExecuteRawPrintImagesAsync(images, isThermal ? thermalPrinter : printer, copies, true, false, null, 0d);
                 images = null;
             }
             catch (Exception ex)
