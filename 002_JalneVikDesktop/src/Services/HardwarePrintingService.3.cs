@@ -94,7 +94,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
 		    var orderTypeLabel = rti.A(rth.OrderType);
 		    if (rti.rsx.ShowOrderType && orderTypeLabel.Length > 0)
 		    {
-		        v.Item().PaddingHorizontal(8).Text("  - " + orderTypeLabel + "]").FontSize(10);
+		        v.Item().PaddingHorizontal(8).Text("  - " + orderTypeLabel).FontSize(10);
 		    }
 		}
 		
