@@ -93,10 +93,10 @@ public partial class HardwarePrintingService : IHardwarePrintingService
             row.RelativeItem(2f)
                 .AlignCenter()
                 .Text(rwo.C == KnownLocales.Fr
-                      ? TranslationKeys.LblQtyEnglish
+                      ? TranslationKeys.LblQty
                       : rwo.C == KnownLocales.Ar
                       ? TranslationKeys.LblQtyArabic
-                      : TranslationKeys.LblQty)
+                      : TranslationKeys.LblQtyEnglish)
                 .FontSize(C)
                 .Bold()
                 .FontColor(Colors.Grey.Darken3);
