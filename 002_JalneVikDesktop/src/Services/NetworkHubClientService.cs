@@ -46,6 +46,8 @@ namespace JalneVik.Desktop.Services
             connection.Closed += (error) =>
             {
                 Log.Warning(error, "SignalR Connection Closed");
+                if (ReferenceEquals(_connection, connection))
+                    _connection = null;
                 return Task.CompletedTask;
             };
 

@@ -7,6 +7,7 @@ using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.Services.Http;
 using JalneVik.Server;
+using Microsoft.AspNetCore.SignalR.Client;
 
 namespace JalneVik.Tests.Clients;
 
@@ -179,6 +180,23 @@ public class ClientsTests(HostFixture host) : IClassFixture<HostFixture>
         var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
         Assert.Equal((terminal.GetRequiredService<IUserSession>().CurrentUser!.Id, "Dark"), (message.UserId, message.Value));
         WeakReferenceMessenger.Default.UnregisterAll(recipient);
+    }
+
+    [Fact]
+    public async Task A_hub_connection_that_closed_for_good_starts_again()
+    {
+        await NetworkHubClientService.StartAsync("127.0.0.1", host.Port, HostFixture.ApiKey);
+        var hub = typeof(NetworkHubClientService).GetField("_connection", BindingFlags.NonPublic | BindingFlags.Static)!;
+        var closed = (HubConnection)hub.GetValue(null)!;
+        // Closed as when the automatic reconnect gives up.
+        await closed.StopAsync();
+        for (var i = 0; i < 100 && hub.GetValue(null) is not null; i++) await Task.Delay(50);
+
+        await NetworkHubClientService.StartAsync("127.0.0.1", host.Port, HostFixture.ApiKey);
+
+        var started = Assert.IsType<HubConnection>(hub.GetValue(null));
+        Assert.NotSame(closed, started);
+        Assert.Equal(HubConnectionState.Connected, started.State);
     }
 
     [Fact]
