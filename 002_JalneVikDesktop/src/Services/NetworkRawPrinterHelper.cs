@@ -42,7 +42,7 @@ public static class NetworkRawPrinterHelper
             using var stream = client.GetStream(); 
 
             // 1. إرسال أوامر التهيئة (Init)
-            await stream.WriteAsync(initBytes, 0, initBytes.Length);
+            await stream.WriteAsync(initBytes, 0, initBytes.Length).WaitAsync(TimeSpan.FromMilliseconds(WriteTimeoutMs));
 
             // 2. إرسال الصورة تدريجياً (Chunked with Bitmap.Clone)
             if (monochromeImage != null && monochromeImage.Width > 0 && monochromeImage.Height > 0)
@@ -51,7 +51,7 @@ public static class NetworkRawPrinterHelper
             }
 
             // 3. إرسال أوامر القطع والإغلاق (Tail)
-            await stream.WriteAsync(tailBytes, 0, tailBytes.Length);
+            await stream.WriteAsync(tailBytes, 0, tailBytes.Length).WaitAsync(TimeSpan.FromMilliseconds(WriteTimeoutMs));
             // The final flush runs before reporting success, so true means every write completed.
             await stream.FlushAsync(); 
 
@@ -85,7 +85,7 @@ public static class NetworkRawPrinterHelper
             
             // تحويل القطعة إلى بايتات أوامر Epson ESC/POS (GS v 0)
             var stripBytes = ConvertStripToEscPos(stripBitmap);
-            await stream.WriteAsync(stripBytes, 0, stripBytes.Length);
+            await stream.WriteAsync(stripBytes, 0, stripBytes.Length).WaitAsync(TimeSpan.FromMilliseconds(WriteTimeoutMs));
             await stream.FlushAsync();
 
             // توقف لحظي (allow pause) ليعطي محاسب الطابعة مهلة لفك التغليف
@@ -164,7 +164,7 @@ public static class NetworkRawPrinterHelper
             client.SendTimeout = WriteTimeoutMs; 
             using var stream = client.GetStream(); 
             
-            await stream.WriteAsync(data, 0, data.Length); 
+            await stream.WriteAsync(data, 0, data.Length).WaitAsync(TimeSpan.FromMilliseconds(WriteTimeoutMs)); 
             await stream.FlushAsync(); 
             
             return true; 

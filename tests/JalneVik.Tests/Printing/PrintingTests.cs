@@ -156,6 +156,26 @@ public class PrintingTests
         Assert.Equal(new byte[] { 0x1D, 0x56, 0x42, 0x00 }, job[^4..]);
     }
 
+    [Fact]
+    public async Task A_printer_that_stops_reading_fails_the_job_instead_of_hanging()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            var accepted = listener.AcceptTcpClientAsync();
+            // More than the socket buffers hold, to a printer that takes the connection and reads nothing.
+            var sent = NetworkRawPrinterHelper.SendRawAsync("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, new byte[64 * 1024 * 1024]);
+            using var silent = await accepted;
+
+            Assert.False(await sent.WaitAsync(TimeSpan.FromSeconds(30)));
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
     /// <summary>Reads the one code of the given format in a raster, or null.</summary>
     private static string? Decode(Raster raster, BarcodeFormat format)
     {
