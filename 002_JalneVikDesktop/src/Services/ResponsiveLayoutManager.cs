@@ -397,7 +397,7 @@ namespace JalneVik.Desktop.Services
 
                     app.Resources["HairlineBorderThickness"] = new Thickness(0, 0, 0, 8);
                     double radius = 4.0;
-                    app.Resources["ControlRadius"] = new Thickness(radius);
+                    app.Resources["ControlRadius"] = new CornerRadius(radius);
 
                     double cardPadding = Math.Round(System.Math.Max(10.0, 24.0 * manualScale), 1);
                     // Same 0.75 ratio as the button padding, with a 10 floor.
