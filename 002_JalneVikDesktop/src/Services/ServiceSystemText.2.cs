@@ -85,14 +85,16 @@ public static class ServiceSystemText
         var reversalOf = Tr(loc, SL.L("Message_ServiceSystemText_020"), lang);
         var reversedInvoice = Tr(loc, SL.L("Message_ServiceSystemText_017"), lang);
 
+        // The digits before "]" become {0} of the localized phrase.
+        text = Regex.Replace(text, @"Reverse of\s+#(\d+)\]", m =>
+            string.Format(Tr(loc, SL.L("Message_GeneratedMessage_001"), lang), m.Groups[1].Value));
+
         text = text
             .Replace("[Reverse of ", "[" + reverseOf + " ")
             .Replace("[Reversal of  #", "[" + reversalOf + " ")
             .Replace("[Reversed invoice ", "[" + reversedInvoice + " ");
 
-        // The digits before "]" become {0} of the localized phrase.
-        return Regex.Replace(text, @"Reverse of\s+(\d+)\]", m =>
-            string.Format(Tr(loc, SL.L("Message_GeneratedMessage_001"), lang), m.Groups[1].Value));
+        return text;
     }
 
     /// <summary>
