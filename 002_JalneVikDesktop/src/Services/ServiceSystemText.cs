@@ -50,7 +50,7 @@ public static class ServiceSystemText
         => new("^" + enPattern + "$");
 
     private static readonly Regex NotesPattern = new(
-        @"^Source invoice #(.+)$",
+        @"^(Source invoice) #(.+)$",
         RegexOptions.Singleline);
 
     private static readonly Regex BilingualPattern = new(@"EN:");
@@ -80,8 +80,8 @@ public static class ServiceSystemText
             return string.Format(tpl, m.Groups.Cast<Group>().Skip(1).Select(g => (object)g.Value).ToArray());
         }
 
-        // For notes of the form "Source invoice #…", the captured text after "#" is passed through
-        // Translate again.
+        // For notes of the form "Source invoice #…", the label is passed through Translate again
+        // and the text after "#" follows it unchanged.
         var nm = NotesPattern.Match(text);
         if (nm.Success)
             return Translate(nm.Groups[1].Value, loc, lang) + " #" + nm.Groups[2].Value;
