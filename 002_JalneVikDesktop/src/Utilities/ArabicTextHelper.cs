@@ -41,14 +41,13 @@ namespace JalneVik.Desktop.Utilities
             // built-in default; a null App.Services or an unregistered service goes straight to
             // the default.
             unit ??= (App.Services?.GetService(typeof(JalneVik.Desktop.Services.ILocalizationService)) as JalneVik.Desktop.Services.ILocalizationService)?.Get("Common.Currency") ?? eaa.fkk.apG();
-            var formattedValue = $"{unit}{eaa.fkk.aGe()}{value:N2}";
+            var formattedValue = $"{unit}{eaa.fkk.aGe()}";
             // Fix shaped and reverse to simulate RTL column alignment
             var chars = Fix(formattedValue).ToCharArray();
-            // The whole shaped string is reversed, digits included: 1234.5 formatted N2 as
-            // "1,234.50" comes out as "05.432,1" after the unit's characters, which are reversed
-            // too.
+            // Only the shaped unit and separator are reversed; the number keeps its order: 1234.5
+            // formatted N2 as "1,234.50" comes before the unit's reversed characters.
             Array.Reverse(chars);
-            return new string(chars);
+            return $"{value:N2}" + new string(chars);
         }
 
         private static string ConvertLigatures(string s)
