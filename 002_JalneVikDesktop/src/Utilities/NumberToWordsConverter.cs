@@ -25,6 +25,7 @@ namespace JalneVik.Desktop.Utilities
             // A null language falls back to the nK() value, and matching ignores case. Any code
             // that matches neither Arabic nor Kurdish is written in English.
             lang = lang?.ToLowerInvariant() ?? eaa.fkk.nK();
+            amount = Math.Round(amount, 2);
             long intPart = (long)Math.Truncate(amount);
             // Only two decimal places count. 1234.567 gives 1234 and 57, and Math.Round on decimal
             // rounds half to even, so 0.125 gives 12.
