@@ -70,6 +70,7 @@ public partial class PriceFluctuationViewModel : ViewModelBase
     private DateTime _startDate;
     private DateTime _endDate;
     private bool _isInitializing;
+    private int _searchVersion;
 
     private string T(string key)
     {
@@ -128,6 +129,7 @@ public partial class PriceFluctuationViewModel : ViewModelBase
     private async Task SearchProductsAsync(string term)
     {
         if (_productService == null) return;
+        var version = ++_searchVersion;
         IsSearching = true;
         try
         {
@@ -138,14 +140,19 @@ public partial class PriceFluctuationViewModel : ViewModelBase
             var qProducts = results.Take(10);
 
             var services = await GetMatchingServicesAsync(term);
+            if (version != _searchVersion) return;
 
             SearchResults = new ObservableCollection<Product>(qProducts.Concat(services));
             HasResults = SearchResults.Any();
         }
+        catch (Exception ex)
+        {
+            Log.Error(ex, "Product search failed for {Term}", term);
+        }
         finally
         {
-            // Resets the busy flag even when a search call throws.
-            IsSearching = false;
+            // Resets the busy flag for the latest search, even when a search call throws.
+            if (version == _searchVersion) IsSearching = false;
         }
     }
 
