@@ -289,7 +289,7 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
                         // Pre-load both snapshots so the toggle works without extra API calls
                         await BuildFullSnapshotsAsync();
                     }
-                    else
+                    else if (isLoyalty)
                     {
                         // The loyalty path always looks the id up through the customer service,
                         // whatever the entity name. A miss leaves the snapshot unset.
@@ -624,6 +624,10 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
                     catch (Exception) { }
                 }
             }
+        }
+        catch (Exception ex)
+        {
+            ErrorMessage = ErrorTranslationService?.GetFriendlyMessage(ex) ?? Translate(aOg());
         }
         finally
         {
@@ -991,7 +995,10 @@ public partial class AuditLogDetailsViewModel : ViewModelBase
                 }
             }
         }
-        catch (Exception) { }
+        catch (Exception ex)
+        {
+            ErrorMessage = ErrorTranslationService?.GetFriendlyMessage(ex) ?? Translate(aOg());
+        }
 
         // Show the NEW state by default
         if (_newSnapshot != null)
