@@ -175,7 +175,7 @@ public partial class CustomerQuickAddViewModel : ViewModelBase, ICustomerForm
     {
         _dialogService?.ShowToast(
             L("Common.Validation_Block_Title"),
-            string.Join("Common.List_Separator", errors.Select(error => "Common.Bullet_Prefix" + error)),
+            string.Join(L("Common.List_Separator"), errors.Select(error => L("Common.Bullet_Prefix") + error)),
             NotificationType.Warning);
     }
 }
