@@ -181,8 +181,9 @@ namespace JalneVik.Desktop.ViewModels.Inventory
             {
                 if (_preLoadTask != null && _preLoadTask.IsCompleted)
                 {
-                    var finished = await _preLoadTask;
+                    var pending = _preLoadTask;
                     _preLoadTask = null;
+                    var finished = await pending;
                     Products.Clear();
                     foreach (var item in finished) Products.Add(item);
                 }
