@@ -220,6 +220,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
     [NotifyPropertyChangedFor(nameof(QuantityInputLabel))]
     [NotifyPropertyChangedFor(nameof(ClosedBookBalance))]
     [NotifyPropertyChangedFor(nameof(ClosedBookBalanceUnitName))]
+    [NotifyPropertyChangedFor(nameof(QuantityWatermark))]
     private ProductUnit _selectedUnit;
 
     [ObservableProperty]
@@ -262,9 +263,9 @@ public partial class StockAdjustmentViewModel : ViewModelBase
 
     /// <summary>
     /// These labels are built with the language active at construction. The branding handler
-    /// rebuilds them in this same list instance, which MovementOptions returns.
+    /// rebuilds them in a new list instance, which MovementOptions then returns.
     /// </summary>
-    private readonly List<MovementOption> _movementOptions = new()
+    private List<MovementOption> _movementOptions = new()
     {
         new MovementOption(MovementType.StockIn, A(eaa.fkk.bWe())),
         new MovementOption(MovementType.Sale, A(eaa.fkk.bWf())),
@@ -324,7 +325,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
             OnPropertyChanged(eaa.fkk.azb());
             OnPropertyChanged(eaa.fkk.aZz());
 
-            MovementOptions.Clear();
+            _movementOptions = new List<MovementOption>();
             MovementOptions.AddRange(new[]
             {
                 new MovementOption(MovementType.StockIn, A(eaa.fkk.bWe())),
@@ -333,6 +334,7 @@ public partial class StockAdjustmentViewModel : ViewModelBase
                 new MovementOption(MovementType.Damage, A(eaa.fkk.bWH())),
                 new MovementOption(MovementType.Return, A(eaa.fkk.bWI()))
             });
+            OnPropertyChanged(nameof(MovementOptions));
 
             // The base option is renamed only while it is still first, because it is found by its
             // position and Id 0.
