@@ -199,11 +199,18 @@ public partial class SectionScopeEditor : ObservableObject, ISectionTreeHost
     [RelayCommand]
     private void SelectShown()
     {
-        foreach (var d in _roots)
+        var searching = !string.IsNullOrWhiteSpace(SearchText);
+        var shown = new HashSet<SectionNode>(VisibleNodes);
+        // While searching, children hidden by the filter keep their current value explicitly.
+        if (searching)
+            foreach (var d in VisibleNodes)
+                foreach (var c in d.Children)
+                    if (!shown.Contains(c)) _decisions[c.Id] = Effective(c.Id);
+        foreach (var d in searching ? VisibleNodes : (IEnumerable<SectionNode>)_roots)
         {
-            ClearDecisions(d);
-            // Every root gets a decision, not just the shown ones; EnforceMode then drops roots
-            // that equal the default.
+            if (!searching) ClearDecisions(d);
+            // Every shown node (or every root when not searching) gets a decision; EnforceMode
+            // then drops those that equal what they inherit.
             _decisions[d.Id] = true;
         }
         EnforceMode();

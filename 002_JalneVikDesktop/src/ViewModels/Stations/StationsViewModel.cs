@@ -447,15 +447,31 @@ public partial class StationsViewModel : ViewModelBase, ISectionTreeHost
 
     partial void OnItemSearchTextChanged(string value) => RefreshTreeView();
 
-    /// <summary>The "Select shown" button: checks every section.</summary>
+    /// <summary>The "Select shown" button: checks the sections the search shows, or every section with no search.</summary>
     [RelayCommand]
     private void SelectShown()
     {
-        // This works on every root, including the "all sections" node, whatever the search
-        // currently shows. Normalize then drops roots that just repeat the all-items flag.
-        foreach (var node in _roots)
+        var searching = !string.IsNullOrWhiteSpace(ItemSearchText);
+        var shown = new HashSet<SectionNode>(VisibleNodes);
+        // While searching, children hidden by the filter keep their current value explicitly.
+        if (searching)
         {
-            ClearDescendants(node);
+            foreach (var node in VisibleNodes)
+            {
+                foreach (var child in node.Children.Where(c => !shown.Contains(c)))
+                {
+                    _decisions[child.Id] = IsAllowed(child.Id);
+                }
+            }
+        }
+        // Every shown section (or every root, the "all sections" node included, with no search)
+        // gets a decision. Normalize then drops those that just repeat what they inherit.
+        foreach (var node in searching ? VisibleNodes : (IEnumerable<SectionNode>)_roots)
+        {
+            if (!searching)
+            {
+                ClearDescendants(node);
+            }
             _decisions[node.Id] = true;
         }
         Normalize();
