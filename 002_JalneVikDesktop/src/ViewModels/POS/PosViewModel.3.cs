@@ -212,9 +212,14 @@ namespace JalneVik.Desktop.ViewModels.POS
         {
             var floor = SelectedPickerFloor;
             // This check also keeps Max from running on an empty sequence, which would throw. On
-            // an early return, PickerTables and the map sizes keep their previous values.
+            // an early return, PickerTables is emptied and the map sizes follow the floor's own size.
             if (floor == null || floor.Tables.Count == 0)
             {
+                PickerTables = new ObservableCollection<PickerTable>();
+                PickerMapWidth = floor?.MapWidth ?? 0;
+                PickerMapHeight = floor?.MapHeight ?? 0;
+                PickerMaxWidth = PickerMapWidth * 1.5;
+                PickerMaxHeight = PickerMapHeight * 1.5;
                 return;
             }
             var tables = floor.Tables.ToList();
