@@ -275,6 +275,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                 catch (Exception ex)
                 {
                     Console.WriteLine("Printing invoice failed: " + ex.Message);
+                    _dialogService.ShowToast(L("PosError"), _errorHandler.GetFriendlyMessage(ex), NotificationType.Warning);
                 }
                 
                 // Only Cash and Debt can open the drawer. Unset settings default to open for cash
