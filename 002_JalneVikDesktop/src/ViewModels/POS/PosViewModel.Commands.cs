@@ -418,6 +418,7 @@ public partial class PosViewModel
                     return;
                 }
                 _notificationService.ShowToast(T("Permission Denied"), T("You do not have permission to remove items from invoice"), NotificationType.Error);
+                _editingItem = null;
                 return;
             }
 
