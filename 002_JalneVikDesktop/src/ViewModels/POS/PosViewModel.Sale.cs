@@ -30,10 +30,8 @@ public partial class PosViewModel
             if (File.Exists(imagePath))
             {
                 // The image file is decoded off the UI thread.
-                await Task.Run(() =>
-                {
-                    StagedThumbnail = new Avalonia.Media.Imaging.Bitmap(imagePath);
-                });
+                var bitmap = await Task.Run(() => new Avalonia.Media.Imaging.Bitmap(imagePath));
+                StagedThumbnail = bitmap;
             }
             else
             {
