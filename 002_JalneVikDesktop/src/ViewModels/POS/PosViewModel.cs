@@ -218,7 +218,7 @@ namespace JalneVik.Desktop.ViewModels.POS
             }
 
             // Each action button, together with the entries sharing its sort order
-            foreach (var action in actionButtons)
+            foreach (var action in actionButtons.GroupBy(qb => qb.DisplayOrder).Select(g => g.First()))
             {
                 // This picks up every entry with the action's sort order, including the action
                 // itself and any headers tied to it, in their stable sorted order.
