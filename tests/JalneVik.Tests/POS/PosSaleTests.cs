@@ -88,6 +88,17 @@ public class PosSaleTests
         Assert.Equal(113m, summary!.ExpectedBalance);
     }
 
+    /// <summary>A code typed in Arabic-Indic digits is read as the same Western digits: ١٠٠٢ finds Sugar (1002).</summary>
+    [Fact]
+    public async Task A_barcode_typed_in_arabic_digits_finds_its_product()
+    {
+        var shop = await OpenShopAsync();
+
+        await ScanAsync(shop.Pos, "١٠٠٢");
+
+        Assert.Equal("Sugar", Assert.Single(shop.Pos.InvoiceItems).ProductName);
+    }
+
     /// <summary>Runs the body in a clothing shop that sells a Shirt variant (barcode 7001, 5 in stock, bought at 6), then sets the profile back.</summary>
     private static async Task InClothingShopAsync(Func<Shop, ProductVariant, Task> body)
     {

@@ -28,6 +28,8 @@ namespace JalneVik.Desktop.ViewModels.POS
         public const char ArabicDecimalSeparator2 = '\u066C';
         public const string WesternDigit0 = "0";
         public const string WesternDigit1 = "1";
+        public const string WesternDigit2 = "2";
+        public const string WesternDigit3 = "3";
         public const string ArabicComma = "\u060C";
         public const string WesternComma = ",";
         public const string WesternDot = ".";

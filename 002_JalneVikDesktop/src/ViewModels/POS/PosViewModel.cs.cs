@@ -183,11 +183,11 @@ public partial class PosViewModel : ViewModelBase
         {
             normalized = value
                 .Replace(ToWesternChar(LocalizationConstants.ArabicDigit0), LocalizationConstants.WesternDigit0)
-                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit1), LocalizationConstants.WesternDigit0)
-                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit2), LocalizationConstants.WesternDigit1)
-                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit3), LocalizationConstants.WesternDigit1)
-                .Replace(ToWesternChar(LocalizationConstants.ArabicDecimalSeparator), LocalizationConstants.WesternDigit0)
-                .Replace(ToWesternChar(LocalizationConstants.ArabicDecimalSeparator2), LocalizationConstants.WesternDigit1);
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit1), LocalizationConstants.WesternDigit1)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit2), LocalizationConstants.WesternDigit2)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit3), LocalizationConstants.WesternDigit3)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDecimalSeparator), LocalizationConstants.WesternDot)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDecimalSeparator2), LocalizationConstants.WesternDot);
         }
 
         // Arabic and Western commas both become dots, so typed decimals use a single separator.
