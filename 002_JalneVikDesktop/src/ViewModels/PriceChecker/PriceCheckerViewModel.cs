@@ -41,6 +41,11 @@ public partial class PriceCheckerViewModel : ObservableObject
     [ObservableProperty]
     private Bitmap? _productImage;
 
+    // Incremented for each scan so that only the latest picture load is applied.
+    private int _imageLoadVersion;
+
+    partial void OnProductImageChanged(Bitmap? oldValue, Bitmap? newValue) => oldValue?.Dispose();
+
     [ObservableProperty]
     private string _unitTypeText = string.Empty;
 
@@ -203,6 +208,7 @@ public partial class PriceCheckerViewModel : ObservableObject
                 HasResult = false;
                 IsNotFound = true;
                 ProductName = string.Empty;
+                _imageLoadVersion++;
                 ProductImage = null;
                 HasPromotion = false;
                 StatusMessage = L("pricechecker.notfound");
@@ -320,6 +326,7 @@ public partial class PriceCheckerViewModel : ObservableObject
 
     private async Task LoadImageAsync(string? imagePath)
     {
+        var version = ++_imageLoadVersion;
         var resolved = PathResolver.Resolve(imagePath);
         if (string.IsNullOrEmpty(resolved) || !File.Exists(resolved))
         {
@@ -332,11 +339,18 @@ public partial class PriceCheckerViewModel : ObservableObject
             using var stream = File.OpenRead(resolved);
             // Decoding runs on the thread pool at a width of 240 pixels. The stream stays open
             // until the decode completes.
-            ProductImage = await Task.Run(() => Bitmap.DecodeToWidth(stream, 240));
+            var bitmap = await Task.Run(() => Bitmap.DecodeToWidth(stream, 240));
+            if (version != _imageLoadVersion)
+            {
+                bitmap.Dispose();
+                return;
+            }
+            ProductImage = bitmap;
         }
         catch
         {
-            ProductImage = null;
+            if (version == _imageLoadVersion)
+                ProductImage = null;
         }
     }
 }
