@@ -345,6 +345,7 @@ public partial class AddEditProductViewModel : ViewModelBase
         }
 
         Variants.Remove(row);
+        SyncDuplicateVariants();
         UpdateVariantsSummary();
         HasVariants = Variants.Count > 0;
         ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
