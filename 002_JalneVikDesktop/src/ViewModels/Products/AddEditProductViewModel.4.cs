@@ -242,8 +242,9 @@ namespace JalneVik.Desktop.ViewModels.Products
                     // Stores the path of the copy made by the file service, not the picked file.
                     ImagePath = destPath;
                 }
-                catch 
+                catch (Exception ex)
                 {
+                    ErrorMessage = "حدث خطأ أثناء حفظ الصورة: " + ex.Message;
                 }
             }
         }
