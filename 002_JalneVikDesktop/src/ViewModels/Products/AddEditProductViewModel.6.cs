@@ -61,6 +61,7 @@ namespace JalneVik.Desktop.ViewModels.Products
             IsReferenceFieldVisible = _showReferenceField;
             IsPrintQuestionEnabled =
                 !string.IsNullOrEmpty(labelSetting.askFirst)
+                && !string.Equals(labelSetting.askFirst, bool.FalseString, StringComparison.OrdinalIgnoreCase)
                 && IsLabelPrinterConfigured
                 && BusinessFeatures.Instance.UsesPrintCenter;
             IsQuickButtonPromptEnabled =
@@ -81,7 +82,8 @@ namespace JalneVik.Desktop.ViewModels.Products
                     && ColorOptions.All(active => active.Id != v.ColorId))
                 .ToList();
             foreach (var variant in existingVariants)
-                ColorOptions.Add(variant.Color!);
+                if (ColorOptions.All(c => c.Id != variant.ColorId))
+                    ColorOptions.Add(variant.Color!);
             BrandOptions.Clear();
             // An inactive brand stays selectable only when it is the product's current brand;
             // suggestions list active brands only.
