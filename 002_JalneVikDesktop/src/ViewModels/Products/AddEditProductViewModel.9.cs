@@ -80,7 +80,7 @@ public partial class AddEditProductViewModel
                     return;
                 }
 
-                UsesVariants = false;
+                UsesVariants = sizeGroups.Any();
             });
         }
         catch (Exception ex)
