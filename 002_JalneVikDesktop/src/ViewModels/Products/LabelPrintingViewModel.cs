@@ -161,7 +161,9 @@ public partial class LabelPrintingViewModel : ViewModelBase
         try
         {
             await _settingsService.SetSettingAsync("LabelPrinting_GlobalPriceType", priceType);
-            await _settingsService.SetSettingAsync("LabelPrinting_FilterCategoryId", priceType);
+            var categoryFilter = SelectedCategoryFilter;
+            if (categoryFilter != null)
+                await _settingsService.SetSettingAsync("LabelPrinting_FilterCategoryId", categoryFilter.Value);
         }
         catch (Exception ex)
         {
@@ -495,7 +497,7 @@ public partial class LabelPrintingViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            Log.Error(ex, "Failed to open variant printing for product {ProductId}.");
+            Log.Error(ex, "Failed to open variant printing for product {ProductId}.", vm.Product.Id);
             _dialogService.ShowToast(Localize("IDS_ERROR"), Localize("IDS_REQUEST_ERROR"), NotificationType.Error);
         }
     }
