@@ -128,10 +128,10 @@ namespace JalneVik.Desktop.ViewModels.Promotions
                 // Fetched again after every editor change so badges and editors reflect a save.
                 _existingPromotions = await _productService.GetActivePromotionsForProductAsync(_product.Id);
 
-                // The base entry has no variant id to match, so its HasDiscount is never set here.
-                foreach (var scope in Scopes.Where(s => s.Variant != null))
+                // The base entry has no variant id, so it matches product-level promotions.
+                foreach (var scope in Scopes)
                 {
-                    scope.HasDiscount = _existingPromotions.Any(p => p.ProductVariantId == scope.Variant!.Id);
+                    scope.HasDiscount = _existingPromotions.Any(p => p.ProductVariantId == scope.Variant?.Id);
                 }
 
                 LoadEditorsForSelectedScope();
