@@ -182,7 +182,11 @@ public partial class QuickButtonViewModel : ObservableObject
         _loadCancellation = null;
 
         if (Thumbnail != null)
+        {
+            var previous = Thumbnail;
             Thumbnail = null;
+            previous.Dispose();
+        }
     }
 
     public Task LoadThumbnailAsync() => LoadThumbnailAsync(default);
@@ -271,7 +275,10 @@ public partial class QuickButtonViewModel : ObservableObject
 
             // A load cancelled during decode never publishes its bitmap.
             if (cancellationToken.IsCancellationRequested)
+            {
+                bitmap?.Dispose();
                 return;
+            }
 
             if (bitmap == null)
             {
@@ -285,7 +292,10 @@ public partial class QuickButtonViewModel : ObservableObject
             {
                 // Checked again because OnHidden may run between Post and the callback.
                 if (cancellationToken.IsCancellationRequested)
+                {
+                    bitmap.Dispose();
                     return;
+                }
 
                 Thumbnail = bitmap;
                 HasImage = true;
