@@ -57,6 +57,11 @@ public abstract partial class ManagedCatalogViewModel<TRow>
     public bool CanManage => _canManage;
     private readonly bool _canManage;
 
+    // The permission as it stands for the current session right now.
+    protected bool CanManageNow() =>
+        _authService?.CurrentUser is { } user
+        && _authService.HasPermission(user, JalneVik.Core.Constants.PermissionKeys.ServicesCatalogManage);
+
     // Returning the reason blocks the save and shows it. The default is the one
     // check every managed catalog shares: a row needs a name. Only ever reached
     // on save: loading existing rows goes straight to SetAll and never validates.
@@ -130,7 +135,7 @@ public abstract partial class ManagedCatalogViewModel<TRow>
         if (Service is null || Form is not { } row) return;
         // And refused here too, not only as a missing button: a page still
         // holding an open dialog when the session changes must not write.
-        if (!CanManage) return;
+        if (!CanManageNow()) return;
         // Refused before saving: reported as the warning it is, and the dialog
         // stays open so the inputs can be corrected.
         if (Validate(row) is { } problem)
@@ -160,7 +165,7 @@ public abstract partial class ManagedCatalogViewModel<TRow>
     {
         // A row whose id is 0 is ignored before any prompt.
         if (Service is null || row is null || IdOf(row) == 0) return;
-        if (!CanManage) return;
+        if (!CanManageNow()) return;
         // With no dialog service there is no prompt, and the delete goes ahead.
         if (_dialogService is not null &&
             !await _dialogService.ShowConfirmationAsync(

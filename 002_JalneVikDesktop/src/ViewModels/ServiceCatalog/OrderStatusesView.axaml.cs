@@ -195,7 +195,7 @@ public partial class OrderStatusesViewModel : ManagedCatalogViewModel<OrderStatu
     private async Task MoveAsync(OrderStatusRowViewModel row, int delta)
     {
         // Without a service or the right to manage, no swap is attempted at all.
-        if (Service is null || !CanManage) return;
+        if (Service is null || !CanManageNow()) return;
 
         // The position comes from All, not from SortOrder, so gaps in the stored order don't
         // matter: rows with 10 and 30 simply trade those values.
