@@ -210,10 +210,13 @@ public partial class OrderStatusesViewModel : ManagedCatalogViewModel<OrderStatu
         var other = All[target].ToEntity();
         (moved.SortOrder, other.SortOrder) = (other.SortOrder, moved.SortOrder);
 
+        var onlyMovedSaved = false;
         try
         {
             await Service.SaveOrderStatusAsync(moved);
+            onlyMovedSaved = true;
             await Service.SaveOrderStatusAsync(other);
+            onlyMovedSaved = false;
             // Reloading rebuilds every row with its swapped SortOrder value.
             await LoadAsync();
         }
@@ -221,6 +224,19 @@ public partial class OrderStatusesViewModel : ManagedCatalogViewModel<OrderStatu
         {
             // Failures end as a toast rather than an exception, since this runs from a command.
             Toast(ErrorMessages.Translate(ex), NotificationType.Error);
+            if (onlyMovedSaved)
+            {
+                // Put the moved row back at its old position so no two statuses share one order.
+                try
+                {
+                    await Service.SaveOrderStatusAsync(row.ToEntity());
+                    await LoadAsync();
+                }
+                catch
+                {
+                    // The first error has already been shown.
+                }
+            }
         }
     }
 }
