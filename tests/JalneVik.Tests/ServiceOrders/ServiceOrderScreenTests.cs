@@ -60,6 +60,24 @@ public class ServiceOrderScreenTests
     }
 
     [Fact]
+    public void A_part_row_under_a_decimal_comma_culture_totals_its_quantity_and_price()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+        try
+        {
+            var row = new OrderMaterialRowViewModel(_ => { }, 1, "Screw", 1.5m, 2.5m, () => { });
+            Assert.Equal(3.75m, row.Total);
+            row.QuantityText = "2,5";
+            Assert.Equal(6.25m, row.Total);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public async Task A_worker_is_paid_his_balance_from_the_worker_earnings_screen()
     {
         var services = await ApplicationContainer.BuildAppAsync();

@@ -50,8 +50,8 @@ public partial class OrderMaterialRowViewModel : ObservableObject
 
     public int ProductId { get; }
     public string ProductName { get; }
-    public decimal Quantity => decimal.TryParse(QuantityText, out var q) ? q : 0;
-    public decimal UnitPrice => decimal.TryParse(UnitPriceText, out var price) ? price : 0;
+    public decimal Quantity => DecimalParser.TryParse(QuantityText) ?? 0;
+    public decimal UnitPrice => DecimalParser.TryParse(UnitPriceText) ?? 0;
     /// <summary>
     /// Midpoints round to even: 1.5 × 2.47 = 3.705 gives 3.70.
     /// </summary>
@@ -68,7 +68,7 @@ public partial class OrderMaterialRowViewModel : ObservableObject
         if (_increased == null)
             return;
         // Missing or unparsable old text counts as 0, so any positive quantity is a rise.
-        var previous = decimal.TryParse(oldValue ?? string.Empty, out var old) ? old : 0;
+        var previous = DecimalParser.TryParse(oldValue) ?? 0;
         // Only a rise is put to the callback. If it refuses, the previous text is put back.
         if (Quantity <= previous || _increased(ProductId))
             return;
