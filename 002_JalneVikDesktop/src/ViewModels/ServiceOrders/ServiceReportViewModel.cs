@@ -43,6 +43,8 @@ public partial class ServiceReportViewModel : ViewModelBase
     private readonly IServiceReportService? _report =
         App.Services?.GetService(typeof(IServiceReportService)) as IServiceReportService;
 
+    private int _loadVersion;
+
     [ObservableProperty] private bool _hasParts;
 
     public ServiceReportViewModel()
@@ -97,9 +99,11 @@ public partial class ServiceReportViewModel : ViewModelBase
         // Returns without touching the collections when the service is unavailable or either date
         // is empty.
         if (_report is null || From is null || To is null) return;
+        var version = ++_loadVersion;
         try
         {
             var r = await _report.GetReportAsync(From.Value, To.Value);
+            if (version != _loadVersion) return;
 
             string cur = T("common.currency");
             // N2 uses two decimals with culture grouping, so 1234.5 shows as 1,234.50 under an
