@@ -80,12 +80,16 @@ public partial class WorkerEarningsViewModel : ViewModelBase
     [RelayCommand]
     private Task RefreshAsync() => LoadAsync();
 
+    private int _loadVersion;
+
     public async Task LoadAsync()
     {
         if (_service == null || From == null || To == null) return;
+        var version = ++_loadVersion;
         try
         {
             var data = await _service.GetEarningsAsync(From.Value, To.Value);
+            if (version != _loadVersion) return;
             // Cleared only after the data arrives, so a failed load keeps the previous rows.
             Items.Clear();
             foreach (var w in data)
