@@ -400,7 +400,8 @@ public partial class ScaleSettingsViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            _errorTranslationService.GetFriendlyMessage(ex);
+            if (version == _testVersion)
+                TestProduct = _errorTranslationService.GetFriendlyMessage(ex);
         }
     }
 
