@@ -5,12 +5,12 @@ using JalneVik.Desktop.ViewModels.Customers;
 
 namespace JalneVik.Desktop.Views.Customers;
 
-public partial class CustomerDetailsView : Window
+public partial class CustomerDetailsView : UserControl
 {
     public CustomerDetailsView()
     {
         InitializeComponent();
-        // Tunnel routing gives the window's shortcuts priority over focused child controls.
+        // Tunnel routing gives the view's shortcuts priority over focused child controls.
         AddHandler(KeyDownEvent, OnKeyDown, RoutingStrategies.Tunnel);
     }
 
