@@ -9,6 +9,8 @@ namespace JalneVik.Desktop.Views.Inventory;
 
 public partial class StockAdjustmentDialog : UserControl
 {
+    private StockAdjustmentViewModel? _subscribedVm;
+
     public StockAdjustmentDialog()
     {
         this.InitializeComponent();
@@ -17,23 +19,31 @@ public partial class StockAdjustmentDialog : UserControl
     protected override void OnDataContextChanged(EventArgs e)
     {
         base.OnDataContextChanged(e);
+        if (_subscribedVm != null)
+        {
+            _subscribedVm.PropertyChanged -= OnViewModelPropertyChanged;
+            _subscribedVm = null;
+        }
         if (this.DataContext is StockAdjustmentViewModel vm)
         {
             // Initial focus attempt
             SetInitialFocus();
 
             // Update focus on target change
-            vm.PropertyChanged += (s, args) =>
-            {
-                // A change to any of these four properties sends focus back to the value box.
-                if (args.PropertyName == "SelectedTarget" || 
-                    args.PropertyName == "SelectedAction" ||
-                    args.PropertyName == "Value" ||
-                    args.PropertyName == "Reason")
-                {
-                    SetInitialFocus();
-                }
-            };
+            vm.PropertyChanged += OnViewModelPropertyChanged;
+            _subscribedVm = vm;
+        }
+    }
+
+    private void OnViewModelPropertyChanged(object? s, System.ComponentModel.PropertyChangedEventArgs args)
+    {
+        // A change to any of these four properties sends focus back to the value box.
+        if (args.PropertyName == "SelectedTarget" || 
+            args.PropertyName == "SelectedAction" ||
+            args.PropertyName == "Value" ||
+            args.PropertyName == "Reason")
+        {
+            SetInitialFocus();
         }
     }
 

@@ -18,6 +18,8 @@ namespace JalneVik.Desktop.Views.Inventory;
 
 public partial class StockAdjustmentDialog : UserControl
 {
+    private StockAdjustmentViewModel? _subscribedVm;
+
     public StockAdjustmentDialog()
     {
         InitializeComponent();
@@ -26,12 +28,18 @@ public partial class StockAdjustmentDialog : UserControl
     protected override void OnDataContextChanged(EventArgs e)
     {
         base.OnDataContextChanged(e);
+        if (_subscribedVm != null)
+        {
+            _subscribedVm.PropertyChanged -= OnViewModelPropertyChanged;
+            _subscribedVm = null;
+        }
         if (DataContext is StockAdjustmentViewModel vm)
         {
             // Focus is requested at once for the first view model, then again on each relevant
             // property change through the subscription.
             UpdateFocus();
             vm.PropertyChanged += OnViewModelPropertyChanged;
+            _subscribedVm = vm;
         }
     }
 
