@@ -53,14 +53,14 @@ public partial class CreatePurchaseOrderView : UserControl
                     return true;
                 }
 
-                // Only Name is lowercased; Phone, NIF, NIS and RC are matched as stored against
+                // Name, Phone, NIF, NIS and RC are all lowercased and matched against
                 // the trimmed, lowercased text.
                 var typedText = search.Trim().ToLowerInvariant();
                 return (supplier.Name != null && supplier.Name.ToLowerInvariant().Contains(typedText)) ||
-                       (supplier.Phone != null && supplier.Phone.Contains(typedText)) ||
-                       (supplier.Nif != null && supplier.Nif.Contains(typedText)) ||
-                       (supplier.Nis != null && supplier.Nis.Contains(typedText)) ||
-                       (supplier.Rc != null && supplier.Rc.Contains(typedText));
+                       (supplier.Phone != null && supplier.Phone.ToLowerInvariant().Contains(typedText)) ||
+                       (supplier.Nif != null && supplier.Nif.ToLowerInvariant().Contains(typedText)) ||
+                       (supplier.Nis != null && supplier.Nis.ToLowerInvariant().Contains(typedText)) ||
+                       (supplier.Rc != null && supplier.Rc.ToLowerInvariant().Contains(typedText));
             };
         }
 
@@ -300,10 +300,10 @@ public partial class CreatePurchaseOrderView : UserControl
                     var match = items.FirstOrDefault(s =>
                         string.IsNullOrWhiteSpace(typedText) ||
                         (s.Name != null && s.Name.ToLowerInvariant().Contains(typedText)) ||
-                        (s.Phone != null && s.Phone.Contains(typedText)) ||
-                        (s.Nif != null && s.Nif.Contains(typedText)) ||
-                        (s.Nis != null && s.Nis.Contains(typedText)) ||
-                        (s.Rc != null && s.Rc.Contains(typedText)));
+                        (s.Phone != null && s.Phone.ToLowerInvariant().Contains(typedText)) ||
+                        (s.Nif != null && s.Nif.ToLowerInvariant().Contains(typedText)) ||
+                        (s.Nis != null && s.Nis.ToLowerInvariant().Contains(typedText)) ||
+                        (s.Rc != null && s.Rc.ToLowerInvariant().Contains(typedText)));
                     // With no match the current supplier stays as it is, but the dropdown still
                     // closes and focus still moves.
                     if (match != null)
