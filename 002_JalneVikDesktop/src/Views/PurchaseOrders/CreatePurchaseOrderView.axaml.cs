@@ -62,15 +62,14 @@ public partial class CreatePurchaseOrderView : UserControl
                 if (item is not Core.Entities.Supplier supplier) return false;
                 if (string.IsNullOrWhiteSpace(search)) return true;
 
-                // The search text is trimmed and lowercased once; Name is lowercased before
-                // comparing, while Phone, Nif, Nis and Rc are matched as substrings exactly as
-                // stored.
+                // The search text is trimmed and lowercased once; Name, Phone, Nif, Nis and Rc
+                // are lowercased before being matched as substrings.
                 var searchLower = search.Trim().ToLowerInvariant();
                 return (supplier.Name != null && supplier.Name.ToLowerInvariant().Contains(searchLower)) ||
-                       (supplier.Phone != null && supplier.Phone.Contains(searchLower)) ||
-                       (supplier.Nif != null && supplier.Nif.Contains(searchLower)) ||
-                       (supplier.Nis != null && supplier.Nis.Contains(searchLower)) ||
-                       (supplier.Rc != null && supplier.Rc.Contains(searchLower));
+                       (supplier.Phone != null && supplier.Phone.ToLowerInvariant().Contains(searchLower)) ||
+                       (supplier.Nif != null && supplier.Nif.ToLowerInvariant().Contains(searchLower)) ||
+                       (supplier.Nis != null && supplier.Nis.ToLowerInvariant().Contains(searchLower)) ||
+                       (supplier.Rc != null && supplier.Rc.ToLowerInvariant().Contains(searchLower));
             };
         }
 
@@ -418,10 +417,10 @@ public partial class CreatePurchaseOrderView : UserControl
                 var firstMatch = suppliers.FirstOrDefault(supplier =>
                     string.IsNullOrWhiteSpace(searchText) ||
                     (supplier.Name != null && supplier.Name.ToLowerInvariant().Contains(searchText)) ||
-                    (supplier.Phone != null && supplier.Phone.Contains(searchText)) ||
-                    (supplier.Nif != null && supplier.Nif.Contains(searchText)) ||
-                    (supplier.Nis != null && supplier.Nis.Contains(searchText)) ||
-                    (supplier.Rc != null && supplier.Rc.Contains(searchText)));
+                    (supplier.Phone != null && supplier.Phone.ToLowerInvariant().Contains(searchText)) ||
+                    (supplier.Nif != null && supplier.Nif.ToLowerInvariant().Contains(searchText)) ||
+                    (supplier.Nis != null && supplier.Nis.ToLowerInvariant().Contains(searchText)) ||
+                    (supplier.Rc != null && supplier.Rc.ToLowerInvariant().Contains(searchText)));
 
                 // When nothing matches, SelectedSupplier keeps its previous value.
                 if (firstMatch != null)
