@@ -12,13 +12,8 @@ using SkiaSharp;
 
 namespace JalneVik.Desktop.Views.Settings;
 
-public class ExcelImportView : UserControl
+public partial class ExcelImportView : UserControl
 {
-    public ExcelImportView()
-	{
-        InitializeComponent();
-	}
-
     [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.10.0")]
     [ExcludeFromCodeCoverage]
     public void InitializeComponent(bool loadXaml = true)
