@@ -12,7 +12,7 @@ using SkiaSharp;
 
 namespace JalneVik.Desktop.Views.Shared;
 
-public class InputDialogView : UserControl
+public partial class InputDialogView : UserControl
 {
     public InputDialogView()
 	{
