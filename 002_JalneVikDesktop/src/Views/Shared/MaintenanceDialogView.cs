@@ -12,7 +12,7 @@ using SkiaSharp;
 
 namespace JalneVik.Desktop.Views.Shared;
 
-public class MaintenanceDialogView : UserControl
+public partial class MaintenanceDialogView : UserControl
 {
     public MaintenanceDialogView()
 	{
