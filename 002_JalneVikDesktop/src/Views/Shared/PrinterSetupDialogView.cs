@@ -13,7 +13,7 @@ using SkiaSharp;
 
 namespace JalneVik.Desktop.Views.Shared;
 
-public class PrinterSetupDialogView : UserControl
+public partial class PrinterSetupDialogView : UserControl
 {
     public PrinterSetupDialogView()
 	{
