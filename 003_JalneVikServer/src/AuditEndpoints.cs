@@ -20,7 +20,7 @@ internal static class AuditEndpoints
         });
 
         group.MapGet("/", async (DateTime? from, DateTime? to, int? userId, JalneVik.Core.Enums.AuditActionType? type,
-            string? entity, string? search, int page, int pageSize, bool ascending) =>
+            string? entity, string? search, int page = 1, int pageSize = 50, bool ascending = false) =>
         {
             var audit = appServices.GetRequiredService<JalneVik.Application.Interfaces.IAuditService>();
             var result = await audit.GetAuditLogsAsync(from, to, userId, type, entity, search,

@@ -75,6 +75,7 @@ public class ServerHostTests(HostOnLoopback host) : IClassFixture<HostOnLoopback
     [InlineData("/api/item-notes?includeInactive=false")]
     [InlineData("/api/quick-buttons")]
     [InlineData("/api/audit?page=1&pageSize=20&ascending=false")]
+    [InlineData("/api/audit")]
     public async Task Each_route_group_answers_a_read(string path)
     {
         using var http = host.Client(host.AdminToken);
