@@ -8,7 +8,7 @@ namespace JalneVik.Server;
 /// Images are kept as a separate file on disk under this process's own
 /// LocalApplicationData branding folder.
 /// </summary>
-internal static class BrandingEndpoints
+internal static class BrandingLogoEndpoints
 {
     /// <summary>Extensions accepted on upload.</summary>
     private static readonly string[] AllowedExtensions =
