@@ -100,16 +100,16 @@ internal static class CashDrawerEndpoints
 // Request bodies.
 
 /// <summary>Body for POST /api/cash-drawer/start-session.</summary>
-record StartSessionRequest(decimal OpeningBalance, int UserId, string? Notes);
+file record StartSessionRequest(decimal OpeningBalance, int UserId, string? Notes);
 
 /// <summary>Body for POST /api/cash-drawer/end-session.</summary>
-record EndSessionRequest(int SessionId, decimal ActualBalance, string? Notes);
+file record EndSessionRequest(int SessionId, decimal ActualBalance, string? Notes);
 
 /// <summary>
 /// Body for POST /api/cash-drawer/record-transaction. Every optional link
 /// defaults to null.
 /// </summary>
-record RecordTransactionRequest(
+file record RecordTransactionRequest(
     int SessionId,
     decimal Amount,
     CashDrawerTransactionType Type,
