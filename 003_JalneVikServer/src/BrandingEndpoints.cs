@@ -65,7 +65,7 @@ internal static class BrandingEndpoints
         app.MapGet("/api/branding/{fileName}", (string fileName) =>
         {
             // Guard against path traversal and absolute paths.
-            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '/', '\\' }) >= 0 || fileName.Contains(".."))
+            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '/', '\\' }) >= 0 || fileName.Contains("..") || Path.IsPathRooted(fileName))
             {
                 return Results.BadRequest();
             }

@@ -57,7 +57,7 @@ internal static class ImageEndpoints
         {
             // Names this endpoint hands out are a GUID plus extension, so they never contain a
             // slash, backslash or "..".
-            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '/', '\\' }) >= 0 || fileName.Contains(".."))
+            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '/', '\\' }) >= 0 || fileName.Contains("..") || Path.IsPathRooted(fileName))
             {
                 return Results.BadRequest();
             }
