@@ -24,6 +24,8 @@ internal static class UserPreferencesEndpoints
 
         group.MapPost("/for-user", async (SetUserPreferenceForUserRequest r) =>
         {
+            if (!string.Equals(r.Key, "App_Language", StringComparison.Ordinal))
+                return Results.BadRequest();
             var service = appServices.GetRequiredService<IUserPreferencesService>();
             await service.SetPreferenceForUserAsync(r.UserId, r.Key, r.Value);
             return Results.Ok();
