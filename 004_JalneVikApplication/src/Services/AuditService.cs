@@ -146,7 +146,7 @@ public class AuditService : IAuditService
             query = query.Where(a =>
                 a.UserName.ToLower().Contains(s) ||
                 (a.Details != null && a.Details.ToLower().Contains(s)) ||
-                (a.EntityId != null && a.EntityId.Contains(s)) ||
+                (a.EntityId != null && a.EntityId.ToLower().Contains(s)) ||
                 (a.Notes != null && a.Notes.ToLower().Contains(s)));
         }
 
@@ -258,7 +258,7 @@ public class AuditService : IAuditService
         // Content key for grid cell expansion
         if (entityName == Strings.Log_Asset || entityName == Strings.Log_Redirection)
         {
-            if (type == AuditActionType.AssetUpdated || type == AuditActionType.UserReactivated)
+            if (type == AuditActionType.AssetUpdated || type == AuditActionType.RedirectionUpdated)
                 return true;
         }
 
