@@ -127,12 +127,14 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
         
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             context.Users.Add(user);
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             // The snapshot omits PasswordHash.
             var snapshotData = JsonSerializer.Serialize(new { user.FullName, user.JobTitle, user.IsAdmin, user.Permissions, user.CreatedAt });
@@ -145,7 +147,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
@@ -169,6 +172,7 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
         
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var user = await context.Users.FindAsync(userId);
@@ -197,6 +201,7 @@ public class AuthService(
             await context.SaveChangesAsync();
             
             await transaction.CommitAsync();
+            committed = true;
 
             // Runs only after the commit, so sessions are never revoked for a change that rolled
             // back.
@@ -211,7 +216,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
@@ -234,6 +240,7 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
         
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var user = await context.Users.FindAsync(userId);
@@ -250,6 +257,7 @@ public class AuthService(
             await context.SaveChangesAsync();
             
             await transaction.CommitAsync();
+            committed = true;
 
             UserSession.RevokeUserSessions(userId);
 
@@ -259,7 +267,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
@@ -364,6 +373,7 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
         
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var user = await context.Users.FindAsync(userId);
@@ -376,6 +386,7 @@ public class AuthService(
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             // Wrapping makes the old and new audit values one-property JSON objects, with the
             // permissions JSON inside as an escaped string.
@@ -390,7 +401,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
@@ -404,6 +416,7 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
         
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var user = await context.Users.FindAsync(userId);
@@ -419,6 +432,7 @@ public class AuthService(
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             var (oldData, newData) = JalneVik.Application.Helpers.AuditHelper.GetChanges(oldVal, user);
             await _auditService.LogAsync(AuditActionType.UserUpdated, AuditEntities.User, user.Id.ToString(),
@@ -434,7 +448,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
@@ -450,6 +465,7 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
         
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var user = await context.Users.FindAsync(userId);
@@ -472,6 +488,7 @@ public class AuthService(
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             var oldAdmin = JsonSerializer.Serialize(new { IsAdmin = oldVal });
             var newAdmin = JsonSerializer.Serialize(new { IsAdmin = isAdmin });
@@ -484,7 +501,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
@@ -500,6 +518,7 @@ public class AuthService(
         await using var context = await _contextFactory.CreateDbContextAsync();
 
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var user = await context.Users.FindAsync(userId);
@@ -518,6 +537,7 @@ public class AuthService(
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             // Only deactivation revokes sessions; reactivating revokes nothing.
             if (!isActive)
@@ -537,7 +557,8 @@ public class AuthService(
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
