@@ -439,7 +439,13 @@ public class BackupService : IBackupService
                                     sigEntry.FullName.StartsWith("signatures/") ||
                                     sigEntry.FullName.StartsWith("signatures\\"))
                                 {
-                                    var targetPath = Path.Combine(localAppData, sigEntry.FullName);
+                                    var targetPath = Path.GetFullPath(Path.Combine(localAppData, sigEntry.FullName));
+                                    var signaturesRoot = Path.GetFullPath(Path.Combine(localAppData, sigEntry.FullName.Substring(0, "Signatures".Length)));
+                                    if (!targetPath.StartsWith(signaturesRoot + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                                    {
+                                        Log.Warning("Skipping signature entry outside target folder: {Entry}", sigEntry.FullName);
+                                        continue;
+                                    }
                                     var targetDir = Path.GetDirectoryName(targetPath);
                                     if (targetDir != null) Directory.CreateDirectory(targetDir);
                                     
