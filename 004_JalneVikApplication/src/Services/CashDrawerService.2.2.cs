@@ -58,7 +58,7 @@ namespace JalneVik.Application.Services
             {
                  // New notes are appended after " | " to any notes already present. Null or empty
                  // notes leave them unchanged.
-                 session.Notes = (session.Notes + " | " + notes).Trim();
+                 session.Notes = (string.IsNullOrEmpty(session.Notes) ? notes : session.Notes + " | " + notes).Trim();
             }
 
             // This check runs before SaveChangesAsync, so a missing user throws and none of the
