@@ -70,7 +70,7 @@ public partial class CashDrawerService : ICashDrawerService
         await auditService.LogAsync(AuditActionType.CashDrawerClosed, 
             "Cash Drawer Session Closed", 
             session.Id.ToString(),
-            stringLocalizer.Get("AuditLog.User", "Unknown"),
+            user.FullName,
             null,
             details + (string.IsNullOrEmpty(notes)
                 ? ""
