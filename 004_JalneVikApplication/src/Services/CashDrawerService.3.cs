@@ -134,7 +134,7 @@ public partial class CashDrawerService : ICashDrawerService
 
         // Open and close transactions are left out here because those two timeline entries are
         // built from the session's own timestamps.
-        activities.AddRange(session.Transactions.Where(t => t.Type != CashDrawerTransactionType.SessionOpen && t.Type != CashDrawerTransactionType.SessionClose)
+        activities.AddRange(session.Transactions.Where(t => t.Type != CashDrawerTransactionType.SessionOpen && t.Type != CashDrawerTransactionType.SessionClose && !t.IsDeleted)
             .Select(t => new SessionActivityDto
             {
                 Time = t.Timestamp,
@@ -166,7 +166,7 @@ public partial class CashDrawerService : ICashDrawerService
         // units give 3.5.
         decimal totalProductsSold = invoices.SelectMany(i => i.Items).Sum(i => i.Qty);
 
-        Log.Information("Total products sold for session {SessionId}: {TotalProductsSold}", totalProductsSold);
+        Log.Information("Total products sold for session {SessionId}: {TotalProductsSold}", sessionId, totalProductsSold);
 
         // OrderBy is stable, so entries with the same time keep the order they were added: open,
         // invoices, debt payments, transactions, close.
