@@ -26,13 +26,13 @@ namespace JalneVik.Application.Services
         {
             using var context = await _contextFactory.CreateDbContextAsync();
             var query = context.CashDrawerSessions
-                .Where(d => d.ClosedAt != null);
+                .Where(d => d.ClosedAt == null);
 
             if (userId.HasValue)
                 query = query.Where(d => d.UserId == userId.Value);
 
             // Listed here because the context is disposed on return; only sessions with ClosedAt
-            // set, latest closing first.
+            // unset.
             return await query
                 .Include(d => d.User)
                 .OrderByDescending(d => d.ClosedAt)
