@@ -198,7 +198,7 @@ namespace JalneVik.Application.Services
                         break;
                     case CashDrawerTransactionType.Sale:
                         icon = stringLocalizer.Get("Transaction.Desc.Sale");
-                        task = stringLocalizer.Get("Transaction.Desc.SaleRegistered");
+                        task = string.Format(stringLocalizer.Get("Transaction.Desc.SaleRegistered"), transaction.Invoice?.PaymentType);
                         break;
                     case CashDrawerTransactionType.InitialFloat:
                         icon = stringLocalizer.Get("Transaction.Desc.Credit");
@@ -222,7 +222,7 @@ namespace JalneVik.Application.Services
                         break;
                     case CashDrawerTransactionType.CashSale:
                         icon = stringLocalizer.Get("Transaction.Desc.Sale");
-                        task = stringLocalizer.Get("Transaction.Desc.SaleRegistered");
+                        task = string.Format(stringLocalizer.Get("Transaction.Desc.SaleRegistered"), transaction.Invoice?.PaymentType);
                         break;
                     case CashDrawerTransactionType.DebtPayment:
                         icon = stringLocalizer.Get("Transaction.Desc.Credit");
@@ -271,8 +271,8 @@ namespace JalneVik.Application.Services
                 }
                 else if (transaction.Type == CashDrawerTransactionType.SupplierDebtPayment)
                 {
-                     partyLabel = stringLocalizer.Get("Transaction.Detail.Customer");
-                     if (transaction.DebtPayment?.Customer != null) partyName = transaction.DebtPayment.Customer.Name;
+                     partyLabel = stringLocalizer.Get("Transaction.Detail.Supplier");
+                     if (transaction.SupplierPayment?.Supplier != null) partyName = transaction.SupplierPayment.Supplier.Name;
                 }
 
                 // A purchase order number takes precedence over an invoice number. When neither is
