@@ -100,7 +100,7 @@ public partial class CashDrawerService : ICashDrawerService
                 action,
                 nameof(CashDrawerTransaction),
                 transaction.Id.ToString(),
-                _translate.Get("cashDrawerOpenedAt", "Cash drawer transaction"),
+                _translate.Get("cashDrawerTransaction", "Cash drawer transaction"),
                 null,
                 newValues: details,
                 description: reason
