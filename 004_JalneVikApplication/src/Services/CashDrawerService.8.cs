@@ -97,14 +97,15 @@ public partial class CashDrawerService : ICashDrawerService
         // Expense, SupplierPayment, SalaryPayment and ManualWithdrawal subtract Math.Abs(Amount),
         // so the stored sign does not matter for those types. Every ManualWithdrawal is subtracted
         // exactly once: the second-to-last term catches it when there is no SupplierPaymentId and
-        // the last term when there is one. ManualDeposit, StartSession and EndSession rows do not
-        // change the result. Example: opening 100, sale 50, expense stored as -20, return 10 gives
+        // the last term when there is one. ManualDeposit adds Math.Abs(Amount), while StartSession
+        // and EndSession rows do not change the result. Example: opening 100, sale 50, expense stored as -20, return 10 gives
         // 100 + 50 - 20 - 10 = 120.
         var expected = session.OpeningBalance + 
                        transactions.Where(t => t.Type == CashDrawerTransactionType.Sale).Sum(t => t.Amount) +
                        transactions.Where(t => t.Type == CashDrawerTransactionType.DebtPayment).Sum(t => t.Amount) +
                        transactions.Where(t => t.Type == CashDrawerTransactionType.PurchaseReturn).Sum(t => t.Amount) +
-                       transactions.Where(t => t.Type == CashDrawerTransactionType.Income).Sum(t => t.Amount) -
+                       transactions.Where(t => t.Type == CashDrawerTransactionType.Income).Sum(t => t.Amount) +
+                       transactions.Where(t => t.Type == CashDrawerTransactionType.ManualDeposit).Sum(t => Math.Abs(t.Amount)) -
                        transactions.Where(t => t.Type == CashDrawerTransactionType.Return).Sum(t => Math.Abs(t.Amount)) -
                        transactions.Where(t => t.Type == CashDrawerTransactionType.Purchase).Sum(t => Math.Abs(t.Amount)) -
                        transactions.Where(t => t.Type == CashDrawerTransactionType.Expense).Sum(t => Math.Abs(t.Amount)) -
@@ -435,8 +436,8 @@ public partial class CashDrawerService : ICashDrawerService
     }
 
     /// <summary>
-    /// Returns the summary together with the session's debt payments, resolving the given id
-    /// through the transaction table first.
+    /// Returns the summary together with the session's debt payments, resolving an id that matches
+    /// no session through the transaction table first.
     /// </summary>
     public async Task<CashDrawerSessionDetailsDto> GetSessionDetailsAsync(int sessionId)
     {
@@ -444,11 +445,11 @@ public partial class CashDrawerService : ICashDrawerService
         // In older versions, Activity lists sometimes used transaction IDs as session IDs.
         
         using var context = _contextFactory.CreateDbContext();
-        // Any id that matches a transaction row is replaced by that transaction's session id, even
-        // when a session with the same number exists. A row whose session id is 0 or less leaves
+        // An id that matches no session but matches a transaction row is replaced by that
+        // transaction's session id. A row whose session id is 0 or less leaves
         // the id unchanged.
         var transaction = await context.CashDrawerTransactions.FindAsync(sessionId);
-        if (transaction != null && transaction.CashDrawerSessionId > 0)
+        if (transaction != null && transaction.CashDrawerSessionId > 0 && !await context.CashDrawerSessions.AnyAsync(s => s.Id == sessionId))
         {
             sessionId = transaction.CashDrawerSessionId;
         }
@@ -595,7 +596,7 @@ public partial class CashDrawerService : ICashDrawerService
                     dto.Links.Add($"PurchaseOrder:{transaction.PurchaseOrderId}");
                     dto.Items.Add(new TransactionItemDto { Description = _localizer.Get(SharedStrings.DashboardS32) /* مشتريات بضاعة */, Quantity = 1, UnitPrice = Math.Abs(transaction.Amount), Total = Math.Abs(transaction.Amount) });
                 }
-                else if (transaction.Type == CashDrawerTransactionType.ManualWithdrawal || transaction.Type == CashDrawerTransactionType.SupplierPayment)
+                else if ((transaction.Type == CashDrawerTransactionType.ManualWithdrawal && transaction.SupplierPaymentId.HasValue) || transaction.Type == CashDrawerTransactionType.SupplierPayment)
                 {
                     dto.Title = _localizer.Get(SharedStrings.PosDataS468) /* سداد مورد */;
                     if (transaction.SupplierPaymentId.HasValue)
