@@ -152,7 +152,7 @@ public class CashDrawerService : ICashDrawerService
 
         var transaction = new CashDrawerTransaction
         {
-            CashDrawerSessionId = sessionId,
+            CashDrawerSessionId = sessionId <= 0 ? null : sessionId,
             Amount = amount,
             Type = type,
             Reason = reason,
@@ -508,6 +508,7 @@ public class CashDrawerService : ICashDrawerService
     {
         using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
+        bool committed = false;
         try
         {
             // Fetch product to update stock
@@ -566,6 +567,7 @@ public class CashDrawerService : ICashDrawerService
 
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
+            committed = true;
             
             await _auditService.LogAsync(
                 AuditActionType.ReturnCreated,
@@ -578,7 +580,7 @@ public class CashDrawerService : ICashDrawerService
         }
         catch (Exception)
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }

@@ -19,4 +19,17 @@ public class CashDrawerTests
         Assert.Equal(100m, closed.ExpectedBalance);
         Assert.Equal(-10m, closed.Variance);
     }
+
+    [Fact]
+    public async Task With_the_drawer_off_a_movement_without_a_shift_is_recorded()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        await sp.GetRequiredService<ISettingsService>().SetSettingAsync("CashDrawer.IsEnabled", false);
+
+        await sp.GetRequiredService<ICashDrawerService>().RecordTransactionAsync(0, 5m, CashDrawerTransactionType.ManualIn, "float");
+
+        await using var db = await sp.GetRequiredService<Microsoft.EntityFrameworkCore.IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
+        Assert.Null(Assert.Single(db.CashDrawerTransactions).CashDrawerSessionId);
+    }
 }
