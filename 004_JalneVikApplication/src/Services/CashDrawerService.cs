@@ -63,7 +63,9 @@ public class CashDrawerService(
     public async Task EndSessionAsync(int sessionId, decimal actualBalance, string? notes = null)
     {
         using var context = await dbContextFactory.CreateDbContextAsync();
-        var session = await context.CashDrawerSessions.FindAsync(sessionId) ?? throw new KeyNotFoundException($"Session with ID {sessionId} not found.");
+        var session = await context.CashDrawerSessions
+            .Include(s => s.User)
+            .FirstOrDefaultAsync(s => s.Id == sessionId) ?? throw new KeyNotFoundException($"Session with ID {sessionId} not found.");
         // Because this check runs before the summary is built, a closed session never has its
         // stored balances worked out a second time.
         if (session.Status == CashDrawerSessionStatus.Closed)
@@ -92,7 +94,7 @@ public class CashDrawerService(
         // The currency symbol is read from settings at closing time and stored with the session.
         session.DropCurrency = await settingsService.GetCurrencySymbolAsync();
         session.Status = CashDrawerSessionStatus.Closed;
-        // The session came from FindAsync on this context and is already tracked, and Update marks
+        // The session was loaded on this context and is already tracked, and Update marks
         // all of its columns as modified for the save.
         context.CashDrawerSessions.Update(session);
         await context.SaveChangesAsync();
@@ -546,7 +548,7 @@ public class CashDrawerService(
             Description = (i.Status == Core.Enums.InvoiceStatus.Draft ? (stringLocalizer.Get("UI_Cash_TransactionDraft") ) : (stringLocalizer.Get("UI_Cash_TransactionSale"))),
             Type = i.Status == Core.Enums.InvoiceStatus.Draft ? ("Sale") : ("Return"),
             Icon = i.Status == Core.Enums.InvoiceStatus.Draft ? ("ShoppingCart") : ("Cash"),
-            UserName = i.User?.FullName ?? "UI_Status_Unknown",
+            UserName = i.User?.FullName ?? stringLocalizer.Get("UI_Status_Unknown"),
             RelatedEntityId = i.Id,
             RelatedEntityType = "Invoice"
         });
@@ -610,7 +612,7 @@ public class CashDrawerService(
                     CashDrawerTransactionType.DebtRefund => "HandCoins",
                     _ => "Banknote"
                 },
-                UserName = t.UserName ?? "UI_Status_Unknown",
+                UserName = t.UserName ?? stringLocalizer.Get("UI_Status_Unknown"),
                 Notes = LocalizeReason(t.Reason),
                 RelatedEntityId = t.Type == CashDrawerTransactionType.PurchaseOrder
                     ? t.PurchaseOrderId
@@ -703,6 +705,7 @@ public class CashDrawerService(
             var invoice = await context.Invoices
                 .Include(i => i.Customer)
                 .Include(i => i.Items)
+                .Include(i => i.User)
                 .FirstOrDefaultAsync(i => i.Id == id);
             // Reason lists each item as "name x quantity", joined by commas.
             if (invoice == null) return null;
@@ -746,6 +749,7 @@ public class CashDrawerService(
         {
             var payment = await context.DebtPayments
                 .Include(p => p.Customer)
+                .Include(p => p.User)
                 .FirstOrDefaultAsync(p => p.Id == id);
             if (payment == null) return null;
             return new TransactionDetailsDto
@@ -798,7 +802,7 @@ public class CashDrawerService(
         }
         if (reason.StartsWith("Refund for Customer/Debt Return (Invoice ", StringComparison.Ordinal))
         {
-            return stringLocalizer.Get("UI_Cash_RefundCustomerDebt") + reason[40..];
+            return stringLocalizer.Get("UI_Cash_RefundCustomerDebt") + reason[41..];
         }
         if (reason.StartsWith("Refund for Debt Payment ", StringComparison.Ordinal))
         {
