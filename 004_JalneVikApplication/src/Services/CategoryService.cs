@@ -67,9 +67,9 @@ public class CategoryService : ICategoryService
             c.Depth = calcInfo.depth;
         }
 
-        // Sorting by the full path string places each parent directly before its subtree, since a
-        // parent's path is a prefix of its children's paths.
-        return cats.OrderBy(c => c.PathDisplay).ToList();
+        // Sorting by path segments, one name at a time, places each parent directly before its
+        // subtree, since a parent's path is a prefix of its children's paths.
+        return cats.OrderBy(c => c, Comparer<Category>.Create((a, b) => ComparePaths(a, b, lookup))).ToList();
     }
 
     /// <inheritdoc />
@@ -243,6 +243,36 @@ public class CategoryService : ICategoryService
         var conflict = await context.Categories.AnyAsync(c => c.Id != (excludeId ?? -1) && c.ParentCategoryId == parentId && c.Name.ToLower() == lowerName);
         if (conflict)
             throw UserErrors.WithText<InvalidOperationException>(new InvalidOperationException("Name conflict within bounds."), "A category with this name already exists at this hierarchical level.");
+    }
+
+    /// <summary>
+    /// Compares two categories by their root-first name paths, segment by segment.
+    /// </summary>
+    private static int ComparePaths(Category a, Category b, Dictionary<int, Category> lookup)
+    {
+        var pa = GetPathNames(a, lookup);
+        var pb = GetPathNames(b, lookup);
+        for (int i = 0; i < Math.Min(pa.Count, pb.Count); i++)
+        {
+            int r = string.Compare(pa[i], pb[i], StringComparison.CurrentCulture);
+            if (r != 0) return r;
+        }
+        return pa.Count.CompareTo(pb.Count);
+    }
+
+    /// <summary>
+    /// Returns the category names from the root down to the category.
+    /// </summary>
+    private static List<string> GetPathNames(Category c, Dictionary<int, Category> lookup)
+    {
+        var parts = new List<string> { c.Name };
+        var parentId = c.ParentCategoryId;
+        while (parentId != null && lookup.TryGetValue(parentId.Value, out var parent))
+        {
+            parts.Insert(0, parent.Name);
+            parentId = parent.ParentCategoryId;
+        }
+        return parts;
     }
 
     /// <summary>
