@@ -342,6 +342,7 @@ public class CustomerService(IDbContextFactory<JalneVikDbContext> contextFactory
         // payment is still recorded but no drawer movement is booked.
         CashDrawerSession? cashDrawerSession = await _cashDrawerService.GetCurrentSessionAsync(user.Id);
         await using Microsoft.EntityFrameworkCore.Storage.IDbContextTransaction transaction = await context.Database.BeginTransactionAsync();
+        bool committed = false;
         try
         {
             Customer customer = await context.Customers.FindAsync(customerId) ?? throw new ArgumentException(oa.ud.hW());
@@ -377,13 +378,17 @@ public class CustomerService(IDbContextFactory<JalneVikDbContext> contextFactory
                 await context.SaveChangesAsync();
             }
             await transaction.CommitAsync();
+            committed = true;
             // RemainingDebt is read after the settle step has run on this customer.
             string newValues = JsonSerializer.Serialize(new { CustomerName = customer.Name, Amount = amount, RemainingDebt = customer.TotalDebt, Notes = notes, Date = DateTime.UtcNow });
             await _auditService.LogExplicitAsync(user.Id, oa.ud.FE(), AuditActionType.DebtCollected, oa.ud.hQ(), customer.Id.ToString(), string.Format(_localizer.Get(oa.ud.hw(), oa.ud.dM()), customer.Name), null, newValues, null);
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+            {
+                await transaction.RollbackAsync();
+            }
             throw;
         }
     }
@@ -393,6 +398,7 @@ public class CustomerService(IDbContextFactory<JalneVikDbContext> contextFactory
         await using JalneVikDbContext context = await _contextFactory.CreateDbContextAsync();
         CashDrawerSession? session = await _cashDrawerService.GetCurrentSessionAsync(user.Id);
         await using Microsoft.EntityFrameworkCore.Storage.IDbContextTransaction transaction = await context.Database.BeginTransactionAsync();
+        bool committed = false;
         try
         {
             // A payment can be voided once. The row is kept and flagged, never deleted.
@@ -436,12 +442,16 @@ public class CustomerService(IDbContextFactory<JalneVikDbContext> contextFactory
             await CustomerLedger.SettleAsync(context, payment.CustomerId);
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
+            committed = true;
             string newValues = JsonSerializer.Serialize(new { Reason = reason, Amount = payment.Amount, VoidedAt = DateTime.UtcNow });
             await _auditService.LogExplicitAsync(user.Id, oa.ud.FE(), AuditActionType.DebtPaymentVoided, oa.ud.Gh(), paymentId.ToString(), string.Format(_localizer.Get(oa.ud.IA(), oa.ud.dM()), customer?.Name ?? _localizer.Get(oa.ud.gl(), oa.ud.dM())), null, newValues, null);
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+            {
+                await transaction.RollbackAsync();
+            }
             throw;
         }
     }
