@@ -266,6 +266,7 @@ public class CustomerService : ICustomerService
         {
             var customer = await context.Customers.FindAsync(customerId);
             if (customer == null) throw new ArgumentException("Customer not found");
+            if (amount > customer.TotalDebt) amount = Math.Max(customer.TotalDebt, 0);
 
             // 1. Create Debt Payment
             var payment = new DebtPayment
