@@ -318,6 +318,7 @@ public class CustomerService(
         var currentSession = await cashDrawerService.GetCurrentSessionAsync(currentUser.Id);
 
         using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var customer = await context.Customers.FindAsync(customerId);
@@ -358,13 +359,14 @@ public class CustomerService(
             }
 
             await transaction.CommitAsync();
+            committed = true;
 
             var paymentInfo = System.Text.Json.JsonSerializer.Serialize(new { Customer = customer.Name, Amount = amount, NewBalance = customer.TotalDebt, Notes = notes, Date = DateTime.UtcNow });
             await auditService.LogExplicitAsync(currentUser.Id, Loc.User, AuditActionType.CustomerPaymentRecord, Loc.AuditEntityCustomer, customer.Id.ToString(), string.Format(localizer.Get(JalneVik.Core.Localization.Loc.Paymentforcustomer, Loc.CurrentLanguageCode), customer.Name), null, paymentInfo);
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }
@@ -373,11 +375,13 @@ public class CustomerService(
     {
         var currentUser = authService.CurrentUser;
         if (currentUser == null) throw new UnauthorizedAccessException(localizer.Get(JalneVik.Core.Localization.Loc.Erroruserisnotauthenticated));
+        global::Validation.AccessGuard.RequirePermission(authService, localizer, JalneVik.Core.Localization.Loc.Customerpaymentsareadminonlyrefundorchangetheprice);
         using var context = await contextFactory.CreateDbContextAsync();
 
         var currentSession = await cashDrawerService.GetCurrentSessionAsync(currentUser.Id);
 
         using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var payment = await context.DebtPayments.FindAsync(paymentId);
@@ -420,13 +424,14 @@ public class CustomerService(
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             var voidInfo = System.Text.Json.JsonSerializer.Serialize(new { Reason = reason, Amount = payment.Amount, Date = DateTime.UtcNow });
             await auditService.LogExplicitAsync(currentUser.Id, Loc.User, AuditActionType.CustomerPaymentVoid, Loc.AuditEntityPayment, paymentId.ToString(), string.Format(localizer.Get(Loc.Changecancellationofpaymentforclient, Loc.CurrentLanguageCode), customer?.Name ?? localizer.Get(Loc.Unknown, Loc.CurrentLanguageCode)), null, voidInfo);
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }

@@ -21,9 +21,13 @@ public class CustomerRuleTests
         var debts = sp.GetRequiredService<IDebtService>();
         Assert.Equal(25m, await debts.GetCurrentBalanceAsync(customer.Id));
         Assert.Equal(DebtAdjustmentKind.Opening, Assert.Single(await debts.GetManualDebtsAsync(customer.Id)).Kind);
+        await customers.RecordPaymentAsync(customer.Id, 5m);
+        var payment = (await customers.GetByIdAsync(customer.Id))!.DebtPayments.Single();
         await auth.Logout();
         await auth.LoginAsync(cashier.Id, "5678");
         await Assert.ThrowsAsync<PermissionDeniedException>(() => customers.CreateAsync(new Customer { Name = "Farid", TotalDebt = 10m }));
+        await Assert.ThrowsAsync<PermissionDeniedException>(() => customers.VoidPaymentAsync(payment.Id, cashier.Id, "mistake"));
+        Assert.Equal(20m, await debts.GetCurrentBalanceAsync(customer.Id));
         Assert.NotNull(await customers.CreateAsync(new Customer { Name = "Farid" }));
     }
 
