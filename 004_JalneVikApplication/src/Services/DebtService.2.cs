@@ -293,12 +293,12 @@ public class DebtService : IDebtService
 
         // 1. Calculate from Invoices (Debt Sales only)
         var totalDebtInvoices = await context.Invoices
-            .Where(i => i.CustomerId == customerId && i.PaymentType == JalneVik.Core.Enums.PaymentType.Debt)
+            .Where(i => i.CustomerId == customerId && i.PaymentType == JalneVik.Core.Enums.PaymentType.Debt && i.Status != JalneVik.Core.Enums.InvoiceStatus.Cancelled)
             .SumAsync(i => (decimal?)i.Total) ?? 0;
 
         // 2. Subtract Payments
         var totalPayments = await context.DebtPayments
-            .Where(p => p.CustomerId == customerId)
+            .Where(p => p.CustomerId == customerId && !p.IsVoided)
             .SumAsync(p => (decimal?)p.Amount) ?? 0;
 
         // 3. Add Manual Adjustments

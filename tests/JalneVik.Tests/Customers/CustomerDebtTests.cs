@@ -115,6 +115,9 @@ public class CustomerDebtTests
         await debts.RecordPaymentAsync(customer.Id, 30m, "", admin.Id);
         await debts.AddManualDebtAsync(customer.Id, 10m, "tab", admin.Id);
         await debts.VoidManualDebtAsync(Assert.Single(await debts.GetManualDebtsAsync(customer.Id)).Id, "mistake", admin.Id);
+        var cancelled = await SellOnAccountAsync(sp, admin.Id, customer.Id, 15m, DateTime.Now);
+        await sp.GetRequiredService<IInvoiceService>().VoidInvoiceAsync(cancelled.Id, admin.Id, "wrong customer");
+        await debts.RecalculateDebtAsync(customer.Id);
 
         var statement = await debts.GetDebtStatementLedgerAsync(customer.Id);
 

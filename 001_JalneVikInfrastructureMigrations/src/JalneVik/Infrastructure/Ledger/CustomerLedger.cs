@@ -17,7 +17,8 @@ public static class CustomerLedger
             i.CustomerId == customerId
             && i.PaymentType == PaymentType.OnAccount
             && !i.IsDeleted
-            && i.Status != InvoiceStatus.Proforma);
+            && i.Status != InvoiceStatus.Proforma
+            && i.Status != InvoiceStatus.Cancelled);
     }
 
     /// <summary>
