@@ -102,6 +102,7 @@ namespace JalneVik.Application.Services
 
         public async Task VoidManualDebtAsync(int adjustmentId, string voidReason, int userId)
         {
+            AccessGuard.RequirePermission(_authService, _localizer, PermissionKeys.CustomerAddDebt);
             await using var context = await _contextFactory.CreateDbContextAsync();
             await using var transaction = await context.Database.BeginTransactionAsync();
 
@@ -109,7 +110,8 @@ namespace JalneVik.Application.Services
                 ?? throw UserErrors.WithText(new Exception("Adjustment not found."), "shared.notFound");
 
             if (adjustment.IsVoided) throw UserErrors.WithText(new InvalidOperationException("Adjustment is already voided."), "debt.alreadyVoided");
-            if (adjustment.Kind == InvoiceHistoryNumber.PayoutKind) throw new BusinessRuleException(_localizer.Get("account.openingNotVoidable"));
+            if (adjustment.Kind == InvoiceHistoryNumber.OpeningKind) throw new BusinessRuleException(_localizer.Get("account.openingNotVoidable"));
+            if (adjustment.Kind == InvoiceHistoryNumber.PayoutKind) throw new BusinessRuleException(_localizer.Get("debt.payoutNotVoidable"));
 
             var customer = await context.Customers.FindAsync(adjustment.CustomerId)
                 ?? throw UserErrors.WithText(new Exception("Customer not found."), "shared.notFound");
@@ -409,7 +411,7 @@ namespace JalneVik.Application.Services
                     CashDrawerSessionId = session.Id,
                     Amount = -amount,
                     Type = CashDrawerTransactionType.ManualOut,
-                    Reason = "drawer.debtPayoutReason" + customer.Name,
+                    Reason = _localizer.Get("drawer.debtPayoutReason") + customer.Name,
                     Date = DateTime.UtcNow,
                     UserId = actingUser.Id.ToString(),
                     UserName = actingUser.FullName
