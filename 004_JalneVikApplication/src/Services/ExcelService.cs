@@ -1,6 +1,7 @@
 using MiniExcelLibs;
 using System.Globalization;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 using Serilog;
 using JalneVik.Application.Common;
 using JalneVik.Application.Interfaces;
@@ -81,16 +82,21 @@ public class ExcelService : IExcelService
     }
 
     /// <summary>
-    /// Turns the Arabic thousands sign, the Arabic decimal sign and the comma into '.', so "12,5"
-    /// and "12٫5" both give 12.5. A value with grouping plus decimals, such as "1,234.50", becomes
-    /// "1.234.50" and fails. On any failure the result is 0 and the method returns false.
+    /// Drops the Arabic thousands sign and turns the Arabic decimal sign into '.'. Commas are
+    /// dropped as grouping when a '.' is present or they form whole groups of three, as in
+    /// "1,000"; otherwise a comma becomes '.', so "12,5" and "12٫5" both give 12.5. On any
+    /// failure the result is 0 and the method returns false.
     /// </summary>
     private static bool TryParseDecimal(string? value, out decimal result)
     {
         result = default;
         if (string.IsNullOrWhiteSpace(value)) return false;
         // Handle commas as decimal separators if needed
-        var normalized = value.Trim().Replace('٬', '.').Replace('٫', '.').Replace(',', '.');
+        var normalized = value.Trim().Replace("٬", string.Empty).Replace('٫', '.');
+        if (normalized.Contains('.') || Regex.IsMatch(normalized, @"^[+-]?[1-9]\d{0,2}(,\d{3})+$"))
+            normalized = normalized.Replace(",", string.Empty);
+        else
+            normalized = normalized.Replace(',', '.');
         return decimal.TryParse(normalized, NumberStyles.Any, CultureInfo.InvariantCulture, out result);
     }
 

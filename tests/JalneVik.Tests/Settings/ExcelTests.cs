@@ -54,6 +54,28 @@ public class ExcelTests
     }
 
     [Fact]
+    public async Task A_price_written_as_text_with_a_thousands_group_is_imported_as_thousands()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
+        Directory.CreateDirectory(Path.GetDirectoryName(file)!);
+        MiniExcelLibs.MiniExcel.SaveAs(file, new[]
+        {
+            new Dictionary<string, object>
+            {
+                ["ExcelHeaders.ProductName"] = "Tea", ["ExcelHeaders.RetailPrice"] = "1,000",
+                ["ExcelHeaders.PurchasePrice"] = "2,5", ["ExcelHeaders.Quantity"] = "1٬500"
+            }
+        });
+        await using var shop = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await shop.LoggedInAsync();
+
+        await sp.GetRequiredService<IExcelService>().ImportItemsAsync(file, new ExcelOptions());
+
+        var tea = Assert.Single(await sp.GetRequiredService<IProductService>().GetAllAsync());
+        Assert.Equal((1000m, 2.5m, 1500m), (tea.RetailPrice, tea.PurchasePrice, tea.Quantity));
+    }
+
+    [Fact]
     public async Task All_barcodes_exported_in_one_cell_are_imported_as_separate_barcodes()
     {
         var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
