@@ -199,7 +199,7 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             var newValues = JsonSerializer.Serialize(new { OldAmount = oldAmount, Amount = amount, OldCategory = oldCategory, Category = category.Name, Date = date.ToString("yyyy-MM-dd"), Notes = notes });
-            await _auditService.LogAsync(AuditActionType.ExpenseCategoryUpdated, "Harcama", id.ToString(), $"Eski: {oldAmount}, Yeni: {amount}, Kategori: {category.Name}", null, newValues);
+            await _auditService.LogAsync(AuditActionType.ExpenseUpdated, "Harcama", id.ToString(), $"Eski: {oldAmount}, Yeni: {amount}, Kategori: {category.Name}", null, newValues);
             return expense;
         }
 
@@ -211,7 +211,7 @@ namespace JalneVik.Application.Services
 
             expense.IsDeleted = true;
             await context.SaveChangesAsync();
-            await _auditService.LogAsync(AuditActionType.ExpenseCategoryDeleted, "Harcama", id.ToString(),
+            await _auditService.LogAsync(AuditActionType.ExpenseDeleted, "Harcama", id.ToString(),
                 $"Tutar: {expense.Amount}, Kategori: {expense.CategoryName}");
             return true;
         }
