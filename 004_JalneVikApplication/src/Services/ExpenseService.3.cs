@@ -264,7 +264,7 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
             
             var newValues = System.Text.Json.JsonSerializer.Serialize(new { oldAmount, newAmount = amount, oldCategory, newCategory = category.Name, date = date.ToString("yyyy-MM-dd"), notes });
-            await _auditService.LogAsync(Core.Enums.AuditActionType.ExpenseCategoryUpdated, "AdditionalExpense", id.ToString(), $"Updated additional expense: {oldAmount} DA -> {amount} DA for {category.Name}", null, newValues);
+            await _auditService.LogAsync(Core.Enums.AuditActionType.ExpenseUpdated, "AdditionalExpense", id.ToString(), $"Updated additional expense: {oldAmount} DA -> {amount} DA for {category.Name}", null, newValues);
             
             return expense;
         }
@@ -279,7 +279,7 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             await _auditService.LogAsync(
-                Core.Enums.AuditActionType.ExpenseCategoryDeleted, 
+                Core.Enums.AuditActionType.ExpenseDeleted, 
                 "AdditionalExpense", 
                 id.ToString(), 
                 $"Deleted additional expense of {expense.Amount} DA for category {expense.CategoryName}");
