@@ -88,6 +88,7 @@ namespace JalneVik.Application.Services
             // One transaction covers the intermediate save of a new opened item and the final
             // save, so both commit or neither does.
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
             try
             {
                 var product = await context.Products.Include(p => p.Units).Include(p => p.OpenedItems).FirstOrDefaultAsync(p => p.Id == productId) 
@@ -139,6 +140,7 @@ namespace JalneVik.Application.Services
                     });
                     await context.SaveChangesAsync();
                     await transaction.CommitAsync();
+                    committed = true;
 
                     string variantDesc = product.Name + " (" + variant.DisplayName + ")";
                     // The audit entry is written only after the commit. OpenInventory maps to
@@ -296,6 +298,7 @@ namespace JalneVik.Application.Services
                 context.StockMovements.Add(movement);
                 await context.SaveChangesAsync();
                 await transaction.CommitAsync();
+                committed = true;
 
                 // OpenInventory and any other type without its own action are logged as
                 // StockAdjusted.
@@ -331,9 +334,9 @@ namespace JalneVik.Application.Services
             }
             catch (Exception)
             {
-                // The transaction is rolled back and the original exception is rethrown to the
-                // caller.
-                await transaction.RollbackAsync();
+                // The transaction is rolled back if it was not yet committed, and the original
+                // exception is rethrown to the caller.
+                if (!committed) await transaction.RollbackAsync();
                 throw;
             }
         }
