@@ -72,6 +72,7 @@ namespace JalneVik.Application.Services
 
             using var context = await _contextFactory.CreateDbContextAsync();
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
             try
             {
                 var product = await context.Products.Include(p => p.Units).Include(p => p.OpenedItems).FirstOrDefaultAsync(p => p.Id == productId);
@@ -209,14 +210,15 @@ namespace JalneVik.Application.Services
                 context.StockMovements.Add(movement);
                 await context.SaveChangesAsync();
                 await transaction.CommitAsync();
+                committed = true;
 
                 // Audit Stock Adjustment
                 var auditType = type switch 
                 {
                     MovementType.OutDamagedOrExpired => AuditActionType.InventoryOut,
                     MovementType.Adjustment          => AuditActionType.StockAdjustment,
-                    MovementType.In                  => AuditActionType.ProductCreate,
-                    MovementType.Out                 => AuditActionType.ProductUpdate,
+                    MovementType.In                  => AuditActionType.StockAdjustment,
+                    MovementType.Out                 => AuditActionType.InventoryOut,
                     _                          => AuditActionType.StockAdjustment
                 };
 
@@ -242,6 +244,8 @@ namespace JalneVik.Application.Services
             }
             catch (Exception)
             {
+                // Once committed, the stock change stands and an audit failure is not reported.
+                if (committed) return;
                 await transaction.RollbackAsync();
                 throw;
             }
