@@ -101,6 +101,7 @@ public class InventoryService : IInventoryService
 
         using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             // Load product and units within a transaction so the calculation is atomic.
@@ -181,6 +182,7 @@ public class InventoryService : IInventoryService
 
                 // Commit BEFORE logging so that an audit failure cannot undo the stock change.
                 await transaction.CommitAsync();
+                committed = true;
 
                 var variantLabel = $"{product.Name} — {variant.DisplayName}";
                 // In this path Set and Return both fall to the default StockUpdated action.
@@ -368,6 +370,7 @@ public class InventoryService : IInventoryService
 
             // Commit BEFORE logging so audit failure cannot rollback stock change.
             await transaction.CommitAsync();
+            committed = true;
 
             // Return falls to the default and is logged as StockUpdated, the same as Set.
             var auditAction = type switch
@@ -397,6 +400,8 @@ public class InventoryService : IInventoryService
         }
         catch (Exception)
         {
+            // Once committed, the stock change stands and an audit failure is not reported.
+            if (committed) return;
             // Undoes every save made since BeginTransactionAsync, including a new opened item
             // created earlier, before the original exception is rethrown with its stack trace.
             await transaction.RollbackAsync();
