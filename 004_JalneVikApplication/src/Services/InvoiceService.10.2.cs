@@ -72,7 +72,8 @@ public partial class InvoiceService : IInvoiceService
         var cashDescription = $"{Strings.ReturnCashDescriptionPrefix}{invoice.InvoiceNumber}{Strings.ReturnProductSeparator}{item.ProductName}"
             + $"{Strings.ReturnQuantitySeparator}{quantity.ToString(Strings.QuantityFormat)}";
         // The amount is passed negated because it is a refund.
-        await PostInvoiceReturnCashAsync(context, invoice, -returnedAmount, cashDescription, userId, shiftId, invoiceReturn.Id);
+        if (returnToCash)
+            await PostInvoiceReturnCashAsync(context, invoice, -returnedAmount, cashDescription, userId, shiftId, invoiceReturn.Id);
         await context.SaveChangesAsync();
         // Commit only after both saves; an exception before this disposes the transaction
         // uncommitted, so the return, stock change and cash entry are discarded together.
