@@ -82,6 +82,7 @@ public partial class InvoiceService : IInvoiceService
             .ToListAsync();
         foreach (var sm in movements)
         {
+            if (invoice.Items.Any(i => i.ProductId == sm.ProductId && i.ProductVariantId == sm.ProductVariantId)) continue;
             var p = await db.Products.FirstOrDefaultAsync(x => x.Id == sm.ProductId);
             if (p == null || !p.TrackStock || p.BaseUnitName == L.w4s()) continue;
             var variant = await VariantHelper.GetVariantAsync(db, p, sm.ProductVariantId!.Value);
