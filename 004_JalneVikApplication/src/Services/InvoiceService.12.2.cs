@@ -43,7 +43,7 @@ namespace JalneVik.Application.Services
                 // Audit trail
                 var snapshot = JsonSerializer.Serialize(new
                 {
-                    InvoiceNumber = reason,
+                    InvoiceNumber = invoice.InvoiceNumber,
                     Total = invoice.Total,
                     UserId = userId,
                     PaymentType = invoice.PaymentType.ToString(),
@@ -86,7 +86,7 @@ namespace JalneVik.Application.Services
 
             // Create audit record
             var finalSnapshot = JsonSerializer.Serialize(new { 
-                InvoiceNumber = reason, 
+                InvoiceNumber = invoice.InvoiceNumber, 
                 Total = invoice.Total, 
                 UserId = userId, 
                 PaymentType = invoice.PaymentType.ToString() 
