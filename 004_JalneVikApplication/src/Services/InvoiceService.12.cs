@@ -165,7 +165,7 @@ public partial class InvoiceService : IInvoiceService
             AuditActionType.Invoice_Suspend,
             "Suspended Invoices",
             invoice.Id.ToString(),
-            localizer.Get("Error.AnErrorOccurredWhileProcesser", "تم تعليق فاتورة"),
+            "تم تعليق فاتورة",
             newValues: auditDataPund
         );
 
