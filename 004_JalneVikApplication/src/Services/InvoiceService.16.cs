@@ -96,7 +96,7 @@ public partial class InvoiceService : IInvoiceService
         // Save invoice + items + movements. Stock deduction comes from the resolver's
         // pre-computed movements.
         invoice.Timestamp = DateTime.UtcNow;
-        v.Invoices.Add(invoice);
+        if (wasNew) v.Invoices.Add(invoice); else v.Invoices.Update(invoice);
         foreach (var (inv, moveTask) in allMovements)
         {
             var moves = await moveTask;
@@ -153,7 +153,7 @@ public partial class InvoiceService : IInvoiceService
                                 .Select(vp => (decimal?)vp.Price).FirstOrDefaultAsync();
                             if (price != null && price.Value != item.UnitPrice)
                             {
-                                var ratio = price.Value / item.UnitPrice;
+                                var ratio = item.UnitPrice != 0 ? price.Value / item.UnitPrice : 1;
                                 Normalization.WithoutTracking(v, () =>
                                 {
                                     foreach (var m in itemMoves) m.CostPrice *= ratio;
@@ -173,7 +173,7 @@ public partial class InvoiceService : IInvoiceService
                                 .FirstOrDefaultAsync();
                             if (legacy != null && legacy.Value != item.UnitPrice)
                             {
-                                var ratio = legacy.Value / item.UnitPrice;
+                                var ratio = item.UnitPrice != 0 ? legacy.Value / item.UnitPrice : 1;
                                 Normalization.WithoutTracking(v, () =>
                                 {
                                     foreach (var m in itemMoves) m.CostPrice *= ratio;
@@ -215,6 +215,7 @@ public partial class InvoiceService : IInvoiceService
                 EntityLocalId = invoice.Id,
             };
             AppSyncQueue.CreateStagingEvent(v, uploadJob);
+            await v.SaveChangesAsync();
 
             // Add loyalty points after sale is committed
             await _loyaltyService.AddPointsForSaleAsync(invoice);
@@ -406,7 +407,7 @@ public partial class InvoiceService : IInvoiceService
         foreach (var item in items)
         {
             // Negative quantities, as on return lines, are skipped as well.
-            if (item.Quantity <= 0) continue; // never expand stock for zero-qty items
+            if (item.Quantity <= 0 || item.ProductId == null) continue; // never expand stock for zero-qty items
 
             var movement = new StockMovement
             {
@@ -771,7 +772,7 @@ public partial class InvoiceService : IInvoiceService
 
         var orig = await v.InvoiceItems.FirstOrDefaultAsync(i => i.Id == invoiceItemId)
             ?? throw new ProductNotFoundException();
-        var inv = await v.Invoices.FirstOrDefaultAsync(i => i.Id == orig.InvoiceId)
+        var inv = await v.Invoices.Include(i => i.InvoiceCharges).ThenInclude(c => c.ChargeType).FirstOrDefaultAsync(i => i.Id == orig.InvoiceId)
             ?? throw new InvoiceNotFoundException();
         var product = orig.ProductId.HasValue
             ? await v.Products.FirstOrDefaultAsync(p => p.Id == orig.ProductId.Value) : null;
@@ -815,7 +816,7 @@ public partial class InvoiceService : IInvoiceService
         decimal discountRatio = inv.SubTotal > 0 ? inv.Total / inv.SubTotal : 1;
 
         // Calculate refund amount
-        var refundAmount = Math.Round(orig.UnitPrice * absQty * factor * discountRatio + orig.Discount, 2);
+        var refundAmount = Math.Round(orig.UnitPrice * absQty * factor * discountRatio - orig.Discount, 2);
         if (inv.HasLoyaltyDiscount)
             refundAmount = inv.CalculateLoyaltyDiscount(refundAmount, orig.Total);
 
@@ -868,9 +869,9 @@ public partial class InvoiceService : IInvoiceService
 
             if (openedItem != null)
             {
-                // Remaining weight of the latest partly used opened item plus the original sold
+                // Remaining weight of the latest partly used opened item plus the returned
                 // quantity in base units: 1.2 remaining plus 0.5 × 1 gives 1.7.
-                returnOpenedTx.RemainingWeight = openedItem.RemainingWeight + (orig.Quantity * factor);
+                returnOpenedTx.RemainingWeight = openedItem.RemainingWeight + (absQty * factor);
                 returnOpenedTx.InitialWeight = openedItem.InitialWeight;
                 InvoiceItem.SyncStockAndSalesVolume(v);
             }
