@@ -61,7 +61,7 @@ public partial class InvoiceService : IInvoiceService
         {
             CashDrawerSessionId = ((!cashDrawerSessionId.HasValue || cashDrawerSessionId.Value <= 0) ? null : cashDrawerSessionId),
             Amount = amount,
-            Type = ((amount < 0m) ? CashDrawerTransactionType.Withdrawal : CashDrawerTransactionType.Refund),
+            Type = ((amount < 0m) ? CashDrawerTransactionType.Refund : CashDrawerTransactionType.Withdrawal),
             Reason = reason,
             Date = DateTime.UtcNow,
             UserId = userId.ToString(),
