@@ -67,12 +67,12 @@ public partial class InvoiceService : IInvoiceService
 
             // Price overrides need the setting and the caller's permission.
             bool priceOverrideGranted = false;
-            // The caller is looked up by the invoice's UserId, not the signed-in user. A manual
+            // The caller is the signed-in user, not the invoice's UserId. A manual
             // price is honoured only if that user exists, the setting is on and the user holds the
             // permission.
             if (invoice.Items.Any(i => i.IsPriceOverridden))
             {
-                var caller = await db.Users.AsNoTracking().FirstOrDefaultAsync(u => u.Id == invoice.UserId);
+                var caller = authService.CurrentUser;
                 var priceOverrideAllowed = caller != null && await settingsService.GetSettingAsync<bool>(Messages.jz(), false);
                 priceOverrideGranted = priceOverrideAllowed && authService.HasPermission(caller, Messages.eE());
             }
