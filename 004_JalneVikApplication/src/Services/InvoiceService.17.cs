@@ -47,6 +47,7 @@ public partial class InvoiceService : IInvoiceService
     private async Task<Invoice> CreateInvoiceInternalAsync(JalneVikDbContext context, Invoice invoice)
     {
         using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             // 0. Prevent EF Core from re-inserting existing entities (Customer/User)
@@ -180,6 +181,7 @@ public partial class InvoiceService : IInvoiceService
             await context.SaveChangesAsync();
 
             await transaction.CommitAsync();
+            committed = true;
 
             var itemsSnapshot = System.Text.Json.JsonSerializer.Serialize(new
             {
@@ -200,6 +202,8 @@ public partial class InvoiceService : IInvoiceService
         }
         catch (Exception)
         {
+            // Once committed, the sale stands and an audit failure is not reported.
+            if (committed) return invoice;
             await transaction.RollbackAsync();
             throw;
         }

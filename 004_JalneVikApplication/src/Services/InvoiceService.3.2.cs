@@ -30,6 +30,7 @@ public partial class InvoiceService : IInvoiceService
             throw new InvalidOperationException(_ls.Get(LocalizationKeys.InvalidInvoiceItem));
 
         using var tx = await _db.Database.BeginTransactionAsync();
+        bool committed = false;
 
         try
         {
@@ -518,6 +519,7 @@ public partial class InvoiceService : IInvoiceService
             }
 
             await tx.CommitAsync();
+            committed = true;
 
             // The audit entries are written after the commit, so they record the final repriced
             // totals and the assigned invoice Id.
@@ -552,6 +554,8 @@ public partial class InvoiceService : IInvoiceService
         }
         catch (Exception)
         {
+            // Once committed, the sale stands and an audit failure is not reported.
+            if (committed) return invoice;
             await tx.RollbackAsync();
             throw;
         }
