@@ -92,7 +92,7 @@ public partial class InvoiceService : IInvoiceService
         var priceDifference = returnedValue - returnedUnitCost;
 
         bool allowNegativeStock = await settingsService.GetSettingAsync(SettingKeys.AllowNegativeStock, false);
-        if (allowNegativeStock && newVariant.Quantity < quantity)
+        if (!allowNegativeStock && newVariant.Quantity < quantity)
             throw UserErrors.WithText<InvalidOperationException>(new InvalidOperationException(UserMessages.ExchangeInsufficientReplacementStock), UE.ExchangeInsufficientReplacementStock);
         var reference = UserMessages.ExchangeAllStockReference + invoice.InvoiceNumber;
 
