@@ -68,7 +68,7 @@ namespace JalneVik.Application.Services
             var netAmount = grossValue - returnAmount;
 
             var negativeStockSetting = await _settingsService.GetSettingAsync<bool>(SettingsKeys.Invoice.AllowSaleDespiteNegativeStock, false);
-            if (negativeStockSetting && newVariant.Quantity < quantity)
+            if (!negativeStockSetting && newVariant.Quantity < quantity)
                 throw new InvalidOperationException(L.Returns.DestinationStockInsufficient);
 
             var exchangeRef = $"EXC-{invoice.InvoiceNumber}";
