@@ -49,10 +49,10 @@ public partial class InvoiceService : IInvoiceService {
             .Distinct()
             .ToList();
 
-        var productNames = await context.Users
+        var productNames = await context.Products
             .AsNoTracking()
             .Where(x => productIds.Contains(x.Id))
-            .ToDictionaryAsync(x => x.Id, x => x.ReportLabel);
+            .ToDictionaryAsync(x => x.Id, x => x.Name);
 
         var itemsById = invoice.Items.ToDictionary(x => x.Id);
 
