@@ -49,7 +49,7 @@ public partial class InvoiceService : IInvoiceService
             if (variant == null) return false;
 
             if (isReverse)
-                context.ApplyStockChangeAsync(product, variant, qty, MovementType.Return,
+                await context.ApplyStockChangeAsync(product, variant, qty, MovementType.Return,
                     $"{reasonLabel}{variant.DisplayName}", reference, userId);
             else
             {
