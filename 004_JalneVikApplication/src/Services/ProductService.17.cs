@@ -303,6 +303,10 @@ public class ProductService : IProductService
                 var existing = current.Barcodes.FirstOrDefault(b => b.Id == incomingBarcode.Id);
                 if (existing != null)
                 {
+                    if (context.Entry(existing).State == EntityState.Deleted)
+                    {
+                        context.Entry(existing).State = EntityState.Unchanged;
+                    }
                     context.Entry(existing).CurrentValues.SetValues(incomingBarcode);
                 }
                 else
@@ -383,8 +387,8 @@ public class ProductService : IProductService
     public async Task<Product?> RestoreAsync(int id)
     {
         using var context = await _contextFactory.CreateDbContextAsync();
-        // Only soft-deleted rows match, so an active or unknown id returns null. Restoring does
-        // not bump the revision.
+        // Only soft-deleted rows match, so an active or unknown id returns null. Restoring bumps
+        // the revision when the product comes back discounted.
         var product = await context.Products
             .IgnoreQueryFilters()
             .FirstOrDefaultAsync(p => p.Id == id && p.IsDeleted == true);
@@ -396,6 +400,10 @@ public class ProductService : IProductService
         product.UpdatedAt = DateTime.UtcNow;
 
         await context.SaveChangesAsync();
+        if (product.IsCurrentlyDiscounted)
+        {
+            await _changeNotifier.BumpVersionAsync();
+        }
         return product;
     }
 
@@ -580,7 +588,7 @@ public class ProductService : IProductService
         if (product != null)
         {
             product.SoldOutToday = soldOut;
-            product.UpdatedAt = DateTime.Now;
+            product.UpdatedAt = DateTime.UtcNow;
             await context.SaveChangesAsync();
             await _changeNotifier.BumpVersionAsync();
         }
@@ -747,7 +755,7 @@ public class ProductService : IProductService
         }
         else
         {
-            product.CurrentStock += (int)amount;
+            product.CurrentStock += amount;
         }
 
         product.UpdatedAt = DateTime.UtcNow;
