@@ -658,7 +658,7 @@ namespace JalneVik.Application.Services
 
             await context.SaveChangesAsync();
 
-            var auditMessage = System.Text.Json.JsonSerializer.Serialize(new { Product = product.Name, Previous = previousBalance, New = newBalance, Adjustment = amount, Reference = reason });
+            var auditMessage = System.Text.Json.JsonSerializer.Serialize(new { Product = product.Name, Previous = previousBalance, New = newBalance, Adjustment = amount, Reference = movement.Reference });
             await _auditService.LogExplicitAsync(userId, "User", AuditActionType.StockAdjustment, "Product", product.Id.ToString(), string.Format(_localizer.Get("Product_Legacy_212", "en"), product.Name), null, auditMessage, reason);
         }
         public async Task ConvertProductWeightsAsync(string oldUnit, string newUnit)
