@@ -187,14 +187,14 @@ public partial class ProductService : IProductService
 
         var productIds = products.Select(p => p.Product.Id).ToList();
 
-        // Keeps promotions on this page's products that are active now (start at or before and end
-        // at or after the current UTC time). Each one must either have no variant or point at an
-        // existing unit.
+        // Keeps promotions on this page's products that are active now (start at or before the
+        // current UTC time and have no end or end at or after it). Each one must either have no
+        // variant or point at an existing unit.
         var promotionsData = await context.Promotions.Where(p =>
             productIds.Contains(p.ProductId) &&
             p.IsActive &&
             p.StartDate <= DateTime.UtcNow &&
-            p.EndDate >= DateTime.UtcNow &&
+            (p.EndDate == null || p.EndDate >= DateTime.UtcNow) &&
             (p.ProductVariantId == null || context.ProductUnits.Any(pu => pu.Id == p.ProductVariantId))
         ).ToListAsync();
 
@@ -231,9 +231,9 @@ public partial class ProductService : IProductService
             // on 20 gives 20 - 20*15/100 = 17, and a fixed promotion of 3 on 20 also gives 17.
             if (promoDict.TryGetValue((p.Id, null), out var pr))
             {
-                finalPrice = pr.Type == JalneVik.Core.Enums.PromotionType.Percentage
+                finalPrice = Math.Max(0m, pr.Type == JalneVik.Core.Enums.PromotionType.Percentage
                     ? p.RetailPrice - p.RetailPrice * pr.Value / 100
-                    : p.RetailPrice - pr.Value;
+                    : p.RetailPrice - pr.Value);
             }
 
             // Bulk products get the "weight" unit. RowVersion takes the first four bytes of the
@@ -288,7 +288,7 @@ public partial class ProductService : IProductService
     private static async Task<ProductListTotals?> ComputeTotalsAsync(IQueryable<Product> query, bool includeStockValueTotal)
     {
         // The nullable cast and the ?? 0 turn a null sum into 0.
-        int totalQuantity = await query.Select(p => (int?)p.Quantity).SumAsync() ?? 0;
+        int totalQuantity = (int)(await query.Select(p => (decimal?)p.Quantity).SumAsync() ?? 0m);
         decimal totalPurchaseAmount = await query.Select(p => p.PurchasePrice * p.Quantity).SumAsync();
         decimal totalRetailAmount = await query.Select(p => p.RetailPrice * p.Quantity).SumAsync();
 
