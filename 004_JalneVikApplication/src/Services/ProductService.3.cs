@@ -81,7 +81,7 @@ public partial class ProductService : IProductService
                 AuditActionType.PROMOTION_CREATED,
                 "PROMOTION",
                 promotion.Id.ToString(),
-                localizer.Get("audit_promotion_created", "Created promotion for {0}"),
+                string.Format(localizer.Get("audit_promotion_created", "Created promotion for {0}"), product?.Name ?? "Unknown"),
                 details: logData
             );
 
