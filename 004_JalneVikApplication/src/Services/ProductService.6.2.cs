@@ -19,7 +19,7 @@ public partial class ProductService : IProductService
         // units are loaded eagerly.
         return await db.Products.AsNoTracking().IgnoreQueryFilters()
             .Include(p => p.Barcodes).Include(p => p.Units)
-            .FirstOrDefaultAsync(p => p.IsDeleted
+            .FirstOrDefaultAsync(p => !p.IsDeleted
                 && (p.Barcodes.Any(x => x.Barcode == target)
                  || p.Units.Any(u => u.Barcode == target)));
     }
