@@ -54,13 +54,14 @@ public partial class ProductService : IProductService
         if (promotionIds.Count > 0)
         {
             // เราจะดึงมา include Size/Color เท่านั้น เพื่อไม่ให้ Memory เต็ม
+            var productIds = products.Select(p => p.Id).ToList();
             var variants = await context.ProductVariants
                 .AsNoTracking()
                 .Include(v => v.Size)
                 .Include(v => v.Size2)
                 .Include(v => v.Size3)
                 .Include(v => v.Color)
-                .Where(v => promotionIds.Contains(v.Id))
+                .Where(v => productIds.Contains(v.ProductId))
                 .ToListAsync();
 
             // 4. Map Variants แบบปกติ (In Memory)
@@ -68,7 +69,7 @@ public partial class ProductService : IProductService
             foreach (var product in products)
             {
                 product.Variants = variants
-                    .Where(v => v.Id == product.Id)
+                    .Where(v => v.ProductId == product.Id)
                     .ToList();
             }
         }
