@@ -101,10 +101,10 @@ public partial class ProductService : IProductService
                 (p.ItemNumber != null && p.ItemNumber.ToLower().Contains(term)) ||
                 (p.Origin != null && p.Origin.ToLower().Contains(term)) ||
                 (p.Location != null && p.Location.ToLower().Contains(term)) ||
-                p.ProductBarcodes.Any(bc => bc.Barcode != null && bc.Barcode.Contains(term)) ||
+                p.ProductBarcodes.Any(bc => bc.Barcode != null && bc.Barcode.ToLower().Contains(term)) ||
                 (p.ProductUnits != null && p.ProductUnits.Any(u =>
                     !u.IsDeleted && (
-                        u.Barcode.Contains(term) ||
+                        u.Barcode.ToLower().Contains(term) ||
                         u.Unit.Name.ToLower().Contains(term)
                     )))
             );
