@@ -217,9 +217,9 @@ public partial class ProductService : IProductService
     public async Task<Product> CreateAsync(Product product) {
         using var context = contextFactory.CreateDbContext();
         await SaveProductAsync(context, product);
-        // The barcode list is copied before validation and handed to EnsureUniqueVariantBarcodes
-        // as the set it checks against.
-        var alreadyOnProduct = product.Barcodes.ToList();
+        // A new product has no stored barcodes yet, so an empty list is handed to
+        // EnsureUniqueVariantBarcodes as the set it checks against.
+        var alreadyOnProduct = new List<ProductBarcode>();
         var result = await validator.ValidateAsync(product);
         // All validator messages are joined with spaces into one user-facing text, while the
         // ValidationException keeps the separate errors.
@@ -258,6 +258,7 @@ public partial class ProductService : IProductService
         // Only main barcode rows are loaded, those with no VariantId; barcodes tied to variants
         // are left alone.
         var existingBarcodes = await context.ProductBarcodes
+            .AsNoTracking()
             .Where(b => b.ProductId == product.ProductId && b.VariantId == null)
             .ToListAsync();
 
@@ -278,9 +279,10 @@ public partial class ProductService : IProductService
         context.ProductBarcodes.RemoveRange(toRemove);
         context.ProductBarcodes.AddRange(toAdd);
 
-        var entityEntry = context.Entry(product);
-        await entityEntry.Collection(p => p.BarcodeVariants).LoadAsync();
-        var existingBarcodeVariants = product.BarcodeVariants.ToList();
+        var existingBarcodeVariants = await context.ProductBarcodeVariants
+            .AsNoTracking()
+            .Where(b => b.ProductId == product.ProductId)
+            .ToListAsync();
         var desiredBarcodeVariants = product.BarcodeVariants.Where(b => !string.IsNullOrWhiteSpace(b.Barcode)).ToList();
         var barcodeVariantsToRemove = existingBarcodeVariants.Where(e => !desiredBarcodeVariants.Any(d => d.Barcode == e.Barcode)).ToList();
         var barcodeVariantsToAdd = desiredBarcodeVariants.Where(d => !existingBarcodeVariants.Any(e => e.Barcode == d.Barcode)).ToList();
@@ -309,9 +311,9 @@ public partial class ProductService : IProductService
 
     public async Task<bool> DeleteAsync(int id) {
         using var context = contextFactory.CreateDbContext();
-        // This lookup keeps the default query filters, and a product it does not find makes the
-        // method return false with nothing changed.
-        var product = await context.Products.FirstOrDefaultAsync(p => p.ProductId == id);
+        // This lookup ignores the default query filters so archived products are found, and a
+        // product it does not find makes the method return false with nothing changed.
+        var product = await context.Products.IgnoreQueryFilters().FirstOrDefaultAsync(p => p.ProductId == id);
         if (product == null) return false;
 
         // A product counts as referenced when any sale line, purchase order line, expense line or
@@ -510,14 +512,10 @@ public partial class ProductService : IProductService
     public async Task<string> GenerateBarcodeAsync() {
         using var context = contextFactory.CreateDbContext();
         const string nextIdSql = @"
-            WITH ensured AS (
-                INSERT INTO numeric_sequences (sequence_key, last_value, increment_by)
-                VALUES ('Storico Prodotti Aperto', 0, 1)
-                ON CONFLICT (sequence_key) DO NOTHING
-            )
-            UPDATE numeric_sequences ns SET last_value =
+            INSERT INTO numeric_sequences AS ns (sequence_key, last_value, increment_by)
+            VALUES ('Storico Prodotti Aperto', COALESCE((SELECT MAX(p.product_id) FROM products p), 0) + 1, 1)
+            ON CONFLICT (sequence_key) DO UPDATE SET last_value =
                 GREATEST(ns.last_value, COALESCE((SELECT MAX(p.product_id) FROM products p), 0)) + 1
-            WHERE ns.sequence_key = 'Storico Prodotti Aperto'
             RETURNING ns.last_value AS ""Value""";
         var nextId = (await context.Database.SqlQueryRaw<int>(nextIdSql).ToListAsync()).First();
         // The loop takes another value while the candidate equals an existing product id, archived
