@@ -27,6 +27,8 @@ public partial class ProductService : IProductService
     /// </summary>
     public async Task<bool> ExistsByNameOrBarcodeAndIdAsync(int? produto, string? barcode)
     {
+        if (barcode == null)
+            return false;
         using (JalneVikDbContext ctx = await contextFactory.CreateDbContextAsync()) {
             IQueryable<ProductBarcode> barcodes = ctx.ProductBarcodes.AsQueryable();
             IQueryable<ProductUnit> units = ctx.ProductUnits.AsQueryable();
