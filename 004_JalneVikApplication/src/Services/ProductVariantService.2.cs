@@ -621,6 +621,7 @@ namespace JalneVik.Application.Services;
             return variants
                 .OrderBy(v => v.Size != null ? v.Size.SortOrder : int.MaxValue).ThenBy(v => v.SizeId)
                 .ThenBy(v => v.Size2 != null ? v.Size2.SortOrder : int.MaxValue).ThenBy(v => v.Size2Id)
+                .ThenBy(v => v.Size3 != null ? v.Size3.SortOrder : int.MaxValue).ThenBy(v => v.Size3Id)
                 .ThenBy(v => v.Color != null ? v.Color.SortOrder : int.MaxValue).ThenBy(v => v.ColorId)
                 .Select(v => ToLabelLine(product, v, lastReceived.GetValueOrDefault(v.Id), brand))
                 .ToList();

@@ -566,12 +566,13 @@ namespace JalneVik.Application.Services
                 .GroupBy(r => r.VariantId)
                 .ToDictionary(g => g.Key, g => g.OrderByDescending(r => r.Date).First().Quantity);
 
-            // Variants never received get 0 from GetValueOrDefault. The sort uses the first two
+            // Variants never received get 0 from GetValueOrDefault. The sort uses the three
             // sizes and the colour, with the same last-place rule for missing values as
             // GetByProductAsync.
             return variants
                 .OrderBy(v => v.Size?.SortOrder ?? int.MaxValue).ThenBy(v => v.SizeId)
                 .ThenBy(v => v.Size2?.SortOrder ?? int.MaxValue).ThenBy(v => v.Size2Id)
+                .ThenBy(v => v.Size3?.SortOrder ?? int.MaxValue).ThenBy(v => v.Size3Id)
                 .ThenBy(v => v.Color?.SortOrder ?? int.MaxValue).ThenBy(v => v.ColorId)
                 .Select(v => MakeLine(product, v, receivedQuantityByVariant.GetValueOrDefault(v.Id), brandName))
                 .ToList();
