@@ -342,6 +342,12 @@ namespace JalneVik.Application.Services;
                             await FindTakenBarcodeAsync(db, incomingBarcode, existing.Id, batchBarcodes);
                             existing.Barcode = incomingBarcode;
                         }
+                        else
+                        {
+                            // The kept barcode is registered in the batch set, so a later row
+                            // cannot claim it.
+                            batchBarcodes.Add(existing.Barcode.ToUpperInvariant());
+                        }
                     }
                     else
                     {

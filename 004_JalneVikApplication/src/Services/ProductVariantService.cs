@@ -391,6 +391,12 @@ namespace JalneVik.Application.Services
                             await AssertBarcodeAvailableAsync(db, enteredBarcode, variant.Id, added);
                             variant.Barcode = enteredBarcode;
                         }
+                        else
+                        {
+                            // The kept code goes into the planned set, so a later line in the
+                            // list cannot claim it.
+                            added.Add(variant.Barcode.ToUpperInvariant());
+                        }
                     }
                     else
                     {

@@ -453,6 +453,26 @@ public class CatalogScreenTests
         Assert.Equal(2, (await services.GetRequiredService<IProductVariantService>().GetByProductAsync(shirt.Id)).Count);
     }
 
+    /// <summary>A removed size added again gets back its barcode; a later row typing that barcode is refused with the variant list's message.</summary>
+    [Fact]
+    public async Task A_size_added_again_keeps_its_barcode_for_itself()
+    {
+        var services = (await StartAsync()).CreateScope().ServiceProvider;
+        var catalog = services.GetRequiredService<IClothingCatalogService>();
+        var group = await catalog.SaveSizeGroupAsync(new SizeGroup { Name = "Shirts", Sizes = { new ProductSize { Name = "M" }, new ProductSize { Name = "L" } } });
+        var red = await catalog.SaveColorAsync(new ProductColor { Name = "Red" });
+        var shirt = await services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Shirt", RetailPrice = 20m, HasVariants = true });
+        var sizes = group.Sizes.OrderBy(z => z.Name).ToList();
+        await services.SeedAsync(new ProductVariant { ProductId = shirt.Id, SizeId = sizes[1].Id, ColorId = red.Id, Barcode = "5000001", IsDeleted = true });
+        var variants = services.GetRequiredService<IProductVariantService>();
+
+        await Assert.ThrowsAnyAsync<ArgumentException>(() => variants.SaveVariantsAsync(shirt.Id, new List<ProductVariant>
+        {
+            new() { SizeId = sizes[1].Id, ColorId = red.Id },
+            new() { SizeId = sizes[0].Id, ColorId = red.Id, Barcode = "5000001" },
+        }));
+    }
+
     /// <summary>A variant row of a new clothing product offers the sizes of the category typed in.</summary>
     [Fact]
     public async Task A_new_clothing_product_offers_the_sizes_of_the_category_chosen()
