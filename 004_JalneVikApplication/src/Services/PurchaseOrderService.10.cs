@@ -24,6 +24,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         // One transaction spans both saves, so stock, deletions and ledger settlement commit or
         // roll back together.
         await using var tx = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             // Query filters are ignored so orders they would hide can still be processed.
@@ -161,7 +162,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
                     if (session == null)
                     {
                         var allowNoSessionVal = await _settings.GetSettingAsync("Allow_Payment_Without_Session", true);
-                        if (allowNoSessionVal)
+                        if (!allowNoSessionVal)
                         {
                             throw UserErrors.WithText(new InvalidOperationException("No active cash drawer session. Please open a session first."), "يجب فتح جلسة خزنة أولاً.");
                         }
@@ -201,6 +202,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
             // C. حفظ تغييرات الدفتر والتسويات النهائية
             await context.SaveChangesAsync();
             await tx.CommitAsync();
+            committed = true;
 
             // The audit runs after commit. Its OrderNumber field carries the journal number.
             var auditMsg = System.Text.Json.JsonSerializer.Serialize(new { OrderNumber = journalNumber, order.Total, ReceivedAt = DateTime.UtcNow });
@@ -208,7 +210,8 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         }
         catch
         {
-            await tx.RollbackAsync();
+            if (!committed)
+                await tx.RollbackAsync();
             // Rethrowing with a bare throw keeps the original stack trace.
             throw;
         }
