@@ -14,7 +14,7 @@ namespace JalneVik.Application.Services
             return await context.PurchaseOrders
                 .AsNoTracking()
                 .Include(o => o.Supplier)
-                .Where(o => o.Status == 0) 
+                .Include(o => o.Items)
                 .OrderByDescending(o => o.OrderDate)
                 .ToListAsync();
         }
