@@ -31,7 +31,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
       // Counted before paging, so TotalCount covers every match, not just this page.
       var totalCount = await q.CountAsync();
       // PageNumber is 1-based: page 3 with PageSize 20 skips 40 rows.
-      var items = await q.Skip(( query.PageNumber - 1 ) * query.PageSize).Take(query.PageSize).Include(p => p.Supplier).Include(p => p.Warehouse).ToListAsync();
+      var items = await q.OrderBy(p => p.Id).Skip(Math.Max(0, ( query.PageNumber - 1 ) * query.PageSize)).Take(query.PageSize).Include(p => p.Supplier).Include(p => p.Warehouse).ToListAsync();
 
       return new PagedResult<PurchaseOrder> {
 
