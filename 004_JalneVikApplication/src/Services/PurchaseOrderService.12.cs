@@ -333,6 +333,7 @@ namespace JalneVik.Application.Services
             var sw = System.Diagnostics.Stopwatch.StartNew();
             using var context = await _contextFactory.CreateDbContextAsync();
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
             try
             {
                 var order = await context.PurchaseOrders
@@ -570,6 +571,7 @@ namespace JalneVik.Application.Services
                 Console.WriteLine($"[PERF] PO Receive - DB Save: {sw.ElapsedMilliseconds}ms");
                 sw.Restart();
                 await transaction.CommitAsync();
+                committed = true;
                 Console.WriteLine($"[PERF] PO Receive - Transaction Committed: {sw.ElapsedMilliseconds}ms");
                 sw.Restart();
 
@@ -614,7 +616,7 @@ namespace JalneVik.Application.Services
             }
             catch (Exception)
             {
-                await transaction.RollbackAsync();
+                if (!committed) await transaction.RollbackAsync();
                 throw;
             }
         }

@@ -39,6 +39,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         // are disposed at the end.
         using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
         // IgnoreQueryFilters lets the order load even when a global query filter would hide it.
@@ -281,6 +282,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         sw.Restart(); 
 
         await transaction.CommitAsync();
+        committed = true;
 
         Console.WriteLine($"⏱️ l Commit [L COMMIT]: {sw.ElapsedMilliseconds} ms م"); 
         sw.Restart(); 
@@ -327,7 +329,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         }
         catch (Exception)
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }
