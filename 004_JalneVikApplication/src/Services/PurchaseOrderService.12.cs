@@ -627,6 +627,7 @@ namespace JalneVik.Application.Services
         {
             using var context = await _contextFactory.CreateDbContextAsync();
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
 
             try
             {
@@ -751,6 +752,7 @@ namespace JalneVik.Application.Services
                 await JalneVik.Infrastructure.Ledger.SupplierLedger.SettleAsync(context, order.SupplierId);
                 await context.SaveChangesAsync();
                 await transaction.CommitAsync();
+                committed = true;
 
                 var details = System.Text.Json.JsonSerializer.Serialize(new 
                 { 
@@ -762,7 +764,7 @@ namespace JalneVik.Application.Services
             }
             catch (Exception)
             {
-                await transaction.RollbackAsync();
+                if (!committed) await transaction.RollbackAsync();
                 throw;
             }
         }

@@ -30,6 +30,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         userId = authService.CurrentUser?.Id ?? userId;
         using var db = await contextFactory.CreateDbContextAsync();
         using var transaction = await db.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             // 1. Load the PO
@@ -198,6 +199,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
 
             // 7. Commit
             await transaction.CommitAsync();
+            committed = true;
 
             // 8. Log audit
             var json = System.Text.Json.JsonSerializer.Serialize(new
@@ -213,7 +215,8 @@ public partial class PurchaseOrderService : IPurchaseOrderService
         {
             // Rolling back undoes both saves; the bare throw keeps the original exception and its
             // stack trace.
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
