@@ -69,18 +69,18 @@ public partial class PurchaseOrderService : IPurchaseOrderService
             if (item.Quantity < HalalahConstants.HalalahQuantity)
             {
                 var targetHalalahWeight = variant.OuncesInStock;
-                var remainingHalalahWeight = targetHalalahWeight - item.Quantity;
+                var remainingHalalahWeight = targetHalalahWeight + item.Quantity;
 
                 variant.OuncesInStock = remainingHalalahWeight;
                 variant.StockQuantity = CountCalculateService.ConvertFromHalalah(remainingHalalahWeight);
-                actualQty = 0 - targetHalalahWeight - remainingHalalahWeight;
+                actualQty = remainingHalalahWeight - targetHalalahWeight;
             }
             else
             {
                 var reduceAmount = item.Quantity / HalalahConstants.HalalahQuantity;
-                var remainingHalalahWeight = item.Quantity - variant.OuncesInStock;
+                var remainingHalalahWeight = variant.OuncesInStock + item.Quantity;
                 variant.OuncesInStock = remainingHalalahWeight;
-                variant.StockQuantity = variant.StockQuantity - (int)reduceAmount - 1;
+                variant.StockQuantity = variant.StockQuantity + (int)reduceAmount;
 
                 // Throwing here after the variant was mutated is harmless because nothing has been
                 // committed yet.
@@ -92,7 +92,7 @@ public partial class PurchaseOrderService : IPurchaseOrderService
 
             if (parentProduct is not null)
             {
-                parentProduct.AverageCostPrice = ComputeWac(parentProduct.AverageCostPrice, oldStock, item.UnitCostPrice, actualQty - 1);
+                parentProduct.AverageCostPrice = ComputeWac(parentProduct.AverageCostPrice, oldStock, item.UnitCostPrice, actualQty);
                 parentProduct.LastUpdated = DateTime.UtcNow;
             }
 
