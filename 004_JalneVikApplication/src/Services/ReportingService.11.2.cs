@@ -34,6 +34,7 @@ public partial class ReportingService : IReportingService
 			.ToListAsync();
 
 		var returnsDict = returns.GroupBy(r => r.InvoiceId).ToDictionary(g => g.Key, g => g.Sum(x => x.Amount));
+		var profitEffectDict = returns.GroupBy(r => r.InvoiceId).ToDictionary(g => g.Key, g => g.Sum(x => x.ProfitEffect));
 
 		// One row per invoice. Several returns still count as 1, with amounts summed: returns of
 		// 30 and 20 give ReturnsTotal 50.
@@ -44,7 +45,7 @@ public partial class ReportingService : IReportingService
 			SalesTotal = i.Total,
 			ReturnsCount = returnsDict.ContainsKey(i.Id) ? 1 : 0,
 			ReturnsTotal = returnsDict.GetValueOrDefault(i.Id, 0),
-			NetProfit = i.Profit - returnsDict.GetValueOrDefault(i.Id, 0),
+			NetProfit = i.Profit + profitEffectDict.GetValueOrDefault(i.Id, 0),
 			CashVsCredit = $"{i.PaymentType}: {i.PaidAmount:N0}"
 		}).ToList();
 
