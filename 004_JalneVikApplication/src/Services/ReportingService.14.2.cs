@@ -14,7 +14,7 @@ public partial class ReportingService : IReportingService
     // ─────────────────────────────────────────
     public async Task<List<SalesReportDto>> GetSalesReportAsync(DateTime from, DateTime to, int branchId)
     {
-        var context = await _dbContextFactory.CreateDbContextAsync();
+        await using var context = await _dbContextFactory.CreateDbContextAsync();
         // From and to are both inclusive and are compared with the time of day. Rows are grouped
         // by calendar date, newest day first. A payment method other than cash, card or credit
         // counts in TotalAmount but in none of the three splits.
@@ -53,7 +53,7 @@ public partial class ReportingService : IReportingService
     {
         // Every query below awaits the one before it, because a single DbContext cannot run two
         // operations at once.
-        var context = await _dbContextFactory.CreateDbContextAsync();
+        await using var context = await _dbContextFactory.CreateDbContextAsync();
 
         // Clamp inbound args defensively — phone clients may send anything.
         var page = Math.Max(1, query.Page);
@@ -175,7 +175,7 @@ public partial class ReportingService : IReportingService
     /// </summary>
     public async Task<DateTime?> GetLastSaleDateAsync(int branchId)
     {
-        var context = await _dbContextFactory.CreateDbContextAsync();
+        await using var context = await _dbContextFactory.CreateDbContextAsync();
         // Projecting to DateTime? makes a branch with no invoices return null rather than
         // DateTime.MinValue.
         var lastInvoice = await context.Invoices
