@@ -27,24 +27,24 @@ namespace JalneVik.Application.Services
         {
             using var context = await _contextFactory.CreateDbContextAsync();
             var today = DateTime.Today.ToUniversalTime();
-            var monthStart = new DateTime(today.Year, today.Month, 1).ToUniversalTime();
+            var monthStart = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).ToUniversalTime();
             var weekStart = today.AddDays(-7).ToUniversalTime();
-            var yearStart = new DateTime(today.Year, 1, 1).ToUniversalTime();
+            var yearStart = new DateTime(DateTime.Today.Year, 1, 1).ToUniversalTime();
             
             var totalSalesToday = await context.Invoices.AsNoTracking()
-                .Where(i => i.Date >= today)
+                .Where(i => i.Date >= today && !i.IsDeleted)
                 .SumAsync(i => (decimal?)i.Total) ?? 0m;
 
             var totalSalesMonth = await context.Invoices.AsNoTracking()
-                .Where(i => i.Date >= monthStart)
+                .Where(i => i.Date >= monthStart && !i.IsDeleted)
                 .SumAsync(i => (decimal?)i.Total) ?? 0m;
 
             var totalSalesWeek = await context.Invoices.AsNoTracking()
-                .Where(i => i.Date >= weekStart)
+                .Where(i => i.Date >= weekStart && !i.IsDeleted)
                 .SumAsync(i => (decimal?)i.Total) ?? 0m;
 
             var totalSalesYear = await context.Invoices.AsNoTracking()
-                .Where(i => i.Date >= yearStart)
+                .Where(i => i.Date >= yearStart && !i.IsDeleted)
                 .SumAsync(i => (decimal?)i.Total) ?? 0m;
 
             var lowStockCount = await context.Products.AsNoTracking()
@@ -67,22 +67,22 @@ namespace JalneVik.Application.Services
 
             var invoicesToday = await context.Invoices.AsNoTracking()
                 .Include(i => i.Items)
-                .Where(i => i.Date >= today)
+                .Where(i => i.Date >= today && !i.IsDeleted)
                 .ToListAsync();
             
             var invoicesMonth = await context.Invoices.AsNoTracking()
                 .Include(i => i.Items)
-                .Where(i => i.Date >= monthStart)
+                .Where(i => i.Date >= monthStart && !i.IsDeleted)
                 .ToListAsync();
 
             var invoicesWeek = await context.Invoices.AsNoTracking()
                 .Include(i => i.Items)
-                .Where(i => i.Date >= weekStart)
+                .Where(i => i.Date >= weekStart && !i.IsDeleted)
                 .ToListAsync();
 
             var invoicesYear = await context.Invoices.AsNoTracking()
                 .Include(i => i.Items)
-                .Where(i => i.Date >= yearStart)
+                .Where(i => i.Date >= yearStart && !i.IsDeleted)
                 .ToListAsync();
 
             var cashSalesToday = invoicesToday.Where(i => i.PaymentType == PaymentType.Cash && i.Status == InvoiceStatus.Paid).Sum(i => i.Total);
@@ -252,11 +252,11 @@ namespace JalneVik.Application.Services
             // SalesByHour for Peak Hours
             var salesByHourRaw = await context.Invoices.AsNoTracking()
                 .Where(i => i.Date >= startDate && i.Date <= endDate && !i.IsDeleted)
-                .Select(i => new { Hour = i.Date.Hour, Total = i.Total })
+                .Select(i => new { Hour = i.Date.ToLocalTime().Hour, Total = i.Total, Profit = i.Total - i.Items.Sum(ii => ii.CostPrice * ii.Quantity) })
                 .ToListAsync();
 
             var salesByHour = salesByHourRaw.GroupBy(x => x.Hour)
-                .Select(g => new { Hour = g.Key, Amount = g.Sum(x => x.Total) })
+                .Select(g => new { Hour = g.Key, Amount = g.Sum(x => x.Total), Profit = g.Sum(x => x.Profit) })
                 .ToList();
 
             var returnsByHourRaw = await context.InvoiceReturns.AsNoTracking()
@@ -269,7 +269,7 @@ namespace JalneVik.Application.Services
 
             var expensesByHourRaw = await context.CashDrawerTransactions.AsNoTracking()
                 .Where(t => t.Date >= startDate && t.Date <= endDate && t.Type == TransactionType.Expense)
-                .Select(t => new { Hour = t.Date.Hour, Amount = t.Amount })
+                .Select(t => new { Hour = t.Date.ToLocalTime().Hour, Amount = t.Amount })
                 .ToListAsync();
             var expensesByHour = expensesByHourRaw.GroupBy(x => x.Hour)
                 .Select(g => new { Hour = g.Key, Amount = g.Sum(x => Math.Abs(x.Amount)) })
@@ -279,6 +279,7 @@ namespace JalneVik.Application.Services
             for (int h = 0; h < 24; h++)
             {
                 var sales = salesByHour.FirstOrDefault(x => x.Hour == h)?.Amount ?? 0;
+                var profit = salesByHour.FirstOrDefault(x => x.Hour == h)?.Profit ?? 0;
                 var returns = returnsByHour.FirstOrDefault(x => x.Hour == h)?.Amount ?? 0;
                 var expenses = expensesByHour.FirstOrDefault(x => x.Hour == h)?.Amount ?? 0;
                 
@@ -288,13 +289,14 @@ namespace JalneVik.Application.Services
                         Hour = h, 
                         TransactionCount = sales, 
                         TotalRevenue = sales - returns,
+                        TotalProfit = profit,
                         ExpenseAmount = expenses
                     });
                 }
             }
 
             var mostProfitHour = peakHours.OrderByDescending(x => x.TotalProfit).FirstOrDefault();
-            var mostExpenseHour = peakHours.OrderByDescending(x => x.TotalRevenue - x.TransactionCount - x.ExpenseAmount).FirstOrDefault();
+            var mostExpenseHour = peakHours.OrderByDescending(x => x.ExpenseAmount).FirstOrDefault();
 
             // Today's Summary (Relative to end date)
             var todayStart = end.Date;
@@ -635,7 +637,7 @@ namespace JalneVik.Application.Services
             // Sales and returns are still grouped in memory due to Items relationship, but filtered at DB level
             var invoices = await context.Invoices.AsNoTracking()
                 .Include(i => i.Items)
-                .Where(i => i.Date >= startDate && i.Date <= endDate)
+                .Where(i => i.Date >= startDate && i.Date <= endDate && !i.IsDeleted)
                 .ToListAsync();
             
             var returns = await context.InvoiceReturns.AsNoTracking()
@@ -652,11 +654,13 @@ namespace JalneVik.Application.Services
                 .Select(g => new { Hour = g.Key, Returns = g.Sum(r => r.Amount) })
                 .ToList();
 
-            var expensesByHour = await context.CashDrawerTransactions.AsNoTracking()
+            var expensesByHour = (await context.CashDrawerTransactions.AsNoTracking()
                 .Where(t => t.Date >= startDate && t.Date <= endDate && t.Type == TransactionType.Expense)
-                .GroupBy(t => t.Date.Hour)
+                .Select(t => new { Hour = t.Date.ToLocalTime().Hour, Amount = t.Amount })
+                .ToListAsync())
+                .GroupBy(t => t.Hour)
                 .Select(g => new { Hour = g.Key, Amount = g.Sum(t => Math.Abs(t.Amount)) })
-                .ToListAsync();
+                .ToList();
 
             var peakHours = new List<PeakHourDto>();
             for (int h = 0; h < 24; h++)
