@@ -45,15 +45,19 @@ public partial class ReportingService : IReportingService
         var customers = await db.POSInvoices.AsNoTracking()
             .Where(invoice => invoice.SoldAt >= start && invoice.SoldAt <= end)
             .GroupBy(invoice => new { invoice.CustomerId, invoice.CustomerName })
-            .Select(group => new TopCustomerDto(group.Key.CustomerId, group.Key.CustomerName, group.Count(), group.Sum(invoice => invoice.Total)))
-            .OrderByDescending(x => x.Revenue).ThenBy(x => x.Name).Take(limit).ToListAsync(ct);
+            .Select(group => new { group.Key.CustomerId, group.Key.CustomerName, Count = group.Count(), Revenue = group.Sum(invoice => invoice.Total) })
+            .OrderByDescending(x => x.Revenue).ThenBy(x => x.CustomerName).Take(limit)
+            .Select(x => new TopCustomerDto(x.CustomerId, x.CustomerName, x.Count, x.Revenue))
+            .ToListAsync(ct);
 
         // Days without sales are absent from the chart.
         var chart = await db.POSInvoices.AsNoTracking()
             .Where(invoice => invoice.SoldAt >= start && invoice.SoldAt <= end)
             .GroupBy(invoice => invoice.SoldAt.Date)
-            .Select(group => new SalesChartPointDto(group.Key, group.Count(), group.Sum(invoice => invoice.Total)))
-            .OrderBy(x => x.Date).ToListAsync(ct);
+            .Select(group => new { Date = group.Key, Count = group.Count(), Total = group.Sum(invoice => invoice.Total) })
+            .OrderBy(x => x.Date)
+            .Select(x => new SalesChartPointDto(x.Date, x.Count, x.Total))
+            .ToListAsync(ct);
         return (products, customers, chart);
     }
 
@@ -373,7 +377,7 @@ public partial class ReportingService : IReportingService
                 ColorHex = line.ColorHex ?? string.Empty,
                 QuantityMode = line.QuantityMode, AmountMode = line.AmountMode,
                 Quantity = line.qty, Discount = line.discount,
-                NetSalesExVat = line.revenue - Reverse(line.vat, line.vatRate),
+                NetSalesExVat = line.revenue - line.vat,
                 NetSales = line.revenue, Cost = line.qty * line.Cost, Vat = line.vat, Profit = line.profit
             }).ToList();
 
