@@ -51,10 +51,10 @@ public partial class ReportingService : IReportingService
 
         // Final Hourly Adjustment: Merge all return sources
         var hourlyReturns = todayReturns
-            .GroupBy(r => r.ReturnDate.ToLocalTime().Hour)
+            .GroupBy(r => r.ReturnDate.Hour)
             .Select(g => new { Hour = g.Key, Amount = g.Sum(r => r.Amount) })
             .Concat(todayTransactions
-                .GroupBy(t => t.Date.ToLocalTime().Hour)
+                .GroupBy(t => t.Date.Hour)
                 .Select(g => new { Hour = g.Key, Amount = g.Sum(t => Math.Abs(t.Amount)) }))
             .GroupBy(x => x.Hour)
             .Select(g => new { Hour = g.Key, Amount = g.Sum(x => x.Amount) })
@@ -62,7 +62,7 @@ public partial class ReportingService : IReportingService
 
         // 5. Hourly Sales Aggregation (Properly deducting returns)
         var hourlySales = todayInvoices
-            .GroupBy(i => i.Date.ToLocalTime().Hour)
+            .GroupBy(i => i.Date.Hour)
             .Select(g => new PeakHourDto
             {
                 Hour = g.Key,
@@ -92,7 +92,7 @@ public partial class ReportingService : IReportingService
         // 7. Fast Movers (Top 5 in last 30 days)
         var topItems = await db.InvoiceItems
             .AsNoTracking()
-            .Where(ii => ii.Invoice!.Date >= thirtyDaysAgo && ii.ProductId > 0 && ii.Product!.Reference != "+OTHER")
+            .Where(ii => ii.Invoice!.Date >= thirtyDaysAgo && ii.Invoice.Status == 0 && !ii.Invoice.IsDeleted && ii.ProductId > 0 && ii.Product!.Reference != "+OTHER")
             .GroupBy(ii => ii.ProductId)
             .Select(g => new { ProductId = g.Key, TotalSold = g.Sum(x => x.Quantity * x.ConversionFactor) })
             .OrderByDescending(x => x.TotalSold)
