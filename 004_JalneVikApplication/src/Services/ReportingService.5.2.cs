@@ -53,7 +53,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
                 InvoiceCount = g.Count(),
                 CustomerCount = g.Where(x => x.CustomerId != null).Select(x => x.CustomerId).Distinct().Count()
             })
-            .FirstAsync();
+            .FirstOrDefaultAsync();
 
         // Price points take no customer, user or machine filter, so they are the same in both
         // entry points.
@@ -72,7 +72,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
         var vipSales = await BuildVipSalesShareAsync(context, utcFrom, utcTo, vipFlags);
         // Header totals are passed in, so the profit block's gross, discount and tax match the
         // report totals rather than the item sums.
-        var profit = await BuildProfitAsync(context, utcFrom, utcTo, totals: new { invoiceAggregates.TotalGross, invoiceAggregates.TotalDiscount, invoiceAggregates.TotalTax });
+        var profit = await BuildProfitAsync(context, utcFrom, utcTo, totals: new { TotalGross = invoiceAggregates?.TotalGross ?? 0m, TotalDiscount = invoiceAggregates?.TotalDiscount ?? 0m, TotalTax = invoiceAggregates?.TotalTax ?? 0m });
 
         var topProducts = await BuildTopProductsAsync(context, utcFrom, utcTo);
         var discount = await BuildDiscountImpactAsync(context, utcFrom, utcTo);
@@ -89,14 +89,14 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
         return new AnalyticsDataDto(
             utcFrom,
             utcTo,
-            invoiceAggregates.TotalGross,
-            invoiceAggregates.TotalNet,
-            invoiceAggregates.TotalCost,
-            invoiceAggregates.TotalReceived,
-            invoiceAggregates.TotalDiscount,
-            invoiceAggregates.TotalTax,
-            invoiceAggregates.InvoiceCount,
-            invoiceAggregates.CustomerCount,
+            invoiceAggregates?.TotalGross ?? 0m,
+            invoiceAggregates?.TotalNet ?? 0m,
+            invoiceAggregates?.TotalCost ?? 0m,
+            invoiceAggregates?.TotalReceived ?? 0m,
+            invoiceAggregates?.TotalDiscount ?? 0m,
+            invoiceAggregates?.TotalTax ?? 0m,
+            invoiceAggregates?.InvoiceCount ?? 0,
+            invoiceAggregates?.CustomerCount ?? 0,
             prices,
             trend,
             peakHours,
@@ -138,7 +138,8 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
         {
             // The machine name is trimmed before matching here. A null or whitespace-only machine
             // applies no filter.
-            var normalizedMachine = machine.Trim();
+            machine = machine.Trim();
+            var normalizedMachine = machine;
             invoiceQuery = invoiceQuery.Where(x => x.Machine == normalizedMachine);
         }
 
@@ -305,7 +306,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
             .Where(i => customerId == null || i.CustomerId == customerId)
             .Where(i => userId == null || i.UserId == userId)
             .Where(i => string.IsNullOrWhiteSpace(machine) || i.Machine == machine)
-            .Select(i => new VipInvoiceProjection(i.SalesmanId, i.NetTotal))
+            .Select(i => new { i.SalesmanId, i.NetTotal })
             .AsQueryable();
 
         // Grouping runs in SQL. Labels and VIP flags are added in memory because the dictionary
@@ -614,24 +615,29 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
         var query = context.InvoiceItems
             .AsNoTracking()
             .Where(ii => utcFrom <= ii.Date && ii.Date < utcTo)
-            .Where(ii => ii.Invoice.Type == InvoiceTypes.Invoice)
+            .Where(ii => ii.Invoice.Type == InvoiceTypes.Invoice && !ii.Invoice.IsTest)
             .Where(ii => customerId == null || ii.Invoice.CustomerId == customerId)
             .Where(ii => userId == null || ii.Invoice.UserId == userId)
             .Where(ii => string.IsNullOrWhiteSpace(machine) || ii.Invoice.Machine == machine);
 
-        var aggregated = await query
+        var rows = await query
             .GroupBy(ii => new { ii.ProductId, ii.Product.Name })
-            .Select(g => new TopProductDto(
+            .Select(g => new
+            {
                 g.Key.ProductId,
                 g.Key.Name,
-                g.Sum(x => x.Quantity),
-                g.Sum(x => x.NetTotal),
-                g.Sum(x => x.DiscountAmount),
-                g.Sum(x => x.TaxAmount)))
+                QuantitySold = g.Sum(x => x.Quantity),
+                TotalSales = g.Sum(x => x.NetTotal),
+                DiscountAmount = g.Sum(x => x.DiscountAmount),
+                TaxAmount = g.Sum(x => x.TaxAmount)
+            })
             .OrderByDescending(x => x.QuantitySold)
             .ThenByDescending(x => x.TotalSales)
             .Take(25)
             .ToListAsync();
+        var aggregated = rows
+            .Select(x => new TopProductDto(x.ProductId, x.Name, x.QuantitySold, x.TotalSales, x.DiscountAmount, x.TaxAmount))
+            .ToList();
 
         QueryExecutionHelper.EmitStepMetric(new AnalyticsStepMetricDto(
             "TopProducts",
@@ -651,7 +657,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
         QueryExecutionHelper.SetPhase("Discount");
         var rows = await context.InvoiceItems.AsNoTracking()
             .Where(ii => utcFrom <= ii.Date && ii.Date < utcTo)
-            .Where(ii => ii.Invoice.Type == InvoiceTypes.Invoice)
+            .Where(ii => ii.Invoice.Type == InvoiceTypes.Invoice && !ii.Invoice.IsTest)
             .Where(ii => customerId == null || ii.Invoice.CustomerId == customerId)
             .Where(ii => userId == null || ii.Invoice.UserId == userId)
             .Where(ii => string.IsNullOrWhiteSpace(machine) || ii.Invoice.Machine == machine)
@@ -900,7 +906,7 @@ public partial class ReportingService(IDbContextFactory<JalneVikDbContext> dbCon
         var swStep = Stopwatch.StartNew();
 
         var grouped = await context.Invoices.AsNoTracking()
-            .Where(i => utcFrom <= i.Date && i.Date < utcTo && i.Type == InvoiceTypes.Invoice && i.CustomerId != null)
+            .Where(i => utcFrom <= i.Date && i.Date < utcTo && i.Type == InvoiceTypes.Invoice && !i.IsTest && i.CustomerId != null)
             .Select(i => new
             {
                 i.CustomerId,
