@@ -463,11 +463,15 @@ namespace JalneVik.Application.Services
                     .FirstAsync(s => s.Code == ServiceOrderStatus.DELIVERED);
 
                 // The balance is FinalCost minus the amount received, capped at the billable
-                // snapshot. Coverages other than PAID and INTERNAL take the snapshot itself, and a
-                // negative balance becomes 0. Example: with a snapshot of 400, FinalCost 550 and
-                // 200 received give 350, while 600 received gives 0. Math.Clamp cannot throw here
-                // because its minimum is decimal.MinValue.
-                decimal remaining = request.FinalCost - request.ReceivedAmount;
+                // snapshot. A PAID payment other than a deposit is not subtracted here, because
+                // it is applied to the ledger further down. Coverages other than PAID and INTERNAL
+                // take the snapshot itself, and a negative balance becomes 0. Example: with a
+                // snapshot of 400, FinalCost 550 and a 200 deposit give 350, while a 600 deposit
+                // gives 0. Math.Clamp cannot throw here because its minimum is decimal.MinValue.
+                decimal remaining = request.FinalCost -
+                    (order.CoverageType == "PAID" && request.PaymentType != ServicePaymentType.Deposit
+                        ? 0m
+                        : request.ReceivedAmount);
 
                 remaining = Math.Clamp(
                     remaining,
