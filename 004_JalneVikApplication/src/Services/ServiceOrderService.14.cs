@@ -399,6 +399,11 @@ public partial class ServiceOrderService : IServiceOrderService
         if (currentWorkerId is null)
             return;
         await using var db = await _dbFactory.CreateDbContextAsync(ct);
+        // A worker assigned to the order may always edit their own task.
+        var isAssigned = await db.ServiceOrders.AsNoTracking()
+            .AnyAsync(o => o.Id == orderId && o.WorkerId == currentWorkerId, ct);
+        if (isAssigned)
+            return;
         // The result is false when the order is missing or has no workflow or level, because the
         // inner joins then return no row. That also ends in the exception.
         var canEdit = await (from o in db.ServiceOrders.AsNoTracking()
