@@ -164,7 +164,7 @@ public partial class ServiceOrderService : IServiceOrderService
         // reaches materials, capped at materialBase.
         var materialDiscount = discountScope switch
         {
-            DiscountScope.ServiceOnly => Math.Min(discount, laborBase),
+            DiscountScope.ServiceOnly => 0m,
             _ => Math.Min(Math.Max(0m, discount - laborBase), materialBase), // PartsFirst + Proportional
         };
         // Example: labour 120, materials 80, discount 150. The excess is 30, so the factor is 1 -
@@ -253,9 +253,8 @@ public partial class ServiceOrderService : IServiceOrderService
                 // localized placeholder so downstream consumers always see a
                 // non-empty label.
                 svcName = string.IsNullOrWhiteSpace(resolvedName) ? "Nenumatytas aptarnavimas" : resolvedName;
-                // Inside this branch hasOverride is always true, so the code comes from the
-                // request even when it is null.
-                svcCode = hasOverride ? override_.ServiceCode : line.ExternalServiceCode;
+                // The request code wins; without one the line keeps its existing external code.
+                svcCode = override_.ServiceCode ?? line.ExternalServiceCode;
                 svcQty = override_.Quantity ?? line.Quantity;
                 // Prices above MaxLinePrice are clamped, not rejected; there is no lower bound
                 // here.
@@ -296,11 +295,11 @@ public partial class ServiceOrderService : IServiceOrderService
             {
                 // Request values are reapplied after BuildFinishedAsync, so they win over whatever
                 // it wrote onto the line.
-                line.ServiceComment = override_!.ServiceComment ?? line.ServiceComment;
-                if (override_.ShowClientMessage.HasValue)
-                    line.ShowClientMessage = override_.ShowClientMessage.Value;
-                if (override_.ServiceKind.HasValue) line.ServiceKind = override_.ServiceKind;
-                if (override_.MaterialKind.HasValue) line.MaterialKind = override_.MaterialKind;
+                line.ServiceComment = override_?.ServiceComment ?? line.ServiceComment;
+                if (override_?.ShowClientMessage.HasValue == true)
+                    line.ShowClientMessage = override_.ShowClientMessage!.Value;
+                if (override_?.ServiceKind.HasValue == true) line.ServiceKind = override_.ServiceKind;
+                if (override_?.MaterialKind.HasValue == true) line.MaterialKind = override_.MaterialKind;
                 // MaterialKindSource is deliberately left as BuildFinishedAsync set it.
 
                 // Stage per-line printer label. Actual printing happens after
