@@ -255,8 +255,8 @@ public class ServiceOrderService : IServiceOrderService
             var currentTotal = await context.ServiceOrderLines.Where(l => l.ServiceOrderId == serviceOrderId).SumAsync(l => (decimal?)l.Total) ?? 0;
             if (Math.Round(currentTotal, 2) != Math.Round(origin, 2))
             {
-                var stillChanged = await context.ServiceOrderLines.AnyAsync(l =>
-                    l.ServiceOrderId == serviceOrderId && edited.Any(e => e.Id == l.Id)
+                var stillChanged = (await context.ServiceOrderLines.AsNoTracking().Where(l => l.ServiceOrderId == serviceOrderId).ToListAsync()).Any(l =>
+                    edited.Any(e => e.Id == l.Id)
                     && Math.Round(l.Quantity, 2) != Math.Round(edited.First(e => e.Id == l.Id).Quantity, 2));
                 // When the totals differ, the save still goes ahead if it only edits lines whose
                 // stored quantity already matches the edit. Any deletion or addition under a
@@ -314,6 +314,7 @@ public class ServiceOrderService : IServiceOrderService
 
             await ReserveMaterialsAsync(context, serviceOrderId, workerId, line, a.ProductIds);
         }
+        await context.SaveChangesAsync();
         // Runs in its own context, so it reads only rows that have already been saved to the
         // database.
         await RecalculateTotalsAsync(serviceOrderId);
@@ -379,7 +380,7 @@ public class ServiceOrderService : IServiceOrderService
     public async Task FinishOrderAsync(FinishOrderRequest request)
     {
         using var context = new JalneVikDbContext();
-        var order = await context.ServiceOrders.Include(s => s.Lines).FirstOrDefaultAsync(s => s.Id == request.ServiceOrderId)
+        var order = await context.ServiceOrders.Include(s => s.Lines).Include(s => s.Status).FirstOrDefaultAsync(s => s.Id == request.ServiceOrderId)
             ?? throw new InvalidOperationException("La orden de servicio no existe.");
 
         var invoice = new Invoice
@@ -395,10 +396,6 @@ public class ServiceOrderService : IServiceOrderService
             Status = request.ClientCharge ? InvoiceStatus.Paid : InvoiceStatus.Pending,
             RequestedReview = request.RequestedReview
         };
-        context.Invoices.Add(invoice);
-        // The invoice is saved first so its Id can be linked to the order below.
-        await context.SaveChangesAsync();
-
         if (request.ProductLines.Count > 0)
         {
             // Una línea ya movió stock cuando se incorporó a la orden (para poder ver el stock real
@@ -410,7 +407,7 @@ public class ServiceOrderService : IServiceOrderService
                 .ToListAsync();
 
             // Duplicate product ids count once, so repeating a valid product passes. Any id that
-            // is not found rejects the close after the invoice has already been saved.
+            // is not found rejects the close before the invoice is saved.
             if (exists.Count != request.ProductLines.Select(l => l.ProductId).Distinct().Count())
                 throw new InvalidOperationException("Una de las líneas contiene un producto inexistente.");
 
@@ -428,10 +425,14 @@ public class ServiceOrderService : IServiceOrderService
             }
         }
 
+        context.Invoices.Add(invoice);
+        // The invoice is saved first so its Id can be linked to the order below.
+        await context.SaveChangesAsync();
+
         order.InvoiceId = invoice.Id;
         order.Total = request.Total;
-        order.StatusId = request.NewStatusId;
         order.IsRework = order.Status?.IsClosed == true;
+        order.StatusId = request.NewStatusId;
         order.LastChange = DateTime.Now;
         await context.SaveChangesAsync();
     }
@@ -450,6 +451,8 @@ public class ServiceOrderService : IServiceOrderService
             .Include(o => o.Customer)
             .ThenInclude(c => c!.Addresses)
             .Include(o => o.AssetType)
+            .Include(o => o.Status)
+            .Include(o => o.AssetValues)
             .Include(o => o.Lines.OrderBy(l => l.Id))
             .Include(o => o.Invoice)
             .ThenInclude(i => i!.Customer)
@@ -579,7 +582,7 @@ public class ServiceOrderService : IServiceOrderService
     {
         using var context = new JalneVikDbContext();
         var productIds = await context.ProductLayouts.AsNoTracking()
-            .Where(l => l.LayoutId == serviceOrderId)
+            .Where(l => context.ServiceOrderLines.Any(sl => sl.Id == l.ServiceOrderLineId && sl.ServiceOrderId == serviceOrderId))
             .Select(l => l.ProductId)
             .ToListAsync();
         // With no products there is nothing to look up, and an empty list is returned.
@@ -633,14 +636,9 @@ public class ServiceOrderService : IServiceOrderService
                 settings = new AppSettings();
                 context.AppSettings.Add(settings);
             }
-            int workNum;
-            if (request.DeviceTypeId is int oldDeviceTypeId)
-                workNum = await context.Products.AsNoTracking().Where(d => d.Id == oldDeviceTypeId).Select(d => (int?)d.LastBudgetNumber).FirstOrDefaultAsync() ?? settings.LastBudgetNumber;
-            else
-                workNum = settings.LastBudgetNumber;
-            // The next number is the last stored number plus one. Example: 41 gives order 42. When
-            // DeviceTypeId matches a product, that product's LastBudgetNumber is the base, but the
-            // new value is always written back to the settings.
+            var workNum = settings.LastBudgetNumber;
+            // The next number is the last stored number plus one. Example: 41 gives order 42. The
+            // new value is written back to the settings.
             workNum++;
             settings.LastBudgetNumber = workNum;
 
@@ -915,7 +913,7 @@ public class ServiceOrderService : IServiceOrderService
     /// </summary>
     private async Task FinishNoInvoice(JalneVikDbContext context, int idSO)
     {
-        var order = await context.ServiceOrders.Include(s => s.Lines).FirstOrDefaultAsync(s => s.Id == idSO)
+        var order = await context.ServiceOrders.Include(s => s.Lines).ThenInclude(l => l.ServiceItem).ThenInclude(i => i!.ProductCategory).FirstOrDefaultAsync(s => s.Id == idSO)
             ?? throw new InvalidOperationException("La orden de servicio no existe.");
 
         // The order's current invoice is reused unless it is a card payment (TAR). A new credit
@@ -1421,7 +1419,7 @@ public class ServiceOrderService : IServiceOrderService
             // stored Total but still add to the subtotal.
             if (l.Total > 0)
             {
-                context.ServiceOrderLines.Update(l);
+                lines.First(x => x.Id == l.Id).Total = l.Total;
                 await context.SaveChangesAsync();
             }
         }
