@@ -107,6 +107,7 @@ public partial class ServiceOrderService : IServiceOrderService
         foreach (var line in existing.Lines.Where(l => l.Id != 0 && !incomingLineIds.Contains(l.Id)).ToList())
         {
             db.ServiceOrderLines.Remove(line);
+            existing.Lines.Remove(line);
         }
 
         existing.Adjustment = adjustment;
