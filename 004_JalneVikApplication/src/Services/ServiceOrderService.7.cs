@@ -131,9 +131,9 @@ public partial class ServiceOrderService : IServiceOrderService
                         : (line.ServiceItemId.HasValue ? resourceCosts.GetValueOrDefault(line.ServiceItemId.Value) : 0)
             });
 
-            // Only non-billable materials become items, in Position order, each directly after its
+            // Only billable materials become items, in Position order, each directly after its
             // line.
-            foreach (var material in line.Materials.OrderBy(x => x.Position).Where(x => !x.IsBillable))
+            foreach (var material in line.Materials.OrderBy(x => x.Position).Where(x => x.IsBillable))
             {
                 invoice.Items.Add(new InvoiceItem
                 {
