@@ -6,7 +6,7 @@ using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Application.Services;
 
-public class ServiceOrderService : IServiceOrderService
+public partial class ServiceOrderService : IServiceOrderService
 {
     public async Task<bool> CheckOBPricingAsync(
         List<ServiceOrderLine> lines,
