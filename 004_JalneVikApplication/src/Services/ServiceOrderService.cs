@@ -124,7 +124,7 @@ public partial class ServiceOrderService : IServiceOrderService
                      && (filter.OlderThanMinutes == null || o.Status != null && o.Status.Kind == ServiceOrderStatusKind.Pending && o.UpdatedAt <= DateTime.UtcNow.AddMinutes(-filter.OlderThanMinutes.Value))
                      && (filter.HasWarranty == null || (filter.HasWarranty.Value
                          ? o.Status != null && o.Status.Kind == ServiceOrderStatusKind.Delivered && (o.IsFreeReturn || o.IsWarranty == true && o.WarrantyExpiresAt != null && o.WarrantyExpiresAt >= DateTime.UtcNow)
-                         : (o.Status == null || o.Status.Kind != ServiceOrderStatusKind.Delivered) || o.IsWarranty != true && !o.IsFreeReturn || o.WarrantyExpiresAt != null && o.WarrantyExpiresAt < DateTime.UtcNow))
+                         : !(o.Status != null && o.Status.Kind == ServiceOrderStatusKind.Delivered && (o.IsFreeReturn || o.IsWarranty == true && o.WarrantyExpiresAt != null && o.WarrantyExpiresAt >= DateTime.UtcNow))))
                      && (filter.Technicians == null || filter.Technicians.Count == 0
                          || ((filter.TechnicianIds == null || !filter.TechnicianIds.Any())
                              ? (o.ServiceOrderTechnicians.Any(t => filter.Technicians!.Contains(t.TechnicianName ?? "")) || o.Lines.Any(l => filter.Technicians!.Contains(l.Technician != null ? l.Technician.Name : "")))
@@ -173,7 +173,7 @@ public partial class ServiceOrderService : IServiceOrderService
                         : null),
                 Total = o.Total,
                 Paid = o.Payments.Sum(p => p.Amount),
-                MaterialTotal = o.Lines.Where(l => !l.IsMaterialOrder && l.Quantity * l.UnitPrice > 50m).Sum(l => l.Quantity * l.UnitPrice),
+                MaterialTotal = o.Lines.Where(l => !l.IsMaterialOrder).Sum(l => l.Quantity * l.UnitPrice),
                 WaitingStatus = o.Status!.Kind == ServiceOrderStatusKind.Pending ? o.Status.Name : null,
                 WaitingTime = o.Status.Kind == ServiceOrderStatusKind.Pending ? DateTime.UtcNow - o.UpdatedAt : null,
                 LastReceiptPrintAt = ctx.ReceiptPrintHistory.Where(r => r.ServiceOrderId == o.Id && r.Kind == ReceiptPrintKind.Reception)
@@ -441,6 +441,7 @@ public partial class ServiceOrderService : IServiceOrderService
         Microsoft.EntityFrameworkCore.Storage.IExecutionStrategy? storage = null;
         var transaction = ctx.Database.CurrentTransaction;
         var ownsTransaction = transaction is null;
+        var committed = false;
         if (ownsTransaction)
         {
             storage = ctx.Database.CreateExecutionStrategy();
@@ -546,6 +547,7 @@ public partial class ServiceOrderService : IServiceOrderService
             // Only a transaction opened here is committed. An outer transaction commits on its
             // owner's terms.
             await transaction.CommitAsync();
+            committed = true;
         }
         // Pendientes nuevos de materiales informativos: se
         // crean AQUÍ, dentro del mismo ciclo de guardado — se avisa del trabajo UNA
@@ -573,7 +575,7 @@ public partial class ServiceOrderService : IServiceOrderService
         catch
         {
             // An outer transaction is left for its owner to roll back.
-            if (ownsTransaction && transaction is { })
+            if (ownsTransaction && transaction is { } && !committed)
             {
                 await transaction.RollbackAsync();
             }
