@@ -122,6 +122,10 @@ public partial class ServicesCatalogService : IServicesCatalogService
 
         var name = Required(service.Name, "Nama service");
         // Allow 0 = free service item (common for diagnostic / inspection fees).
+        if (service.BasePrice < 0)
+        {
+            throw UserErrors.WithText(new ArgumentException($"Harga {service.BasePrice} tidak boleh negatif."), "UserErr.Services.PriceNegative");
+        }
         EnsurePriceAndCommission(service.CommissionType, service.CommissionValue);
 
         await using var ctx = _contextFactory.CreateDbContext();
