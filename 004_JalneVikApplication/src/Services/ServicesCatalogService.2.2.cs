@@ -100,14 +100,14 @@ public partial class ServicesCatalogService : IServicesCatalogService
 
             // bilinmeyen part-ları remove edirik:
             foreach (var pp in existingOption.Parts
-                .Where(pp => !submittedPartIds.Contains(pp.Id)).ToList())
+                .Where(pp => pp.Id != 0 && !submittedPartIds.Contains(pp.Id)).ToList())
             {
                 db.ServiceOptionParts.Remove(pp);
             }
         }
 
         // bilinmeyen option-ları remove edirik:
-        foreach (var ex in target.Options.Where(x => !submittedOptionIds.Contains(x.Id)).ToList())
+        foreach (var ex in target.Options.Where(x => x.Id != 0 && !submittedOptionIds.Contains(x.Id)).ToList())
         {
             db.ServiceOptions.Remove(ex);
         }
