@@ -15,8 +15,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
 
         var query = context.ServiceItems.AsNoTracking();
 
-        if (!includeInactive)
-            query = query.Where(x => !x.IsDeleted && x.IsActive);
+        query = query.Where(x => !x.IsDeleted && (includeInactive || x.IsActive));
 
         var list = await query.OrderBy(x => x.Name).ToListAsync();
 
