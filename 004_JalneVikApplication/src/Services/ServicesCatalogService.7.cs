@@ -86,7 +86,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
         }
 
         // الحقول اللي شلناها من الواجهة: لو ليها قيم في التقارير (سجلاتها اتعبّت قبل كده) بنخليها غير فعّال بدل ما نمسحها عشان التقارير ماتقعش
-        foreach (var dead in current.Fields.Where(f => !keepFieldIds.Contains(f.Id)).ToList())
+        foreach (var dead in current.Fields.Where(f => f.Id != 0 && !keepFieldIds.Contains(f.Id)).ToList())
         {
             // Each field that is not kept costs one query against the stored order values.
             if (await db.ServiceOrderAssetValues.AnyAsync(v => v.AssetFieldId == dead.Id))
