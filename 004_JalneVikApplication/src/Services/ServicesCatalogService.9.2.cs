@@ -7,7 +7,7 @@ using JalneVik.Infrastructure.Data;
 
 namespace JalneVik.Application.Services;
 
-public partial class ServicesCatalogService(IDbContextFactory<JalneVikDbContext> dbFactory, IAuditFacade auditFacade) : IServicesCatalogService
+public partial class ServicesCatalogService : IServicesCatalogService
 {
     public async Task<Worker> SaveAsync(WorkerFormDto dto)
     {
