@@ -79,6 +79,7 @@ public class LoyaltyService : ILoyaltyService
         // before-snapshot describes the row that gets overwritten.
         using var tx = await ctx.Database.BeginTransactionAsync();
 
+        var committed = false;
         try
         {
             // Load before-state
@@ -135,6 +136,7 @@ public class LoyaltyService : ILoyaltyService
 
             await ctx.SaveChangesAsync();
             await tx.CommitAsync();
+            committed = true;
 
             if (previous is null)
             {
@@ -158,7 +160,7 @@ public class LoyaltyService : ILoyaltyService
         catch (Exception ex)
         {
             // Rolls back and rethrows the original exception unchanged.
-            await tx.RollbackAsync();
+            if (!committed) await tx.RollbackAsync();
             throw;
         }
     }

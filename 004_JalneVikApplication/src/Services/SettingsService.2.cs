@@ -77,6 +77,7 @@ public class SettingsService : ISettingsService
         {
             using var ctx = await _contextFactory.CreateDbContextAsync();
             using var tx = await ctx.Database.BeginTransactionAsync();
+            var txCommitted = false;
             try
             {
                 var setting = await ctx.Settings.FirstOrDefaultAsync(s => s.Key == key);
@@ -93,13 +94,14 @@ public class SettingsService : ISettingsService
                 }
                 await ctx.SaveChangesAsync();
                 await tx.CommitAsync();
+                txCommitted = true;
                 WriteStartupConfig(key, value);
                 if (_authService.CurrentUser != null)
                 {
                     await _auditService.LogAsync(AuditActionType.SettingsChanged, "Setting", key, string.Format(_localizer.Get("Settings_Legacy_231", "en"), key), oldValue != null ? System.Text.Json.JsonSerializer.Serialize(new { OldValue = oldValue }) : null, System.Text.Json.JsonSerializer.Serialize(new { NewValue = value }));
                 }
             }
-            catch (Exception) { await tx.RollbackAsync(); throw; }
+            catch (Exception) { if (!txCommitted) await tx.RollbackAsync(); throw; }
             return;
         }
 
@@ -113,6 +115,7 @@ public class SettingsService : ISettingsService
         using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
         
+        var committed = false;
         try
         {
             var setting = await context.Settings.FirstOrDefaultAsync(s => s.Key == key);
@@ -131,6 +134,7 @@ public class SettingsService : ISettingsService
 
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
+            committed = true;
 
             // Keep the startup config in sync so these values can be read synchronously at startup
             if (key == "Company_Name" || key == "Company_Logo_Path")
@@ -142,7 +146,7 @@ public class SettingsService : ISettingsService
         }
         catch (Exception)
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }

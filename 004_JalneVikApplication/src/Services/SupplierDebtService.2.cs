@@ -59,6 +59,7 @@ public partial class SupplierDebtService : ISupplierDebtService
         }
 
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var supplier = await context.Suppliers.FindAsync(supplierId);
@@ -109,6 +110,7 @@ public partial class SupplierDebtService : ISupplierDebtService
             // Nothing is audited until the commit succeeds, so a rolled-back payment leaves no
             // audit entry.
             await transaction.CommitAsync();
+            committed = true;
 
             var payloadSafe = System.Text.Json.JsonSerializer.Serialize(new
             {
@@ -124,7 +126,7 @@ public partial class SupplierDebtService : ISupplierDebtService
         }
         catch (Exception)
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }
@@ -413,6 +415,7 @@ public partial class SupplierDebtService : ISupplierDebtService
         using var context = await _contextFactory.CreateDbContextAsync();
         var currentSession = await _cashDrawerService.GetCurrentSessionAsync(user.Id);
         await using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var payment = await context.SupplierPayments.FindAsync(paymentId);
@@ -448,6 +451,7 @@ public partial class SupplierDebtService : ISupplierDebtService
             await SupplierLedger.SettleAsync(context, payment.SupplierId);
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
+            committed = true;
 
             // Logged after the commit, with the plain reason text as the payload rather than JSON.
             await _auditService.LogExplicitAsync(
@@ -462,7 +466,7 @@ public partial class SupplierDebtService : ISupplierDebtService
         }
         catch (Exception)
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }

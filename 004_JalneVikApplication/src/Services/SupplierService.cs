@@ -156,6 +156,7 @@ public class SupplierService : ISupplierService
         supplier.TotalDebt = 0m;
 
         using var transaction = await _context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             _context.Suppliers.Add(supplier);
@@ -189,6 +190,7 @@ public class SupplierService : ISupplierService
             }
 
             await transaction.CommitAsync();
+            committed = true;
 
             // Comparing against a fresh Supplier puts in the audit only the values that differ
             // from the defaults.
@@ -205,7 +207,7 @@ public class SupplierService : ISupplierService
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }

@@ -127,6 +127,7 @@ public partial class UserPreferencesService : IUserPreferencesService
         await using var context = await _contextFactory.CreateDbContextAsync();
         await using var transaction = await context.Database.BeginTransactionAsync();
 
+        var committed = false;
         try
         {
             var targetUser = await context.Users.FindAsync(userId);
@@ -143,6 +144,7 @@ public partial class UserPreferencesService : IUserPreferencesService
 
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
+            committed = true;
 
             // Only when the target is the session's own user, so GetPreferenceAsync sees the new
             // value without reloading.
@@ -154,7 +156,7 @@ public partial class UserPreferencesService : IUserPreferencesService
         }
         catch (Exception)
         {
-            await transaction.RollbackAsync();
+            if (!committed) await transaction.RollbackAsync();
             throw;
         }
     }
