@@ -50,7 +50,7 @@ internal static class BrandingLogoEndpoints
 
         app.MapGet("/api/branding/{fileName}", (string fileName) =>
         {
-            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(['/', '\\']) >= 0 || fileName.Contains(".."))
+            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(['/', '\\']) >= 0 || fileName.Contains("..") || Path.IsPathRooted(fileName))
                 return Results.BadRequest();
 
             var root = Path.Combine(

@@ -46,7 +46,7 @@ internal static class ImageEndpoints
         {
             // Rejecting separators and ".." keeps the lookup inside the images folder; only a bare
             // file name is accepted.
-            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '/', '\\' }) >= 0 || fileName.Contains(".."))
+            if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '/', '\\' }) >= 0 || fileName.Contains("..") || Path.IsPathRooted(fileName))
                 return Results.BadRequest();
 
             // This path must match the one used by the upload endpoint, or saved images will not
