@@ -66,7 +66,7 @@ public class ExcelService : IExcelService
             var key = kvp.Key?.Trim();
             if (key != null && synonyms.Any(s => string.Equals(s, key, StringComparison.OrdinalIgnoreCase)))
             {
-                return kvp.Value?.ToString()?.Trim();
+                return Convert.ToString(kvp.Value, CultureInfo.InvariantCulture)?.Trim();
             }
         }
         return null;
@@ -408,17 +408,17 @@ public class ExcelService : IExcelService
             // and trimming rules used by ImportItemsAsync.
             var name = row.ContainsKey(nameSynonym) ? row[nameSynonym]?.ToString() : null;
             var barcode = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.Barcode)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.Barcode)]?.ToString() : null;
-            var purchasePriceStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.PurchasePrice)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.PurchasePrice)]?.ToString() : null;
-            var retailPriceStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.RetailPrice)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.RetailPrice)]?.ToString() : null;
-            var wholesalePriceStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePrice)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePrice)]?.ToString() : null;
-            var quantityStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.Quantity)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.Quantity)]?.ToString() : null;
-            var minStockStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.MinStockLevel)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.MinStockLevel)]?.ToString() : null;
+            var purchasePriceStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.PurchasePrice)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.PurchasePrice)], CultureInfo.InvariantCulture) : null;
+            var retailPriceStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.RetailPrice)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.RetailPrice)], CultureInfo.InvariantCulture) : null;
+            var wholesalePriceStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePrice)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePrice)], CultureInfo.InvariantCulture) : null;
+            var quantityStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.Quantity)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.Quantity)], CultureInfo.InvariantCulture) : null;
+            var minStockStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.MinStockLevel)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.MinStockLevel)], CultureInfo.InvariantCulture) : null;
             var unit = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.Packaging)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.Packaging)]?.ToString() : null;
             var isSoldByWeightStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.IsSoldByWeight)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.IsSoldByWeight)]?.ToString() : null;
             var isBreakableBulkStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.IsBreakableBulk)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.IsBreakableBulk)]?.ToString() : null;
-            var weightInGramsStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.WeightInGrams)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.WeightInGrams)]?.ToString() : null;
-            var pricePerGramStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.PricePerGram)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.PricePerGram)]?.ToString() : null;
-            var wholesalePricePerGramStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePricePerGram)) ? row[_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePricePerGram)]?.ToString() : null;
+            var weightInGramsStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.WeightInGrams)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.WeightInGrams)], CultureInfo.InvariantCulture) : null;
+            var pricePerGramStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.PricePerGram)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.PricePerGram)], CultureInfo.InvariantCulture) : null;
+            var wholesalePricePerGramStr = row.ContainsKey(_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePricePerGram)) ? Convert.ToString(row[_localizer.Get(LocalizationKeys.ExcelHeaders.WholesalePricePerGram)], CultureInfo.InvariantCulture) : null;
 
             if (string.IsNullOrWhiteSpace(name))
             {
@@ -427,20 +427,20 @@ public class ExcelService : IExcelService
                 continue;
             }
 
-            // Parsing uses the current culture, unlike TryParseDecimal. A missing or unparsable
-            // cell leaves 0.
-            decimal.TryParse(purchasePriceStr, out decimal purchasePrice);
-            decimal.TryParse(retailPriceStr, out decimal retailPrice);
-            decimal.TryParse(wholesalePriceStr, out decimal wholesalePrice);
-            decimal.TryParse(quantityStr, out decimal quantity);
-            decimal.TryParse(minStockStr, out decimal minStock);
+            // Parsed by TryParseDecimal, as in ImportItemsAsync. A missing or unparsable cell
+            // leaves 0.
+            TryParseDecimal(purchasePriceStr, out decimal purchasePrice);
+            TryParseDecimal(retailPriceStr, out decimal retailPrice);
+            TryParseDecimal(wholesalePriceStr, out decimal wholesalePrice);
+            TryParseDecimal(quantityStr, out decimal quantity);
+            TryParseDecimal(minStockStr, out decimal minStock);
 
             // True only when the cell equals the localized yes text the flat export writes.
             var isSoldByWeight = isSoldByWeightStr == _localizer.Get(LocalizationKeys.Status.YesOrActive);
             var isBreakableBulk = isBreakableBulkStr == _localizer.Get(LocalizationKeys.Status.YesOrActive);
-            decimal.TryParse(weightInGramsStr, out var weightInGrams);
-            decimal.TryParse(pricePerGramStr, out var pricePerGram);
-            decimal.TryParse(wholesalePricePerGramStr, out var wholesalePricePerGram);
+            TryParseDecimal(weightInGramsStr, out var weightInGrams);
+            TryParseDecimal(pricePerGramStr, out var pricePerGram);
+            TryParseDecimal(wholesalePricePerGramStr, out var wholesalePricePerGram);
 
             if (options.DefaultWeightUnit == _localizer.Get(LocalizationKeys.BaseUnitType.Kilograms))
             {

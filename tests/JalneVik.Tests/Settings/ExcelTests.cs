@@ -76,6 +76,28 @@ public class ExcelTests
     }
 
     [Fact]
+    public async Task A_shop_sheet_with_prices_written_as_text_is_imported_with_the_right_amounts()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
+        Directory.CreateDirectory(Path.GetDirectoryName(file)!);
+        MiniExcelLibs.MiniExcel.SaveAs(file, new[]
+        {
+            new Dictionary<string, object>
+            {
+                ["ExcelHeaders.ProductName"] = "Tea", ["ExcelHeaders.RetailPrice"] = "1,000",
+                ["ExcelHeaders.PurchasePrice"] = "2,5", ["ExcelHeaders.WholesalePrice"] = "1,234.50"
+            }
+        });
+        await using var shop = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await shop.LoggedInAsync();
+
+        await sp.GetRequiredService<IExcelService>().ImportProductsAsync(file, new ExcelOptions());
+
+        var tea = Assert.Single(await sp.GetRequiredService<IProductService>().GetAllAsync());
+        Assert.Equal((1000m, 2.5m, 1234.50m), (tea.RetailPrice, tea.PurchasePrice, tea.WholesalePrice));
+    }
+
+    [Fact]
     public async Task All_barcodes_exported_in_one_cell_are_imported_as_separate_barcodes()
     {
         var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
