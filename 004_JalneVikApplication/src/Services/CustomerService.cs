@@ -375,7 +375,7 @@ public class CustomerService(
     {
         var currentUser = authService.CurrentUser;
         if (currentUser == null) throw new UnauthorizedAccessException(localizer.Get(JalneVik.Core.Localization.Loc.Erroruserisnotauthenticated));
-        global::Validation.AccessGuard.RequirePermission(authService, localizer, JalneVik.Core.Localization.Loc.Customerpaymentsareadminonlyrefundorchangetheprice);
+        global::Validation.AccessGuard.RequirePermission(authService, localizer, JalneVik.Core.Constants.PermissionKeys.CustomerVoidPayment);
         using var context = await contextFactory.CreateDbContextAsync();
 
         var currentSession = await cashDrawerService.GetCurrentSessionAsync(currentUser.Id);

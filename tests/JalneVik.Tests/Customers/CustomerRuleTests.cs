@@ -32,6 +32,26 @@ public class CustomerRuleTests
     }
 
     [Fact]
+    public async Task A_user_given_the_customer_payment_permissions_voids_a_payment_he_took()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var auth = sp.GetRequiredService<IAuthService>();
+        var customers = sp.GetRequiredService<ICustomerService>();
+        var debts = sp.GetRequiredService<IDebtService>();
+        var customer = await customers.CreateAsync(new Customer { Name = "Karim" });
+        await debts.AddManualDebtAsync(customer.Id, 60m, "tab", admin.Id);
+        var clerk = await auth.CreateUserAsync("Secret#123", "Clerk", permissions: new[] { PermissionKeys.CustomerView, PermissionKeys.CustomerPayDebt, PermissionKeys.CustomerVoidPayment }.ToDictionary(k => k, _ => true));
+        await auth.LoginAsync(clerk.Id, "Secret#123");
+
+        await debts.RecordPaymentAsync(customer.Id, 20m, "", clerk.Id);
+        var payment = (await customers.GetByIdAsync(customer.Id))!.DebtPayments.Single();
+        await customers.VoidPaymentAsync(payment.Id, clerk.Id, "mistake");
+
+        Assert.Equal(60m, await debts.GetCurrentBalanceAsync(customer.Id)); // was refused: the void asked a text key as the permission
+    }
+
+    [Fact]
     public async Task Search_finds_a_customer_by_part_of_the_phone_and_the_debt_filter_keeps_those_who_owe()
     {
         await using var root = await ApplicationContainer.CreateAsync();
