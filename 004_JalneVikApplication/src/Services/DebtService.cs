@@ -102,7 +102,7 @@ namespace JalneVik.Application.Services
 
         public async Task VoidManualDebtAsync(int adjustmentId, string voidReason, int userId)
         {
-            AccessGuard.RequirePermission(_authService, _localizer, PermissionKeys.CustomerAddDebt);
+            AccessGuard.RequirePermission(_authService, _localizer, PermissionKeys.CustomerVoidPayment);
             await using var context = await _contextFactory.CreateDbContextAsync();
             await using var transaction = await context.Database.BeginTransactionAsync();
 

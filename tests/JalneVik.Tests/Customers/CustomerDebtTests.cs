@@ -74,6 +74,23 @@ public class CustomerDebtTests
     }
 
     [Fact]
+    public async Task A_user_who_may_void_customer_payments_voids_a_manual_debt()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var customer = await sp.GetRequiredService<ICustomerService>().CreateAsync(new Customer { Name = "Chiara" });
+        var debts = sp.GetRequiredService<IDebtService>();
+        await debts.AddManualDebtAsync(customer.Id, 40m, "old tab", admin.Id);
+        var auth = sp.GetRequiredService<IAuthService>();
+        var clerk = await auth.CreateUserAsync("Secret#123", "Clerk", permissions: new[] { JalneVik.Core.Constants.PermissionKeys.CustomerView, JalneVik.Core.Constants.PermissionKeys.CustomerVoidPayment }.ToDictionary(k => k, _ => true));
+        await auth.LoginAsync(clerk.Id, "Secret#123");
+
+        await debts.VoidManualDebtAsync(Assert.Single(await debts.GetManualDebtsAsync(customer.Id)).Id, "written by mistake", clerk.Id);
+
+        Assert.Equal(0m, await debts.GetCurrentBalanceAsync(customer.Id)); // was refused: the void asked Customer.AddDebt, not the permission its route asks
+    }
+
+    [Fact]
     public async Task A_voided_manual_debt_shows_nothing_left_to_pay_on_the_customer_card()
     {
         await using var root = await ApplicationContainer.CreateAsync();
