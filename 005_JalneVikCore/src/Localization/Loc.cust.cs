@@ -31,7 +31,8 @@ public static partial class Loc
     public const string Createanewcustomer = "Createanewcustomer";
     public const string Customer = "Customer {0}";
     public const string Customernotfound = "Customernotfound";
-    public const string Customerpaymentsareadminonlyrefundorchangetheprice = "Customerpaymentsareadminonlyrefundorchangetheprice";
+    /// <summary>The permission CustomerService.RecordPaymentAsync asks: the one its record-payment route asks and the users screen offers.</summary>
+    public const string Customerpaymentsareadminonlyrefundorchangetheprice = Constants.PermissionKeys.CustomerPayDebt;
     /// <summary>The permission CustomerService.CreateAsync asks for a customer created with a debt: the one the new-customer form offers the debt box for.</summary>
     public const string Customerswithadebtaremustbecreated = Constants.PermissionKeys.CustomerAddDebt;
     public const string Deletecustomer = "Deletecustomer";

@@ -32,7 +32,7 @@ public class CustomerRuleTests
     }
 
     [Fact]
-    public async Task A_user_given_the_customer_payment_permissions_voids_a_payment_he_took()
+    public async Task A_user_given_the_customer_payment_permissions_voids_a_payment_he_took_and_takes_one()
     {
         await using var root = await ApplicationContainer.CreateAsync();
         var (sp, admin) = await root.LoggedInAsync();
@@ -49,6 +49,8 @@ public class CustomerRuleTests
         await customers.VoidPaymentAsync(payment.Id, clerk.Id, "mistake");
 
         Assert.Equal(60m, await debts.GetCurrentBalanceAsync(customer.Id)); // was refused: the void asked a text key as the permission
+        await customers.RecordPaymentAsync(customer.Id, 5m);
+        Assert.Equal(55m, await debts.GetCurrentBalanceAsync(customer.Id)); // was refused: the payment asked a text key as the permission
     }
 
     [Fact]
