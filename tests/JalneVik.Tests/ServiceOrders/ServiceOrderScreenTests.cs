@@ -41,6 +41,36 @@ public class ServiceOrderScreenTests
     }
 
     [Fact]
+    public async Task A_deposit_typed_with_a_decimal_comma_is_taken_as_typed()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        try
+        {
+            var services = await ApplicationContainer.BuildAppAsync();
+            var admin = await services.SignInAdminAsync();
+            await services.OpenShiftAsync(0m, admin.Id);
+            await services.GetRequiredService<IServicesCatalogService>().SaveServiceAsync(new ServiceItem { Name = "Oil change", Price = 20m });
+
+            var screen = services.GetRequiredService<ServiceOrdersViewModel>();
+            await screen.LoadAsync();
+            await screen.NewOrderCommand.ExecuteAsync(null);
+            var editor = screen.Editor!;
+            editor.PickedService = editor.Services.Single();
+            await editor.ServiceAdding;
+            editor.DepositText = "5,5";
+            await screen.SaveCommand.ExecuteAsync(null);
+
+            var order = (await services.GetRequiredService<IServiceOrderService>().GetOrderAsync(Assert.Single(screen.Items).Id))!;
+            Assert.Equal(5.5m, order.Payments.Sum(p => p.Amount));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public async Task The_order_list_finds_a_customer_typed_in_another_letter_case()
     {
         var services = await ApplicationContainer.BuildAppAsync();

@@ -657,10 +657,9 @@ public partial class ServiceOrdersViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Blank or unparsable text gives null. decimal.TryParse without a culture uses the current
-    /// culture's separators.
+    /// Blank or unparsable text gives null. Read as the editor's own figures are ("12,5" or "12.5").
     /// </summary>
-    private static decimal? TryDecimal(string? value) => !string.IsNullOrWhiteSpace(value) && decimal.TryParse(value, out var d) ? d : null;
+    private static decimal? TryDecimal(string? value) => DecimalParser.TryParse(value);
 
     /// <summary>Loads the filtered list of orders.</summary>
     private async Task LoadOrdersAsync()
