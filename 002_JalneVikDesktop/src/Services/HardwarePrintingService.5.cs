@@ -268,6 +268,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                     else
                     {
                         Serilog.Log.Warning("Raw TCP socket printing failed or timed out. Printer {IP}:{Port} may be offline.", host, 9100);
+                        throw new System.InvalidOperationException(string.Format(_localizer.Get("Printing.PrintFailedFormat"), printerName));
                     }
                 }
                 else if (UsesSystemPrintQueue(printerName) && stitched is not null)
@@ -293,8 +294,11 @@ public partial class HardwarePrintingService : IHardwarePrintingService
             catch (System.Exception ex)
             {
                 Serilog.Log.Error(ex, "Failed to print invoice via ESC/POS raw printing.");
-                // Only local printers get the image fallback. Network failures end after logging.
-                if (!isNetwork && stitched is not null)
+                // Only local printers get the image fallback. Network failures are thrown on, so the
+                // sale screen warns that the receipt was not printed.
+                if (isNetwork)
+                    throw;
+                if (stitched is not null)
                 {
                     Serilog.Log.Information("Falling back to image-only printing on local printer...");
                     PrintImageInternal(stitched, printerName, 1, null, 0d, null);

@@ -40,6 +40,16 @@ public class PrintingTests
         Assert.Equal(new byte[] { 0x1D, 0x56, 0x42, 0x00 }, job[^4..]);
     }
 
+    /// <summary>A receipt printer that cannot be reached fails the print, so the sale screen warns that no receipt came out.</summary>
+    [Fact]
+    public async Task Receipt_to_a_printer_that_cannot_be_reached_fails()
+    {
+        await using var printing = await PrintingContainer.CreateAsync(new() { [SettingsKeys.InvoicePrinterName] = FakePrinter.NothingListening() });
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => printing.Hardware.PrintReceiptAsync(
+            new Invoice { InvoiceNumber = "INV-4", Total = 5m, Items = { new InvoiceItem { ProductName = "Tea", Quantity = 1, UnitPrice = 5m, Total = 5m } } }));
+    }
+
     [Fact]
     public async Task Receipt_printer_saved_in_printer_setup_gets_the_receipt()
     {
