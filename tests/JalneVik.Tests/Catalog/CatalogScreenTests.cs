@@ -638,6 +638,18 @@ public class CatalogScreenTests
         Assert.Empty(screen.ParentOptions);
     }
 
+    /// <summary>A top-level "Men (Big)" sorts after "Men" and its subtree, as the service orders them.</summary>
+    [Fact]
+    public async Task A_category_is_listed_right_after_its_parent_before_a_root_of_a_longer_name()
+    {
+        var screen = await MenAndShirtsAsync();
+        await screen.AddCommand.ExecuteAsync(null);
+        screen.FormName = "Men (Big)";
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        Assert.Equal(new[] { "Men", "Men / Shirts", "Men (Big)" }, screen.Categories.Select(c => c.PathDisplay));
+    }
+
     [Fact]
     public async Task A_refused_rename_leaves_the_category_as_stored_when_it_is_edited_again()
     {

@@ -49,7 +49,7 @@ public partial class CategoriesViewModel : ViewModelBase
         {
             var categories = await _categoryService.GetPathListAsync();
             Categories.Clear();
-            foreach (var category in categories.OrderBy(c => c.PathDisplay)) Categories.Add(category);
+            foreach (var category in categories) Categories.Add(category);
         }
         catch (Exception ex)
         {

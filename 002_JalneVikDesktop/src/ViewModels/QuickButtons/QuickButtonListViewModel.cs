@@ -91,7 +91,7 @@ public partial class QuickButtonListViewModel : ViewModelBase
     {
         var categories = await _categoryService.GetPathListAsync();
         Categories.Clear();
-        foreach (var category in categories.OrderBy(c => c.PathDisplay))
+        foreach (var category in categories)
             Categories.Add(new QuickButtonCategorySelectionItem(category, Buttons.Any(b => b.CategoryId == category.Id)));
         await SearchProductsAsync();
     }
