@@ -700,6 +700,7 @@ namespace JalneVik.Application.Services
                     .Where(p => p.SupplierId == order.SupplierId && (p.PurchaseOrderId == order.Id || (p.Notes != null && p.Notes.Contains(order.OrderNumber))))
                     .ToListAsync();
                 var paymentIds = supplierPayments.Where(p => !p.IsVoided).Select(p => (int?)p.Id).ToList();
+                var voidedPaymentIds = supplierPayments.Where(p => p.IsVoided).Select(p => (int?)p.Id).ToList();
                 
                 foreach (var sp in supplierPayments)
                 {
@@ -717,9 +718,9 @@ namespace JalneVik.Application.Services
                 
                 context.PurchaseOrderExpenses.RemoveRange(expenses);
 
-                // Sum cash paid out for this order and for the payments removed with it
+                // Sum cash paid out for this order and for the payments removed with it; a voided payment's void gave its cash back already
                 var expenseTransactions = await context.CashDrawerTransactions
-                    .Where(t => (t.PurchaseOrderId == orderId || paymentIds.Contains(t.SupplierPaymentId)) && t.Amount < 0)
+                    .Where(t => (t.PurchaseOrderId == orderId || paymentIds.Contains(t.SupplierPaymentId)) && !voidedPaymentIds.Contains(t.SupplierPaymentId) && t.Amount < 0)
                     .SumAsync(t => t.Amount);
 
                 decimal totalCashRefund = Math.Abs(expenseTransactions);

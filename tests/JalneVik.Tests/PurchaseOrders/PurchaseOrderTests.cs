@@ -112,6 +112,24 @@ public class PurchaseOrderTests
         Assert.Equal(0m, await shop.DebtAsync());
     }
 
+    [Fact]
+    public async Task Voiding_an_order_whose_payment_was_voided_gives_that_cash_back_once()
+    {
+        await using var shop = await OpenShopAsync();
+        var orders = shop.Get<IPurchaseOrderService>();
+        var order = await CreateOrderAsync(shop);
+        await orders.ReceiveOrderAsync(order.Id, paidAmount: 30m, cashDrawerSessionId: shop.Session.Id);
+        await using var db = await shop.Factory.CreateDbContextAsync();
+        var payment = await db.SupplierPayments.SingleAsync(p => p.PurchaseOrderId == order.Id);
+        await shop.Get<ISupplierDebtService>().VoidPaymentAsync(payment.Id, shop.Admin.Id, "wrong amount", shop.Session.Id);
+        Assert.Equal(500m, await shop.DrawerAsync());
+
+        await orders.VoidOrderAsync(order.Id, shop.Admin.Id, "wrong supplier");
+
+        Assert.Equal(500m, await shop.DrawerAsync());
+        Assert.Equal(0m, await shop.DebtAsync());
+    }
+
     /// <summary>The supplier analytics, the price history and the drawer expenses leave out a received order once it is voided.</summary>
     [Fact]
     public async Task Supplier_analytics_price_fluctuation_and_expenses_leave_out_a_voided_order()
