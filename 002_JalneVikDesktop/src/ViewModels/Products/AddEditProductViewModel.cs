@@ -173,6 +173,8 @@ namespace JalneVik.Desktop.ViewModels.Products
             Name = p.Name;
             ImagePath = p.ImagePath;
             HasImage = !string.IsNullOrEmpty(p.ImagePath);
+            // The stored picture is shown, as one chosen with SelectImage is.
+            if (File.Exists(p.ImagePath)) ProductImage = new Avalonia.Media.Imaging.Bitmap(p.ImagePath);
             Barcode = _originalBarcode;
             Reference = _originalReference;
             ScaleCode = _originalScaleCode;
