@@ -88,15 +88,17 @@ public class PosSaleTests
         Assert.Equal(113m, summary!.ExpectedBalance);
     }
 
-    /// <summary>A code typed in Arabic-Indic digits is read as the same Western digits: ١٠٠٢ finds Sugar (1002).</summary>
+    /// <summary>A code typed in Arabic-Indic digits is read as the same Western digits: ١٠٠٢ finds Sugar (1002), ٤٥٦٧٨٩ finds Rice (456789).</summary>
     [Fact]
     public async Task A_barcode_typed_in_arabic_digits_finds_its_product()
     {
         var shop = await OpenShopAsync();
+        await shop.Services.GetRequiredService<IProductService>().CreateAsync(new Product { Name = "Rice", RetailPrice = 4m, Quantity = 10, Barcodes = { new ProductBarcode { Barcode = "456789", IsDefault = true } } });
 
         await ScanAsync(shop.Pos, "١٠٠٢");
+        await ScanAsync(shop.Pos, "٤٥٦٧٨٩");
 
-        Assert.Equal("Sugar", Assert.Single(shop.Pos.InvoiceItems).ProductName);
+        Assert.Equal(new[] { "Sugar", "Rice" }, shop.Pos.InvoiceItems.Select(i => i.ProductName));
     }
 
     /// <summary>Runs the body in a clothing shop that sells a Shirt variant (barcode 7001, 5 in stock, bought at 6), then sets the profile back.</summary>

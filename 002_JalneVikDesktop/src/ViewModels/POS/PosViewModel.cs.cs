@@ -186,6 +186,12 @@ public partial class PosViewModel : ViewModelBase
                 .Replace(ToWesternChar(LocalizationConstants.ArabicDigit1), LocalizationConstants.WesternDigit1)
                 .Replace(ToWesternChar(LocalizationConstants.ArabicDigit2), LocalizationConstants.WesternDigit2)
                 .Replace(ToWesternChar(LocalizationConstants.ArabicDigit3), LocalizationConstants.WesternDigit3)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit4), LocalizationConstants.WesternDigit4)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit5), LocalizationConstants.WesternDigit5)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit6), LocalizationConstants.WesternDigit6)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit7), LocalizationConstants.WesternDigit7)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit8), LocalizationConstants.WesternDigit8)
+                .Replace(ToWesternChar(LocalizationConstants.ArabicDigit9), LocalizationConstants.WesternDigit9)
                 .Replace(ToWesternChar(LocalizationConstants.ArabicDecimalSeparator), LocalizationConstants.WesternDot)
                 .Replace(ToWesternChar(LocalizationConstants.ArabicDecimalSeparator2), LocalizationConstants.WesternDot);
         }
