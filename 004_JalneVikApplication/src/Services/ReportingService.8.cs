@@ -72,11 +72,12 @@ public partial class ReportingService : IReportingService
                         && !x.Invoice.IsDeleted && !x.IsVoided)
             .ToListAsync();
 
-        // Refunds are always counted, but expenses tied to an invoice or a return are excluded.
+        // Expenses and refunds tied to an invoice or a return are excluded: a return's refund is
+        // already counted through its return row above.
         var transactions = await context.CashDrawerTransactions.AsNoTracking()
             .Where(x => x.Date >= dateUtcStart && x.Date < tomorrowUtcStart &&
                         (x.Type == CashDrawerTransactionType.Expense || x.Type == CashDrawerTransactionType.Return) &&
-                        !(x.Type == CashDrawerTransactionType.Expense && (x.InvoiceId != null || x.InvoiceReturnId != null)))
+                        !(x.InvoiceId != null || x.InvoiceReturnId != null))
             .ToListAsync();
 
         // Returns and qualifying cash movements are concatenated and grouped again by hour, so a

@@ -215,6 +215,21 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task A_cash_return_paid_from_the_open_shift_shows_once_in_the_dashboards_hourly_returns()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var shift = await sp.OpenShiftAsync(100m, sale.UserId);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            await db.Invoices.Where(i => i.Id == sale.Id).ExecuteUpdateAsync(i => i.SetProperty(x => x.AffectsCashDrawer, true));
+        Assert.True((await sp.GetRequiredService<IInvoiceService>().ReturnItemAsync(sale.Items.Single().Id, 1, true, "damaged", shift.Id)).Success);
+
+        var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+
+        Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
+    }
+
+    [Fact]
     public async Task An_undone_return_no_longer_counts_on_the_dashboard_or_in_analytics()
     {
         await using var root = await ApplicationContainer.CreateAsync();
