@@ -13,7 +13,7 @@ public sealed class A4DocumentSettings
     public string Language { get; init; } = "en";
     public string CurrencySymbol { get; init; } = string.Empty;
 
-    /// <summary>"Before" puts the amount before the symbol; anything else after it.</summary>
+    /// <summary>"Before" puts the symbol before the amount; anything else after it.</summary>
     public string CurrencyPosition { get; init; } = string.Empty;
 
     public string? DefaultPrinter { get; init; }
