@@ -2,6 +2,7 @@ using JalneVik.Application.DTOs;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Analytics;
+using JalneVik.Desktop.ViewModels.Analytics.Tabs;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Catalog;
@@ -150,6 +151,43 @@ public class ReportsTests
 
         Assert.Equal(DateTime.Today.ToString("dd MMM"), Assert.Single(screen.PriceFluctuation.XAxesPriceHistory.Single().Labels!));
     });
+
+    [Fact]
+    public async Task The_price_fluctuation_search_erased_while_it_runs_shows_no_results()
+    {
+        var searchDone = new TaskCompletionSource<List<Product>>();
+        var tab = new PriceFluctuationViewModel();
+        tab.Initialize(SlowSearch.Create(searchDone.Task), null!);
+
+        tab.SearchText = "te";
+        tab.SearchText = "";
+        searchDone.SetResult([new Product { Name = "Tea" }]);
+        await Task.Delay(200);
+
+        Assert.Empty(tab.SearchResults);
+        Assert.False(tab.HasResults);
+        Assert.False(tab.IsSearching);
+    }
+
+    /// <summary>An IProductService whose SearchAsync answers only when the given task does.</summary>
+    public class SlowSearch : System.Reflection.DispatchProxy
+    {
+        private Task<List<Product>> _answer = null!;
+
+        public static IProductService Create(Task<List<Product>> answer)
+        {
+            var proxy = Create<IProductService, SlowSearch>();
+            ((SlowSearch)(object)proxy)._answer = answer;
+            return proxy;
+        }
+
+        protected override object? Invoke(System.Reflection.MethodInfo? method, object?[]? args) => method!.Name switch
+        {
+            nameof(IProductService.SearchAsync) => _answer,
+            nameof(IProductService.GetByBarcodeAsync) => Task.FromResult<Product?>(null),
+            _ => throw new NotSupportedException(method.Name),
+        };
+    }
 
     [Fact]
     public async Task The_suppliers_tab_keeps_its_search_when_the_range_is_shown_again()

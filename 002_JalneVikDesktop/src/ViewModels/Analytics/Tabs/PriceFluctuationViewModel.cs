@@ -106,6 +106,9 @@ public partial class PriceFluctuationViewModel : ViewModelBase
         if (_isInitializing) return;
         if (string.IsNullOrWhiteSpace(value) || value.Length < 1)
         {
+            // A search still running for the erased text must not fill the list again.
+            _searchVersion++;
+            IsSearching = false;
             SearchResults.Clear();
             HasResults = false;
             return;
