@@ -2,6 +2,7 @@ using JalneVik.Application.DTOs;
 using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Analytics;
+using JalneVik.Desktop.ViewModels.Analytics.Tabs;
 using JalneVik.Desktop.ViewModels.Reports;
 using JalneVik.Infrastructure.Data;
 using JalneVik.Tests.Catalog;
@@ -152,6 +153,43 @@ public class ReportsTests
     });
 
     [Fact]
+    public async Task The_price_fluctuation_search_erased_while_it_runs_shows_no_results()
+    {
+        var searchDone = new TaskCompletionSource<List<Product>>();
+        var tab = new PriceFluctuationViewModel();
+        tab.Initialize(SlowSearch.Create(searchDone.Task), null!);
+
+        tab.SearchText = "te";
+        tab.SearchText = "";
+        searchDone.SetResult([new Product { Name = "Tea" }]);
+        await Task.Delay(200);
+
+        Assert.Empty(tab.SearchResults);
+        Assert.False(tab.HasResults);
+        Assert.False(tab.IsSearching);
+    }
+
+    /// <summary>An IProductService whose SearchAsync answers only when the given task does.</summary>
+    public class SlowSearch : System.Reflection.DispatchProxy
+    {
+        private Task<List<Product>> _answer = null!;
+
+        public static IProductService Create(Task<List<Product>> answer)
+        {
+            var proxy = Create<IProductService, SlowSearch>();
+            ((SlowSearch)(object)proxy)._answer = answer;
+            return proxy;
+        }
+
+        protected override object? Invoke(System.Reflection.MethodInfo? method, object?[]? args) => method!.Name switch
+        {
+            nameof(IProductService.SearchAsync) => _answer,
+            nameof(IProductService.GetByBarcodeAsync) => Task.FromResult<Product?>(null),
+            _ => throw new NotSupportedException(method.Name),
+        };
+    }
+
+    [Fact]
     public async Task The_suppliers_tab_keeps_its_search_when_the_range_is_shown_again()
     {
         await using var root = await ApplicationContainer.CreateAsync();
@@ -208,6 +246,21 @@ public class ReportsTests
         var invoices = sp.GetRequiredService<IInvoiceService>();
         var line = (await invoices.GetByIdAsync(sale.Id))!.Items.Single().Id;
         Assert.True((await invoices.ReturnItemAsync(line, 1, true, "damaged", null)).Success);
+
+        var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
+
+        Assert.Equal(2m, dashboard.TodayHourlySales.Sum(h => h.ReturnSales));
+    }
+
+    [Fact]
+    public async Task A_cash_return_paid_from_the_open_shift_shows_once_in_the_dashboards_hourly_returns()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, sale) = await SellTeaAsync(root);
+        var shift = await sp.OpenShiftAsync(100m, sale.UserId);
+        await using (var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync())
+            await db.Invoices.Where(i => i.Id == sale.Id).ExecuteUpdateAsync(i => i.SetProperty(x => x.AffectsCashDrawer, true));
+        Assert.True((await sp.GetRequiredService<IInvoiceService>().ReturnItemAsync(sale.Items.Single().Id, 1, true, "damaged", shift.Id)).Success);
 
         var dashboard = await sp.GetRequiredService<IReportingService>().GetDashboardStatsAsync();
 
