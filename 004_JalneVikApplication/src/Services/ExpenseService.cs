@@ -107,7 +107,7 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             // Audit: expense category renamed.
-            await _auditService.LogAsync(AuditActionType.ExpenseUpdated, "Gider Kategorisi", id.ToString(), $"Kategori adı: {oldName} → {category.Name}");
+            await _auditService.LogAsync(AuditActionType.ExpenseCategoryUpdated, "Gider Kategorisi", id.ToString(), $"Kategori adı: {oldName} → {category.Name}");
 
             return category;
         }
@@ -129,7 +129,7 @@ namespace JalneVik.Application.Services
             await context.SaveChangesAsync();
 
             // Audit: expense category deleted.
-            await _auditService.LogAsync(AuditActionType.ExpenseDeleted, "Gider Kategorisi", id.ToString(), $"Silinen kategori: {category.Name}");
+            await _auditService.LogAsync(AuditActionType.ExpenseCategoryDeleted, "Gider Kategorisi", id.ToString(), $"Silinen kategori: {category.Name}");
             return true;
         }
 

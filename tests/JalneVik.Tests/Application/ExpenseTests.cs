@@ -37,6 +37,24 @@ public class ExpenseTests
     }
 
     [Fact]
+    public async Task A_category_renamed_and_deleted_is_audited_as_a_category_change_not_an_expense_change()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, _) = await root.LoggedInAsync();
+        var expenses = sp.GetRequiredService<IExpenseService>();
+        var audit = sp.GetRequiredService<IAuditService>();
+        var category = await expenses.AddCategoryAsync("Rent");
+
+        await expenses.UpdateCategoryAsync(category!.Id, "Shop rent");
+        Assert.True(await expenses.DeleteCategoryAsync(category.Id));
+
+        Assert.Empty(await audit.GetAuditLogsAsync(type: AuditActionType.ExpenseUpdated));
+        Assert.Empty(await audit.GetAuditLogsAsync(type: AuditActionType.ExpenseDeleted));
+        Assert.Single(await audit.GetAuditLogsAsync(type: AuditActionType.ExpenseCategoryUpdated));
+        Assert.Single(await audit.GetAuditLogsAsync(type: AuditActionType.ExpenseCategoryDeleted));
+    }
+
+    [Fact]
     public async Task A_category_added_again_on_the_screen_is_listed_once()
     {
         await using var root = await ApplicationContainer.CreateAsync();
