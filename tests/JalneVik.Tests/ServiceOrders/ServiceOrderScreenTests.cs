@@ -23,8 +23,12 @@ public class ServiceOrderScreenTests
         editor.PickedService = editor.Services.Single();
         await editor.ServiceAdding;
         editor.WorkerId = worker!.Id;
-        editor.DepositText = "50";
-        await screen.SaveCommand.ExecuteAsync(null);
+        // Typed with a decimal comma, under a culture whose comma groups thousands.
+        editor.DepositText = "50,0";
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        try { await screen.SaveCommand.ExecuteAsync(null); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 
         var row = Assert.Single(screen.Items);
         var order = (await services.GetRequiredService<IServiceOrderService>().GetOrderAsync(row.Id))!;
@@ -38,36 +42,6 @@ public class ServiceOrderScreenTests
         Assert.Equal("Sami", Assert.Single(earnings.Items).Name);
         Assert.Equal(20m, earnings.Items[0].Balance);
         Assert.Contains("20.00", earnings.TotalsText);
-    }
-
-    [Fact]
-    public async Task A_deposit_typed_with_a_decimal_comma_is_taken_as_typed()
-    {
-        var culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-        try
-        {
-            var services = await ApplicationContainer.BuildAppAsync();
-            var admin = await services.SignInAdminAsync();
-            await services.OpenShiftAsync(0m, admin.Id);
-            await services.GetRequiredService<IServicesCatalogService>().SaveServiceAsync(new ServiceItem { Name = "Oil change", Price = 20m });
-
-            var screen = services.GetRequiredService<ServiceOrdersViewModel>();
-            await screen.LoadAsync();
-            await screen.NewOrderCommand.ExecuteAsync(null);
-            var editor = screen.Editor!;
-            editor.PickedService = editor.Services.Single();
-            await editor.ServiceAdding;
-            editor.DepositText = "5,5";
-            await screen.SaveCommand.ExecuteAsync(null);
-
-            var order = (await services.GetRequiredService<IServiceOrderService>().GetOrderAsync(Assert.Single(screen.Items).Id))!;
-            Assert.Equal(5.5m, order.Payments.Sum(p => p.Amount));
-        }
-        finally
-        {
-            System.Globalization.CultureInfo.CurrentCulture = culture;
-        }
     }
 
     [Fact]
