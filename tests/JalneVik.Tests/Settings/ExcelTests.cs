@@ -54,7 +54,7 @@ public class ExcelTests
     }
 
     [Fact]
-    public async Task A_price_written_as_text_with_a_thousands_group_is_imported_as_thousands()
+    public async Task Prices_written_as_text_are_read_with_their_thousands_groups_and_decimal_commas_by_both_imports()
     {
         var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
         Directory.CreateDirectory(Path.GetDirectoryName(file)!);
@@ -62,39 +62,24 @@ public class ExcelTests
         {
             new Dictionary<string, object>
             {
-                ["ExcelHeaders.ProductName"] = "Tea", ["ExcelHeaders.RetailPrice"] = "1,000",
-                ["ExcelHeaders.PurchasePrice"] = "2,5", ["ExcelHeaders.Quantity"] = "1٬500"
+                ["ExcelHeaders.ProductName"] = "Tea", ["ExcelHeaders.RetailPrice"] = "1٬234.50", ["ExcelHeaders.PurchasePrice"] = "2,5",
+                ["ExcelHeaders.Quantity"] = "1,000"
             }
         });
-        await using var shop = await ApplicationContainer.CreateAsync();
-        var (sp, _) = await shop.LoggedInAsync();
 
-        await sp.GetRequiredService<IExcelService>().ImportItemsAsync(file, new ExcelOptions());
-
-        var tea = Assert.Single(await sp.GetRequiredService<IProductService>().GetAllAsync());
-        Assert.Equal((1000m, 2.5m, 1500m), (tea.RetailPrice, tea.PurchasePrice, tea.Quantity));
-    }
-
-    [Fact]
-    public async Task A_shop_sheet_with_prices_written_as_text_is_imported_with_the_right_amounts()
-    {
-        var file = Path.Combine(Path.GetTempPath(), "jalnevik-tests", $"{Guid.NewGuid():N}.xlsx");
-        Directory.CreateDirectory(Path.GetDirectoryName(file)!);
-        MiniExcelLibs.MiniExcel.SaveAs(file, new[]
+        foreach (var import in new Func<IExcelService, Task>[]
         {
-            new Dictionary<string, object>
-            {
-                ["ExcelHeaders.ProductName"] = "Tea", ["ExcelHeaders.RetailPrice"] = "1,000",
-                ["ExcelHeaders.PurchasePrice"] = "2,5", ["ExcelHeaders.WholesalePrice"] = "1,234.50"
-            }
-        });
-        await using var shop = await ApplicationContainer.CreateAsync();
-        var (sp, _) = await shop.LoggedInAsync();
+            excel => excel.ImportItemsAsync(file, new ExcelOptions()), excel => excel.ImportProductsAsync(file, new ExcelOptions())
+        })
+        {
+            await using var shop = await ApplicationContainer.CreateAsync();
+            var (sp, _) = await shop.LoggedInAsync();
 
-        await sp.GetRequiredService<IExcelService>().ImportProductsAsync(file, new ExcelOptions());
+            await import(sp.GetRequiredService<IExcelService>());
 
-        var tea = Assert.Single(await sp.GetRequiredService<IProductService>().GetAllAsync());
-        Assert.Equal((1000m, 2.5m, 1234.50m), (tea.RetailPrice, tea.PurchasePrice, tea.WholesalePrice));
+            var tea = Assert.Single(await sp.GetRequiredService<IProductService>().GetAllAsync());
+            Assert.Equal((1234.50m, 2.5m, 1000m), (tea.RetailPrice, tea.PurchasePrice, tea.Quantity));
+        }
     }
 
     [Fact]
