@@ -57,19 +57,22 @@ public class CategoryService : ICategoryService
         // Map of every loaded category by Id, which the path walk uses to climb from child to
         // parent without more queries.
         var lookup = cats.ToDictionary(c => c.Id);
+        // Each category's names from the root down, walked once and used for the display and the order.
+        var pathNames = new Dictionary<int, List<string>>();
 
         foreach (var c in cats)
         {
             c.HasChildren = childrenMapping.ContainsKey(c.Id);
             c.HasLinkedProducts = activeCounts.Contains(c.Id);
-            (string path, int depth) calcInfo = CalculatePathAndDepth(c, lookup);
+            var names = pathNames[c.Id] = GetPathNames(c, lookup);
+            (string path, int depth) calcInfo = CalculatePathAndDepth(names);
             c.PathDisplay = calcInfo.path;
             c.Depth = calcInfo.depth;
         }
 
         // Sorting by path segments, one name at a time, places each parent directly before its
         // subtree, since a parent's path is a prefix of its children's paths.
-        return cats.OrderBy(c => c, Comparer<Category>.Create((a, b) => ComparePaths(a, b, lookup))).ToList();
+        return cats.OrderBy(c => pathNames[c.Id], Comparer<List<string>>.Create(ComparePaths)).ToList();
     }
 
     /// <inheritdoc />
@@ -246,12 +249,10 @@ public class CategoryService : ICategoryService
     }
 
     /// <summary>
-    /// Compares two categories by their root-first name paths, segment by segment.
+    /// Compares two root-first name paths, segment by segment.
     /// </summary>
-    private static int ComparePaths(Category a, Category b, Dictionary<int, Category> lookup)
+    private static int ComparePaths(List<string> pa, List<string> pb)
     {
-        var pa = GetPathNames(a, lookup);
-        var pb = GetPathNames(b, lookup);
         for (int i = 0; i < Math.Min(pa.Count, pb.Count); i++)
         {
             int r = string.Compare(pa[i], pb[i], StringComparison.CurrentCulture);
@@ -261,7 +262,8 @@ public class CategoryService : ICategoryService
     }
 
     /// <summary>
-    /// Returns the category names from the root down to the category.
+    /// Returns the category names from the root down to the category, climbing through the
+    /// ancestors found in the lookup.
     /// </summary>
     private static List<string> GetPathNames(Category c, Dictionary<int, Category> lookup)
     {
@@ -278,19 +280,10 @@ public class CategoryService : ICategoryService
     /// <summary>
     /// Builds the display path from the root down to the category and computes its depth.
     /// </summary>
-    private static (string display, int depth) CalculatePathAndDepth(Category c, Dictionary<int, Category> lookup)
+    private static (string display, int depth) CalculatePathAndDepth(List<string> parts)
     {
-        var parts = new List<string> { c.Name };
         // Depth counts ancestors found in the lookup: a root gets 0, and Cola under Soda under
         // Drinks gets 2 with the display text "Drinks / Soda / Cola".
-        int depth = 0;
-        var parentId = c.ParentCategoryId;
-        while (parentId != null && lookup.TryGetValue(parentId.Value, out var parent))
-        {
-            parts.Insert(0, parent.Name);
-            parentId = parent.ParentCategoryId;
-            depth++;
-        }
-        return (string.Join(" / ", parts), depth);
+        return (string.Join(" / ", parts), parts.Count - 1);
     }
 }
