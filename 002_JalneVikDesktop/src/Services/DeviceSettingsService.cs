@@ -53,18 +53,7 @@ public class DeviceSettingsService : IDeviceSettingsService
             // concurrent sets of different keys don't drop each other. A failed read (a locked
             // file) aborts the set so the other stored keys are kept; a file that is not valid
             // JSON holds nothing readable, so the set starts afresh and saving keeps working.
-            Dictionary<string, string> values;
-            try
-            {
-                values = File.Exists(_filePath)
-                    ? JsonSerializer.Deserialize<Dictionary<string, string>>(await File.ReadAllTextAsync(_filePath))
-                      ?? new Dictionary<string, string>()
-                    : new Dictionary<string, string>();
-            }
-            catch (JsonException)
-            {
-                values = new Dictionary<string, string>();
-            }
+            var values = await ReadAllAsync(rethrowReadFailure: true);
             values[key] = value;
 
             var json = JsonSerializer.Serialize(values);
@@ -94,7 +83,9 @@ public class DeviceSettingsService : IDeviceSettingsService
         return SetSettingAsync(key, stringValue);
     }
 
-    private async Task<Dictionary<string, string>> ReadAllAsync()
+    /// <param name="rethrowReadFailure">Set by a save: a file that could not be read is reported
+    /// rather than read as empty, so the save does not overwrite it; invalid JSON still reads as empty.</param>
+    private async Task<Dictionary<string, string>> ReadAllAsync(bool rethrowReadFailure = false)
     {
         // A missing file reads as no settings, so every key returns null.
         if (!File.Exists(_filePath))
@@ -107,7 +98,7 @@ public class DeviceSettingsService : IDeviceSettingsService
             return JsonSerializer.Deserialize<Dictionary<string, string>>(json)
                    ?? new Dictionary<string, string>();
         }
-        catch (Exception ex)
+        catch (Exception ex) when (!rethrowReadFailure || ex is JsonException)
         {
             // Fail closed-but-empty: a corrupt file should not brick the app, but the caller
             // deserves to know why every previously-saved value just vanished.
