@@ -150,8 +150,10 @@ public class ServicesCatalogService : IServicesCatalogService
     {
         // A whitespace-only name fails inside TrimRequiredName before the 60-character limit is
         // checked on the trimmed length.
-        if (TrimRequiredName(service.Name, Localize("Catalog_Name")).Length > 60)
+        string name = TrimRequiredName(service.Name, Localize("Catalog_Name"));
+        if (name.Length > 60)
             throw new ArgumentException(Localization.Messages.Fd()).WithText(Localization.Messages.Fe(), 60);
+        service.Name = name;
         // Capacity must lie between 1 and 1,000,000 inclusive; zero and negative values fail the
         // first test.
         if (service.Capacity <= 0 || service.Capacity > 1000000)
