@@ -123,6 +123,7 @@ public class SettingsService : ISettingsService
             using var guardedContext = await _contextFactory.CreateDbContextAsync();
             // The read, the rights check and the write share one transaction.
             using var guardedTransaction = await guardedContext.Database.BeginTransactionAsync();
+            var guardedCommitted = false;
             try
             {
                 var existing = await guardedContext.Settings.FirstOrDefaultAsync(s => s.Key == canonicalKey);
@@ -175,6 +176,7 @@ public class SettingsService : ISettingsService
                 // persisted value.
                 await guardedContext.SaveChangesAsync();
                 await guardedTransaction.CommitAsync();
+                guardedCommitted = true;
 
                 // In this branch only the conflict backup frequency is copied to the local mirror
                 // file.
@@ -201,7 +203,8 @@ public class SettingsService : ISettingsService
             }
             catch
             {
-                await guardedTransaction.RollbackAsync();
+                if (!guardedCommitted)
+                    await guardedTransaction.RollbackAsync();
                 throw;
             }
             return;
@@ -218,6 +221,7 @@ public class SettingsService : ISettingsService
 
         using var context = await _contextFactory.CreateDbContextAsync();
         using var transaction = await context.Database.BeginTransactionAsync();
+        var committed = false;
         try
         {
             var setting = await context.Settings.FirstOrDefaultAsync(s => s.Key == key);
@@ -236,6 +240,7 @@ public class SettingsService : ISettingsService
 
             await context.SaveChangesAsync();
             await transaction.CommitAsync();
+            committed = true;
 
             // Brand name and logo path are also copied to the local mirror file.
             if (key == SettingsKeys.BrandName || key == SettingsKeys.LogoPath)
@@ -257,7 +262,8 @@ public class SettingsService : ISettingsService
         }
         catch
         {
-            await transaction.RollbackAsync();
+            if (!committed)
+                await transaction.RollbackAsync();
             throw;
         }
     }
