@@ -74,6 +74,7 @@ namespace JalneVik.Application.Services
             // Everything from here to commit is one transaction, so the payment, its order
             // choices, the settlement and the drawer row are kept or discarded together.
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
             try
             {
                 // Looked up inside the transaction, so an unknown supplierId throws before any row
@@ -123,6 +124,7 @@ namespace JalneVik.Application.Services
                 }
 
                 await transaction.CommitAsync();
+                committed = true;
 
                 // NewBalance is read from the supplier entity tracked by this context, so it
                 // includes any change settlement made to that entity through the same context.
@@ -141,7 +143,7 @@ namespace JalneVik.Application.Services
             {
                 // Any failure before commit, including a missing supplier or a settlement error,
                 // undoes every write made in this transaction before the exception is rethrown.
-                await transaction.RollbackAsync();
+                if (!committed) await transaction.RollbackAsync();
                 throw;
             }
         }
@@ -488,6 +490,7 @@ namespace JalneVik.Application.Services
             // starts.
             var drawerSession = await _cashDrawerService.GetCurrentSessionAsync(actor.Id);
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
             try
             {
                 // A missing payment, or one already voided, throws inside the try, so the catch
@@ -533,12 +536,13 @@ namespace JalneVik.Application.Services
                 await SupplierLedger.SettleAsync(context, payment.SupplierId);
                 await context.SaveChangesAsync();
                 await transaction.CommitAsync();
+                committed = true;
 
                 // Logged only after commit, with the raw reason string passed as the last
                 // argument.
                 await _auditService.LogExplicitAsync(actor.Id, "SYSTEM", AuditActionType.SupplierPaymentVoided, "SUPPLIER_PAYMENT", paymentId.ToString(), _localizer.Get(nameof(JalneVik.Core.Resources.Strings.SupplierPaymentVoided), nameof(JalneVik.Core.Resources.Strings.Non)), null, reason);
             }
-            catch { await transaction.RollbackAsync(); throw; }
+            catch { if (!committed) await transaction.RollbackAsync(); throw; }
         }
     }
 }
