@@ -122,6 +122,8 @@ public class SupplierService : ISupplierService
             }
             if (ordered != null)
                 queryable = ordered;
+            else
+                queryable = queryable.OrderBy(s => s.Name);
         }
         else
         {
