@@ -73,7 +73,15 @@ namespace JalneVik.Application.Services
             }
             catch
             {
-                return Task.FromResult(defaultValue);
+                // A value saved as text by the generic setter is converted back to T here.
+                try
+                {
+                    return Task.FromResult((T?)Convert.ChangeType(node.GetValue<string>(), Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)));
+                }
+                catch
+                {
+                    return Task.FromResult(defaultValue);
+                }
             }
         }
 
@@ -107,6 +115,7 @@ namespace JalneVik.Application.Services
             var sessionUser = _authService.CurrentUser;
             using var context = await _contextFactory.CreateDbContextAsync();
             using var transaction = await context.Database.BeginTransactionAsync();
+            var committed = false;
             try
             {
                 var user = await context.Users.FindAsync(userId);
@@ -123,6 +132,7 @@ namespace JalneVik.Application.Services
 
                 await context.SaveChangesAsync();
                 await transaction.CommitAsync();
+                committed = true;
 
                 // Keep the session's copy of this user in step, so a later
                 // GetPreferenceAsync in the same session sees the new value.
@@ -135,7 +145,8 @@ namespace JalneVik.Application.Services
             }
             catch
             {
-                await transaction.RollbackAsync();
+                if (!committed)
+                    await transaction.RollbackAsync();
                 throw;
             }
         }
