@@ -106,6 +106,7 @@ public class UserPreferencesService : IUserPreferencesService
         var currentUser = _authService.CurrentUser;
         await using var context = await _dbFactory.CreateDbContextAsync();
         await using var tx = await context.Database.BeginTransactionAsync();
+        var committed = false;
 
         try
         {
@@ -125,6 +126,7 @@ public class UserPreferencesService : IUserPreferencesService
 
             await context.SaveChangesAsync();
             await tx.CommitAsync();
+            committed = true;
 
             if (currentUser != null && currentUser.Id == userId)
             {
@@ -137,7 +139,7 @@ public class UserPreferencesService : IUserPreferencesService
         }
         catch
         {
-            await tx.RollbackAsync();
+            if (!committed) await tx.RollbackAsync();
             throw;
         }
     }
