@@ -106,11 +106,11 @@ public static class StationTicketPlanner
 
             // Nothing sent before: a new ticket. Only additions: a correction. Only cancellations: a
             // cancel. Both additions and cancellations: a mixed ticket.
-            var kind = prior.Count == 0 ? StationTicketKind.Add
+            var kind = prior.Count == 0 ? StationTicketKind.New
                      : cancelled.Count == 0 ? StationTicketKind.Correction
                      : added.Count == 0 ? StationTicketKind.Cancel
                      : StationTicketKind.Mixed;
-            // Kind is Add whenever nothing was sent before, even though cancelled is then
+            // Kind is New whenever nothing was sent before, even though cancelled is then
             // necessarily empty.
             plans.Add(new StationTicketPlan(s, kind, added, cancelled));
         }

@@ -1,3 +1,4 @@
+using JalneVik.Application.Stations;
 using JalneVik.Tests.Printing;
 
 namespace JalneVik.Tests.POS;
@@ -31,6 +32,20 @@ public class StationTicketTests
             var invoice = Assert.Single(await shop.Services.GetRequiredService<IInvoiceService>().GetTodayInvoicesAsync());
             Assert.Equal(1, invoice.OrderNumber);
         });
+
+    [Fact]
+    public void An_order_sent_first_is_a_new_ticket_and_a_later_addition_is_not()
+    {
+        var grill = new Station { Id = 1, Name = "Grill", IncludeAllItems = true };
+        var tea = new TicketLine(1, "Tea", 1, null, "DineIn", null);
+        var none = new Dictionary<int, IReadOnlyList<TicketLine>>();
+        var first = Assert.Single(StationTicketPlanner.Plan([grill], new Dictionary<int, int?>(), [tea], none));
+        Assert.Equal(StationTicketKind.New, first.Kind);
+
+        var sent = new Dictionary<int, IReadOnlyList<TicketLine>> { [1] = [tea] };
+        var more = Assert.Single(StationTicketPlanner.Plan([grill], new Dictionary<int, int?>(), [tea with { Quantity = 2 }], sent));
+        Assert.NotEqual(StationTicketKind.New, more.Kind);
+    }
 
     [Fact]
     public Task A_parked_and_resumed_order_keeps_its_lines_note_details_on_the_paid_invoice() =>
