@@ -81,7 +81,7 @@ public class ProductUnit
             // Fallback to simple logic
             var baseNameStr = Product?.BaseUnitName ?? "Piece";
             // Sentinel names map to the base unit name, and no localization is applied here.
-            var unitNameStr = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece")
+            var unitNameStr = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece")
                 ? baseNameStr
                 : UnitName;
 
