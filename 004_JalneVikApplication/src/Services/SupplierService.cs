@@ -97,8 +97,8 @@ public class SupplierService : ISupplierService
         {
             IOrderedQueryable<Supplier>? orderedQuery = null;
             // Sorts apply in list order, with the first recognised column as the primary key.
-            // Unknown column names are skipped, and if none is recognised the query gets no
-            // ordering.
+            // Unknown column names are skipped, and if none is recognised the list is in name
+            // order, as with no sort.
             foreach (var sortItem in sorts)
             {
                 if (sortItem.Path == "Name")
@@ -117,7 +117,7 @@ public class SupplierService : ISupplierService
                     else orderedQuery = !sortItem.Descending ? orderedQuery.ThenBy(x => x.CreatedAt) : orderedQuery.ThenByDescending(x => x.CreatedAt);
                 }
             }
-            if (orderedQuery != null) query = orderedQuery;
+            query = orderedQuery ?? query.OrderBy(x => x.Name);
         }
         else
         {
