@@ -20,7 +20,9 @@ public partial class UserPreferencesService
         }
         catch
         {
-            return Task.FromResult(defaultValue);
+            // A value saved as text by the generic setter is converted back to T here.
+            try { return Task.FromResult((T?)Convert.ChangeType(node.GetValue<string>(), Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T))); }
+            catch { return Task.FromResult(defaultValue); }
         }
     }
 }
