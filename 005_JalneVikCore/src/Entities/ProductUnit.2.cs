@@ -93,7 +93,7 @@ public class ProductUnit
             catch { }
 
             var safeBaseName = Product?.BaseUnitName ?? "Piece";
-            var name = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") ? safeBaseName : UnitName;
+            var name = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece") ? safeBaseName : UnitName;
             return ConversionFactor > 1 ? $"{name}x{ConversionFactor:0.##}" : name;
         }
     }
