@@ -67,8 +67,7 @@ public partial class App
         if (role is MachineRole.Client or MachineRole.PriceChecker)
         {
             // A terminal: the *ServiceHttp clients against the host named in network_config.json
-            // (HostAddress, ApiKey). The terminal's own start (no local database, the hub client
-            // after login) is the terminal issue.
+            // (HostAddress, ApiKey).
             services.AddServiceHttpClients(networkConfigService.Load());
             // Barcode images are drawn on this PC; the host has no route for them.
             services.AddScoped<IBarcodeService, BarcodeService>();
@@ -82,7 +81,7 @@ public partial class App
         else
         {
             // Standalone and Host: the local services on this PC's database. A Host also starts
-            // JalneVikServerHost once the database is ready (the host issue).
+            // JalneVikServerHost once the database is ready.
             services.AddJalneVikInfrastructure();
             services.AddApplication();
             // A Host's notifier tells the terminals of each change (a later registration wins).
