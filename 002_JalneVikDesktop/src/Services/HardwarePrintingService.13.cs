@@ -128,9 +128,9 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                         }
                         preparedLabel = ConvertToBlackAndWhite(scaledLabel);
                     }
-                    if (!await NetworkRawPrinterHelper.SendReceiptAsync(printerNameTrimmed, 9100, array, preparedLabel, cmds))
+                    if (!await NetworkRawPrinterHelper.SendReceiptAsync(printerNameTrimmed, NetworkPrinterDiscoveryService.RawPrintPort, array, preparedLabel, cmds))
                     {
-                        Log.Warning("PRINT RECEIPT/KITCHEN [{0}]", i + 1, copies, printerNameTrimmed, 9100);
+                        Log.Warning("PRINT RECEIPT/KITCHEN [{0}]", i + 1, copies, printerNameTrimmed, NetworkPrinterDiscoveryService.RawPrintPort);
                         break;
                     }
                 }

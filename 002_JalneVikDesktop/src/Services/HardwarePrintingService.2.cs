@@ -210,7 +210,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                 byte[] escCut = new byte[] { 0x0A, 0x0A, 0x1D, 0x56, 0x42, 0x00 };
                 // 9100 is the usual raw printing port. The init bytes reset the printer; the
                 // trailing bytes feed two lines and then cut.
-                return await NetworkRawPrinterHelper.SendReceiptAsync(ipAddress, 9100, escInit, monochromeBitmap, escCut);
+                return await NetworkRawPrinterHelper.SendReceiptAsync(ipAddress, NetworkPrinterDiscoveryService.RawPrintPort, escInit, monochromeBitmap, escCut);
             }
             catch (Exception ex)
             {

@@ -259,15 +259,15 @@ public partial class HardwarePrintingService : IHardwarePrintingService
 
                 if (isNetwork)
                 {
-                    Serilog.Log.Information("Sending receipt via raw TCP socket to network printer {IP}:{Port}...", host, 9100);
+                    Serilog.Log.Information("Sending receipt via raw TCP socket to network printer {IP}:{Port}...", host, NetworkPrinterDiscoveryService.RawPrintPort);
                     // Blocks the calling thread until the send completes or fails.
-                    if (NetworkRawPrinterHelper.SendReceiptAsync(host, 9100, init, stitchedToPrint, cut).GetAwaiter().GetResult())
+                    if (NetworkRawPrinterHelper.SendReceiptAsync(host, NetworkPrinterDiscoveryService.RawPrintPort, init, stitchedToPrint, cut).GetAwaiter().GetResult())
                     {
-                        Serilog.Log.Information("Network ticket printed successfully via raw TCP to {IP}:{Port}", host, 9100);
+                        Serilog.Log.Information("Network ticket printed successfully via raw TCP to {IP}:{Port}", host, NetworkPrinterDiscoveryService.RawPrintPort);
                     }
                     else
                     {
-                        Serilog.Log.Warning("Raw TCP socket printing failed or timed out. Printer {IP}:{Port} may be offline.", host, 9100);
+                        Serilog.Log.Warning("Raw TCP socket printing failed or timed out. Printer {IP}:{Port} may be offline.", host, NetworkPrinterDiscoveryService.RawPrintPort);
                         throw new System.InvalidOperationException(string.Format(_localizer.Get("Printing.PrintFailedFormat"), printerName));
                     }
                 }

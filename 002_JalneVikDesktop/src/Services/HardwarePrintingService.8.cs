@@ -30,12 +30,12 @@ namespace JalneVik.Desktop.Services
                 {
                     // ESC p 0: drawer pulse on pin 2.
                     var kick = new byte[] { 0x1B, 0x70, 0x00, 0x19, 0xFA };
-                    Serilog.Log.Information("Sending ESC/POS cut command to {Target}:{Port}", targetHost, 9100);
-                    var ok = await NetworkRawPrinterHelper.SendRawAsync(targetHost, 9100, kick);
+                    Serilog.Log.Information("Sending ESC/POS cut command to {Target}:{Port}", targetHost, NetworkPrinterDiscoveryService.RawPrintPort);
+                    var ok = await NetworkRawPrinterHelper.SendRawAsync(targetHost, NetworkPrinterDiscoveryService.RawPrintPort, kick);
                     if (ok)
-                        Serilog.Log.Information("Cut command sent to {Target}:{Port}.", targetHost, 9100);
+                        Serilog.Log.Information("Cut command sent to {Target}:{Port}.", targetHost, NetworkPrinterDiscoveryService.RawPrintPort);
                     else
-                        Serilog.Log.Warning("Cut command failed to reach {Target}:{Port}.", targetHost, 9100);
+                        Serilog.Log.Warning("Cut command failed to reach {Target}:{Port}.", targetHost, NetworkPrinterDiscoveryService.RawPrintPort);
                 }
 
                 // The network path ends here even when the send fails. There is no spooler

@@ -84,7 +84,7 @@ namespace JalneVik.Desktop.Services
 
                 if (isNetwork)
                 {
-                    bool success = NetworkRawPrinterHelper.SendReceiptAsync(networkIp, 9100, initCommand, imageBitmap, feedAndCut).GetAwaiter().GetResult();
+                    bool success = NetworkRawPrinterHelper.SendReceiptAsync(networkIp, NetworkPrinterDiscoveryService.RawPrintPort, initCommand, imageBitmap, feedAndCut).GetAwaiter().GetResult();
                     if (!success)
                     {
                         Log.Warning("[Hardware Agent] Failed to send network print job to {IP}.", networkIp);

@@ -50,7 +50,7 @@ public static class RawPrinterHelper
 
         // A printer saved as an IP address (host or host:port) takes the bytes on its raw port.
         if (HardwarePrintingService.IsNetworkAddress(printerName))
-            return Task.Run(() => NetworkRawPrinterHelper.SendRawAsync(printerName.Trim(), 9100, bytes)).GetAwaiter().GetResult();
+            return Task.Run(() => NetworkRawPrinterHelper.SendRawAsync(printerName.Trim(), NetworkPrinterDiscoveryService.RawPrintPort, bytes)).GetAwaiter().GetResult();
 
         try
         {
