@@ -24,7 +24,7 @@ public record DiscoveredHost(string IpAddress, string MachineName);
 /// </summary>
 public static class NetworkDiscoveryService
 {
-    private const int BeaconPort = 5231;
+    private const int BeaconPort = JalneVik.Server.NetworkDiscoveryResponder.DiscoveryPort;
     private const string Probe = "JALNEVIK_DISCOVER_V1";
 
     private static readonly int[] ResendDelaysMs = { 600, 900 };
