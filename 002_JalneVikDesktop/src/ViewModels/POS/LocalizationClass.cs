@@ -1,6 +1,6 @@
 namespace JalneVik.Desktop.ViewModels.POS;
 
-/// <summary>Text keys of the scale barcode messages (PosViewModel.20), each its own name; a format keeps its arguments.</summary>
+/// <summary>Text keys of the scale barcode messages (PosViewModel.ScaleBarcode), each its own name; a format keeps its arguments.</summary>
 internal static class LocalizationClass
 {
     internal static class AppLanguage

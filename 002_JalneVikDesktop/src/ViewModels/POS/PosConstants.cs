@@ -119,7 +119,7 @@ namespace JalneVik.Desktop.Services
 
 namespace JalneVik.Desktop.ViewModels.POS
 {
-    /// <summary>Text keys of the station tickets (PosViewModel.19); each is its own name until translations ship.</summary>
+    /// <summary>Text keys of the station tickets (PosViewModel.StationSending); each is its own name until translations ship.</summary>
     internal static class PosStrings
     {
         public const string StationsUnavailableTitle = "Pos.StationsUnavailableTitle";

@@ -10,7 +10,7 @@ using JalneVik.Desktop.ViewModels.Products;
 
 namespace JalneVik.Desktop.ViewModels.POS;
 
-// Moved out of PosViewModel.19.cs: no piece calls these, and they are written against another
+// Moved out of PosViewModel.StationSending.cs: no piece calls these, and they are written against another
 // version (PriceType.Cash/Regular, ProductBarcode.BarcodeString, a display-type grid).
 public partial class PosViewModel : ViewModelBase
 {

@@ -22,7 +22,7 @@ namespace JalneVik.Desktop.ViewModels.POS;
 
 public partial class PosViewModel : ViewModelBase
 {
-    // Moved out of PosViewModel.cs.cs: these handlers and commands belong to another version
+    // Moved out of PosViewModel.PropertyChangeHandlers.cs: these handlers and commands belong to another version
     // of the screen (SelectedReturnedCustomer, _billing/Invoice, kitchen sections, quick-add form
     // fields NewCustomer*, StagedPrice/StagedPriceText); see the README.
     partial void OnStagedPriceChanged(decimal value)
