@@ -1,6 +1,6 @@
 /*
- * The other half of ReportingService.DelegateCache (.2): the one shared instance and the fields
- * where its methods keep the delegates they create on first use. Written from .2's uses.
+ * The other half of ReportingService.DelegateCache (.QuerySelectors): the one shared instance and the fields
+ * where its methods keep the delegates they create on first use. Written from .QuerySelectors's uses.
  */
 using JalneVik.Application.DTOs;
 using JalneVik.Application.Interfaces;
@@ -31,7 +31,7 @@ public partial class ReportingService : IReportingService
         public static Func<SoldUnitDto, bool>? NonZeroUnitFilter;
         public static Func<SoldUnitDto, decimal>? SoldUnitQuantitySelector;
 
-        // The hourly sales split (.2's CreatePeakHourDto): all sales, cash sales, sales on account.
+        // The hourly sales split (.QuerySelectors's CreatePeakHourDto): all sales, cash sales, sales on account.
         internal decimal InvoiceSales(Invoice ac) => ac.Total;
         internal bool IsCashInvoice(Invoice ac) => ac.PaymentType == PaymentType.Cash;
         internal decimal InvoiceAmount(Invoice ac) => ac.Total;

@@ -1,7 +1,7 @@
 /*
  * The members of ReportingService that its kept pieces call or that IReportingService names and no
  * kept piece defines (the pieces that hold them belong to other data models: README). Written from
- * their callers: the dashboard (.8), the customer pieces (.6, .7, .10) and the analytics tabs.
+ * their callers: the dashboard (.Dashboard), the customer pieces (.CustomerAccounts, .CustomerBehaviorAndBalance, .InvoiceRows) and the analytics tabs.
  */
 using Microsoft.EntityFrameworkCore;
 using JalneVik.Application.DTOs;
@@ -14,12 +14,12 @@ namespace JalneVik.Application.Services;
 
 public partial class ReportingService : IReportingService
 {
-    // The nested helpers (.3) read the localizer through the service.
+    // The nested helpers (.ReportHelpers) read the localizer through the service.
     private readonly JalneVik.Core.Interfaces.IStringLocalizer stringLocalizer = stringLocalizer;
 
     /// <summary>
     /// Rows that change a period's profit besides the sold lines: customer returns (their profit
-    /// effect by the return-profit cutoff, as .2's ReportParameters.BuildReturnEntry) and expenses
+    /// effect by the return-profit cutoff, as .QuerySelectors's ReportParameters.BuildReturnEntry) and expenses
     /// paid from the drawer that belong to no invoice or return.
     /// </summary>
     private static async Task<List<ReportRow>> GetSoldItemRowsAsync(JalneVikDbContext context, DateTime from, DateTime to)
@@ -48,7 +48,7 @@ public partial class ReportingService : IReportingService
         return expenses.Select(t => new ReportRow(t.Date, t.UserId ?? string.Empty, Math.Abs(t.Amount), -Math.Abs(t.Amount))).ToList();
     }
 
-    // The rows the credit-profit pieces (.3, .4) read, written from their uses.
+    // The rows the credit-profit pieces (.ReportHelpers, .CreditProfitRows) read, written from their uses.
     private sealed record InvoiceProfitRow(int Id, PaymentType PaymentType, decimal Total, decimal ReturnedAmount, decimal PaidAmount, decimal Profit);
     private sealed record CategoryRecord(string Name, int? CategoryId, int? BrandId, string BaseUnitName);
     private sealed record DebtorRow(int Id, string Name, string? Phone, decimal TotalDebt);
@@ -58,7 +58,7 @@ public partial class ReportingService : IReportingService
     private sealed record InvoiceDateRow(int InvoiceId, int Id, decimal Amount, DateTime? PaymentDate, DateTime? CreditDate);
     private sealed record CreditShare(int Id, decimal Amount, DateTime When);
 
-    // The row shapes the query helpers of .2 read, written from their uses.
+    // The row shapes the query helpers of .QuerySelectors read, written from their uses.
     private sealed record HourAmount<T1, T2>(T1 Hour, T2 Amount);
     private sealed record DailyHourSales<T1, T2, T3, T4, T5>(T1 Date, T2 Hour, T3 TotalSales, T4 CashSales, T5 DebtSales);
     private sealed record HourSales<T1, T2, T3, T4>(T1 Hour, T2 TotalSales, T3 CashSales, T4 DebtSales);
@@ -281,7 +281,7 @@ public partial class ReportingService : IReportingService
             .OrderByDescending(c => c.TotalRevenue).ToList();
         data.CategoryDistribution = data.CategoryPerformance.ToDictionary(c => c.Name, c => c.TotalRevenue);
 
-        // ABC, by the rule of .2's AbcClassificationContext: products by profit; the share earned
+        // ABC, by the rule of .QuerySelectors's AbcClassificationContext: products by profit; the share earned
         // before a product decides (the first product is A, under 80% A, under 95% B, else C); a
         // product without profit is C.
         decimal totalProfit = sold.Where(p => p.Profit > 0).Sum(p => p.Profit), running = 0;
