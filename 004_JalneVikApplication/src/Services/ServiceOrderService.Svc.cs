@@ -259,7 +259,7 @@ public partial class ServiceOrderService : IServiceOrderService
     /// <summary>Deposits less refunds: what the order holds of the customer's money.</summary>
     private static decimal GetPrepaidAmount(ServiceOrder order) => Math.Max(0m, order.Payments.Sum(p => p.Amount));
 
-    /// <summary>The first-commit pieces call the stock step by this name; ServiceOrderService.20 writes it.</summary>
+    /// <summary>The first-commit pieces call the stock step by this name; ServiceOrderService.StockConsumption writes it.</summary>
     private Task UpdateStockAsync(JalneVikDbContext ctx, ServiceOrder order, int? userId, bool revert)
         => ApplyStockConsumptionAsync(ctx, order, revert, userId);
 
