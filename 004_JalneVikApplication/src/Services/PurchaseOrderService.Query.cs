@@ -11,7 +11,7 @@ namespace JalneVik.Application.Services
 {
     /// <summary>
     /// The paged list query of IPurchaseOrderService (the newer interface), lifted from the newer
-    /// copy PurchaseOrderService.11 onto this model's names: Total, OrderDate, ReceivedDate.
+    /// copy PurchaseOrderService.NewerVersion onto this model's names: Total, OrderDate, ReceivedDate.
     /// </summary>
     public partial class PurchaseOrderService
     {
