@@ -10,7 +10,7 @@ using JalneVik.Application.Helpers;
 namespace JalneVik.Application.Services;
 
 // Members of the newer IInvoiceService (order numbers, return, exchange), lifted from
-// InvoiceService.16 onto the entities and services this copy (.17) uses.
+// InvoiceService.NewerVersion onto the entities and services this copy (.Sales) uses.
 public partial class InvoiceService
 {
     private async Task<int> GetNextOrderNumberAsync(JalneVikDbContext v)
