@@ -484,7 +484,7 @@ public partial class HardwarePrintingService
         return await SendRawToNetworkPrinterAsync(document, printerIp, "Station test " + stationName);
     }
 
-    // The pieces the first commit's label, test-page and spooler jobs (HardwarePrintingService.2) name.
+    // The pieces the first commit's label, test-page and spooler jobs (HardwarePrintingService.LabelTestPageSpooler) name.
 
     private static byte[] GenerateQrCodePng(string? text, int sizePx) => GenerateQrPng(text ?? string.Empty, sizePx);
 
