@@ -72,7 +72,7 @@ namespace JalneVik.Desktop.Services
                         var mask = addr.IPv4Mask?.GetAddressBytes();
                         if (mask == null || mask.Length != 4) continue;
 
-                        var maskBits = mask.Sum(b => System.Numerics.BitOperations.PopCount((uint)b));
+                        var maskBits = mask.Sum(b => System.Numerics.BitOperations.PopCount(b));
                         if (maskBits < MinMaskBits) continue; // subnet too large — skip safety
 
                         var ipBytes = addr.Address.GetAddressBytes();

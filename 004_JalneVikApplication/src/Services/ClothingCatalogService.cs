@@ -431,7 +431,7 @@ public class ClothingCatalogService : IClothingCatalogService
         if (brand == null)
             return CatalogDeleteResult.Deleted;
         // Query filters are ignored, so hidden products also keep their brand in use.
-        var usedByProducts = await db.Products.IgnoreQueryFilters().AnyAsync(p => p.BrandId == (int?)id);
+        var usedByProducts = await db.Products.IgnoreQueryFilters().AnyAsync(p => p.BrandId == id);
         if (usedByProducts)
         {
             brand.IsActive = false;

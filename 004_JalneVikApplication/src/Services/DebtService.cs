@@ -172,7 +172,7 @@ namespace JalneVik.Application.Services
                                           Notes = notes,
                                           InvoiceId = invoice.Id,
                                           IsPaid = invoice.PaymentType == PaymentType.Cash || invoice.IsPaid,
-                                          PaymentMethod = invoice.PaymentType != PaymentType.Credit || invoice.PaymentMethod != PaymentMethod.Cash ? invoice.PaymentMethod : (PaymentMethod?)null,
+                                          PaymentMethod = invoice.PaymentType != PaymentType.Credit || invoice.PaymentMethod != PaymentMethod.Cash ? invoice.PaymentMethod : null,
                                           PaidAmount = invoice.PaymentType == PaymentType.Cash ? netTotal : invoice.PaidAmount,
                                           RemainingAmount = invoice.PaymentType == PaymentType.Cash ? 0 : Math.Max(0, netTotal - invoice.PaidAmount),
                                           SettlementStatus = invoice.PaymentType == PaymentType.Cash ? null : LedgerText.Status(netTotal, invoice.PaidAmount)

@@ -403,7 +403,7 @@ namespace JalneVik.Application.Services
                     if (item.ProductVariantId is > 0 && await Validation.StockHelper.FindVariantAsync(context, product, item.ProductVariantId.Value) is { } variant)
                     {
                         Validation.StockHelper.RecordStockMovement(context, product, variant, baseQtyToAdd, MovementType.In,
-                            string.Format(_localizer.Get("PurchaseOrder_Legacy_217", "en"), item.Quantity, item.BaseUnitName ?? product.BaseUnitName), $"PO-{order.OrderNumber}", (int)order.UserId);
+                            string.Format(_localizer.Get("PurchaseOrder_Legacy_217", "en"), item.Quantity, item.BaseUnitName ?? product.BaseUnitName), $"PO-{order.OrderNumber}", order.UserId);
                         // Its cost is the variant's purchase price (what its sales cost); the product's stays.
                         if (item.UnitCost > 0) variant.PurchasePrice = item.UnitCost;
                         continue;
@@ -425,7 +425,7 @@ namespace JalneVik.Application.Services
                         BalanceAfter = product.Quantity,
                         Reason = string.Format(_localizer.Get("PurchaseOrder_Legacy_217", "en"), item.Quantity, (string.IsNullOrEmpty(item.UnitName) || item.UnitName == "الأساسية" || item.UnitName == "Base" || item.UnitName == "Base/Piece") ? (item.BaseUnitName ?? product.BaseUnitName) : item.UnitName),
                         Date = DateTime.UtcNow,
-                        UserId = (int)order.UserId,
+                        UserId = order.UserId,
                         Reference = $"PO-{order.OrderNumber}"
                     };
                     context.StockMovements.Add(movement);
@@ -536,7 +536,7 @@ namespace JalneVik.Application.Services
                             AffectsCashDrawer = affectsCashDrawer, 
                             PaymentDate = DateTime.UtcNow,
                             Notes = string.Format(_localizer.Get("PO_PaymentOnReceipt"), order.OrderNumber),
-                            UserId = (int)order.UserId,
+                            UserId = order.UserId,
                             PurchaseOrderId = order.Id
                         };
                         context.SupplierPayments.Add(payment);

@@ -88,7 +88,7 @@ namespace JalneVik.Application.Services
             /// </summary>
             internal int LocalHourOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> ac)
             {
-                return JalneVik.Application.Helpers.ReportDays.LocalHour(ac.Date.AddHours((double)ac.Hour));
+                return JalneVik.Application.Helpers.ReportDays.LocalHour(ac.Date.AddHours(ac.Hour));
             }
 
             /// <summary>
@@ -147,7 +147,7 @@ namespace JalneVik.Application.Services
                     PaidAmount = Enumerable.Sum(ac.Orders, PurchaseOrderPaidSelector ?? (PurchaseOrderPaidSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.PaidAmount))),
                     OrderCount = Enumerable.Count(ac.Orders),
                     ReceivedOrderCount = Enumerable.Count(ac.Orders, PurchaseOrderOpenPredicate ?? (PurchaseOrderOpenPredicate = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.Status == PurchaseOrderStatus.Received))),
-                    DeliveryRatePercent = Enumerable.Any(ac.Orders) ? (int)Math.Round((double)Enumerable.Count(ac.Orders, PendingOrderFilter ?? (PendingOrderFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.Status == PurchaseOrderStatus.Received))) / (double)Enumerable.Count(ac.Orders) * 100.0) : 0
+                    DeliveryRatePercent = Enumerable.Any(ac.Orders) ? (int)Math.Round((double)Enumerable.Count(ac.Orders, PendingOrderFilter ?? (PendingOrderFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.Status == PurchaseOrderStatus.Received))) / Enumerable.Count(ac.Orders) * 100.0) : 0
                 };
             }
 
@@ -211,7 +211,7 @@ namespace JalneVik.Application.Services
                 {
                     Name = ac.Name,
                     AvgLeadTimeDays = Enumerable.Average(ad, LeadTimeSelector ?? (LeadTimeSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => (ac.ReceivedDate.Value - ac.OrderDate).TotalDays))),
-                    DeliveryReliabilityPct = Math.Round((double)Enumerable.Count(ad, OnTimeFilter ?? (OnTimeFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => (ac.ReceivedDate.Value - ac.OrderDate).TotalDays <= 7.0))) / (double)ad.Count * 100.0, 1)
+                    DeliveryReliabilityPct = Math.Round((double)Enumerable.Count(ad, OnTimeFilter ?? (OnTimeFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => (ac.ReceivedDate.Value - ac.OrderDate).TotalDays <= 7.0))) / ad.Count * 100.0, 1)
                 };
             }
 

@@ -46,7 +46,7 @@ namespace JalneVik.Application.Services
 
             // A shared drawer matches any open session, whoever opened it.
             return await db.CashDrawerSessions
-                .FirstOrDefaultAsync(s => s.ClosedAt == null && (sharedDrawer || (int?)s.UserId == userId));
+                .FirstOrDefaultAsync(s => s.ClosedAt == null && (sharedDrawer || s.UserId == userId));
         }
 
         #endregion

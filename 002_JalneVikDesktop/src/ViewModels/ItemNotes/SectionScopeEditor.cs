@@ -119,7 +119,7 @@ public partial class SectionScopeEditor : ObservableObject, ISectionTreeHost
     {
         var include = Effective(node.Id);
         // Null means mixed: some descendant's effective value differs from this node's.
-        return AllChildrenMatch(node, include) ? (bool?)include : null;
+        return AllChildrenMatch(node, include) ? include : null;
     }
 
     private bool AllChildrenMatch(SectionNode node, bool expected) =>

@@ -183,7 +183,7 @@ public partial class PosViewModel : ViewModelBase
                 ? (StagedUnitPrice > 0
                     ? Math.Round((_stagedUnitPriceOverride!.Value * itemToAddOrMerge.UnitPrice) / StagedUnitPrice, 2)
                     : _stagedUnitPriceOverride.Value)
-                : (decimal?)null;
+                : null;
 
             // The price override runs after the staged details are copied, so it is the final
             // price step.

@@ -275,7 +275,7 @@ namespace JalneVik.Desktop.ViewModels.POS
                         && orderEl.TryGetProperty("OrderSequence", out var osEl)
                         && osEl.ValueKind == JsonValueKind.Number
                             ? osEl.GetInt32()
-                            : (int?)null;
+                            : null;
 
                     var (tableId, tableName) = TableAssignmentFromJson(invoiceData);
 

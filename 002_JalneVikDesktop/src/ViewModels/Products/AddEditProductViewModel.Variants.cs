@@ -96,7 +96,7 @@ public partial class AddEditProductViewModel : ViewModelBase
         }
 
         // Refresh button state (for Update button dimming)
-        ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
+        SaveCommand.NotifyCanExecuteChanged();
     }
 
     [RelayCommand]
@@ -190,7 +190,7 @@ public partial class AddEditProductViewModel : ViewModelBase
     {
         SyncDuplicateVariants();
         UpdateVariantsSummary();
-        ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
+        SaveCommand.NotifyCanExecuteChanged();
     }
 
     private void UpdateVariantsSummary()
@@ -289,7 +289,7 @@ public partial class AddEditProductViewModel : ViewModelBase
 
         HasVariants = Variants.Count > 0;
         UpdateVariantsSummary();
-        ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
+        SaveCommand.NotifyCanExecuteChanged();
     }
 
     private VariantRowViewModel CreateVariantRow()
@@ -332,7 +332,7 @@ public partial class AddEditProductViewModel : ViewModelBase
         HasVariants = true;
         SyncDuplicateVariants();
         UpdateVariantsSummary();
-        ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
+        SaveCommand.NotifyCanExecuteChanged();
     }
 
     private void RemoveVariant(VariantRowViewModel row)
@@ -348,7 +348,7 @@ public partial class AddEditProductViewModel : ViewModelBase
         SyncDuplicateVariants();
         UpdateVariantsSummary();
         HasVariants = Variants.Count > 0;
-        ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
+        SaveCommand.NotifyCanExecuteChanged();
     }
 
     private static decimal VariantQuantity(VariantRowViewModel row)
@@ -367,7 +367,7 @@ public partial class AddEditProductViewModel : ViewModelBase
         RefreshVariantPlaceholders();
         HasVariants = true;
         UpdateVariantsSummary();
-        ((IRelayCommand)SaveCommand).NotifyCanExecuteChanged();
+        SaveCommand.NotifyCanExecuteChanged();
     }
 
     private void RefreshVariantPlaceholders()

@@ -210,9 +210,9 @@ namespace JalneVik.Desktop.ViewModels.Products
                 // In kilogram display the stored per-gram values are scaled for the form. For
                 // example, 1500 g shows as 1.5 and a price of 0.012 per gram shows as 12. Save
                 // reverses this conversion.
-                WeightInGrams = p.WeightInGrams.HasValue ? (decimal?)(p.WeightInGrams.Value / 1000) : null;
-                PricePerGram = p.PricePerGram.HasValue ? (decimal?)(p.PricePerGram.Value * 1000) : null;
-                WholesalePricePerGram = p.WholesalePricePerGram.HasValue ? (decimal?)(p.WholesalePricePerGram.Value * 1000) : null;
+                WeightInGrams = p.WeightInGrams.HasValue ? p.WeightInGrams.Value / 1000 : null;
+                PricePerGram = p.PricePerGram.HasValue ? p.PricePerGram.Value * 1000 : null;
+                WholesalePricePerGram = p.WholesalePricePerGram.HasValue ? p.WholesalePricePerGram.Value * 1000 : null;
             }
             else
             {

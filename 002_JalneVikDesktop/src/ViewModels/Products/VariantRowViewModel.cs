@@ -287,7 +287,7 @@ public partial class VariantRowViewModel : ObservableObject
         // 1.234, not 1234. "1.234,5" becomes "1.234.5", fails to parse and yields null.
         return decimal.TryParse(text.Replace(',', '.').Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out var value)
             ? value
-            : (decimal?)null;
+            : null;
     }
 
     /// <summary>

@@ -100,7 +100,7 @@ namespace JalneVik.Desktop.ViewModels.Promotions
                 ? (_target == PromotionTarget.Retail
                     ? VariantPricing.ListRetail(_product, variant)
                     : VariantPricing.ListWholesale(_product, variant))
-                : (decimal?)null;
+                : null;
             // A new scope changes the base price, so any open edit is dropped and the price and
             // title are re-raised.
             IsEditing = false;

@@ -66,7 +66,7 @@ public partial class OrderAssetFieldViewModel : ObservableObject
         // Empty or unparseable text yields null instead of throwing.
         get => DateTime.TryParse(Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
             ? new DateTimeOffset(d)
-            : (DateTimeOffset?)null;
+            : null;
         // Keeps only the invariant date part; time and offset are dropped.
         set => Value = value?.DateTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? string.Empty;
     }
