@@ -108,7 +108,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                 return;
             }
 
-            byte[] array = new byte[2] { 27, 64 };
+            byte[] init = new byte[2] { 27, 64 };
             byte[] cmds = isReceipt ? new byte[6] { 10, 10, 29, 86, 66, 0 } : new byte[2] { 10, 10 };
             // Each copy is a separate send to port 9100; the first failure stops the remaining
             // copies.
@@ -128,7 +128,7 @@ public partial class HardwarePrintingService : IHardwarePrintingService
                         }
                         preparedLabel = ConvertToBlackAndWhite(scaledLabel);
                     }
-                    if (!await NetworkRawPrinterHelper.SendReceiptAsync(printerNameTrimmed, NetworkPrinterDiscoveryService.RawPrintPort, array, preparedLabel, cmds))
+                    if (!await NetworkRawPrinterHelper.SendReceiptAsync(printerNameTrimmed, NetworkPrinterDiscoveryService.RawPrintPort, init, preparedLabel, cmds))
                     {
                         Log.Warning("PRINT RECEIPT/KITCHEN [{0}]", i + 1, copies, printerNameTrimmed, NetworkPrinterDiscoveryService.RawPrintPort);
                         break;
