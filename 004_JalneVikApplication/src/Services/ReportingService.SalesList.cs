@@ -27,10 +27,9 @@ public partial class ReportingService : IReportingService
     {
         // This starts a new primary ordering on source, so any further keys must be added with
         // ThenBy on the result.
-        IOrderedQueryable<Invoice> ordered = descending
+        return descending
             ? source.OrderByDescending(by)
             : source.OrderBy(by);
-        return ordered;
     }
 
     public async Task<SalesListPage> QuerySalesAsync(SalesListQuery query)

@@ -29,12 +29,10 @@ internal static class StockCore
     {
         // Loads every variant of the product and filters in memory; an id belonging to another
         // product returns null.
-        var variant = (await context.ProductVariants
+        return (await context.ProductVariants
             .Where(v => v.ProductId == product.Id)
             .ToListAsync())
             .FirstOrDefault(v => v.Id == variantId);
-
-        return variant;
     }
 
     /// <summary>

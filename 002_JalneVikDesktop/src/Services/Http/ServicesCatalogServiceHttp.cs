@@ -95,10 +95,9 @@ public class ServicesCatalogServiceHttp : IServicesCatalogService
     {
         // Unlike the other calls, a non-success status throws HttpRequestException here and is not
         // routed through TratarErrorAsync. A JSON null body becomes an empty list.
-        var lista = await _http.GetFromJsonAsync<List<T>>(
+        return await _http.GetFromJsonAsync<List<T>>(
                         $"{ApiPath}/{path}?includeInactive={ToQueryFlag(includeInactive)}", ServerApiClient.JsonOptions)
                     ?? new List<T>();
-        return lista;
     }
 
     // Crea o actualiza un catalogo en servidor y devuelve la entidad resultante.

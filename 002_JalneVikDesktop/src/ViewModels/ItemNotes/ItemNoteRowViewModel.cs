@@ -126,14 +126,12 @@ public sealed partial class ItemNoteRowViewModel : ObservableObject
 
     public decimal? ParsePrice()
     {
-        var amount = ParseAmount(PriceText);
-        return amount;
+        return ParseAmount(PriceText);
     }
 
     public decimal? ParseCost()
     {
-        var amount = ParseAmount(CostText);
-        return amount;
+        return ParseAmount(CostText);
     }
 
     /// <summary>
