@@ -32,10 +32,10 @@ public partial class ReportingService : IReportingService
         public static Func<SoldUnitDto, decimal>? SoldUnitQuantitySelector;
 
         // The hourly sales split (.QuerySelectors's CreatePeakHourDto): all sales, cash sales, sales on account.
-        internal decimal InvoiceSales(Invoice ac) => ac.Total;
-        internal bool IsCashInvoice(Invoice ac) => ac.PaymentType == PaymentType.Cash;
-        internal decimal InvoiceAmount(Invoice ac) => ac.Total;
-        internal bool IsCardInvoice(Invoice ac) => ac.PaymentType == PaymentType.Debt;
-        internal decimal InvoiceTotalValue(Invoice ac) => ac.Total;
+        internal decimal InvoiceSales(Invoice invoice) => invoice.Total;
+        internal bool IsCashInvoice(Invoice invoice) => invoice.PaymentType == PaymentType.Cash;
+        internal decimal InvoiceAmount(Invoice invoice) => invoice.Total;
+        internal bool IsCardInvoice(Invoice invoice) => invoice.PaymentType == PaymentType.Debt;
+        internal decimal InvoiceTotalValue(Invoice invoice) => invoice.Total;
     }
 }

@@ -28,18 +28,18 @@ namespace JalneVik.Application.Services
             /// <summary>
             /// Sums return amounts exactly as stored, with their sign kept.
             /// </summary>
-            internal decimal InvoiceReturnAmount(JalneVik.Core.Entities.InvoiceReturn ac)
+            internal decimal InvoiceReturnAmount(JalneVik.Core.Entities.InvoiceReturn invoiceReturn)
             {
-                return ac.Amount;
+                return invoiceReturn.Amount;
             }
 
             /// <summary>
             /// Buckets a drawer movement by the hour that ReportDays.LocalHour gives for its date,
             /// so drawer totals line up with the other hour-keyed rows.
             /// </summary>
-            internal int CashDrawerHour(JalneVik.Core.Entities.CashDrawerTransaction ac)
+            internal int CashDrawerHour(JalneVik.Core.Entities.CashDrawerTransaction transaction)
             {
-                return JalneVik.Application.Helpers.ReportDays.LocalHour(ac.Date);
+                return JalneVik.Application.Helpers.ReportDays.LocalHour(transaction.Date);
             }
 
             /// <summary>
@@ -47,23 +47,23 @@ namespace JalneVik.Application.Services
             /// so a withdrawal of -30 and a deposit of 20 in the same hour give 50, not -10. The
             /// lambda is built on the first call, stored in the field and reused for later groups.
             /// </summary>
-            internal HourAmount<int, decimal> DailyProfitTotal(IGrouping<int, JalneVik.Core.Entities.CashDrawerTransaction> ac)
+            internal HourAmount<int, decimal> DailyProfitTotal(IGrouping<int, JalneVik.Core.Entities.CashDrawerTransaction> hourGroup)
             {
-                return new HourAmount<int, decimal>(ac.Key, Enumerable.Sum(ac, CashDrawerAmountSelector ?? (CashDrawerAmountSelector = ((JalneVik.Core.Entities.CashDrawerTransaction ac) => Math.Abs(ac.Amount)))));
+                return new HourAmount<int, decimal>(hourGroup.Key, Enumerable.Sum(hourGroup, CashDrawerAmountSelector ?? (CashDrawerAmountSelector = ((JalneVik.Core.Entities.CashDrawerTransaction transaction) => Math.Abs(transaction.Amount)))));
             }
 
             /// <summary>
             /// Same absolute-value projection that DailyProfitTotal caches, usable as a standalone
             /// selector.
             /// </summary>
-            internal decimal AbsoluteDrawerAmount(JalneVik.Core.Entities.CashDrawerTransaction ac)
+            internal decimal AbsoluteDrawerAmount(JalneVik.Core.Entities.CashDrawerTransaction transaction)
             {
-                return Math.Abs(ac.Amount);
+                return Math.Abs(transaction.Amount);
             }
 
-            internal int HourKey(HourAmount<int, decimal> ac)
+            internal int HourKey(HourAmount<int, decimal> hourAmount)
             {
-                return ac.Hour;
+                return hourAmount.Hour;
             }
 
             /// <summary>
@@ -71,14 +71,14 @@ namespace JalneVik.Application.Services
             /// 14 rows of 20 and 30 become one hour 14 row of 50. The group key is passed through
             /// unchanged.
             /// </summary>
-            internal HourAmount<int, decimal> DailyProfitTotal(IGrouping<int, HourAmount<int, decimal>> ac)
+            internal HourAmount<int, decimal> DailyProfitTotal(IGrouping<int, HourAmount<int, decimal>> hourGroup)
             {
-                return new HourAmount<int, decimal>(ac.Key, Enumerable.Sum(ac, AmountTotalSelector ?? (AmountTotalSelector = ((HourAmount<int, decimal> ac) => ac.Amount))));
+                return new HourAmount<int, decimal>(hourGroup.Key, Enumerable.Sum(hourGroup, AmountTotalSelector ?? (AmountTotalSelector = ((HourAmount<int, decimal> hourAmount) => hourAmount.Amount))));
             }
 
-            internal decimal HourAmountValue(HourAmount<int, decimal> ac)
+            internal decimal HourAmountValue(HourAmount<int, decimal> hourAmount)
             {
-                return ac.Amount;
+                return hourAmount.Amount;
             }
 
             /// <summary>
@@ -86,48 +86,48 @@ namespace JalneVik.Application.Services
             /// D and hour 23 is therefore keyed by the local hour of D plus 23 hours, which can
             /// differ from 23 when the local offset is not zero.
             /// </summary>
-            internal int LocalHourOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> ac)
+            internal int LocalHourOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow)
             {
-                return JalneVik.Application.Helpers.ReportDays.LocalHour(ac.Date.AddHours(ac.Hour));
+                return JalneVik.Application.Helpers.ReportDays.LocalHour(dayRow.Date.AddHours(dayRow.Hour));
             }
 
             /// <summary>
             /// Folds all day rows that map to one local hour into a single HourSales and sums three
             /// columns separately; each of the three lambdas is cached on first use.
             /// </summary>
-            internal HourSales<int, decimal, decimal, decimal> DailyAmountSummary(IGrouping<int, DailyHourSales<DateTime, int, decimal, decimal, decimal>> ac)
+            internal HourSales<int, decimal, decimal, decimal> DailyAmountSummary(IGrouping<int, DailyHourSales<DateTime, int, decimal, decimal, decimal>> hourGroup)
             {
-                return new HourSales<int, decimal, decimal, decimal>(ac.Key, Enumerable.Sum(ac, DaySalesRevenueSelector ?? (DaySalesRevenueSelector = ((DailyHourSales<DateTime, int, decimal, decimal, decimal> ac) => ac.TotalSales))), Enumerable.Sum(ac, CashSalesSelector ?? (CashSalesSelector = ((DailyHourSales<DateTime, int, decimal, decimal, decimal> ac) => ac.CashSales))), Enumerable.Sum(ac, DaySalesProfitSelector ?? (DaySalesProfitSelector = ((DailyHourSales<DateTime, int, decimal, decimal, decimal> ac) => ac.DebtSales))));
+                return new HourSales<int, decimal, decimal, decimal>(hourGroup.Key, Enumerable.Sum(hourGroup, DaySalesRevenueSelector ?? (DaySalesRevenueSelector = ((DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow) => dayRow.TotalSales))), Enumerable.Sum(hourGroup, CashSalesSelector ?? (CashSalesSelector = ((DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow) => dayRow.CashSales))), Enumerable.Sum(hourGroup, DaySalesProfitSelector ?? (DaySalesProfitSelector = ((DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow) => dayRow.DebtSales))));
             }
 
-            internal decimal TotalSalesOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> ac)
+            internal decimal TotalSalesOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow)
             {
-                return ac.TotalSales;
+                return dayRow.TotalSales;
             }
 
-            internal decimal CashSalesOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> ac)
+            internal decimal CashSalesOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow)
             {
-                return ac.CashSales;
+                return dayRow.CashSales;
             }
 
-            internal decimal DebtSalesOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> ac)
+            internal decimal DebtSalesOf(DailyHourSales<DateTime, int, decimal, decimal, decimal> dayRow)
             {
-                return ac.DebtSales;
+                return dayRow.DebtSales;
             }
 
-            internal int HourSalesHour(HourSales<int, decimal, decimal, decimal> ac)
+            internal int HourSalesHour(HourSales<int, decimal, decimal, decimal> hourSales)
             {
-                return ac.Hour;
+                return hourSales.Hour;
             }
 
-            internal int PeakHourKey(PeakHourDto ac)
+            internal int PeakHourKey(PeakHourDto peakHour)
             {
-                return ac.Hour;
+                return peakHour.Hour;
             }
 
-            internal decimal DailyProfitAmount(ReportingService.DailyProfit ac)
+            internal decimal DailyProfitAmount(ReportingService.DailyProfit dailyProfit)
             {
-                return ac.Profit;
+                return dailyProfit.Profit;
             }
 
             /// <summary>
@@ -137,61 +137,61 @@ namespace JalneVik.Application.Services
             /// 4 gives 75. Math.Round without a mode rounds halves to even, so 1 of 8 gives 12. A
             /// supplier with no orders gets 0 rather than a division by zero.
             /// </summary>
-            internal SupplierAnalyticsDto ToSupplierAnalytics(SupplierGroupRow<string, decimal, IEnumerable<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>>> ac)
+            internal SupplierAnalyticsDto ToSupplierAnalytics(SupplierGroupRow<string, decimal, IEnumerable<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>>> supplier)
             {
                 return new SupplierAnalyticsDto
                 {
-                    Name = ac.Name,
-                    TotalDebt = ac.TotalDebt,
-                    TotalPurchases = Enumerable.Sum(ac.Orders, PurchaseOrderTotalSelector ?? (PurchaseOrderTotalSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.Total))),
-                    PaidAmount = Enumerable.Sum(ac.Orders, PurchaseOrderPaidSelector ?? (PurchaseOrderPaidSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.PaidAmount))),
-                    OrderCount = Enumerable.Count(ac.Orders),
-                    ReceivedOrderCount = Enumerable.Count(ac.Orders, PurchaseOrderOpenPredicate ?? (PurchaseOrderOpenPredicate = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.Status == PurchaseOrderStatus.Received))),
-                    DeliveryRatePercent = Enumerable.Any(ac.Orders) ? (int)Math.Round((double)Enumerable.Count(ac.Orders, PendingOrderFilter ?? (PendingOrderFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.Status == PurchaseOrderStatus.Received))) / Enumerable.Count(ac.Orders) * 100.0) : 0
+                    Name = supplier.Name,
+                    TotalDebt = supplier.TotalDebt,
+                    TotalPurchases = Enumerable.Sum(supplier.Orders, PurchaseOrderTotalSelector ?? (PurchaseOrderTotalSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => order.Total))),
+                    PaidAmount = Enumerable.Sum(supplier.Orders, PurchaseOrderPaidSelector ?? (PurchaseOrderPaidSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => order.PaidAmount))),
+                    OrderCount = Enumerable.Count(supplier.Orders),
+                    ReceivedOrderCount = Enumerable.Count(supplier.Orders, PurchaseOrderOpenPredicate ?? (PurchaseOrderOpenPredicate = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => order.Status == PurchaseOrderStatus.Received))),
+                    DeliveryRatePercent = Enumerable.Any(supplier.Orders) ? (int)Math.Round((double)Enumerable.Count(supplier.Orders, PendingOrderFilter ?? (PendingOrderFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => order.Status == PurchaseOrderStatus.Received))) / Enumerable.Count(supplier.Orders) * 100.0) : 0
                 };
             }
 
-            internal decimal OrderTotal(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal decimal OrderTotal(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return ac.Total;
+                return order.Total;
             }
 
-            internal decimal OrderPaidAmount(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal decimal OrderPaidAmount(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return ac.PaidAmount;
+                return order.PaidAmount;
             }
 
             /// <summary>
             /// IsReceived and IsReceivedOrder apply the same status test. Status Received is a
             /// different test from the ReceivedDate checks used for performance figures.
             /// </summary>
-            internal bool IsReceived(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal bool IsReceived(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return ac.Status == PurchaseOrderStatus.Received;
+                return order.Status == PurchaseOrderStatus.Received;
             }
 
-            internal bool IsReceivedOrder(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal bool IsReceivedOrder(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return ac.Status == PurchaseOrderStatus.Received;
+                return order.Status == PurchaseOrderStatus.Received;
             }
 
-            internal decimal SupplierTotalPurchases(SupplierAnalyticsDto ac)
+            internal decimal SupplierTotalPurchases(SupplierAnalyticsDto supplierAnalytics)
             {
-                return ac.TotalPurchases;
+                return supplierAnalytics.TotalPurchases;
             }
 
             /// <summary>
             /// True when at least one order in the group has a received date. Only such groups give
             /// ToSupplierPerformance a non-empty list to average.
             /// </summary>
-            internal bool HasReceivedOrders(SupplierGroupRow<string, decimal, IEnumerable<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>>> ac)
+            internal bool HasReceivedOrders(SupplierGroupRow<string, decimal, IEnumerable<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>>> supplier)
             {
-                return Enumerable.Any(ac.Orders, AnyReceivedFilter ?? (AnyReceivedFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.ReceivedDate.HasValue)));
+                return Enumerable.Any(supplier.Orders, AnyReceivedFilter ?? (AnyReceivedFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => order.ReceivedDate.HasValue)));
             }
 
-            internal bool HasReceivedDate(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal bool HasReceivedDate(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return ac.ReceivedDate.HasValue;
+                return order.ReceivedDate.HasValue;
             }
 
             /// <summary>
@@ -202,52 +202,52 @@ namespace JalneVik.Application.Services
             /// 3 on time gives 66.7. The group needs at least one dated order, because
             /// Enumerable.Average throws on an empty sequence.
             /// </summary>
-            internal SupplierPerformanceDto ToSupplierPerformance(SupplierGroupRow<string, decimal, IEnumerable<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>>> ac)
+            internal SupplierPerformanceDto ToSupplierPerformance(SupplierGroupRow<string, decimal, IEnumerable<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>>> supplier)
             {
                 // Materialized once, so Average and Count read the same filtered list instead of
                 // each running the filter again.
-                List<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>> ad = Enumerable.ToList(Enumerable.Where(ac.Orders, PurchaseOrderPendingPredicate ?? (PurchaseOrderPendingPredicate = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => ac.ReceivedDate.HasValue))));
+                List<OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?>> receivedOrders = Enumerable.ToList(Enumerable.Where(supplier.Orders, PurchaseOrderPendingPredicate ?? (PurchaseOrderPendingPredicate = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => order.ReceivedDate.HasValue))));
                 return new SupplierPerformanceDto
                 {
-                    Name = ac.Name,
-                    AvgLeadTimeDays = Enumerable.Average(ad, LeadTimeSelector ?? (LeadTimeSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => (ac.ReceivedDate.Value - ac.OrderDate).TotalDays))),
-                    DeliveryReliabilityPct = Math.Round((double)Enumerable.Count(ad, OnTimeFilter ?? (OnTimeFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac) => (ac.ReceivedDate.Value - ac.OrderDate).TotalDays <= 7.0))) / ad.Count * 100.0, 1)
+                    Name = supplier.Name,
+                    AvgLeadTimeDays = Enumerable.Average(receivedOrders, LeadTimeSelector ?? (LeadTimeSelector = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => (order.ReceivedDate.Value - order.OrderDate).TotalDays))),
+                    DeliveryReliabilityPct = Math.Round((double)Enumerable.Count(receivedOrders, OnTimeFilter ?? (OnTimeFilter = ((OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order) => (order.ReceivedDate.Value - order.OrderDate).TotalDays <= 7.0))) / receivedOrders.Count * 100.0, 1)
                 };
             }
 
-            internal bool IsDelivered(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal bool IsDelivered(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return ac.ReceivedDate.HasValue;
+                return order.ReceivedDate.HasValue;
             }
 
             /// <summary>
             /// Reads ReceivedDate.Value without a check, so an order with no received date throws
             /// InvalidOperationException. Only apply it to orders that pass IsDelivered.
             /// </summary>
-            internal double LeadTimeDays(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal double LeadTimeDays(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
-                return (ac.ReceivedDate.Value - ac.OrderDate).TotalDays;
+                return (order.ReceivedDate.Value - order.OrderDate).TotalDays;
             }
 
-            internal bool IsOnTime(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> ac)
+            internal bool IsOnTime(OrderLine<decimal, decimal, PurchaseOrderStatus, DateTime, DateTime?> order)
             {
                 // A lead time of exactly 7.0 days counts as on time; 7 days and one minute does
                 // not. Like LeadTimeDays, it needs a received date.
-                return (ac.ReceivedDate.Value - ac.OrderDate).TotalDays <= 7.0;
+                return (order.ReceivedDate.Value - order.OrderDate).TotalDays <= 7.0;
             }
 
             /// <summary>
             /// Keys product records by ProductId, the same key InvoiceLineProductId yields, so both
             /// row shapes can be matched on it.
             /// </summary>
-            internal int ProductRecordId(ProductRecord<int, string, decimal, decimal, decimal, decimal> ac)
+            internal int ProductRecordId(ProductRecord<int, string, decimal, decimal, decimal, decimal> productRecord)
             {
-                return ac.ProductId;
+                return productRecord.ProductId;
             }
 
-            internal int InvoiceLineProductId(InvoiceLineRow<int, string, decimal, decimal, decimal, decimal, DateTime, decimal?> ac)
+            internal int InvoiceLineProductId(InvoiceLineRow<int, string, decimal, decimal, decimal, decimal, DateTime, decimal?> invoiceLine)
             {
-                return ac.ProductId;
+                return invoiceLine.ProductId;
             }
 
             /// <summary>
@@ -255,9 +255,9 @@ namespace JalneVik.Application.Services
             /// direction. A product whose returns netted its quantity to zero still appears if
             /// money moved.
             /// </summary>
-            internal bool HasSales(SoldProductDto ac)
+            internal bool HasSales(SoldProductDto soldProduct)
             {
-                return ac.Quantity > 0m || ac.Revenue != 0m;
+                return soldProduct.Quantity > 0m || soldProduct.Revenue != 0m;
             }
 
             /// <summary>
@@ -265,102 +265,102 @@ namespace JalneVik.Application.Services
             /// quantity are dropped, negative ones are kept, and the rest are ordered by
             /// ConversionFactor ascending, so a unit with factor 1 comes before one with factor 12.
             /// </summary>
-            internal SoldProductDto SortUnits(SoldProductDto ac)
+            internal SoldProductDto SortUnits(SoldProductDto soldProduct)
             {
-                ac.Units = Enumerable
-                    .Where(ac.Units, NonZeroUnitFilter ?? (NonZeroUnitFilter = ((SoldUnitDto ac) => ac.Quantity != 0m)))
-                    .OrderBy(SoldUnitQuantitySelector ?? (SoldUnitQuantitySelector = ((SoldUnitDto ac) => ac.ConversionFactor)))
+                soldProduct.Units = Enumerable
+                    .Where(soldProduct.Units, NonZeroUnitFilter ?? (NonZeroUnitFilter = ((SoldUnitDto unit) => unit.Quantity != 0m)))
+                    .OrderBy(SoldUnitQuantitySelector ?? (SoldUnitQuantitySelector = ((SoldUnitDto unit) => unit.ConversionFactor)))
                     .ToList();
-                return ac;
+                return soldProduct;
             }
 
-            internal bool HasQuantity(SoldUnitDto ac)
+            internal bool HasQuantity(SoldUnitDto unit)
             {
-                return ac.Quantity != 0m;
+                return unit.Quantity != 0m;
             }
 
-            internal decimal UnitConversionFactor(SoldUnitDto ac)
+            internal decimal UnitConversionFactor(SoldUnitDto unit)
             {
-                return ac.ConversionFactor;
+                return unit.ConversionFactor;
             }
 
-            internal decimal SoldQuantity(SoldProductDto ac)
+            internal decimal SoldQuantity(SoldProductDto soldProduct)
             {
-                return ac.Quantity;
+                return soldProduct.Quantity;
             }
 
-            internal DateTime PricePointDate(PricePointDto ac)
+            internal DateTime PricePointDate(PricePointDto pricePoint)
             {
-                return ac.Date;
+                return pricePoint.Date;
             }
 
             /// <summary>
             /// IsPositive and IsNegative are strict, so zero passes neither of them.
             /// </summary>
-            internal bool IsPositive(int ac)
+            internal bool IsPositive(int value)
             {
-                return ac > 0;
+                return value > 0;
             }
 
-            internal bool IsNegative(int ac)
+            internal bool IsNegative(int value)
             {
-                return ac < 0;
+                return value < 0;
             }
 
-            internal int Negate(int ac)
+            internal int Negate(int value)
             {
-                return -ac;
+                return -value;
             }
 
-            internal int CategoryId(JalneVik.Core.Entities.Category ac)
+            internal int CategoryId(JalneVik.Core.Entities.Category category)
             {
-                return ac.Id;
+                return category.Id;
             }
 
-            internal string CategoryName(JalneVik.Core.Entities.Category ac)
+            internal string CategoryName(JalneVik.Core.Entities.Category category)
             {
-                return ac.Name;
+                return category.Name;
             }
 
-            internal int CategoryRecordId(CategoryRecord<int, string, int?, int?, string> ac)
+            internal int CategoryRecordId(CategoryRecord<int, string, int?, int?, string> categoryRecord)
             {
-                return ac.Id;
+                return categoryRecord.Id;
             }
 
-            internal int BrandId(JalneVik.Core.Entities.Brand ac)
+            internal int BrandId(JalneVik.Core.Entities.Brand brand)
             {
-                return ac.Id;
+                return brand.Id;
             }
 
-            internal string BrandName(JalneVik.Core.Entities.Brand ac)
+            internal string BrandName(JalneVik.Core.Entities.Brand brand)
             {
-                return ac.Name;
+                return brand.Name;
             }
 
             /// <summary>
             /// Both brand row shapes expose ProductId, so they can be keyed or matched on it alike.
             /// </summary>
-            internal int BrandRowProductId(BrandRow<int, string, string, string, decimal, decimal, decimal> ac)
+            internal int BrandRowProductId(BrandRow<int, string, string, string, decimal, decimal, decimal> brandRow)
             {
-                return ac.ProductId;
+                return brandRow.ProductId;
             }
 
-            internal int BrandDetailProductId(BrandDetailRow<int, string, string, string, decimal, decimal, decimal, DateTime, decimal?> ac)
+            internal int BrandDetailProductId(BrandDetailRow<int, string, string, string, decimal, decimal, decimal, DateTime, decimal?> brandDetailRow)
             {
-                return ac.ProductId;
+                return brandDetailRow.ProductId;
             }
 
             /// <summary>
             /// Unlike HasSales, any nonzero quantity counts here, including a negative one.
             /// </summary>
-            internal bool HasVariantSales(VariantSalesLineDto ac)
+            internal bool HasVariantSales(VariantSalesLineDto variantLine)
             {
-                return ac.Quantity != 0m || ac.Revenue != 0m;
+                return variantLine.Quantity != 0m || variantLine.Revenue != 0m;
             }
 
-            internal decimal VariantRevenue(VariantSalesLineDto ac)
+            internal decimal VariantRevenue(VariantSalesLineDto variantLine)
             {
-                return ac.Revenue;
+                return variantLine.Revenue;
             }
         }
 
@@ -379,11 +379,11 @@ namespace JalneVik.Application.Services
             public JalneVikDbContext Context;
             public List<int> ProductIds;
 
-            internal bool IsOnOrAfterCutoff(DateTime ac)
+            internal bool IsOnOrAfterCutoff(DateTime date)
             {
                 // With no cutoff every date qualifies. Otherwise the test is inclusive: a return
                 // dated exactly at the cutoff counts as on or after it.
-                return !(CutoffDate == null) ? (ac >= CutoffDate.Value) : true;
+                return !(CutoffDate == null) ? (date >= CutoffDate.Value) : true;
             }
 
             /// <summary>
@@ -393,23 +393,23 @@ namespace JalneVik.Application.Services
             /// stored. A return of 40 with a stored effect of -12 gives -12 after the cutoff and
             /// -40 before it.
             /// </summary>
-            internal ReportingService.ReportRow BuildReturnEntry(InvoiceReturnRow2<DateTime, int, decimal, decimal?> ac)
+            internal ReportingService.ReportRow BuildReturnEntry(InvoiceReturnRow2<DateTime, int, decimal, decimal?> returnRow)
             {
-                DateTime af = ac.ReturnDate;
-                string ag = ac.UserId.ToString();
-                decimal ah = ac.Amount;
-                decimal ai;
-                if (!IsOnOrAfterCutoff(ac.ReturnDate))
+                DateTime date = returnRow.ReturnDate;
+                string userId = returnRow.UserId.ToString();
+                decimal amount = returnRow.Amount;
+                decimal profitEffect;
+                if (!IsOnOrAfterCutoff(returnRow.ReturnDate))
                 {
-                    ai = -ac.Amount;
+                    profitEffect = -returnRow.Amount;
                 }
                 else
                 {
-                    decimal? ae = ac.ProfitEffect;
-                    ai = ((ae != null) ? (ae!).GetValueOrDefault() : (-ac.Amount));
+                    decimal? storedEffect = returnRow.ProfitEffect;
+                    profitEffect = ((storedEffect != null) ? (storedEffect!).GetValueOrDefault() : (-returnRow.Amount));
                 }
 
-                return new ReportingService.ReportRow(af, ag, ah, ai);
+                return new ReportingService.ReportRow(date, userId, amount, profitEffect);
             }
         }
 
@@ -426,24 +426,24 @@ namespace JalneVik.Application.Services
             public List<PeakHourDto> PeakHours;
             public DateTime SelectedDate;
 
-            internal bool IsOnOrAfterStart(ReportingService.ReportRow ac)
+            internal bool IsOnOrAfterStart(ReportingService.ReportRow row)
             {
-                return ac.Date >= this.StartDate;
+                return row.Date >= this.StartDate;
             }
 
-            internal bool IsBeforeStart(ReportingService.ReportRow ac)
+            internal bool IsBeforeStart(ReportingService.ReportRow row)
             {
-                return ac.Date < this.StartDate;
+                return row.Date < this.StartDate;
             }
 
-            internal bool IsProfitOnOrAfterStart(ReportingService.DailyProfit ac)
+            internal bool IsProfitOnOrAfterStart(ReportingService.DailyProfit dailyProfit)
             {
-                return ac.Date >= this.StartDate;
+                return dailyProfit.Date >= this.StartDate;
             }
 
-            internal bool IsProfitBeforeStart(ReportingService.DailyProfit ac)
+            internal bool IsProfitBeforeStart(ReportingService.DailyProfit dailyProfit)
             {
-                return ac.Date < this.StartDate;
+                return dailyProfit.Date < this.StartDate;
             }
 
             /// <summary>
@@ -452,18 +452,18 @@ namespace JalneVik.Application.Services
             /// IsCashInvoice, and debt from InvoiceTotalValue over those passing IsCardInvoice.
             /// Returns are found in ReturnAmounts by the same hour, or 0 when that hour had none.
             /// </summary>
-            internal PeakHourDto CreatePeakHourDto(IGrouping<int, JalneVik.Core.Entities.Invoice> ac)
+            internal PeakHourDto CreatePeakHourDto(IGrouping<int, JalneVik.Core.Entities.Invoice> hourGroup)
             {
                 // A new holder per group captures this group's key for the MatchesHour predicate.
-                ReportingService.HourInvoiceContext ad = new ReportingService.HourInvoiceContext();
-                ad.HourInvoices = ac;
+                ReportingService.HourInvoiceContext hourContext = new ReportingService.HourInvoiceContext();
+                hourContext.HourInvoices = hourGroup;
                 return new PeakHourDto
                 {
-                    Hour = ad.HourInvoices.Key,
-                    TotalSales = ad.HourInvoices.Sum(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.InvoiceSales),
-                    CashSales = ad.HourInvoices.Where(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.IsCashInvoice).Sum(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.InvoiceAmount),
-                    DebtSales = ad.HourInvoices.Where(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.IsCardInvoice).Sum(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.InvoiceTotalValue),
-                    ReturnSales = Enumerable.FirstOrDefault(this.ReturnAmounts, new Func<HourAmount<int, decimal>, bool>(ad.MatchesHour))?.Amount ?? decimal.Zero
+                    Hour = hourContext.HourInvoices.Key,
+                    TotalSales = hourContext.HourInvoices.Sum(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.InvoiceSales),
+                    CashSales = hourContext.HourInvoices.Where(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.IsCashInvoice).Sum(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.InvoiceAmount),
+                    DebtSales = hourContext.HourInvoices.Where(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.IsCardInvoice).Sum(JalneVik.Application.Services.ReportingService.DelegateCache.Instance.InvoiceTotalValue),
+                    ReturnSales = Enumerable.FirstOrDefault(this.ReturnAmounts, new Func<HourAmount<int, decimal>, bool>(hourContext.MatchesHour))?.Amount ?? decimal.Zero
                 };
             }
 
@@ -471,11 +471,11 @@ namespace JalneVik.Application.Services
             /// True for a return hour with no peak-hour row. Such hours had returns but appear in
             /// no invoice group. Each call scans PeakHours linearly.
             /// </summary>
-            internal bool HasNoPeakHour(HourAmount<int, decimal> ac)
+            internal bool HasNoPeakHour(HourAmount<int, decimal> hourAmount)
             {
-                ReportingService.HourMatchContext ad = new ReportingService.HourMatchContext();
-                ad.HourlyAmount = ac;
-                return !this.PeakHours.Any(new Func<PeakHourDto, bool>(ad.MatchesHourAmount));
+                ReportingService.HourMatchContext hourContext = new ReportingService.HourMatchContext();
+                hourContext.HourlyAmount = hourAmount;
+                return !this.PeakHours.Any(new Func<PeakHourDto, bool>(hourContext.MatchesHourAmount));
             }
         }
 
@@ -483,9 +483,9 @@ namespace JalneVik.Application.Services
         {
             public IGrouping<int, JalneVik.Core.Entities.Invoice> HourInvoices;
 
-            internal bool MatchesHour(HourAmount<int, decimal> ac)
+            internal bool MatchesHour(HourAmount<int, decimal> hourAmount)
             {
-                return ac.Hour == this.HourInvoices.Key;
+                return hourAmount.Hour == this.HourInvoices.Key;
             }
         }
 
@@ -493,9 +493,9 @@ namespace JalneVik.Application.Services
         {
             public HourAmount<int, decimal> HourlyAmount;
 
-            internal bool MatchesHourAmount(PeakHourDto ac)
+            internal bool MatchesHourAmount(PeakHourDto peakHour)
             {
-                return ac.Hour == this.HourlyAmount.Hour;
+                return peakHour.Hour == this.HourlyAmount.Hour;
             }
         }
 
@@ -535,11 +535,11 @@ namespace JalneVik.Application.Services
             /// <summary>
             /// Same test as DashboardContext.HasNoPeakHour, made against Analytics.PeakHours.
             /// </summary>
-            internal bool HasNoPeakHourMatch(HourAmount<int, decimal> ac)
+            internal bool HasNoPeakHourMatch(HourAmount<int, decimal> hourAmount)
             {
-                ReportingService.PeakHourRecordContext ad = new ReportingService.PeakHourRecordContext();
-                ad.HourRecord = ac;
-                return !this.Analytics.PeakHours.Any(new Func<PeakHourDto, bool>(ad.MatchesHourOfRecord));
+                ReportingService.PeakHourRecordContext hourContext = new ReportingService.PeakHourRecordContext();
+                hourContext.HourRecord = hourAmount;
+                return !this.Analytics.PeakHours.Any(new Func<PeakHourDto, bool>(hourContext.MatchesHourOfRecord));
             }
         }
 
@@ -555,31 +555,31 @@ namespace JalneVik.Application.Services
             public Dictionary<DateTime, decimal> ReturnsByDate;
 
             /// <summary>
-            /// Builds the trend point for day ac using exact DateTime equality, so rows must carry
-            /// the same time of day as ac or they are missed and read as 0. Profit is the day's
+            /// Builds the trend point for day date using exact DateTime equality, so rows must carry
+            /// the same time of day as date or they are missed and read as 0. Profit is the day's
             /// sales profit, plus the ProfitEffect of its SalesEntries row, plus ReturnsByDate for
             /// that day, minus the ReturnEntries amount, which also fills AdditionalExpenses.
             /// Profit 100, effect -15, ReturnsByDate 5 and 20 from ReturnEntries give 100 - 15 + 5
             /// - 20 = 70.
             /// </summary>
-            internal SalesTrendPointDto CreateSalesTrendPoint(DateTime ac)
+            internal SalesTrendPointDto CreateSalesTrendPoint(DateTime date)
             {
-                ReportingService.DateMatchContext ad = new ReportingService.DateMatchContext();
-                ad.Date3 = ac;
-                DailyAmount<DateTime, decimal, decimal> ae = this.SalesEntries.FirstOrDefault(new Func<DailyAmount<DateTime, decimal, decimal>, bool>(ad.MatchesDailyAmountDate));
-                decimal af = ae?.Amount ?? decimal.Zero;
+                ReportingService.DateMatchContext dateContext = new ReportingService.DateMatchContext();
+                dateContext.Date3 = date;
+                DailyAmount<DateTime, decimal, decimal> salesEntry = this.SalesEntries.FirstOrDefault(new Func<DailyAmount<DateTime, decimal, decimal>, bool>(dateContext.MatchesDailyAmountDate));
+                decimal returns = salesEntry?.Amount ?? decimal.Zero;
                 // A missing day in any list, or in ReturnsByDate through GetValueOrDefault, adds 0
                 // instead of failing.
-                decimal ag = this.ReturnEntries.FirstOrDefault(new Func<DailyAmount2<DateTime, decimal>, bool>(ad.MatchesDailyReturnDate))?.Amount ?? decimal.Zero;
-                decimal ah = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(ad.MatchesDailySalesDate))?.Profit ?? decimal.Zero;
+                decimal additionalExpenses = this.ReturnEntries.FirstOrDefault(new Func<DailyAmount2<DateTime, decimal>, bool>(dateContext.MatchesDailyReturnDate))?.Amount ?? decimal.Zero;
+                decimal salesProfit = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(dateContext.MatchesDailySalesDate))?.Profit ?? decimal.Zero;
                 return new SalesTrendPointDto
                 {
-                    Date = ad.Date3,
-                    Sales = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(ad.MatchesDailySalesStart))?.Sales ?? decimal.Zero,
-                    Profit = ah + (ae?.ProfitEffect ?? decimal.Zero) + this.ReturnsByDate.GetValueOrDefault(ad.Date3) - ag,
-                    Returns = af,
-                    AdditionalExpenses = ag,
-                    InvoicesCount = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(ad.MatchesDailySalesEnd))?.InvoicesCount ?? 0
+                    Date = dateContext.Date3,
+                    Sales = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(dateContext.MatchesDailySalesStart))?.Sales ?? decimal.Zero,
+                    Profit = salesProfit + (salesEntry?.ProfitEffect ?? decimal.Zero) + this.ReturnsByDate.GetValueOrDefault(dateContext.Date3) - additionalExpenses,
+                    Returns = returns,
+                    AdditionalExpenses = additionalExpenses,
+                    InvoicesCount = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(dateContext.MatchesDailySalesEnd))?.InvoicesCount ?? 0
                 };
             }
         }
@@ -588,9 +588,9 @@ namespace JalneVik.Application.Services
         {
             public HourSales<int, decimal, decimal, decimal> SalesRecord;
 
-            internal bool MatchesPeakHour(HourAmount<int, decimal> ac)
+            internal bool MatchesPeakHour(HourAmount<int, decimal> hourAmount)
             {
-                return ac.Hour == this.SalesRecord.Hour;
+                return hourAmount.Hour == this.SalesRecord.Hour;
             }
         }
 
@@ -598,9 +598,9 @@ namespace JalneVik.Application.Services
         {
             public HourAmount<int, decimal> HourRecord;
 
-            internal bool MatchesHourOfRecord(PeakHourDto ac)
+            internal bool MatchesHourOfRecord(PeakHourDto peakHour)
             {
-                return ac.Hour == this.HourRecord.Hour;
+                return peakHour.Hour == this.HourRecord.Hour;
             }
         }
 
@@ -618,29 +618,29 @@ namespace JalneVik.Application.Services
         {
             public DateTime Date3;
 
-            internal bool MatchesDailyAmountDate(DailyAmount<DateTime, decimal, decimal> ac)
+            internal bool MatchesDailyAmountDate(DailyAmount<DateTime, decimal, decimal> dayRow)
             {
-                return ac.Date == this.Date3;
+                return dayRow.Date == this.Date3;
             }
 
-            internal bool MatchesDailyReturnDate(DailyAmount2<DateTime, decimal> ac)
+            internal bool MatchesDailyReturnDate(DailyAmount2<DateTime, decimal> dayRow)
             {
-                return ac.Date == this.Date3;
+                return dayRow.Date == this.Date3;
             }
 
-            internal bool MatchesDailySalesDate(DailySales<DateTime, decimal, decimal, int> ac)
+            internal bool MatchesDailySalesDate(DailySales<DateTime, decimal, decimal, int> dayRow)
             {
-                return ac.Date == this.Date3;
+                return dayRow.Date == this.Date3;
             }
 
-            internal bool MatchesDailySalesStart(DailySales<DateTime, decimal, decimal, int> ac)
+            internal bool MatchesDailySalesStart(DailySales<DateTime, decimal, decimal, int> dayRow)
             {
-                return ac.Date == this.Date3;
+                return dayRow.Date == this.Date3;
             }
 
-            internal bool MatchesDailySalesEnd(DailySales<DateTime, decimal, decimal, int> ac)
+            internal bool MatchesDailySalesEnd(DailySales<DateTime, decimal, decimal, int> dayRow)
             {
-                return ac.Date == this.Date3;
+                return dayRow.Date == this.Date3;
             }
         }
 
@@ -652,13 +652,13 @@ namespace JalneVik.Application.Services
             /// Method is the enum name as text. Percentage is the amount over TotalAmount times
             /// 100, computed in decimal and then cast to double: 25 of 200 gives 12.5.
             /// </summary>
-            internal PaymentMethodDto CreatePaymentMethodDto(PaymentAmount<PaymentType, decimal> ac)
+            internal PaymentMethodDto CreatePaymentMethodDto(PaymentAmount<PaymentType, decimal> paymentTotal)
             {
                 return new PaymentMethodDto
                 {
-                    Method = ac.Method.ToString(),
-                    Amount = ac.Amount,
-                    Percentage = (double)(ac.Amount / this.TotalAmount * 100m)
+                    Method = paymentTotal.Method.ToString(),
+                    Amount = paymentTotal.Amount,
+                    Percentage = (double)(paymentTotal.Amount / this.TotalAmount * 100m)
                 };
             }
         }
@@ -680,19 +680,19 @@ namespace JalneVik.Application.Services
             /// Resolves the name and category from ProductLookup by key. A key missing from the
             /// dictionary throws KeyNotFoundException.
             /// </summary>
-            internal NamedProfit<string, string, decimal> CreateNamedProfit(IdAmount<int, decimal> ac)
+            internal NamedProfit<string, string, decimal> CreateNamedProfit(IdAmount<int, decimal> productProfit)
             {
-                return new NamedProfit<string, string, decimal>(this.ProductLookup[ac.Key].Name, this.ProductLookup[ac.Key].CategoryName, ac.Profit);
+                return new NamedProfit<string, string, decimal>(this.ProductLookup[productProfit.Key].Name, this.ProductLookup[productProfit.Key].CategoryName, productProfit.Profit);
             }
 
-            internal AbcProductDto CreateAbcProductDto(NamedProfit<string, string, decimal> ac)
+            internal AbcProductDto CreateAbcProductDto(NamedProfit<string, string, decimal> product)
             {
-                string ad;
+                string abcClass;
                 // Non-positive profit always takes the Messages.mx label. It still adds to
                 // RunningProfit, so a loss lowers the share that later products see.
-                if (ac.Profit <= 0m)
+                if (product.Profit <= 0m)
                 {
-                    ad = Localization.Messages.mx();
+                    abcClass = Localization.Messages.mx();
                 }
                 else
                 {
@@ -701,33 +701,33 @@ namespace JalneVik.Application.Services
                     // product gets the cZ label even if its own profit carries the total past 80%.
                     // A share of 0.9 gives mY, and 0.95 or more gives mx. A TotalProfit of zero or
                     // less makes the share 0.
-                    decimal ae = (this.TotalProfit > 0m) ? (this.RunningProfit / this.TotalProfit) : 0m;
+                    decimal shareBefore = (this.TotalProfit > 0m) ? (this.RunningProfit / this.TotalProfit) : 0m;
                     // FirstProduct is true only on the first call, whatever RunningProfit started
                     // at. It is cleared even when that first product had no profit.
-                    if (this.FirstProduct || ae < 0.8m)
+                    if (this.FirstProduct || shareBefore < 0.8m)
                     {
-                        ad = Localization.Messages.cZ();
+                        abcClass = Localization.Messages.cZ();
                     }
-                    else if (ae < 0.95m)
+                    else if (shareBefore < 0.95m)
                     {
-                        ad = Localization.Messages.mY();
+                        abcClass = Localization.Messages.mY();
                     }
                     else
                     {
-                        ad = Localization.Messages.mx();
+                        abcClass = Localization.Messages.mx();
                     }
                 }
 
                 // Updated after the label is chosen, so the next product's share includes this
                 // product's profit.
-                this.RunningProfit += ac.Profit;
+                this.RunningProfit += product.Profit;
                 this.FirstProduct = false;
                 return new AbcProductDto
                 {
-                    Name = ((!string.IsNullOrEmpty(ac.Name)) ? ac.Name : this.AnalyticsContext.Owner.stringLocalizer.Get(Localization.Messages.my())),
-                    Category = ((!string.IsNullOrEmpty(ac.Category)) ? ac.Category : this.AnalyticsContext.Owner.stringLocalizer.Get(Localization.Messages.EX())),
-                    ProfitContribution = ac.Profit,
-                    Class = ad
+                    Name = ((!string.IsNullOrEmpty(product.Name)) ? product.Name : this.AnalyticsContext.Owner.stringLocalizer.Get(Localization.Messages.my())),
+                    Category = ((!string.IsNullOrEmpty(product.Category)) ? product.Category : this.AnalyticsContext.Owner.stringLocalizer.Get(Localization.Messages.EX())),
+                    ProfitContribution = product.Profit,
+                    Class = abcClass
                 };
             }
         }
@@ -736,9 +736,9 @@ namespace JalneVik.Application.Services
         {
             public string UserName;
 
-            internal bool MatchesUserName(KeyCountAmount<string, int, decimal> ac)
+            internal bool MatchesUserName(KeyCountAmount<string, int, decimal> userTotals)
             {
-                return ac.UserId == this.UserName;
+                return userTotals.UserId == this.UserName;
             }
         }
 
@@ -750,14 +750,14 @@ namespace JalneVik.Application.Services
         {
             public int UserId3;
 
-            internal bool MatchesUserId(IdCountAmount<int, int, decimal> ac)
+            internal bool MatchesUserId(IdCountAmount<int, int, decimal> userTotals)
             {
-                return ac.UserId == this.UserId3;
+                return userTotals.UserId == this.UserId3;
             }
 
-            internal bool MatchesUserIdOfSales(KeyCountAmount<int, int, decimal> ac)
+            internal bool MatchesUserIdOfSales(KeyCountAmount<int, int, decimal> userTotals)
             {
-                return ac.UserId == this.UserId3;
+                return userTotals.UserId == this.UserId3;
             }
         }
 
@@ -776,9 +776,9 @@ namespace JalneVik.Application.Services
             /// as a grouping key. A null category id stays null. A key missing from CategoryLookup
             /// throws.
             /// </summary>
-            internal (int?, string) CreateCategoryKey(CategoryProfit<int, decimal, decimal, decimal> ac)
+            internal (int?, string) CreateCategoryKey(CategoryProfit<int, decimal, decimal, decimal> productTotals)
             {
-                return (this.CategoryLookup[ac.Key].CategoryId, this.CategoryLookup[ac.Key].CategoryName);
+                return (this.CategoryLookup[productTotals.Key].CategoryId, this.CategoryLookup[productTotals.Key].CategoryName);
             }
         }
 
@@ -790,17 +790,17 @@ namespace JalneVik.Application.Services
             /// Same peak-hour shape as DashboardContext.CreatePeakHourDto. Here the hour totals are
             /// copied as already summed, and only the returns are looked up by hour, 0 if absent.
             /// </summary>
-            internal PeakHourDto CreatePeakHourDtoFromSales(HourSales<int, decimal, decimal, decimal> ac)
+            internal PeakHourDto CreatePeakHourDtoFromSales(HourSales<int, decimal, decimal, decimal> hourSales)
             {
-                ReportingService.PeakHourSalesContext ad = new ReportingService.PeakHourSalesContext();
-                ad.SalesRecord = ac;
+                ReportingService.PeakHourSalesContext hourContext = new ReportingService.PeakHourSalesContext();
+                hourContext.SalesRecord = hourSales;
                 return new PeakHourDto
                 {
-                    Hour = ad.SalesRecord.Hour,
-                    TotalSales = ad.SalesRecord.TotalSales,
-                    CashSales = ad.SalesRecord.CashSales,
-                    DebtSales = ad.SalesRecord.DebtSales,
-                    ReturnSales = Enumerable.FirstOrDefault(this.ReturnAmounts, new Func<HourAmount<int, decimal>, bool>(ad.MatchesPeakHour))?.Amount ?? decimal.Zero
+                    Hour = hourContext.SalesRecord.Hour,
+                    TotalSales = hourContext.SalesRecord.TotalSales,
+                    CashSales = hourContext.SalesRecord.CashSales,
+                    DebtSales = hourContext.SalesRecord.DebtSales,
+                    ReturnSales = Enumerable.FirstOrDefault(this.ReturnAmounts, new Func<HourAmount<int, decimal>, bool>(hourContext.MatchesPeakHour))?.Amount ?? decimal.Zero
                 };
             }
         }
@@ -821,23 +821,23 @@ namespace JalneVik.Application.Services
             /// it. Later requests return that same object, so amounts added to it accumulate. The
             /// id must be in ProductLookup, or the indexer throws.
             /// </summary>
-            internal SoldProductDto GetOrCreateProductSales(int ac)
+            internal SoldProductDto GetOrCreateProductSales(int productId)
             {
-                if (this.ProductSales.TryGetValue(ac, out SoldProductDto result))
+                if (this.ProductSales.TryGetValue(productId, out SoldProductDto result))
                 {
                     return result;
                 }
 
-                SoldProductDto af = new SoldProductDto
+                SoldProductDto soldProduct = new SoldProductDto
                 {
-                    ProductId = ac,
-                    Name = ((!string.IsNullOrEmpty(this.ProductLookup[ac].Name)) ? this.ProductLookup[ac].Name : this.Service.stringLocalizer.Get(Localization.Messages.my())),
-                    CategoryName = ((!string.IsNullOrEmpty(this.ProductLookup[ac].CategoryName)) ? this.ProductLookup[ac].CategoryName : this.Service.stringLocalizer.Get(Localization.Messages.EX())),
-                    BaseUnitName = this.ProductLookup[ac].BaseUnitName
+                    ProductId = productId,
+                    Name = ((!string.IsNullOrEmpty(this.ProductLookup[productId].Name)) ? this.ProductLookup[productId].Name : this.Service.stringLocalizer.Get(Localization.Messages.my())),
+                    CategoryName = ((!string.IsNullOrEmpty(this.ProductLookup[productId].CategoryName)) ? this.ProductLookup[productId].CategoryName : this.Service.stringLocalizer.Get(Localization.Messages.EX())),
+                    BaseUnitName = this.ProductLookup[productId].BaseUnitName
                 };
 
-                this.ProductSales[ac] = af;
-                return af;
+                this.ProductSales[productId] = soldProduct;
+                return soldProduct;
             }
         }
 
@@ -850,9 +850,9 @@ namespace JalneVik.Application.Services
             /// A unit matches only when both name and conversion factor are equal. The same unit
             /// name at factors 6 and 12 therefore stays as two rows.
             /// </summary>
-            internal bool MatchesUnit(SoldUnitDto ac)
+            internal bool MatchesUnit(SoldUnitDto unit)
             {
-                return ac.UnitName == this.UnitName && ac.ConversionFactor == this.ConversionFactor;
+                return unit.UnitName == this.UnitName && unit.ConversionFactor == this.ConversionFactor;
             }
         }
 
@@ -867,9 +867,9 @@ namespace JalneVik.Application.Services
             /// Totals the profit effect of every return in one int-keyed group through
             /// GetProfitEffect. The delegate is cached in ProfitEffectSelector on first use.
             /// </summary>
-            internal decimal SumProfitEffects(IGrouping<int, InvoiceReturnRow<int, DateTime, decimal, decimal?>> ac)
+            internal decimal SumProfitEffects(IGrouping<int, InvoiceReturnRow<int, DateTime, decimal, decimal?>> invoiceReturns)
             {
-                return Enumerable.Sum(ac, ProfitEffectSelector ?? (ProfitEffectSelector = ((InvoiceReturnRow<int, DateTime, decimal, decimal?> ac) => GetProfitEffect(ac))));
+                return Enumerable.Sum(invoiceReturns, ProfitEffectSelector ?? (ProfitEffectSelector = ((InvoiceReturnRow<int, DateTime, decimal, decimal?> returnRow) => GetProfitEffect(returnRow))));
             }
 
             /// <summary>
@@ -880,15 +880,15 @@ namespace JalneVik.Application.Services
             /// and -25 before it. After the cutoff it also contributes -25 when no effect is
             /// stored.
             /// </summary>
-            internal decimal GetProfitEffect(InvoiceReturnRow<int, DateTime, decimal, decimal?> ac)
+            internal decimal GetProfitEffect(InvoiceReturnRow<int, DateTime, decimal, decimal?> returnRow)
             {
-                if (!(CutoffDate != null) || ac.ReturnDate >= CutoffDate!.Value)
+                if (!(CutoffDate != null) || returnRow.ReturnDate >= CutoffDate!.Value)
                 {
-                    decimal? ad = ac.ProfitEffect;
-                    return (ad != null) ? (ad!).GetValueOrDefault() : (-ac.Amount);
+                    decimal? storedEffect = returnRow.ProfitEffect;
+                    return (storedEffect != null) ? (storedEffect!).GetValueOrDefault() : (-returnRow.Amount);
                 }
 
-                return -ac.Amount;
+                return -returnRow.Amount;
             }
         }
     }
