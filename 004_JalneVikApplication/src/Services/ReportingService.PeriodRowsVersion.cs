@@ -31,7 +31,7 @@ public partial class ReportingService : IReportingService
         var retsInRange = await parameters.Context.InvoiceReturns
             .AsNoTracking()
             .Where(ir => ir.ReturnDate >= parameters.ReferenceDate && ir.ReturnDate <= parameters.StartDate && ir.Invoice.Status != InvoiceStatus.Pending && !ir.Invoice.IsDeleted)
-            .Select(ir => new InvoiceReturnRow2(ir.ReturnDate, ir.UserId, ir.Amount, ir.ProfitEffect))
+            .Select(ir => new UserReturnRow(ir.ReturnDate, ir.UserId, ir.Amount, ir.ProfitEffect))
             .ToListAsync();
 
         // Must be filled before the cash-drawer query, which drops payments whose return id is in

@@ -393,7 +393,7 @@ namespace JalneVik.Application.Services
             /// stored. A return of 40 with a stored effect of -12 gives -12 after the cutoff and
             /// -40 before it.
             /// </summary>
-            internal ReportingService.ReportRow BuildReturnEntry(InvoiceReturnRow2<DateTime, int, decimal, decimal?> returnRow)
+            internal ReportingService.ReportRow BuildReturnEntry(UserReturnRow<DateTime, int, decimal, decimal?> returnRow)
             {
                 DateTime date = returnRow.ReturnDate;
                 string userId = returnRow.UserId.ToString();
@@ -565,7 +565,7 @@ namespace JalneVik.Application.Services
             internal SalesTrendPointDto CreateSalesTrendPoint(DateTime date)
             {
                 ReportingService.DateMatchContext dateContext = new ReportingService.DateMatchContext();
-                dateContext.Date3 = date;
+                dateContext.Date = date;
                 DailyAmount<DateTime, decimal, decimal> salesEntry = this.SalesEntries.FirstOrDefault(new Func<DailyAmount<DateTime, decimal, decimal>, bool>(dateContext.MatchesDailyAmountDate));
                 decimal returns = salesEntry?.Amount ?? decimal.Zero;
                 // A missing day in any list, or in ReturnsByDate through GetValueOrDefault, adds 0
@@ -574,9 +574,9 @@ namespace JalneVik.Application.Services
                 decimal salesProfit = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(dateContext.MatchesDailySalesDate))?.Profit ?? decimal.Zero;
                 return new SalesTrendPointDto
                 {
-                    Date = dateContext.Date3,
+                    Date = dateContext.Date,
                     Sales = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(dateContext.MatchesDailySalesStart))?.Sales ?? decimal.Zero,
-                    Profit = salesProfit + (salesEntry?.ProfitEffect ?? decimal.Zero) + this.ReturnsByDate.GetValueOrDefault(dateContext.Date3) - additionalExpenses,
+                    Profit = salesProfit + (salesEntry?.ProfitEffect ?? decimal.Zero) + this.ReturnsByDate.GetValueOrDefault(dateContext.Date) - additionalExpenses,
                     Returns = returns,
                     AdditionalExpenses = additionalExpenses,
                     InvoicesCount = this.DailySalesEntries.FirstOrDefault(new Func<DailySales<DateTime, decimal, decimal, int>, bool>(dateContext.MatchesDailySalesEnd))?.InvoicesCount ?? 0
@@ -611,36 +611,36 @@ namespace JalneVik.Application.Services
         }
 
         /// <summary>
-        /// Captures one trend day. The five predicates all test exact equality with Date3 and
+        /// Captures one trend day. The five predicates all test exact equality with Date and
         /// differ only in the row type they take.
         /// </summary>
         private sealed class DateMatchContext
         {
-            public DateTime Date3;
+            public DateTime Date;
 
             internal bool MatchesDailyAmountDate(DailyAmount<DateTime, decimal, decimal> dayRow)
             {
-                return dayRow.Date == this.Date3;
+                return dayRow.Date == this.Date;
             }
 
             internal bool MatchesDailyReturnDate(DailyAmount2<DateTime, decimal> dayRow)
             {
-                return dayRow.Date == this.Date3;
+                return dayRow.Date == this.Date;
             }
 
             internal bool MatchesDailySalesDate(DailySales<DateTime, decimal, decimal, int> dayRow)
             {
-                return dayRow.Date == this.Date3;
+                return dayRow.Date == this.Date;
             }
 
             internal bool MatchesDailySalesStart(DailySales<DateTime, decimal, decimal, int> dayRow)
             {
-                return dayRow.Date == this.Date3;
+                return dayRow.Date == this.Date;
             }
 
             internal bool MatchesDailySalesEnd(DailySales<DateTime, decimal, decimal, int> dayRow)
             {
-                return dayRow.Date == this.Date3;
+                return dayRow.Date == this.Date;
             }
         }
 
@@ -748,16 +748,16 @@ namespace JalneVik.Application.Services
         /// </summary>
         private sealed class UserIdContext
         {
-            public int UserId3;
+            public int UserId;
 
             internal bool MatchesUserId(IdCountAmount<int, int, decimal> userTotals)
             {
-                return userTotals.UserId == this.UserId3;
+                return userTotals.UserId == this.UserId;
             }
 
             internal bool MatchesUserIdOfSales(KeyCountAmount<int, int, decimal> userTotals)
             {
-                return userTotals.UserId == this.UserId3;
+                return userTotals.UserId == this.UserId;
             }
         }
 

@@ -70,7 +70,7 @@ public partial class ReportingService : IReportingService
     private sealed record BrandRow<T1, T2, T3, T4, T5, T6, T7>(T1 ProductId, T2 SizeName, T3 ColorName, T4 ColorHex, T5 Quantity, T6 Revenue, T7 Cost);
     private sealed record BrandDetailRow<T1, T2, T3, T4, T5, T6, T7, T8, T9>(T1 ProductId, T2 SizeName, T3 ColorName, T4 ColorHex, T5 Quantity, T6 Revenue, T7 Cost, T8 Date, T9 ProfitEffect);
     private sealed record InvoiceReturnRow<T1, T2, T3, T4>(T1 InvoiceId, T2 ReturnDate, T3 Amount, T4 ProfitEffect);
-    private sealed record InvoiceReturnRow2<T1, T2, T3, T4>(T1 ReturnDate, T2 UserId, T3 Amount, T4 ProfitEffect);
+    private sealed record UserReturnRow<T1, T2, T3, T4>(T1 ReturnDate, T2 UserId, T3 Amount, T4 ProfitEffect);
     private sealed record KeyedAmount<T1, T2>(T1 Key, T2 Amount);
     private sealed record DailyAmount<T1, T2, T3>(T1 Date, T2 Amount, T3 ProfitEffect);
     private sealed record DailyAmount2<T1, T2>(T1 Date, T2 Amount);
