@@ -13,7 +13,7 @@ namespace JalneVik.Desktop.ViewModels.Stations;
 public sealed partial class StationRowViewModel : ObservableObject
 {
     private readonly StationsViewModel _owner;
-    private readonly int _fallbackPort = 9100;
+    private readonly int _fallbackPort = JalneVik.Desktop.Services.NetworkPrinterDiscoveryService.RawPrintPort;
 
     private readonly IReadOnlyList<PrintLanguageChoice> _printLanguageChoices = PrintLanguageChoice.All();
 
