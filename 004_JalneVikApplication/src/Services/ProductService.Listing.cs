@@ -1,7 +1,7 @@
 /*
  * The parts of ProductService that the kept copy (.Catalog) lacks and IProductService names: the filter
  * and the sort order of the paged product list (QueryProductsAsync in .ListQuery), the scale-code lookups
- * and the two display flags. Scale-code bodies as in the .CoreModelsCopy copy; the flags write the fields the
+ * and the two display flags. Scale-code bodies as in the .CoreModelsCopy file; the flags write the fields the
  * entities have (Product.IsUnavailable/UnavailableSince, Promotion.IsHiddenFromDisplay).
  */
 using System.Linq.Expressions;
