@@ -625,7 +625,7 @@ namespace JalneVik.Infrastructure.Migrations
                     b.Property<int?>("GstSlabId")
                         .HasColumnType("INTEGER");
 
-                    b.Property<int>("HsnCatalogueId")
+                    b.Property<int?>("HsnCatalogueId")
                         .HasColumnType("INTEGER");
 
                     b.Property<int>("OutletId")
