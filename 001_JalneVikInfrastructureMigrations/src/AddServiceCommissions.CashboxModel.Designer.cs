@@ -269,7 +269,7 @@ namespace JalneVik.Infrastructure.Migrations
             modelBuilder.Entity("JalneVik.Core.Entities.Catalogs.PartnerTypesAccess", b => {
                 b.HasOne("JalneVik.Core.Entities.Catalogs.Partner", "Partner")
                     .WithMany()
-                    .HasForeignKey("PartnerId")
+                    .HasForeignKey("ReasonId")
                     .OnDelete(DeleteBehavior.Restrict)
                     .IsRequired();
 
