@@ -17,6 +17,9 @@ namespace JalneVik.Infrastructure.Migrations
         {
             #pragma warning disable 612, 618
 
+            modelBuilder.Entity(lc.ol.dD(), b => {
+                ConfigureEntity01(b);
+            });
             modelBuilder.Entity(lc.oc.R(), b => {
                 ConfigureEntity06(b);
             });
