@@ -43,15 +43,13 @@ public partial class A4DocumentService
             );
 
         // Only when no footer is stored does the right side of ?? run, so the default footer key
-        // is looked up only then. logoPath must already be resolved here because it is passed to
-        // the localized text.
+        // is looked up only then.
         var footer =
             await this.settingsService.GetSettingAsync(
                 SettingsKeys.InvoiceFooter
             ) ?? this.localizationService.Get(
                 await InvoiceFooter
-                    .DefaultKeyAsync(this.settingsService),
-                logoPath
+                    .DefaultKeyAsync(this.settingsService)
             );
 
         // The nine custom A4 lines have no defaults, so any of them may be null. They are passed
