@@ -395,7 +395,7 @@ namespace JalneVik.Desktop.Services
                     // The vertical padding is three quarters of the horizontal: 24 gives 18.
                     app.Resources["ButtonPaddingDefault"] = new Thickness(buttonHeight, Math.Round(buttonHeight * 0.75, 1));
 
-                    app.Resources["HairlineBorderThickness"] = new Thickness(0, 0, 0, 8);
+                    app.Resources["HairlineBorderThickness"] = new Thickness(0, 0, 0, 1);
                     double radius = 4.0;
                     app.Resources["ControlRadius"] = new CornerRadius(radius);
 
