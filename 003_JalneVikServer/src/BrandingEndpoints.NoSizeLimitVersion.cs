@@ -3,7 +3,8 @@ using JalneVik.Application.Interfaces;
 namespace JalneVik.Server;
 
 /// <summary>
-/// Anonymous endpoints for uploading and downloading the company logo.
+/// Endpoints for uploading (admins or the Settings.Manage permission only) and
+/// downloading (anonymous) the company logo.
 ///
 /// Images are kept as a separate file on disk under this process's own
 /// LocalApplicationData branding folder.
@@ -17,7 +18,7 @@ internal static class BrandingLogoEndpoints
     /// <summary>
     /// Adds this module's two routes to <paramref name="app"/>.
     ///
-    /// POST /api/branding/logo: raw uploaded bytes, with the file's extension
+    /// POST /api/branding/logo: raw uploaded bytes (at most 5 MB), with the file's extension
     /// passed as the ext parameter rather than taken from the uploaded
     /// filename or forced to one type. Returns the path the settings service
     /// wrote the file to.
@@ -31,6 +32,12 @@ internal static class BrandingLogoEndpoints
     {
         app.MapPost("/api/branding/logo", async (HttpRequest request, string ext) =>
         {
+            var auth = appServices.GetRequiredService<IAuthService>();
+            var user = auth.CurrentUser;
+            if (user is null || !user.IsActive
+                || (!user.IsAdmin && !auth.HasPermission(user, "Settings.Manage")))
+                return Results.Json(new { Error = appServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("Settings_Legacy_230") }, statusCode: 403);
+
             if (string.IsNullOrWhiteSpace(ext))
                 return Results.BadRequest();
 
@@ -38,10 +45,10 @@ internal static class BrandingLogoEndpoints
             if (Array.IndexOf(AllowedExtensions, normalizedExt.ToLowerInvariant()) < 0)
                 return Results.BadRequest();
 
-            using var ms = new MemoryStream();
-            await request.Body.CopyToAsync(ms);
-            var bytes = ms.ToArray();
-            if (bytes.Length == 0) return Results.BadRequest();
+            var (bytes, tooLarge) = await RequestBodyLimits.ReadBoundedBytesAsync(request, RequestBodyLimits.MaxBrandingBytes);
+            if (tooLarge)
+                return Results.Json(new { Error = appServices.GetRequiredService<JalneVik.Core.Interfaces.IStringLocalizer>().Get("NetErr_FileTooLarge") }, statusCode: 413);
+            if (bytes is null || bytes.Length == 0) return Results.BadRequest();
 
             var settings = appServices.GetRequiredService<ISettingsService>();
             var serverPath = await settings.SaveLogoAsync(bytes, normalizedExt);
