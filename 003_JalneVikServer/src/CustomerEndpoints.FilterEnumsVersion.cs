@@ -85,14 +85,14 @@ internal static class CustomerEndpoints
         group.MapPost("/{id:int}/record-payment", async (int id, RecordCustomerPaymentRequest r) =>
         {
             var service = appServices.GetRequiredService<ICustomerService>();
-            await service.RecordPaymentAsync(id, r.Amount, r.Notes, r.UserId);
+            await service.RecordPaymentAsync(id, r.Amount, r.Notes, Caller.Id(appServices));
             return Results.Ok();
         });
 
         group.MapPost("/void-payment", async (VoidCustomerPaymentRequest r) =>
         {
             var service = appServices.GetRequiredService<ICustomerService>();
-            await service.VoidPaymentAsync(r.PaymentId, r.UserId, r.Reason, r.CurrentSessionId);
+            await service.VoidPaymentAsync(r.PaymentId, Caller.Id(appServices), r.Reason, r.CurrentSessionId);
             return Results.Ok();
         });
     }

@@ -12,6 +12,7 @@ internal static class InvoiceEndpoints
         group.MapPost("/", async (Invoice invoice) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
+            invoice.UserId = appServices.GetRequiredService<IAuthService>().CurrentUser!.Id;
             var result = await svc.CreateInvoiceAsync(invoice);
             return Results.Ok(result);
         });
@@ -86,21 +87,21 @@ internal static class InvoiceEndpoints
         group.MapPost("/update-stock-after-sale", async (UpdateStockAfterSaleRequest r) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
-            await svc.UpdateStockAfterSaleAsync(r.Items, r.UserId);
+            await svc.UpdateStockAfterSaleAsync(r.Items, Caller.Id(appServices));
             return Results.Ok();
         });
 
         group.MapPost("/{id:int}/void", async (int id, VoidInvoiceRequest r) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
-            await svc.VoidInvoiceAsync(id, r.UserId, r.Reason, r.CurrentSessionId);
+            await svc.VoidInvoiceAsync(id, Caller.Id(appServices), r.Reason, r.CurrentSessionId);
             return Results.Ok();
         });
 
         group.MapPost("/{id:int}/soft-delete", async (int id, VoidInvoiceRequest r) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
-            await svc.SoftDeleteInvoiceAsync(id, r.UserId, r.Reason, r.CurrentSessionId);
+            await svc.SoftDeleteInvoiceAsync(id, Caller.Id(appServices), r.Reason, r.CurrentSessionId);
             return Results.Ok();
         });
 
@@ -109,6 +110,7 @@ internal static class InvoiceEndpoints
         group.MapPost("/process", async (ProcessInvoiceRequest r) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
+            r.Invoice.UserId = appServices.GetRequiredService<IAuthService>().CurrentUser!.Id;
             var result = await svc.ProcessInvoiceAsync(r.Invoice, r.SessionId);
             return Results.Ok(result);
         });
