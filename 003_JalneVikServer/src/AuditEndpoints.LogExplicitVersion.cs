@@ -22,7 +22,7 @@ internal static class AuditEndpoints
         // POST /api/audit/log-explicit
         group.MapPost("/log-explicit", async (LogExplicitRequest r) =>
         {
-            await GetAudit().LogExplicitAsync(r.UserId, r.UserName, r.Action, r.EntityName, r.EntityId, r.Details, r.OldValues, r.NewValues, r.Notes);
+            await GetAudit().LogExplicitAsync(Caller.Id(appServices), Caller.Name(appServices), r.Action, r.EntityName, r.EntityId, r.Details, r.OldValues, r.NewValues, r.Notes);
             return Results.Ok();
         });
 

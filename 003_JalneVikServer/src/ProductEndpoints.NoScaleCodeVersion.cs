@@ -137,13 +137,13 @@ internal static class ProductEndpoints
 
         group.MapPost("/{id:int}/break-bulk", async (int id, int userId) =>
         {
-            await appServices.GetRequiredService<IProductService>().BreakBulkAsync(id, userId);
+            await appServices.GetRequiredService<IProductService>().BreakBulkAsync(id, Caller.Id(appServices));
             return Results.Ok();
         });
 
         group.MapPost("/{id:int}/adjust-stock", async (int id, AdjustStockRequest request) =>
         {
-            await appServices.GetRequiredService<IProductService>().AdjustStockAsync(id, request.Amount, request.Reason, request.UserId, request.Reference);
+            await appServices.GetRequiredService<IProductService>().AdjustStockAsync(id, request.Amount, request.Reason, Caller.Id(appServices), request.Reference);
             return Results.Ok();
         });
 

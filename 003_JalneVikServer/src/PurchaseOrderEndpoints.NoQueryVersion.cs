@@ -65,7 +65,7 @@ internal static class PurchaseOrderEndpoints
         group.MapPost("/{id:int}/void", async (int id, VoidPurchaseOrderRequest r) =>
         {
             var svc = appServices.GetRequiredService<IPurchaseOrderService>();
-            await svc.VoidOrderAsync(id, r.UserId, r.Reason);
+            await svc.VoidOrderAsync(id, Caller.Id(appServices), r.Reason);
             return Results.Ok();
         });
 
