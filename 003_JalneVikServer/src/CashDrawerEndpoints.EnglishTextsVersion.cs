@@ -33,6 +33,19 @@ internal static class CashDrawerEndpoints
             await using var ctx = await appServices.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
             return await ctx.CashDrawerSessions.Where(s => s.Id == sessionId).Select(s => (int?)s.UserId).FirstOrDefaultAsync();
         }
+        // A drawer row belongs to its shift's owner; an invoice or payment to the user who made it.
+        async Task<int?> TransactionOwnerAsync(int id, string type)
+        {
+            await using var ctx = await appServices.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+            return type switch
+            {
+                "CashDrawerTransaction" => await ctx.CashDrawerTransactions.Where(t => t.Id == id).Select(t => (int?)t.CashDrawerSession!.UserId).FirstOrDefaultAsync(),
+                "Invoice" => await ctx.Invoices.Where(i => i.Id == id).Select(i => (int?)i.UserId).FirstOrDefaultAsync(),
+                "DebtPayment" => await ctx.DebtPayments.Where(p => p.Id == id).Select(p => (int?)p.UserId).FirstOrDefaultAsync(),
+                "SupplierPayment" => await ctx.SupplierPayments.Where(p => p.Id == id).Select(p => (int?)p.UserId).FirstOrDefaultAsync(),
+                _ => null
+            };
+        }
 
         var group = app.MapGroup("/api/cash-drawer");
 
@@ -120,6 +133,7 @@ internal static class CashDrawerEndpoints
         {
             var me = Me();
             if (me is null || !CanUseDrawer(me)) return Denied("Not allowed to read cash drawer transactions.");
+            if (!CanViewOthersSession(me) && await TransactionOwnerAsync(id, type) != me.Id) return Denied("Not allowed to read another user's shift.");
             var details = await Svc().GetTransactionDetailsAsync(id, type);
             return details is null ? Results.NotFound() : Results.Ok(details);
         });

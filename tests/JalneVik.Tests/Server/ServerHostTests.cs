@@ -3,7 +3,9 @@ using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using JalneVik.Infrastructure.Data;
 using JalneVik.Server;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.AspNetCore.SignalR.Client;
 
 namespace JalneVik.Tests.Server;
@@ -66,6 +68,33 @@ public class ServerHostTests(HostOnLoopback host) : IClassFixture<HostOnLoopback
         var reply = await http.PostAsJsonAsync("/api/item-notes", new { Text = "Spicy" });
         Assert.Equal(HttpStatusCode.Forbidden, reply.StatusCode);
         Assert.Equal("Permission_Denied", (await reply.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error").GetString());
+    }
+
+    [Fact]
+    public async Task A_cashier_reads_a_movement_of_his_own_shift_but_not_one_of_another_users_shift()
+    {
+        using var admin = host.Client(host.AdminToken);
+        (await admin.PostAsJsonAsync("/api/settings", new { Key = "CashDrawer.IsEnabled", Value = "true" })).EnsureSuccessStatusCode();
+        var created = await admin.PostAsJsonAsync("/api/auth/create-user",
+            new { Password = "Till1234", FullName = "Till", JobTitle = (string?)null, IsAdmin = false,
+                  Permissions = new Dictionary<string, bool> { ["CashDrawer.Access"] = true, ["Pos.ManualTransaction"] = true } });
+        var cashierId = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetInt32();
+        using var cashier = host.Client(await host.LoginAsync(cashierId, "Till1234"));
+
+        async Task<int> CashInAsync(HttpClient http, int userId)
+        {
+            var opened = await http.PostAsJsonAsync("/api/cash-drawer/start-session", new { OpeningBalance = 50m, UserId = userId, Notes = (string?)null });
+            var sessionId = (await opened.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetInt32();
+            (await http.PostAsJsonAsync("/api/cash-drawer/record-transaction",
+                new { SessionId = sessionId, Amount = 10m, Type = CashDrawerTransactionType.ManualIn, Reason = "Change" })).EnsureSuccessStatusCode();
+            await using var db = await host.Services.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+            return await db.CashDrawerTransactions.Where(t => t.CashDrawerSessionId == sessionId).Select(t => t.Id).SingleAsync();
+        }
+        var adminsMovement = await CashInAsync(admin, host.AdminId);
+        var ownMovement = await CashInAsync(cashier, cashierId);
+
+        Assert.Equal(HttpStatusCode.OK, (await cashier.GetAsync($"/api/cash-drawer/transaction-details/{ownMovement}?type=CashDrawerTransaction")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await cashier.GetAsync($"/api/cash-drawer/transaction-details/{adminsMovement}?type=CashDrawerTransaction")).StatusCode);
     }
 
     /// <summary>One call per route group whose services the container registers, as the admin.</summary>
