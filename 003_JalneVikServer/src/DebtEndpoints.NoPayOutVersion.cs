@@ -19,21 +19,21 @@ namespace JalneVik.Server
             {
                 var svc = appServices.GetRequiredService<IDebtService>();
                 await svc.RecordPaymentAsync(r.CustomerId, r.Amount,
-                    r.Notes, r.UserId, r.PaymentMethod, r.AffectsCashDrawer);
+                    r.Notes, Caller.Id(appServices), r.PaymentMethod, r.AffectsCashDrawer);
                 return Results.Ok();
             });
 
             group.MapPost("/add-manual", async (AddManualDebtRequest r) =>
             {
                 var svc = appServices.GetRequiredService<IDebtService>();
-                await svc.AddManualDebtAsync(r.CustomerId, r.Amount, r.Reason, r.UserId);
+                await svc.AddManualDebtAsync(r.CustomerId, r.Amount, r.Reason, Caller.Id(appServices));
                 return Results.Ok();
             });
 
             group.MapPost("/void-manual", async (VoidManualDebtRequest r) =>
             {
                 var svc = appServices.GetRequiredService<IDebtService>();
-                await svc.VoidManualDebtAsync(r.AdjustmentId, r.VoidReason, r.UserId);
+                await svc.VoidManualDebtAsync(r.AdjustmentId, r.VoidReason, Caller.Id(appServices));
                 return Results.Ok();
             });
 

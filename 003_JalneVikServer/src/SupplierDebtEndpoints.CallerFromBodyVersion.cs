@@ -21,7 +21,7 @@ internal static class SupplierDebtEndpoints
                 r.SupplierId,
                 r.Amount,
                 r.Notes,
-                r.UserId,
+                Caller.Id(appServices),
                 r.PaymentMethod,
                 r.AffectsCashDrawer);
 
@@ -37,7 +37,7 @@ internal static class SupplierDebtEndpoints
                 r.SupplierId,
                 r.Amount,
                 r.Reason,
-                r.UserId);
+                Caller.Id(appServices));
 
             return Results.Ok();
         });
@@ -50,7 +50,7 @@ internal static class SupplierDebtEndpoints
             await service.VoidManualDebtAsync(
                 r.AdjustmentId,
                 r.VoidReason,
-                r.UserId);
+                Caller.Id(appServices));
 
             return Results.Ok();
         });
@@ -116,7 +116,7 @@ internal static class SupplierDebtEndpoints
 
             await service.VoidPaymentAsync(
                 r.PaymentId,
-                r.UserId,
+                Caller.Id(appServices),
                 r.Reason,
                 r.CurrentSessionId);
 
