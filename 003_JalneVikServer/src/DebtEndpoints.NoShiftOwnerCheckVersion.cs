@@ -1,5 +1,8 @@
 using System;
 using JalneVik.Application.Interfaces;
+using JalneVik.Core.Entities;
+using JalneVik.Core.Interfaces;
+using Microsoft.EntityFrameworkCore;
 
 namespace JalneVik.Server;
 
@@ -22,6 +25,28 @@ internal static class DebtEndpoints
 
         g.MapPost("/pay-out-credit", async (PayOutCreditRequest r) =>
         {
+            // Paying out to the customer is bound to a shift. If a session is named, only its owner may pay
+            // against it, unless the drawer is shared or the user may view history or manage settings.
+            // Without a session no gate applies.
+            if (r.CashDrawerSessionId is > 0)
+            {
+                var auth = appServices.GetRequiredService<IAuthService>();
+                var me = auth.CurrentUser;
+                if (me == null)
+                    return Results.Json(new { error = "Not signed in." }, statusCode: StatusCodes.Status403Forbidden);
+                var settings = appServices.GetRequiredService<ISettingsService>();
+                var shared = await settings.GetSettingAsync<bool>("CashDrawer.IsShared", false);
+                if (!shared
+                    && !Can("CashDrawer.ViewHistory", ref auth, ref me)
+                    && !Can("CashDrawer.ManageSettings", ref auth, ref me))
+                {
+                    // Look up the owner of the named session.
+                    await using var ctx = await appServices.GetRequiredService<IDbContextFactory<JalneVik.Infrastructure.Data.JalneVikDbContext>>().CreateDbContextAsync();
+                    var owner = await ctx.CashDrawerSessions.Where(s => s.Id == r.CashDrawerSessionId).Select(s => (int?)s.UserId).FirstOrDefaultAsync();
+                    if (owner != me.Id)
+                        return Results.Json(new { error = appServices.GetRequiredService<IStringLocalizer>().Get("CashErr_NotYourShiftPayOut") }, statusCode: StatusCodes.Status403Forbidden);
+                }
+            }
             var svc = appServices.GetRequiredService<IDebtService>();
             // No caller id is passed here, unlike the other write routes; a null
             // CashDrawerSessionId is passed through unchanged.
@@ -82,6 +107,7 @@ internal static class DebtEndpoints
             return Results.Ok(bal);
         });
     }
+    private static bool Can(string key, ref IAuthService auth, ref User me) => me.IsAdmin || auth.HasPermission(me, key);
 }
 
 // Request records
