@@ -57,6 +57,7 @@ public partial class ServicesCatalogService : IServicesCatalogService
 
     public async Task<CatalogDeleteResult> DeleteWorkerAsync(int id)
     {
+        PermissionGuard.EnsurePermission(authService, localizer, PermissionKeys.ServicesCatalogManage);
         using var db = await dbContextFactory.CreateDbContextAsync();
 
         var worker = await db.Workers.FirstOrDefaultAsync(x => x.Id == id && !x.IsDeleted);

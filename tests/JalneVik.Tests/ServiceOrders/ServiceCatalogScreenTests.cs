@@ -1,3 +1,5 @@
+using JalneVik.Application.Services;
+using JalneVik.Core.Constants;
 using JalneVik.Desktop.ViewModels.ServiceCatalog;
 
 namespace JalneVik.Tests.ServiceOrders;
@@ -86,5 +88,20 @@ public class ServiceCatalogScreenTests
             Lines = { new ServiceOrderLine { ServiceItemId = service.Id, Name = service.Name, Quantity = 1, UnitPrice = 200m } }
         }, admin.Id, "Admin");
         Assert.Equal(20m, Assert.Single(order.Lines).CommissionAmount);
+    }
+
+    [Fact]
+    public async Task A_user_who_may_only_view_the_catalog_cannot_delete_a_worker()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        await services.SignInAdminAsync();
+        var catalog = services.GetRequiredService<IServicesCatalogService>();
+        var worker = await catalog.SaveWorkerAsync(new Worker { Name = "Sami" });
+        var auth = services.GetRequiredService<IAuthService>();
+        var clerk = await auth.CreateUserAsync("5678", "Clerk", permissions: new Dictionary<string, bool> { [PermissionKeys.ServicesCatalogView] = true });
+        await auth.LoginAsync(clerk.Id, "5678");
+
+        await Assert.ThrowsAsync<PermissionDeniedException>(() => catalog.DeleteWorkerAsync(worker.Id));
+        Assert.Single(await catalog.GetWorkersAsync());
     }
 }
