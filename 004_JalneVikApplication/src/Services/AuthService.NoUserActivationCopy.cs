@@ -357,7 +357,7 @@ namespace JalneVik.Application.Services
                     await transaction.CommitAsync();
                     
                     var (details, oldDetails) = JalneVik.Application.Helpers.AuditHelper.GetChanges(oldUserSnapshot, user);
-                    await _auditService.LogAsync(AuditActionType.PasswordChanged, "User", user.Id.ToString(), string.Format(_localizer.Get("Audit_ModifyUserProfileFormat"), user.FullName), oldDetails, details);
+                    await _auditService.LogAsync(AuditActionType.UserUpdated, "User", user.Id.ToString(), string.Format(_localizer.Get("Audit_ModifyUserProfileFormat"), user.FullName), oldDetails, details);
                     
                     if (CurrentUser?.Id == userId)
                     {
