@@ -152,6 +152,8 @@ internal static class CashDrawerEndpoints
             User? meT = auth.CurrentUser;
             if (meT is null || !HasDrawerAccess(auth, meT))
                 return DeniedText(appServices, "CashErr_NoTransactionsPermission");
+            if (!await IsOwnTransactionOrHistoryAsync(appServices, meT, id, type))
+                return DeniedText(appServices, "CashErr_NotYourShiftRead");
             var details = await service.GetTransactionDetailsAsync(id, type);
             return details is null ? Results.NotFound() : Results.Ok(details);
         });
@@ -184,6 +186,25 @@ internal static class CashDrawerEndpoints
         if (owner.ClosedAt is not null) return false;
         var settings = sp.GetRequiredService<ISettingsService>();
         return await settings.GetSettingAsync<bool>("CashDrawer.IsShared", false);
+    }
+    // A drawer row is read as its shift is; an invoice or payment by the user who made it.
+    private static async Task<bool> IsOwnTransactionOrHistoryAsync(IServiceProvider sp, User me, int id, string type)
+    {
+        if (CanViewHistory(sp.GetRequiredService<IAuthService>(), me)) return true;
+        await using var db = await sp.GetRequiredService<IDbContextFactory<JalneVikDbContext>>().CreateDbContextAsync();
+        if (type == "CashDrawerTransaction")
+        {
+            var sessionId = await db.CashDrawerTransactions.Where(t => t.Id == id).Select(t => t.CashDrawerSessionId).FirstOrDefaultAsync();
+            return sessionId is int s && await IsOwnSessionOrHistoryAsync(sp, me, s);
+        }
+        var userId = type switch
+        {
+            "Invoice" => await db.Invoices.Where(i => i.Id == id).Select(i => (int?)i.UserId).FirstOrDefaultAsync(),
+            "DebtPayment" => await db.DebtPayments.Where(p => p.Id == id).Select(p => (int?)p.UserId).FirstOrDefaultAsync(),
+            "SupplierPayment" => await db.SupplierPayments.Where(p => p.Id == id).Select(p => (int?)p.UserId).FirstOrDefaultAsync(),
+            _ => null
+        };
+        return userId == me.Id;
     }
 }
 
