@@ -64,6 +64,29 @@ public class ServiceOrderScreenTests
     }
 
     [Fact]
+    public async Task An_order_opened_after_its_worker_was_deactivated_still_offers_that_worker()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        var admin = await services.SignInAdminAsync();
+        var catalog = services.GetRequiredService<IServicesCatalogService>();
+        var worker = (await catalog.SaveWorkerAsync(new Worker { Name = "Sami" }))!;
+        var screen = services.GetRequiredService<ServiceOrdersViewModel>();
+        await screen.LoadAsync();
+        await services.GetRequiredService<IServiceOrderService>().SaveOrderAsync(new ServiceOrder
+        {
+            WorkerId = worker.Id, Lines = { new ServiceOrderLine { Name = "Fix", Quantity = 1, UnitPrice = 10m } }
+        }, admin.Id, "Admin");
+        worker.IsActive = false;
+        await catalog.SaveWorkerAsync(worker);
+
+        await screen.RefreshCommand.ExecuteAsync(null);
+        await screen.OpenOrderCommand.ExecuteAsync(Assert.Single(screen.Items));
+
+        Assert.Contains(screen.Editor!.Workers, w => w.Id == worker.Id);
+        Assert.Equal(worker.Id, screen.Editor.WorkerId);
+    }
+
+    [Fact]
     public void A_part_row_under_a_decimal_comma_culture_totals_its_quantity_and_price()
     {
         var culture = System.Globalization.CultureInfo.CurrentCulture;

@@ -169,7 +169,7 @@ public partial class ServiceOrdersViewModel : ViewModelBase
     {
         if (_catalog is null) return null;
 
-        var workers = await _catalog.GetWorkersAsync(includeInactive: false);
+        var workers = await _catalog.GetWorkersAsync(includeInactive: true);
         // An inactive worker stays listed while the order still refers to them.
         var workerOptions = workers
             .Where(w => w.IsActive || w.Id == order?.WorkerId || (order?.Lines.Any(l => l.WorkerId == w.Id) ?? false))
