@@ -87,6 +87,28 @@ public class ServiceOrderScreenTests
     }
 
     [Fact]
+    public async Task An_order_opened_after_its_status_was_deactivated_still_shows_that_status()
+    {
+        var services = await ApplicationContainer.BuildAppAsync();
+        var admin = await services.SignInAdminAsync();
+        var catalog = services.GetRequiredService<IServicesCatalogService>();
+        var screen = services.GetRequiredService<ServiceOrdersViewModel>();
+        await screen.LoadAsync();
+        var status = (await catalog.SaveOrderStatusAsync(new ServiceOrderStatus { Name = "Waiting parts", SortOrder = 3 }))!;
+        await services.GetRequiredService<IServiceOrderService>().SaveOrderAsync(new ServiceOrder
+        {
+            StatusId = status.Id, Lines = { new ServiceOrderLine { Name = "Fix", Quantity = 1, UnitPrice = 10m } }
+        }, admin.Id, "Admin");
+        status.IsActive = false;
+        await catalog.SaveOrderStatusAsync(status);
+
+        await screen.LoadAsync();
+        await screen.OpenOrderCommand.ExecuteAsync(Assert.Single(screen.Items));
+
+        Assert.Equal("Waiting parts", screen.Editor!.CurrentStatus?.Name);
+    }
+
+    [Fact]
     public void A_part_row_under_a_decimal_comma_culture_totals_its_quantity_and_price()
     {
         var culture = System.Globalization.CultureInfo.CurrentCulture;

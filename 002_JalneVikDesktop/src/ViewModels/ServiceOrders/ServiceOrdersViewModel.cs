@@ -99,7 +99,7 @@ public partial class ServiceOrdersViewModel : ViewModelBase
         try
         {
             await _catalog.EnsureDefaultsAsync();
-            _statuses = await _catalog.GetOrderStatusesAsync(includeInactive: false);
+            _statuses = await _catalog.GetOrderStatusesAsync(includeInactive: true);
 
             // The key is read before the list is rebuilt because the rebuilt options are new
             // instances; the match has to be made by key, not by reference.
