@@ -358,9 +358,9 @@ namespace JalneVik.Desktop.ViewModels.Products
         }
 
         /// <summary>
-        /// The checks run in this order: category data loaded, required fields, variant rows, then
-        /// change detection. A new product can be saved as soon as it is valid; an existing one
-        /// also needs a difference from its loaded state.
+        /// The checks run in this order: category data loaded, required fields, variant and unit
+        /// rows, then change detection. A new product can be saved as soon as it is valid; an
+        /// existing one also needs a difference from its loaded state.
         /// </summary>
         private bool CanSave()
         {
@@ -378,6 +378,8 @@ namespace JalneVik.Desktop.ViewModels.Products
             if (UsesVariants && Variants.Any(r => !r.HasValidNumbers)) return false;
 
             if (UsesVariants && string.IsNullOrWhiteSpace(CategoryText)) return false;
+
+            if (Units.Any(u => u.HasErrors)) return false;
 
             if (_product == null) return true;
 
@@ -410,8 +412,6 @@ namespace JalneVik.Desktop.ViewModels.Products
             // used to build the snapshots.
             var unitsStr = string.Join("|", Units.Select(u => u.ToString()));
             if (unitsStr != _originalUnits) return true;
-
-            if (Units.Any(u => u.HasErrors)) return true;
 
             var currentBarcodes = string.Join("|", AdditionalBarcodes.Select(b => b.Value).OrderBy(b => b));
             if (currentBarcodes != _originalBarcodes) return true;
