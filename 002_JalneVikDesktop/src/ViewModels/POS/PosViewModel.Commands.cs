@@ -562,9 +562,6 @@ public partial class PosViewModel
         // every recalculation.
         NotifyCheckoutCommandsChanged();
 
-        ShowToast("Totals", string.Empty, 0m, 0m, 0m,
-            $"SubTotal: {SubTotal}, Discount: {DiscountValue}, Total: {Total}, Rounding: {_isRoundingEnabled}");
-
         Serilog.Log.Information(
             "Totals recalculated: SubTotal {SubTotal} (was {PreviousSubTotal}), Total {Total} (was {PreviousTotal}), Discount {Discount}",
             SubTotal, previousSubTotal, Total, previousTotal, DiscountValue);
