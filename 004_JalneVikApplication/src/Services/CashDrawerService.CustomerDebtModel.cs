@@ -115,7 +115,7 @@ namespace JalneVik.Application.Services
             // Invoices are matched by date alone, not by session or user. Every sales invoice from
             // OpenedAt to ClosedAt inclusive counts, and for an open session there is no end date.
             var salesInSession = await context.Invoices.Where(i => i.Date >= session.OpenedAt && (session.ClosedAt == null || i.Date <= session.ClosedAt) && i.Type == InvoiceType.Sales).ToListAsync();
-            var salesTotalIn = salesInSession.Sum(i => i.PaidAmount);
+            var salesTotalIn = salesInSession.Where(i => i.PaymentMethod == PaymentMethod.Cash).Sum(i => i.PaidAmount);
 
             var repreTotalIn = session.Transactions.Where(t => t.Type == CashDrawerTransactionType.CustomerRepayment).Sum(t => t.Amount);
             var depositTotalIn = session.Transactions.Where(t => t.Type == CashDrawerTransactionType.Deposit).Sum(t => t.Amount);
@@ -127,12 +127,12 @@ namespace JalneVik.Application.Services
 
             // Only the sign of the net adjustment decides the side. A positive net goes into
             // totalIn and a negative net goes into totalOut, so both totals stay non-negative. For
-            // example, with opening 500, paid sales 700, deposits 100, withdrawals 200 and
+            // example, with opening 500, cash sales 700, deposits 100, withdrawals 200 and
             // adjustments -30, the balance is 500 + 800 - 230 = 1,070.
             decimal totalIn = salesTotalIn + repreTotalIn + depositTotalIn + (shiftTotal > 0 ? shiftTotal : 0);
             decimal totalOut = withdrawalTotalOut + purchaseRepaymentTotalOut + (shiftTotal < 0 ? Math.Abs(shiftTotal) : 0);
-            // The expected balance uses PaidAmount of every sales invoice, whatever its payment
-            // method. SalesAmount shows only the cash ones.
+            // Both the expected balance and SalesAmount use PaidAmount of the cash sales invoices
+            // only; a card, cheque or transfer payment never enters the drawer.
             decimal cashSales = salesInSession.Where(i => i.PaymentMethod == PaymentMethod.Cash).Sum(i => i.PaidAmount);
 
             var summary = new CashDrawerSessionSummaryDto
