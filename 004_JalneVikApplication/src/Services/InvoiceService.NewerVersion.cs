@@ -402,7 +402,7 @@ public partial class InvoiceService : IInvoiceService
         await UpdateStockAfterSaleAsync(v.Context, items, userId);
     }
 
-    private async Task UpdateStockAfterSaleAsync(JalneVikDbContext v, List<InvoiceItem> items, int userId)
+    private async Task UpdateStockAfterSaleAsync(JalneVikDbContext v, List<InvoiceItem> items, int userId, bool restore = false)
     {
         foreach (var item in items)
         {
@@ -411,8 +411,9 @@ public partial class InvoiceService : IInvoiceService
 
             var movement = new StockMovement
             {
-                QuantityChange = -item.Quantity,
-                MovementType = StockMovementType.Sale,
+                // A void or delete (restore) puts the sold quantity back as a return.
+                QuantityChange = restore ? item.Quantity : -item.Quantity,
+                MovementType = restore ? StockMovementType.Return : StockMovementType.Sale,
                 ProductId = item.ProductId!.Value,
                 UserId = userId,
                 Timestamp = DateTime.UtcNow,
@@ -464,8 +465,8 @@ public partial class InvoiceService : IInvoiceService
                         .ToListAsync();
 
                     // Package units are passed lightest first. When this produces movements, the
-                    // sale movement is put in front and the cost and estimated-price steps below
-                    // are skipped. Only the sale movement is audited.
+                    // line's own sale or return movement is put in front and the cost and
+                    // estimated-price steps below are skipped. Only that movement is audited.
                     var (movements, _, _, _) = await v.SaveOpenedProductTransactions(false, product.Id, item.Quantity, item.ProductUnitId, packageUnits);
                     if (movements.Any())
                     {
@@ -487,9 +488,9 @@ public partial class InvoiceService : IInvoiceService
                     unitCost = product.StockQuantity > 0 ? await v.ResolveBaseCostAsync(product.Id, 1) : product.LatestStandardPrice;
                 }
                 movement.CostPrice = Math.Round(unitCost, 2);
-                // QuantityChange is negative, so a cost of 2.346 rounds to 2.35 and selling 3
+                // The sold quantity counts negative, so a cost of 2.346 rounds to 2.35 and selling 3
                 // gives −7.05.
-                item.CostAtTimeOfSale = movement.CostPrice * movement.QuantityChange;
+                item.CostAtTimeOfSale = movement.CostPrice * -item.Quantity;
 
                 v.UpdateEstimatedPriceOfSale(product.Id, item.ProductUnitId, item.UnitPrice);
             }
@@ -537,7 +538,7 @@ public partial class InvoiceService : IInvoiceService
         }
 
         // Stock and ledger changes are saved together with the void below.
-        await UpdateStockAfterSaleAsync(v, invoice.Items.ToList(), userId);
+        await UpdateStockAfterSaleAsync(v, invoice.Items.ToList(), userId, restore: true);
         await LedgerEntryAllocator.CreateForInvoice(
             v,
             invoice,
@@ -596,7 +597,7 @@ public partial class InvoiceService : IInvoiceService
 
         // Stock, sync log, ledger, cash-drawer reversal and the audit row are all
         // saved together with the deletion below.
-        await UpdateStockAfterSaleAsync(v, invoice.Items.ToList(), userId);
+        await UpdateStockAfterSaleAsync(v, invoice.Items.ToList(), userId, restore: true);
 
         var uploadJob = new SyncStagingEvent
         {
