@@ -52,7 +52,7 @@ public partial class CashDrawerService : ICashDrawerService
         // The audit entry is written only after the save and carries the saved session's Id. Its
         // message embeds the opening balance with two decimals and appends the notes only when
         // they are non-empty.
-        await auditService.LogAsync(AuditActionType.DrawerOpened, "نظام الصندوق", session.Id.ToString(), stringLocalizer.Get("Username", "Unknown"), null, 
+        await auditService.LogAsync(AuditActionType.DrawerOpened, "نظام الصندوق", session.Id.ToString(), authService.CurrentUser?.FullName ?? "Unknown", null, 
             $"فتح وردية جديدة برصيد افتتاحي {openingBalance:F2}" + (string.IsNullOrEmpty(notes) ? "" : " - ملاحظات: " + notes));
         return session;
     }
