@@ -211,11 +211,13 @@ public partial class ServiceOrderService : IServiceOrderService
             }
             else if (drawerSession != null)
             {
-                if (paidNow > 0)
+                // The sale row carries the whole invoice, as a POS sale does; the prepayment in it
+                // is taken back out below.
+                if (prepaid + paidNow > 0)
                     context.CashDrawerTransactions.Add(new CashDrawerTransaction
                     {
                         CashDrawerSessionId = drawerSession.Id,
-                        Amount = paidNow,
+                        Amount = prepaid + paidNow,
                         Type = CashDrawerTransactionType.Sale,
                         Reason = $"Factura {invoice.InvoiceNumber} — orden #{order.OrderNumber}",
                         Date = DateTime.UtcNow,

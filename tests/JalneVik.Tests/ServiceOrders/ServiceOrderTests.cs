@@ -62,8 +62,10 @@ public class ServiceOrderTests
         Assert.NotNull(order.InvoiceId);
         var receipt = await s.Orders.GetReceiptAsync(order.Id);
         Assert.Equal(200m, receipt.PaidTotal);
-        // The deposit (50) and the rest paid at the finish (150) are both in the drawer.
+        // The deposit (50) and the rest paid at the finish (150) are both in the drawer, and the
+        // shift's movements add up to them.
         Assert.Equal(300m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+        Assert.Equal(200m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionDetailsAsync(shift.Id))!.Transactions.Sum(t => t.Amount));
         var line = Assert.Single(await s.Services.GetRequiredService<IWorkerEarningsService>().GetLinesAsync(s.Worker.Id, DateTime.Today, DateTime.Today));
         Assert.Equal(20m, line.Commission);
     }
@@ -80,6 +82,7 @@ public class ServiceOrderTests
         await s.Orders.FinishOrderAsync(new FinishOrderRequest { OrderId = order.Id, StatusId = s.Done.Id }, s.Admin.Id, "Admin");
 
         Assert.Equal(300m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionSummaryAsync(shift.Id))!.ExpectedBalance);
+        Assert.Equal(200m, (await s.Services.GetRequiredService<ICashDrawerService>().GetSessionDetailsAsync(shift.Id))!.Transactions.Sum(t => t.Amount));
     }
 
     [Fact]
