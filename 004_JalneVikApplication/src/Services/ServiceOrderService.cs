@@ -415,12 +415,12 @@ public partial class ServiceOrderService : IServiceOrderService
         // EditServiceOrders is required.
         await TabletWriteGuardAsync(order.Id);
         await using var ctx = await contextFactory.CreateDbContextAsync();
-        // When editing, the order is loaded with tracking together with its Lines and Payments. An
-        // Id that is not found throws instead of creating a new order.
+        // When editing, the order is loaded with tracking together with its Lines (with their
+        // materials) and Payments. An Id that is not found throws instead of creating a new order.
         var persistedOrder = order.Id > 0
             ? await ctx.ServiceOrders
                 .AsTracking()
-                .Include(o => o.Lines)
+                .Include(o => o.Lines).ThenInclude(l => l.Materials)
                 .Include(o => o.Payments)
                 .FirstOrDefaultAsync(o => o.Id == order.Id)
               ?? throw UserErrors.WithText<InvalidOperationException>(new InvalidOperationException(Strings.OrdersSafeNotFind), Strings.Orders.NotFoundDetailed, order.Id)
@@ -457,7 +457,7 @@ public partial class ServiceOrderService : IServiceOrderService
         persistedOrder ??= ctx.ServiceOrders.Add(order).Entity;
 
         // Precio oficial de cada producto: el que pidamos debe coincidir (entero o no).
-        var productIds = persistedOrder.Lines
+        var productIds = order.Lines
             .SelectMany(l => l.Materials)
             .Select(m => m.ProductId)
             .Distinct()
@@ -470,7 +470,7 @@ public partial class ServiceOrderService : IServiceOrderService
             .ToDictionaryAsync(p => p.Id);
 
         // Una sola partida cobrada/presupuestada (sin detalles).
-        if (persistedOrder.Lines.Count(l => !l.Hidden && !l.IsMaterialOrder && !HasLineDetails(l, products)) > 1)
+        if (order.Lines.Count(l => !l.Hidden && !l.IsMaterialOrder && !HasLineDetails(l, products)) > 1)
         {
             // More than one visible, non-material line without details is rejected before anything
             // is written.
@@ -492,10 +492,10 @@ public partial class ServiceOrderService : IServiceOrderService
         var stockDeltas = new List<ProductStockMovement>();
 
         // Una partida hija vacía no puede mantener el total monetario.
-        bool hasLine = persistedOrder.Lines.Any(l => (!l.Hidden || l.HiddenMirroredOnCustomer) && !l.IsMaterialOrder && (l.Quantity > 0 || l.UnitPrice > 0 || HasLineDetails(l, products)));
+        bool hasLine = order.Lines.Any(l => (!l.Hidden || l.HiddenMirroredOnCustomer) && !l.IsMaterialOrder && (l.Quantity > 0 || l.UnitPrice > 0 || HasLineDetails(l, products)));
         // Only lines that are not Hidden add to this sum, which becomes the basis of Total.
         decimal materialTotal = 0;
-        foreach (var line in persistedOrder.Lines)
+        foreach (var line in order.Lines)
         {
             // Se excluye la dueña requerida (hija antigua) y alta comercial vacía.
             // Una alta nueva de habitación o material resulta valiosa aunque el total permanezca en cero.
@@ -506,12 +506,14 @@ public partial class ServiceOrderService : IServiceOrderService
                 && line.Quantity <= 0 && line.UnitPrice <= 0 && !HasLineDetails(line, products))
                 continue;
 
-            // The same line is passed as both target and source.
-            await SavePartidaAsync(ctx, persistedOrder, line, line, products, isComputer, createdPrs, stockDeltas);
-            if (!line.Hidden)
+            // An edit saves each sent line onto the persisted line of the same Id; a new line, and
+            // every line of a new order, is passed as both target and source.
+            var target = persistedOrder.Lines.FirstOrDefault(l => l.Id != 0 && l.Id == line.Id) ?? line;
+            await SavePartidaAsync(ctx, persistedOrder, target, line, products, isComputer, createdPrs, stockDeltas);
+            if (!target.Hidden)
             {
                 // Materials marked Deleted in the context do not count.
-                materialTotal += MaterialsTotal(ctx, line);
+                materialTotal += MaterialsTotal(ctx, target);
             }
         }
 
@@ -531,6 +533,7 @@ public partial class ServiceOrderService : IServiceOrderService
             }
         }
 
+        persistedOrder.Adjustment = order.Adjustment;
         // Math.Round on a decimal rounds half to even. For example, materials 10.00 plus an
         // adjustment of 0.005 gives 10.00, while 10.015 gives 10.02.
         persistedOrder.Total = Math.Round(materialTotal + persistedOrder.Adjustment, 2);
