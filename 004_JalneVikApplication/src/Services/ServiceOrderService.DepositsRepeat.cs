@@ -215,12 +215,15 @@ public partial class ServiceOrderService : IServiceOrderService
         {
             order.Lines[0].ServiceItemId = order.ServiceItemId;
         }
-        // Inline discount for legacy callers that still pass DiscountAmount.
+        // Inline discount for legacy callers that still pass DiscountAmount. The amount is money:
+        // it becomes the first line's percent of that line's value, at most 100 (20 off a line of
+        // 80 is 25 percent).
         if (request.DiscountAmount.HasValue && request.DiscountAmount.Value > 0)
         {
             const decimal max = 999_999_999.99m;
             var d = Math.Round(Math.Min(Math.Max(request.DiscountAmount.Value, 0m), max), 2);
-            if (order.Lines.Count > 0) order.Lines[0].DiscountPercent = d;
+            var gross = order.Lines.Count > 0 ? order.Lines[0].Quantity * order.Lines[0].UnitPrice : 0m;
+            if (gross > 0) order.Lines[0].DiscountPercent = Math.Min(d / gross * 100m, 100m);
         }
 
         // Stage 1: apply all BuildFinishedAsync calls to the attached entity
