@@ -20,13 +20,16 @@ namespace JalneVik.Application.Services;
 public partial class ReportingService : IReportingService
 {
     /// <summary>
-    /// Orders the invoice query by <paramref name="by"/>, ascending or descending.
+    /// Orders the invoice query by <paramref name="by"/>, ascending or descending, after the keys of
+    /// <paramref name="ordered"/> when it is set.
     /// </summary>
-    private static IOrderedQueryable<Invoice> OrderInvoices<TKey>(IQueryable<Invoice> source,
+    private static IOrderedQueryable<Invoice> OrderInvoices<TKey>(IQueryable<Invoice> source, IOrderedQueryable<Invoice>? ordered,
         Expression<Func<Invoice, TKey>> by, bool descending)
     {
-        // This starts a new primary ordering on source, so any further keys must be added with
-        // ThenBy on the result.
+        // The first key starts the ordering on source; each later key extends the ordering so far
+        // with ThenBy, so the earlier keys keep their priority.
+        if (ordered != null)
+            return descending ? ordered.ThenByDescending(by) : ordered.ThenBy(by);
         return descending
             ? source.OrderByDescending(by)
             : source.OrderBy(by);
@@ -119,18 +122,18 @@ public partial class ReportingService : IReportingService
             switch (sort.Key)
             {
                 case SalesSortKeys.Total:
-                    ordered = OrderInvoices(invoicesQ, i => i.Total, sort.Descending);
+                    ordered = OrderInvoices(invoicesQ, ordered, i => i.Total, sort.Descending);
                     break;
                 case SalesSortKeys.Customer:
                     // Invoices without a customer sort under the "—" placeholder.
-                    ordered = OrderInvoices(invoicesQ, i => i.Customer != null ? i.Customer.Name : "—", sort.Descending);
+                    ordered = OrderInvoices(invoicesQ, ordered, i => i.Customer != null ? i.Customer.Name : "—", sort.Descending);
                     break;
                 case SalesSortKeys.InvoiceNumber:
-                    ordered = OrderInvoices(invoicesQ, i => i.InvoiceNumber, sort.Descending);
+                    ordered = OrderInvoices(invoicesQ, ordered, i => i.InvoiceNumber, sort.Descending);
                     break;
                 default:
                     // Unrecognised sort keys order by date.
-                    ordered = OrderInvoices(invoicesQ, i => i.Date, sort.Descending);
+                    ordered = OrderInvoices(invoicesQ, ordered, i => i.Date, sort.Descending);
                     break;
             }
         }

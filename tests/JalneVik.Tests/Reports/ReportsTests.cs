@@ -412,6 +412,28 @@ public class ReportsTests
         Assert.Empty((await reports.QuerySalesAsync(today)).Items);
     }
 
+    [Fact]
+    public async Task The_sales_query_sorts_by_customer_then_by_total()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var (amina, omar) = (new Customer { Name = "Amina" }, new Customer { Name = "Omar" });
+        Invoice Sale(string number, Customer customer, decimal total) => new()
+        {
+            InvoiceNumber = number, Customer = customer, UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed,
+            Total = total, SubTotal = total, Date = DateTime.UtcNow,
+        };
+        await sp.SeedAsync(Sale("S-1", amina, 10m), Sale("S-2", omar, 1m), Sale("S-3", amina, 5m));
+
+        var page = await sp.GetRequiredService<IReportingService>().QuerySalesAsync(new SalesListQuery
+        {
+            StartDate = DateTime.Today, EndDate = DateTime.Today,
+            Sorts = { new ListSort { Key = SalesSortKeys.Customer }, new ListSort { Key = SalesSortKeys.Total } },
+        });
+
+        Assert.Equal(new[] { "S-3", "S-1", "S-2" }, page.Items.Select(i => i.InvoiceNumber));
+    }
+
     /// <summary>In a scope of the container, logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
     internal static async Task<(IServiceProvider Sp, Invoice Sale)> SellTeaAsync(ServiceProvider root)
     {
