@@ -471,7 +471,7 @@ public class ClothingCatalogService : IClothingCatalogService
                 ("SizeGroupNumbersLargeEven", NumberRange(39, 46, 1)),
                 ("SizeGroupNumbersLargeSmall", NumberRange(35, 41, 1)),
                 ("SizeGroupNumbersExpanded", NumberRange(20, 35, 1)),
-                ("SizeGroupNumbersOneSizeSpan", new[] { 1, 2, 3, 4, 5, 6, 8, 10, 12, 14, 16 }.Select(MonthLabel).ToArray()),
+                ("SizeGroupNumbersOneSizeSpan", new[] { 1, 2, 3, 4, 5, 6, 8, 10, 12, 14, 16 }.Select(YearLabel).ToArray()),
                 ("SizeGroupNumbersBabyAges", new[] { (0, 3), (3, 6), (6, 9), (9, 12), (12, 18), (18, 24) }.Select(AgeRangeLabel).ToArray()),
                 ("SizeGroupSingleSize", [Localize("SizeGroupSingleSize")])
             })
@@ -520,15 +520,15 @@ public class ClothingCatalogService : IClothingCatalogService
         return list.ToArray();
     }
 
-    private string MonthLabel(int months)
+    private string YearLabel(int years)
     {
-        // The localized text is formatted with the month count as {0}.
-        return string.Format(Localize("sMonths"), months);
+        // The localized text is formatted with the age in years as {0}.
+        return string.Format(Localize("sYears"), years);
     }
 
     private string AgeRangeLabel((int, int) range)
     {
-        // The localized text receives the range start as {0} and the end as {1}.
-        return string.Format(Localize("MsgSizeAgeYearsToYearsN2"), range.Item1, range.Item2);
+        // The localized text receives the range start as {0} and the end as {1}, both in months.
+        return string.Format(Localize("MsgSizeAgeMonthsToMonthsN2"), range.Item1, range.Item2);
     }
 }

@@ -710,6 +710,19 @@ public class CatalogScreenTests
         Assert.Equal(new[] { "40", "41" }, shoes.Sizes.Select(z => z.Name).OrderBy(n => n));
     }
 
+    /// <summary>The size groups the program brings (their names are the text keys here): the
+    /// children's sizes are ages in years, the baby sizes ranges of months.</summary>
+    [Fact]
+    public async Task The_brought_child_sizes_are_years_and_the_baby_sizes_months()
+    {
+        var catalog = (await StartAsync()).GetRequiredService<IClothingCatalogService>();
+        await catalog.EnsureDefaultsAsync();
+        var groups = await catalog.GetSizeGroupsAsync();
+
+        Assert.DoesNotContain(groups.Single(g => g.Name == "SizeGroupNumbersOneSizeSpan").Sizes, z => z.Name.Contains("Month"));
+        Assert.DoesNotContain(groups.Single(g => g.Name == "SizeGroupNumbersBabyAges").Sizes, z => z.Name.Contains("Year"));
+    }
+
     /// <summary>The sort the filter-and-sort bar adds (among the size groups the program brings):
     /// by name, then turned to descending; the bar hides an option once it is active.</summary>
     [Fact]
