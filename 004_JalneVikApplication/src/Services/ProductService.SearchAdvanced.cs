@@ -15,8 +15,8 @@ public partial class ProductService : IProductService
     {
         using var db = await contextFactory.CreateDbContextAsync();
         IQueryable<Product> q = db.Products.AsQueryable();
-        // When onlyActive is true, the context's default query filters are dropped for this query.
-        if (onlyActive) q = q.IgnoreQueryFilters();
+        // When includeDeleted is true, the context's default query filters are dropped for this query.
+        if (includeDeleted) q = q.IgnoreQueryFilters();
         q = q.AsNoTracking().Include(p => p.Barcodes).Include(p => p.Units).Include(p => p.Promotions).Include(p => p.OpenedItems)
              .Where(p => p.Reference != AppDesign.SkipProductRef && p.Reference != AppDesign.SkipProductFullRef);
         if (!includeInactive) q = q.Where(p => p.IsActive);
@@ -25,9 +25,9 @@ public partial class ProductService : IProductService
         if (!string.IsNullOrWhiteSpace(search))
             q = q.Where(p => EF.Functions.Like(p.Name, AppDesign.LikePattern(search)) || (p.Reference != null && EF.Functions.Like(p.Reference, AppDesign.LikePattern(search))) ||
                              p.Barcodes.Any(bc => EF.Functions.Like(bc.Barcode, AppDesign.LikePattern(search))) || p.Units.Any(u => u.Barcode != null && EF.Functions.Like(u.Barcode, AppDesign.LikePattern(search))));
-        // Keeps only products with an active promotion running at the current UTC time; a null end
-        // date never expires.
-        if (includeDeleted)
+        // With onlyActive, keeps only products with an active promotion running at the current UTC
+        // time; a null end date never expires.
+        if (onlyActive)
         { var now = DateTime.UtcNow; q = q.Where(p => p.Promotions.Any(pr => pr.IsActive && pr.StartDate <= now && (pr.EndDate == null || pr.EndDate >= now))); }
         if (limit.HasValue && !string.IsNullOrWhiteSpace(search))
         {
