@@ -1,10 +1,10 @@
 /*
  * Builds one page of the back-office product list from the database. QueryProductsAsync filters
  * non-deleted products by search text, brand and category, and BuildSortedProducts orders the
- * result. It then reads the rows after the caller's last Id and adds category and brand names. For
- * that page it loads current promotions and open bulk items to work out final prices and opened
- * grams. ComputeTotalsAsync sums quantities and values over the whole filtered query, so the
- * totals do not depend on paging.
+ * result. It then reads the rows after the caller's last row in that order and adds category and
+ * brand names. For that page it loads current promotions and open bulk items to work out final
+ * prices and opened grams. ComputeTotalsAsync sums quantities and values over the whole filtered
+ * query, so the totals do not depend on paging.
  */
 using FluentValidation;
 using Microsoft.EntityFrameworkCore;
@@ -82,8 +82,8 @@ public partial class ProductService : IProductService
 
     public async Task<ProductListPage> QueryProductsAsync(ProductListQuery q)
     {
-        // A missing LastId becomes 0, which keeps every row on the first call, because only rows
-        // with Id above lastId are read later.
+        // A missing LastId becomes 0, which matches no row, so the first call starts at the first
+        // row.
         int lastId = q.LastId ?? 0;
         // Clamps the page size to 1..50: 0 becomes 1, 200 becomes 50, and 20 stays 20.
         int effectivePageSize = Math.Min(Math.Max(q.PageSize, 1), 50);
@@ -149,9 +149,10 @@ public partial class ProductService : IProductService
 
         IOrderedQueryable<Product> orderedQuery = BuildSortedProducts(context, query, normalizedSorts);
 
-        // Skips rows whose Id is not above lastId after the ordering is built, then takes at most
-        // one page.
-        IQueryable<Product> pagedQuery = orderedQuery.Where(p => p.Id > lastId);
+        // Skips the rows up to and including the row with Id lastId in the sort order (none when no
+        // listed row has that Id), then takes at most one page.
+        List<int> orderedIds = await orderedQuery.Select(p => p.Id).ToListAsync();
+        IQueryable<Product> pagedQuery = orderedQuery.Skip(orderedIds.IndexOf(lastId) + 1);
 
         var products = await pagedQuery
             .Take(effectivePageSize)
@@ -265,8 +266,8 @@ public partial class ProductService : IProductService
             });
         }
 
-        // NextLastId is the largest Id on this page, to be passed back as LastId.
-        int? nextLastId = productDtos.Count > 0 ? productDtos.Max(p => p.Id) : null;
+        // NextLastId is the Id of this page's last row in the sort order, to be passed back as LastId.
+        int? nextLastId = productDtos.Count > 0 ? productDtos[^1].Id : null;
         // A full page reports more rows. If exactly 50 rows remain, HasMore is true and the next
         // call returns an empty page.
         bool hasMore = productDtos.Count == effectivePageSize;
