@@ -393,8 +393,10 @@ public partial class ProductService : IProductService
             .Select(pu => pu.Guid)
             .ToListAsync();
         var activeGuidsSet = activeGuids.ToHashSet(StringComparer.OrdinalIgnoreCase);
+        // The join starts from the deleted units, so a barcode of a deleted unit whose guid no
+        // active unit holds marks its product as orphaned.
         var orphanProductIds = await dbContext.ProductUnits.AsNoTracking()
-            .Where(pu => !pu.IsDeleted)
+            .Where(pu => pu.IsDeleted)
             .Join(dbContext.ProductBarcodes.AsNoTracking(),
                 pu => pu.Guid,
                 pb => pb.Barcode,
