@@ -214,18 +214,10 @@ public partial class HardwarePrintingService : IHardwarePrintingService
         {
             var sale = Parent.rwo.rvp;
 
-            string ldFidelityDiscountRow;
-            // The percentage is appended when the type is Percentage or when DiscountPercentage is
-            // above zero. The amount shown is always LoyaltyDiscount.
-            if (sale.DiscountType != DiscountType.Percentage && !(sale.DiscountPercentage > 0))
-            {
-                ldFidelityDiscountRow = Parent.rwo.rvu.roq.Get(TranslationKeys.LblDiscount, Parent.rwo.C);
-            }
-            else
-            {
-                ldFidelityDiscountRow = Parent.rwo.rvu.roq.Get(TranslationKeys.LblDiscount, Parent.rwo.C)
-                    + $" ({sale.DiscountPercentage:N0}%)";
-            }
+            // The row carries the loyalty label, as the printed receipt's loyalty row does; the
+            // discount percentage belongs to the regular discount row. The amount shown is always
+            // LoyaltyDiscount.
+            string ldFidelityDiscountRow = Parent.rwo.rvu.roq.Get("Print.LoyaltyPointsLabel", Parent.rwo.C);
 
             row.RelativeItem(1f)
                 .Height(FontSize + 3f, Unit.Point)
