@@ -4,8 +4,8 @@ using JalneVik.Desktop.ViewModels.Shared;
 
 namespace JalneVik.Tests.Catalog;
 
-/// <summary>Takes the dialogs' place in the tests: confirms every question, picks no file to open, and saves
-/// to savePath when one is given.</summary>
+/// <summary>Takes the dialogs' place in the tests: confirms every question, picks no file to open, saves
+/// to savePath when one is given, and keeps the toasts' messages.</summary>
 internal sealed class AgreeingDialogs(string? savePath = null) : IDialogService
 {
     public Task<bool> ShowConfirmationAsync(string title, string message) => Task.FromResult(true);
@@ -20,7 +20,8 @@ internal sealed class AgreeingDialogs(string? savePath = null) : IDialogService
     public Task<string?> SaveFilePickerAsync(string title, string defaultFileName, string[]? filters = null) => Task.FromResult(savePath);
     public Task<MaintenanceDialogResult?> ShowMaintenanceDialogAsync() => Task.FromResult<MaintenanceDialogResult?>(null);
     public Task<string?> ShowFolderPickerAsync(string title) => Task.FromResult<string?>(null);
-    public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) { }
+    public List<string> Toasts { get; } = new();
+    public void ShowToast(string title, string message, NotificationType type = NotificationType.Information) => Toasts.Add(message);
     public void ShowPersistentToast(string title, string message, NotificationType type = NotificationType.Warning) { }
     public Task ShowPrinterSetupDialogAsync() => Task.CompletedTask;
     public Task ShowModalAsync(ViewModelBase modal, Task completion) => Task.CompletedTask;

@@ -1,5 +1,7 @@
+using JalneVik.Desktop.Services;
 using JalneVik.Desktop.ViewModels;
 using JalneVik.Desktop.ViewModels.Audit;
+using JalneVik.Tests.Catalog;
 
 namespace JalneVik.Tests.Reports;
 
@@ -72,6 +74,25 @@ public class AuditLogTests
         await screen.ClearFiltersCommand.ExecuteAsync(null);
         for (var i = 0; i < 100 && (screen.IsLoading || !screen.AuditLogs.Any(l => l.ActionType == AuditActionType.Login)); i++) await Task.Delay(20);
 
+        Assert.Contains(screen.AuditLogs, l => l.ActionType == AuditActionType.Login);
+    }
+
+    [Fact]
+    public async Task The_today_filter_chosen_after_yesterday_was_picked_warns_of_no_inverted_range()
+    {
+        await using var root = await ApplicationContainer.CreateAsync(s => s.AddSingleton<IDialogService, AgreeingDialogs>());
+        var (sp, _) = await root.LoggedInAsync();
+        var dialogs = (AgreeingDialogs)sp.GetRequiredService<IDialogService>();
+        var screen = sp.GetRequiredService<AuditLogViewModel>();
+        screen.StartDate = DateTime.Today.AddDays(-1);
+        screen.EndDate = DateTime.Today.AddDays(-1);
+        while (screen.IsLoading) await Task.Delay(20);
+
+        screen.SetDateFilterCommand.Execute("Audit.Filter.Today");
+        while (screen.IsLoading) await Task.Delay(20);
+
+        Assert.Empty(dialogs.Toasts);
+        Assert.Equal("Audit.Filter.Today", screen.SelectedQuickFilter);
         Assert.Contains(screen.AuditLogs, l => l.ActionType == AuditActionType.Login);
     }
 

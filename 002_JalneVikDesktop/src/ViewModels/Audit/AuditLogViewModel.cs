@@ -77,10 +77,11 @@ namespace JalneVik.Desktop.ViewModels.Audit
 
         partial void OnStartDateChanged(DateTimeOffset? value)
         {
-            // Only a manual date change clears the quick filter, because SetDateFilter sets
-            // _isInitializingDates while it writes both dates.
-            if (!_isInitializingDates)
-                SelectedQuickFilter = null;
+            // Only a manual date change clears the quick filter, checks and loads here:
+            // SetDateFilter sets _isInitializingDates while it writes both dates (the range is
+            // inverted between the two writes) and loads once both are written.
+            if (_isInitializingDates) return;
+            SelectedQuickFilter = null;
 
             ValidateDateRange();
             UpdateActiveFilterCount();
@@ -89,8 +90,8 @@ namespace JalneVik.Desktop.ViewModels.Audit
 
         partial void OnEndDateChanged(DateTimeOffset? value)
         {
-            if (!_isInitializingDates)
-                SelectedQuickFilter = null;
+            if (_isInitializingDates) return;
+            SelectedQuickFilter = null;
 
             ValidateDateRange();
             UpdateActiveFilterCount();
@@ -399,8 +400,9 @@ namespace JalneVik.Desktop.ViewModels.Audit
             }
 
             // The flag is raised before the dates are assigned so that OnStartDateChanged and
-            // OnEndDateChanged keep the quick filter instead of clearing it. The finally block
-            // lowers it even if an assignment throws.
+            // OnEndDateChanged keep the quick filter instead of clearing it, and neither checks nor
+            // loads the half-written range. The finally block lowers it even if an assignment
+            // throws; once both dates are written the range is counted and loaded once.
             _isInitializingDates = true;
             SelectedQuickFilter = period;
 
@@ -437,6 +439,8 @@ namespace JalneVik.Desktop.ViewModels.Audit
             {
                 _isInitializingDates = false;
             }
+            UpdateActiveFilterCount();
+            _ = LoadLogsAsync(true);
         }
 
         private void UpdateFilteredActions()
