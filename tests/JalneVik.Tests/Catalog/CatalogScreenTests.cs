@@ -734,4 +734,26 @@ public class CatalogScreenTests
         sizes.ToggleSortCommand.Execute(sizes.ActiveSorts[0]);
         Assert.Equal(new[] { "Shoes", "Hats", "Belts" }, sizes.Items.Select(r => r.Name).Where(added.Contains));
     }
+
+    /// <summary>The brands are read in name order; the date-created sort lists them as they were
+    /// added (oldest first), and turned to descending newest first.</summary>
+    [Fact]
+    public async Task The_brands_sort_by_date_created_both_ways()
+    {
+        var services = await StartAsync();
+        var brands = services.GetRequiredService<BrandsViewModel>();
+        var added = new[] { "Oak", "Birch", "Maple" };
+        foreach (var name in added)
+        {
+            brands.AddCommand.Execute(null);
+            brands.Form!.Name = name;
+            await brands.SaveFormCommand.ExecuteAsync(null);
+        }
+
+        brands.AddSortCommand.Execute(brands.AvailableSortOptions.Single(o => o.Key == SortOption.SortKeys.DateCreated));
+        Assert.Equal(added, brands.Items.Select(r => r.Name).Where(added.Contains));
+
+        brands.ToggleSortCommand.Execute(brands.ActiveSorts[0]);
+        Assert.Equal(new[] { "Maple", "Birch", "Oak" }, brands.Items.Select(r => r.Name).Where(added.Contains));
+    }
 }

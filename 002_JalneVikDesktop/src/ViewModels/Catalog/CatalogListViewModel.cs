@@ -116,9 +116,10 @@ public abstract partial class CatalogListViewModel<TRow> : ViewModelBase
             var desc = sortEntry.Direction == SortDirection.Descending;
             if (sortEntry.SortOption.Key == SortOption.SortKeys.DateCreated)
             {
+                // Ids are given in the order the rows were created, so ascending is oldest first.
                 ordered = ordered == null
-                    ? (desc ? q.OrderBy(e => e.IsActive) : q.OrderByDescending(e => e.IsActive))
-                    : (desc ? ordered.ThenBy(e => e.IsActive) : ordered.ThenByDescending(e => e.IsActive));
+                    ? (desc ? q.OrderByDescending(e => e.Id) : q.OrderBy(e => e.Id))
+                    : (desc ? ordered.ThenByDescending(e => e.Id) : ordered.ThenBy(e => e.Id));
             }
             else
             {
