@@ -133,7 +133,7 @@ namespace JalneVik.Application.Services
             decimal totalOut = withdrawalTotalOut + purchaseRepaymentTotalOut + (shiftTotal < 0 ? Math.Abs(shiftTotal) : 0);
             // Both the expected balance and SalesAmount use PaidAmount of the cash sales invoices
             // only; a card, cheque or transfer payment never enters the drawer.
-            decimal cashSales = salesInSession.Where(i => i.PaymentMethod == PaymentMethod.Cash).Sum(i => i.PaidAmount);
+            decimal cashSales = salesTotalIn;
 
             var summary = new CashDrawerSessionSummaryDto
             {
