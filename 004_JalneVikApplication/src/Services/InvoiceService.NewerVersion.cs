@@ -786,7 +786,7 @@ public partial class InvoiceService : IInvoiceService
         var alreadyReturned = v.InvoiceItems
             .Where(i => i.Id == invoiceItemId && i.Quantity < 0)
             .Sum(i => (decimal?)(i.Quantity)) ?? 0;
-        var maxReturnable = Math.Round(orig.Quantity * factor - alreadyReturned, 3);
+        var maxReturnable = Math.Round(orig.Quantity - alreadyReturned, 3);
 
         if (absQty > maxReturnable)
             return new ReturnItemResult
@@ -817,7 +817,7 @@ public partial class InvoiceService : IInvoiceService
         decimal discountRatio = inv.SubTotal > 0 ? inv.Total / inv.SubTotal : 1;
 
         // Calculate refund amount
-        var refundAmount = Math.Round(orig.UnitPrice * absQty * factor * discountRatio - orig.Discount, 2);
+        var refundAmount = Math.Round(orig.UnitPrice * absQty * discountRatio - orig.Discount, 2);
         if (inv.HasLoyaltyDiscount)
             refundAmount = inv.CalculateLoyaltyDiscount(refundAmount, orig.Total);
 
