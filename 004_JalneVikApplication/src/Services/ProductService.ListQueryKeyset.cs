@@ -188,12 +188,14 @@ public partial class ProductService : IProductService
 
         var productIds = products.Select(p => p.Product.Id).ToList();
 
-        // Keeps promotions on this page's products that are active now (start at or before the
-        // current UTC time and have no end or end at or after it). Each one must either have no
-        // variant or point at an existing unit.
+        // Keeps retail (or both-tier) promotions on this page's products that are active now
+        // (start at or before the current UTC time and have no end or end at or after it), as the
+        // final price is the retail one. Each one must either have no variant or point at an
+        // existing unit.
         var promotionsData = await context.Promotions.Where(p =>
             productIds.Contains(p.ProductId) &&
             p.IsActive &&
+            (p.AppliesTo == PromotionTarget.Retail || p.AppliesTo == PromotionTarget.Both) &&
             p.StartDate <= DateTime.UtcNow &&
             (p.EndDate == null || p.EndDate >= DateTime.UtcNow) &&
             (p.ProductVariantId == null || context.ProductUnits.Any(pu => pu.Id == p.ProductVariantId))
