@@ -96,7 +96,7 @@ namespace JalneVik.Application.Services
 
                 foreach (var p in allProducts)
                 {
-                    if (isMLtoL)
+                    if (isLtoML)
                     {
                         // Quantities grow by 1000 while prices shrink by 1000, so stock value is
                         // unchanged. For example, a quantity of 2 at a price of 5000 becomes 2000
@@ -108,7 +108,7 @@ namespace JalneVik.Application.Services
                         // A missing wholesale price stays null instead of being scaled.
                         p.WholesalePrice = p.WholesalePrice.HasValue ? p.WholesalePrice.Value / 1000 : null;
                     }
-                    else if (isLtoML)
+                    else if (isMLtoL)
                     {
                         p.Quantity /= 1000;
                         p.MinStockLevel /= 1000;
@@ -131,13 +131,13 @@ namespace JalneVik.Application.Services
                     // balances stay on the same scale as the product quantities.
                     foreach (var m in movements)
                     {
-                        if (isMLtoL)
+                        if (isLtoML)
                         {
                             m.Quantity *= 1000;
                             m.BalanceBefore *= 1000;
                             m.BalanceAfter *= 1000;
                         }
-                        else if (isLtoML)
+                        else if (isMLtoL)
                         {
                             m.Quantity /= 1000;
                             m.BalanceBefore /= 1000;
