@@ -390,7 +390,7 @@ namespace JalneVik.Application.Services
             using var context = await _contextFactory.CreateDbContextAsync();
 
             var startUtc = start.ToUniversalTime();
-            var endUtc = end.ToUniversalTime();
+            var endUtc = end.Date.AddDays(1).AddTicks(-1).ToUniversalTime();
 
             var query = context.Invoices.AsNoTracking()
                 .Where(i => i.Date >= startUtc && i.Date <= endUtc && !i.IsDeleted);

@@ -1,6 +1,6 @@
 /*
  * Reads customer invoices through a database context created per call and disposed on return. The
- * trend query turns each completed, non-deleted invoice in an inclusive date range into one
+ * trend query turns each completed, non-deleted invoice in an inclusive range of local days into one
  * date-ordered point. The balance sums what completed credit invoices still owe.
  */
 using Microsoft.EntityFrameworkCore;
@@ -17,6 +17,7 @@ public partial class ReportingService : IReportingService
 {
     public async Task<List<SalesTrendPointDto>> GetCustomerBehaviorAsync(int customerId, DateTime fromDate, DateTime toDate)
     {
+        (fromDate, toDate) = Helpers.ReportDays.Range(fromDate, toDate);
         using var context = await contextFactory.CreateDbContextAsync();
 
         return await context.Invoices

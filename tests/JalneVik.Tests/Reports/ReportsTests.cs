@@ -434,6 +434,23 @@ public class ReportsTests
         Assert.Equal(new[] { "S-3", "S-1", "S-2" }, page.Items.Select(i => i.InvoiceNumber));
     }
 
+    [Fact]
+    public async Task A_customers_sale_today_is_in_the_customer_trend_ending_today()
+    {
+        await using var root = await ApplicationContainer.CreateAsync();
+        var (sp, admin) = await root.LoggedInAsync();
+        var amina = new Customer { Name = "Amina" };
+        await sp.SeedAsync(new Invoice
+        {
+            InvoiceNumber = "S-1", Customer = amina, UserId = admin.Id, PaymentType = PaymentType.Cash, Status = InvoiceStatus.Completed,
+            Total = 7m, SubTotal = 7m, Date = DateTime.UtcNow,
+        });
+
+        var trend = await sp.GetRequiredService<IReportingService>().GetCustomerBehaviorAsync(amina.Id, DateTime.Today, DateTime.Today);
+
+        Assert.Equal(7m, Assert.Single(trend).Sales);
+    }
+
     /// <summary>In a scope of the container, logs the admin in and sells 3 tea at 2 (cost 1) for cash.</summary>
     internal static async Task<(IServiceProvider Sp, Invoice Sale)> SellTeaAsync(ServiceProvider root)
     {
