@@ -61,6 +61,8 @@ public class ProductUnit
     {
         get
         {
+            // Blank, "Base" and default-piece sentinel names stand for the base unit.
+            var isSentinelName = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece");
             // Attempt to resolve localization service to keep it clean
             try
             {
@@ -79,7 +81,7 @@ public class ProductUnit
                     if (localizeMethod != null)
                     {
                         var rawVal = ConversionFactor > 1 ? $"{UnitName}x{ConversionFactor:0.##}" : UnitName;
-                        if (string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece"))
+                        if (isSentinelName)
                         {
                             var baseName = Product?.BaseUnitName ?? "Piece";
                             rawVal = ConversionFactor > 1 ? $"{baseName}x{ConversionFactor:0.##}" : baseName;
@@ -93,7 +95,7 @@ public class ProductUnit
             catch { }
 
             var safeBaseName = Product?.BaseUnitName ?? "Piece";
-            var name = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece") ? safeBaseName : UnitName;
+            var name = isSentinelName ? safeBaseName : UnitName;
             return ConversionFactor > 1 ? $"{name}x{ConversionFactor:0.##}" : name;
         }
     }

@@ -35,6 +35,8 @@ public class ProductUnit
         // The reflection lookups below run again on every read.
         get
         {
+            // Blank, "Base" and default-piece sentinel names stand for the base unit.
+            var isSentinelName = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece");
             // Try to use SmartUnitConverter.LocalizeDisplayName via service locator
             // (avoids adding dependency from JalneVik.Core to JalneVik.Desktop)
             try
@@ -62,7 +64,7 @@ public class ProductUnit
                             : UnitName;
                         // Blank, "Base" and default-piece sentinel names show as the product's
                         // base unit name, or "Piece" when Product isn't loaded.
-                        if (string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece"))
+                        if (isSentinelName)
                         {
                             var baseName = Product?.BaseUnitName ?? "Piece";
                             rawUnit = ConversionFactor > 1
@@ -81,7 +83,7 @@ public class ProductUnit
             // Fallback to simple logic
             var baseNameStr = Product?.BaseUnitName ?? "Piece";
             // Sentinel names map to the base unit name, and no localization is applied here.
-            var unitNameStr = string.IsNullOrWhiteSpace(UnitName) || UnitName == "Base" || UnitName.Contains("Default Piece") || UnitName.Contains("DefaultPiece")
+            var unitNameStr = isSentinelName
                 ? baseNameStr
                 : UnitName;
 
