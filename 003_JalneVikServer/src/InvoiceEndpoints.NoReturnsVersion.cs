@@ -12,7 +12,7 @@ internal static class InvoiceEndpoints
         group.MapPost("/", async (Invoice invoice) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
-            invoice.UserId = appServices.GetRequiredService<IAuthService>().CurrentUser!.Id;
+            invoice.UserId = Caller.Id(appServices);
             var result = await svc.CreateInvoiceAsync(invoice);
             return Results.Ok(result);
         });
@@ -110,7 +110,7 @@ internal static class InvoiceEndpoints
         group.MapPost("/process", async (ProcessInvoiceRequest r) =>
         {
             var svc = appServices.GetRequiredService<IInvoiceService>();
-            r.Invoice.UserId = appServices.GetRequiredService<IAuthService>().CurrentUser!.Id;
+            r.Invoice.UserId = Caller.Id(appServices);
             var result = await svc.ProcessInvoiceAsync(r.Invoice, r.SessionId);
             return Results.Ok(result);
         });
