@@ -133,11 +133,10 @@ namespace JalneVik.Application.Services
             decimal totalOut = withdrawalTotalOut + purchaseRepaymentTotalOut + (shiftTotal < 0 ? Math.Abs(shiftTotal) : 0);
             // Both the expected balance and SalesAmount use PaidAmount of the cash sales invoices
             // only; a card, cheque or transfer payment never enters the drawer.
-            decimal cashSales = salesTotalIn;
 
             var summary = new CashDrawerSessionSummaryDto
             {
-                SalesAmount = cashSales,
+                SalesAmount = salesTotalIn,
                 ReturnsAmount = 0,
                 PurchasesAmount = 0,
                 SupplierDebtPaymentsAmount = 0,

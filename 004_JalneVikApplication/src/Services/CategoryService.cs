@@ -65,9 +65,11 @@ public class CategoryService : ICategoryService
             c.HasChildren = childrenMapping.ContainsKey(c.Id);
             c.HasLinkedProducts = activeCounts.Contains(c.Id);
             var names = pathNames[c.Id] = GetPathNames(c, lookup);
-            (string path, int depth) calcInfo = CalculatePathAndDepth(names);
-            c.PathDisplay = calcInfo.path;
-            c.Depth = calcInfo.depth;
+            // The display path runs from the root down, and the depth counts the ancestors found
+            // in the lookup: a root gets 0, and Cola under Soda under Drinks gets 2 with the
+            // display text "Drinks / Soda / Cola".
+            c.PathDisplay = string.Join(" / ", names);
+            c.Depth = names.Count - 1;
         }
 
         // Sorting by path segments, one name at a time, places each parent directly before its
@@ -275,15 +277,5 @@ public class CategoryService : ICategoryService
             parentId = parent.ParentCategoryId;
         }
         return parts;
-    }
-
-    /// <summary>
-    /// Builds the display path from the root down to the category and computes its depth.
-    /// </summary>
-    private static (string display, int depth) CalculatePathAndDepth(List<string> parts)
-    {
-        // Depth counts ancestors found in the lookup: a root gets 0, and Cola under Soda under
-        // Drinks gets 2 with the display text "Drinks / Soda / Cola".
-        return (string.Join(" / ", parts), parts.Count - 1);
     }
 }

@@ -67,8 +67,8 @@ namespace JalneVik.Application.Services
 
             try
             {
-                // A value of the wrong JSON kind for T throws here and falls back to the default
-                // instead of failing the read.
+                // A value of the wrong JSON kind for T throws here and is read again as text below,
+                // falling back to the default when that text does not convert either.
                 return Task.FromResult(node.GetValue<T>());
             }
             catch

@@ -15,7 +15,8 @@ public partial class UserPreferencesService
 
         try
         {
-            // A value of the wrong JSON kind for T falls back to the default instead of failing.
+            // A value of the wrong JSON kind for T is read again as text below, and falls back to
+            // the default when that text does not convert either.
             return Task.FromResult(node.GetValue<T>());
         }
         catch
